@@ -1,0 +1,10 @@
+namespace ni.leveleditor
+{
+public enum AdditionalWindowType
+{
+NONE,
+PROPERTIES,
+LAYERS,
+GLOBALS
+}
+}

@@ -1,0 +1,10 @@
+namespace ni.animation.mesh
+{
+public enum SequenceSwitchType
+{
+Normal,
+Force,
+New,
+Del,
+}
+}

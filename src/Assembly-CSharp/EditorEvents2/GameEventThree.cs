@@ -1,0 +1,6 @@
+using ni.events;
+
+namespace EditorEvents2 {
+    public class GameEventThree : AbstractEvent {
+    }
+}

@@ -1,0 +1,11 @@
+using ni.events;
+
+namespace ni.game.gameresources.events
+{
+	public class BoosterAvailableEvent : AbstractEvent
+	{
+		public BoosterAvailableEvent()
+		{
+		}
+	}
+}

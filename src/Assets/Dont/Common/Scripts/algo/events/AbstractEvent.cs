@@ -1,0 +1,9 @@
+namespace ni.events
+{
+	public abstract class AbstractEvent
+	{
+		protected AbstractEvent()
+		{
+		}
+	}
+}

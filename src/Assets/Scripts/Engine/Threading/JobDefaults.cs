@@ -1,0 +1,6 @@
+namespace Audio
+{
+  public class JobDefaults
+  {
+  }
+}

@@ -1,0 +1,288 @@
+using ni.events;
+using ni.game.based;
+using ni.game.based.text;
+using ni.game.gameresources.events;
+using ni.game.save;
+using ni.logic;
+using ni.manuscript;
+using ni.ui;
+using UnityEngine;
+using TMPro;
+using Tweening;
+using Collections;
+
+namespace rescueteam.ui
+{
+    public class CraftCompleteWindow : UIWindowBaseObject
+    {
+        public Vector3 myPositionOffset = Vector3.zero;
+        
+        protected override void onCreated()
+        {            
+            base.onCreated();
+            
+            myActionEventListenerHolder = GameContext.eventRouter.registerListener<ActionEvent>(
+                delegate (ActionEvent evt)
+                {        
+                    if(evt.ACTION == "levelCompleted")
+                    {     
+                        GameContext.jobProcessor.addFrameDelayedJob(0, delegate()
+                        {
+                            cancelShow();
+                        }, "CancelShowCraftCompleteWindowJob");
+                    }
+                });
+            
+            myCraftCompletedEventListenerHolder = GameContext.eventRouter.registerListener<CraftCompletedEvent>(
+                delegate (CraftCompletedEvent evt)
+                {        
+                    if(!isWindowShown && GameTime.IsGameplayPaused() == false && ni.game.tutorial.TutorialManager.isTutorialActive() == false)
+                    {
+                        ManuscriptEngine.allowExecution(false);
+                        
+                        GameTime.SetPausedBySystemTopWindow(true);
+                        
+                        DisplayObject chosenOne = null;
+
+                        {
+                            DisplayObject cc18 = getChildByName<DisplayObject>("three");
+                            DisplayObject cc19 = getChildByName<DisplayObject>("four");
+
+                            if (evt.myPartNames.Count == 3)
+                            {
+                                cc18.setActive(true);
+                                cc19.setActive(false);
+
+                                setupIconsForThree(cc18, evt);
+
+                                chosenOne = cc18;
+                            }
+                            else
+                            {
+                                cc18.setActive(false);
+                                cc19.setActive(true);
+
+                                setupIconsForFour(cc19, evt);
+
+                                chosenOne = cc19;
+                            }
+                        }
+                        
+                        TextObjectTMP titleText = chosenOne.getChildByName<TextObjectTMP>("TitleText");
+                        TextObjectTMP descText = chosenOne.getChildByName<TextObjectTMP>("DescriptionText");
+                        myOkButton = chosenOne.getChildByName<ni.game.based.ui.NIButtonMesh>("OkButton");
+                        
+                        titleText.setText("%" + evt.myResultName?.ToString() + "_crafted_label%");
+                        descText.setText("%" + evt.myResultName?.ToString() + "_crafted_desc%");
+                        
+                        if(myOkButton != null)
+                        {
+                            myOkButton.addListener(delegate (ni.game.based.ui.NIButtonBaseMesh btn)
+                            {
+                                cancelShow();
+                            });
+                        }
+                        
+                        showNow();
+                        isWindowShown = true;
+                    }
+                });
+            
+            addDestroyHandler(delegate ()
+            {
+                if(myTween1 != null)
+                {
+                    myTween1.destroy();
+                }
+
+                if(myTween2 != null)
+                {
+                    myTween2.destroy();
+                }
+
+                myActionEventListenerHolder.unlisten();
+                myCraftCompletedEventListenerHolder.unlisten();
+            });
+        }
+
+        private void setupIconsForThree(DisplayObject chosenOne, CraftCompletedEvent evt)
+        {
+            {
+                MeshAnimatorObject icon0 = chosenOne.getChildByName<MeshAnimatorObject>("Icon0");
+                
+                if(icon0 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[0].getFirst());
+                    
+                    icon0.setMesh(meshName);
+                }
+            }
+            
+            {
+                MeshAnimatorObject icon1 = chosenOne.getChildByName<MeshAnimatorObject>("Icon1");
+                
+                if(icon1 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[1].getFirst());
+                    
+                    icon1.setMesh(meshName);
+                }
+            }
+            
+            {
+                MeshAnimatorObject icon2 = chosenOne.getChildByName<MeshAnimatorObject>("Icon2");
+                
+                if(icon2 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[2].getFirst());
+                    
+                    icon2.setMesh(meshName);
+                }
+            }
+            
+            {
+                MeshAnimatorObject icon3 = chosenOne.getChildByName<MeshAnimatorObject>("Icon3");
+                
+                if(icon3 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myResultName);
+                    
+                    icon3.setMesh(meshName);
+                }
+            }
+        }
+
+        private void setupIconsForFour(DisplayObject chosenOne, CraftCompletedEvent evt)
+        {
+            {
+                MeshAnimatorObject icon0 = chosenOne.getChildByName<MeshAnimatorObject>("Icon0");
+                
+                if(icon0 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[0].getFirst());
+                    
+                    icon0.setMesh(meshName);
+                }
+            }
+            
+            {
+                MeshAnimatorObject icon1 = chosenOne.getChildByName<MeshAnimatorObject>("Icon1");
+                
+                if(icon1 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[1].getFirst());
+                    
+                    icon1.setMesh(meshName);
+                }
+            }
+            
+            {
+                MeshAnimatorObject icon2 = chosenOne.getChildByName<MeshAnimatorObject>("Icon2");
+                
+                if(icon2 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[2].getFirst());
+                    
+                    icon2.setMesh(meshName);
+                }
+            }
+            
+            {
+                MeshAnimatorObject icon3 = chosenOne.getChildByName<MeshAnimatorObject>("Icon3");
+                
+                if(icon3 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myPartNames[3].getFirst());
+                    
+                    icon3.setMesh(meshName);
+                }
+            }
+
+            {
+                MeshAnimatorObject icon4 = chosenOne.getChildByName<MeshAnimatorObject>("Icon4");
+                
+                if(icon4 != null)
+                {
+                    var meshName = ni.game.logic.LogicHelper.getIcon2Name(evt.myResultName);
+                    
+                    icon4.setMesh(meshName);
+                }
+            }
+        }
+
+        protected override void onShow()
+        {
+            transform.localScale = new Vector3(0.6f, 0.6f, transform.localScale.z);
+            ComponentUtils.setPositionY(transform, -0.3f);
+            
+            if(myTween1 == null)
+            {
+                myTween1 = new TweenGroup(new ITweener[]
+                {
+                    new FloatTween(0.5f, 0.6f, 1.06f, EaseExponential.Standard, delegate(object value)
+                    {
+                        transform.localScale = new Vector3((float)value, (float)value, transform.localScale.z);
+                    }, false),
+                    new FloatTween(0.1f, 1.06f, 1f, EaseFunctions2.Linear, delegate(object value)
+                    {
+                        transform.localScale = new Vector3((float)value, (float)value, transform.localScale.z);
+                    }, false),
+                }, false);
+            }
+            
+            myTween1.Rewind();
+            TweenManager.add(myTween1);
+            
+            if(myTween2 == null)
+            {
+                myTween2 = new FloatTween(0.5f, -0.3f, 0.0f, null, delegate(object value)
+                {
+                    transform.localPosition = new Vector3(myPositionOffset.x, myPositionOffset.y + (float)value, myPositionOffset.z);
+                }, false);
+            }
+            
+            myTween2.Rewind();
+            TweenManager.add(myTween2);
+        }
+        
+        protected override void onHide()
+        {
+            if(myTween1 != null)
+            {
+                TweenManager.remove(myTween1);
+            }
+
+            if(myTween2 != null)
+            {
+                TweenManager.remove(myTween2);
+            }
+            
+            if(myOkButton != null)
+            {
+                myOkButton.setEnabled(true);
+            }
+        }
+        
+        public void cancelShow()
+        {
+            if(isWindowShown)
+            {
+                hideNow();
+                
+                isWindowShown = false;
+                GameTime.SetPausedBySystemTopWindow(false);            
+                ManuscriptEngine.allowExecution(true);
+            }
+        }
+        
+        private static bool isWindowShown = false;
+        
+        private ITweener myTween1;
+        private ITweener myTween2;
+        
+        private ni.game.based.ui.NIButtonMesh myOkButton;
+        
+        private IListenerHolder myActionEventListenerHolder;
+        private IListenerHolder myCraftCompletedEventListenerHolder;
+    }
+}

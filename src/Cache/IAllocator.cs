@@ -1,0 +1,7 @@
+namespace ni.algo.cache
+{
+public interface IAllocator
+{
+void allocate( object element );
+}
+}

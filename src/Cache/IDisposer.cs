@@ -1,0 +1,7 @@
+namespace ni.algo.cache
+{
+public interface IDisposer
+{
+void dispose( object obj );
+}
+}

@@ -1,0 +1,6 @@
+namespace EditorEvents2
+{
+    public class SequenceChangedEvent : ni.events.AbstractEvent
+    {
+    }
+}

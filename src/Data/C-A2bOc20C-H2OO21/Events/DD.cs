@@ -1,0 +1,8 @@
+using ni.events;
+
+namespace EditorEvents
+{
+    public class EditorEvent : AbstractEvent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using ni.events;
+namespace EditorEvents
+{
+public class ResetRequestEvent : AbstractEvent
+{
+}
+}

@@ -1,0 +1,182 @@
+using System;
+using R = global::ni.game.based.logic.variables.UserProfileVariables;
+using SR = global::ni.game.based.SoundResources;
+using C = ni.game;
+using I = ni.ui.interfaces;
+using D = global::ni.ui.defences;
+using E = ni.game.based.events;
+using CE = ni.events;
+using O = ni.game.based.physics.events;
+using P = ni.game.based.physics.PhysicsObject;
+using ni.utils.math;
+using ni.utils.str;
+using ni.game.based.game.events;
+using ni.game.tutorial;
+using ni.game.gameresources.events;
+using ni.game.gameresources;
+using ni.game.events.universum;
+using ni.game.physics.object3d;
+using ni.game.physics.events;
+using ni.game.logic;
+using ni.game.states;
+using ni.game.based;
+using ni.castomcontrollers;
+using ni.game.based.logic.variables;
+using ni.game.logic.variables;
+using ni.caching;
+using ni.game.gameresources.visual;
+using ni.rules;
+using ni.game.logic.experience;
+using ni.game.logic.inventory;
+using ni.rules.cards;
+using ni.rules.plasticCards;
+using ni.rules.decks;
+using ni.game.logic.cards;
+using ni.game.logic.cards.lite;
+using ni.tutorial.game;
+using ni.game.tutorial.messages;
+using ni.game.tutorial.clickHighlighting;
+using ni.game.tutorial.highlighting;
+using ni.game.level;
+using ni.game.visuallogic.effectZone;
+using ni.parsing;
+using ni.utils;
+using ni.game.based.revision;
+using R2 = ni.game.level.revision.RevisionLevelObject;
+using ni.game.shooting.firepoints;
+using ni.rules.decks.objects;
+using ni.ui.defences.hp;
+using ni.game.tutorial.experts;
+using ni.game.based.ui;
+using ni.ui;
+using ni.game.@base.ui.universum;
+using ni.ui.alignment;
+using ni.game.based.text;
+using ni.ui.visualparameters;
+using ni.games.basement.nibasementscripts.basement;
+using ni.utils.arrays;
+using ni.game.based.@interface;
+using ni.utils.external;
+using ni.games.basement.nibasementscripts.basementspeedup;
+using ni.game.@base.revision.ui.universum;
+using ni.utils.json;
+using ni.utils.time;
+using ni.camera;
+using ni.utils.collections;
+using ni.animation.mesh;
+using ni.samples;
+using ni.game.gameresources.events.logic;
+using ni.samples.events;
+using ni.rules.decks.actions;
+using ni.rules.decks.effects;
+using ni.rules.decks.attributes;
+using ni.rules.operations.instructions;
+using UnityEngine;
+using ni.utils.calc;
+using Tweening;
+using EditorEvents2;
+
+
+namespace rescueteam.ui
+{
+    public class MapInfoPopup : InfoPopupBase
+    {
+        private static readonly Str str_TitleTextStyle = Str.create("BrushtypeSemiboldBoldYellow31_OutlineDarkRed");
+        private static readonly Str str_TextStyle = Str.create("BrushtypeSemiboldBoldDarkBlue27");
+        
+        private static readonly Str LEVEL_NOT_AVAILABLE = Str.create("%level_not_available%");
+        private static readonly Str LEVEL_PLAYED_TIMES = Str.create("%level_played_times%");
+        private static readonly Str best_time_with_value = Str.create("%best_time_with_value%");
+
+        private readonly Str myBackTexture = Str.create("Textures/ui/level/messagebarbg2");
+        
+        private NITextContainer myPlayedTime;
+        private NITextContainer myBestTime;
+
+        public void setTexts(int levelNumber)
+        {
+            string mode = GameContext.gameMode().String;
+            myTitleHolder.Text.setText("%level_number%", EELevelObject.getLevelTitle(levelNumber).ToString());
+            myPlayedTime.Text.setText(string.Empty);
+            myBestTime.Text.setText(string.Empty);
+
+            string text = GameContext.locale.getText(LEVEL_NOT_AVAILABLE);
+            if (levelNumber <= LogicHelper.getFirstNotPassedLevel() || GameSettings.DebugMode() && GameSettings.CheatMode())
+            {
+                var playedTimesCount = GameContext.userProfile.getInt(mode + "_PLAY_TIMES_LEVEL_" + levelNumber.ToString());
+                text = string.Format(GameContext.locale.getText(LEVEL_PLAYED_TIMES), StringUtils.formatInt(playedTimesCount));
+
+                myPlayedTime.Text.setText(text);
+                if (GameContext.hasBestTimes())
+                {
+                    string t = string.Format(GameContext.locale.getText(best_time_with_value), StringUtils.millisecondsToMMSSTimeString(GameContext.userProfile.getInt(mode + "_BEST_TIME_LEVEL_" + levelNumber.ToString())));
+                    myBestTime.Text.setText(t);
+                }
+            }
+        }
+
+        public void setTexts(string titleText, string firstText = "", string secondText = "")
+        {
+            myTitleHolder.Text.setText(titleText);
+            myPlayedTime.Text.setText(firstText);
+            myBestTime.Text.setText(secondText);
+        }
+
+        protected override void createControls()
+        {
+            base.createControls();
+            myTitleHolder.Text.setFontStyle(str_TitleTextStyle);
+            
+
+            myPlayedTime = createObject<NITextContainer>();
+            myPlayedTime.name = "myDescriptorHolder";
+            myPlayedTime.HeightStep = 0.36f;
+            var playedTimeText = myPlayedTime.Text;
+            playedTimeText.setAlignment(NITextAlignmentOptions.Center);
+            playedTimeText.setFontStyle(str_TextStyle);
+            playedTimeText.setTextAsIs(string.Empty);
+            playedTimeText.drawGizmos(Color.green);
+            myPlayedTime.initSize();
+
+            myBestTime = createObject<NITextContainer>();
+            myBestTime.name = "myBestTime";
+            myBestTime.HeightStep = 0.36f;
+            var bestTimeText = myBestTime.Text;
+            bestTimeText.setAlignment(NITextAlignmentOptions.Center);
+            bestTimeText.setFontStyle(str_TextStyle);
+            bestTimeText.setTextAsIs(string.Empty);
+            bestTimeText.drawGizmos(Color.green);
+            myBestTime.initSize();
+
+            myContent.addChild(myPlayedTime);
+            myContent.addChild(myBestTime);
+            myContent.addLayout(new CB(myPlayedTime, myTitleHolder, Anchor.TOP));
+            myContent.addLayout(new CB(myBestTime, myPlayedTime, Anchor.TOP));
+        }
+
+        protected override void onCreated()
+        {
+            CalcVarBase tutorialVar = GameContext.logicManager.getVariable(SystemStrings.str_IsTutorialActive);
+            ulong tutorialVarListenerId = tutorialVar.addValueListener((CalcVarBase calcVar, float oldValue, float newValue) => {
+                myIsShowEnabled = TypeConvert.asFloat(newValue) <= 0;
+            });
+            listenEvents<GameplayPauseEvent>((evt =>
+                {
+                    enablePopup(!GameTime.IsGameplayPaused());
+                    hidePopup(true);
+                })); 
+            addDestroyHandler(() =>
+            {
+                tutorialVar.removeValueListener(tutorialVarListenerId);
+                cleanUp();
+            });
+            base.onCreated();
+        }
+
+        public override void initialize(int showTimeout, int hideTimeout, float showTweenDuration)
+        {
+            initBackInfo(myBackTexture);
+            base.initialize(showTimeout, hideTimeout, showTweenDuration);
+        }
+    }
+}

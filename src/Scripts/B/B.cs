@@ -1,0 +1,7 @@
+namespace Contracts {
+    [System.Serializable]
+    public class PlainMarkerTwo {
+        public PlainMarkerTwo() {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.IO;
+using Contracts;
+using Hooks;
+
+namespace EditorEvents
+{
+	internal class IntegerCodec : ColumnCodec
+	{
+		public IntegerCodec()
+		{
+		}
+
+		public override tb ReadValue(BinaryReader reader)
+		{
+			return new Editor.Z(reader.ReadInt32());
+		}
+
+		public override void WriteValue(BinaryWriter writer, object value)
+		{
+			writer.Write((int) value);
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System.IO;
+using Contracts;
+using Hooks;
+
+namespace EditorEvents
+{
+	internal class DoubleCodec : ColumnCodec
+	{
+		public DoubleCodec()
+		{
+		}
+
+		public override tb ReadValue(BinaryReader reader)
+		{
+			return new Editor.z(reader.ReadDouble());
+		}
+
+		public override void WriteValue(BinaryWriter writer, object value)
+		{
+			writer.Write((double) value);
+		}
+	}
+}

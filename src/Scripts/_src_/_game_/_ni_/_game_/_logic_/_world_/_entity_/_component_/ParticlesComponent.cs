@@ -1,0 +1,69 @@
+using App;
+using Collections;
+using EditorEvents;
+using ni.game.based;
+using ni.utils.str;
+
+namespace Editor
+{
+    public class ParticlesComponent : ComponentKey
+    {
+        private KeyValueMap<Str, ParticlesObject> myParticlesMap;
+        private ActionList<ParticlesObject> myParticles;
+
+        public ActionList<ParticlesObject> GetParticles()
+        {
+            if (myParticles == null)
+            {
+                myParticlesMap = new KeyValueMap<Str, ParticlesObject>();
+                myParticles = new ActionList<ParticlesObject>(8);
+            }
+
+            return myParticles;
+        }
+
+        public override void Reset()
+        {
+            if (myParticles != null)
+            {
+                for (var i = 0; i < myParticles.Count(); i++)
+                {
+                    ParticlesObject particlesObject = myParticles.Get(i);
+                    if (particlesObject.isAlive())
+                    {
+                        particlesObject.destroy();
+                    }
+                }
+
+                myParticles.Clear();
+                myParticlesMap.Clear();
+            }
+        }
+
+        public ParticlesObject FindParticle(Str name)
+        {
+            if (myParticlesMap != null)
+            {
+                return myParticlesMap.Get(name);
+            }
+
+            return null;
+        }
+
+        public void AddParticle(Str name, ParticlesObject particlesObject)
+        {
+            GetParticles();
+            ParticlesObject particlesObject2 = myParticlesMap.Get(name);
+            if (particlesObject2 != null)
+            {
+                particlesObject2.destroy();
+                myParticles.Remove(particlesObject2);
+            }
+
+            myParticlesMap.Put(name, particlesObject);
+            myParticles.Add(particlesObject);
+        }
+
+        public static readonly int index = ComponentMetaRegistry.Register(typeof(ParticlesComponent)).GetIndex();
+    }
+}

@@ -1,0 +1,27 @@
+using App;
+using Collections;
+using EditorEvents;
+
+namespace Editor
+{
+    public class PolicyComponent : ComponentKey
+    {
+        #region Variables
+
+        public ActionList<EntityInitializer> myPolicies = new ActionList<EntityInitializer>(8);
+        #endregion
+
+        public virtual void apply(ForwardingEntity entity)
+        {
+            for (var i = 0; i < myPolicies.Count(); i++)
+            {
+                myPolicies.Get(i).apply(entity);
+            }
+        }
+
+        public override void Reset()
+        {
+            myPolicies.Clear();
+        }
+    }
+}

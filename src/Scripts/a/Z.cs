@@ -1,0 +1,9 @@
+using ni.game.based;
+
+namespace App {
+    [System.Serializable]
+    public class EmptyModifier {
+        public EmptyModifier() {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using App;
+using EditorEvents;
+using ni.game.based;
+
+namespace Editor
+{
+	public class ObjectReference : ComponentKey
+	{
+		public static readonly int index = ComponentRegistry.Get(typeof(ObjectReference)).GetIndex();
+		public BaseObject myBaseObject;
+		public bool myIsUpdate;
+
+		public override void Reset()
+		{
+			myBaseObject = null;
+			myIsUpdate = false;
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using App;
+using Audio;
+using EditorEvents;
+using ni.game.logic.workqueue;
+
+namespace Editor
+{
+	public class WorkerState : ComponentKey
+	{
+		public static readonly int index = ComponentRegistry.Get(typeof(WorkerState)).GetIndex();
+		public AddEntityToQueueEvent myWorkRequest;
+		public WorkerBaseFeature myWorkerBaseFeature;
+		public EntityBindings myGameObjectDescriptorComponent;
+		public bool myIsCancelled = false;
+
+		public override void ClearWorkState()
+		{
+			myWorkRequest = null;
+			myWorkerBaseFeature = null;
+			myIsCancelled = false;
+			myGameObjectDescriptorComponent = null;
+		}
+
+		public override void Reset()
+		{
+			ClearWorkState();
+			myJobSpeedCoeff = () => 1f;
+		}
+
+		public FloatFunc myJobSpeedCoeff = () => 1f;
+	}
+}

@@ -1,0 +1,9 @@
+using ni.events;
+
+namespace ni.game.based
+{
+    public class LevelUnLoadedEvent : AbstractEvent
+    {
+
+    }
+}
