@@ -55,7 +55,7 @@ namespace App
                 }
                 else if (_timeZones[timeZone] != null)
                 {
-                    hourOffset = (int) _timeZones[timeZone];
+                    hourOffset = -(int) _timeZones[timeZone];
                     date = date.Substring(0, index + 1) + "GMT";
                 }
             }

@@ -811,7 +811,7 @@ namespace Editor {
             string dotsDirectory = "Assets/Resources/Common/Config/dots/";
             if (System.IO.Directory.Exists(dotsDirectory)) {
                 foreach (string filePath in System.IO.Directory.GetFiles(dotsDirectory, "*.txt", System.IO.SearchOption.AllDirectories)) {
-                    allDots.addItem().@add("path", "Config/dots/" + global::App.FileExplorerLauncher.B(filePath));
+                    allDots.addItem().@add("path", "Config/dots/" + global::App.FileExplorerLauncher.getFileNameWithoutExtension(filePath));
                 }
             }
             global::App.TextFile file = new global::App.TextFile(registryPath);

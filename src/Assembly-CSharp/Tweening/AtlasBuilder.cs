@@ -21,7 +21,7 @@ namespace Tweening {
 
         public void ProcessFolders() {
             for (var index = 0; index < myFolders.Count; ++index)
-                FileExplorerLauncher.A(myFiles, myFolders[index], "*.png", SearchOption.AllDirectories);
+                FileExplorerLauncher.collectFiles(myFiles, myFolders[index], "*.png", SearchOption.AllDirectories);
         }
 
         public void BuildAtlas(string outputFolder, string atlasName) {
@@ -29,10 +29,10 @@ namespace Tweening {
             var textures = new Texture2D[myFiles.Count];
             for (var fileIndex = 0; fileIndex < myFiles.Count; ++fileIndex) {
                 var file = myFiles[fileIndex];
-                var folderPath = FileExplorerLauncher.a(file);
+                var folderPath = FileExplorerLauncher.getDirectoryName(file);
                 folderPath = folderPath.Substring(
                     "Assets/Resources/Common/".Length);
-                var fileName = FileExplorerLauncher.B(file);
+                var fileName = FileExplorerLauncher.getFileNameWithoutExtension(file);
                 names[fileIndex] = fileName;
                 textures[fileIndex] = GameContext.resourceManager.b<Texture2D>(Str.create(folderPath + "/" + fileName)).B();
             }

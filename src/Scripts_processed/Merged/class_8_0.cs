@@ -154,7 +154,7 @@ namespace CameraEffects
 
       internal void Open()
       {
-        FileExplorerLauncher.A(Application.dataPath + "/" + this.file + ".txt");
+        FileExplorerLauncher.openFile(Application.dataPath + "/" + this.file + ".txt");
       }
     }
 
@@ -164,7 +164,7 @@ namespace CameraEffects
 
       internal void Open()
       {
-        FileExplorerLauncher.A(Application.dataPath + "/" + this.file + ".txt");
+        FileExplorerLauncher.openFile(Application.dataPath + "/" + this.file + ".txt");
       }
     }
 
@@ -174,7 +174,7 @@ namespace CameraEffects
 
       internal void Open()
       {
-        FileExplorerLauncher.A(Application.dataPath + "/" + this.file + ".txt");
+        FileExplorerLauncher.openFile(Application.dataPath + "/" + this.file + ".txt");
       }
     }
   }

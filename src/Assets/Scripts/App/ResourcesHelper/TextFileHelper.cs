@@ -92,7 +92,7 @@ namespace App
 
         public void WriteAll(string text)
         {
-            string directoryName = FileExplorerLauncher.a(this.myPath);
+            string directoryName = FileExplorerLauncher.getDirectoryName(this.myPath);
             if (directoryName == null)
                 throw new ParseException("directoryName == null");
             System.IO.StreamWriter writer = null;

@@ -71,6 +71,6 @@ set;
 
 public interface IVisitorAccept
 {
-void Accept( v visitor );
+void Accept( IVisitor visitor );
 }
 }

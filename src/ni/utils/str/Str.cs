@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+
+namespace ni.utils.str
+{
+    /// <summary>
+    ///     Interned string: one instance per text, so that equal texts compare and hash by reference.
+    /// </summary>
+    public sealed class Str : IComparable<Str>, IComparable
+    {
+        private static readonly Dictionary<string, Str> ourStrings = new Dictionary<string, Str>(StringComparer.Ordinal);
+        private static readonly object ourLock = new object();
+        private static int ourSymbolsCount;
+        private static int ourMaxStrLength;
+
+        public static readonly Str Empty = create(string.Empty);
+
+        public readonly string String;
+        private readonly int myHash;
+
+        private Str(string text)
+        {
+            String = text;
+            myHash = text.GetHashCode();
+        }
+
+        public static int StrCount
+        {
+            get { lock (ourLock) return ourStrings.Count; }
+        }
+
+        public static int SymbolsCount => ourSymbolsCount;
+
+        public static int MaxStrLength => ourMaxStrLength;
+
+        public static Str create(string text)
+        {
+            if (text == null)
+                return null;
+            lock (ourLock)
+            {
+                Str str;
+                if (!ourStrings.TryGetValue(text, out str))
+                {
+                    str = new Str(text);
+                    ourStrings.Add(text, str);
+                    ourSymbolsCount += text.Length;
+                    if (text.Length > ourMaxStrLength)
+                        ourMaxStrLength = text.Length;
+                }
+                return str;
+            }
+        }
+
+        /// <summary>The interned instance of a text, or null when none was created.</summary>
+        public static Str get(string text)
+        {
+            if (text == null)
+                return null;
+            lock (ourLock)
+            {
+                Str str;
+                return ourStrings.TryGetValue(text, out str) ? str : null;
+            }
+        }
+
+        public static bool isNullOrEmpty(Str str) => str == null || str.String.Length == 0;
+
+        public int Length => String.Length;
+
+        public Str[] split(char separator)
+        {
+            string[] parts = String.Split(separator);
+            var result = new Str[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
+                result[i] = create(parts[i]);
+            return result;
+        }
+
+        public Str toLower() => create(String.ToLowerInvariant());
+
+        public bool isValidLocalizationKey() => StringUtils.isValidLocalizationKey(String);
+
+        public bool StartsWith(string prefix) => String.StartsWith(prefix, StringComparison.Ordinal);
+
+        public string Substring(int startIndex) => String.Substring(startIndex);
+
+        public int CompareTo(Str other) => other == null ? 1 : string.CompareOrdinal(String, other.String);
+
+        public int CompareTo(object obj) => CompareTo(obj as Str);
+
+        public override bool Equals(object obj) => ReferenceEquals(this, obj);
+
+        public override int GetHashCode() => myHash;
+
+        public override string ToString() => String;
+    }
+}
