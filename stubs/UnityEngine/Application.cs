@@ -1,0 +1,18 @@
+// Stands in for Unity's UnityEngine.Application: the running player's paths and settings.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static string dataPath => "Assets";
+        public static string persistentDataPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), productName);
+        public static string productName => "Rescue Team";
+        public static bool isEditor => false;
+        public static int targetFrameRate { get; set; } = -1;
+
+        /// <summary>Asks the host to stop (PlayerLoop.quitRequested).</summary>
+        public static void Quit() => PlayerLoop.quitRequested = true;
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for Unity's UnityEngine.EventSystems.PointerEventData: a pointer event's data.
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData
+    {
+        public Vector2 position { get; set; }
+    }
+}

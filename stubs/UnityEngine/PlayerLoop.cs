@@ -1,0 +1,65 @@
+// Stands in for the Unity player's own loop: the host calls Frame once per frame (and Focus, Quit as the window would).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class PlayerLoop
+    {
+        private static readonly List<(Object obj, float time)> ourDestroys = new List<(Object, float)>();
+
+        internal static void destroyLater(Object obj, float delay) => ourDestroys.Add((obj, Time.time + delay));
+
+        /// <summary>One frame: time advances, Start for new behaviours, Update, LateUpdate, OnGUI, then the destroys due and the end of the frame's input.</summary>
+        public static void Frame(float deltaTime)
+        {
+            Time.advance(deltaTime);
+            MonoBehaviour[] all = MonoBehaviour.ourAll.ToArray();
+            foreach (MonoBehaviour mb in all)
+                if (!mb.myStarted && mb.myAwoken && !mb.myDestroyed && mb.isActiveAndEnabled)
+                {
+                    mb.myStarted = true;
+                    mb.send("Start");
+                }
+            send(all, "Update");
+            send(all, "LateUpdate");
+            send(all, "OnGUI");
+            for (int i = 0; i < ourDestroys.Count; i++)
+                if (ourDestroys[i].time <= Time.time)
+                {
+                    Object obj = ourDestroys[i].obj;
+                    ourDestroys.RemoveAt(i--);
+                    Object.DestroyImmediate(obj);
+                }
+            MonoBehaviour.ourAll.RemoveAll(mb => mb.myDestroyed);
+            GameObject.ourAll.RemoveAll(go => go.myDestroyed);
+            Input.endFrame();
+        }
+
+        private static void send(MonoBehaviour[] all, string message, object arg = null)
+        {
+            foreach (MonoBehaviour mb in all)
+                if (mb.myStarted && !mb.myDestroyed && mb.isActiveAndEnabled)
+                    mb.send(message, arg);
+        }
+
+        /// <summary>The window gains or loses focus: OnApplicationFocus, then OnApplicationPause with the opposite.</summary>
+        public static void Focus(bool hasFocus)
+        {
+            MonoBehaviour[] all = MonoBehaviour.ourAll.ToArray();
+            send(all, "OnApplicationFocus", hasFocus);
+            send(all, "OnApplicationPause", !hasFocus);
+        }
+
+        /// <summary>Set by Application.Quit: the host should stop running frames and call Quit.</summary>
+        public static bool quitRequested { get; internal set; }
+
+        /// <summary>The player closes: OnApplicationQuit, then every object goes with its OnDisable/OnDestroy.</summary>
+        public static void Quit()
+        {
+            send(MonoBehaviour.ourAll.ToArray(), "OnApplicationQuit");
+            foreach (GameObject go in GameObject.ourAll.ToArray())
+                if (go.transform.parent == null)
+                    Object.DestroyImmediate(go);
+        }
+    }
+}

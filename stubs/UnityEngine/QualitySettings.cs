@@ -1,0 +1,11 @@
+// Stands in for Unity's UnityEngine.QualitySettings: settings held, nothing rendered.
+namespace UnityEngine
+{
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; } = 1;
+        public static int qualityLevel { get; private set; }
+
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => qualityLevel = index;
+    }
+}

@@ -1,0 +1,66 @@
+// Stands in for Unity's UnityEngine.SceneManagement.SceneManager: the loaded scenes; the player starts in one scene, "Main".
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager
+    {
+        private static readonly List<string> ourNames = new List<string> { null, "Main" };
+        private static readonly List<int> ourLoaded = new List<int> { 1 };
+        private static int ourActive = 1;
+
+        internal static string nameOf(int handle) => ourNames[handle];
+        internal static bool isLoaded(int handle) => ourLoaded.Contains(handle);
+
+        public static int sceneCount => ourLoaded.Count;
+        public static Scene GetSceneAt(int index) => new Scene(ourLoaded[index]);
+        public static Scene GetActiveScene() => new Scene(ourActive);
+
+        public static Scene GetSceneByName(string name)
+        {
+            foreach (int handle in ourLoaded)
+                if (ourNames[handle] == name)
+                    return new Scene(handle);
+            return default;
+        }
+
+        public static Scene CreateScene(string sceneName)
+        {
+            ourNames.Add(sceneName);
+            ourLoaded.Add(ourNames.Count - 1);
+            return new Scene(ourNames.Count - 1);
+        }
+
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded)
+                return false;
+            ourActive = scene.handle;
+            return true;
+        }
+
+        /// <summary>Scenes come only from CreateScene here: the build holds no scene files to load.</summary>
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+        }
+
+        /// <summary>Destroys the scene's root objects at the end of the frame; the last loaded scene cannot be unloaded.</summary>
+        public static void UnloadSceneAsync(Scene scene)
+        {
+            if (!scene.isLoaded)
+                return;
+            if (ourLoaded.Count == 1)
+            {
+                Debug.LogError("Unloading the last loaded scene " + scene.name + " is not supported.");
+                return;
+            }
+            foreach (GameObject go in GameObject.ourAll)
+                if (!go.myDestroyed && go.transform.parent == null && go.myScene == scene)
+                    Object.Destroy(go);
+            ourLoaded.Remove(scene.handle);
+            if (ourActive == scene.handle)
+                ourActive = ourLoaded[0];
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for Unity's UnityEngine.UnityException: an error the engine raises.
+using System;
+
+namespace UnityEngine
+{
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+}
