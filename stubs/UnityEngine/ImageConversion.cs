@@ -1,4 +1,5 @@
-// Stands in for Unity's UnityEngine.ImageConversion: PNG files to and from pixels (8-bit, not interlaced), and the size of PNG and JPEG files.
+// Stands in for Unity's UnityEngine.ImageConversion: PNG files to and from pixels (8-bit, not interlaced), JPEG files from pixels,
+// and the size of PNG and JPEG files.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -120,6 +121,8 @@ namespace UnityEngine
             chunk(png, "IEND", Array.Empty<byte>());
             return png.ToArray();
         }
+
+        public static byte[] EncodeToJPG(this Texture2D tex, int quality) => JpegWriter.encode(tex.rgbaTopDown(), tex.width, tex.height, quality);
 
         private static void chunk(Stream s, string type, byte[] data)
         {

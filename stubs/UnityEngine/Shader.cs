@@ -6,6 +6,7 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         private static readonly Dictionary<string, Shader> ourShaders = new Dictionary<string, Shader>();
+        private static readonly Dictionary<string, int> ourPropertyIds = new Dictionary<string, int>();
 
         private Shader() { }
 
@@ -14,6 +15,14 @@ namespace UnityEngine
             if (!ourShaders.TryGetValue(name, out Shader shader) || !shader)
                 ourShaders[name] = shader = new Shader { name = name };
             return shader;
+        }
+
+        /// <summary>One number per property name, for the Material setters.</summary>
+        public static int PropertyToID(string name)
+        {
+            if (!ourPropertyIds.TryGetValue(name, out int id))
+                ourPropertyIds[name] = id = ourPropertyIds.Count + 1;
+            return id;
         }
     }
 }
