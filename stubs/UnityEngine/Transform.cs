@@ -1,10 +1,9 @@
 // Stands in for Unity's UnityEngine.Transform: a node of the scene tree; world = parent's world * local (position, rotation, scale).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Transform myParent;
         internal readonly List<Transform> myChildren = new List<Transform>();
@@ -17,7 +16,6 @@ namespace UnityEngine
         public Transform parent { get => myParent; set => SetParent(value, true); }
         public int childCount => myChildren.Count;
         public Transform GetChild(int index) => myChildren[index];
-        public IEnumerator GetEnumerator() => myChildren.ToArray().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -111,7 +109,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => myParent == null ? myLocalScale : Vector3.Scale(myParent.lossyScale, myLocalScale);
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
 
         public Matrix4x4 localToWorldMatrix

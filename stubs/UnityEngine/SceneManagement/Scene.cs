@@ -9,7 +9,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.nameOf(handle);
         public bool isLoaded => SceneManager.isLoaded(handle);
-        public bool IsValid() => handle != 0;
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;

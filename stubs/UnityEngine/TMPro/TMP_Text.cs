@@ -11,7 +11,6 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public bool enableWordWrapping { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)transform;
     }
 }
