@@ -21,6 +21,8 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
+            if (ReferenceEquals(newParent, myParent))
+                return;
             for (Transform t = newParent; t != null; t = t.myParent)
                 if (t == this)
                 {

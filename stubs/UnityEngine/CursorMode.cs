@@ -1,0 +1,9 @@
+// Stands in for Unity's UnityEngine.CursorMode.
+namespace UnityEngine
+{
+    public enum CursorMode
+    {
+        Auto = 0,
+        ForceSoftware = 1,
+    }
+}
