@@ -23,7 +23,7 @@ namespace App
 
         public ResourceManager()
         {
-            GameContext.A(LogLevel.core)?.A("blue", "ResManager is up");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "ResManager is up");
         }
 
         private void AddToCache<TResource>(ResourceCache locale, Str resPath, ResourceHandle<TResource> resource) where TResource : Object

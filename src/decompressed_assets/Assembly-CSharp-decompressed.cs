@@ -274,9 +274,9 @@ namespace Editor {
                     objectTransform.ApplyTransform();
                 } catch (System.Exception exception) {
                     global::Tweening.GameContext.errorManager.registerException(exception, "");
-                    global::Tweening.Logger logger = global::Tweening.GameContext.b((ni.utils.str.Str)null);
+                    global::Tweening.Logger logger = global::Tweening.GameContext.getLogger(null);
                     if (logger != null) {
-                        logger.A("Error in positionComponent._system_setUpdateTransform() with entity " + ni.utils.EntityUtils.getEntityNameForLog(entity) + ": " + exception);
+                        logger.log("Error in positionComponent._system_setUpdateTransform() with entity " + ni.utils.EntityUtils.getEntityNameForLog(entity) + ": " + exception);
                     }
                 }
             }
@@ -744,7 +744,7 @@ namespace Editor {
                             }
                         }
                         if (dot == null) {
-                            global::Tweening.GameContext.B(global::Tweening.LogLevel.error)?.A("red", "Found dot with unknown id: " + id.ToString());
+                            global::Tweening.GameContext.getLogger(global::Tweening.LogLevel.error)?.log("red", "Found dot with unknown id: " + id.ToString());
                         } else {
                             float x = item.getFloat("x", 0f);
                             float y = item.getFloat("y", 0f);

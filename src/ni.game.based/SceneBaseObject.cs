@@ -109,7 +109,7 @@ namespace ni.game.based {
 
 		//Scenario
 		public virtual Str getWindowName() {
-			GameContext.findLogger(LogLevel.debug)?.warn("Method 'getWindowName' not Overrided");
+			GameContext.getLogger(LogLevel.debug)?.warn("Method 'getWindowName' not Overrided");
 			return Str.Empty;
 		}
 

@@ -101,8 +101,8 @@ namespace Tweening {
         }
 
         public static void SetPausedByApplicationPause(bool paused) {
-            GameContext.A(LogLevel.player)
-                ?.A("blue",
+            GameContext.getLogger(LogLevel.player)
+                ?.log("blue",
                     "setPauseByApplicationPause, old value = " + myPauseByApplicationPause + ", new value = " + paused);
             if (myPauseByApplicationPause != paused) {
                 myPauseByApplicationPause = paused;
@@ -111,7 +111,7 @@ namespace Tweening {
         }
 
         public static void SetPausedByApplicationFocus(bool paused) {
-            GameContext.A(LogLevel.player)?.A("blue", "setPauseByApplicationFocus, old value = " + myPauseByApplicationFocus +
+            GameContext.getLogger(LogLevel.player)?.log("blue", "setPauseByApplicationFocus, old value = " + myPauseByApplicationFocus +
                                      ", new value = " + paused);
             if (myPauseByApplicationFocus != paused) {
                 myPauseByApplicationFocus = paused;
@@ -120,8 +120,8 @@ namespace Tweening {
         }
 
         public static void SetPausedByTutorial(bool paused) {
-            GameContext.A(LogLevel.player)
-                ?.A("blue",
+            GameContext.getLogger(LogLevel.player)
+                ?.log("blue",
                     "setPauseByTutorial, old value = " + myPauseByTutorial + ", new value = " + paused);
             if (myPauseByTutorial != paused) {
                 myPauseByTutorial = paused;
@@ -130,8 +130,8 @@ namespace Tweening {
         }
 
         public static void SetPausedBySystemTopWindow(bool paused) {
-            GameContext.A(LogLevel.player)
-                ?.A("blue",
+            GameContext.getLogger(LogLevel.player)
+                ?.log("blue",
                     "setPauseBySystemTopWindow, old value = " + myPauseBySystemTopWindow + ", new value = " + paused);
             if (myPauseBySystemTopWindow != paused) {
                 myPauseBySystemTopWindow = paused;
@@ -140,8 +140,8 @@ namespace Tweening {
         }
 
         public static void SetPausedByLevelLogic(bool paused) {
-            GameContext.A(LogLevel.player)
-                ?.A("blue",
+            GameContext.getLogger(LogLevel.player)
+                ?.log("blue",
                     "setPauseByLevelLogic, old value = " + myPauseByLevelLogic + ", new value = " + paused);
             if (myPauseByLevelLogic != paused) {
                 myPauseByLevelLogic = paused;
@@ -150,8 +150,8 @@ namespace Tweening {
         }
 
         public static void SetPausedByPauseWindow(bool paused) {
-            GameContext.A(LogLevel.player)
-                ?.A("blue",
+            GameContext.getLogger(LogLevel.player)
+                ?.log("blue",
                     "setPauseByPauseWindow, old value = " + myPauseByPauseWindow + ", new value = " + paused);
             if (myPauseByPauseWindow != paused) {
                 myPauseByPauseWindow = paused;
@@ -160,8 +160,8 @@ namespace Tweening {
         }
 
         public static void SetPausedByCheatManager(bool paused) {
-            GameContext.A(LogLevel.player)
-                ?.A("blue",
+            GameContext.getLogger(LogLevel.player)
+                ?.log("blue",
                     "setPauseByCheatManager, old value = " + myPauseByCheatManager + ", new value = " + paused);
             if (myPauseByCheatManager != paused) {
                 myPauseByCheatManager = paused;

@@ -69,7 +69,7 @@ namespace ni
 										}
 										else
 										{
-											Logger logger = GameContext.log(null);
+											Logger logger = GameContext.getLogger(null);
 											if (logger == null)
 												return;
 											logger.log("FireEventAction warning: can't parse parameter2 as int, BoosterAddEvent was not fired");

@@ -17,7 +17,7 @@ namespace EditorEvents2 {
         private readonly Dictionary<ResourceCache, Dictionary<Str, string>> myLocales = new Dictionary<ResourceCache, Dictionary<Str, string>>();
 
         public LocalizationManager() {
-            GameContext.GetLogger(LogLevel.core)?.Log("blue", "LocaleTSV is up");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "LocaleTSV is up");
         }
 
         public bool IsInitialized() => myInitialized;
@@ -97,8 +97,8 @@ namespace EditorEvents2 {
                 for (int j = 0; j < locale_details_for_fill.Count; j++) {
                     Str localeId = Str.create(split[0].Trim());
                     if (locale_details_for_fill[j].ContainsKey(localeId.toLower())) {
-                        Logger m = GameContext.FindLogger(LogLevel.core);
-                        m?.Log("red", "Дубликат ключа локализации: " + localeId);
+                        Logger m = GameContext.getLogger(LogLevel.core);
+                        m?.log("red", "Дубликат ключа локализации: " + localeId);
                     } else {
                         if (split.Length <= j + 1)
                         {
@@ -115,8 +115,8 @@ namespace EditorEvents2 {
             if (myLocales.ContainsKey(localeId)) {
                 myLocaleId = localeId;
                 myCurrentLoc = myLocales[localeId];
-                Logger m = GameContext.GetLogger(LogLevel.core);
-                m?.Log("blue", "LocaleChangedEvent (" + localeId + ") fire");
+                Logger m = GameContext.getLogger(LogLevel.core);
+                m?.log("blue", "LocaleChangedEvent (" + localeId + ") fire");
                 LocaleLoadedEvent.Fire();
             }
         }

@@ -407,7 +407,7 @@ namespace ni.game.logic
 				else if (color == SystemStrings.str_yellow)
 					return SystemStrings.str_idle1;
 				else {
-					GameContext.getLogger(LogLevel.error)?.log ("red", "Incorrect selector color: "+color, ", entity : " + ni.utils.EntityUtils.getEntityNameForLog(entity));
+					GameContext.getLogger(LogLevel.error)?.log ("red", "Incorrect selector color: "+color + ", entity : " + ni.utils.EntityUtils.getEntityNameForLog(entity));
 				}
 			}
 			

@@ -122,7 +122,7 @@ namespace ni.core
             }
             myMutexWasTested = true;
 
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "BaseBootManager.Awake");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "BaseBootManager.Awake");
             
             var eventSystem = new GameObject("EventSystem");
             eventSystem.transform.parent = transform;
@@ -134,7 +134,7 @@ namespace ni.core
             myBootMgrAnchor.transform.SetParent(transform);
                 
             if (Type.GetType("ni.utils.log.ui.NILoggerAppWindow") == null) {
-                GameContext.getErrorDebugManager(LogLevel.core)?.log("red", "Console class cannot be found");
+                GameContext.getLogger(LogLevel.core)?.logError("red", "Console class cannot be found");
             }
 
             if (GameContext.locale != null)
@@ -193,29 +193,29 @@ namespace ni.core
 
         public static void reportSystemInfo()
         {
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "************************");
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "build.version: " + GameContext.buildVersion);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "************************");
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "System Info");
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "deviceUniqueIdentifier = " + SystemInfo.deviceUniqueIdentifier);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "deviceName = " + SystemInfo.deviceName);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "deviceModel = " + SystemInfo.deviceModel);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "deviceType = " + SystemInfo.deviceType.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsDeviceVendor = " + SystemInfo.graphicsDeviceVendor);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsDeviceName = " + SystemInfo.graphicsDeviceName);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsDeviceType = " + SystemInfo.graphicsDeviceType.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsDeviceVersion = " + SystemInfo.graphicsDeviceVersion);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsMemorySize = " + SystemInfo.graphicsMemorySize.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsShaderLevel = " + SystemInfo.graphicsShaderLevel.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "graphicsMultiThreaded = " + SystemInfo.graphicsMultiThreaded.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "maxTextureSize = " + SystemInfo.maxTextureSize.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "operatingSystemFamily = " + SystemInfo.operatingSystemFamily.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "operatingSystem = " + SystemInfo.operatingSystem);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "processorType = " + SystemInfo.processorType);
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "processorCount = " + SystemInfo.processorCount.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "processorFrequency = " + SystemInfo.processorFrequency.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "systemMemorySize = " + SystemInfo.systemMemorySize.ToString());
-            GameContext.getDebugManager(LogLevel.core)?.log("blue", "************************");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "************************");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "build.version: " + GameContext.buildVersion);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "************************");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "System Info");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "deviceUniqueIdentifier = " + SystemInfo.deviceUniqueIdentifier);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "deviceName = " + SystemInfo.deviceName);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "deviceModel = " + SystemInfo.deviceModel);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "deviceType = " + SystemInfo.deviceType.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsDeviceVendor = " + SystemInfo.graphicsDeviceVendor);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsDeviceName = " + SystemInfo.graphicsDeviceName);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsDeviceType = " + SystemInfo.graphicsDeviceType.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsDeviceVersion = " + SystemInfo.graphicsDeviceVersion);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsMemorySize = " + SystemInfo.graphicsMemorySize.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsShaderLevel = " + SystemInfo.graphicsShaderLevel.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "graphicsMultiThreaded = " + SystemInfo.graphicsMultiThreaded.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "maxTextureSize = " + SystemInfo.maxTextureSize.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "operatingSystemFamily = " + SystemInfo.operatingSystemFamily.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "operatingSystem = " + SystemInfo.operatingSystem);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "processorType = " + SystemInfo.processorType);
+            GameContext.getLogger(LogLevel.core)?.log("blue", "processorCount = " + SystemInfo.processorCount.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "processorFrequency = " + SystemInfo.processorFrequency.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "systemMemorySize = " + SystemInfo.systemMemorySize.ToString());
+            GameContext.getLogger(LogLevel.core)?.log("blue", "************************");
         }
 
         public static void tryToChangePlayer(int playerIndex, ActionCallback complete = null)
@@ -400,7 +400,7 @@ namespace ni.core
 
                 GameContext.setBootManager(this);
 
-                GameContext.getDebugManager(LogLevel.core)?.log("green", "BootManager Start");
+                GameContext.getLogger(LogLevel.core)?.log("green", "BootManager Start");
 
                 if (GameSettings.DebugMode()) {
                     showDebugStats(GameSettings.ShowFps());

@@ -108,7 +108,7 @@ namespace ni.game.logic.features
 					}
 					else
 					{
-						GameContext.getChannel(LogLevel.error)?.write("red",
+						GameContext.getLogger(LogLevel.error)?.log("red",
 							"patrol feature: no saved positions for dotNames:" + myDotNameA + "; " + myDotNameB);
 						return;
 					}
@@ -120,7 +120,7 @@ namespace ni.game.logic.features
 
 					if (dotA == null || dotB == null)
 					{
-						GameContext.getChannel(LogLevel.error)?.write("red",
+						GameContext.getLogger(LogLevel.error)?.log("red",
 							"PatrolFeature dots  don't exist:" + myDotNameA + "; " + myDotNameB);
 						return;
 					}

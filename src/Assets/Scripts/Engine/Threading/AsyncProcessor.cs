@@ -23,7 +23,7 @@ namespace Audio
     {
       this.myProcessorThread = new Thread(new ThreadStart(this.ProcessLoop));
       this.myProcessorThread.IsBackground = true;
-      GameContext.A(LogLevel.core)?.A("blue", "AsyncProcessor is up");
+      GameContext.getLogger(LogLevel.core)?.log("blue", "AsyncProcessor is up");
       if (exHandler == null)
         return;
       this.myExceptionHandler = exHandler;
@@ -70,7 +70,7 @@ namespace Audio
       try
       {
         this.myJobsQueueLock.Enter();
-        this.myJobsQueue.A();
+        this.myJobsQueue.clear();
       }
       finally
       {
@@ -78,7 +78,7 @@ namespace Audio
       }
     }
 
-    public int GetCount() => this.myJobsQueue.a();
+    public int GetCount() => this.myJobsQueue.count();
 
     private ScheduledJob Enqueue(long delay, ScheduledJob job)
     {
@@ -140,13 +140,13 @@ namespace Audio
       try
       {
         this.myJobsQueueLock.Enter();
-        QueueHandle fromItem = this.myJobsQueue.D();
+        QueueHandle fromItem = this.myJobsQueue.iterator();
         if (fromItem != null)
         {
-          ScheduledJob job = (ScheduledJob) fromItem.A();
+          ScheduledJob job = (ScheduledJob) fromItem.current();
           if (job.myExecutionTime <= now)
           {
-            this.myJobsQueue.A(fromItem);
+            this.myJobsQueue.remove(fromItem);
             if (job.myRepeatIn != 0L)
             {
               if (job.myRepeatCount == 0)
@@ -182,7 +182,7 @@ namespace Audio
         }
         catch (JobExecutionException ex)
         {
-          GameContext.B((Str) null)?.A(ex.Message);
+          GameContext.getLogger(null)?.log(ex.Message);
           this.myExceptionHandler(ex.InnerException);
           GameContext.errorManager.registerException(ex.InnerException);
         }
@@ -204,14 +204,14 @@ namespace Audio
             {
               if (operation.myIsCancel)
               {
-                this.myJobsQueue.A((IComparable) myJob);
+                this.myJobsQueue.remove((IComparable) myJob);
                 this.myDeletedJobs.Add(myJob._id);
               }
               else if (!this.myDeletedJobs.Contains(myJob._id))
               {
                 myJob.myStartTime = now;
                 myJob.myExecutionTime = now + myJob.myInTime;
-                this.myJobsQueue.b((object) myJob);
+                this.myJobsQueue.add((object) myJob);
               }
             }
             this.ReleaseOperation(operation);
@@ -226,13 +226,13 @@ namespace Audio
       try
       {
         this.myJobsQueueLock.Enter();
-        if (this.myJobsQueue.a() == 0)
+        if (this.myJobsQueue.count() == 0)
         {
           this.myJobsQueueLock.Wait();
         }
         else
         {
-          int milliseconds = (int) (((ScheduledJob) this.myJobsQueue.D().A()).myExecutionTime - now);
+          int milliseconds = (int) (((ScheduledJob) this.myJobsQueue.iterator().current()).myExecutionTime - now);
           if (milliseconds <= 0)
             return;
           this.myJobsQueueLock.Wait(milliseconds);

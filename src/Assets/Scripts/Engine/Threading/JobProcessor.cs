@@ -28,7 +28,7 @@ namespace Audio
       this.myIsGameplayTime = isGameplayTime;
       this.myLastTimeStamp = GameTime.GetRealtimeSinceStartup(this.myIsGameplayTime) * 1000f;
       this.myAwaitingTime = this.FLOAT_MAX_VALUE;
-      GameContext.A(LogLevel.core)?.A("blue", "JobProcessor is up");
+      GameContext.getLogger(LogLevel.core)?.log("blue", "JobProcessor is up");
       if (exHandler == null)
         return;
       this.myExceptionHandler = exHandler;
@@ -64,7 +64,7 @@ namespace Audio
     {
       this.myQueueOperations = (QueueNode<ScheduledJob>) null;
       this.myQueueOperationsTail = (QueueNode<ScheduledJob>) null;
-      this.myJobsQueue.A();
+      this.myJobsQueue.clear();
       this.myAwaitingTime = this.FLOAT_MAX_VALUE;
     }
 
@@ -76,7 +76,7 @@ namespace Audio
       this.AddOperation(job, false);
     }
 
-    public int GetCount() => this.myJobsQueue.a();
+    public int GetCount() => this.myJobsQueue.count();
 
     public void AddFrameListener(FloatCallback listener)
     {
@@ -98,11 +98,11 @@ namespace Audio
     public List<ScheduledJob> GetPendingJobs()
     {
       List<ScheduledJob> jobs = new List<ScheduledJob>();
-      QueueHandle fromItem = this.myJobsQueue.D();
+      QueueHandle fromItem = this.myJobsQueue.iterator();
       while (fromItem != null)
       {
-        jobs.Add((ScheduledJob) fromItem.A());
-        fromItem = this.myJobsQueue.C(fromItem);
+        jobs.Add((ScheduledJob) fromItem.current());
+        fromItem = this.myJobsQueue.next(fromItem);
       }
       return jobs;
     }
@@ -159,7 +159,7 @@ namespace Audio
           {
             if (operation.myIsCancel)
             {
-              jobsQueue.A((IComparable) myJob);
+              jobsQueue.remove((IComparable) myJob);
               this.myDeletedJobs.Add(myJob._id);
               myJob.myRemainingTime = myJob.myExecutionTime - now;
               myJob.mySuspended = true;
@@ -177,7 +177,7 @@ namespace Audio
                 myJob.myStartTime = now;
                 myJob.myExecutionTime = now + myJob.myInTime;
               }
-              jobsQueue.b((object) myJob);
+              jobsQueue.add((object) myJob);
             }
           }
           this.ReleaseOperation(operation);
@@ -187,29 +187,29 @@ namespace Audio
       }
       if (flag)
       {
-        if (jobsQueue.a() == 0)
+        if (jobsQueue.count() == 0)
         {
           this.myAwaitingTime = this.FLOAT_MAX_VALUE;
         }
         else
         {
-          QueueHandle fromItem = jobsQueue.D();
-          this.myAwaitingTime = ((ScheduledJob) fromItem.A()).myExecutionTime;
+          QueueHandle fromItem = jobsQueue.iterator();
+          this.myAwaitingTime = ((ScheduledJob) fromItem.current()).myExecutionTime;
         }
       }
       if ((double) this.myAwaitingTime < (double) now)
       {
         this.myAwaitingTime = this.FLOAT_MAX_VALUE;
-        QueueHandle fromItem = jobsQueue.D();
+        QueueHandle fromItem = jobsQueue.iterator();
         FrameJobProcessor.myWatcher.StartTimer();
-        for (; fromItem != null; fromItem = jobsQueue.D())
+        for (; fromItem != null; fromItem = jobsQueue.iterator())
         {
-          ScheduledJob myJob = (ScheduledJob) fromItem.A();
+          ScheduledJob myJob = (ScheduledJob) fromItem.current();
           if (myJob.myExecutionTime <= now && FrameJobProcessor.myWatcher.StopTimer() < 0.01f)
           {
             if (!this.myIsGameplayTime || !GameTime.IsGameplayPaused())
             {
-              jobsQueue.A(fromItem);
+              jobsQueue.remove(fromItem);
               if (myJob.myCancelled)
                 continue;
               if (myJob.myRepeatIn != 0L)
@@ -231,7 +231,7 @@ namespace Audio
               }
               catch (JobExecutionException ex)
               {
-                GameContext.B((Str) null)?.A(ex.Message);
+                GameContext.getLogger(null)?.log(ex.Message);
                 this.myExceptionHandler(ex.InnerException);
                 GameContext.errorManager.registerException(ex.InnerException);
               }

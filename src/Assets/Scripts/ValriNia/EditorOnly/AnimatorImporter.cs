@@ -279,7 +279,7 @@ namespace ni.animation
 			string image = meta.getString("image");
 			if (r1 != 0 || r2 != 0)
 			{
-				GameContext.GetLogger(LogLevel.debug)?.Log("red", image + " атлас имеет неэффективные размеры " + texWidth + "x" + texHeight);
+				GameContext.getLogger(LogLevel.debug)?.log("red", image + " атлас имеет неэффективные размеры " + texWidth + "x" + texHeight);
 			}
 
 			JsonSerializer.Array frameArr = json.getArray("frames");
@@ -483,7 +483,7 @@ namespace ni.animation
 					}
 					if (!checkSequenceName(initialSequenceName))
 					{
-						GameContext.GetLogger(LogLevel.debug)?.Log("blue", "Подозрительное имя сиквенса: " + initialSequenceName.String + " для объекта " + objectName + " в атласе " + image);
+						GameContext.getLogger(LogLevel.debug)?.log("blue", "Подозрительное имя сиквенса: " + initialSequenceName.String + " для объекта " + objectName + " в атласе " + image);
 					}
 
 					SequenceHelper sh = sequenceHelpersMap.get(objectName.String + initialSequenceName.String);

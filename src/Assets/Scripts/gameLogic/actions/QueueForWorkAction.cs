@@ -47,7 +47,7 @@ namespace ni.game.logic.actions
                 {
                     //can't do because of some reason, quitting
                     GameContext.eventRouter.fireEvent(new CantDoActionsEvent(workRequest));
-                    GameContext.GetLogger(null)?.log("Cannot do action, due to lack of resources or path is blocked;");
+                    GameContext.getLogger(null)?.log("Cannot do action, due to lack of resources or path is blocked;");
 
                     complete.Invoke();
                     return;

@@ -172,7 +172,7 @@ namespace ni.game.logic.actions
                     {
                         if (!dotComponent.IsBusyDot(busyDots[i].myId))
                         {
-                            GameContext.GetLogger(LogLevel.debug)?.log("red",
+                            GameContext.getLogger(LogLevel.debug)?.log("red",
                                 "EntityVersion=" + entity.getVersionNumber().ToString() + ".Set dot as busy. Dot ID=" +
                                 busyDots[i].myId.ToString());
                             UnitsManager.sendCharacterToFollowTarget(entity, target, myTargetDot, busyDots[i]);

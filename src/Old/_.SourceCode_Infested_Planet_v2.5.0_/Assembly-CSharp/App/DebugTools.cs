@@ -232,10 +232,10 @@ namespace App
             Str gameType = GameContext.g();
             GameContext.userProfile.A(gameType + "_LAST_PLAYED_LEVEL", firstNotPassedLevel);
             LogicHelper.writeLevelInfoToProfile(gameType.String, firstNotPassedLevel, 0);
-            Tweening.Logger logger = GameContext.A(LogLevel.debug);
+            Tweening.Logger logger = GameContext.getLogger(LogLevel.debug);
             if (logger != null)
             {
-                logger.A("level completed: " + firstNotPassedLevel + ", gamemode: " + gameType);
+                logger.log("level completed: " + firstNotPassedLevel + ", gamemode: " + gameType);
             }
         }
 
@@ -565,7 +565,7 @@ namespace App
         {
             GameContext.shortcutManager.registerShortcutAction(strShortcutEditorOpenWindowEditor, new ActionCallback(delegate
             {
-                GameContext.A((Str)null)?.A("Open Window Editor");
+                GameContext.getLogger(null)?.log("Open Window Editor");
                 GameContext.E().showDebugStats(false);
                 GameContext.jobProcessor.A(500, delegate
                 {

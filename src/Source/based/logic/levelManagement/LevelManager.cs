@@ -23,10 +23,10 @@ namespace ni.game.based {
         private int myPrevLevelNum = -1;
 
         public LevelManager() {
-            GameContext.log(LogLevel.core)?.log("blue", "LevelManager is up");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "LevelManager is up");
             for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++) {
                 UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i);
-                GameContext.log(LogLevel.debug)?.log("blue", "Active scene: " + scene.name);
+                GameContext.getLogger(LogLevel.debug)?.log("blue", "Active scene: " + scene.name);
                 this.myScenes.Add(scene);
             }
 
@@ -126,7 +126,7 @@ namespace ni.game.based {
                 BaseObject.destroy(levelObjects);
             }
             foreach (UnityEngine.SceneManagement.Scene scene in this.myScenes) {
-                GameContext.log(LogLevel.debug)?.log("yellow", "Unload scene: " + scene.name);
+                GameContext.getLogger(LogLevel.debug)?.log("yellow", "Unload scene: " + scene.name);
                 UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
             }
             this.myScenes.Clear();
@@ -142,13 +142,13 @@ namespace ni.game.based {
             UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.CreateScene(sceneName);
             UnityEngine.SceneManagement.SceneManager.SetActiveScene(scene);
             this.myScenes.Add(scene);
-            GameContext.log(LogLevel.debug)?.log("blue", "Scene transfered to: " + sceneName);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Scene transfered to: " + sceneName);
         }
 
         public void loadScene(string sceneName) {
             UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName, UnityEngine.SceneManagement.LoadSceneMode.Single);
             this.myScenes.Add(UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName));
-            GameContext.log(LogLevel.debug)?.log("blue", "Scene loaded: " + sceneName);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Scene loaded: " + sceneName);
         }
 
         public void loadSceneAsync(string sceneName, int timeoutInMilliSeconds) {
@@ -295,7 +295,7 @@ namespace ni.game.based {
             window.TransformDataComponent.z = 900;
 
             GameContext.windowManager.addWindow(window, ni.ui.WindowType.Main);
-            GameContext.log(LogLevel.debug)?.log("blue", "Window loaded: " + windowPath);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Window loaded: " + windowPath);
 
             GameContext.eventRouter.fireEvent<ni.ui.UIWindowLoadedEvent>(new ni.ui.UIWindowLoadedEvent(windowPath, window));
             GameContext.eventRouter.fireEvent<ni.game.based.SceneLoadedEvent>(this.sceneLoadedEvent);
@@ -358,7 +358,7 @@ namespace ni.game.based {
                 GameContext.eventRouter.fireEvent<ni.game.based.LoadSceneEvent>(this.finishLoadingSceneEvent);
             }, "__system_loadLevel");
 
-            GameContext.log(LogLevel.debug)?.log("blue", "Level loaded: " + levelPath);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Level loaded: " + levelPath);
         }
 
         public void loadLevelOrWindow(ni.utils.str.Str startLevel, int timeout = 0) {

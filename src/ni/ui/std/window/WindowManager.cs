@@ -24,11 +24,11 @@ namespace ni.ui {
 
         public void addWindow(BaseObject window) {
             if (myWindows.Contains(window)) {
-                GameContext.getWarningLog(LogLevel.window)?.log("red", "Window already in WindowManager: " + window.name);
+                GameContext.getLogger(LogLevel.window)?.warn("red", "Window already in WindowManager: " + window.name);
                 return;
             }
 
-            GameContext.getLog(LogLevel.window)?.log("blue", "addWindow: " + window.name);
+            GameContext.getLogger(LogLevel.window)?.log("blue", "addWindow: " + window.name);
             myWindows.Add(window);
             window._setWindowLayer(this);
             updateZOffsets();
@@ -38,7 +38,7 @@ namespace ni.ui {
             int windowIndex = myWindows.IndexOf(window);
 
             if (windowIndex != -1) {
-                GameContext.getLog(LogLevel.window)?.log("blue", "removeWindow: " + window.name);
+                GameContext.getLogger(LogLevel.window)?.log("blue", "removeWindow: " + window.name);
                 myWindows.RemoveAt(windowIndex);
                 updateZOffsets();
                 myWindowManager.afterRemoveWindow();

@@ -159,7 +159,7 @@ namespace EditorEvents {
 
             if (str == SystemStrings.str_stopping) {
                 if (personMeshAnimator.getCurrentSequenceName(true) != workerBlackboardComponent.myBlackboard.B(SystemStrings.str_actorSequenceOnWork)) {
-                    GameContext.B(null)?.A("worker" + personMeshAnimator.getName() + " was working in sequence " + personMeshAnimator.getCurrentSequenceName(true) + " expected sequence: " + workerBlackboardComponent.myBlackboard.B(SystemStrings.str_actorSequenceOnWork));
+                    GameContext.getLogger(null)?.log("worker" + personMeshAnimator.getName() + " was working in sequence " + personMeshAnimator.getCurrentSequenceName(true) + " expected sequence: " + workerBlackboardComponent.myBlackboard.B(SystemStrings.str_actorSequenceOnWork));
                     if (workerBlackboardComponent.myBlackboard.a(str_originalWorkFPS)) {
                         workRequestBlackboardComponent.myBlackboard.A(personRole, null);
                         personMeshAnimator.setCurrentSequenceFPS(TypeConvert.asInt(workerBlackboardComponent.myBlackboard.B(str_originalWorkFPS)));

@@ -85,7 +85,7 @@ namespace ni.game.logic.features
                 {
                     if ((object)evt.myBuilding == (object)entity)
                     {
-                        GameContext.GetLogger(LogLevel.db)?.Log("blue", "ProducedItemRemovedEvent for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
+                        GameContext.getLogger(LogLevel.db)?.log("blue", "ProducedItemRemovedEvent for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
                         resolveOwnerItemRemoved(entity);
                         bindItemProduction(entity);
                     }
@@ -118,7 +118,7 @@ namespace ni.game.logic.features
 
         private void bindItemProduction(ForwardingEntity entity)
         {
-            GameContext.GetLogger(LogLevel.db)?.Log("blue", "bindItemProduction for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
+            GameContext.getLogger(LogLevel.db)?.log("blue", "bindItemProduction for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
 
             BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 

@@ -13,7 +13,7 @@ namespace App
     private static JsonSerializer mySerializer;
 
     public static void Load() {
-      GameContext.GetLogger(LogLevel.core)?.Log("blue", "Load level editor config: " + filePath);
+      GameContext.getLogger(LogLevel.core)?.log("blue", "Load level editor config: " + filePath);
 
       TextFile file = new TextFile(filePath.String);
       string fileText;

@@ -736,7 +736,7 @@ namespace ni.game.logic.features {
 			cond.type = conditionType;
 
 			ActionCallback leftButtonClickListenerHolder = () => {
-				GameContext.A(LogLevel.player)?.A("blue",
+				GameContext.getLogger(LogLevel.player)?.log("blue",
 					"feature click " + getName() + " : " + GetType() + " - " + meshAnimator.name + " sequence " +
 					meshAnimator.getSequenceName(meshAnimator.getCurrentSequenceIndex())
 				);

@@ -147,8 +147,8 @@ namespace ni.game.logic.actions
                         }
                         else
                         {
-                            GameContext.GetWarnLogger(LogLevel.debug)
-                                ?.log("red", "BB doesn't contain var:" + varName + ", defaulting to 0");
+                            GameContext.getLogger(LogLevel.debug)
+                                ?.warn("red", "BB doesn't contain var:" + varName + ", defaulting to 0");
                         }
                     }
                 }
@@ -157,7 +157,7 @@ namespace ni.game.logic.actions
                     CalcVarBase logicVar = GameContext.logicManager.tryGetVariable(varName);
                     if (logicVar == null)
                     {
-                        GameContext.GetDebugLogger(LogLevel.debug)?.log("red", "CalcVar doesn't exist: " + varName);
+                        GameContext.getLogger(LogLevel.debug)?.log("red", "CalcVar doesn't exist: " + varName);
                         return false;
                     }
 
@@ -196,7 +196,7 @@ namespace ni.game.logic.actions
                     }
                 }
 
-                GameContext.GetDebugLogger(LogLevel.debug)?.log("red", "op is invalid: " + op);
+                GameContext.getLogger(LogLevel.debug)?.log("red", "op is invalid: " + op);
 
                 return false;
             }) {type = conditionType};

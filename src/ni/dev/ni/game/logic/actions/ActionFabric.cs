@@ -88,7 +88,7 @@ namespace ni.game.logic.actions
             }
             else
             {
-                GameContext.GetInfoLogger(LogLevel.debug)?.log("red", "ActionFabric: cannot find action = " + name.String);
+                GameContext.getLogger(LogLevel.debug)?.log("red", "ActionFabric: cannot find action = " + name.String);
                 action = new NoAction();
             }
 

@@ -72,7 +72,7 @@ namespace ni.game.logic.actions
             int value;
             if (NIMathUtils.TryParse(opArray[1], out value) == false)
             {
-                GameContext.GetDebugLogger(LogLevel.debug)?.log("red", "value is invalid in expression: " + expression);
+                GameContext.getLogger(LogLevel.debug)?.log("red", "value is invalid in expression: " + expression);
                 return;
             }
 

@@ -218,7 +218,7 @@ namespace ni.game.logic.workqueue
             List<Str> list = evt.getActorRoles();
             for (int i = 0; i < list.Count; i++)
             {
-                getQueue(list[i]).enqueue(evt);
+                getQueue(list[i]).add(evt);
             }
             if (evt.myIsActorWorkFeature) addCheckMark(evt.myFeatureBase, evt);
             
@@ -659,8 +659,8 @@ namespace ni.game.logic.workqueue
             List<WorkerBaseFeature> list = myWorkerAcceptors.get(role);
             if (list != null && list.Count > 0)
             {
-                QueueHandle jobEntry = queue.removeMin();
-                AddEntityToQueueEvent evt = (AddEntityToQueueEvent)jobEntry.getObj();
+                QueueHandle jobEntry = queue.iterator();
+                AddEntityToQueueEvent evt = (AddEntityToQueueEvent)jobEntry.current();
                 return acceptActorWork(role, worker, queue, list, jobEntry, evt);
             }
 
