@@ -469,7 +469,7 @@ namespace rescueteam {
 									levelObject.setCompleted(true);
 								}
 								
-								GameContext.gameplayProcessor.addJob
+								GameContext.gameplayProcessor.Schedule
 								(
 									500,
 									delegate()
@@ -598,7 +598,7 @@ namespace rescueteam {
 			
 			GameContext.eventRouter.fireEvent<ActionEvent>(new ActionEvent("levelCompleted", null));
 			
-			GameContext.jobProcessor.addJob
+			GameContext.jobProcessor.Schedule
 			(
 				0,
 				delegate()
@@ -674,7 +674,7 @@ namespace rescueteam {
 				delayTime = 0;
 			}
 			
-			ScheduledJob jobLevelCompleted = GameContext.gameplayProcessor.addJob
+			ScheduledJob jobLevelCompleted = GameContext.gameplayProcessor.Schedule
 			(
 				delayTime,
 				delegate() 
@@ -703,7 +703,7 @@ namespace rescueteam {
 			
 			levelObject.addDestroyHandler( delegate()
             {            
-                GameContext.gameplayProcessor.removeJob(jobLevelCompleted);
+                GameContext.gameplayProcessor.Cancel(jobLevelCompleted);
             } );
 		}
 		
@@ -900,10 +900,10 @@ namespace rescueteam {
 		
 		public void playFireworksSound(int delay)
 		{
-			GameContext.jobProcessor.addJob( delay , delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireLaunch" );
-			GameContext.jobProcessor.addJob( delay + 1500, delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireBoom1" );
-			GameContext.jobProcessor.addJob( delay + 2250, delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireBoom2" );
-			GameContext.jobProcessor.addJob( delay + 2500, delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireAfter" );
+			GameContext.jobProcessor.Schedule( delay , delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireLaunch" );
+			GameContext.jobProcessor.Schedule( delay + 1500, delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireBoom1" );
+			GameContext.jobProcessor.Schedule( delay + 2250, delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireBoom2" );
+			GameContext.jobProcessor.Schedule( delay + 2500, delegate { GameContext.audioManager.playSound("salute", false, 8); }, "FireAfter" );
 		}
 
 		private void createOuterBorders()
@@ -1099,7 +1099,7 @@ namespace rescueteam {
 					infoWindow.setInfoText("%USER_PROFILES_INFO_FILE_ERROR%");
 					infoWindow.setClosedDelegate( delegate
 					{ 
-						GameContext.jobProcessor.addJob( 0 , delegate 
+						GameContext.jobProcessor.Schedule( 0 , delegate 
 						{ 
 							tryToChangePlayer( GameContext.userProfile.getCurrentPlayerId(), null );
 							( (MainMenuWindow)windowObject ).setUserName( GameContext.userProfile.getActivePlayerName() );
@@ -1136,7 +1136,7 @@ namespace rescueteam {
 				
 				
 				GameContext.levelManager.createUnshadingTween(0.5f);
-				GameContext.jobProcessor.addJob ( 0, delegate
+				GameContext.jobProcessor.Schedule ( 0, delegate
 				{
 					myLevelMainUIWindow.initialize(); 
 					showUI(true);

@@ -108,7 +108,7 @@ namespace rescueteam.ui
 			ScheduledJob otherCirclesRunnerJob = (ScheduledJob) EntityUtils.getObjectFromBlackboard(entity, str_otherCirclesRunnerJob);
 			if (otherCirclesRunnerJob != null)
 			{
-				GameContext.gameplayProcessor.removeRunner(otherCirclesRunnerJob);
+				GameContext.gameplayProcessor.Cancel(otherCirclesRunnerJob);
 			}
 		}
 		
@@ -120,16 +120,16 @@ namespace rescueteam.ui
 			}
 			removeCirclesEffect(entity);
 			MeshAnimationComponent meshAnimationComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
-			GameContext.gameplayProcessor.addRunner(0, () => _runCircle(meshAnimationComponent.Animator(), circlesColor), "FirstCircleRunnerJob");
+			GameContext.gameplayProcessor.Schedule(0, () => _runCircle(meshAnimationComponent.Animator(), circlesColor), "FirstCircleRunnerJob");
 			if (circlesCount > 1)
 			{
-				ScheduledJob otherCirclesRunnerJob = GameContext.gameplayProcessor.addRunner(800, () => _runCircle(meshAnimationComponent.Animator(), circlesColor), "OtherCirclesRunnerJob", true, circlesCount - 1);
+				ScheduledJob otherCirclesRunnerJob = GameContext.gameplayProcessor.Schedule(800, () => _runCircle(meshAnimationComponent.Animator(), circlesColor), "OtherCirclesRunnerJob", true, circlesCount - 1);
 				EntityUtils.setBlackboardValue(entity, str_otherCirclesRunnerJob, otherCirclesRunnerJob);
 			}
 			if (stopOnClick)
 			{
 				IListenerHolder mouseClickListener = null;
-				GameContext.gameplayProcessor.addRunner(1000, () =>
+				GameContext.gameplayProcessor.Schedule(1000, () =>
 				{
 					mouseClickListener = GameContext.eventRouter.registerListener<MouseClickEvent>(event_ =>
 					{
@@ -169,7 +169,7 @@ namespace rescueteam.ui
 			{
 				freeCircle(circle);
 			});
-			GameContext.gameplayProcessor.addRunner(2300, () =>
+			GameContext.gameplayProcessor.Schedule(2300, () =>
 			{
 				TweenManager.addTween(alphaTween);
 			}, "AlphaTweenRunnerJob");

@@ -47,7 +47,7 @@ namespace Tweening
             }
             else
             {
-                GameContext.jobProcessor.A(0, delegate { this.setScreenSizeIfActiveWindow(waitTicks - 1, isFullScreen, width, height); }, "_setScreenSize", false, 0);
+                GameContext.jobProcessor.Schedule(0, delegate { this.setScreenSizeIfActiveWindow(waitTicks - 1, isFullScreen, width, height); }, "_setScreenSize", false, 0);
             }
         }
 

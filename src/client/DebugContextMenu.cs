@@ -195,7 +195,7 @@ namespace EditorPanels
 			o.Owner = this;
 			o.isActive = n;
 			base.onSetActive(o.isActive);
-			GameContext.jobProcessor.A(0, new VoidAction(o.ApplyListening), "isActive", false, 0);
+			GameContext.jobProcessor.Schedule(0, new VoidAction(o.ApplyListening), "isActive", false, 0);
 		}
 
 		protected override void onUpdateEvent()
@@ -203,7 +203,7 @@ namespace EditorPanels
 			base.onUpdateEvent();
 			if (myIsListen && !isMouseHoveredDeeply() && GameContext.windowManager.isAnyClicked())
 			{
-				GameContext.jobProcessor.A(0, new VoidAction(Close), "context menu", false, 0);
+				GameContext.jobProcessor.Schedule(0, new VoidAction(Close), "context menu", false, 0);
 			}
 		}
 

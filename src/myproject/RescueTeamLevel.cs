@@ -410,7 +410,7 @@ namespace rescueteam
                 }
 
                 GameTime.SetPausedByLevelLogic(true);
-                GameContext.jobProcessor.addDelayed(100, () =>
+                GameContext.jobProcessor.Schedule(100, () =>
                 {
                     AchieveManager.startListen(getLevelNum());
                     RescueTeamLevel.myWaitForFirstClick = true;
@@ -457,7 +457,7 @@ namespace rescueteam
                     {
                         if (myStartDialogJob != null && !myStartDialogJob.myCancelled)
                         {
-                            GameContext.jobProcessor.cancelImmediately(myStartDialogJob);
+                            GameContext.jobProcessor.Cancel(myStartDialogJob);
                         }
 
                         wasTutorialFogScreen = TutorialManager.isFogScreenOpened();
@@ -470,7 +470,7 @@ namespace rescueteam
                     {
                         if (myStartDialogJob != null && myStartDialogJob.myCancelled)
                         {
-                            GameContext.jobProcessor.restore(myStartDialogJob);
+                            GameContext.jobProcessor.Resume(myStartDialogJob);
                         }
 
                         if (wasTutorialFogScreen && !TutorialManager.isFogScreenOpened())
@@ -480,9 +480,9 @@ namespace rescueteam
                     }
                 });
                 myStartDialog = Dialog.getDialog(getWindowName(), Str.create("startDialog"));
-                myStartDialogJob = GameContext.jobProcessor.addDelayed(1200, () =>
+                myStartDialogJob = GameContext.jobProcessor.Schedule(1200, () =>
                 {
-                    GameContext.jobProcessor.cancelImmediately(myStartDialogJob);
+                    GameContext.jobProcessor.Cancel(myStartDialogJob);
                     myStartDialogJob = null;
 
                     if (myStartDialog != null)
@@ -557,7 +557,7 @@ namespace rescueteam
                     myLevelStartWindow.hideNow();
                 }
 
-                GameContext.jobProcessor.cancelImmediately(myStartDialogJob);
+                GameContext.jobProcessor.Cancel(myStartDialogJob);
                 myStartDialogJob = null;
                 if (myStartDialog != null && !myStartDialog.myIsFinished)
                 {
@@ -959,7 +959,7 @@ namespace rescueteam
             List<ForwardingEntity> entities = GameContext.gameObjectDescriptorManager.getEntitiesWithRole(role);
             if (entities.Count > 0)
             {
-                ScheduledJob soundJob = GameContext.gameplayProcessor.addDelayed(25000, () =>
+                ScheduledJob soundJob = GameContext.gameplayProcessor.Schedule(25000, () =>
                 {
                     GameContext.audioManager.playSound(soundName, false, 0);
                 }, "soundOnLvl", true, 0);
@@ -970,7 +970,7 @@ namespace rescueteam
                 {
                     if (TypeConvert.asInt(newValue) >= objectsCount)
                     {
-                        GameContext.gameplayProcessor.cancelImmediately(soundJob);
+                        GameContext.gameplayProcessor.Cancel(soundJob);
                     }
                 });
 
@@ -1017,7 +1017,7 @@ namespace rescueteam
                     Str entityRole = EntityUtils.getRole(entity);
                     if ( entityRole == RescueTeamStrings.str_helicopterOutOfScreen )
                     {
-                        GameContext.jobProcessor.addDelayed(0, () =>
+                        GameContext.jobProcessor.Schedule(0, () =>
                         {
                             BaseObject shadowObject = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
                             if (shadowObject != null)
@@ -1060,7 +1060,7 @@ namespace rescueteam
                         MeshAnimationComponent transformMeshComponent = evt.myEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
                         MeshAnimator meshAnimator = transformMeshComponent.Animator();
 
-                        GameContext.jobProcessor.addDelayed(0, () =>
+                        GameContext.jobProcessor.Schedule(0, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work1);
                             TweenManager.addAndStart(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
@@ -1151,7 +1151,7 @@ namespace rescueteam
                 EntityUtils.setBlackboardValue(luggage, RescueTeamStrings.str_canGoHome, "yes");
                 GameObjectDescriptorManager.bindFeature(luggage, RescueTeamStrings.str_canGoHome, true);
                 EntityUtils.removeBlackboardEntry(evt.myEntity, RescueTeamStrings.str_luggage);
-                GameContext.jobProcessor.addDelayed(0, () =>
+                GameContext.jobProcessor.Schedule(0, () =>
                 {
                     EntityUtils.showEntity(true, luggage);
                     GameContext.eventRouter.fireEvent(SpotNode.mySpotUnblocked);
@@ -1253,7 +1253,7 @@ namespace rescueteam
                 myPauseWindowListener.unlisten();
             }
 
-            GameContext.jobProcessor.cancelImmediately(myStartDialogJob);
+            GameContext.jobProcessor.Cancel(myStartDialogJob);
             myStartDialogJob = null;
             TutorialManager.closeFogScreen();
             if (myStartDialog != null && myStartDialog.myIsFinished)
@@ -1466,7 +1466,7 @@ namespace rescueteam
                         {
                             if (evn.label == RescueTeamStrings.str_gatherItem)
                             {
-                                GameContext.jobProcessor.addDelayed(0, () =>
+                                GameContext.jobProcessor.Schedule(0, () =>
                                 {
                                     gatherItem(evn.entity);
                                 }, "GatherItemJob");
@@ -1481,7 +1481,7 @@ namespace rescueteam
             {
                 if (myBoosterEndJobs[buttonIndex] != null)
                 {
-                    GameContext.gameplayProcessor.cancelImmediately(myBoosterEndJobs[buttonIndex]);
+                    GameContext.gameplayProcessor.Cancel(myBoosterEndJobs[buttonIndex]);
                     myBoosterEndJobs[buttonIndex] = null;
                 }
 
@@ -1489,11 +1489,11 @@ namespace rescueteam
                 int boosterTime = getBoosterTimeInMilliseconds(boosterName);
                 if (boosterTime > 0)
                 {
-                    myBoosterEndJobs[buttonIndex] = GameContext.gameplayProcessor.addDelayed(boosterTime, () =>
+                    myBoosterEndJobs[buttonIndex] = GameContext.gameplayProcessor.Schedule(boosterTime, () =>
                     {
                         if (myBoosterEndJobs[buttonIndex] != null)
                         {
-                            GameContext.gameplayProcessor.cancelImmediately(myBoosterEndJobs[buttonIndex]);
+                            GameContext.gameplayProcessor.Cancel(myBoosterEndJobs[buttonIndex]);
                             myBoosterEndJobs[buttonIndex] = null;
                         }
                         GameContext.eventRouter.fireEvent(new BoosterEvent(boosterName, false, true));

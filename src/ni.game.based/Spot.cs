@@ -300,10 +300,10 @@ namespace ni.game.based {
 
         public static void showNearestSpotForSelectedEntity() {
             if (myShowNearestSpotForSelectedEntityJob != null) {
-                GameContext.jobProcessor.removeJob(myShowNearestSpotForSelectedEntityJob);
+                GameContext.jobProcessor.Cancel(myShowNearestSpotForSelectedEntityJob);
             }
 
-            myShowNearestSpotForSelectedEntityJob = GameContext.jobProcessor.add(0, delegate () {
+            myShowNearestSpotForSelectedEntityJob = GameContext.jobProcessor.Schedule(0, delegate () {
                 if (SelectionManager.GetSelectedCount() == 1) {
                     Entity entity = SelectionManager.GetSingleSelected();
                     if (entity.get<SpotComponent>(SpotComponent.index) != null) {

@@ -108,7 +108,7 @@ namespace ni.game.logic
                                                                           targetPosition.y,
                                                                           _loData.GridgroundLayer.transform.position.z - 90 - _tooltip.zIndex);
                     _tooltip.setActive(false);
-                    GameContext.gameplayProcessor.addJob(300 * i, () =>
+                    GameContext.gameplayProcessor.Schedule(300 * i, () =>
                     {
                         _tooltip.setActive(true);
                         _tooltip.setAlpha(1);

@@ -59,7 +59,7 @@ namespace ni
 
 							if (myLifeTime != 0)
 							{
-								GameContext.jobProcessor.addHandlerViaDeltaTime(myLifeTime, () => myEffect.destroy(), "deletingPrefub", false, 0);
+								GameContext.jobProcessor.Schedule(myLifeTime, () => myEffect.destroy(), "deletingPrefub", false, 0);
 							}
 
 							complete();

@@ -53,12 +53,12 @@ namespace ni
 						{
 							if (myDeltaTime != 0)
 							{
-								GameContext.gameplayProcessor.addHandlerViaRange(myTime - myDeltaTime, myTime + myDeltaTime,
+								GameContext.gameplayProcessor.ScheduleRandom(myTime - myDeltaTime, myTime + myDeltaTime,
 								                                                 () => complete(), "delayAction");
 							}
 							else
 							{
-								GameContext.gameplayProcessor.addHandlerViaDeltaTime(myTime, () => complete(), "delayAction", false, 0);
+								GameContext.gameplayProcessor.Schedule(myTime, () => complete(), "delayAction", false, 0);
 							}
 						}
 						else

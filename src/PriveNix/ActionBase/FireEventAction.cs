@@ -38,7 +38,7 @@ namespace ni
 					{
 						if (checkAllConditions(entity))
 						{
-							GameContext.jobProcessor.addHandlerViaDeltaTime(0, () =>
+							GameContext.jobProcessor.Schedule(0, () =>
 							{
 								switch (myEvent)
 								{

@@ -35,7 +35,7 @@ namespace ni
 
 						if (checkAllConditions(entity))
 						{
-							GameContext.jobProcessor.addHandlerViaDeltaTime(0, () => GameContext.eventRouter.fireEvent(new TriggerCompletedEvent(myEvent, myMessage)),
+							GameContext.jobProcessor.Schedule(0, () => GameContext.eventRouter.fireEvent(new TriggerCompletedEvent(myEvent, myMessage)),
 							                                                "FireTriggerEventAction", false, 0);
 						}
 						complete();

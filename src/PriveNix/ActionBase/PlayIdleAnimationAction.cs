@@ -61,7 +61,7 @@ namespace ni
 								if (idleTime > 0)
 								{
 									AnimationComponent deltaTimeUpdaterComponent = entity.GetComponent<AnimationComponent>(AnimationComponent.index);
-									GameContext.gameplayProcessor.addHandlerViaDeltaTime(idleTime, () => deltaTimeUpdaterComponent.Stop(() =>
+									GameContext.gameplayProcessor.Schedule(idleTime, () => deltaTimeUpdaterComponent.Stop(() =>
 									{
 										mac.Animator().setSequence(myOldSequence, SequenceSwitchType.Normal);
 										deltaTimeUpdaterComponent.StartPlaying();

@@ -173,7 +173,7 @@ namespace EditorWindows
 			bool flag3 = this.myTechPartActiveCheckbox != null;
 			if (flag3)
 			{
-				GameContext.jobProcessor.AddJob(0, new VoidAction(this.InitTechPartActiveCheckbox), "InitTechPartActiveCheckbox", false, 0);
+				GameContext.jobProcessor.Schedule(0, new VoidAction(this.InitTechPartActiveCheckbox), "InitTechPartActiveCheckbox", false, 0);
 				this.myTechPartActiveCheckbox.addListener(new NIButtonBase.onButtonPressed(this.OnTechPartActiveToggled));
 			}
 			this.myMoveToolbarButton = this.getChildByName<NIButton>("MoveToolbarButton");

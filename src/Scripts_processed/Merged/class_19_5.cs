@@ -35,7 +35,7 @@ namespace EditorPanels
       base.onUpdateEvent();
       if (!this.isMouseHoveredDeeply() && GameContext.windowManager.isAnyClicked())
       {
-        GameContext.jobProcessor.A(0, new VoidAction(this.Hide), "context menu", false, 0);
+        GameContext.jobProcessor.Schedule(0, new VoidAction(this.Hide), "context menu", false, 0);
       }
     }
 

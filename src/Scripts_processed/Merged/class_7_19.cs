@@ -215,7 +215,7 @@ namespace EditorPanels
     {
       LayerState.ShowAllEntities();
       DebugTools.GetLevelEditor().B(true);
-      this.myPipetteJob = GameContext.jobProcessor.A(40, new VoidAction(this.UpdateFromHuePipette), "PipetteJob", true, 0);
+      this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateFromHuePipette), "PipetteJob", true, 0);
       this.myPipetteMouseClickEventListenerHolder = GameContext.eventRouter.registerListener<MouseClickEvent>(new EventCallback<MouseClickEvent>(this.OnFromPipetteClick));
     }
 
@@ -230,7 +230,7 @@ namespace EditorPanels
       {
         return;
       }
-      GameContext.jobProcessor.A(this.myPipetteJob);
+      GameContext.jobProcessor.Cancel(this.myPipetteJob);
       this.myFromHueSpinControl.setValue(HueColoringComponent.PickHueUnderCursor(), true);
       LayerState.LoadLayerState();
       this.myPipetteMouseClickEventListenerHolder.unlisten();
@@ -287,7 +287,7 @@ namespace EditorPanels
     {
       LayerState.ShowAllEntities();
       DebugTools.GetLevelEditor().B(true);
-      this.myPipetteJob = GameContext.jobProcessor.A(40, new VoidAction(this.UpdateToHuePipette), "PipetteJob", true, 0);
+      this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateToHuePipette), "PipetteJob", true, 0);
       this.myPipetteMouseClickEventListenerHolder = GameContext.eventRouter.registerListener<MouseClickEvent>(new EventCallback<MouseClickEvent>(this.OnToPipetteClick));
     }
 
@@ -302,7 +302,7 @@ namespace EditorPanels
       {
         return;
       }
-      GameContext.jobProcessor.A(this.myPipetteJob);
+      GameContext.jobProcessor.Cancel(this.myPipetteJob);
       this.myToHueSpinControl.setValue(HueColoringComponent.PickHueUnderCursor(), true);
       LayerState.LoadLayerState();
       this.myPipetteMouseClickEventListenerHolder.unlisten();

@@ -88,7 +88,7 @@ namespace ni.ui
 
 		public virtual void show()
 		{
-			GameContext.jobProcessor.addJob(0, () => {
+			GameContext.jobProcessor.Schedule(0, () => {
 				showNow();
 			}, "show window", false, 0);
 		}
@@ -113,7 +113,7 @@ namespace ni.ui
 
 		public virtual void hide()
 		{
-			GameContext.jobProcessor.addJob(0, () => {
+			GameContext.jobProcessor.Schedule(0, () => {
 				hideNow();
 			}, "hide window", false, 0);
 		}

@@ -138,7 +138,7 @@ namespace EditorWindows
                 if (myFrameListener == null)
                 {
                     myFrameListener = onMeshFrameChanged;
-                    GameContext.jobProcessor.addFrameListener(myFrameListener);
+                    GameContext.jobProcessor.AddFrameListener(myFrameListener);
                 }
             }
             else

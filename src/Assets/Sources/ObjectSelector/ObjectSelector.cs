@@ -306,19 +306,19 @@ namespace ni.game.logic
 			}
 			// flag checker
 			ScheduledJob job = null;
-			job = GameContext.gameplayProcessor.addJob(
+			job = GameContext.gameplayProcessor.Schedule(
 				100,	
 				delegate() {
 					if (!entity.isAlive () || selectorMA == null || !selectorMA.isAlive ())
 					{
-						GameContext.gameplayProcessor.removeJob(job);
+						GameContext.gameplayProcessor.Cancel(job);
 						return;
 					}
 					
 					Str sequence2 = checkPathAndAction (entity, out isSmall);
 					if (sequence2 == null)
 					{
-						GameContext.gameplayProcessor.removeJob(job );
+						GameContext.gameplayProcessor.Cancel(job );
 						removeObjectSelector (selectorName, entity);  
 						return;
 					}
@@ -368,7 +368,7 @@ namespace ni.game.logic
 		{
 			ScheduledJob job = selectChecker.get (entity);
 			if (job != null) {
-				GameContext.gameplayProcessor.removeJob(job);
+				GameContext.gameplayProcessor.Cancel(job);
 				selectChecker.set (entity, null);
 			}
 		}

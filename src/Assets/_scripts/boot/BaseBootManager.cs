@@ -221,7 +221,7 @@ namespace ni.core
         public static void tryToChangePlayer(int playerIndex, ActionCallback complete = null)
         {
             if(GameContext.userProfile.getCurrentPlayerIndex() == 0) {
-                GameContext.jobProcessor.addJob(100, delegate
+                GameContext.jobProcessor.Schedule(100, delegate
                 {
                     GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0(), WindowType.System, null);
                 }, "OpenCreatePlayerWindowJob");
@@ -233,7 +233,7 @@ namespace ni.core
                         complete();
                     }
                 } catch(LoadException) {
-                    GameContext.jobProcessor.addJob(0, delegate
+                    GameContext.jobProcessor.Schedule(0, delegate
                     {
                         InfoWindow infoWindow = GameContext.windowManager.openWindowWithFog<InfoWindow>(GameSettings.InfoWindowPath(), WindowType.System, null);
                         infoWindow.setInfoText(String.Format(GameContext.locale.getString(PROFILE_ERROR), GameContext.userProfile.getPlayerName(playerIndex)));
@@ -440,7 +440,7 @@ namespace ni.core
 
             addLoadingJob(delegate
             {
-                GameContext.asyncProcessor.init();
+                GameContext.asyncProcessor.Start();
                 GameContext.networkProcessor.init();
                 GameContext.windowManager._sys_setup();
                 GameContext.eventRouter.registerListener<ExtraLockResetEvent>(onSetGameplayModeHandler);
@@ -502,7 +502,7 @@ namespace ni.core
             DebugTools.SetupShortcutsIfReady();
             for (int i = 0; i < myLoadingJobs.Count; i++)
             {
-                GameContext.jobProcessor.addJob(0, myLoadingJobs[i], "loading");
+                GameContext.jobProcessor.Schedule(0, myLoadingJobs[i], "loading");
             }
         }
 
@@ -669,7 +669,7 @@ namespace ni.core
             if (Comics.getForewordComics(briefingName) != null) {
                 myBriefingCompletedDelegate = completed;
             
-                GameContext.jobProcessor.addJob(0, delegate
+                GameContext.jobProcessor.Schedule(0, delegate
                 {
                     UIWindowBriefing.setBriefingName(briefingName);
                     GameContext.levelManager.loadWindowAsync<UIWindowBriefing>(briefingName);

@@ -360,7 +360,7 @@ namespace Editor
                     DebugTools.GetLevelEditor().myEditorScale = 0.05f;
                 }
                 LevelObject.getLevelObject().transform.localScale = new Vector3(DebugTools.GetLevelEditor().myEditorScale, DebugTools.GetLevelEditor().myEditorScale, 1f);
-                GameContext.jobProcessor.addJob(0, () =>
+                GameContext.jobProcessor.Schedule(0, () =>
                 {
                     ((EELevelObject)LevelObject.getLevelObject()).buildGraph();
                 }, "BuildGraphJob", false, 0);
@@ -372,7 +372,7 @@ namespace Editor
             {
                 DebugTools.GetLevelEditor().myEditorScale = DebugTools.GetLevelEditor().myEditorScale + 0.05f;
                 LevelObject.getLevelObject().transform.localScale = new Vector3(DebugTools.GetLevelEditor().myEditorScale, DebugTools.GetLevelEditor().myEditorScale, 1f);
-                GameContext.jobProcessor.addJob(0, () =>
+                GameContext.jobProcessor.Schedule(0, () =>
                 {
                     ((EELevelObject)LevelObject.getLevelObject()).buildGraph();
                 }, "BuildGraphJob", false, 0);
@@ -515,7 +515,7 @@ namespace Editor
             }
             RefreshSelection(false);
             SaveSnapshot(true);
-            GameContext.jobProcessor.addJob(0, () =>
+            GameContext.jobProcessor.Schedule(0, () =>
             {
                 lobj.buildGraph();
             }, "buildGraph", false, 0);
@@ -644,7 +644,7 @@ namespace Editor
             }
             if (event_.myKeyCode == KeyCode.Home || event_.myKeyCode == KeyCode.End || event_.myKeyCode == KeyCode.Delete)
             {
-                GameContext.jobProcessor.addJob(100, () =>
+                GameContext.jobProcessor.Schedule(100, () =>
                 {
                     ((EELevelObject)LevelObject.getLevelObject()).buildGraph();
                 }, "BuildGraphJob", false, 0);
@@ -1085,7 +1085,7 @@ namespace Editor
                             SetupEntityInteraction(entity_);
                         }
                     }
-                    GameContext.jobProcessor.addJob(0, () =>
+                    GameContext.jobProcessor.Schedule(0, () =>
                     {
                         levelObject.buildGraph();
                     }, "buildGraph", false, 0);

@@ -396,7 +396,7 @@ namespace ni.game.based
 
 		public void stopLightning()
 		{
-			GameContext.gameplayProcessor.cancelJob(lightningJob);
+			GameContext.gameplayProcessor.Cancel(lightningJob);
 		}
 
 		private void createDarknessEffect(float darknessAlpha)
@@ -433,7 +433,7 @@ namespace ni.game.based
 
 		void createLightningEffectJob(ParticlesObject rain)
 		{
-			lightningJob = GameContext.gameplayProcessor.addJob(
+			lightningJob = GameContext.gameplayProcessor.Schedule(
 				NIMathUtils.randomNormal(20000, 30000),
 				() =>
 				{

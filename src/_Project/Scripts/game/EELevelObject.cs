@@ -249,7 +249,7 @@ namespace ni.game.based
 
             listenEvents<EntityClickEvent>((evt) =>
             {
-                GameContext.gameplayProcessor.addJob(0, () =>
+                GameContext.gameplayProcessor.Schedule(0, () =>
                 {
                     TweenController tweenController = evt.myEntity.GetComponent<TweenController>(TweenController.index);
                     if (tweenController != null)
@@ -350,7 +350,7 @@ namespace ni.game.based
                 {
                     mouseClickEventHolder.unlisten();
                     myWaitForFirstClick = false;
-                    GameContext.jobProcessor.addJob(100, () =>
+                    GameContext.jobProcessor.Schedule(100, () =>
                     {
                         GameTime.SetPausedByLevelLogic(false);
                     }, "unpause");
@@ -359,7 +359,7 @@ namespace ni.game.based
 
             GameTime.SetPausedByLevelLogic(true);
 
-            GameContext.jobProcessor.addJob(0, () => initAfterLoading(), "initAfterLoading");
+            GameContext.jobProcessor.Schedule(0, () => initAfterLoading(), "initAfterLoading");
 
             if (!GameContext.isMapEditor())
             {
@@ -948,7 +948,7 @@ namespace ni.game.based
 		{
             if (myWorkerBase != null)
             {
-                GameContext.gameplayProcessor.addJob(500, () =>
+                GameContext.gameplayProcessor.Schedule(500, () =>
                 {
                     addSpecialSelector(myWorkerBase);
                     if (mySpecialSelectorTween == null)

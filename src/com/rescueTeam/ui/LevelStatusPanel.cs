@@ -151,7 +151,7 @@ namespace rescueteam.ui
 			{
 				myLastTimeStars = 3;
 
-				myTimeProgressbarUpdateJob = GameContext.gameplayProcessor.addJob(250, delegate
+				myTimeProgressbarUpdateJob = GameContext.gameplayProcessor.Schedule(250, delegate
 				{
 					if (level != null && myTimeProgressBar != null)
 					{
@@ -230,7 +230,7 @@ namespace rescueteam.ui
 		{
 			if (myTimeProgressbarUpdateJob != null)
 			{
-				GameContext.gameplayProcessor.dispose(myTimeProgressbarUpdateJob);
+				GameContext.gameplayProcessor.Cancel(myTimeProgressbarUpdateJob);
 			}
 		}
 

@@ -143,7 +143,7 @@ namespace rescueteam.ui
 
 		public void free()
 		{
-			GameContext.gameplayProcessor.dispose(myButtonResUpdater);
+			GameContext.gameplayProcessor.Cancel(myButtonResUpdater);
 
 			myMenuButtonComponentsHolder.addChild(this);
 
@@ -175,7 +175,7 @@ namespace rescueteam.ui
 			{
 				updateButtonRes();
 
-				myButtonResUpdater = GameContext.gameplayProcessor.addJob(1000, delegate
+				myButtonResUpdater = GameContext.gameplayProcessor.Schedule(1000, delegate
 				{
 					updateButtonRes();
 				}

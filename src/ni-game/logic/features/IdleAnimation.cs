@@ -57,7 +57,7 @@ namespace ni.game.logic.features
 
 		private void queue(ForwardingEntity entity, MeshAnimationComponent mac, Animation animation, BlackboardComponent bbc)
 		{
-			ScheduledJob animationQueueJob = GameContext.gameplayProcessor.registerDelayed(animation.rMin,
+			ScheduledJob animationQueueJob = GameContext.gameplayProcessor.ScheduleRandom(animation.rMin,
 				animation.rMax, () =>
 				{
 					if (mac.Animator().getCurrentSequenceName(false) == myBaseAnimation && entity.get<BlackboardComponent>(BlackboardComponent.index).myBlackboard.get(SystemStrings.str_worker_parked) != null)
@@ -72,7 +72,7 @@ namespace ni.game.logic.features
 						// 1. if playtime is set
 						if (animation.idleTime > 0)
 						{
-							ScheduledJob cancelIdleJob = GameContext.gameplayProcessor.registerDelayed(animation.idleTime,
+							ScheduledJob cancelIdleJob = GameContext.gameplayProcessor.Schedule(animation.idleTime,
 								() =>
 								{
 									if (mac.Animator().getCurrentSequenceName(false) == animation.name)
@@ -115,7 +115,7 @@ namespace ni.game.logic.features
 			ScheduledJob previousEvent = bbc.myBlackboard.get(animation.animId) as ScheduledJob;
 			if (previousEvent != null)
 			{
-				GameContext.gameplayProcessor.unregister(previousEvent);
+				GameContext.gameplayProcessor.Cancel(previousEvent);
 			}
 			bbc.myBlackboard.set(animation.animId, animationQueueJob);
 		}
@@ -162,7 +162,7 @@ namespace ni.game.logic.features
 				ScheduledJob queueJob = blackboardComponent.myBlackboard.get(animation.animId) as ScheduledJob;
 				if (queueJob != null)
 				{
-					GameContext.gameplayProcessor.unregister(queueJob);
+					GameContext.gameplayProcessor.Cancel(queueJob);
 					blackboardComponent.myBlackboard.remove(animation.animId);
 				}
 				
@@ -173,7 +173,7 @@ namespace ni.game.logic.features
 			ScheduledJob cancelIdleJob = blackboardComponent.myBlackboard.get(cancelIdle) as ScheduledJob;
 			if (cancelIdleJob != null)
 			{
-				GameContext.gameplayProcessor.unregister(cancelIdleJob);
+				GameContext.gameplayProcessor.Cancel(cancelIdleJob);
 				blackboardComponent.myBlackboard.remove(cancelIdle);
 			}
 			

@@ -89,7 +89,7 @@ namespace ni.game.logic.features
 				return;
 			}
 
-			GameContext.gameplayProcessor.registerDelayed(0, () =>
+			GameContext.gameplayProcessor.Schedule(0, () =>
 			{
 				Vector3 positionA;
 				Vector3 positionB;
@@ -188,7 +188,7 @@ namespace ni.game.logic.features
 						setIdleSequence(orientationComponent, meshAnimatorComponent);
 
 						idleJob =
-							GameContext.gameplayProcessor.registerDelayed(myWaitTime, () =>
+							GameContext.gameplayProcessor.Schedule(myWaitTime, () =>
 							{
 								startPatrol(entity, path1, delegateB);
 							}, "idleJobPatrol", false);
@@ -211,7 +211,7 @@ namespace ni.game.logic.features
 						setIdleSequence(orientationComponent, meshAnimatorComponent);
 
 						idleJob =
-							GameContext.gameplayProcessor.registerDelayed(myWaitTime, () =>
+							GameContext.gameplayProcessor.Schedule(myWaitTime, () =>
 							{
 								startPatrol(entity, path1, delegateA);
 							}, "idleJobPatrol", false);
@@ -235,7 +235,7 @@ namespace ni.game.logic.features
 
 								if (!pathFollowerComponent.isFollowing)
 								{
-									GameContext.gameplayProcessor.unregister(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
+									GameContext.gameplayProcessor.Cancel(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
 								}
 							}
 
@@ -382,7 +382,7 @@ namespace ni.game.logic.features
 
 			if (blackboardComponent.myBlackboard.get(str_idleJobPatrol) != null)
 			{
-				GameContext.gameplayProcessor.unregister(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
+				GameContext.gameplayProcessor.Cancel(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
 				blackboardComponent.myBlackboard.remove(str_idleJobPatrol);
 			}
 		}

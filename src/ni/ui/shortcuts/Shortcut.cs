@@ -59,7 +59,7 @@ namespace ni.ui.shortcuts
             if( ( myFunctionJob != null ) && (!GameContext.windowManager.isAnyControlPressed() == myCtrl || 
                     (!GameContext.windowManager.isAnyAltPressed() == myAlt && !GameContext.windowManager.isAnyShiftPressed() == myShift)  ||
                     !GameContext.windowManager.isKeyPressed(myKeyCode))) {
-                GameContext.jobProcessor.removeJob(myFunctionJob);
+                GameContext.jobProcessor.Cancel(myFunctionJob);
                 myFunctionJob = null;
                 res = true;
             } else 
@@ -127,9 +127,9 @@ namespace ni.ui.shortcuts
 
             if (myRepeatable)
             {
-                myFunctionJob = GameContext.jobProcessor.addJob(1000, () =>
+                myFunctionJob = GameContext.jobProcessor.Schedule(1000, () =>
                 {
-                    myFunctionJob = GameContext.jobProcessor.addJob(10, () =>
+                    myFunctionJob = GameContext.jobProcessor.Schedule(10, () =>
                     {
                         _doAction();
                     }, "shortcut", true, 0);

@@ -76,7 +76,7 @@ namespace rescueteam.ui
                         this.createShowJob();
                         return;
                     case "levelCompleted":
-                        GameContext.jobProcessor.pushExecution(0, delegate
+                        GameContext.jobProcessor.Schedule(0, delegate
                         {
                             this.cancelShow();
                         }, "CancelShowAchieveFoundWindowJob");
@@ -107,7 +107,7 @@ namespace rescueteam.ui
         {
             if (myShowQueueJob == null)
             {
-                myShowQueueJob = GameContext.gameplayProcessor.pushExecution(2500, delegate
+                myShowQueueJob = GameContext.gameplayProcessor.Schedule(2500, delegate
                 {
                     if (!isWindowShown && !GameTime.IsGameplayPaused() && !TutorialManager.isTutorialActive())
                     {
@@ -126,7 +126,7 @@ namespace rescueteam.ui
 
         private void destroyShowJob()
         {
-            GameContext.gameplayProcessor.cancelExecution(myShowQueueJob);
+            GameContext.gameplayProcessor.Cancel(myShowQueueJob);
             myShowQueueJob = null;
         }
 
@@ -226,10 +226,10 @@ namespace rescueteam.ui
 
             if (myCancelShowAchieveTooltipJob != null)
             {
-                GameContext.jobProcessor.cancelExecution(myCancelShowAchieveTooltipJob);
+                GameContext.jobProcessor.Cancel(myCancelShowAchieveTooltipJob);
             }
 
-            myCancelShowAchieveTooltipJob = GameContext.jobProcessor.pushExecution(GameConfig.TimeToShowAchieveFoundPopup(), delegate
+            myCancelShowAchieveTooltipJob = GameContext.jobProcessor.Schedule(GameConfig.TimeToShowAchieveFoundPopup(), delegate
             {
                 cancelShow();
             }, "CancelShowAchieveTooltipJob", false, 0);
@@ -241,7 +241,7 @@ namespace rescueteam.ui
             {
                 if (myCancelShowAchieveTooltipJob != null)
                 {
-                    GameContext.jobProcessor.cancelExecution(myCancelShowAchieveTooltipJob);
+                    GameContext.jobProcessor.Cancel(myCancelShowAchieveTooltipJob);
                     myCancelShowAchieveTooltipJob = null;
                 }
 

@@ -27,7 +27,7 @@ namespace rescueteam.ui
             this.myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(this.myClickToContinueText, false, 1f, 0f, 1f, null), false).Play(true);
             TweenManager.run(this.myClickToContinueTextTween);
 
-            GameContext.jobProcessor.pushExecution(clickListenerDelayInMilliseconds, delegate
+            GameContext.jobProcessor.Schedule(clickListenerDelayInMilliseconds, delegate
             {
                 this.myClickEventListener = this.listenEvents<MouseClickEvent>(delegate (MouseClickEvent evt)
                 {

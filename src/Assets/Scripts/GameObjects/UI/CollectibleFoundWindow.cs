@@ -34,7 +34,7 @@ namespace rescueteam.ui
             {
                 if (evt.ACTION == "levelCompleted")
                 {
-                    GameContext.jobProcessor.pushExecution(0, delegate
+                    GameContext.jobProcessor.Schedule(0, delegate
                     {
                         this.cancelShow();
                     }, "CancelShowCraftCompleteWindowJob");

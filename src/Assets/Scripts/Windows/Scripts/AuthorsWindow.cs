@@ -66,12 +66,12 @@ namespace ni.ui
                 if (this.mySlider != null && this.mySlider.isAlive())
                     this.mySlider.setContentPosition(this.myCurrentValue);
             });
-            GameContext.jobProcessor.A(this.myFrameListener);
+            GameContext.jobProcessor.AddFrameListener(this.myFrameListener);
             this.addDestroyHandler((HookHandler) (() =>
             {
                 if (this.myFrameListener == null)
                     return;
-                GameContext.gameplayProcessor.a(this.myFrameListener);
+                GameContext.gameplayProcessor.RemoveFrameListener(this.myFrameListener);
             }));
         }
     }

@@ -38,7 +38,7 @@ namespace ni.ui
                     return;
                 if (this.currentDialog.getCurrentFrame() == 0)
                 {
-                    this.myStartListenClickJob = GameContext.jobProcessor.A(GameSettings.DialogClickDelay(), (VoidAction) (() => this.startListenClick()), "StartListenClickJob", false, 0);
+                    this.myStartListenClickJob = GameContext.jobProcessor.Schedule(GameSettings.DialogClickDelay(), (VoidAction) (() => this.startListenClick()), "StartListenClickJob", false, 0);
                 }
                 else
                 {
@@ -48,7 +48,7 @@ namespace ni.ui
             this.addDestroyHandler((HookHandler) (() =>
             {
                 if (this.myStartListenClickJob != null)
-                    GameContext.jobProcessor.A(this.myStartListenClickJob);
+                    GameContext.jobProcessor.Cancel(this.myStartListenClickJob);
                 if (this.myMouseClickEventListenerHolder == null)
                     return;
                 this.myMouseClickEventListenerHolder.unlisten();

@@ -125,7 +125,7 @@ namespace ni.ui
 				});
 			}
 
-			myDisplayInputCorrectnessJob = GameContext.jobProcessor.doMethod(
+			myDisplayInputCorrectnessJob = GameContext.jobProcessor.Schedule(
 				200,
 				delegate
 				{
@@ -136,7 +136,7 @@ namespace ni.ui
 			{
 				if (myDisplayInputCorrectnessJob != null)
 				{
-					GameContext.jobProcessor.stopJob(myDisplayInputCorrectnessJob);
+					GameContext.jobProcessor.Cancel(myDisplayInputCorrectnessJob);
 				}
 			}), null);
 
@@ -223,7 +223,7 @@ namespace ni.ui
 		{
 			if (myCancelShowErrorTextJob != null)
 			{
-				GameContext.jobProcessor.stopJob(myCancelShowErrorTextJob);
+				GameContext.jobProcessor.Cancel(myCancelShowErrorTextJob);
 			}
 			if (myErrorText != null)
 			{
@@ -232,7 +232,7 @@ namespace ni.ui
 				{
 					myCharsLimitText.setActive(false);
 				}
-				myCancelShowErrorTextJob = GameContext.jobProcessor.doMethod(2000, delegate
+				myCancelShowErrorTextJob = GameContext.jobProcessor.Schedule(2000, delegate
 				{
 					if (myErrorText != null)
 					{

@@ -160,7 +160,7 @@ namespace ni.game.logic.actions
                 var period = audioSource.clip.length;
                 if (count > 1)
                 {
-                    var repeater = GameContext.jobProcessor.addJobRepeater((int) (period * 1000 + delayBetweenSounds),
+                    var repeater = GameContext.jobProcessor.Schedule((int) (period * 1000 + delayBetweenSounds),
                         delegate
                         {
                             GameContext.audioManager.getAudioSource(soundPath, false, 8, false);
@@ -169,7 +169,7 @@ namespace ni.game.logic.actions
                     LevelObject.getLevelObject().addDestroyHandler(new HookHandler(() =>
                     {
                         // remove on destroy. 
-                        GameContext.jobProcessor.cancelJob(repeater);
+                        GameContext.jobProcessor.Cancel(repeater);
                     }), null);
                 }
             }

@@ -36,7 +36,7 @@ namespace ni.game.logic.actions
                 {
                     var part = mesh.getPart(myPartName);
                     mesh.removePart(part);
-                    GameContext.gameplayProcessor.addJob(0, delegate
+                    GameContext.gameplayProcessor.Schedule(0, delegate
                     {
                         if (part.isAlive())
                         {

@@ -59,7 +59,7 @@ namespace ni.game.logic.actions
                 for (int i = 0; i < characters.Count; i++)
                 {
                     var localC = i;
-                    GameContext.gameplayProcessor.addJob(150 * i, delegate
+                    GameContext.gameplayProcessor.Schedule(150 * i, delegate
                     {
                         sendCharacter(characters[localC], targets[0]);
                     }, "SendWorker");

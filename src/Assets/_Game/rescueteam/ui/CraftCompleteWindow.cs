@@ -26,7 +26,7 @@ namespace rescueteam.ui
                 {        
                     if(evt.ACTION == "levelCompleted")
                     {     
-                        GameContext.jobProcessor.addFrameDelayedJob(0, delegate()
+                        GameContext.jobProcessor.Schedule(0, delegate()
                         {
                             cancelShow();
                         }, "CancelShowCraftCompleteWindowJob");

@@ -353,7 +353,7 @@ namespace ni.game.logic.features
 						{
 							if(WorkerBaseFeature.isAllRequiredPathsPassable(entity, this))
 							{
-								job = GameContext.gameplayProcessor.add(250, updateSelector, "updateSelectorSequence", true);
+								job = GameContext.gameplayProcessor.Schedule(250, updateSelector, "updateSelectorSequence", true);
 								if(selectorUpdateListener != null)
 								{
 									selectorUpdateListener.unlisten();
@@ -364,14 +364,14 @@ namespace ni.game.logic.features
 				}
 				else
 				{
-					job = GameContext.gameplayProcessor.add(250, updateSelector, "updateSelectorSequence", true);
+					job = GameContext.gameplayProcessor.Schedule(250, updateSelector, "updateSelectorSequence", true);
 				}
 				unbindSpots = () => {
 					if(selectorUpdateListener != null)
 					{
 						selectorUpdateListener.unlisten();
 					}
-					GameContext.gameplayProcessor.remove(job);
+					GameContext.gameplayProcessor.Cancel(job);
 				};
 				componentQbTDC.AddUnbind(this, unbindSpots);
 			}

@@ -113,18 +113,18 @@ namespace ni.game.logic.features
 			FloatCallback listener = cb.myBlackboard.get(myLabel) as FloatCallback;
 			if(listener != null)
 			{
-				GameContext.gameplayProcessor.remove(listener);
+				GameContext.gameplayProcessor.RemoveFrameListener(listener);
 			}
 			listener = createLambda(entity);
 			cb.myBlackboard.add(myLabel, listener);
-			GameContext.gameplayProcessor.add(listener);
+			GameContext.gameplayProcessor.AddFrameListener(listener);
 		}
 
 		public override void unbind(ForwardingEntity entity)
 		{
 			base.unbind(entity);
 			BlackboardComponent cb = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-			GameContext.gameplayProcessor.remove(cb.myBlackboard.get(myLabel) as FloatCallback);
+			GameContext.gameplayProcessor.RemoveFrameListener(cb.myBlackboard.get(myLabel) as FloatCallback);
 			cb.myBlackboard.remove(myLabel);
 		}
 	}

@@ -247,7 +247,7 @@ namespace EditorWindows
 
                     if(EELevelObject.getSpotTypeNames().IndexOf(dotTypeName) != -1)
                     {
-                        GameContext.jobProcessor.addJob(0, () =>
+                        GameContext.jobProcessor.Schedule(0, () =>
                         {
                             ((EELevelObject)LevelObject.getLevelObject()).buildGraph();
                         }, "BuildGraphJob");
@@ -271,10 +271,10 @@ namespace EditorWindows
 
                     if (myShowObjectInfoPopupJob != null)
                     {
-                        GameContext.jobProcessor.removeJob(myShowObjectInfoPopupJob);
+                        GameContext.jobProcessor.Cancel(myShowObjectInfoPopupJob);
                         myShowObjectInfoPopupJob = null;
                     }
-                    myShowObjectInfoPopupJob = GameContext.jobProcessor.addJob(100, ShowObjectInfoPopup, "ShowObjectInfoPopupJob");
+                    myShowObjectInfoPopupJob = GameContext.jobProcessor.Schedule(100, ShowObjectInfoPopup, "ShowObjectInfoPopupJob");
                 }
             }
         }

@@ -85,7 +85,7 @@ namespace rescueteam.ui
 				{
 					if (isActiveDeeply())
 					{
-						myCloseJob = GameContext.jobProcessor.addJob(400, delegate()
+						myCloseJob = GameContext.jobProcessor.Schedule(400, delegate()
 						{
 							_hide();
 							freeTargetEntity();
@@ -132,7 +132,7 @@ namespace rescueteam.ui
 		{
 			if (myCloseJob != null)
 			{
-				GameContext.jobProcessor.cancelJob(myCloseJob);
+				GameContext.jobProcessor.Cancel(myCloseJob);
 				myCloseJob = null;
 			}
 		}

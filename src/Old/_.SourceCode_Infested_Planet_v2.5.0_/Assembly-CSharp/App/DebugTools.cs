@@ -539,7 +539,7 @@ namespace App
                 LevelObject levelObject = LevelObject.getLevelObject();
                 if (levelObject != null)
                 {
-                    GameContext.jobProcessor.A(500, delegate
+                    GameContext.jobProcessor.Schedule(500, delegate
                     {
                         LoadEditorLevel(GameContext.levelManager.getPreviousStatePath());
                     }, "edit level");
@@ -567,7 +567,7 @@ namespace App
             {
                 GameContext.getLogger(null)?.log("Open Window Editor");
                 GameContext.E().showDebugStats(false);
-                GameContext.jobProcessor.A(500, delegate
+                GameContext.jobProcessor.Schedule(500, delegate
                 {
                     LoadEmptyWindowScene();
                 }, "edit window");
@@ -807,7 +807,7 @@ namespace App
                 }
                 GameTime.SetGameplayTimeScale(myLastSpeed);
 
-                GameContext.jobProcessor.A(0, delegate
+                GameContext.jobProcessor.Schedule(0, delegate
                 {
                     GameTime.SetGameplayTimeScale(0f);
                 }, "gameplay step");

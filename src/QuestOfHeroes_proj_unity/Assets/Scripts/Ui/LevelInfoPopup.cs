@@ -1101,11 +1101,11 @@ namespace ni.ui
 		{
 			if (myFunctionJobTryUpdate != null)
 			{
-				GameContext.jobProcessor.removeJob(myFunctionJobTryUpdate);
+				GameContext.jobProcessor.Cancel(myFunctionJobTryUpdate);
 				myFunctionJobTryUpdate = null;
 			}
 
-			myFunctionJobTryUpdate = GameContext.jobProcessor.addJob(100, jobTryUpdatePopupInfo, "123", true, 0);
+			myFunctionJobTryUpdate = GameContext.jobProcessor.Schedule(100, jobTryUpdatePopupInfo, "123", true, 0);
 		}
 
 		private void jobTryUpdatePopupInfo()
@@ -1120,7 +1120,7 @@ namespace ni.ui
 				updatePopupInfo();
 			}
 
-			GameContext.jobProcessor.removeJob(myFunctionJobTryUpdate);
+			GameContext.jobProcessor.Cancel(myFunctionJobTryUpdate);
 			myFunctionJobTryUpdate = null;
 		}
 
@@ -1364,7 +1364,7 @@ namespace ni.ui
 			myPopupTiming.queueShowPopup(
 				delegate()
 				{
-					myUpdateInfoPopupJob = GameContext.gameplayProcessor.addJob(GameSettings.LevelInfoPopupUpdateTime(), infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
+					myUpdateInfoPopupJob = GameContext.gameplayProcessor.Schedule(GameSettings.LevelInfoPopupUpdateTime(), infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
 					updatePopupInfo();
 					myRepositionLock = false;
 					showNow();
@@ -1381,7 +1381,7 @@ namespace ni.ui
 		{
 			if (myUpdateInfoPopupJob != null)
 			{
-				GameContext.gameplayProcessor.removeJob(myUpdateInfoPopupJob);
+				GameContext.gameplayProcessor.Cancel(myUpdateInfoPopupJob);
 				myUpdateInfoPopupJob = null;
 			}
 		}

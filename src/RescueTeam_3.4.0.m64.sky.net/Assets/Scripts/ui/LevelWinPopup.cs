@@ -171,7 +171,7 @@ namespace rescueteam.ui
 					myTweens.Add(scaleTween);
 					FloatTween rotateTween=TweenFactory.BuildTransformRotationTween(star.transform, 1f, 2.3f);
 					myTweens.Add(rotateTween);
-					myJobs.Add(GameContext.jobProcessor.scheduleJob((int)(i*400f), new VoidAction(() => {
+					myJobs.Add(GameContext.jobProcessor.Schedule((int)(i*400f), new VoidAction(() => {
 						TweenManager.StartTween(rotateTween);
 						TweenManager.StartTween(starTweenX);
 						TweenManager.StartTween(starTweenY);
@@ -211,7 +211,7 @@ namespace rescueteam.ui
 
 		private void cancelJobsAndTweens(){
 			for(int i=0; i<myJobs.Count; i++){
-				GameContext.jobProcessor.cancelJob(myJobs[i]);
+				GameContext.jobProcessor.Cancel(myJobs[i]);
 			}
 			myJobs.Clear();
 			for(int i=0; i<myTweens.Count; i++){

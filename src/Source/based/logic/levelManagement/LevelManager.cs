@@ -44,7 +44,7 @@ namespace ni.game.based {
         }
 
         private void onLevelLoadedHandler(ni.game.based.LevelLoadedEvent anEvent) {
-            GameContext.jobProcessor.add(500, () => {
+            GameContext.jobProcessor.Schedule(500, () => {
                 LevelManager.InLevel = true;
             }, "test");
         }
@@ -152,7 +152,7 @@ namespace ni.game.based {
         }
 
         public void loadSceneAsync(string sceneName, int timeoutInMilliSeconds) {
-            GameContext.jobProcessor.add(timeoutInMilliSeconds, () => {
+            GameContext.jobProcessor.Schedule(timeoutInMilliSeconds, () => {
                 GameContext.levelManager.unloadAllScenes();
                 this.loadScene(sceneName);
             }, "Transfer Scene : " + sceneName);
@@ -232,7 +232,7 @@ namespace ni.game.based {
             GameContext.eventRouter.fireEvent<ni.game.based.LevelUnLoadedEvent>(new ni.game.based.LevelUnLoadedEvent());
             GameContext.eventRouter.fireEvent<ni.game.based.LoadSceneEvent>(this.startLoadingSceneEvent);
 
-            GameContext.jobProcessor.add(timeoutInMilliSeconds, () => {
+            GameContext.jobProcessor.Schedule(timeoutInMilliSeconds, () => {
                 this.getShadeWindow().setActive(false);
                 GameContext.levelManager.unloadAllScenes();
                 this.createScene(this.sceneName());
@@ -248,7 +248,7 @@ namespace ni.game.based {
             GameContext.eventRouter.fireEvent<ni.game.based.BeforeLevelUnLoadedEvent>(new ni.game.based.BeforeLevelUnLoadedEvent());
 
             TweenManager.destroyGameplayTweens();
-            GameContext.gameplayProcessor.stopAll();
+            GameContext.gameplayProcessor.Clear();
 
             if (withShading) {
                 this.createShadingTween(() => {
@@ -266,14 +266,14 @@ namespace ni.game.based {
             GameContext.eventRouter.fireEvent<ni.game.based.BeforeLevelUnLoadedEvent>(new ni.game.based.BeforeLevelUnLoadedEvent());
 
             TweenManager.destroyGameplayTweens();
-            GameContext.gameplayProcessor.stopAll();
+            GameContext.gameplayProcessor.Clear();
 
             this.createShadingTween(() => {
 
                 GameContext.eventRouter.fireEvent<ni.game.based.LevelUnLoadedEvent>(new ni.game.based.LevelUnLoadedEvent());
                 GameContext.eventRouter.fireEvent<ni.game.based.LoadSceneEvent>(this.startLoadingSceneEvent);
 
-                GameContext.jobProcessor.add(timeoutInMilliSeconds, () => {
+                GameContext.jobProcessor.Schedule(timeoutInMilliSeconds, () => {
                     this.getShadeWindow().setActive(false);
                     GameContext.levelManager.unloadAllScenes();
                     this.createScene(this.sceneName());
@@ -305,7 +305,7 @@ namespace ni.game.based {
         public void __system_loadLevel(ni.utils.str.Str levelPath, bool directFile) {
             this.myStates.add(levelPath);
 
-            GameContext.jobProcessor.add(0, () => {
+            GameContext.jobProcessor.Schedule(0, () => {
                 System.Collections.Generic.List<ni.utils.calc.CalcVarBase> variables = GameContext.logicManager.getVariables();
                 for (int i = 0; i < variables.Count; i++) {
                     variables[i].setDefaultValue();

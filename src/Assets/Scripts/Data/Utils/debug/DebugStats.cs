@@ -117,7 +117,7 @@ namespace ni.utils.debug {
             GUI.Label(myErrorsRect, "Errors: " + exceptionsCount, getStyle());
             GUI.Label(TweensRect, "Tweens: " + TweenManager.GetTweenCount().ToString(), getStyle());
             GUI.Label(ScriptRect, "Scripts: " + ManuscriptEngine.getCount().ToString(), getStyle());
-            GUI.Label(JobsRect, "Jobs: " + GameContext.jobProcessor.getActiveJobsCount().ToString(), getStyle());
+            GUI.Label(JobsRect, "Jobs: " + GameContext.jobProcessor.GetCount().ToString(), getStyle());
             GUI.Label(LevelTimeRect, "LevelTime: " + StringUtils.millisecondsToTimeString((int)GameContext.GetLevelTime()), getStyle());
             GUI.Label(VertexRect, "Vertexes: " + totalVertexes.ToString(), getStyle());
             GUI.Label(TrianglesRect, "Triangles: " + totalTriangles.ToString(), getStyle());
@@ -157,7 +157,7 @@ namespace ni.utils.debug {
         }
 
         public void onFutureIntervalUpdated() {
-            myJobs = GameContext.jobProcessor.getAllJobs();
+            myJobs = GameContext.jobProcessor.GetPendingJobs();
             updateGeometryInfo();
         }
     }

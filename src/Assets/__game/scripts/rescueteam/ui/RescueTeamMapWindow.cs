@@ -349,7 +349,7 @@ namespace rescueteam.ui
 
             if (levelNum > 0) {
                 if (levelNum == myLevelToPlay) {
-                    GameContext.jobProcessor.addJobAsync(0, () => {
+                    GameContext.jobProcessor.Schedule(0, () => {
                         ForwardingEntity entity = EELevelObject.createEntityForAnimator(levelToPlayHighlightName);
                         ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                         entity.GetComponent<AnimationComponent>(AnimationComponent.index).SetGameplayTime(false);

@@ -147,7 +147,7 @@ namespace rescueteam.ui
                 myUserName.setActive(true);
                 setAllButtonsEnabled(true);
 
-                GameContext.jobProcessor.cancelJob(myWelcomeTextHideJob);
+                GameContext.jobProcessor.Cancel(myWelcomeTextHideJob);
                 if (CameraUtils.isCurrentAspect_4x3_OrLess())
                 {
                     myWelcomeText.setActive(false);
@@ -156,7 +156,7 @@ namespace rescueteam.ui
                 {
                     myWelcomeText.setText(string.Format(GameContext.locale.getText(str_helloPlayerKey), userName), "");
                     myWelcomeText.setActive(true);
-                    myWelcomeTextHideJob = GameContext.jobProcessor.addJob(5000, () =>
+                    myWelcomeTextHideJob = GameContext.jobProcessor.Schedule(5000, () =>
                     {
                         myWelcomeText.setActive(false);
                     }, "WelcomeTextHideJob");
@@ -335,7 +335,7 @@ namespace rescueteam.ui
             {
                 myWelcomeText.setActive(false);
                 addDestroyHandler(() => {
-                    GameContext.jobProcessor.cancelJob(myWelcomeTextHideJob);
+                    GameContext.jobProcessor.Cancel(myWelcomeTextHideJob);
                 });
             }
         }

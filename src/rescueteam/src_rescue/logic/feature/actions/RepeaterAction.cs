@@ -67,7 +67,7 @@ namespace rescueteam.logic.features
 
                         if(varValue[0] == myVar.ToString())
                         {
-                            GameContext.gameplayProcessor.schedule(delayBetweenRepeat, delegate () {
+                            GameContext.gameplayProcessor.Schedule(delayBetweenRepeat, delegate () {
                                 ActionBase.processAllActions(feature, myActions, entity, complete);
                             }, "RepeaterAction", true, NIMathUtils.ParseToInt(varValue[1]));
 

@@ -83,7 +83,7 @@ namespace rescueteam.logic.features
             pathFollowerComponent.isFollowing = true;
             pathFollowerComponent.myCheckpoints.Add(endPosition);
             pathFollowerComponent.onFinish = delegate () {
-                GameContext.gameplayProcessor.schedule(myDelay, delegate () {
+                GameContext.gameplayProcessor.Schedule(myDelay, delegate () {
                     if(!bbc.myBlackboard.getValue<bool>(strRunAroundCancelFlag)) { 
                         runAroundPosition(entity, sourcePosition);
                     } else {

@@ -202,7 +202,7 @@ namespace ni.game.achievements
 
 		public static void save(string currGameplayMode)
 		{
-			GameContext.asyncProcessor.doAfterTime(0, () => { _save(currGameplayMode); }, "AchieveManager._save", false, 0);
+			GameContext.asyncProcessor.ScheduleJob(0, () => { _save(currGameplayMode); }, "AchieveManager._save", false, 0);
 		}
 		
 		private static void _save(string currGameplayMode)

@@ -670,7 +670,7 @@ namespace ni.game.logic.features {
 			cond.type = conditionType;
 
 			ActionCallback hoverDelegate = () => {
-				GameContext.jobProcessor.A(0, () => {
+				GameContext.jobProcessor.Schedule(0, () => {
 					bool check = cond.checkAllConditions();
 
 					if (check) {
@@ -703,7 +703,7 @@ namespace ni.game.logic.features {
 			hoverDelegate = () => {
 				GameContext.eventRouter.fireEvent(new ActionEvent("hoverEnterCondition:" + meshAnimator.getName()));
 
-				GameContext.jobProcessor.A(0, () => {
+				GameContext.jobProcessor.Schedule(0, () => {
 					bool check = cond.checkAllConditions();
 
 					if (check) {
@@ -806,7 +806,7 @@ namespace ni.game.logic.features {
 					}
 				});
 
-			ScheduledJob functionJob = GameContext.gameplayProcessor.A(0, () => {
+			ScheduledJob functionJob = GameContext.gameplayProcessor.Schedule(0, () => {
 				if (executeCheckPath(entity, cond, holderActionEvent, holderBindEvent)) {
 					holderBindEvent = null;
 					holderBindEvent = null;
@@ -822,7 +822,7 @@ namespace ni.game.logic.features {
 				if (holderBindEvent != null)
 					holderBindEvent.unlisten();
 
-				GameContext.gameplayProcessor.A(functionJob);
+				GameContext.gameplayProcessor.Cancel(functionJob);
 			});
 		}
 
@@ -938,7 +938,7 @@ namespace ni.game.logic.features {
 						}
 					});
 
-				updateIndicatorJob = GameContext.gameplayProcessor.A(250, () => {
+				updateIndicatorJob = GameContext.gameplayProcessor.Schedule(250, () => {
 					updateHighlight(entity, indicator, SystemStrings.str_idle1, SystemStrings.str_idle0, condition);
 				}, "updateBuildingIndicator", true, 0);
 			}
@@ -969,11 +969,11 @@ namespace ni.game.logic.features {
 				if (showAndHideIndicatorTween != null)
 					TweenManager.a(showAndHideIndicatorTween);
 
-				GameContext.gameplayProcessor.A(updateIndicatorJob);
+				GameContext.gameplayProcessor.Cancel(updateIndicatorJob);
 
 				meshAnimator.removePart(indicator);
 
-				GameContext.gameplayProcessor.A(0, () => {
+				GameContext.gameplayProcessor.Schedule(0, () => {
 					if (indicator.isAlive())
 						indicator.destroy();
 				}, "destroy indicator", false, 0);
@@ -1049,7 +1049,7 @@ namespace ni.game.logic.features {
 				meshAnimator.addCollider(null);
 
 				ActionCallback hoverEnterDelegate = () => {
-					GameContext.jobProcessor.A(0, () => {
+					GameContext.jobProcessor.Schedule(0, () => {
 						EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(),
 							SystemStrings.str_tweenHideProgressBar);
 
@@ -1060,7 +1060,7 @@ namespace ni.game.logic.features {
 				meshAnimator.addOnHoverEnterDelegate(hoverEnterDelegate);
 
 				ActionCallback hoverLeaveDelegate = () => {
-					GameContext.jobProcessor.A(0, () => {
+					GameContext.jobProcessor.Schedule(0, () => {
 						EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(),
 							SystemStrings.str_tweenShowProgressBar);
 

@@ -296,7 +296,7 @@ namespace ni.game.logic.actions
                     int nextIndex = index + 1;
                     if (nextIndex < actions.size())
                     {
-                        GameContext.gameplayProcessor.DoOneTickDelayed(0, () =>
+                        GameContext.gameplayProcessor.Schedule(0, () =>
                             {
                                 iterateActions(feature, actions, nextIndex, entity, complete);
                             },

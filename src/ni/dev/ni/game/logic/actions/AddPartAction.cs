@@ -95,7 +95,7 @@ namespace ni.game.logic.actions
                         bindings.AddUnbind(feature, () =>
                         {
                             entityMesh.removePart(part);
-                            GameContext.gameplayProcessor.DoOneTickDelayed(0, () =>
+                            GameContext.gameplayProcessor.Schedule(0, () =>
                                 {
                                     if (part.isAlive())
                                     {

@@ -126,7 +126,7 @@ namespace ni.game.logic.workqueue
 		{
 			if (myShowImpassablePath != null)
 			{
-				GameContext.jobProcessor.CancelJob(myShowImpassablePath);
+				GameContext.jobProcessor.Cancel(myShowImpassablePath);
 				myShowImpassablePath = null;
 			}
 
@@ -135,7 +135,7 @@ namespace ni.game.logic.workqueue
 				for (int i = 0; i < myCreateImpassablePath.Count; i++)
 				{
 					ScheduledJob job = myCreateImpassablePath[i];
-					GameContext.jobProcessor.CancelJob(job);
+					GameContext.jobProcessor.Cancel(job);
 				}
 				myCreateImpassablePath.Clear();
 			}

@@ -58,7 +58,7 @@ namespace ni.game.logic.actions
                                 false);
                             TweenManager.applyTween(pulseBrightnessTween);
 
-                            var job = GameContext.gameplayProcessor.DoOneTickDelayed(
+                            var job = GameContext.gameplayProcessor.Schedule(
                                 myDuration,
                                 () =>
                                 {
@@ -71,7 +71,7 @@ namespace ni.game.logic.actions
 
                             objectTransform.GetBaseObject().addDestroyHandler(() =>
                             {
-                                GameContext.gameplayProcessor.terminateJob(job);
+                                GameContext.gameplayProcessor.Cancel(job);
 
                                 if (pulseBrightnessTween != null)
                                 {
@@ -88,7 +88,7 @@ namespace ni.game.logic.actions
                         EntityUtils.addTweenToTweenComponent(entity, str_pulseScale, pulseScaleTween, false);
                         TweenManager.applyTween(pulseScaleTween);
 
-                        GameContext.gameplayProcessor.DoOneTickDelayed(myDuration, () =>
+                        GameContext.gameplayProcessor.Schedule(myDuration, () =>
                         {
                             if (pulseScaleTween != null)
                             {
