@@ -122,7 +122,7 @@ namespace Tweening
 
             if (Screen.height != mHeight || Screen.width != mWidth || Screen.fullScreen != fullscreen)
             {
-                if (GameContext.E() != null)
+                if (GameContext.getApp() != null)
                 {
                     setScreenSizeIfActiveWindow(SCREEN_SIZE_WAIT_TICKS, fullscreen, mWidth, mHeight);
                 }
@@ -145,7 +145,7 @@ namespace Tweening
         {
             if (GameSettings.AdjustCamera() && !GameContext.D())
             {
-                CameraUtils.adjustBetween_21x9_And_4x3(GameContext.c(), 5.4f);
+                CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), 5.4f);
             }
         }
 

@@ -89,7 +89,7 @@ namespace EditorPanels
 			internal void OnDebugStatsToggled(ButtonBaseControl n)
 			{
 				bool o = ((CheckboxControl)n).isChecked();
-				GameContext.E().showDebugStats(o);
+				GameContext.getApp().showDebugStats(o);
 			}
 
 			internal void OnShowTutorialsToggled(ButtonBaseControl n)
@@ -114,7 +114,7 @@ namespace EditorPanels
 			{
 				bool o = ((CheckboxControl)n).isChecked();
 				DebugConfig.setBool("EnableLogs", o, true);
-				GameContext.B(o);
+				GameContext.setAllowDebugManagers(o);
 			}
 
 			internal void OnMovingIndicatorsToggled(ButtonBaseControl n)
@@ -181,7 +181,7 @@ namespace EditorPanels
 			n.ThirtyFpsCheckbox.addListener(new ButtonBaseControl.onButtonPressed(n.OnThirtyFpsToggled));
 			n.SixtyFpsCheckbox.addListener(new ButtonBaseControl.onButtonPressed(n.OnSixtyFpsToggled));
 			addCheckboxItem("Show spots", SpotManager.isSpotsVisible(), DebugToggleHandlers.ShowSpotsHandler ?? (DebugToggleHandlers.ShowSpotsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowSpotsToggled)));
-			addCheckboxItem("Debug stats", GameContext.E().isDebugStatsShown(), DebugToggleHandlers.DebugStatsHandler ?? (DebugToggleHandlers.DebugStatsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnDebugStatsToggled)));
+			addCheckboxItem("Debug stats", GameContext.getApp().isDebugStatsShown(), DebugToggleHandlers.DebugStatsHandler ?? (DebugToggleHandlers.DebugStatsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnDebugStatsToggled)));
 			addCheckboxItem("Show tutorials", DebugConfig.getBool("AlwaysShowTutorials", false), DebugToggleHandlers.ShowTutorialsHandler ?? (DebugToggleHandlers.ShowTutorialsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowTutorialsToggled)));
 			addCheckboxItem("Запись порядка прохождения", DebugConfig.getBool("RecordPlayOrder", false), DebugToggleHandlers.RecordPlayOrderHandler ?? (DebugToggleHandlers.RecordPlayOrderHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnRecordPlayOrderToggled)));
 			addCheckboxItem("Show Comics And Dialogs", DebugConfig.getBool("ShowComicsAndDialogs", true), DebugToggleHandlers.ShowComicsHandler ?? (DebugToggleHandlers.ShowComicsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowComicsToggled)));

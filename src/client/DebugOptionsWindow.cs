@@ -26,7 +26,7 @@ namespace EditorWindows
 			{
 				isChecked = Owner.myEnableLogsCheckbox.isChecked();
 				DebugConfig.setBool("EnableLogs", Owner.myEnableLogsCheckbox.isChecked(), true);
-				GameContext.B(isChecked);
+				GameContext.setAllowDebugManagers(isChecked);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace EditorWindows
 			myDebugStatsCheckbox = getChildByName<NICheckboxMesh>("DebugStatsCheckbox");
 			if (myDebugStatsCheckbox != null)
 			{
-				myDebugStatsCheckbox.setChecked(GameContext.E().isDebugStatsShown());
+				myDebugStatsCheckbox.setChecked(GameContext.getApp().isDebugStatsShown());
 				myDebugStatsCheckbox.addListener(OnDebugStatsPressed);
 			}
 			myShowSpotsCheckbox = getChildByName<NICheckboxMesh>("ShowSpotsCheckbox");
@@ -93,7 +93,7 @@ namespace EditorWindows
 				n.Owner = this;
 				n.isChecked = DebugConfig.getBool("EnableLogs", GameContext.K());
 				myEnableLogsCheckbox.setChecked(n.isChecked);
-				GameContext.B(n.isChecked);
+				GameContext.setAllowDebugManagers(n.isChecked);
 				myEnableLogsCheckbox.addListener(n.OnEnableLogsPressed);
 			}
 			myMovingIndicatorsCheckbox = getChildByName<NICheckboxMesh>("MovingIndicatorsCheckbox");
@@ -111,7 +111,7 @@ namespace EditorWindows
 
 		private void OnDebugStatsPressed(NIButtonBaseMesh n)
 		{
-			GameContext.E().showDebugStats(myDebugStatsCheckbox.isChecked());
+			GameContext.getApp().showDebugStats(myDebugStatsCheckbox.isChecked());
 		}
 
 		private void OnShowSpotsPressed(NIButtonBaseMesh n)

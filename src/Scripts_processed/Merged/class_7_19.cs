@@ -238,7 +238,7 @@ namespace EditorPanels
 
     public static float PickHueUnderCursor()
     {
-      int num = Physics.RaycastNonAlloc(GameContext.c().ScreenPointToRay(WindowManager.getMousePoint()), HueColoringComponent.raycastHitsBuffer, float.PositiveInfinity);
+      int num = Physics.RaycastNonAlloc(GameContext.getCamera().ScreenPointToRay(WindowManager.getMousePoint()), HueColoringComponent.raycastHitsBuffer, float.PositiveInfinity);
       RaycastHit raycastHit = new RaycastHit();
       if (num > 0)
       {

@@ -87,7 +87,7 @@ namespace CameraEffects
         myMeshAnimator.addCollider(null);
         nameFileOpener = new NameFileOpener()
         {
-          file = GameContext.E().getGameDataModel().getGameObjectDescriptorFileName(gameObjectDescriptor1)
+          file = GameContext.getApp().getGameDataModel().getGameObjectDescriptorFileName(gameObjectDescriptor1)
         };
         myMeshAnimator.setLBClickListener(new ActionCallback(nameFileOpener.Open));
       }
@@ -111,7 +111,7 @@ namespace CameraEffects
         variable191.addCollider(null);
         sequenceFileOpener = new SequenceFileOpener()
         {
-          file = GameContext.E().getGameDataModel().getGameObjectDescriptorFileName(gameObjectDescriptor2)
+          file = GameContext.getApp().getGameDataModel().getGameObjectDescriptorFileName(gameObjectDescriptor2)
         };
         variable191.setLBClickListener(new ActionCallback(sequenceFileOpener.Open));
       }
@@ -135,7 +135,7 @@ namespace CameraEffects
         meshAnimatorRenderingHolder2.addCollider(null);
         objNameFileOpener = new ObjNameFileOpener()
         {
-          file = GameContext.E().getGameDataModel().getGameObjectDescriptorFileName(gameObjectDescriptor)
+          file = GameContext.getApp().getGameDataModel().getGameObjectDescriptorFileName(gameObjectDescriptor)
         };
         meshAnimatorRenderingHolder2.setLBClickListener(new ActionCallback(objNameFileOpener.Open));
         return;

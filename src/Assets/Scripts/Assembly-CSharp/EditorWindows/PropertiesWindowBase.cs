@@ -73,14 +73,14 @@ public class PropertiesWindowBase : UIWindowBaseObject
 
     protected override void onDrag(Vector3 lastPosition, Vector3 currentPosition)
     {
-        var tempVec = GameContext.c().ScreenToWorldPoint(currentPosition);
+        var tempVec = GameContext.getCamera().ScreenToWorldPoint(currentPosition);
         var x = tempVec.x;
         if (x > CameraUtils.getRightTopPoint().x)
             x = CameraUtils.getRightTopPoint().x;
         else if (x < CameraUtils.getLeftTopPoint().x)
             x = CameraUtils.getLeftTopPoint().x;
 
-        var y = GameContext.c().ScreenToWorldPoint(currentPosition).y;
+        var y = GameContext.getCamera().ScreenToWorldPoint(currentPosition).y;
         if (y > CameraUtils.getRightTopPoint().y)
             y = CameraUtils.getRightTopPoint().y;
         else if (y < CameraUtils.getLeftBottomPoint().y)

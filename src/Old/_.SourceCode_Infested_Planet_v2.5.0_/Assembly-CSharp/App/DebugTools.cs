@@ -166,7 +166,7 @@ namespace App
                     GameContext.eventRouter.fireEvent(new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
                 }
 
-                GameContext.E().addGameplayResources();
+                GameContext.getApp().addGameplayResources();
             }
         }
 
@@ -229,7 +229,7 @@ namespace App
                 firstNotPassedLevel = LogicHelper.getFirstNotPassedLevel();
             }
 
-            Str gameType = GameContext.g();
+            Str gameType = GameContext.gameMode();
             GameContext.userProfile.A(gameType + "_LAST_PLAYED_LEVEL", firstNotPassedLevel);
             LogicHelper.writeLevelInfoToProfile(gameType.String, firstNotPassedLevel, 0);
             Tweening.Logger logger = GameContext.getLogger(LogLevel.debug);
@@ -241,7 +241,7 @@ namespace App
 
         private static void ToggleUI()
         {
-            GameContext.E().toggleShowUI();
+            GameContext.getApp().toggleShowUI();
         }
 
         public static void FireLevelCompletedTrigger()
@@ -279,7 +279,7 @@ namespace App
 
         public static void updateGameData()
         {
-            GameContext.E().prepareGameResourcesInformation();
+            GameContext.getApp().prepareGameResourcesInformation();
         }
 
         private static void LoadEditorLevel(Str str, bool levelMode)
@@ -441,7 +441,7 @@ namespace App
                 }
             });
             ni.game.tutorial.TutorialManager.isDarkenMode = false;
-            string text = GameContext.b() + "/editor/tempLevel";
+            string text = GameContext.getDataFolderPath() + "/editor/tempLevel";
             if (Directory.Exists(text))
             {
                 Directory.Delete(text, true);
@@ -535,7 +535,7 @@ namespace App
         {
             GameContext.shortcutManager.registerShortcutAction(strShortcutEditorOpenLevelEditor, new ActionCallback(delegate
             {
-                GameContext.E().showDebugStats(false);
+                GameContext.getApp().showDebugStats(false);
                 LevelObject levelObject = LevelObject.getLevelObject();
                 if (levelObject != null)
                 {
@@ -566,7 +566,7 @@ namespace App
             GameContext.shortcutManager.registerShortcutAction(strShortcutEditorOpenWindowEditor, new ActionCallback(delegate
             {
                 GameContext.getLogger(null)?.log("Open Window Editor");
-                GameContext.E().showDebugStats(false);
+                GameContext.getApp().showDebugStats(false);
                 GameContext.jobProcessor.Schedule(500, delegate
                 {
                     LoadEmptyWindowScene();
@@ -621,7 +621,7 @@ namespace App
         {
             GameContext.shortcutManager.registerShortcutAction(strShortcutCheatAddGlobalResource, new ActionCallback(delegate
             {
-                GameContext.E().addGlobalResource();
+                GameContext.getApp().addGlobalResource();
             }), new BoolFunc(delegate
             {
                 return !GameContext.D();
@@ -646,7 +646,7 @@ namespace App
                 if (myCheatPropertiesContextMenu == null)
                 {
                     myCheatPropertiesContextMenu = BaseObject.createObject<DebugContextMenu>();
-                    GameContext.A(myCheatPropertiesContextMenu);
+                    GameContext.addObject(myCheatPropertiesContextMenu);
                     myCheatPropertiesContextMenu.layout();
                     myCheatPropertiesContextMenu.setActive(false);
                 }
@@ -655,7 +655,7 @@ namespace App
                     myCheatPropertiesContextMenu.setActive(true);
                     GameContext.windowManager.addWindow(myCheatPropertiesContextMenu, ni.ui.WindowType.SystemTopNoModal);
                     Vector3 position = myCheatPropertiesContextMenu.transform.position;
-                    Vector3 mouseWorldPoint = GameContext.c().ScreenToWorldPoint(WindowManager.getMousePoint());
+                    Vector3 mouseWorldPoint = GameContext.getCamera().ScreenToWorldPoint(WindowManager.getMousePoint());
                     myCheatPropertiesContextMenu.transform.position = new Vector3(mouseWorldPoint.x, mouseWorldPoint.y, position.z);
                 }
             }), new BoolFunc(delegate
@@ -707,7 +707,7 @@ namespace App
         {
             GameContext.shortcutManager.registerShortcutAction(strShortcutCheatReturnZoom, new ActionCallback(delegate
             {
-                ni.camera.CameraUtils.adjustBetween_21x9_And_4x3(GameContext.c(), halfScreenHeight);
+                ni.camera.CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), halfScreenHeight);
             }), new BoolFunc(delegate
             {
                 return GameContext.D();

@@ -64,7 +64,7 @@ namespace EditorEvents {
                            personMeshAnimator.getSequenceDuration(Str.create(workRequestWorkFeature.getActorData(personRole, 0).myActorSequence + "In")) - 0.05f;
             }
 
-            float totalTime = workTime * GameContext.E().getWorkTimeCoeff(itemWorkOn) * workerState.myJobSpeedCoeff();
+            float totalTime = workTime * GameContext.getApp().getWorkTimeCoeff(itemWorkOn) * workerState.myJobSpeedCoeff();
 
             if (currentNode.myInt == 0) {
                 if (workRequestBlackboardComponent.myBlackboard.B(personRole) == null) {
@@ -207,7 +207,7 @@ namespace EditorEvents {
                         if (particlesComponent != null) {
                             ParticlesObject particlesObject = particlesComponent.FindParticle(SystemStrings.str_workCompleted);
                             if (particlesObject == null) {
-                                particlesObject = ParticlesEffects.upwardSpray(GameContext.E().particleTexture, GameContext.E().particleSequence);
+                                particlesObject = ParticlesEffects.upwardSpray(GameContext.getApp().particleTexture, GameContext.getApp().particleSequence);
                                 particlesObject.play();
                             }
                             else {

@@ -549,7 +549,7 @@ namespace ni.game.logic.features {
 				Str varName;
 
 				if (gameModePrefix) {
-					varName = Str.create(GameContext.g().String + variable.String);
+					varName = Str.create(GameContext.gameMode().String + variable.String);
 				}
 				else {
 					varName = variable;
