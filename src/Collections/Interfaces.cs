@@ -9,15 +9,9 @@ bool HasFlag();
 
 public interface IIndexedCollection<T>
 {
-int Count
-{
-get;
-}
+int size();
 
-T this[ int index ]
-{
-get;
-}
+T get( int index );
 }
 
 public interface IGenericIndexed<T>
@@ -26,9 +20,9 @@ bool Contains( T item );
 
 int IndexOf( T item );
 
-T Get( int index );
+T get( int index );
 
-int Count();
+int size();
 
 int Capacity();
 

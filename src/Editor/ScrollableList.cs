@@ -67,7 +67,7 @@ namespace Editor
         {
             pItem.setActive(false);
             myItems.Add(pItem);
-            myItemSize.add(pItem, pItemSize);
+            myItemSize.set(pItem, pItemSize);
             myContainer.addChild(pItem);
             fillContainerWithItems();
         }
@@ -84,7 +84,7 @@ namespace Editor
         {
             pItem.setActive(false);
             myItems.Insert(pIndex, pItem);
-            myItemSize.add(pItem, pItemSize);
+            myItemSize.set(pItem, pItemSize);
             myContainer.addChild(pItem);
             fillContainerWithItems();
         }

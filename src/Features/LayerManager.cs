@@ -33,14 +33,14 @@ namespace App
 		{
             for (int i = 0; i < GameSettings.LayersNumber(); i++)
             {
-                _layersVisibilityArray.Set(i, true);
-                _layersFreezingArray.Set(i, false);
+                _layersVisibilityArray.set(i, true);
+                _layersFreezingArray.set(i, false);
             }
 		}
 
 		public static bool IsFrozen(int layer)
 		{
-			return _layersFreezingArray.Get(layer);
+			return _layersFreezingArray.get(layer);
 		}
 
 		public static bool IsCurrentFrozen()
@@ -93,12 +93,12 @@ namespace App
 			if (el == null)
 				return;
 			
-			_layersFreezingArray.Set(layer, value);
+			_layersFreezingArray.set(layer, value);
 			
 			var entities = el.getEntities(layer);
 			
-			for (int i = entities.Count() - 1; i >= 0; i--)
-        		SetEntityCollider(entities.Get(i), value);
+			for (int i = entities.size() - 1; i >= 0; i--)
+        		SetEntityCollider(entities.get(i), value);
 		}
 
 		public static void SetEntityCollider(ForwardingEntity decor, bool isFrozen)
@@ -134,7 +134,7 @@ namespace App
 
 		public static bool IsVisible(int layer)
 		{
-			return _layersVisibilityArray.Get(layer);
+			return _layersVisibilityArray.get(layer);
 		}
 		
 		public static bool IsCurrentVisible()
@@ -148,12 +148,12 @@ namespace App
 			if (el == null)
 				return;
 			
-			_layersVisibilityArray.Set(layer, visibility);
+			_layersVisibilityArray.set(layer, visibility);
 			
 			var entities = el.getEntities(layer);
 			
-			for (int i = entities.Count() - 1; i >= 0; i--)
-        		SetEntityVisible(entities.Get(i), visibility);
+			for (int i = entities.size() - 1; i >= 0; i--)
+        		SetEntityVisible(entities.get(i), visibility);
 		}
 
 		public static void SetEntityVisible(ForwardingEntity decor, bool visibility)
@@ -184,8 +184,8 @@ namespace App
 			{
 				var entities = el.getEntities(i);
 			
-				for (int j = entities.Count() - 1; j >= 0; j--)
-					SetEntityCollider(entities.Get(j), true);
+				for (int j = entities.size() - 1; j >= 0; j--)
+					SetEntityCollider(entities.get(j), true);
 			}
 		}
 	}

@@ -121,193 +121,193 @@ namespace Tweening
         public static void LoadSettings()
         {
             _BigSelectorMAName = json_Str("BigSelectorMAName");
-            _strHashMap.Set(Str.create("BigSelectorMAName"), _BigSelectorMAName );
+            _strHashMap.set(Str.create("BigSelectorMAName"), _BigSelectorMAName );
             _DebugMode = json_Bool("DebugMode");
-            _boolHashMap.Set(Str.create("DebugMode"), _DebugMode );
+            _boolHashMap.set(Str.create("DebugMode"), _DebugMode );
             _OneStarTimeRatio = json_Float("OneStarTimeRatio");
-            _floatHashMap.Set(Str.create("OneStarTimeRatio"), _OneStarTimeRatio );
+            _floatHashMap.set(Str.create("OneStarTimeRatio"), _OneStarTimeRatio );
             _menuButtonInfoPopupShowTimeout = json_Int("menuButtonInfoPopupShowTimeout");
-            _intHashMap.Set(Str.create("menuButtonInfoPopupShowTimeout"), _menuButtonInfoPopupShowTimeout );
+            _intHashMap.set(Str.create("menuButtonInfoPopupShowTimeout"), _menuButtonInfoPopupShowTimeout );
             _FastRunLevelNumber = json_Int("FastRunLevelNumber");
-            _intHashMap.Set(Str.create("FastRunLevelNumber"), _FastRunLevelNumber );
+            _intHashMap.set(Str.create("FastRunLevelNumber"), _FastRunLevelNumber );
             _ResourceBalancePanelAmountStep = json_Int("ResourceBalancePanelAmountStep");
-            _intHashMap.Set(Str.create("ResourceBalancePanelAmountStep"), _ResourceBalancePanelAmountStep );
+            _intHashMap.set(Str.create("ResourceBalancePanelAmountStep"), _ResourceBalancePanelAmountStep );
             _BorderBottomUpResName = json_Str("BorderBottomUpResName");
-            _strHashMap.Set(Str.create("BorderBottomUpResName"), _BorderBottomUpResName );
+            _strHashMap.set(Str.create("BorderBottomUpResName"), _BorderBottomUpResName );
             _NIDropDownListSelectOnScroll = json_Bool("NIDropDownListSelectOnScroll");
-            _boolHashMap.Set(Str.create("NIDropDownListSelectOnScroll"), _NIDropDownListSelectOnScroll );
+            _boolHashMap.set(Str.create("NIDropDownListSelectOnScroll"), _NIDropDownListSelectOnScroll );
             _MainCameraSaturation_OSX = json_Float("MainCameraSaturation_OSX");
-            _floatHashMap.Set(Str.create("MainCameraSaturation_OSX"), _MainCameraSaturation_OSX );
+            _floatHashMap.set(Str.create("MainCameraSaturation_OSX"), _MainCameraSaturation_OSX );
             _RuntimeLogging = json_Bool("RuntimeLogging");
-            _boolHashMap.Set(Str.create("RuntimeLogging"), _RuntimeLogging );
+            _boolHashMap.set(Str.create("RuntimeLogging"), _RuntimeLogging );
             _LocalizationDocName = json_Str("LocalizationDocName");
-            _strHashMap.Set(Str.create("LocalizationDocName"), _LocalizationDocName );
+            _strHashMap.set(Str.create("LocalizationDocName"), _LocalizationDocName );
             _levelInfoPopupHideTimeout = json_Int("levelInfoPopupHideTimeout");
-            _intHashMap.Set(Str.create("levelInfoPopupHideTimeout"), _levelInfoPopupHideTimeout );
+            _intHashMap.set(Str.create("levelInfoPopupHideTimeout"), _levelInfoPopupHideTimeout );
             _InfoWindowPath = json_Str("InfoWindowPath");
-            _strHashMap.Set(Str.create("InfoWindowPath"), _InfoWindowPath );
+            _strHashMap.set(Str.create("InfoWindowPath"), _InfoWindowPath );
             _RequirementDocURL = json_Str("RequirementDocURL");
-            _strHashMap.Set(Str.create("RequirementDocURL"), _RequirementDocURL );
+            _strHashMap.set(Str.create("RequirementDocURL"), _RequirementDocURL );
             _TutorialArrowResourceName = json_Str("TutorialArrowResourceName");
-            _strHashMap.Set(Str.create("TutorialArrowResourceName"), _TutorialArrowResourceName );
+            _strHashMap.set(Str.create("TutorialArrowResourceName"), _TutorialArrowResourceName );
             _comment = json_Str("comment");
-            _strHashMap.Set(Str.create("comment"), _comment );
+            _strHashMap.set(Str.create("comment"), _comment );
             _SavesPathSE_Windows = json_Str("SavesPathSE_Windows");
-            _strHashMap.Set(Str.create("SavesPathSE_Windows"), _SavesPathSE_Windows );
+            _strHashMap.set(Str.create("SavesPathSE_Windows"), _SavesPathSE_Windows );
             _ShowLogger = json_Bool("ShowLogger");
-            _boolHashMap.Set(Str.create("ShowLogger"), _ShowLogger );
+            _boolHashMap.set(Str.create("ShowLogger"), _ShowLogger );
             _SoundsRegistryDocName = json_Str("SoundsRegistryDocName");
-            _strHashMap.Set(Str.create("SoundsRegistryDocName"), _SoundsRegistryDocName );
+            _strHashMap.set(Str.create("SoundsRegistryDocName"), _SoundsRegistryDocName );
             _BorderTopUpResName = json_Str("BorderTopUpResName");
-            _strHashMap.Set(Str.create("BorderTopUpResName"), _BorderTopUpResName );
+            _strHashMap.set(Str.create("BorderTopUpResName"), _BorderTopUpResName );
             _AchievesAllowed = json_Bool("AchievesAllowed");
-            _boolHashMap.Set(Str.create("AchievesAllowed"), _AchievesAllowed );
+            _boolHashMap.set(Str.create("AchievesAllowed"), _AchievesAllowed );
             _ThreeStarsLevelTimeMul = json_Int("ThreeStarsLevelTimeMul");
-            _intHashMap.Set(Str.create("ThreeStarsLevelTimeMul"), _ThreeStarsLevelTimeMul );
+            _intHashMap.set(Str.create("ThreeStarsLevelTimeMul"), _ThreeStarsLevelTimeMul );
             _HoverColorOffsetRed = json_Float("HoverColorOffsetRed");
-            _floatHashMap.Set(Str.create("HoverColorOffsetRed"), _HoverColorOffsetRed );
+            _floatHashMap.set(Str.create("HoverColorOffsetRed"), _HoverColorOffsetRed );
             _DefaultButtonHoverSound = json_Str("DefaultButtonHoverSound");
-            _strHashMap.Set(Str.create("DefaultButtonHoverSound"), _DefaultButtonHoverSound );
+            _strHashMap.set(Str.create("DefaultButtonHoverSound"), _DefaultButtonHoverSound );
             _startLevel = json_Str("startLevel");
-            _strHashMap.Set(Str.create("startLevel"), _startLevel );
+            _strHashMap.set(Str.create("startLevel"), _startLevel );
             _enableFPSCheat = json_Bool("enableFPSCheat");
-            _boolHashMap.Set(Str.create("enableFPSCheat"), _enableFPSCheat );
+            _boolHashMap.set(Str.create("enableFPSCheat"), _enableFPSCheat );
             _SourceFolder = json_Str("SourceFolder");
-            _strHashMap.Set(Str.create("SourceFolder"), _SourceFolder );
+            _strHashMap.set(Str.create("SourceFolder"), _SourceFolder );
             _startLevelCollectorsEdition = json_Str("startLevelCollectorsEdition");
-            _strHashMap.Set(Str.create("startLevelCollectorsEdition"), _startLevelCollectorsEdition );
+            _strHashMap.set(Str.create("startLevelCollectorsEdition"), _startLevelCollectorsEdition );
             _PlaySound = json_Bool("PlaySound");
-            _boolHashMap.Set(Str.create("PlaySound"), _PlaySound );
+            _boolHashMap.set(Str.create("PlaySound"), _PlaySound );
             _MaxPlayerProfilesNumber = json_Int("MaxPlayerProfilesNumber");
-            _intHashMap.Set(Str.create("MaxPlayerProfilesNumber"), _MaxPlayerProfilesNumber );
+            _intHashMap.set(Str.create("MaxPlayerProfilesNumber"), _MaxPlayerProfilesNumber );
             _SavesPathCE_Windows = json_Str("SavesPathCE_Windows");
-            _strHashMap.Set(Str.create("SavesPathCE_Windows"), _SavesPathCE_Windows );
+            _strHashMap.set(Str.create("SavesPathCE_Windows"), _SavesPathCE_Windows );
             _MaxPlayerNameLength = json_Int("MaxPlayerNameLength");
-            _intHashMap.Set(Str.create("MaxPlayerNameLength"), _MaxPlayerNameLength );
+            _intHashMap.set(Str.create("MaxPlayerNameLength"), _MaxPlayerNameLength );
             _menuButtonInfoPopupHideTimeout = json_Int("menuButtonInfoPopupHideTimeout");
-            _intHashMap.Set(Str.create("menuButtonInfoPopupHideTimeout"), _menuButtonInfoPopupHideTimeout );
+            _intHashMap.set(Str.create("menuButtonInfoPopupHideTimeout"), _menuButtonInfoPopupHideTimeout );
             _ShowSplash2 = json_Bool("ShowSplash2");
-            _boolHashMap.Set(Str.create("ShowSplash2"), _ShowSplash2 );
+            _boolHashMap.set(Str.create("ShowSplash2"), _ShowSplash2 );
             _SavesPathCE_OSX = json_Str("SavesPathCE_OSX");
-            _strHashMap.Set(Str.create("SavesPathCE_OSX"), _SavesPathCE_OSX );
+            _strHashMap.set(Str.create("SavesPathCE_OSX"), _SavesPathCE_OSX );
             _TestLevelsNumber = json_Int("TestLevelsNumber");
-            _intHashMap.Set(Str.create("TestLevelsNumber"), _TestLevelsNumber );
+            _intHashMap.set(Str.create("TestLevelsNumber"), _TestLevelsNumber );
             _ShowSplash3 = json_Bool("ShowSplash3");
-            _boolHashMap.Set(Str.create("ShowSplash3"), _ShowSplash3 );
+            _boolHashMap.set(Str.create("ShowSplash3"), _ShowSplash3 );
             _ShowHints = json_Bool("ShowHints");
-            _boolHashMap.Set(Str.create("ShowHints"), _ShowHints );
+            _boolHashMap.set(Str.create("ShowHints"), _ShowHints );
             _ConfigDocName = json_Str("ConfigDocName");
-            _strHashMap.Set(Str.create("ConfigDocName"), _ConfigDocName );
+            _strHashMap.set(Str.create("ConfigDocName"), _ConfigDocName );
             _ShowSplash1 = json_Bool("ShowSplash1");
-            _boolHashMap.Set(Str.create("ShowSplash1"), _ShowSplash1 );
+            _boolHashMap.set(Str.create("ShowSplash1"), _ShowSplash1 );
             _SoundsDocURL = json_Str("SoundsDocURL");
-            _strHashMap.Set(Str.create("SoundsDocURL"), _SoundsDocURL );
+            _strHashMap.set(Str.create("SoundsDocURL"), _SoundsDocURL );
             _CollectorsEdition = json_Bool("CollectorsEdition");
-            _boolHashMap.Set(Str.create("CollectorsEdition"), _CollectorsEdition );
+            _boolHashMap.set(Str.create("CollectorsEdition"), _CollectorsEdition );
             _DarkenHSLALightness = json_Float("DarkenHSLALightness");
-            _floatHashMap.Set(Str.create("DarkenHSLALightness"), _DarkenHSLALightness );
+            _floatHashMap.set(Str.create("DarkenHSLALightness"), _DarkenHSLALightness );
             _ConfigDocURL = json_Str("ConfigDocURL");
-            _strHashMap.Set(Str.create("ConfigDocURL"), _ConfigDocURL );
+            _strHashMap.set(Str.create("ConfigDocURL"), _ConfigDocURL );
             _BorderResName = json_Str("BorderResName");
-            _strHashMap.Set(Str.create("BorderResName"), _BorderResName );
+            _strHashMap.set(Str.create("BorderResName"), _BorderResName );
             _SmallSelectorMAName = json_Str("SmallSelectorMAName");
-            _strHashMap.Set(Str.create("SmallSelectorMAName"), _SmallSelectorMAName );
+            _strHashMap.set(Str.create("SmallSelectorMAName"), _SmallSelectorMAName );
             _ShowSplash4 = json_Bool("ShowSplash4");
-            _boolHashMap.Set(Str.create("ShowSplash4"), _ShowSplash4 );
+            _boolHashMap.set(Str.create("ShowSplash4"), _ShowSplash4 );
             _CameraStretch = json_Bool("CameraStretch");
-            _boolHashMap.Set(Str.create("CameraStretch"), _CameraStretch );
+            _boolHashMap.set(Str.create("CameraStretch"), _CameraStretch );
             _vSyncCount = json_Int("vSyncCount");
-            _intHashMap.Set(Str.create("vSyncCount"), _vSyncCount );
+            _intHashMap.set(Str.create("vSyncCount"), _vSyncCount );
             _debugTechnicalUISprite = json_Str("debugTechnicalUISprite");
-            _strHashMap.Set(Str.create("debugTechnicalUISprite"), _debugTechnicalUISprite );
+            _strHashMap.set(Str.create("debugTechnicalUISprite"), _debugTechnicalUISprite );
             _Locale = json_Str("Locale");
-            _strHashMap.Set(Str.create("Locale"), _Locale );
+            _strHashMap.set(Str.create("Locale"), _Locale );
             _CreatePlayerWindowPath0 = json_Str("CreatePlayerWindowPath0");
-            _strHashMap.Set(Str.create("CreatePlayerWindowPath0"), _CreatePlayerWindowPath0 );
+            _strHashMap.set(Str.create("CreatePlayerWindowPath0"), _CreatePlayerWindowPath0 );
             _CheckMarkScale = json_Int("CheckMarkScale");
-            _intHashMap.Set(Str.create("CheckMarkScale"), _CheckMarkScale );
+            _intHashMap.set(Str.create("CheckMarkScale"), _CheckMarkScale );
             _UseDigitGrouping = json_Bool("UseDigitGrouping");
-            _boolHashMap.Set(Str.create("UseDigitGrouping"), _UseDigitGrouping );
+            _boolHashMap.set(Str.create("UseDigitGrouping"), _UseDigitGrouping );
             _DeletePlayerWindowPath = json_Str("DeletePlayerWindowPath");
-            _strHashMap.Set(Str.create("DeletePlayerWindowPath"), _DeletePlayerWindowPath );
+            _strHashMap.set(Str.create("DeletePlayerWindowPath"), _DeletePlayerWindowPath );
             _CreatePlayerWindowPath1 = json_Str("CreatePlayerWindowPath1");
-            _strHashMap.Set(Str.create("CreatePlayerWindowPath1"), _CreatePlayerWindowPath1 );
+            _strHashMap.set(Str.create("CreatePlayerWindowPath1"), _CreatePlayerWindowPath1 );
             _DefaultButtonClickSound = json_Str("DefaultButtonClickSound");
-            _strHashMap.Set(Str.create("DefaultButtonClickSound"), _DefaultButtonClickSound );
+            _strHashMap.set(Str.create("DefaultButtonClickSound"), _DefaultButtonClickSound );
             _HoverColorOffsetBlue = json_Float("HoverColorOffsetBlue");
-            _floatHashMap.Set(Str.create("HoverColorOffsetBlue"), _HoverColorOffsetBlue );
+            _floatHashMap.set(Str.create("HoverColorOffsetBlue"), _HoverColorOffsetBlue );
             _levelInfoPopupOffsetY = json_Int("levelInfoPopupOffsetY");
-            _intHashMap.Set(Str.create("levelInfoPopupOffsetY"), _levelInfoPopupOffsetY );
+            _intHashMap.set(Str.create("levelInfoPopupOffsetY"), _levelInfoPopupOffsetY );
             _ExtraLevelsNumber = json_Int("ExtraLevelsNumber");
-            _intHashMap.Set(Str.create("ExtraLevelsNumber"), _ExtraLevelsNumber );
+            _intHashMap.set(Str.create("ExtraLevelsNumber"), _ExtraLevelsNumber );
             _SmallSelectorScaleX = json_Int("SmallSelectorScaleX");
-            _intHashMap.Set(Str.create("SmallSelectorScaleX"), _SmallSelectorScaleX );
+            _intHashMap.set(Str.create("SmallSelectorScaleX"), _SmallSelectorScaleX );
             _LocalizationDocURL = json_Str("LocalizationDocURL");
-            _strHashMap.Set(Str.create("LocalizationDocURL"), _LocalizationDocURL );
+            _strHashMap.set(Str.create("LocalizationDocURL"), _LocalizationDocURL );
             _SmallSelectorScaleY = json_Int("SmallSelectorScaleY");
-            _intHashMap.Set(Str.create("SmallSelectorScaleY"), _SmallSelectorScaleY );
+            _intHashMap.set(Str.create("SmallSelectorScaleY"), _SmallSelectorScaleY );
             _CheatMode = json_Bool("CheatMode");
-            _boolHashMap.Set(Str.create("CheatMode"), _CheatMode );
+            _boolHashMap.set(Str.create("CheatMode"), _CheatMode );
             _SplashTimeout = json_Int("SplashTimeout");
-            _intHashMap.Set(Str.create("SplashTimeout"), _SplashTimeout );
+            _intHashMap.set(Str.create("SplashTimeout"), _SplashTimeout );
             _PlayMusic = json_Bool("PlayMusic");
-            _boolHashMap.Set(Str.create("PlayMusic"), _PlayMusic );
+            _boolHashMap.set(Str.create("PlayMusic"), _PlayMusic );
             _DefaultCheckboxHoverSound = json_Str("DefaultCheckboxHoverSound");
-            _strHashMap.Set(Str.create("DefaultCheckboxHoverSound"), _DefaultCheckboxHoverSound );
+            _strHashMap.set(Str.create("DefaultCheckboxHoverSound"), _DefaultCheckboxHoverSound );
             _SupportRatio21x9 = json_Bool("SupportRatio21x9");
-            _boolHashMap.Set(Str.create("SupportRatio21x9"), _SupportRatio21x9 );
+            _boolHashMap.set(Str.create("SupportRatio21x9"), _SupportRatio21x9 );
             _TargetFrameRate = json_Int("TargetFrameRate");
-            _intHashMap.Set(Str.create("TargetFrameRate"), _TargetFrameRate );
+            _intHashMap.set(Str.create("TargetFrameRate"), _TargetFrameRate );
             _AllowDarken = json_Bool("AllowDarken");
-            _boolHashMap.Set(Str.create("AllowDarken"), _AllowDarken );
+            _boolHashMap.set(Str.create("AllowDarken"), _AllowDarken );
             _TwoStarsTimeRatio = json_Float("TwoStarsTimeRatio");
-            _floatHashMap.Set(Str.create("TwoStarsTimeRatio"), _TwoStarsTimeRatio );
+            _floatHashMap.set(Str.create("TwoStarsTimeRatio"), _TwoStarsTimeRatio );
             _AdjustCamera = json_Bool("AdjustCamera");
-            _boolHashMap.Set(Str.create("AdjustCamera"), _AdjustCamera );
+            _boolHashMap.set(Str.create("AdjustCamera"), _AdjustCamera );
             _CopyrightLocalizationKey = json_Str("CopyrightLocalizationKey");
-            _strHashMap.Set(Str.create("CopyrightLocalizationKey"), _CopyrightLocalizationKey );
+            _strHashMap.set(Str.create("CopyrightLocalizationKey"), _CopyrightLocalizationKey );
             _MainCameraSaturation = json_Float("MainCameraSaturation");
-            _floatHashMap.Set(Str.create("MainCameraSaturation"), _MainCameraSaturation );
+            _floatHashMap.set(Str.create("MainCameraSaturation"), _MainCameraSaturation );
             _bootManagerClass = json_Str("bootManagerClass");
-            _strHashMap.Set(Str.create("bootManagerClass"), _bootManagerClass );
+            _strHashMap.set(Str.create("bootManagerClass"), _bootManagerClass );
             _HoverColorOffsetGreen = json_Float("HoverColorOffsetGreen");
-            _floatHashMap.Set(Str.create("HoverColorOffsetGreen"), _HoverColorOffsetGreen );
+            _floatHashMap.set(Str.create("HoverColorOffsetGreen"), _HoverColorOffsetGreen );
             _useLocalizationXML = json_Bool("useLocalizationXML");
-            _boolHashMap.Set(Str.create("useLocalizationXML"), _useLocalizationXML );
+            _boolHashMap.set(Str.create("useLocalizationXML"), _useLocalizationXML );
             _HoverColorMultiplier = json_Str("HoverColorMultiplier");
-            _strHashMap.Set(Str.create("HoverColorMultiplier"), _HoverColorMultiplier );
+            _strHashMap.set(Str.create("HoverColorMultiplier"), _HoverColorMultiplier );
             _ShowLevelGrid = json_Bool("ShowLevelGrid");
-            _boolHashMap.Set(Str.create("ShowLevelGrid"), _ShowLevelGrid );
+            _boolHashMap.set(Str.create("ShowLevelGrid"), _ShowLevelGrid );
             _ShowFPS = json_Bool("ShowFPS");
-            _boolHashMap.Set(Str.create("ShowFPS"), _ShowFPS );
+            _boolHashMap.set(Str.create("ShowFPS"), _ShowFPS );
             _levelInfoPopupShowTimeout = json_Int("levelInfoPopupShowTimeout");
-            _intHashMap.Set(Str.create("levelInfoPopupShowTimeout"), _levelInfoPopupShowTimeout );
+            _intHashMap.set(Str.create("levelInfoPopupShowTimeout"), _levelInfoPopupShowTimeout );
             _ConfirmationWindowPath = json_Str("ConfirmationWindowPath");
-            _strHashMap.Set(Str.create("ConfirmationWindowPath"), _ConfirmationWindowPath );
+            _strHashMap.set(Str.create("ConfirmationWindowPath"), _ConfirmationWindowPath );
             _LayersNumber = json_Int("LayersNumber");
-            _intHashMap.Set(Str.create("LayersNumber"), _LayersNumber );
+            _intHashMap.set(Str.create("LayersNumber"), _LayersNumber );
             _DialogClickDelay = json_Int("DialogClickDelay");
-            _intHashMap.Set(Str.create("DialogClickDelay"), _DialogClickDelay );
+            _intHashMap.set(Str.create("DialogClickDelay"), _DialogClickDelay );
             _TutorialWindowClass = json_Str("TutorialWindowClass");
-            _strHashMap.Set(Str.create("TutorialWindowClass"), _TutorialWindowClass );
+            _strHashMap.set(Str.create("TutorialWindowClass"), _TutorialWindowClass );
             _levelInfoPopupUpdateTime = json_Int("levelInfoPopupUpdateTime");
-            _intHashMap.Set(Str.create("levelInfoPopupUpdateTime"), _levelInfoPopupUpdateTime );
+            _intHashMap.set(Str.create("levelInfoPopupUpdateTime"), _levelInfoPopupUpdateTime );
             _DropDownListMeshSelectOnScroll = json_Bool("DropDownListMeshSelectOnScroll");
-            _boolHashMap.Set(Str.create("DropDownListMeshSelectOnScroll"), _DropDownListMeshSelectOnScroll );
+            _boolHashMap.set(Str.create("DropDownListMeshSelectOnScroll"), _DropDownListMeshSelectOnScroll );
             _DefaultCheckboxClickSound = json_Str("DefaultCheckboxClickSound");
-            _strHashMap.Set(Str.create("DefaultCheckboxClickSound"), _DefaultCheckboxClickSound );
+            _strHashMap.set(Str.create("DefaultCheckboxClickSound"), _DefaultCheckboxClickSound );
             _DarkenHSLASaturation = json_Float("DarkenHSLASaturation");
-            _floatHashMap.Set(Str.create("DarkenHSLASaturation"), _DarkenHSLASaturation );
+            _floatHashMap.set(Str.create("DarkenHSLASaturation"), _DarkenHSLASaturation );
             _LevelsNumber = json_Int("LevelsNumber");
-            _intHashMap.Set(Str.create("LevelsNumber"), _LevelsNumber );
+            _intHashMap.set(Str.create("LevelsNumber"), _LevelsNumber );
             _MeshAnimatorShader = json_Str("MeshAnimatorShader");
-            _strHashMap.Set(Str.create("MeshAnimatorShader"), _MeshAnimatorShader );
+            _strHashMap.set(Str.create("MeshAnimatorShader"), _MeshAnimatorShader );
             _AutoGeneratedCodeDestination = json_Str("AutoGeneratedCodeDestination");
-            _strHashMap.Set(Str.create("AutoGeneratedCodeDestination"), _AutoGeneratedCodeDestination );
+            _strHashMap.set(Str.create("AutoGeneratedCodeDestination"), _AutoGeneratedCodeDestination );
             _DarkenHSLAHue = json_Int("DarkenHSLAHue");
-            _intHashMap.Set(Str.create("DarkenHSLAHue"), _DarkenHSLAHue );
+            _intHashMap.set(Str.create("DarkenHSLAHue"), _DarkenHSLAHue );
             _SavesPathSE_OSX = json_Str("SavesPathSE_OSX");
-            _strHashMap.Set(Str.create("SavesPathSE_OSX"), _SavesPathSE_OSX );
+            _strHashMap.set(Str.create("SavesPathSE_OSX"), _SavesPathSE_OSX );
         }
 
         #region Typed properties
@@ -1109,7 +1109,7 @@ namespace Tweening
 
         public static int GetInt(Str av)
         {
-            return _intHashMap.Get(av);
+            return _intHashMap.get(av);
         }
 
         public static float GetFloat(string av)
@@ -1119,7 +1119,7 @@ namespace Tweening
 
         public static float GetFloat(Str av)
         {
-            return _floatHashMap.Get(av);
+            return _floatHashMap.get(av);
         }
         // Do not use this method in loops!
         public static bool GetBool(string av)
@@ -1129,7 +1129,7 @@ namespace Tweening
 
         public static bool GetBool (Str av )
         {
- 	        return _boolHashMap.Get(av);
+ 	        return _boolHashMap.get(av);
         }
 
         public static Str GetString(string av)
@@ -1139,7 +1139,7 @@ namespace Tweening
 
         public static Str GetString(Str av)
         {
-            return _strHashMap.Get(av);
+            return _strHashMap.get(av);
         }
 	}
 }

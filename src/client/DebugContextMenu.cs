@@ -127,9 +127,9 @@ namespace EditorPanels
 					for (int s = 0; s < GameSettings.LayersNumber(); s++)
 					{
 						IIndexedCollection<ForwardingEntity> u = r.getEntities(s);
-						for (int v = u.A() - 1; v >= 0; v--)
+						for (int v = u.size() - 1; v >= 0; v--)
 						{
-							ForwardingEntity w = u.A(v);
+							ForwardingEntity w = u.get(v);
 							TweenController x = w.a<TweenController>(TweenController.index);
 							if (x != null)
 							{

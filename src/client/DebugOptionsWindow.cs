@@ -191,9 +191,9 @@ namespace EditorWindows
 				for (int s = 0; s < GameSettings.LayersNumber(); s++)
 				{
 					IIndexedCollection<ForwardingEntity> t = q.getEntities(s);
-					for (int u = t.A() - 1; u >= 0; u--)
+					for (int u = t.size() - 1; u >= 0; u--)
 					{
-						TweenController v = t.A(u).a<TweenController>(TweenController.index);
+						TweenController v = t.get(u).a<TweenController>(TweenController.index);
 						if (v != null)
 						{
 							ITweener w = v.FindTween(ni.game.logic.SystemStrings.str_indicator);

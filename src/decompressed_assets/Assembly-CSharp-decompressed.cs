@@ -13,14 +13,14 @@ namespace App {
             if (existing != null) {
                 this.RemoveSystem(existing);
             }
-            mySystems.b(system);
+            mySystems.add(system);
             mySystemsByClass.Add(systemType, system);
-            mySystems.A(mySystemComparator);
+            mySystems.sort(mySystemComparator);
             myListener.A(system);
             return system;
         }
         public void RemoveSystem(IEntitySystem system) {
-            if (mySystems.A(system)) {
+            if (mySystems.remove(system)) {
                 mySystemsByClass.Remove(system.GetType());
                 myListener.a(system);
             }
@@ -138,8 +138,8 @@ namespace EditorEvents {
             myEntities = null;
         }
         public override void update(float deltaTime) {
-            int count = myEntities.A();
-            global::App.Entity[] entities = ((global::Collections.ActionList<global::App.Entity>)myEntities).C();
+            int count = myEntities.size();
+            global::App.Entity[] entities = ((global::Collections.ActionList<global::App.Entity>)myEntities).toArray();
             for (int i = count - 1; i >= 0; i--) {
                 this.ProcessEntity(entities[i], deltaTime);
             }
@@ -301,7 +301,7 @@ namespace App {
 namespace Editor {
     public class BlackboardComponent : global::EditorEvents.ComponentKey {
         public override void Reset() {
-            myBlackboard.A();
+            myBlackboard.clear();
         }
         public readonly global::Collections.KeyValueMap<ni.utils.str.Str, object> myBlackboard = new global::Collections.KeyValueMap<ni.utils.str.Str, object>();
         public static readonly int index = global::App.ComponentRegistry.A(typeof(BlackboardComponent)).A();
@@ -431,7 +431,7 @@ namespace Editor {
     }
     public class DotComponent : global::EditorEvents.ComponentKey {
         public override void Reset() {
-            myDots.b();
+            myDots.clear();
             myBusyDots.Clear();
         }
         public global::Collections.IGenericIndexed<ni.game.spots.Dot> GetDots() {
@@ -449,15 +449,15 @@ namespace Editor {
             return myBusyDots.Contains(id);
         }
         public ni.game.spots.Dot FindDotByData(ni.utils.str.Str data) {
-            for (int i = 0; i < myDots.A(); i++) {
-                if (ReferenceEquals(myDots.b(i).myData, data) && !myDots.b(i).isDefaultPosition) {
-                    return myDots.b(i);
+            for (int i = 0; i < myDots.size(); i++) {
+                if (ReferenceEquals(myDots.get(i).myData, data) && !myDots.get(i).isDefaultPosition) {
+                    return myDots.get(i);
                 }
             }
             return null;
         }
         public void AddDot(ni.game.spots.Dot dot) {
-            myDots.b(dot);
+            myDots.add(dot);
         }
         public void RemoveDot(ni.game.spots.Dot dot) {
             if (HasGlobalDot(dot)) {
@@ -466,15 +466,15 @@ namespace Editor {
             if (dot.myIsLocalDot) {
                 RemoveLocalDot(dot);
             }
-            myDots.A(dot);
+            myDots.remove(dot);
         }
         public System.Collections.Generic.List<ni.game.spots.Dot> CollectDots(System.Collections.Generic.List<ni.game.spots.Dot> result) {
-            return myDots.A(result);
+            return myDots.remove(result);
         }
         public ni.game.spots.Dot FindDotById(long id) {
-            for (int i = 0; i < myDots.A(); i++) {
-                if (myDots.b(i).myId == id) {
-                    return myDots.b(i);
+            for (int i = 0; i < myDots.size(); i++) {
+                if (myDots.get(i).myId == id) {
+                    return myDots.get(i);
                 }
             }
             return null;
@@ -483,22 +483,22 @@ namespace Editor {
             return DOT_TYPES;
         }
         public static void ForEachGlobalDot(global::Audio.DotPredicate predicate) {
-            for (int i = 0; i < myGlobalDots.A(); i++) {
-                ni.game.spots.Dot dot = myGlobalDots.b(i);
+            for (int i = 0; i < myGlobalDots.size(); i++) {
+                ni.game.spots.Dot dot = myGlobalDots.get(i);
                 if (!predicate.Invoke(dot)) {
                     return;
                 }
             }
         }
         public static global::Collections.IGenericIndexed<ni.game.spots.Dot> GetGlobalDotsByOwner(ni.utils.str.Str owner) {
-            return myGlobalDotsByOwner.B(owner);
+            return myGlobalDotsByOwner.get(owner);
         }
         public static void LoadConfig() {
             DOT_TYPES.Clear();
-            myGlobalDots.b();
-            myGlobalDotsById.A();
-            myGlobalDotsByOwner.A();
-            myLocalDotsById.A();
+            myGlobalDots.clear();
+            myGlobalDotsById.clear();
+            myGlobalDotsByOwner.clear();
+            myLocalDotsById.clear();
             ni.serialization.JsonSerializer json = ni.serialization.JsonSerializer.createFromTextFile(strConfigDotsConfig, false);
             if (json != null) {
                 ni.serialization.JsonSerializer.Array types = json.getArray("dotTypes");
@@ -533,17 +533,17 @@ namespace Editor {
             }
         }
         private static void RegisterGlobalDot(ni.game.spots.Dot dot) {
-            myGlobalDots.b(dot);
-            myGlobalDotsById.A(dot.myId, dot);
-            global::Collections.ActionList<ni.game.spots.Dot> ownerDots = myGlobalDotsByOwner.B(dot.myOwner);
+            myGlobalDots.add(dot);
+            myGlobalDotsById.set(dot.myId, dot);
+            global::Collections.ActionList<ni.game.spots.Dot> ownerDots = myGlobalDotsByOwner.get(dot.myOwner);
             if (ownerDots == null) {
                 ownerDots = new global::Collections.ActionList<ni.game.spots.Dot>(8);
-                myGlobalDotsByOwner.A(dot.myOwner, ownerDots);
+                myGlobalDotsByOwner.set(dot.myOwner, ownerDots);
             }
-            ownerDots.b(dot);
+            ownerDots.add(dot);
         }
         private static void RegisterLocalDot(ni.game.spots.Dot dot) {
-            myLocalDotsById.A(dot.myId, dot);
+            myLocalDotsById.set(dot.myId, dot);
         }
         public static void SaveDot(ni.game.spots.Dot dot, bool deleted) {
             ni.serialization.JsonSerializer json = new ni.serialization.JsonSerializer();
@@ -593,10 +593,10 @@ namespace Editor {
             return GetGlobalDotById(dot.myId) != null;
         }
         public static ni.game.spots.Dot GetGlobalDotById(long id) {
-            return myGlobalDotsById.B(id);
+            return myGlobalDotsById.get(id);
         }
         public static ni.game.spots.Dot GetLocalDotById(long id) {
-            return myLocalDotsById.B(id);
+            return myLocalDotsById.get(id);
         }
         public static void PublishDot(ni.game.spots.Dot dot) {
             ni.game.spots.Dot copy = dot.clone();
@@ -611,23 +611,23 @@ namespace Editor {
             SaveDot(copy, false);
         }
         public static void RemoveGlobalDot(ni.game.spots.Dot dot) {
-            myGlobalDotsById.b(dot.myId);
-            global::Collections.ActionList<ni.game.spots.Dot> ownerDots = myGlobalDotsByOwner.B(dot.myOwner);
+            myGlobalDotsById.remove(dot.myId);
+            global::Collections.ActionList<ni.game.spots.Dot> ownerDots = myGlobalDotsByOwner.get(dot.myOwner);
             if (ownerDots != null) {
-                for (int i = ownerDots.A() - 1; i >= 0; i--) {
-                    if (ownerDots.b(i).myId == dot.myId) {
-                        ownerDots.A(i);
+                for (int i = ownerDots.size() - 1; i >= 0; i--) {
+                    if (ownerDots.get(i).myId == dot.myId) {
+                        ownerDots.removeAt(i);
                     }
                 }
             }
-            for (int i = myGlobalDots.A() - 1; i >= 0; i--) {
-                if (dot.myId == myGlobalDots.b(i).myId) {
-                    SaveDot(myGlobalDots.A(i), true);
+            for (int i = myGlobalDots.size() - 1; i >= 0; i--) {
+                if (dot.myId == myGlobalDots.get(i).myId) {
+                    SaveDot(myGlobalDots.removeAt(i), true);
                 }
             }
         }
         public static void RemoveLocalDot(ni.game.spots.Dot dot) {
-            myLocalDotsById.b(dot.myId);
+            myLocalDotsById.remove(dot.myId);
             if (dot.myIsLocalDot) {
                 SaveDot(dot, true);
             }
@@ -637,24 +637,24 @@ namespace Editor {
                 DotComponent sourceComponent = source.a<DotComponent>(index);
                 global::Collections.ActionList<ni.game.spots.Dot> targetDots = target.a<DotComponent>(index).myDots;
                 global::Collections.ActionList<ni.game.spots.Dot> sourceDots;
-                for (int i = targetDots.A() - 1; i >= 0; i--) {
-                    if (ReferenceEquals(targetDots.b(i).myData, data)) {
-                        targetDots.A(i);
+                for (int i = targetDots.size() - 1; i >= 0; i--) {
+                    if (ReferenceEquals(targetDots.get(i).myData, data)) {
+                        targetDots.removeAt(i);
                     }
                 }
                 sourceDots = sourceComponent.myDots;
-                for (int i = 0; i < sourceDots.A(); i++) {
-                    ni.game.spots.Dot dot = sourceDots.b(i);
+                for (int i = 0; i < sourceDots.size(); i++) {
+                    ni.game.spots.Dot dot = sourceDots.get(i);
                     if (ReferenceEquals(dot.myData, data)) {
-                        targetDots.b(dot);
+                        targetDots.add(dot);
                     }
                 }
             }
         }
         public ni.game.spots.Dot LookupDotByData(ni.utils.str.Str data) {
             global::Collections.IGenericIndexed<ni.game.spots.Dot> dots = this.GetDots();
-            for (int i = 0; i < dots.A(); i++) {
-                ni.game.spots.Dot dot = dots.b(i);
+            for (int i = 0; i < dots.size(); i++) {
+                ni.game.spots.Dot dot = dots.get(i);
                 if (ReferenceEquals(dot.myData, data) && !dot.isDefaultPosition) {
                     return dot;
                 }
@@ -672,17 +672,17 @@ namespace Editor {
         }
         public void CollectDotsByData(ni.utils.str.Str data, global::Collections.ActionList<ni.game.spots.Dot> result) {
             global::Collections.IGenericIndexed<ni.game.spots.Dot> dots = this.GetDots();
-            for (int i = 0; i < dots.A(); i++) {
-                ni.game.spots.Dot dot = dots.b(i);
+            for (int i = 0; i < dots.size(); i++) {
+                ni.game.spots.Dot dot = dots.get(i);
                 if (ReferenceEquals(dot.myData, data) && !dot.isDefaultPosition) {
-                    result.b(dot);
+                    result.add(dot);
                 }
             }
         }
         public void AppendDotsByData(ni.utils.str.Str data, System.Collections.Generic.List<ni.game.spots.Dot> result) {
             global::Collections.IGenericIndexed<ni.game.spots.Dot> dots = this.GetDots();
-            for (int i = 0; i < dots.A(); i++) {
-                ni.game.spots.Dot dot = dots.b(i);
+            for (int i = 0; i < dots.size(); i++) {
+                ni.game.spots.Dot dot = dots.get(i);
                 if (ReferenceEquals(dot.myData, data) && !dot.isDefaultPosition) {
                     result.Add(dot);
                 }
@@ -691,17 +691,17 @@ namespace Editor {
         public void AddGlobalDotsByOwner(ni.utils.str.Str owner) {
             global::Collections.IGenericIndexed<ni.game.spots.Dot> ownerDots = GetGlobalDotsByOwner(owner);
             if (ownerDots != null) {
-                for (int i = 0; i < ownerDots.A(); i++) {
-                    this.AddDot(ownerDots.b(i).clone());
+                for (int i = 0; i < ownerDots.size(); i++) {
+                    this.AddDot(ownerDots.get(i).clone());
                 }
             }
         }
         public override void serialize(ni.serialization.JsonSerializer json) {
             base.serialize(json);
-            if (this.GetDots().A() > 0) {
+            if (this.GetDots().size() > 0) {
                 ni.serialization.JsonSerializer.Array dotsArray = null;
-                for (int i = 0; i < this.GetDots().A(); i++) {
-                    ni.game.spots.Dot dot = this.GetDots().b(i);
+                for (int i = 0; i < this.GetDots().size(); i++) {
+                    ni.game.spots.Dot dot = this.GetDots().get(i);
                     ni.game.spots.Dot registered = GetGlobalDotById(dot.myId);
                     if (registered == null || !(dot.myPosition == registered.myPosition) || dot.myAngle != registered.myAngle) {
                         if (dotsArray == null) {

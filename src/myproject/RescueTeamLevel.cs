@@ -226,19 +226,19 @@ namespace rescueteam
         private static KeyValueMap<Str, List<Pair<Str, int>>> createCraftMap()
         {
             KeyValueMap<Str, List<Pair<Str, int>>> craftMap = new KeyValueMap<Str, List<Pair<Str, int>>>();
-            craftMap.add(Str.create("capsulemachine"), new List<Pair<Str, int>>
+            craftMap.set(Str.create("capsulemachine"), new List<Pair<Str, int>>
             {
                 new Pair<Str, int>(Str.create("energyconverter"), 1),
                 new Pair<Str, int>(Str.create("fans"), 1),
                 new Pair<Str, int>(Str.create("catapult"), 1),
             });
-            craftMap.add(Str.create("rt12flamethrower"), new List<Pair<Str, int>>
+            craftMap.set(Str.create("rt12flamethrower"), new List<Pair<Str, int>>
             {
                 new Pair<Str, int>(Str.create("rt12flamethrowerpart1"), 1),
                 new Pair<Str, int>(Str.create("rt12flamethrowerpart2"), 1),
                 new Pair<Str, int>(Str.create("rt12flamethrowerpart3"), 1),
             });
-            craftMap.add(Str.create("bugradar"), new List<Pair<Str, int>>
+            craftMap.set(Str.create("bugradar"), new List<Pair<Str, int>>
             {
                 new Pair<Str, int>(Str.create("earthradarscreen"), 1),
                 new Pair<Str, int>(Str.create("earthradar"), 1),
@@ -1660,7 +1660,7 @@ namespace rescueteam
                 IIndexedCollection<ForwardingEntity> entities = getEntities(layer);
                 for (int index = 0; index < entities.Count(); ++index)
                 {
-                    ForwardingEntity entity = entities.at(index);
+                    ForwardingEntity entity = entities.get(index);
 
                     MeshAnimationComponent transformMeshComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
                     MeshAnimator meshAnimator = transformMeshComponent.Animator();
@@ -1684,9 +1684,9 @@ namespace rescueteam
                             ActorWorkFeature foundActorWorkFeature = null;
                             for (int i = 0; i < featuresMenu.Count(); ++i)
                             {
-                                if (featuresMenu.at(i).GetType() == typeof(ActorWorkFeature))
+                                if (featuresMenu.get(i).GetType() == typeof(ActorWorkFeature))
                                 {
-                                    foundActorWorkFeature = (ActorWorkFeature) featuresMenu.at(i);
+                                    foundActorWorkFeature = (ActorWorkFeature) featuresMenu.get(i);
                                     break;
                                 }
                             }

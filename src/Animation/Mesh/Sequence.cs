@@ -18,13 +18,13 @@ namespace ni.animation.mesh
                 myMainSequenceName = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).myMainSequenceName = value;
+                            myCameras.get(i).myMainSequenceName = value;
                         }
                     }
                 }
@@ -42,13 +42,13 @@ namespace ni.animation.mesh
                 myMainSequence = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).myMainSequence = value;
+                            myCameras.get(i).myMainSequence = value;
                         }
                     }
                 }
@@ -66,13 +66,13 @@ namespace ni.animation.mesh
                 myNewSequence = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).newSequence = value;
+                            myCameras.get(i).newSequence = value;
                         }
                     }
                 }
@@ -90,13 +90,13 @@ namespace ni.animation.mesh
                 myDelSequence = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).delSequence = value;
+                            myCameras.get(i).delSequence = value;
                         }
                     }
                 }
@@ -114,13 +114,13 @@ namespace ni.animation.mesh
                 myInSequence = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).inSequence = value;
+                            myCameras.get(i).inSequence = value;
                         }
                     }
                 }
@@ -138,13 +138,13 @@ namespace ni.animation.mesh
                 myOutSequence = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).outSequence = value;
+                            myCameras.get(i).outSequence = value;
                         }
                     }
                 }
@@ -162,13 +162,13 @@ namespace ni.animation.mesh
                 myEndOfAnimationHook = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i).endOfAnimationHook = value;
+                            myCameras.get(i).endOfAnimationHook = value;
                         }
                     }
                 }
@@ -186,13 +186,13 @@ namespace ni.animation.mesh
                 myEndOfAnimation = value;
                 if (myCameras != null)
                 {
-                    int size = myCameras.A();
+                    int size = myCameras.size();
 
                     for (int i = 0; i < size; i++)
                     {
-                        if (myCameras.b(i) != null)
+                        if (myCameras.get(i) != null)
                         {
-                            myCameras.b(i)._sys_endOfAnimationDelegate = value;
+                            myCameras.get(i)._sys_endOfAnimationDelegate = value;
                         }
                     }
                 }
@@ -218,17 +218,17 @@ namespace ni.animation.mesh
 
         public int getLastKeyFrameIndex()
         {
-            if (myKeyFrames == null || myKeyFrames.A() == 0)
+            if (myKeyFrames == null || myKeyFrames.size() == 0)
             {
                 return 0;
             }
 
             int max = -1;
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                KeyFrame keyFrame = myKeyFrames.b(i);
+                KeyFrame keyFrame = myKeyFrames.get(i);
 
                 if (keyFrame.myFrame > max)
                 {
@@ -243,114 +243,114 @@ namespace ni.animation.mesh
 
         public void removeKeyFrames(int frameIndex)
         {
-            if (myKeyFrames == null || myKeyFrames.A() == 0)
+            if (myKeyFrames == null || myKeyFrames.size() == 0)
             {
                 return;
             }
 
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = size - 1; i >= 0; i--)
             {
-                KeyFrame keyFrame = myKeyFrames.b(i);
+                KeyFrame keyFrame = myKeyFrames.get(i);
 
                 if (keyFrame.myFrame == frameIndex)
                 {
-                    myKeyFrames.A(i);
+                    myKeyFrames.removeAt(i);
                 }
             }
 
-            myKeyFrames.A(myKeyFrameIndexComparator);
+            myKeyFrames.sort(myKeyFrameIndexComparator);
             _resetKeyFrames();
         }
 
         public void loadKeyFrames(int frameIndex, ActionList<KeyFrame> keyFrames)
         {
-            if (myKeyFrames == null || myKeyFrames.A() == 0)
+            if (myKeyFrames == null || myKeyFrames.size() == 0)
             {
                 return;
             }
 
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                KeyFrame keyFrame = myKeyFrames.b(i);
+                KeyFrame keyFrame = myKeyFrames.get(i);
 
                 if (keyFrame.myFrame == frameIndex)
                 {
-                    keyFrames.b(keyFrame);
+                    keyFrames.add(keyFrame);
                 }
             }
         }
 
         public void loadKeyFrames(ni.game.based.BaseObject part, ActionList<KeyFrame> keyFrames)
         {
-            if (myKeyFrames == null || myKeyFrames.A() == 0)
+            if (myKeyFrames == null || myKeyFrames.size() == 0)
             {
                 return;
             }
 
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                KeyFrame keyFrame = myKeyFrames.b(i);
+                KeyFrame keyFrame = myKeyFrames.get(i);
 
                 if (keyFrame.myPart == part)
                 {
-                    keyFrames.b(keyFrame);
+                    keyFrames.add(keyFrame);
                 }
             }
         }
 
         public void loadKeyFrames(int frameIndex, ni.game.based.BaseObject part, ActionList<KeyFrame> keyFrames)
         {
-            if (myKeyFrames == null || myKeyFrames.A() == 0)
+            if (myKeyFrames == null || myKeyFrames.size() == 0)
             {
                 return;
             }
 
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                KeyFrame keyFrame = myKeyFrames.b(i);
+                KeyFrame keyFrame = myKeyFrames.get(i);
 
                 if (keyFrame.myPart == part && keyFrame.myFrame == frameIndex)
                 {
-                    keyFrames.b(keyFrame);
+                    keyFrames.add(keyFrame);
                 }
             }
         }
 
         public void loadKeyFrames(int frameIndex, ni.utils.str.Str partName, ActionList<KeyFrame> keyFrames)
         {
-            if (myKeyFrames == null || myKeyFrames.A() == 0)
+            if (myKeyFrames == null || myKeyFrames.size() == 0)
             {
                 return;
             }
 
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                KeyFrame keyFrame = myKeyFrames.b(i);
+                KeyFrame keyFrame = myKeyFrames.get(i);
 
                 if (object.ReferenceEquals(keyFrame.myPartName, partName) && keyFrame.myFrame == frameIndex)
                 {
-                    keyFrames.b(keyFrame);
+                    keyFrames.add(keyFrame);
                 }
             }
         }
 
         public void _resetKeyFrames()
         {
-            int size = myKeyFrames.A();
+            int size = myKeyFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                myKeyFrames.b(i)._reset();
+                myKeyFrames.get(i)._reset();
             }
         }
 

@@ -265,11 +265,11 @@ namespace ni.animation.mesh
 
         protected override void _sys_setEnabled()
         {
-            int size = myFrames.A();
+            int size = myFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                myFrames.b(i).rendererHolder.Enabled = isEnabled() && Visible;
+                myFrames.get(i).rendererHolder.Enabled = isEnabled() && Visible;
             }
         }
 
@@ -315,11 +315,11 @@ namespace ni.animation.mesh
 
         public override bool testAlphaForHit(RaycastHit hit)
         {
-            int size = myFrames.A();
+            int size = myFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                if (myFrames.b(i).rendererHolder.testAlphaForHit(hit))
+                if (myFrames.get(i).rendererHolder.testAlphaForHit(hit))
                 {
                     return true;
                 }
@@ -357,7 +357,7 @@ namespace ni.animation.mesh
 
                 processFrames(keyframe, data);
 
-                myFrames.B(myFrames.A(), keyframe);
+                myFrames.add(myFrames.size(), keyframe);
             }
         }
 
@@ -368,15 +368,15 @@ namespace ni.animation.mesh
             Vector3 p = _sys_transform.position;
             _sys_transform.position = Vector3.zero;
 
-            CombineInstance[] infos = new CombineInstance[myFrames.A()];
+            CombineInstance[] infos = new CombineInstance[myFrames.size()];
             Bounds bounds = new Bounds(Vector3.zero, Vector3.zero);
 
-            for (int i = 0; i < myFrames.A(); i++)
+            for (int i = 0; i < myFrames.size(); i++)
             {
-                bounds.Encapsulate(myFrames.b(i).recalculateBounds());
+                bounds.Encapsulate(myFrames.get(i).recalculateBounds());
 
-                infos[i].mesh = myFrames.b(i).getMesh();
-                infos[i].transform = myFrames.b(i).transform.localToWorldMatrix;
+                infos[i].mesh = myFrames.get(i).getMesh();
+                infos[i].transform = myFrames.get(i).transform.localToWorldMatrix;
             }
 
             myMesh.Clear();
@@ -392,15 +392,15 @@ namespace ni.animation.mesh
 
         public void updateShader()
         {
-            int size = myFrames.A();
+            int size = myFrames.size();
 
             for (int i = 0; i < size; i++)
             {
-                myFrames.b(i).rendererHolder.allocMaterial("test", MaterialUtils.shaderHSBA);
-                myFrames.b(i).rendererHolder.setTexture(rendererHolder.getTexture());
-                myFrames.b(i).rendererHolder.setHSBA(rendererHolder.getHSBA());
-                myFrames.b(i).rendererHolder.setRGBT(rendererHolder.getRGBT());
-                myFrames.b(i).rendererHolder.updateShader();
+                myFrames.get(i).rendererHolder.allocMaterial("test", MaterialUtils.shaderHSBA);
+                myFrames.get(i).rendererHolder.setTexture(rendererHolder.getTexture());
+                myFrames.get(i).rendererHolder.setHSBA(rendererHolder.getHSBA());
+                myFrames.get(i).rendererHolder.setRGBT(rendererHolder.getRGBT());
+                myFrames.get(i).rendererHolder.updateShader();
             }
         }
 
@@ -420,10 +420,10 @@ namespace ni.animation.mesh
                 myCurrentTime += deltaTime;
             }
 
-            int size = myFrames.A();
+            int size = myFrames.size();
             for (int i = 0; i < size; i++)
             {
-                myFrames.b(i).update((myCurrentTime % myTotalTime) / myTotalTime, rendererHolder.getHSBA());
+                myFrames.get(i).update((myCurrentTime % myTotalTime) / myTotalTime, rendererHolder.getHSBA());
             }
         }
 

@@ -132,11 +132,11 @@ namespace ni.game.logic
 
         private Stack<FlyingResourceCountWindow> getFlyingResourcePool(Str resName)
         {
-            Stack<FlyingResourceCountWindow> stack = myFlyingResPool.TryGet(resName);
+            Stack<FlyingResourceCountWindow> stack = myFlyingResPool.get(resName);
             if (stack == null)
             {
                 stack = new Stack<FlyingResourceCountWindow>();
-                myFlyingResPool.Set(resName, stack);
+                myFlyingResPool.set(resName, stack);
             }
 
             return stack;

@@ -132,9 +132,9 @@ namespace ni
 							BlackboardComponent blackboard = destinationEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 							Str positionLabel = Str.create(myTargetDot.String + str_position.String);
 
-							if (blackboard.myBlackboard.keyExists(positionLabel))
+							if (blackboard.myBlackboard.containsKey(positionLabel))
 							{
-								return (Vector2)blackboard.myBlackboard.getObj(positionLabel);
+								return (Vector2)blackboard.myBlackboard.get(positionLabel);
 							}
 							else
 							{

@@ -40,7 +40,7 @@ namespace Contracts
 
 		public void AddToDictionary(KeyValueMap<string, object> valueMap)
 		{
-			valueMap.a(_name, GetValue());
+			valueMap.set(_name, GetValue());
 		}
 
 		public IDatabaseCommands GetIndex()

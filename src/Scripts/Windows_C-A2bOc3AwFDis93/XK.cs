@@ -77,17 +77,17 @@ namespace EditorWindows
             if (flag)
             {
                 ActionList<Str> sequences = selectAllContext.meshAnimator.getSequences();
-                for (int i = 0; i < sequences.GetCount(); i++)
+                for (int i = 0; i < sequences.size(); i++)
                 {
                     SequencesWindow.SequenceItemContext sequenceContext = new SequencesWindow.SequenceItemContext();
                     sequenceContext.SelectAllContext = selectAllContext;
                     sequenceContext.sequenceItem = GameContext.windowManager.createAsControl<CheckboxListItem>("SequenceListItem");
                     sequenceContext.sequenceItem.loadFromFile(SequencesWindow.strSequenceItemPath);
-                    sequenceContext.sequenceItem.SetItemText(sequences.GetAt(i));
+                    sequenceContext.sequenceItem.SetItemText(sequences.get(i));
                     sequenceContext.sequenceItem.SetSelectChecked(true);
                     sequenceContext.sequenceItem.SelectCheckbox().addListener(new NIButtonBase.onButtonPressed(sequenceContext.OnSequenceCheckToggled));
                     sequenceContext.sequenceItem.MainCheckbox().addListener(new NIButtonBase.onButtonPressed(sequenceContext.OnSequenceItemSelected));
-                    bool flag2 = sequenceContext.SelectAllContext.meshAnimator.getCurrentSequenceName(false) == sequences.GetAt(i);
+                    bool flag2 = sequenceContext.SelectAllContext.meshAnimator.getCurrentSequenceName(false) == sequences.get(i);
                     if (flag2)
                     {
                         sequenceContext.sequenceItem.MainCheckbox().setChecked(true);
@@ -95,11 +95,11 @@ namespace EditorWindows
                     }
                     this.mySequenceItems.Add(sequenceContext.sequenceItem);
                     this.mySequenceContainer.AddItem(sequenceContext.sequenceItem, 0.45f);
-                    ActionList<ni.animation.mesh.Sequence> myCameras = sequenceContext.SelectAllContext.meshAnimator.getSequence(sequences.GetAt(i)).myCameras;
+                    ActionList<ni.animation.mesh.Sequence> myCameras = sequenceContext.SelectAllContext.meshAnimator.getSequence(sequences.get(i)).myCameras;
                     bool flag3 = myCameras != null;
                     if (flag3)
                     {
-                        for (int j = 0; j < myCameras.GetCount(); j++)
+                        for (int j = 0; j < myCameras.size(); j++)
                         {
                             SequencesWindow.CameraItemContext cameraContext = new SequencesWindow.CameraItemContext();
                             cameraContext.SequenceContext = sequenceContext;

@@ -113,19 +113,19 @@ namespace App
       {
         ActionList<Spot> spots = spotManager.GetSpotsForDots();
         IGenericIndexed<Dot> dots;
-        for (int i = spots.A() - 1; i >= 0; i--)
+        for (int i = spots.size() - 1; i >= 0; i--)
         {
-          spots.A(i).destroy();
+          spots.removeAt(i).destroy();
         }
-        spots.b();
+        spots.clear();
         if (spotManager != null)
         {
           spotManager.ClearSelectedDot();
         }
         dots = dotComponent.GetDots();
-        for (int j = 0; j < dots.A(); j++)
+        for (int j = 0; j < dots.size(); j++)
         {
-          spotManager.CreateSpotForDot(entity, dots.b(j));
+          spotManager.CreateSpotForDot(entity, dots.get(j));
         }
       }
     }
@@ -139,18 +139,18 @@ namespace App
         int i;
         if (visible)
         {
-          for (i = 0; i < dots.A(); i++)
+          for (i = 0; i < dots.size(); i++)
           {
-            spotManager.CreateSpotForDot(entity, dots.b(i));
+            spotManager.CreateSpotForDot(entity, dots.get(i));
           }
           return;
         }
         ActionList<Spot> spots = spotManager.GetSpotsForDots();
-        for (int j = spots.A() - 1; j >= 0; j--)
+        for (int j = spots.size() - 1; j >= 0; j--)
         {
-          spots.A(j).destroy();
+          spots.removeAt(j).destroy();
         }
-        spots.b();
+        spots.clear();
         if (spotManager != null)
         {
           spotManager.ClearSelectedDot();

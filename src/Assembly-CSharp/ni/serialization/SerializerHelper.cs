@@ -199,7 +199,7 @@ namespace ni.serialization {
                 new VariableExpression(logicManager.getVariable(Str.create(strArray[0]))),
                 new VariableExpression(calcVarBase));
 
-            expressions.b(new CalcVarOperation.Set(logicManager.getVariable(Str.create(strArray[0])),
+            expressions.add(new CalcVarOperation.Set(logicManager.getVariable(Str.create(strArray[0])),
                 (ICalcVarExpression) calcVarExpressionBase));
             variables.Add(operand);
         }

@@ -115,9 +115,9 @@ namespace EditorWindows
                 Sequence curSequence = meshAnimator.getCurrentSequence();
                 if (curSequence.myKeyFrames != null)
                 {
-                    for (int i = 0; i < curSequence.myKeyFrames.Count; ++i)
+                    for (int i = 0; i < curSequence.myKeyFrames.size(); ++i)
                     {
-                        KeyFrame frame = curSequence.myKeyFrames[i];
+                        KeyFrame frame = curSequence.myKeyFrames.get(i);
                         myTimeLinePanel.getTimelineGrid().setKeyFrame(frame.myFrame, true, false);
                     }
                     myTimeLinePanel.getTimelineGrid().setLastFrame(meshAnimator.SequenceFrameCount - 1, true);

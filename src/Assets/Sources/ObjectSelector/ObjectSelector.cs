@@ -124,9 +124,9 @@ namespace ni.game.logic
 			for(int i = entityTransformable.GetLayer(); i >= 0; i--)
 			{
 				IIndexedCollection<ForwardingEntity> layerEntities = lo.getEntities (i);
-				for (int j = layerEntities.getCount () - 1; j >= 0; j--)
+				for (int j = layerEntities.size () - 1; j >= 0; j--)
 				{
-					ForwardingEntity otherEntity = layerEntities.getAt (j);
+					ForwardingEntity otherEntity = layerEntities.get (j);
 					if( otherEntity.isAlive () && otherEntity.getComponent<SpotComponent>(SpotComponent.index) == null )
 					{
 						ObjectTransform otherEntityTransformable = otherEntity.getComponent<ObjectTransform> (ObjectTransform.index);
@@ -394,7 +394,7 @@ namespace ni.game.logic
 
             isSmall = gdc.myGameObjectDescriptor.getSelectorType() != "big";
 
-            if (gdc.myGameObjectDescriptor.getSelectorType() == "no" && !blackboardCmpnt.myBlackboard.has(SystemStrings.str_forceSelector))
+            if (gdc.myGameObjectDescriptor.getSelectorType() == "no" && !blackboardCmpnt.myBlackboard.containsKey(SystemStrings.str_forceSelector))
 				return null;
 			
 			// define color at level editor
@@ -427,12 +427,12 @@ namespace ni.game.logic
 							return null;
 						}
 						
-						if( featuresInMenu.getAt(0).GetType() != typeof(ActorWorkFeature))
+						if( featuresInMenu.get(0).GetType() != typeof(ActorWorkFeature))
 						{
 							return SystemStrings.str_idle2;
 						}
 						
-						image = (ActorWorkFeature)featuresInMenu.getAt(0);
+						image = (ActorWorkFeature)featuresInMenu.get(0);
 					}
 					else
 					{
@@ -535,7 +535,7 @@ namespace ni.game.logic
 		{
 			BlackboardComponent blackboardCmpnt = entity.getComponent<BlackboardComponent>(BlackboardComponent.index);
 			
-			if (blackboardCmpnt.myBlackboard.has (SystemStrings.str_definedSelectorColor))
+			if (blackboardCmpnt.myBlackboard.containsKey (SystemStrings.str_definedSelectorColor))
 			{
 				return (Str)blackboardCmpnt.myBlackboard.get(SystemStrings.str_definedSelectorColor);
 			}

@@ -28,7 +28,7 @@ namespace ni.game.logic
 					Str name = array.getItem (i).getStr("name");
 					ShopItem shopItem = ShopItem.unserialize(array.getItem (i));
 					
-					myShopItems.add (name, shopItem);
+					myShopItems.set (name, shopItem);
 				}
 			}
 		}

@@ -352,7 +352,7 @@ namespace Editor {
                 myEntities.Add (entity);
 
                 myPartNames.Add (partName);
-                myParts.add (partName, entity);
+                myParts.set (partName, entity);
 
                 return entity;
             }
@@ -394,7 +394,7 @@ namespace Editor {
             myEntities.Add (entity);
 
             myPartNames.Add (parts.mySequenceName);
-            myParts.add (parts.mySequenceName, entity);
+            myParts.set (parts.mySequenceName, entity);
 
             setPartEntity (entity, true);
         }
@@ -636,7 +636,7 @@ namespace Editor {
                 myMainEntity.GetComponent<NameComponent>(NameComponent.index).SetNameComponentData(str_MainPartName);
 
                 myPartNames.Add (str_MainPartName);
-                myParts.add (str_MainPartName, myMainEntity);
+                myParts.set (str_MainPartName, myMainEntity);
             }else if (json.getBool("composite", false)){
 
                 nameOfBase = json.getStr ("base");
@@ -650,7 +650,7 @@ namespace Editor {
                 myMainEntity.GetComponent<NameComponent>(NameComponent.index).SetNameComponentData(str_MainPartName);
 
                 myPartNames.Add (str_MainPartName);
-                myParts.add (str_MainPartName, myMainEntity);
+                myParts.set (str_MainPartName, myMainEntity);
 
                 List<ni.animation.mesh.SequencePart> parts = myMainMeshAnimator.getParts ();
 
@@ -671,7 +671,7 @@ namespace Editor {
                 myMainEntity.GetComponent<NameComponent>(NameComponent.index).SetNameComponentData(str_MainPartName);
 
                 myPartNames.Add (str_MainPartName);
-                myParts.add (str_MainPartName, myMainEntity);
+                myParts.set (str_MainPartName, myMainEntity);
 
                 setPartEntity (myMainEntity, true);
 

@@ -472,7 +472,7 @@ namespace Editor
         {
             for (int i = 0; i < myClipboardEntities.Count(); i++)
             {
-                ForwardingEntity oldEntity = myClipboardEntities.ItemAt(i);
+                ForwardingEntity oldEntity = myClipboardEntities.get(i);
                 if (oldEntity.isAlive())
                 {
                     GameContext.entityEngine.destroyEntity(oldEntity);
@@ -480,7 +480,7 @@ namespace Editor
             }
             CloneSelection(Vector2.zero, false, false);
             EELevelObject levelObject = (EELevelObject)LevelObject.getLevelObject();
-            myClipboardEntities.Clear();
+            myClipboardEntities.clear();
             List<ForwardingEntity> ugoList = SelectionManager.GetSelectedObjects();
             for (int i = 0; i < ugoList.Count; i++)
             {
@@ -488,7 +488,7 @@ namespace Editor
                 ObjectTransform component = @object.GetComponent<ObjectTransform>(ObjectTransform.index);
                 if (component != null)
                 {
-                    myClipboardEntities.Add(@object);
+                    myClipboardEntities.add(@object);
                     levelObject.removeEntity(@object);
                     component.GetBaseObject().setActive(false);
                     GetClipboardHolder().addChild(component.GetBaseObject(), component.GetPosition3D(), false);
@@ -503,7 +503,7 @@ namespace Editor
             EELevelObject lobj = (EELevelObject)LevelObject.getLevelObject();
             for (int i = 0; i < myClipboardEntities.Count(); i++)
             {
-                ForwardingEntity clone = SpotEditorUtils.CloneWithOffset(myClipboardEntities.ItemAt(i), default(Vector2));
+                ForwardingEntity clone = SpotEditorUtils.CloneWithOffset(myClipboardEntities.get(i), default(Vector2));
                 SetupEntityInteraction(clone);
                 lobj.addEntity(LayerState.GetCurrentLayer(), clone);
                 SelectionManager.SelectObject(clone, this, false, false);
@@ -1081,7 +1081,7 @@ namespace Editor
                         IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
                         for (int j = entities.Count() - 1; j >= 0; j--)
                         {
-                            ForwardingEntity entity_ = entities.Get(j);
+                            ForwardingEntity entity_ = entities.get(j);
                             SetupEntityInteraction(entity_);
                         }
                     }
@@ -1204,9 +1204,9 @@ namespace Editor
             string key = dot.myId.ToString();
             for (int i = 0; i < mySpotsForDots.Count(); i++)
             {
-                if (mySpotsForDots.ItemAt(i).name == key)
+                if (mySpotsForDots.get(i).name == key)
                 {
-                    mySpotsForDots.Get(i).destroy();
+                    mySpotsForDots.get(i).destroy();
                     return;
                 }
             }
@@ -1217,9 +1217,9 @@ namespace Editor
             string key = dot.myId.ToString();
             for (int i = 0; i < mySpotsForDots.Count(); i++)
             {
-                if (mySpotsForDots.ItemAt(i).name == key)
+                if (mySpotsForDots.get(i).name == key)
                 {
-                    return mySpotsForDots.ItemAt(i);
+                    return mySpotsForDots.get(i);
                 }
             }
             return null;
@@ -1276,7 +1276,7 @@ namespace Editor
             }
             Spot spot = BaseObject.createObject<Spot>(null, true);
             SetupSpot(entity_, dot, spot);
-            mySpotsForDots.Add(spot);
+            mySpotsForDots.add(spot);
             if (dot.myData == SystemStrings.str_smallSelector || dot.myData == SystemStrings.str_bigSelector)
             {
                 CreateSelectorSpot(entity_, dot, spot);
@@ -1600,13 +1600,13 @@ namespace Editor
             string key = dot.myId.ToString();
             for (int i = 0; i < mySpotsForDots.Count(); i++)
             {
-                if (mySpotsForDots.ItemAt(i).name == key)
+                if (mySpotsForDots.get(i).name == key)
                 {
-                    mySpotsForDots.ItemAt(i).setActive(true);
+                    mySpotsForDots.get(i).setActive(true);
                 }
                 else
                 {
-                    mySpotsForDots.ItemAt(i).setActive(false);
+                    mySpotsForDots.get(i).setActive(false);
                 }
             }
             GameContext.eventRouter.fireEvent<DotSelectedEvent>(new DotSelectedEvent(dot));
@@ -1804,7 +1804,7 @@ namespace Editor
             IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.getFamily(new Type[] { typeof(SpotComponent) }).getMask());
             for (int i = 0; i < spots.Count(); i++)
             {
-                ForwardingEntity entity = (ForwardingEntity)spots.ItemAt(i).GetEntity();
+                ForwardingEntity entity = (ForwardingEntity)spots.get(i).GetEntity();
                 ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 LayerState.SetEntityVisible(entity, visible && LayerState.IsVisible(component.GetLayer()));
             }
@@ -1863,7 +1863,7 @@ namespace Editor
                 IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
                 for (int j = entities.Count() - 1; j >= 0; j--)
                 {
-                    ForwardingEntity entity = entities.Get(j);
+                    ForwardingEntity entity = entities.get(j);
                     ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                     if (event_.bounds.Contains(GameContext.createUICamera().WorldToViewportPoint(component.GetBaseObject().transform.position)))
                     {

@@ -175,11 +175,11 @@ namespace App
             bool ad = true)
         {
             var ae = false;
-            for (var af = aa.GetCount() - 1;
+            for (var af = aa.size() - 1;
                  af >= 0;
                  af--)
             {
-                if (SelectionManager.SelectObject(aa.GetAt(af), ab, ac, false))
+                if (SelectionManager.SelectObject(aa.get(af), ab, ac, false))
                     ae = true;
             }
 

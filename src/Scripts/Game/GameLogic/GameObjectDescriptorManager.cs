@@ -127,7 +127,7 @@ namespace ni.game.logic
             
             Str recipeName = recipe.getName();
             myCraftRecipes.Add(recipe);
-            myCraftRecipesByName.add(recipeName, recipe);
+            myCraftRecipesByName.set(recipeName, recipe);
             
             Str recipeType = recipe.getType();
             if (!Str.isNullOrEmpty(recipeType))

@@ -117,7 +117,7 @@ namespace ni.game.logic
 
         private static void setModifierValue(Str key, float value, KeyValueMap<Str, float> map)
         {
-            map.add(key, value);
+            map.set(key, value);
         }
 
         public static JsonSerializer serialize(JsonSerializer coefficientsContainer = null)

@@ -128,7 +128,7 @@ namespace ni.game.based
 		{
 			if (myLevelStrings != null)
 			{
-				myLevelStrings.put(levelString, value);
+				myLevelStrings.set(levelString, value);
 			}
 		}
 

@@ -33,10 +33,10 @@ namespace EditorEvents
 				return NodeResult.Failure;
 
 			var time = GameTime.RealtimeSinceStartupForGameplay();
-			var lastWorkerTime = myLastWorker.GetOrDefault(role);
+			var lastWorkerTime = myLastWorker.get(role);
 			if (time - lastWorkerTime < 0.25f)
 				return NodeResult.Failure;
-			myLastWorker.Put(role, time);
+			myLastWorker.set(role, time);
 			UnitWorkQueue.freeWorker(role, aEntity);
 			if (UnitWorkQueue.acceptWork(role, aEntity))
 			{

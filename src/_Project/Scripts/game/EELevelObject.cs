@@ -63,7 +63,7 @@ namespace ni.game.based
 
         public static float getSpeedLogicCoefficient(Str role)
         {
-            if (myLogicSpeedCoefficients.contains(role))
+            if (myLogicSpeedCoefficients.containsKey(role))
             {
                 return myLogicSpeedCoefficients.get(role);
             }
@@ -72,7 +72,7 @@ namespace ni.game.based
 
         public static void setSpeedLogicCoefficient(Str role, float value)
         {
-            myLogicSpeedCoefficients.put(role, value);
+            myLogicSpeedCoefficients.set(role, value);
         }
         
         protected static void clearSpeedLogicCoefficient()
@@ -186,9 +186,9 @@ namespace ni.game.based
                 GameContext.entityEngine.createFilter(typeof(NameComponent)).build(),
                 new NamedObjects());
 
-            for (int i = 0; i < entities.getLength(); i++)
+            for (int i = 0; i < entities.size(); i++)
             {
-                ForwardingEntity entity = (ForwardingEntity)entities.getEntityByIndex(i).getEntity();
+                ForwardingEntity entity = (ForwardingEntity)entities.get(i).getEntity();
 
                 EntityBindings gameObjectDataComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
                 if (gameObjectDataComponent.myGameObjectDescriptor != null)
@@ -276,9 +276,9 @@ namespace ni.game.based
                     typeof(AnimationComponent)).
                     build());
 
-            for (int i = 0; i < entitiesWithLogicStepManagerComponent.getLength(); i++)
+            for (int i = 0; i < entitiesWithLogicStepManagerComponent.size(); i++)
             {
-                entitiesWithLogicStepManagerComponent.getEntityByIndex(i).GetComponent<AnimationComponent>(AnimationComponent.index).update(0, 1f);
+                entitiesWithLogicStepManagerComponent.get(i).GetComponent<AnimationComponent>(AnimationComponent.index).update(0, 1f);
             }
         }
 
@@ -289,9 +289,9 @@ namespace ni.game.based
             ActionList<SpotNode> spots = new ActionList<SpotNode>(8);
             dotComponent.CollectDotsByData(SystemStrings.str_blocker, blockers);
 
-            if (blockers.length() > 0)
+            if (blockers.size() > 0)
             {
-                for (int i = 0; i < blockers.length(); i++)
+                for (int i = 0; i < blockers.size(); i++)
                 {
                     Dot blockerDot = blockers.get(i);
                     Vector3 pos = DotComponent.ComputeDotWorldPosition((Entity)entity, blockerDot, null, false);
@@ -299,7 +299,7 @@ namespace ni.game.based
                     SpotNode spot = SpotManager.findNearestSpot(pos);
                     if (spot != null && !spot.getBlockers().Contains(entity))
                     {
-                        spots.push_back(spot);
+                        spots.add(spot);
                         if (!spot.getBlockers().Contains(entity)) spot.addBlocker(entity);
                     }
                 }
@@ -309,7 +309,7 @@ namespace ni.game.based
                 SpotNode spot = SpotManager.findNearestSpot(DotComponent.GetDotPosition((Entity)entity, null));
                 if (spot != null)
                 {
-                    spots.push_back(spot);
+                    spots.add(spot);
                     if (!spot.getBlockers().Contains(entity)) spot.addBlocker(entity);
                 }
             }
@@ -373,9 +373,9 @@ namespace ni.game.based
             
             IGenericIndexed<Entity> upSpriteRendererIntercepterEntities = GameContext.entityEngine.getEntitiesCollection(
                 GameContext.entityEngine.createFilter(typeof(MeshAnimationComponent), typeof(NameComponent)).build());
-            for (int i = 0; i < upSpriteRendererIntercepterEntities.getLength(); ++i)
+            for (int i = 0; i < upSpriteRendererIntercepterEntities.size(); ++i)
             {
-                ForwardingEntity sourceEntity = (ForwardingEntity)upSpriteRendererIntercepterEntities.getEntityByIndex(i).getEntity();
+                ForwardingEntity sourceEntity = (ForwardingEntity)upSpriteRendererIntercepterEntities.get(i).getEntity();
                 ObjectTransform transformDataComponent = sourceEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 if (transformDataComponent != null && transformDataComponent.GetBaseObject() != null)
                 {
@@ -436,7 +436,7 @@ namespace ni.game.based
                 }
             }
 
-            for (int entityIndex = 0; entityIndex < myEntitiesForBinding.length(); ++entityIndex)
+            for (int entityIndex = 0; entityIndex < myEntitiesForBinding.size(); ++entityIndex)
                 GameContext.gameObjectDescriptorManager.bindEntity(myEntitiesForBinding.get(entityIndex), null);
             myEntitiesForBinding.clear();
 
@@ -538,7 +538,7 @@ namespace ni.game.based
 
                 IIndexedCollection<ForwardingEntity> layerEntities = myLevelObjects.getLayerEntities(i);
                 JsonSerializer.Array objectsArray = layer.addArray("objects");
-                for(int j = 0; j < layerEntities.length(); j++)
+                for(int j = 0; j < layerEntities.size(); j++)
                 {
                     ForwardingEntity entity = layerEntities.get(j);
 
@@ -749,7 +749,7 @@ namespace ni.game.based
                 // Пока tween не поставлен на рестар (в unload) - проигрывалась бы долгая анимация
                 if (!GameContext.isMapEditor() && !entityJson.getBool("isDecor", false))
                 {
-                    myEntitiesForBinding.push_back(entity);
+                    myEntitiesForBinding.add(entity);
                 }
             }
 
@@ -788,7 +788,7 @@ namespace ni.game.based
             if (featuresUnderBoost == null)
             {
                 featuresUnderBoost = new List<FeatureBase>();
-                myFeaturesUnderBoostProductionSpeed.put(label, featuresUnderBoost);
+                myFeaturesUnderBoostProductionSpeed.set(label, featuresUnderBoost);
             }
 
             List<ForwardingEntity> inQueueEntities = LabelComponent.GetLabeledEntities(label);
@@ -819,7 +819,7 @@ namespace ni.game.based
                         }
                     });
                     
-                    myAddLabelListeners.put(label, listenerHolder);
+                    myAddLabelListeners.set(label, listenerHolder);
                 }
                 else
                 {

@@ -64,7 +64,7 @@ namespace ni.game.logic.actions
 				{
 					if( entityLogicComponent != null )
 					{
-						checkEntity = entityLogicComponent.myBlackboard.Get( myVar ) as ForwardingEntity;
+						checkEntity = entityLogicComponent.myBlackboard.get( myVar ) as ForwardingEntity;
 						if( checkEntity != null ) clearComponent = checkEntity.GetComponent<BlackboardComponent>( BlackboardComponent.index );
 					}
 				}
@@ -86,7 +86,7 @@ namespace ni.game.logic.actions
 				{
 					if( checkEntity != null && checkEntity.isAlive() )
 					{
-						if( myIsClear && clearComponent != null ) clearComponent.myBlackboard.Remove( myVar );
+						if( myIsClear && clearComponent != null ) clearComponent.myBlackboard.remove( myVar );
 						ActionBase.processAllActions( feature, myActions, checkEntity, complete );
 						return;
 					}

@@ -60,7 +60,7 @@ namespace ni.game.logic.actions
 				{
 					BlackboardComponent entityLogicComponent = entity.GetComponent<BlackboardComponent>( BlackboardComponent.index );
 					if( entityLogicComponent != null )
-						checkEntity = entityLogicComponent.myBlackboard.Get( myVar ) as ForwardingEntity;
+						checkEntity = entityLogicComponent.myBlackboard.get( myVar ) as ForwardingEntity;
 				}
 				else
 				{

@@ -162,7 +162,7 @@ namespace ni.game.logic.features
 			
 			if (blackboardComponent.myBlackboard.get(SystemStrings.str_acceptedForWork) == null)
 			{
-				if (!blackboardComponent.myBlackboard.contains(SystemStrings.str_clickActionsDisabled))
+				if (!blackboardComponent.myBlackboard.containsKey(SystemStrings.str_clickActionsDisabled))
 				{
 					GameContext.eventRouter.fireEvent(new FeaturesMenuEvent(this, entity, true));
 				}

@@ -144,7 +144,7 @@ namespace ni.game.logic.features
 			MeshAnimationComponent meshAnimatorComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
 
 			Str str_featureId =  Str.create("IdleAnimationFeature" + myId);
-			if (!blackboardComponent.myBlackboard.contains(str_featureId))
+			if (!blackboardComponent.myBlackboard.containsKey(str_featureId))
 			{
 				base.unbind(entity);
 				

@@ -15,11 +15,11 @@ public static class KeyFrameUtils
     {
         if (sequence.myCameras != null)
         {
-            for (int i = 0; i < sequence.myCameras.A(); i++)
+            for (int i = 0; i < sequence.myCameras.size(); i++)
             {
-                if (sequence.myCameras.b(i) != null)
+                if (sequence.myCameras.get(i) != null)
                 {
-                    AddKeyFrame(keyFrame, sequence.myCameras.b(i));
+                    AddKeyFrame(keyFrame, sequence.myCameras.get(i));
                 }
             }
             return;
@@ -28,7 +28,7 @@ public static class KeyFrameUtils
         if (sequence.myKeyFrames == null)
             sequence.myKeyFrames = new ActionList<KeyFrame>(8);
 
-        sequence.myKeyFrames.b(keyFrame);
+        sequence.myKeyFrames.add(keyFrame);
     }
 
     public static KeyFrame FillKeyFrame(KeyFrame keyFrame, Str partName, Entity entity, int frame = 0)

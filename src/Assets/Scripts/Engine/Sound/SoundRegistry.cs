@@ -14,7 +14,7 @@ namespace Audio
 
     public void Load()
     {
-      this.myMap.A();
+      this.myMap.clear();
       TextFile fromFile = new TextFile("Assets/DontCommit/Resources/Common/Config/SoundsRegistry.txt");
       string text;
       if (fromFile.FileExists())
@@ -54,7 +54,7 @@ namespace Audio
             if ((double) volume != 0.0)
               entry.myVolume = volume / 100f;
             entry.myFiles.Add(Str.create(columns[2]));
-            this.myMap.a(entry.myKey, entry);
+            this.myMap.set(entry.myKey, entry);
           }
         }
       }
@@ -63,7 +63,7 @@ namespace Audio
     public SoundEntry Pick(Str key, out Str file)
     {
       file = Str.Empty;
-      SoundEntry entry = this.myMap.B(key);
+      SoundEntry entry = this.myMap.get(key);
       if (entry != null)
       {
         int probability = NIMathUtils.randomNormal(1, 100);

@@ -100,7 +100,7 @@ namespace rescueteam.ui
 
             if (icon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[0].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[0].getFirst());
 
                 icon.setMesh(iconName);
             }
@@ -109,7 +109,7 @@ namespace rescueteam.ui
 
             if (firstBlockIcon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[1].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[1].getFirst());
 
                 firstBlockIcon.setMesh(iconName);
             }
@@ -118,7 +118,7 @@ namespace rescueteam.ui
 
             if (secondBlockIcon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[2].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[2].getFirst());
 
                 secondBlockIcon.setMesh(iconName);
             }
@@ -139,7 +139,7 @@ namespace rescueteam.ui
 
             if (icon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[0].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[0].getFirst());
 
                 icon.setMesh(iconName);
             }
@@ -148,7 +148,7 @@ namespace rescueteam.ui
 
             if (firstBlockIcon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[1].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[1].getFirst());
 
                 firstBlockIcon.setMesh(iconName);
             }
@@ -157,7 +157,7 @@ namespace rescueteam.ui
 
             if (secondBlockIcon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[2].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[2].getFirst());
 
                 secondBlockIcon.setMesh(iconName);
             }
@@ -166,7 +166,7 @@ namespace rescueteam.ui
 
             if (thirdBlockIcon != null)
             {
-                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[3].A());
+                Str iconName = LogicHelper.getIcon2Name(evt.myPartNames[3].getFirst());
 
                 thirdBlockIcon.setMesh(iconName);
             }

@@ -155,7 +155,7 @@ namespace ni.animation
 				}
 			}
 
-			mapToWrite.put(aSerializer, filePath);
+			mapToWrite.set(aSerializer, filePath);
 		}
 
 		private static void importMeshAnimatorFromTPSheet(string tpSheetFile, Str fileNameWithoutExt, string filePath, string atlasPath)
@@ -211,7 +211,7 @@ namespace ni.animation
 				}
 			}
 
-			mapToWrite.put(aSerializer, filePath);
+			mapToWrite.set(aSerializer, filePath);
 		}
 
 		private static CompositeClass registerPartForComposite(Dictionary<Str, CompositeClass> compositesMap, Str objectName)
@@ -349,7 +349,7 @@ namespace ni.animation
 					initialSequenceName = Str.create(fNames[1]);
 					if (initialSequenceName.String != "shadow" && initialSequenceName.String != "bounds" && initialSequenceName.String != "hotzone")
 					{
-						aMap.add(objectName.String, aSerializer);
+						aMap.set(objectName.String, aSerializer);
 					}
 					PartTypeEnum partType;
 					float z;
@@ -503,7 +503,7 @@ namespace ni.animation
 							if (sh == null && cameraIndex != -1)
 							{
 								sh = new SequenceHelper(o, fNames[1]);
-								sequenceHelpersMap.add(objectName.String + oldSequenceName, sh);
+								sequenceHelpersMap.set(objectName.String + oldSequenceName, sh);
 							}
 						}
 					}
@@ -1148,7 +1148,7 @@ namespace ni.animation
 			}
 
 
-			mapToWrite.put(aSerializer, filePath);
+			mapToWrite.set(aSerializer, filePath);
 		}
 
 		private static void processMeshAnimatorFile(string txtFile, string localePath, JsonSerializer.Array atlasesArray)
@@ -1356,7 +1356,7 @@ namespace ni.animation
 					importSplineAnimatorFromXMLsAnimation(jsonAnimation, animation, tex);
 					myNodesStack.pop();
 				}
-				mapToWrite.put(aSerializer, filePath);
+				mapToWrite.set(aSerializer, filePath);
 			}
 		}
 
@@ -1661,7 +1661,7 @@ namespace ni.animation
 					for (int j = 0; j < sequences.size(); j++)
 					{
 						JsonSerializer obj = sequences.getItem(j);
-						SEQUENCE_DICTIONARY.push(obj.getString("name"));
+						SEQUENCE_DICTIONARY.add(obj.getString("name"));
 					}
 				}
 			}
@@ -1686,7 +1686,7 @@ namespace ni.animation
 
 					for (int j = 0; j < sequencesArray.size(); j++)
 					{
-						sequences.put(animatorMappingArray.getItem(i).getStr("name"), animatorMappingArray.getItem(i).getStr("targetName"));
+						sequences.set(animatorMappingArray.getItem(i).getStr("name"), animatorMappingArray.getItem(i).getStr("targetName"));
 					}
 				}
 

@@ -20,13 +20,13 @@ namespace ni.ui
 		public static void dispatch(ActionList<BaseObject> objects, Event eventObject)
 		{
 			eventObject.stopPropagation = false;
-			eventObject.setTarget(objects.getAt(0));
+			eventObject.setTarget(objects.get(0));
 
 			for (int i = objects.size() - 1; i >= 0 && !eventObject.stopPropagation; i--)
 			{
 				try
 				{
-					eventObject.capture(objects.getAt(i));
+					eventObject.capture(objects.get(i));
 				}
 				catch (System.Exception e)
 				{
@@ -38,7 +38,7 @@ namespace ni.ui
 			{
 				try
 				{
-					eventObject.bubble(objects.getAt(i));
+					eventObject.bubble(objects.get(i));
 				}
 				catch (System.Exception e)
 				{

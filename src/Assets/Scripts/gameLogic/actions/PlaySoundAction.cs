@@ -31,10 +31,10 @@ namespace ni.game.logic.actions
         {
             get
             {
-                if (mySoundPathOptions.Count() > 0)
+                if (mySoundPathOptions.size() > 0)
                 {
-                    var value = NIMathUtils.randomNormal(0, mySoundPathOptions.Count());
-                    return mySoundPathOptions.Get(value);
+                    var value = NIMathUtils.randomNormal(0, mySoundPathOptions.size());
+                    return mySoundPathOptions.get(value);
                 }
 
                 return mySoundPath;
@@ -76,7 +76,7 @@ namespace ni.game.logic.actions
                 for (var i = 0; i < randomSoundPathOptions.size(); i++)
                 {
                     var arr = randomSoundPathOptions.getItem(i);
-                    mySoundPathOptions.Add(arr.getString("playSound", ""));
+                    mySoundPathOptions.add(arr.getString("playSound", ""));
                 }
             }
 

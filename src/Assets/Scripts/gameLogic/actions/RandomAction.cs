@@ -26,7 +26,7 @@ namespace ni.game.logic.actions
                 for (var i = 0; i < actions.size(); i++)
                 {
                     var arr = actions.getItem(i);
-                    myActions.Add(ActionFabric.loadFromJson(arr));
+                    myActions.add(ActionFabric.loadFromJson(arr));
                 }
             }
         }
@@ -36,8 +36,8 @@ namespace ni.game.logic.actions
             base.process(feature, entity, complete);
             if (checkAllConditions(entity))
             {
-                var chosenVariantNumber = NIMathUtils.randomNormal(0, myActions.Count());
-                myActions.Get(chosenVariantNumber).process(feature, entity, complete);
+                var chosenVariantNumber = NIMathUtils.randomNormal(0, myActions.size());
+                myActions.get(chosenVariantNumber).process(feature, entity, complete);
                 return;
             }
 

@@ -68,7 +68,7 @@ namespace ni.game.logic.actions
                 for (var i = 0; i < complete.size(); i++)
                 {
                     var arr = complete.getItem(i);
-                    myActions.Add(ActionFabric.loadFromJson(arr));
+                    myActions.add(ActionFabric.loadFromJson(arr));
                 }
             }
         }

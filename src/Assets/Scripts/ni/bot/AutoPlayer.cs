@@ -260,8 +260,8 @@ namespace App {
             BlackboardComponent blackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             if (blackboard != null) {
                 if (blackboard.myBlackboard != null) {
-                    canAct = blackboard.myBlackboard.GetValue(SystemStrings.str_acceptedForWork) == null &&
-                          blackboard.myBlackboard.GetBool(SystemStrings.str_clickActionsDisabled) == false;
+                    canAct = blackboard.myBlackboard.get(SystemStrings.str_acceptedForWork) == null &&
+                          blackboard.myBlackboard.getValue<bool>(SystemStrings.str_clickActionsDisabled) == false;
                 }
             }
 

@@ -71,7 +71,7 @@ namespace ni.game.logic.features
 				for(int j = 0; j < actionsBeforeWorkWorker.size(); j++)
 				{
 					JsonSerializer subChildAction = actionsBeforeWorkWorker.getItem(j);
-					actorData.myActionsBeforeWorkWorker.Add(ActionFabric.loadFromJson(subChildAction));
+					actorData.myActionsBeforeWorkWorker.add(ActionFabric.loadFromJson(subChildAction));
 				}
 			}
 
@@ -125,10 +125,10 @@ namespace ni.game.logic.features
 				{
 					return mySoundPathDelegate().ToString();
 				}
-				if(mySoundPathOptions.Count() > 0)
+				if(mySoundPathOptions.size() > 0)
 				{
-					int i = NIMathUtils.randomNormal(0, mySoundPathOptions.Count());
-					return mySoundPathOptions.getIndex(i);
+					int i = NIMathUtils.randomNormal(0, mySoundPathOptions.size());
+					return mySoundPathOptions.get(i);
 				}
 				else
 				{
@@ -187,7 +187,7 @@ namespace ni.game.logic.features
 				for(int j = 0; j < actionsBeforeWorkTarget.size(); j++)
 				{
 					JsonSerializer subChildAction = actionsBeforeWorkTarget.getItem(j);
-					myActionsBeforeWorkTarget.Add(ActionFabric.loadFromJson(subChildAction));
+					myActionsBeforeWorkTarget.add(ActionFabric.loadFromJson(subChildAction));
 				}
 			}
 			actionsBeforeWorkTarget = json.getArray("cannotQueueActions");
@@ -196,7 +196,7 @@ namespace ni.game.logic.features
 				for(int j = 0; j < actionsBeforeWorkTarget.size(); j++)
 				{
 					JsonSerializer subChildAction = actionsBeforeWorkTarget.getItem(j);
-					myCannotQueueActions.Add(ActionFabric.loadFromJson(subChildAction));
+					myCannotQueueActions.add(ActionFabric.loadFromJson(subChildAction));
 				}
 			}
 
@@ -223,7 +223,7 @@ namespace ni.game.logic.features
 				for(int i = 0; i < actionsBeforeWorkTarget.size(); i++)
 				{
 					JsonSerializer child = actionsBeforeWorkTarget.getItem(i);
-					mySoundPathOptions.Add(child.getString("playSound", ""));
+					mySoundPathOptions.add(child.getString("playSound", ""));
 				}
 			}
 
@@ -251,25 +251,25 @@ namespace ni.game.logic.features
 			{
 				actionsByType.AddRange(myReturnedToBaseFeature.getActionsByType(actionType));
 			}
-			for(int j = 0; j < myActions.Count(); j++)
+			for(int j = 0; j < myActions.size(); j++)
 			{
-				if(myActions.getIndex(j).getType() == actionType)
+				if(myActions.get(j).getType() == actionType)
 				{
-					actionsByType.Add(myActions.getIndex(j));
+					actionsByType.Add(myActions.get(j));
 				}
 			}
-			for(int j = 0; j < myActionsBeforeWorkTarget.Count(); j++)
+			for(int j = 0; j < myActionsBeforeWorkTarget.size(); j++)
 			{
-				if(myActionsBeforeWorkTarget.getIndex(j).getType() == actionType)
+				if(myActionsBeforeWorkTarget.get(j).getType() == actionType)
 				{
-					actionsByType.Add(myActionsBeforeWorkTarget.getIndex(j));
+					actionsByType.Add(myActionsBeforeWorkTarget.get(j));
 				}
 			}
-			for(int j = 0; j < myCannotQueueActions.Count(); j++)
+			for(int j = 0; j < myCannotQueueActions.size(); j++)
 			{
-				if(myCannotQueueActions.getIndex(j).getType() == actionType)
+				if(myCannotQueueActions.get(j).getType() == actionType)
 				{
-					actionsByType.Add(myCannotQueueActions.getIndex(j));
+					actionsByType.Add(myCannotQueueActions.get(j));
 				}
 			}
 			return actionsByType;
@@ -299,11 +299,11 @@ namespace ni.game.logic.features
 		}
 		public ActionBase getActionBeforeWorkTargetByType(Str actionType)
 		{
-			for(int j = 0; j < myActionsBeforeWorkTarget.Count(); j++)
+			for(int j = 0; j < myActionsBeforeWorkTarget.size(); j++)
 			{
-				if(myActionsBeforeWorkTarget.getIndex(j).getType() == actionType)
+				if(myActionsBeforeWorkTarget.get(j).getType() == actionType)
 				{
-					return myActionsBeforeWorkTarget.getIndex(j);
+					return myActionsBeforeWorkTarget.get(j);
 				}
 			}
 			return null;
@@ -379,7 +379,7 @@ namespace ni.game.logic.features
 
 		public override void doActions(ForwardingEntity entity, ActionCallback completed = null)
 		{
-			if(myActions.Count() == 0)
+			if(myActions.size() == 0)
 			{
 				GameContext.eventRouter.fireEvent(new CantDoActionsEvent(null));
 			}

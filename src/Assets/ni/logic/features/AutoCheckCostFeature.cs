@@ -96,7 +96,7 @@ namespace ni.game.logic.features
             {
                 listener.unbind();
             }
-            cb.myBlackboard.add(myDataId, new Listener(this, entity));
+            cb.myBlackboard.set(myDataId, new Listener(this, entity));
         }
 
         public override void unbind(ForwardingEntity entity)

@@ -40,7 +40,7 @@ namespace ni.game.logic.features
 				for(int i = 0; i < actions.size(); i++)
 				{
 					JsonSerializer child = actions.getItem(i);
-					myActionsMore.Add(ActionFabric.loadFromJson(child));
+					myActionsMore.add(ActionFabric.loadFromJson(child));
 				}
 			}
 
@@ -50,7 +50,7 @@ namespace ni.game.logic.features
 				for(int i = 0; i < actions.size(); i++)
 				{
 					JsonSerializer child = actions.getItem(i);
-					myActionsLess.Add(ActionFabric.loadFromJson(child));
+					myActionsLess.add(ActionFabric.loadFromJson(child));
 				}
 			}
 		}
@@ -116,7 +116,7 @@ namespace ni.game.logic.features
 				GameContext.gameplayProcessor.remove(listener);
 			}
 			listener = createLambda(entity);
-			cb.myBlackboard.add(myLabel, listener);
+			cb.myBlackboard.set(myLabel, listener);
 			GameContext.gameplayProcessor.add(listener);
 		}
 

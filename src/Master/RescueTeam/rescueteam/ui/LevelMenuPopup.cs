@@ -143,7 +143,7 @@ namespace rescueteam.ui
 			
 			ActionList<FeatureBase> features = showFeaturesMenuEvent.myFeaturesMenuFeature.getFeaturesInMenu();
 			
-			for (int i = features.getSize() - 1; i >= 0; i--)
+			for (int i = features.size() - 1; i >= 0; i--)
 			{
 				FeatureBase feature = features.get(i);
 				

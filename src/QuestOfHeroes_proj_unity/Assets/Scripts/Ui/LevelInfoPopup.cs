@@ -157,7 +157,7 @@ namespace ni.ui
 				BlackboardComponent l = myLastEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 				ActorWorkFeature actorWorkFeature = n.myGameObjectDescriptor.getFeature(SystemStrings.str_actorWork) as ActorWorkFeature;
-				if (actorWorkFeature != null && l != null && l.myBlackboard.HasValue(actorWorkFeature.unbindKey))
+				if (actorWorkFeature != null && l != null && l.myBlackboard.containsKey(actorWorkFeature.unbindKey))
 				{
 					actorWorkFeature = null;
 				}
@@ -326,9 +326,9 @@ namespace ni.ui
 
 		protected void updateDescription(BlackboardComponent bb, ActorWorkFeature actorWorkFeature, EntityBindings gameObjectDescriptorComponent)
 		{
-			if (bb != null && bb.myBlackboard.GetValue(SystemStrings.str_descriptionText) != null)
+			if (bb != null && bb.myBlackboard.get(SystemStrings.str_descriptionText) != null)
 			{
-				myDescription = (Str) bb.myBlackboard.GetValue(SystemStrings.str_descriptionText);
+				myDescription = (Str) bb.myBlackboard.get(SystemStrings.str_descriptionText);
 				return;
 			}
 
@@ -1298,7 +1298,7 @@ namespace ni.ui
 
 			{
 				BlackboardComponent l = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-				if ((l != null) && (l.myBlackboard.HasValue(SystemStrings.str_hidePopup)))
+				if ((l != null) && (l.myBlackboard.containsKey(SystemStrings.str_hidePopup)))
 				{
 					return true;
 				}

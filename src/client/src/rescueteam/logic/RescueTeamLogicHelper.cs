@@ -174,7 +174,7 @@ namespace rescueteam.logic
 		}
 		public static Str getCollectibleImage(Str varName)
 		{
-			return myCraftMap.obtainValue(varName);
+			return myCraftMap.get(varName);
 		}
 
 		public static bool isEvidenceWasShown(int evidenceIndex)

@@ -104,7 +104,7 @@ namespace ni.ui.borders {
                 _myRealBorder = createObject<BorderTiled>(null, false);
                 _myRealBorder.name = name.String;
                 _myRealBorder.isRealBorder = true;
-                myBordersMap.put(name, _myRealBorder);
+                myBordersMap.set(name, _myRealBorder);
 
                 if(AnimatorRegistry.isObjectExists(name, str_part0)) {
                     createPart(0, myResName, str_part0, 1f, 1f);

@@ -61,12 +61,12 @@ namespace EditorPanels
 						ActionList<KeyFrame> keyFrames = mesh.getSequence(index).myKeyFrames;
 						if(keyFrames != null)
 						{
-							for(int i = 0; i < keyFrames.Length(); i++)
+							for(int i = 0; i < keyFrames.size(); i++)
 							{
 								ActionList<KeyFrameCommand> commands = keyFrames.get(i).myCommands;
 								if(commands != null)
 								{
-									for(int j = commands.Length() - 1; j >= 0; j--)
+									for(int j = commands.size() - 1; j >= 0; j--)
 									{
 										KeyFrameCommand command = commands.get(j);
 										if(command is ParticleCommand)

@@ -55,7 +55,7 @@ namespace EditorEvents {
             Str personRole = personBindings.myGameObjectDescriptor.getRole();
 
             EntityBindings workRequestBindings = itemWorkOn.a<EntityBindings>(EntityBindings.index);
-            workerBlackboardComponent.myBlackboard.a(SystemStrings.str_lastWorkedItem, workRequestBindings.myGameObjectDescriptor.getRole());
+            workerBlackboardComponent.myBlackboard.set(SystemStrings.str_lastWorkedItem, workRequestBindings.myGameObjectDescriptor.getRole());
 
             float workTime = workRequestWorkFeature.getWorkTime() / 1000f;
 
@@ -67,14 +67,14 @@ namespace EditorEvents {
             float totalTime = workTime * GameContext.E().getWorkTimeCoeff(itemWorkOn) * workerState.myJobSpeedCoeff();
 
             if (currentNode.myInt == 0) {
-                if (workRequestBlackboardComponent.myBlackboard.B(personRole) == null) {
-                    workRequestBlackboardComponent.myBlackboard.A(personRole, 0);
+                if (workRequestBlackboardComponent.myBlackboard.get(personRole) == null) {
+                    workRequestBlackboardComponent.myBlackboard.set(personRole, 0);
                 }
 
                 ActorData actorData = workRequestWorkFeature.getActorData(personRole,
-                    (int) workRequestBlackboardComponent.myBlackboard.B(personRole));
-                workRequestBlackboardComponent.myBlackboard.A(personRole,
-                    (int) workRequestBlackboardComponent.myBlackboard.B(personRole) + 1);
+                    (int) workRequestBlackboardComponent.myBlackboard.get(personRole));
+                workRequestBlackboardComponent.myBlackboard.set(personRole,
+                    (int) workRequestBlackboardComponent.myBlackboard.get(personRole) + 1);
 
                 // Только теперь отправляем работать и эвенты о том что началась работа
                 currentNode.myInt = ++workRequest.myWorkersAtWorkPlace;
@@ -87,8 +87,8 @@ namespace EditorEvents {
 
                 if (currentNode.myInt == workRequest.getTotalActorsAmount()) {
                     // начали работать, 
-                    workRequestBlackboardComponent.myBlackboard.A(str_lastTimeSnapshot, GameTime.GetRealtimeSinceStartup(true));
-                    workRequestBlackboardComponent.myBlackboard.A(SystemStrings.str_workPercentage, 0f);
+                    workRequestBlackboardComponent.myBlackboard.set(str_lastTimeSnapshot, GameTime.GetRealtimeSinceStartup(true));
+                    workRequestBlackboardComponent.myBlackboard.set(SystemStrings.str_workPercentage, 0f);
 
                     GameContext.eventRouter.fireEvent<BeforeWorkOnItemEvent>(new BeforeWorkOnItemEvent(itemWorkOn));
 
@@ -123,14 +123,14 @@ namespace EditorEvents {
                 }
 
                 personMeshAnimator.setSequence(actorData.myActorSequence, SequenceSwitchType.Normal);
-                workerBlackboardComponent.myBlackboard.A(SystemStrings.str_actorSequenceOnWork, actorData.myActorSequence);
-                workerBlackboardComponent.myBlackboard.A(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish);
+                workerBlackboardComponent.myBlackboard.set(SystemStrings.str_actorSequenceOnWork, actorData.myActorSequence);
+                workerBlackboardComponent.myBlackboard.set(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish);
 
                 float currentSequenceFPS = personMeshAnimator.getCurrentSequenceFPS();
                 personMeshAnimator.setCurrentSequenceFPS((int) (currentSequenceFPS / workerState.myJobSpeedCoeff()));
                 
-                workerBlackboardComponent.myBlackboard.b(SystemStrings.str_workingProcess);
-                workerBlackboardComponent.myBlackboard.A(str_originalWorkFPS, currentSequenceFPS);
+                workerBlackboardComponent.myBlackboard.remove(SystemStrings.str_workingProcess);
+                workerBlackboardComponent.myBlackboard.set(str_originalWorkFPS, currentSequenceFPS);
 
                 EntityUtils.processRotation(worker, itemWorkOn,
                     actorData.myOrientationCamera,
@@ -155,18 +155,18 @@ namespace EditorEvents {
                 return NodeResult.Running;
             }
 
-            Str str = (Str) workerBlackboardComponent.myBlackboard.B(SystemStrings.str_workingProcess);
+            Str str = (Str) workerBlackboardComponent.myBlackboard.get(SystemStrings.str_workingProcess);
 
             if (str == SystemStrings.str_stopping) {
-                if (personMeshAnimator.getCurrentSequenceName(true) != workerBlackboardComponent.myBlackboard.B(SystemStrings.str_actorSequenceOnWork)) {
-                    GameContext.B(null)?.A("worker" + personMeshAnimator.getName() + " was working in sequence " + personMeshAnimator.getCurrentSequenceName(true) + " expected sequence: " + workerBlackboardComponent.myBlackboard.B(SystemStrings.str_actorSequenceOnWork));
-                    if (workerBlackboardComponent.myBlackboard.a(str_originalWorkFPS)) {
-                        workRequestBlackboardComponent.myBlackboard.A(personRole, null);
-                        personMeshAnimator.setCurrentSequenceFPS(TypeConvert.asInt(workerBlackboardComponent.myBlackboard.B(str_originalWorkFPS)));
-                        workerBlackboardComponent.myBlackboard.b(str_originalWorkFPS);
+                if (personMeshAnimator.getCurrentSequenceName(true) != workerBlackboardComponent.myBlackboard.get(SystemStrings.str_actorSequenceOnWork)) {
+                    GameContext.B(null)?.A("worker" + personMeshAnimator.getName() + " was working in sequence " + personMeshAnimator.getCurrentSequenceName(true) + " expected sequence: " + workerBlackboardComponent.myBlackboard.get(SystemStrings.str_actorSequenceOnWork));
+                    if (workerBlackboardComponent.myBlackboard.containsKey(str_originalWorkFPS)) {
+                        workRequestBlackboardComponent.myBlackboard.set(personRole, null);
+                        personMeshAnimator.setCurrentSequenceFPS(TypeConvert.asInt(workerBlackboardComponent.myBlackboard.get(str_originalWorkFPS)));
+                        workerBlackboardComponent.myBlackboard.remove(str_originalWorkFPS);
                     }
 
-                    workerBlackboardComponent.myBlackboard.A(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
+                    workerBlackboardComponent.myBlackboard.set(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
                 }
 
                 return NodeResult.Running;
@@ -177,7 +177,7 @@ namespace EditorEvents {
                     return NodeResult.Success;
                 }
 
-                workRequestBlackboardComponent.myBlackboard.b(SystemStrings.str_acceptedForWork);
+                workRequestBlackboardComponent.myBlackboard.remove(SystemStrings.str_acceptedForWork);
 
                 removeProgressBar(workRequestBlackboardComponent);
 
@@ -188,12 +188,12 @@ namespace EditorEvents {
                 }
 
                 for (int j = 0; j < workRequestWorkFeature.getActorRoles().Count; j++) {
-                    myDotsResult.b();
+                    myDotsResult.clear();
                     DotComponent workRequestDotComponent = itemWorkOn.a<DotComponent>(DotComponent.index);
                     workRequestDotComponent.CollectDotsByData(workRequestWorkFeature.getActorData(workRequestWorkFeature.getActorRoles()[j], 0).myInteractionDot, myDotsResult);
 
-                    for (int k = 0; k < myDotsResult.A(); k++) {
-                        workRequestDotComponent.RemoveBusyDot(myDotsResult.b(k).myId);
+                    for (int k = 0; k < myDotsResult.size(); k++) {
+                        workRequestDotComponent.RemoveBusyDot(myDotsResult.get(k).myId);
                     }
                 }
 
@@ -229,17 +229,17 @@ namespace EditorEvents {
                 }
 
                 if (returnedToBaseFeature != null) {
-                    workerBlackboardComponent.myBlackboard.a(SystemStrings.str_returnedToBase, returnedToBaseFeature);
+                    workerBlackboardComponent.myBlackboard.set(SystemStrings.str_returnedToBase, returnedToBaseFeature);
                 }
 
-                workerBlackboardComponent.myBlackboard.b(SystemStrings.str_workPercentage);
+                workerBlackboardComponent.myBlackboard.remove(SystemStrings.str_workPercentage);
 
                 GameContext.eventRouter.fireEvent<FinishWorkOnItemEvent>(new FinishWorkOnItemEvent(worker, itemWorkOn));
                 return NodeResult.Success;
             }
 
-            object lastCheckpointObj = workRequestBlackboardComponent.myBlackboard.B(SystemStrings.str_workPercentage);
-            object devTime = workRequestBlackboardComponent.myBlackboard.B(str_lastTimeSnapshot);
+            object lastCheckpointObj = workRequestBlackboardComponent.myBlackboard.get(SystemStrings.str_workPercentage);
+            object devTime = workRequestBlackboardComponent.myBlackboard.get(str_lastTimeSnapshot);
             float savedCheckpoint = lastCheckpointObj == null ? 0f : (float) lastCheckpointObj;
             float currTime = GameTime.GetRealtimeSinceStartup(true);
             float currRange = totalTime * (1f - savedCheckpoint) - (currTime - (float) devTime);
@@ -248,8 +248,8 @@ namespace EditorEvents {
                 // WORK IN PROGRESS - все еще работаем
                 if (currentNode.myInt == workRequestWorkFeature.getTotalActorsCount()) {
                     float finalCheckpointValue = 1f - (currRange / totalTime);
-                    workRequestBlackboardComponent.myBlackboard.A(SystemStrings.str_workPercentage, finalCheckpointValue);
-                    workRequestBlackboardComponent.myBlackboard.A(str_lastTimeSnapshot, currTime);
+                    workRequestBlackboardComponent.myBlackboard.set(SystemStrings.str_workPercentage, finalCheckpointValue);
+                    workRequestBlackboardComponent.myBlackboard.set(str_lastTimeSnapshot, currTime);
 
                     updateProgressBar(workRequestBlackboardComponent, finalCheckpointValue);
                 }
@@ -257,7 +257,7 @@ namespace EditorEvents {
                 return NodeResult.Running;
             }
 
-            workerBlackboardComponent.myBlackboard.A(SystemStrings.str_workingProcess, SystemStrings.str_stopping);
+            workerBlackboardComponent.myBlackboard.set(SystemStrings.str_workingProcess, SystemStrings.str_stopping);
 
             if (workRequestWorkFeature.mySoundDuringAction) {
                 PlaySoundAction.stopAudioSource(worker, workRequestWorkFeature.mySoundLabel);
@@ -265,14 +265,14 @@ namespace EditorEvents {
 
             AnimationComponent workerStateComponent = worker.a<AnimationComponent>(AnimationComponent.index);
             workerStateComponent.Stop(new ActionCallback(() => {
-                if (workerBlackboardComponent.myBlackboard.a(str_originalWorkFPS)) {
-                    workRequestBlackboardComponent.myBlackboard.A(personRole, null);
-                    personMeshAnimator.setCurrentSequenceFPS(TypeConvert.asInt(workerBlackboardComponent.myBlackboard.B(str_originalWorkFPS)));
-                    workerBlackboardComponent.myBlackboard.b(str_originalWorkFPS);
+                if (workerBlackboardComponent.myBlackboard.containsKey(str_originalWorkFPS)) {
+                    workRequestBlackboardComponent.myBlackboard.set(personRole, null);
+                    personMeshAnimator.setCurrentSequenceFPS(TypeConvert.asInt(workerBlackboardComponent.myBlackboard.get(str_originalWorkFPS)));
+                    workerBlackboardComponent.myBlackboard.remove(str_originalWorkFPS);
                 }
 
                 workerStateComponent.StartPlaying();
-                workerBlackboardComponent.myBlackboard.A(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
+                workerBlackboardComponent.myBlackboard.set(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
             }), SequenceSwitchType.Normal);
 
             return NodeResult.Running;
@@ -283,13 +283,13 @@ namespace EditorEvents {
             WorkerState workerState = worker.a<WorkerState>(WorkerState.index);
             ForwardingEntity target = workerState.myWorkRequest.myEntity;
 
-            if ((Str) blackboardComponent.myBlackboard.B(SystemStrings.str_workingProcess) != SystemStrings.str_arrived) {
+            if ((Str) blackboardComponent.myBlackboard.get(SystemStrings.str_workingProcess) != SystemStrings.str_arrived) {
                 GameContext.eventRouter.fireEvent<WorkerArrivedEvent>(new WorkerArrivedEvent(worker, target));
-                blackboardComponent.myBlackboard.A(SystemStrings.str_workingProcess, SystemStrings.str_arrived);
+                blackboardComponent.myBlackboard.set(SystemStrings.str_workingProcess, SystemStrings.str_arrived);
             }
 
             if (workerState.myIsCancelled) {
-                blackboardComponent.myBlackboard.b(SystemStrings.str_workingProcess);
+                blackboardComponent.myBlackboard.remove(SystemStrings.str_workingProcess);
                 return NodeResult.Success;
             }
 
@@ -340,19 +340,19 @@ namespace EditorEvents {
         private static ProgressBarCleaner myStatic = new ProgressBarCleaner();
 
         private static void removeProgressBar(BlackboardComponent workRequestBlackboardComponent) {
-            ProgressBarControl progressBar = workRequestBlackboardComponent.myBlackboard.B(str_workProgressBar) as ProgressBarControl;
+            ProgressBarControl progressBar = workRequestBlackboardComponent.myBlackboard.get(str_workProgressBar) as ProgressBarControl;
             
             if (progressBar != null) {
                 activeProgressBars.Remove(progressBar);
 
                 progressBar.setActive(false);
                 ProgressBarControl.pushToPool(progressBar);
-                workRequestBlackboardComponent.myBlackboard.b(str_workProgressBar);
+                workRequestBlackboardComponent.myBlackboard.remove(str_workProgressBar);
             }
         }
 
         public static ProgressBarControl GetProgressBar(BlackboardComponent bc) {
-            return bc.myBlackboard.B(str_workProgressBar) as ProgressBarControl;
+            return bc.myBlackboard.get(str_workProgressBar) as ProgressBarControl;
         }
 
         private static void updateProgressBar(BlackboardComponent bc, float value) {
@@ -370,7 +370,7 @@ namespace EditorEvents {
             activeProgressBars.Add(progressBar);
             progressBar.setActive(true);
             
-            blackboardComponent.myBlackboard.A(str_workProgressBar, progressBar);
+            blackboardComponent.myBlackboard.set(str_workProgressBar, progressBar);
             ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
 
             float offsetHeight = myMeshAnimationComponent.Animator().getBoundsMaxY(objectTransform) + 0.08f ;

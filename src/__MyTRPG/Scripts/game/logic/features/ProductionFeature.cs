@@ -311,7 +311,7 @@ namespace ni.game.logic.features
         {
             BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
-            if (blackboardComponent.myBlackboard.check(SystemStrings.str_owner))
+            if (blackboardComponent.myBlackboard.containsKey(SystemStrings.str_owner))
             {
                 return;
             }
@@ -351,10 +351,10 @@ namespace ni.game.logic.features
         private void removeOwner(ForwardingEntity entity)
         {
             BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-            if (blackboardComponent.myBlackboard.check(SystemStrings.str_owner) && blackboardComponent.myBlackboard.get(SystemStrings.str_owner) != null)
+            if (blackboardComponent.myBlackboard.containsKey(SystemStrings.str_owner) && blackboardComponent.myBlackboard.get(SystemStrings.str_owner) != null)
             {
                 EntityUtils.destroyGameplayEntity(blackboardComponent.myBlackboard.get(SystemStrings.str_owner) as ForwardingEntity);
-                blackboardComponent.myBlackboard.del(SystemStrings.str_owner);
+                blackboardComponent.myBlackboard.remove(SystemStrings.str_owner);
             }
         }
 
@@ -364,9 +364,9 @@ namespace ni.game.logic.features
 
             TimerTween tween = new TimerTween(myAutoProductionPeriod, null, delegate
             {
-                for (int i = 0; i < myAutoProductionExpressions.Size(); i++)
+                for (int i = 0; i < myAutoProductionExpressions.size(); i++)
                 {
-                    myAutoProductionExpressions.Get(i).commit();
+                    myAutoProductionExpressions.get(i).commit();
                 }
 
                 fireResourceAddedEvent(entity);

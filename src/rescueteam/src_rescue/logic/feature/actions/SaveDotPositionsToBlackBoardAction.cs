@@ -37,7 +37,7 @@ namespace rescueteam.logic.features
                 {
                     Vector3 result = DotComponent.GetDotPosition((Entity)entity, dots.get(i).myData);
 
-                    bbc.myBlackboard.setValue(Str.create(dots.get(i).myData.String + str_position.String), result);
+                    bbc.myBlackboard.set(Str.create(dots.get(i).myData.String + str_position.String), result);
                 }
             }
 

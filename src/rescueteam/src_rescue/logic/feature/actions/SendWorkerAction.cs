@@ -106,7 +106,7 @@ namespace rescueteam.logic.features
                         }
                         ActionBase.processAllActions(feature, myActionsOnTarget, targetEntity, delegate () { });
 
-                        blackboardComponent.myBlackboard.removeValue(blackboardEntity);
+                        blackboardComponent.myBlackboard.remove(blackboardEntity);
                     };
 
                     return;

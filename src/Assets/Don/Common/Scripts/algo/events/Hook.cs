@@ -11,7 +11,7 @@ namespace ni.events
 			myDestroyHandlers.Add(destroyHandler);
 			if (key != null)
 			{
-				myDestroyHandlersMap.put(key, destroyHandler);
+				myDestroyHandlersMap.set(key, destroyHandler);
 			}
 		}
 

@@ -64,12 +64,12 @@ namespace rescueteam.logic.actions {
             if (checkCost()) {
                 for (int i = 0; i < myCost.Count; i++) {
                     var cost = myCost[i];
-                    GameContext.logicManager.getVariable(cost.First()).dec(cost.Second());
+                    GameContext.logicManager.getVariable(cost.getFirst()).dec(cost.getSecond());
                 }
 
                 for (int i = 0; i < myResult.Count; i++) {
                     var res = myResult[i];
-                    GameContext.logicManager.getVariable(res.First()).inc(res.Second());
+                    GameContext.logicManager.getVariable(res.getFirst()).inc(res.getSecond());
                 }
              
                GameContext.eventRouter.fireEvent(new CheckCraftActionEvent(myCost, myResult));
@@ -81,7 +81,7 @@ namespace rescueteam.logic.actions {
         private bool checkCost() {
             for (int i = 0; i < myCost.Count; i++) {
                 var cost = myCost[i];
-                if (GameContext.logicManager.getVariableValueAsInt(cost.First()) < cost.Second()) {
+                if (GameContext.logicManager.getVariableValueAsInt(cost.getFirst()) < cost.getSecond()) {
                     return false;
                 }
             }

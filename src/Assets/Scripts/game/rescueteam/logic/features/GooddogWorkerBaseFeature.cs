@@ -36,8 +36,8 @@ namespace rescueteam.logic.features {
             if (swimA == null || swimB == null) {
                 return base.processWorkRequest(evt, path, worker);
             }
-            blackboard.myBlackboard.SetValue(RescueTeamStrings.str_swimARole, swimA);
-            blackboard.myBlackboard.SetValue(RescueTeamStrings.str_swimBRole, swimB);
+            blackboard.myBlackboard.set(RescueTeamStrings.str_swimARole, swimA);
+            blackboard.myBlackboard.set(RescueTeamStrings.str_swimBRole, swimB);
             path = WorkerBaseFeature.findPath(worker, swimA, (Str)null, true);
             BrainComponent brain = worker.GetComponent<BrainComponent>(BrainComponent.index);
             brain.myBrain.setRootTask(ni.ai.b3.AIEngine.getBTree(RescueTeamStrings.str_dogRunToWork));

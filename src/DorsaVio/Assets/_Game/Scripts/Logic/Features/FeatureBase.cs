@@ -132,7 +132,7 @@ namespace ni.game.logic.features {
 			if (actionsArray != null) {
 				for (int i = 0; i < actionsArray.size(); i++) {
 					JsonSerializer actionJson = actionsArray.getItem(i);
-					myActions.b(ActionFabric.loadFromJson(actionJson));
+					myActions.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
 
@@ -303,9 +303,9 @@ namespace ni.game.logic.features {
 		}
 
 		public ActionBase getActionByType(Str actionType) {
-			for (int i = 0; i < myActions.A(); i++) {
-				if (myActions.b(i).getType() == actionType) {
-					return myActions.b(i);
+			for (int i = 0; i < myActions.size(); i++) {
+				if (myActions.get(i).getType() == actionType) {
+					return myActions.get(i);
 				}
 			}
 
@@ -315,9 +315,9 @@ namespace ni.game.logic.features {
 		public virtual List<ActionBase> getActionsByType(Str actionType) {
 			List<ActionBase> actions = new List<ActionBase>();
 
-			for (int i = 0; i < myActions.A(); i++) {
-				if (myActions.b(i).getType() == actionType) {
-					actions.Add(myActions.b(i));
+			for (int i = 0; i < myActions.size(); i++) {
+				if (myActions.get(i).getType() == actionType) {
+					actions.Add(myActions.get(i));
 				}
 			}
 
@@ -402,7 +402,7 @@ namespace ni.game.logic.features {
 				BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
 
 				isEnableHighlight =
-					blackboardComponent != null && blackboardComponent.myBlackboard.B(
+					blackboardComponent != null && blackboardComponent.myBlackboard.get(
 						SystemStrings.str_acceptedForWork) != null ||
 					canDoActions();
 			}
@@ -457,7 +457,7 @@ namespace ni.game.logic.features {
 		}
 
 		public virtual bool hasActions() {
-			return myActions.B() == false;
+			return myActions.isEmpty() == false;
 		}
 
 		public virtual void bind(ForwardingEntity entity) {
@@ -533,7 +533,7 @@ namespace ni.game.logic.features {
 				}
 			}
 
-			blackboardComponent.myBlackboard.b(myUnbindKey);
+			blackboardComponent.myBlackboard.remove(myUnbindKey);
 
 			GameContext.eventRouter.fireEvent(new BindFeatureEvent(entity, this));
 		}
@@ -629,7 +629,7 @@ namespace ni.game.logic.features {
 					if (valuesArray != null) {
 						for (int k = 0; k < valuesArray.size(); k++) {
 							JsonSerializer actionJson = valuesArray.getItem(k);
-							checkpointActions.b(ActionFabric.loadFromJson(actionJson));
+							checkpointActions.add(ActionFabric.loadFromJson(actionJson));
 						}
 					}
 
@@ -653,7 +653,7 @@ namespace ni.game.logic.features {
 			});
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				cancelTimerTween(entity);
 			});
@@ -682,7 +682,7 @@ namespace ni.game.logic.features {
 			meshAnimator.addOnHoverLeaveDelegate(hoverDelegate);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				meshAnimator.removeOnHoverLeaveDelegate(hoverDelegate);
 			});
@@ -719,7 +719,7 @@ namespace ni.game.logic.features {
 			meshAnimator.addOnHoverEnterDelegate(hoverDelegate);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				meshAnimator.removeOnHoverEnterDelegate(hoverDelegate);
 			});
@@ -756,7 +756,7 @@ namespace ni.game.logic.features {
 			meshAnimator.addLBClickListener(leftButtonClickListenerHolder);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				meshAnimator.removeCollider();
 				meshAnimator.removeLBClickListener(leftButtonClickListenerHolder);
@@ -814,7 +814,7 @@ namespace ni.game.logic.features {
 			}, "checkPath", false, 0);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				if (holderActionEvent != null)
 					holderActionEvent.unlisten();
@@ -865,7 +865,7 @@ namespace ni.game.logic.features {
 
 		private static bool processBlackboardCondition(JsonSerializer condition, BlackboardComponent blackboardComponent) {
 			Str varName = condition.getStr("var");
-			string varValue = blackboardComponent.myBlackboard.B(varName) as string;
+			string varValue = blackboardComponent.myBlackboard.get(varName) as string;
 
 			if (condition.getString("op", "") == "!=") {
 				if (varValue == condition.getString("value", ""))
@@ -1081,12 +1081,12 @@ namespace ni.game.logic.features {
 					meshAnimator.removeOnHoverLeaveDelegate(hoverLeaveDelegate);
 				};
 
-				blackboardComponent.myBlackboard.A(str_removeProgressBarDelegate, removeProgressBarDelegate);
+				blackboardComponent.myBlackboard.set(str_removeProgressBarDelegate, removeProgressBarDelegate);
 
 				gameObjectDescriptorComponent.AddUnbind(this, () => {
-					if (blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate) != null) {
-						((ActionCallback) blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate))();
-						blackboardComponent.myBlackboard.b(str_removeProgressBarDelegate);
+					if (blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate) != null) {
+						((ActionCallback) blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate))();
+						blackboardComponent.myBlackboard.remove(str_removeProgressBarDelegate);
 					}
 				});
 
@@ -1137,7 +1137,7 @@ namespace ni.game.logic.features {
 		}
 
 		private static void removeProgressBar(BlackboardComponent blackboardComponent, Str strWorkProgressBar) {
-			BaseObject bar = blackboardComponent.myBlackboard.B(strWorkProgressBar) as BaseObject;
+			BaseObject bar = blackboardComponent.myBlackboard.get(strWorkProgressBar) as BaseObject;
 
 			if (bar != null) {
 				bar.setActive(false);
@@ -1146,18 +1146,18 @@ namespace ni.game.logic.features {
 					ProgressBarControl.pushToPool((ProgressBarControl) bar);
 				}
 
-				blackboardComponent.myBlackboard.b(strWorkProgressBar);
+				blackboardComponent.myBlackboard.remove(strWorkProgressBar);
 
-				if (blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate) != null) {
-					((ActionCallback) blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate))();
-					blackboardComponent.myBlackboard.b(str_removeProgressBarDelegate);
+				if (blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate) != null) {
+					((ActionCallback) blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate))();
+					blackboardComponent.myBlackboard.remove(str_removeProgressBarDelegate);
 				}
 			}
 		}
 
 		protected static void updateProgressBar(BlackboardComponent blackboardComponent,
 			float currentWorkPercentage, Str strWorkProgressBar) {
-			BaseObject bar = blackboardComponent.myBlackboard.B(strWorkProgressBar) as BaseObject;
+			BaseObject bar = blackboardComponent.myBlackboard.get(strWorkProgressBar) as BaseObject;
 
 			if (bar != null) {
 				if (bar is ProgressBarControl) {
@@ -1195,7 +1195,7 @@ namespace ni.game.logic.features {
 				pos = new Vector3(0, 0, ProgressBarControl.PROGRESSBAR_Z - spriteAnimatorComponent.z);
 			}
 
-			blackboardComponent.myBlackboard.A(progressBarId, progressBar);
+			blackboardComponent.myBlackboard.set(progressBarId, progressBar);
 
 			spriteAnimatorComponent.GetBaseObject().addChild(progressBar, pos, false);
 
@@ -1306,14 +1306,14 @@ namespace ni.game.logic.features {
 
 		protected void addTimer(BlackboardComponent blackboardComponent, int id, TimerTween job) {
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object == null) {
 				_object = new KeyValueMap<int, TimerTween>();
-				blackboardComponent.myBlackboard.A(str_feature_timerTween, _object);
+				blackboardComponent.myBlackboard.set(str_feature_timerTween, _object);
 			}
 
-			_object.A(id, job);
+			_object.set(id, job);
 		}
 
 		protected static void removeTimer(BlackboardComponent blackboardComponent, int id, Str strWorkProgressBar) {
@@ -1322,36 +1322,36 @@ namespace ni.game.logic.features {
 			}
 
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object != null) {
-				_object.b(id);
+				_object.remove(id);
 
-				if (_object.Count == 0) {
-					blackboardComponent.myBlackboard.b(str_feature_timerTween);
+				if (_object.size()== 0) {
+					blackboardComponent.myBlackboard.remove(str_feature_timerTween);
 				}
 			}
 		}
 
 		protected static void removeTimer(BlackboardComponent blackboardComponent, int id) {
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object != null) {
-				_object.b(id);
+				_object.remove(id);
 
-				if (_object.Count == 0) {
-					blackboardComponent.myBlackboard.b(str_feature_timerTween);
+				if (_object.size()== 0) {
+					blackboardComponent.myBlackboard.remove(str_feature_timerTween);
 				}
 			}
 		}
 
 		public static TimerTween getTimerTweenForFeature(BlackboardComponent blackboardComponent, int id) {
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object != null) {
-				return _object.B(id);
+				return _object.get(id);
 			}
 
 			return null;

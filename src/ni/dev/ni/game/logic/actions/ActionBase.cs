@@ -266,7 +266,7 @@ namespace ni.game.logic.actions
                     }
 
 
-                    blackboard.myBlackboard.put(Str.create(arr[0]), value);
+                    blackboard.myBlackboard.set(Str.create(arr[0]), value);
                 }
             }
         }

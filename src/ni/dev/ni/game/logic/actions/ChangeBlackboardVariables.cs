@@ -85,16 +85,16 @@ namespace ni.game.logic.actions
             switch (op)
             {
                 case '+':
-                    blackboard.put(keyVarName, bbValue + value);
+                    blackboard.set(keyVarName, bbValue + value);
                     return;
                 case '*':
-                    blackboard.put(keyVarName, bbValue * value);
+                    blackboard.set(keyVarName, bbValue * value);
                     return;
                 case '-':
-                    blackboard.put(keyVarName, bbValue - value);
+                    blackboard.set(keyVarName, bbValue - value);
                     return;
                 case '=':
-                    blackboard.put(keyVarName, value);
+                    blackboard.set(keyVarName, value);
                     return;
             }
         }

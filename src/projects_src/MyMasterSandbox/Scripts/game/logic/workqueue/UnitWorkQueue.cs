@@ -197,7 +197,7 @@ namespace ni.game.logic.workqueue
             if (queue == null)
             {
                 queue = new PriorityWorkQueue(new QueueEntryComparer());
-                myWorkQueue.put(role,queue);
+                myWorkQueue.set(role,queue);
             }
             
             return queue;
@@ -243,7 +243,7 @@ namespace ni.game.logic.workqueue
                 GameContext.eventRouter.fireEvent(new ResourcesRemovedEvent(resources, viewObject.GetBaseObject().transform.position));    
             }
 
-            mapCheckMarks.put(evt.myEntity, EntityUtils.addCheckmark(evt.myEntity));
+            mapCheckMarks.set(evt.myEntity, EntityUtils.addCheckmark(evt.myEntity));
             addJobTarget(evt);
             
             var blackboard = evt.myEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard;
@@ -295,7 +295,7 @@ namespace ni.game.logic.workqueue
             if (myFreeWorkers == null)
             {
                 myFreeWorkers = new HashSet<ForwardingEntity>();
-                myFreeWorkersAtBase.put(role, myFreeWorkers);
+                myFreeWorkersAtBase.set(role, myFreeWorkers);
             }
 
             return myFreeWorkers;
@@ -307,7 +307,7 @@ namespace ni.game.logic.workqueue
             if (myFreeWorkers == null)
             {
                 myFreeWorkers = new HashSet<ForwardingEntity>();
-                myFreeWorkersOutOfBase.put(role, myFreeWorkers);
+                myFreeWorkersOutOfBase.set(role, myFreeWorkers);
             }
 
             return myFreeWorkers;
@@ -319,7 +319,7 @@ namespace ni.game.logic.workqueue
             if (myWorkers == null)
             {
                 myWorkers = new HashSet<ForwardingEntity>();
-                myWorkersAtBase.put(role, myWorkers);
+                myWorkersAtBase.set(role, myWorkers);
             }
 
             return myWorkers;
@@ -331,7 +331,7 @@ namespace ni.game.logic.workqueue
             if (myWorkers == null)
             {
                 myWorkers = new HashSet<ForwardingEntity>();
-                myWorkersOutOfBase.put(role, myWorkers);
+                myWorkersOutOfBase.set(role, myWorkers);
             }
 
             return myWorkers;
@@ -409,9 +409,9 @@ namespace ni.game.logic.workqueue
 
         public static void storeInitialCameraAndPosition(BlackboardComponent blackboardComponent,int cameraIndex,UnityEngine.Vector3 position,int sequenceIndex)
         {
-            blackboardComponent.myBlackboard.setVariable(SystemStrings.str_workerParkedCamera,cameraIndex);
-            blackboardComponent.myBlackboard.setVariable(SystemStrings.str_workerParkedPosition,position);
-            blackboardComponent.myBlackboard.setVariable(SystemStrings.str_workerParkedSequence,sequenceIndex);
+            blackboardComponent.myBlackboard.set(SystemStrings.str_workerParkedCamera,cameraIndex);
+            blackboardComponent.myBlackboard.set(SystemStrings.str_workerParkedPosition,position);
+            blackboardComponent.myBlackboard.set(SystemStrings.str_workerParkedSequence,sequenceIndex);
         }
         
         public static void parkWorkerAtBase(ForwardingEntity worker)
@@ -419,7 +419,7 @@ namespace ni.game.logic.workqueue
             WorkerState component = worker.GetComponent<WorkerState>(WorkerState.index);
             BlackboardComponent blackboardComponent = worker.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             
-            blackboardComponent.myBlackboard.setVariable(SystemStrings.str_worker_parked,true);
+            blackboardComponent.myBlackboard.set(SystemStrings.str_worker_parked,true);
 
             ObjectTransform viewObject = worker.GetComponent<ObjectTransform>(ObjectTransform.index);
             
@@ -430,17 +430,17 @@ namespace ni.game.logic.workqueue
             Str workerRole = entityBindings.myGameObjectDescriptor.getRole();
             MeshAnimator animator = worker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
             
-            if (blackboardComponent.myBlackboard.isSet(SystemStrings.str_workerParkedCamera))
+            if (blackboardComponent.myBlackboard.containsKey(SystemStrings.str_workerParkedCamera))
             {
                 //set 
-                orientation.SetOrientationFromIndex((int)blackboardComponent.myBlackboard.getVariable(SystemStrings.str_workerParkedCamera),animator.getCamerasCount());
+                orientation.SetOrientationFromIndex((int)blackboardComponent.myBlackboard.get(SystemStrings.str_workerParkedCamera),animator.getCamerasCount());
 
-                Vector3 parkedPosition = (Vector3)blackboardComponent.myBlackboard.getVariable(SystemStrings.str_workerParkedPosition);
+                Vector3 parkedPosition = (Vector3)blackboardComponent.myBlackboard.get(SystemStrings.str_workerParkedPosition);
                 viewObject.x = parkedPosition.x;
                 viewObject.y = parkedPosition.y;
                 viewObject.z = parkedPosition.z;
                 
-                animator.setSequence((int)blackboardComponent.myBlackboard.getVariable(SystemStrings.str_workerParkedSequence));
+                animator.setSequence((int)blackboardComponent.myBlackboard.get(SystemStrings.str_workerParkedSequence));
             }
             else
             {
@@ -454,7 +454,7 @@ namespace ni.game.logic.workqueue
                 WorkRequest workRequest = component.myWorkRequest;
                 if (workRequest != null && component.myIsCancelled == false && workRequest.getActorData(workerRole).myResult == SystemStrings.str_bagResult)
                 {
-                    FeatureBase actions = blackboardComponent.myBlackboard.getVariable(SystemStrings.str_returnedToBase) as FeatureBase;
+                    FeatureBase actions = blackboardComponent.myBlackboard.get(SystemStrings.str_returnedToBase) as FeatureBase;
                     if (actions != null)
                     {
                         actions.doActions(worker);
@@ -471,7 +471,7 @@ namespace ni.game.logic.workqueue
                                     component.myWorkerBaseFeature.myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D()));
                             }
                         }                   
-                        blackboardComponent.myBlackboard.unsetVariable(SystemStrings.str_returnedToBase);    
+                        blackboardComponent.myBlackboard.remove(SystemStrings.str_returnedToBase);    
                     }
                 }
             
@@ -525,12 +525,12 @@ namespace ni.game.logic.workqueue
         
         public static void lockWorkers(Str role,int count = 1)
         {
-            myWorkersLockedCount.put(role,myWorkersLockedCount.get(role) + count);
+            myWorkersLockedCount.set(role,myWorkersLockedCount.get(role) + count);
         }
         
         public static void unlockWorkers(Str role,int count = 1)
         {
-            myWorkersLockedCount.put(role,myWorkersLockedCount.get(role) - count);
+            myWorkersLockedCount.set(role,myWorkersLockedCount.get(role) - count);
         }
 
         public static int getFreeWorkersCount(Str role)
@@ -603,7 +603,7 @@ namespace ni.game.logic.workqueue
         
         public static void setWorkersToRemove(Str role,int counter)
         {
-            myWorkersRemove.put(role,counter);
+            myWorkersRemove.set(role,counter);
         }
 
         //removes allocated worker(s) or marks the worker to be removed
@@ -626,7 +626,7 @@ namespace ni.game.logic.workqueue
             else
             {
                 //помечаем для удаления
-                myWorkersRemove.put(role,myWorkersRemove.get(role)+1);
+                myWorkersRemove.set(role,myWorkersRemove.get(role)+1);
             }
         }
         
@@ -721,7 +721,7 @@ namespace ni.game.logic.workqueue
             if (list == null)
             {
                 list = new List<WorkerBaseFeature>();
-                myWorkerAcceptors.put(role,list);
+                myWorkerAcceptors.set(role,list);
             }
             list.Add(workerBaseFeature);
         }
@@ -747,7 +747,7 @@ namespace ni.game.logic.workqueue
 
         private static void addJobTarget(AddEntityToQueueEvent evt)
         {
-            mapJobs.put(evt.myEntity,evt);
+            mapJobs.set(evt.myEntity,evt);
         }
         
         private static void removeJobTarget(ForwardingEntity entity)

@@ -66,7 +66,7 @@ namespace Editor
                 .GetFamily(new[] { typeof(MeshAnimationComponent), typeof(TagComponent) }).GetMask());
             for (var i = 0; i < entities.Count(); i++)
             {
-                var entity = (ForwardingEntity) entities.Get(i).Unwrap();
+                var entity = (ForwardingEntity) entities.get(i).Unwrap();
                 if (entity.GetComponent<TagComponent>(index).HasTag(tag))
                 {
                     return entity;

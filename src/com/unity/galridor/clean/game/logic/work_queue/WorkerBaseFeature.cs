@@ -80,7 +80,7 @@ namespace ni.game.logic.workqueue
 
 				ObjectTransform transformDataComponent = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 				BlackboardComponent myBlackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-				myBlackboardComponent.myBlackboard.SetValue(str_worker_parked, true);
+				myBlackboardComponent.myBlackboard.set(str_worker_parked, true);
 
 				transformDataComponent.ApplyTransform();
 
@@ -262,7 +262,7 @@ namespace ni.game.logic.workqueue
 			minSqrMagnitude = float.MaxValue;
 			for (int dotIndex = 0; dotIndex < interactionDots.Count(); dotIndex++)
 			{
-				Vector2 rel = new Vector2(point.x - interactionDots.Get(dotIndex).x, point.y - interactionDots.Get(dotIndex).y); //note "2d"
+				Vector2 rel = new Vector2(point.x - interactionDots.get(dotIndex).x, point.y - interactionDots.get(dotIndex).y); //note "2d"
 				if (rel.sqrMagnitude < minSqrMagnitude)
 				{
 					minSqrMagnitude = rel.sqrMagnitude;
@@ -377,15 +377,15 @@ namespace ni.game.logic.workqueue
 
 					if (myDotsResult.Count > 0)
 					{
-						myDotsPositionsResult.Clear();
+						myDotsPositionsResult.clear();
 						for (int i = 0; i < myDotsResult.Count; i++)
 						{
-							myDotsPositionsResult.Add(DotComponent.ComputeDotWorldPosition(to, myDotsResult[i], tdc, false));
+							myDotsPositionsResult.add(DotComponent.ComputeDotWorldPosition(to, myDotsResult[i], tdc, false));
 						}
 
 						int dotIndex = cutPathToInteractionDots(path, myDotsPositionsResult);
 						entityDotsComponent.AddBusyDot(myDotsResult[dotIndex].myId);
-						pos = myDotsPositionsResult.Get(dotIndex);
+						pos = myDotsPositionsResult.get(dotIndex);
 					}
 				}
 

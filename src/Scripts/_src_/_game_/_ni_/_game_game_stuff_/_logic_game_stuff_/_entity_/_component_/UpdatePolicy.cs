@@ -13,15 +13,15 @@ namespace Editor
 
         public virtual void apply(ForwardingEntity entity)
         {
-            for (var i = 0; i < myPolicies.Count(); i++)
+            for (var i = 0; i < myPolicies.size(); i++)
             {
-                myPolicies.Get(i).apply(entity);
+                myPolicies.get(i).apply(entity);
             }
         }
 
         public override void Reset()
         {
-            myPolicies.Clear();
+            myPolicies.clear();
         }
     }
 }

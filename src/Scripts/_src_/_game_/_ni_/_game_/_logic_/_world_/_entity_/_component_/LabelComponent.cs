@@ -39,11 +39,11 @@ namespace Editor
 
         public static List<ForwardingEntity> GetLabeledEntities(Str label)
         {
-            List<ForwardingEntity> entityList = myLabeledEntities.Get(label);
+            List<ForwardingEntity> entityList = myLabeledEntities.get(label);
             if (entityList == null)
             {
                 entityList = new List<ForwardingEntity>();
-                myLabeledEntities.Put(label, entityList);
+                myLabeledEntities.set(label, entityList);
             }
 
             return entityList;

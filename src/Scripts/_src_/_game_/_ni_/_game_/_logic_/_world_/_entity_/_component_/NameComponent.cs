@@ -75,11 +75,11 @@ namespace Editor
                 throw new ParseException("name cannot be null");
             }
 
-            List<ForwardingEntity> entityList = myNamedEntities.Get(str);
+            List<ForwardingEntity> entityList = myNamedEntities.get(str);
             if (entityList == null)
             {
                 entityList = new List<ForwardingEntity>();
-                myNamedEntities.Put(str, entityList);
+                myNamedEntities.set(str, entityList);
             }
 
             return entityList;

@@ -26,17 +26,17 @@ namespace Editor
         {
             if (myParticles != null)
             {
-                for (var i = 0; i < myParticles.Count(); i++)
+                for (var i = 0; i < myParticles.size(); i++)
                 {
-                    ParticlesObject particlesObject = myParticles.Get(i);
+                    ParticlesObject particlesObject = myParticles.get(i);
                     if (particlesObject.isAlive())
                     {
                         particlesObject.destroy();
                     }
                 }
 
-                myParticles.Clear();
-                myParticlesMap.Clear();
+                myParticles.clear();
+                myParticlesMap.clear();
             }
         }
 
@@ -44,7 +44,7 @@ namespace Editor
         {
             if (myParticlesMap != null)
             {
-                return myParticlesMap.Get(name);
+                return myParticlesMap.get(name);
             }
 
             return null;
@@ -53,15 +53,15 @@ namespace Editor
         public void AddParticle(Str name, ParticlesObject particlesObject)
         {
             GetParticles();
-            ParticlesObject particlesObject2 = myParticlesMap.Get(name);
+            ParticlesObject particlesObject2 = myParticlesMap.get(name);
             if (particlesObject2 != null)
             {
                 particlesObject2.destroy();
-                myParticles.Remove(particlesObject2);
+                myParticles.remove(particlesObject2);
             }
 
-            myParticlesMap.Put(name, particlesObject);
-            myParticles.Add(particlesObject);
+            myParticlesMap.set(name, particlesObject);
+            myParticles.add(particlesObject);
         }
 
         public static readonly int index = ComponentMetaRegistry.Register(typeof(ParticlesComponent)).GetIndex();

@@ -62,9 +62,9 @@ namespace EditorPanels
                 for (int i = 0; i < GameSettings.LayersNumber(); i++)
                 {
                     IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                    for (int j = entities.A() - 1; j >= 0; j--)
+                    for (int j = entities.size() - 1; j >= 0; j--)
                     {
-                        Entity e = entities.A(j);
+                        Entity e = entities.get(j);
                         NameComponent o = e.a<NameComponent>(NameComponent.index);
                         if ((object) objectType == (object) o.GameObjectType())
                         {
