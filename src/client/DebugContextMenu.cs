@@ -89,7 +89,7 @@ namespace EditorPanels
 			internal void OnDebugStatsToggled(ButtonBaseControl n)
 			{
 				bool o = ((CheckboxControl)n).isChecked();
-				GameContext.E().showDebugStats(o);
+				GameContext.getApp().showDebugStats(o);
 			}
 
 			internal void OnShowTutorialsToggled(ButtonBaseControl n)
@@ -114,7 +114,7 @@ namespace EditorPanels
 			{
 				bool o = ((CheckboxControl)n).isChecked();
 				DebugConfig.setBool("EnableLogs", o, true);
-				GameContext.B(o);
+				GameContext.setAllowDebugManagers(o);
 			}
 
 			internal void OnMovingIndicatorsToggled(ButtonBaseControl n)
@@ -127,9 +127,9 @@ namespace EditorPanels
 					for (int s = 0; s < GameSettings.LayersNumber(); s++)
 					{
 						IIndexedCollection<ForwardingEntity> u = r.getEntities(s);
-						for (int v = u.A() - 1; v >= 0; v--)
+						for (int v = u.size() - 1; v >= 0; v--)
 						{
-							ForwardingEntity w = u.A(v);
+							ForwardingEntity w = u.get(v);
 							TweenController x = w.a<TweenController>(TweenController.index);
 							if (x != null)
 							{
@@ -181,7 +181,7 @@ namespace EditorPanels
 			n.ThirtyFpsCheckbox.addListener(new ButtonBaseControl.onButtonPressed(n.OnThirtyFpsToggled));
 			n.SixtyFpsCheckbox.addListener(new ButtonBaseControl.onButtonPressed(n.OnSixtyFpsToggled));
 			addCheckboxItem("Show spots", SpotManager.isSpotsVisible(), DebugToggleHandlers.ShowSpotsHandler ?? (DebugToggleHandlers.ShowSpotsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowSpotsToggled)));
-			addCheckboxItem("Debug stats", GameContext.E().isDebugStatsShown(), DebugToggleHandlers.DebugStatsHandler ?? (DebugToggleHandlers.DebugStatsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnDebugStatsToggled)));
+			addCheckboxItem("Debug stats", GameContext.getApp().isDebugStatsShown(), DebugToggleHandlers.DebugStatsHandler ?? (DebugToggleHandlers.DebugStatsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnDebugStatsToggled)));
 			addCheckboxItem("Show tutorials", DebugConfig.getBool("AlwaysShowTutorials", false), DebugToggleHandlers.ShowTutorialsHandler ?? (DebugToggleHandlers.ShowTutorialsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowTutorialsToggled)));
 			addCheckboxItem("Запись порядка прохождения", DebugConfig.getBool("RecordPlayOrder", false), DebugToggleHandlers.RecordPlayOrderHandler ?? (DebugToggleHandlers.RecordPlayOrderHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnRecordPlayOrderToggled)));
 			addCheckboxItem("Show Comics And Dialogs", DebugConfig.getBool("ShowComicsAndDialogs", true), DebugToggleHandlers.ShowComicsHandler ?? (DebugToggleHandlers.ShowComicsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowComicsToggled)));
@@ -195,7 +195,7 @@ namespace EditorPanels
 			o.Owner = this;
 			o.isActive = n;
 			base.onSetActive(o.isActive);
-			GameContext.jobProcessor.A(0, new VoidAction(o.ApplyListening), "isActive", false, 0);
+			GameContext.jobProcessor.Schedule(0, new VoidAction(o.ApplyListening), "isActive", false, 0);
 		}
 
 		protected override void onUpdateEvent()
@@ -203,7 +203,7 @@ namespace EditorPanels
 			base.onUpdateEvent();
 			if (myIsListen && !isMouseHoveredDeeply() && GameContext.windowManager.isAnyClicked())
 			{
-				GameContext.jobProcessor.A(0, new VoidAction(Close), "context menu", false, 0);
+				GameContext.jobProcessor.Schedule(0, new VoidAction(Close), "context menu", false, 0);
 			}
 		}
 

@@ -108,7 +108,7 @@ namespace ni.game.logic
                                                                           targetPosition.y,
                                                                           _loData.GridgroundLayer.transform.position.z - 90 - _tooltip.zIndex);
                     _tooltip.setActive(false);
-                    GameContext.gameplayProcessor.addJob(300 * i, () =>
+                    GameContext.gameplayProcessor.Schedule(300 * i, () =>
                     {
                         _tooltip.setActive(true);
                         _tooltip.setAlpha(1);
@@ -132,11 +132,11 @@ namespace ni.game.logic
 
         private Stack<FlyingResourceCountWindow> getFlyingResourcePool(Str resName)
         {
-            Stack<FlyingResourceCountWindow> stack = myFlyingResPool.TryGet(resName);
+            Stack<FlyingResourceCountWindow> stack = myFlyingResPool.get(resName);
             if (stack == null)
             {
                 stack = new Stack<FlyingResourceCountWindow>();
-                myFlyingResPool.Set(resName, stack);
+                myFlyingResPool.set(resName, stack);
             }
 
             return stack;

@@ -215,7 +215,7 @@ namespace EditorPanels
     {
       LayerState.ShowAllEntities();
       DebugTools.GetLevelEditor().B(true);
-      this.myPipetteJob = GameContext.jobProcessor.A(40, new VoidAction(this.UpdateFromHuePipette), "PipetteJob", true, 0);
+      this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateFromHuePipette), "PipetteJob", true, 0);
       this.myPipetteMouseClickEventListenerHolder = GameContext.eventRouter.registerListener<MouseClickEvent>(new EventCallback<MouseClickEvent>(this.OnFromPipetteClick));
     }
 
@@ -230,7 +230,7 @@ namespace EditorPanels
       {
         return;
       }
-      GameContext.jobProcessor.A(this.myPipetteJob);
+      GameContext.jobProcessor.Cancel(this.myPipetteJob);
       this.myFromHueSpinControl.setValue(HueColoringComponent.PickHueUnderCursor(), true);
       LayerState.LoadLayerState();
       this.myPipetteMouseClickEventListenerHolder.unlisten();
@@ -238,7 +238,7 @@ namespace EditorPanels
 
     public static float PickHueUnderCursor()
     {
-      int num = Physics.RaycastNonAlloc(GameContext.c().ScreenPointToRay(WindowManager.getMousePoint()), HueColoringComponent.raycastHitsBuffer, float.PositiveInfinity);
+      int num = Physics.RaycastNonAlloc(GameContext.getCamera().ScreenPointToRay(WindowManager.getMousePoint()), HueColoringComponent.raycastHitsBuffer, float.PositiveInfinity);
       RaycastHit raycastHit = new RaycastHit();
       if (num > 0)
       {
@@ -287,7 +287,7 @@ namespace EditorPanels
     {
       LayerState.ShowAllEntities();
       DebugTools.GetLevelEditor().B(true);
-      this.myPipetteJob = GameContext.jobProcessor.A(40, new VoidAction(this.UpdateToHuePipette), "PipetteJob", true, 0);
+      this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateToHuePipette), "PipetteJob", true, 0);
       this.myPipetteMouseClickEventListenerHolder = GameContext.eventRouter.registerListener<MouseClickEvent>(new EventCallback<MouseClickEvent>(this.OnToPipetteClick));
     }
 
@@ -302,7 +302,7 @@ namespace EditorPanels
       {
         return;
       }
-      GameContext.jobProcessor.A(this.myPipetteJob);
+      GameContext.jobProcessor.Cancel(this.myPipetteJob);
       this.myToHueSpinControl.setValue(HueColoringComponent.PickHueUnderCursor(), true);
       LayerState.LoadLayerState();
       this.myPipetteMouseClickEventListenerHolder.unlisten();

@@ -89,7 +89,7 @@ namespace ni.game.logic.features
 				return;
 			}
 
-			GameContext.gameplayProcessor.registerDelayed(0, () =>
+			GameContext.gameplayProcessor.Schedule(0, () =>
 			{
 				Vector3 positionA;
 				Vector3 positionB;
@@ -108,7 +108,7 @@ namespace ni.game.logic.features
 					}
 					else
 					{
-						GameContext.getChannel(LogLevel.error)?.write("red",
+						GameContext.getLogger(LogLevel.error)?.log("red",
 							"patrol feature: no saved positions for dotNames:" + myDotNameA + "; " + myDotNameB);
 						return;
 					}
@@ -120,7 +120,7 @@ namespace ni.game.logic.features
 
 					if (dotA == null || dotB == null)
 					{
-						GameContext.getChannel(LogLevel.error)?.write("red",
+						GameContext.getLogger(LogLevel.error)?.log("red",
 							"PatrolFeature dots  don't exist:" + myDotNameA + "; " + myDotNameB);
 						return;
 					}
@@ -188,7 +188,7 @@ namespace ni.game.logic.features
 						setIdleSequence(orientationComponent, meshAnimatorComponent);
 
 						idleJob =
-							GameContext.gameplayProcessor.registerDelayed(myWaitTime, () =>
+							GameContext.gameplayProcessor.Schedule(myWaitTime, () =>
 							{
 								startPatrol(entity, path1, delegateB);
 							}, "idleJobPatrol", false);
@@ -211,7 +211,7 @@ namespace ni.game.logic.features
 						setIdleSequence(orientationComponent, meshAnimatorComponent);
 
 						idleJob =
-							GameContext.gameplayProcessor.registerDelayed(myWaitTime, () =>
+							GameContext.gameplayProcessor.Schedule(myWaitTime, () =>
 							{
 								startPatrol(entity, path1, delegateA);
 							}, "idleJobPatrol", false);
@@ -235,7 +235,7 @@ namespace ni.game.logic.features
 
 								if (!pathFollowerComponent.isFollowing)
 								{
-									GameContext.gameplayProcessor.unregister(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
+									GameContext.gameplayProcessor.Cancel(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
 								}
 							}
 
@@ -382,7 +382,7 @@ namespace ni.game.logic.features
 
 			if (blackboardComponent.myBlackboard.get(str_idleJobPatrol) != null)
 			{
-				GameContext.gameplayProcessor.unregister(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
+				GameContext.gameplayProcessor.Cancel(blackboardComponent.myBlackboard.get(str_idleJobPatrol) as ScheduledJob);
 				blackboardComponent.myBlackboard.remove(str_idleJobPatrol);
 			}
 		}

@@ -68,7 +68,7 @@ namespace ni.game.logic.actions
                 for (var i = 0; i < complete.size(); i++)
                 {
                     var arr = complete.getItem(i);
-                    myActions.Add(ActionFabric.loadFromJson(arr));
+                    myActions.add(ActionFabric.loadFromJson(arr));
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace ni.game.logic.actions
                     {
                         if (!dotComponent.IsBusyDot(busyDots[i].myId))
                         {
-                            GameContext.GetLogger(LogLevel.debug)?.log("red",
+                            GameContext.getLogger(LogLevel.debug)?.log("red",
                                 "EntityVersion=" + entity.getVersionNumber().ToString() + ".Set dot as busy. Dot ID=" +
                                 busyDots[i].myId.ToString());
                             UnitsManager.sendCharacterToFollowTarget(entity, target, myTargetDot, busyDots[i]);

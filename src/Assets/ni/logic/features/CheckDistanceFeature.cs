@@ -40,7 +40,7 @@ namespace ni.game.logic.features
 				for(int i = 0; i < actions.size(); i++)
 				{
 					JsonSerializer child = actions.getItem(i);
-					myActionsMore.Add(ActionFabric.loadFromJson(child));
+					myActionsMore.add(ActionFabric.loadFromJson(child));
 				}
 			}
 
@@ -50,7 +50,7 @@ namespace ni.game.logic.features
 				for(int i = 0; i < actions.size(); i++)
 				{
 					JsonSerializer child = actions.getItem(i);
-					myActionsLess.Add(ActionFabric.loadFromJson(child));
+					myActionsLess.add(ActionFabric.loadFromJson(child));
 				}
 			}
 		}
@@ -113,18 +113,18 @@ namespace ni.game.logic.features
 			FloatCallback listener = cb.myBlackboard.get(myLabel) as FloatCallback;
 			if(listener != null)
 			{
-				GameContext.gameplayProcessor.remove(listener);
+				GameContext.gameplayProcessor.RemoveFrameListener(listener);
 			}
 			listener = createLambda(entity);
-			cb.myBlackboard.add(myLabel, listener);
-			GameContext.gameplayProcessor.add(listener);
+			cb.myBlackboard.set(myLabel, listener);
+			GameContext.gameplayProcessor.AddFrameListener(listener);
 		}
 
 		public override void unbind(ForwardingEntity entity)
 		{
 			base.unbind(entity);
 			BlackboardComponent cb = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-			GameContext.gameplayProcessor.remove(cb.myBlackboard.get(myLabel) as FloatCallback);
+			GameContext.gameplayProcessor.RemoveFrameListener(cb.myBlackboard.get(myLabel) as FloatCallback);
 			cb.myBlackboard.remove(myLabel);
 		}
 	}

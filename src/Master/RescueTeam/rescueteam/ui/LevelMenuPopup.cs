@@ -85,7 +85,7 @@ namespace rescueteam.ui
 				{
 					if (isActiveDeeply())
 					{
-						myCloseJob = GameContext.jobProcessor.addJob(400, delegate()
+						myCloseJob = GameContext.jobProcessor.Schedule(400, delegate()
 						{
 							_hide();
 							freeTargetEntity();
@@ -132,7 +132,7 @@ namespace rescueteam.ui
 		{
 			if (myCloseJob != null)
 			{
-				GameContext.jobProcessor.cancelJob(myCloseJob);
+				GameContext.jobProcessor.Cancel(myCloseJob);
 				myCloseJob = null;
 			}
 		}
@@ -143,7 +143,7 @@ namespace rescueteam.ui
 			
 			ActionList<FeatureBase> features = showFeaturesMenuEvent.myFeaturesMenuFeature.getFeaturesInMenu();
 			
-			for (int i = features.getSize() - 1; i >= 0; i--)
+			for (int i = features.size() - 1; i >= 0; i--)
 			{
 				FeatureBase feature = features.get(i);
 				

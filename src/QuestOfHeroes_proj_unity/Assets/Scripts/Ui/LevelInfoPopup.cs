@@ -157,7 +157,7 @@ namespace ni.ui
 				BlackboardComponent l = myLastEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 				ActorWorkFeature actorWorkFeature = n.myGameObjectDescriptor.getFeature(SystemStrings.str_actorWork) as ActorWorkFeature;
-				if (actorWorkFeature != null && l != null && l.myBlackboard.HasValue(actorWorkFeature.unbindKey))
+				if (actorWorkFeature != null && l != null && l.myBlackboard.containsKey(actorWorkFeature.unbindKey))
 				{
 					actorWorkFeature = null;
 				}
@@ -326,9 +326,9 @@ namespace ni.ui
 
 		protected void updateDescription(BlackboardComponent bb, ActorWorkFeature actorWorkFeature, EntityBindings gameObjectDescriptorComponent)
 		{
-			if (bb != null && bb.myBlackboard.GetValue(SystemStrings.str_descriptionText) != null)
+			if (bb != null && bb.myBlackboard.get(SystemStrings.str_descriptionText) != null)
 			{
-				myDescription = (Str) bb.myBlackboard.GetValue(SystemStrings.str_descriptionText);
+				myDescription = (Str) bb.myBlackboard.get(SystemStrings.str_descriptionText);
 				return;
 			}
 
@@ -1101,11 +1101,11 @@ namespace ni.ui
 		{
 			if (myFunctionJobTryUpdate != null)
 			{
-				GameContext.jobProcessor.removeJob(myFunctionJobTryUpdate);
+				GameContext.jobProcessor.Cancel(myFunctionJobTryUpdate);
 				myFunctionJobTryUpdate = null;
 			}
 
-			myFunctionJobTryUpdate = GameContext.jobProcessor.addJob(100, jobTryUpdatePopupInfo, "123", true, 0);
+			myFunctionJobTryUpdate = GameContext.jobProcessor.Schedule(100, jobTryUpdatePopupInfo, "123", true, 0);
 		}
 
 		private void jobTryUpdatePopupInfo()
@@ -1120,7 +1120,7 @@ namespace ni.ui
 				updatePopupInfo();
 			}
 
-			GameContext.jobProcessor.removeJob(myFunctionJobTryUpdate);
+			GameContext.jobProcessor.Cancel(myFunctionJobTryUpdate);
 			myFunctionJobTryUpdate = null;
 		}
 
@@ -1298,7 +1298,7 @@ namespace ni.ui
 
 			{
 				BlackboardComponent l = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-				if ((l != null) && (l.myBlackboard.HasValue(SystemStrings.str_hidePopup)))
+				if ((l != null) && (l.myBlackboard.containsKey(SystemStrings.str_hidePopup)))
 				{
 					return true;
 				}
@@ -1364,7 +1364,7 @@ namespace ni.ui
 			myPopupTiming.queueShowPopup(
 				delegate()
 				{
-					myUpdateInfoPopupJob = GameContext.gameplayProcessor.addJob(GameSettings.LevelInfoPopupUpdateTime(), infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
+					myUpdateInfoPopupJob = GameContext.gameplayProcessor.Schedule(GameSettings.LevelInfoPopupUpdateTime(), infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
 					updatePopupInfo();
 					myRepositionLock = false;
 					showNow();
@@ -1381,7 +1381,7 @@ namespace ni.ui
 		{
 			if (myUpdateInfoPopupJob != null)
 			{
-				GameContext.gameplayProcessor.removeJob(myUpdateInfoPopupJob);
+				GameContext.gameplayProcessor.Cancel(myUpdateInfoPopupJob);
 				myUpdateInfoPopupJob = null;
 			}
 		}

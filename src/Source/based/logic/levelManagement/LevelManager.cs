@@ -23,10 +23,10 @@ namespace ni.game.based {
         private int myPrevLevelNum = -1;
 
         public LevelManager() {
-            GameContext.log(LogLevel.core)?.log("blue", "LevelManager is up");
+            GameContext.getLogger(LogLevel.core)?.log("blue", "LevelManager is up");
             for (int i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++) {
                 UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i);
-                GameContext.log(LogLevel.debug)?.log("blue", "Active scene: " + scene.name);
+                GameContext.getLogger(LogLevel.debug)?.log("blue", "Active scene: " + scene.name);
                 this.myScenes.Add(scene);
             }
 
@@ -44,7 +44,7 @@ namespace ni.game.based {
         }
 
         private void onLevelLoadedHandler(ni.game.based.LevelLoadedEvent anEvent) {
-            GameContext.jobProcessor.add(500, () => {
+            GameContext.jobProcessor.Schedule(500, () => {
                 LevelManager.InLevel = true;
             }, "test");
         }
@@ -126,7 +126,7 @@ namespace ni.game.based {
                 BaseObject.destroy(levelObjects);
             }
             foreach (UnityEngine.SceneManagement.Scene scene in this.myScenes) {
-                GameContext.log(LogLevel.debug)?.log("yellow", "Unload scene: " + scene.name);
+                GameContext.getLogger(LogLevel.debug)?.log("yellow", "Unload scene: " + scene.name);
                 UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
             }
             this.myScenes.Clear();
@@ -142,17 +142,17 @@ namespace ni.game.based {
             UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.CreateScene(sceneName);
             UnityEngine.SceneManagement.SceneManager.SetActiveScene(scene);
             this.myScenes.Add(scene);
-            GameContext.log(LogLevel.debug)?.log("blue", "Scene transfered to: " + sceneName);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Scene transfered to: " + sceneName);
         }
 
         public void loadScene(string sceneName) {
             UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName, UnityEngine.SceneManagement.LoadSceneMode.Single);
             this.myScenes.Add(UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName));
-            GameContext.log(LogLevel.debug)?.log("blue", "Scene loaded: " + sceneName);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Scene loaded: " + sceneName);
         }
 
         public void loadSceneAsync(string sceneName, int timeoutInMilliSeconds) {
-            GameContext.jobProcessor.add(timeoutInMilliSeconds, () => {
+            GameContext.jobProcessor.Schedule(timeoutInMilliSeconds, () => {
                 GameContext.levelManager.unloadAllScenes();
                 this.loadScene(sceneName);
             }, "Transfer Scene : " + sceneName);
@@ -232,7 +232,7 @@ namespace ni.game.based {
             GameContext.eventRouter.fireEvent<ni.game.based.LevelUnLoadedEvent>(new ni.game.based.LevelUnLoadedEvent());
             GameContext.eventRouter.fireEvent<ni.game.based.LoadSceneEvent>(this.startLoadingSceneEvent);
 
-            GameContext.jobProcessor.add(timeoutInMilliSeconds, () => {
+            GameContext.jobProcessor.Schedule(timeoutInMilliSeconds, () => {
                 this.getShadeWindow().setActive(false);
                 GameContext.levelManager.unloadAllScenes();
                 this.createScene(this.sceneName());
@@ -248,7 +248,7 @@ namespace ni.game.based {
             GameContext.eventRouter.fireEvent<ni.game.based.BeforeLevelUnLoadedEvent>(new ni.game.based.BeforeLevelUnLoadedEvent());
 
             TweenManager.destroyGameplayTweens();
-            GameContext.gameplayProcessor.stopAll();
+            GameContext.gameplayProcessor.Clear();
 
             if (withShading) {
                 this.createShadingTween(() => {
@@ -266,14 +266,14 @@ namespace ni.game.based {
             GameContext.eventRouter.fireEvent<ni.game.based.BeforeLevelUnLoadedEvent>(new ni.game.based.BeforeLevelUnLoadedEvent());
 
             TweenManager.destroyGameplayTweens();
-            GameContext.gameplayProcessor.stopAll();
+            GameContext.gameplayProcessor.Clear();
 
             this.createShadingTween(() => {
 
                 GameContext.eventRouter.fireEvent<ni.game.based.LevelUnLoadedEvent>(new ni.game.based.LevelUnLoadedEvent());
                 GameContext.eventRouter.fireEvent<ni.game.based.LoadSceneEvent>(this.startLoadingSceneEvent);
 
-                GameContext.jobProcessor.add(timeoutInMilliSeconds, () => {
+                GameContext.jobProcessor.Schedule(timeoutInMilliSeconds, () => {
                     this.getShadeWindow().setActive(false);
                     GameContext.levelManager.unloadAllScenes();
                     this.createScene(this.sceneName());
@@ -295,7 +295,7 @@ namespace ni.game.based {
             window.TransformDataComponent.z = 900;
 
             GameContext.windowManager.addWindow(window, ni.ui.WindowType.Main);
-            GameContext.log(LogLevel.debug)?.log("blue", "Window loaded: " + windowPath);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Window loaded: " + windowPath);
 
             GameContext.eventRouter.fireEvent<ni.ui.UIWindowLoadedEvent>(new ni.ui.UIWindowLoadedEvent(windowPath, window));
             GameContext.eventRouter.fireEvent<ni.game.based.SceneLoadedEvent>(this.sceneLoadedEvent);
@@ -305,7 +305,7 @@ namespace ni.game.based {
         public void __system_loadLevel(ni.utils.str.Str levelPath, bool directFile) {
             this.myStates.add(levelPath);
 
-            GameContext.jobProcessor.add(0, () => {
+            GameContext.jobProcessor.Schedule(0, () => {
                 System.Collections.Generic.List<ni.utils.calc.CalcVarBase> variables = GameContext.logicManager.getVariables();
                 for (int i = 0; i < variables.Count; i++) {
                     variables[i].setDefaultValue();
@@ -358,7 +358,7 @@ namespace ni.game.based {
                 GameContext.eventRouter.fireEvent<ni.game.based.LoadSceneEvent>(this.finishLoadingSceneEvent);
             }, "__system_loadLevel");
 
-            GameContext.log(LogLevel.debug)?.log("blue", "Level loaded: " + levelPath);
+            GameContext.getLogger(LogLevel.debug)?.log("blue", "Level loaded: " + levelPath);
         }
 
         public void loadLevelOrWindow(ni.utils.str.Str startLevel, int timeout = 0) {

@@ -85,7 +85,7 @@ namespace ni.game.logic.features
                 {
                     if ((object)evt.myBuilding == (object)entity)
                     {
-                        GameContext.GetLogger(LogLevel.db)?.Log("blue", "ProducedItemRemovedEvent for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
+                        GameContext.getLogger(LogLevel.db)?.log("blue", "ProducedItemRemovedEvent for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
                         resolveOwnerItemRemoved(entity);
                         bindItemProduction(entity);
                     }
@@ -118,7 +118,7 @@ namespace ni.game.logic.features
 
         private void bindItemProduction(ForwardingEntity entity)
         {
-            GameContext.GetLogger(LogLevel.db)?.Log("blue", "bindItemProduction for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
+            GameContext.getLogger(LogLevel.db)?.log("blue", "bindItemProduction for  entity: " + ni.utils.EntityUtils.getEntityNameForLog(entity));
 
             BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
@@ -311,7 +311,7 @@ namespace ni.game.logic.features
         {
             BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
-            if (blackboardComponent.myBlackboard.check(SystemStrings.str_owner))
+            if (blackboardComponent.myBlackboard.containsKey(SystemStrings.str_owner))
             {
                 return;
             }
@@ -351,10 +351,10 @@ namespace ni.game.logic.features
         private void removeOwner(ForwardingEntity entity)
         {
             BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-            if (blackboardComponent.myBlackboard.check(SystemStrings.str_owner) && blackboardComponent.myBlackboard.get(SystemStrings.str_owner) != null)
+            if (blackboardComponent.myBlackboard.containsKey(SystemStrings.str_owner) && blackboardComponent.myBlackboard.get(SystemStrings.str_owner) != null)
             {
                 EntityUtils.destroyGameplayEntity(blackboardComponent.myBlackboard.get(SystemStrings.str_owner) as ForwardingEntity);
-                blackboardComponent.myBlackboard.del(SystemStrings.str_owner);
+                blackboardComponent.myBlackboard.remove(SystemStrings.str_owner);
             }
         }
 
@@ -364,9 +364,9 @@ namespace ni.game.logic.features
 
             TimerTween tween = new TimerTween(myAutoProductionPeriod, null, delegate
             {
-                for (int i = 0; i < myAutoProductionExpressions.Size(); i++)
+                for (int i = 0; i < myAutoProductionExpressions.size(); i++)
                 {
-                    myAutoProductionExpressions.Get(i).commit();
+                    myAutoProductionExpressions.get(i).commit();
                 }
 
                 fireResourceAddedEvent(entity);

@@ -132,7 +132,7 @@ namespace ni.game.logic.features {
 			if (actionsArray != null) {
 				for (int i = 0; i < actionsArray.size(); i++) {
 					JsonSerializer actionJson = actionsArray.getItem(i);
-					myActions.b(ActionFabric.loadFromJson(actionJson));
+					myActions.add(ActionFabric.loadFromJson(actionJson));
 				}
 			}
 
@@ -303,9 +303,9 @@ namespace ni.game.logic.features {
 		}
 
 		public ActionBase getActionByType(Str actionType) {
-			for (int i = 0; i < myActions.A(); i++) {
-				if (myActions.b(i).getType() == actionType) {
-					return myActions.b(i);
+			for (int i = 0; i < myActions.size(); i++) {
+				if (myActions.get(i).getType() == actionType) {
+					return myActions.get(i);
 				}
 			}
 
@@ -315,9 +315,9 @@ namespace ni.game.logic.features {
 		public virtual List<ActionBase> getActionsByType(Str actionType) {
 			List<ActionBase> actions = new List<ActionBase>();
 
-			for (int i = 0; i < myActions.A(); i++) {
-				if (myActions.b(i).getType() == actionType) {
-					actions.Add(myActions.b(i));
+			for (int i = 0; i < myActions.size(); i++) {
+				if (myActions.get(i).getType() == actionType) {
+					actions.Add(myActions.get(i));
 				}
 			}
 
@@ -402,7 +402,7 @@ namespace ni.game.logic.features {
 				BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
 
 				isEnableHighlight =
-					blackboardComponent != null && blackboardComponent.myBlackboard.B(
+					blackboardComponent != null && blackboardComponent.myBlackboard.get(
 						SystemStrings.str_acceptedForWork) != null ||
 					canDoActions();
 			}
@@ -457,7 +457,7 @@ namespace ni.game.logic.features {
 		}
 
 		public virtual bool hasActions() {
-			return myActions.B() == false;
+			return myActions.isEmpty() == false;
 		}
 
 		public virtual void bind(ForwardingEntity entity) {
@@ -533,7 +533,7 @@ namespace ni.game.logic.features {
 				}
 			}
 
-			blackboardComponent.myBlackboard.b(myUnbindKey);
+			blackboardComponent.myBlackboard.remove(myUnbindKey);
 
 			GameContext.eventRouter.fireEvent(new BindFeatureEvent(entity, this));
 		}
@@ -549,7 +549,7 @@ namespace ni.game.logic.features {
 				Str varName;
 
 				if (gameModePrefix) {
-					varName = Str.create(GameContext.g().String + variable.String);
+					varName = Str.create(GameContext.gameMode().String + variable.String);
 				}
 				else {
 					varName = variable;
@@ -629,7 +629,7 @@ namespace ni.game.logic.features {
 					if (valuesArray != null) {
 						for (int k = 0; k < valuesArray.size(); k++) {
 							JsonSerializer actionJson = valuesArray.getItem(k);
-							checkpointActions.b(ActionFabric.loadFromJson(actionJson));
+							checkpointActions.add(ActionFabric.loadFromJson(actionJson));
 						}
 					}
 
@@ -653,7 +653,7 @@ namespace ni.game.logic.features {
 			});
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				cancelTimerTween(entity);
 			});
@@ -670,7 +670,7 @@ namespace ni.game.logic.features {
 			cond.type = conditionType;
 
 			ActionCallback hoverDelegate = () => {
-				GameContext.jobProcessor.A(0, () => {
+				GameContext.jobProcessor.Schedule(0, () => {
 					bool check = cond.checkAllConditions();
 
 					if (check) {
@@ -682,7 +682,7 @@ namespace ni.game.logic.features {
 			meshAnimator.addOnHoverLeaveDelegate(hoverDelegate);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				meshAnimator.removeOnHoverLeaveDelegate(hoverDelegate);
 			});
@@ -703,7 +703,7 @@ namespace ni.game.logic.features {
 			hoverDelegate = () => {
 				GameContext.eventRouter.fireEvent(new ActionEvent("hoverEnterCondition:" + meshAnimator.getName()));
 
-				GameContext.jobProcessor.A(0, () => {
+				GameContext.jobProcessor.Schedule(0, () => {
 					bool check = cond.checkAllConditions();
 
 					if (check) {
@@ -719,7 +719,7 @@ namespace ni.game.logic.features {
 			meshAnimator.addOnHoverEnterDelegate(hoverDelegate);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				meshAnimator.removeOnHoverEnterDelegate(hoverDelegate);
 			});
@@ -736,7 +736,7 @@ namespace ni.game.logic.features {
 			cond.type = conditionType;
 
 			ActionCallback leftButtonClickListenerHolder = () => {
-				GameContext.A(LogLevel.player)?.A("blue",
+				GameContext.getLogger(LogLevel.player)?.log("blue",
 					"feature click " + getName() + " : " + GetType() + " - " + meshAnimator.name + " sequence " +
 					meshAnimator.getSequenceName(meshAnimator.getCurrentSequenceIndex())
 				);
@@ -756,7 +756,7 @@ namespace ni.game.logic.features {
 			meshAnimator.addLBClickListener(leftButtonClickListenerHolder);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				meshAnimator.removeCollider();
 				meshAnimator.removeLBClickListener(leftButtonClickListenerHolder);
@@ -806,7 +806,7 @@ namespace ni.game.logic.features {
 					}
 				});
 
-			ScheduledJob functionJob = GameContext.gameplayProcessor.A(0, () => {
+			ScheduledJob functionJob = GameContext.gameplayProcessor.Schedule(0, () => {
 				if (executeCheckPath(entity, cond, holderActionEvent, holderBindEvent)) {
 					holderBindEvent = null;
 					holderBindEvent = null;
@@ -814,7 +814,7 @@ namespace ni.game.logic.features {
 			}, "checkPath", false, 0);
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
-				blackboardComponent.myBlackboard.A(myUnbindKey, SystemStrings.str_unbinded);
+				blackboardComponent.myBlackboard.set(myUnbindKey, SystemStrings.str_unbinded);
 
 				if (holderActionEvent != null)
 					holderActionEvent.unlisten();
@@ -822,7 +822,7 @@ namespace ni.game.logic.features {
 				if (holderBindEvent != null)
 					holderBindEvent.unlisten();
 
-				GameContext.gameplayProcessor.A(functionJob);
+				GameContext.gameplayProcessor.Cancel(functionJob);
 			});
 		}
 
@@ -865,7 +865,7 @@ namespace ni.game.logic.features {
 
 		private static bool processBlackboardCondition(JsonSerializer condition, BlackboardComponent blackboardComponent) {
 			Str varName = condition.getStr("var");
-			string varValue = blackboardComponent.myBlackboard.B(varName) as string;
+			string varValue = blackboardComponent.myBlackboard.get(varName) as string;
 
 			if (condition.getString("op", "") == "!=") {
 				if (varValue == condition.getString("value", ""))
@@ -938,7 +938,7 @@ namespace ni.game.logic.features {
 						}
 					});
 
-				updateIndicatorJob = GameContext.gameplayProcessor.A(250, () => {
+				updateIndicatorJob = GameContext.gameplayProcessor.Schedule(250, () => {
 					updateHighlight(entity, indicator, SystemStrings.str_idle1, SystemStrings.str_idle0, condition);
 				}, "updateBuildingIndicator", true, 0);
 			}
@@ -969,11 +969,11 @@ namespace ni.game.logic.features {
 				if (showAndHideIndicatorTween != null)
 					TweenManager.a(showAndHideIndicatorTween);
 
-				GameContext.gameplayProcessor.A(updateIndicatorJob);
+				GameContext.gameplayProcessor.Cancel(updateIndicatorJob);
 
 				meshAnimator.removePart(indicator);
 
-				GameContext.gameplayProcessor.A(0, () => {
+				GameContext.gameplayProcessor.Schedule(0, () => {
 					if (indicator.isAlive())
 						indicator.destroy();
 				}, "destroy indicator", false, 0);
@@ -1049,7 +1049,7 @@ namespace ni.game.logic.features {
 				meshAnimator.addCollider(null);
 
 				ActionCallback hoverEnterDelegate = () => {
-					GameContext.jobProcessor.A(0, () => {
+					GameContext.jobProcessor.Schedule(0, () => {
 						EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(),
 							SystemStrings.str_tweenHideProgressBar);
 
@@ -1060,7 +1060,7 @@ namespace ni.game.logic.features {
 				meshAnimator.addOnHoverEnterDelegate(hoverEnterDelegate);
 
 				ActionCallback hoverLeaveDelegate = () => {
-					GameContext.jobProcessor.A(0, () => {
+					GameContext.jobProcessor.Schedule(0, () => {
 						EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(),
 							SystemStrings.str_tweenShowProgressBar);
 
@@ -1081,12 +1081,12 @@ namespace ni.game.logic.features {
 					meshAnimator.removeOnHoverLeaveDelegate(hoverLeaveDelegate);
 				};
 
-				blackboardComponent.myBlackboard.A(str_removeProgressBarDelegate, removeProgressBarDelegate);
+				blackboardComponent.myBlackboard.set(str_removeProgressBarDelegate, removeProgressBarDelegate);
 
 				gameObjectDescriptorComponent.AddUnbind(this, () => {
-					if (blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate) != null) {
-						((ActionCallback) blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate))();
-						blackboardComponent.myBlackboard.b(str_removeProgressBarDelegate);
+					if (blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate) != null) {
+						((ActionCallback) blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate))();
+						blackboardComponent.myBlackboard.remove(str_removeProgressBarDelegate);
 					}
 				});
 
@@ -1137,7 +1137,7 @@ namespace ni.game.logic.features {
 		}
 
 		private static void removeProgressBar(BlackboardComponent blackboardComponent, Str strWorkProgressBar) {
-			BaseObject bar = blackboardComponent.myBlackboard.B(strWorkProgressBar) as BaseObject;
+			BaseObject bar = blackboardComponent.myBlackboard.get(strWorkProgressBar) as BaseObject;
 
 			if (bar != null) {
 				bar.setActive(false);
@@ -1146,18 +1146,18 @@ namespace ni.game.logic.features {
 					ProgressBarControl.pushToPool((ProgressBarControl) bar);
 				}
 
-				blackboardComponent.myBlackboard.b(strWorkProgressBar);
+				blackboardComponent.myBlackboard.remove(strWorkProgressBar);
 
-				if (blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate) != null) {
-					((ActionCallback) blackboardComponent.myBlackboard.B(str_removeProgressBarDelegate))();
-					blackboardComponent.myBlackboard.b(str_removeProgressBarDelegate);
+				if (blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate) != null) {
+					((ActionCallback) blackboardComponent.myBlackboard.get(str_removeProgressBarDelegate))();
+					blackboardComponent.myBlackboard.remove(str_removeProgressBarDelegate);
 				}
 			}
 		}
 
 		protected static void updateProgressBar(BlackboardComponent blackboardComponent,
 			float currentWorkPercentage, Str strWorkProgressBar) {
-			BaseObject bar = blackboardComponent.myBlackboard.B(strWorkProgressBar) as BaseObject;
+			BaseObject bar = blackboardComponent.myBlackboard.get(strWorkProgressBar) as BaseObject;
 
 			if (bar != null) {
 				if (bar is ProgressBarControl) {
@@ -1195,7 +1195,7 @@ namespace ni.game.logic.features {
 				pos = new Vector3(0, 0, ProgressBarControl.PROGRESSBAR_Z - spriteAnimatorComponent.z);
 			}
 
-			blackboardComponent.myBlackboard.A(progressBarId, progressBar);
+			blackboardComponent.myBlackboard.set(progressBarId, progressBar);
 
 			spriteAnimatorComponent.GetBaseObject().addChild(progressBar, pos, false);
 
@@ -1306,14 +1306,14 @@ namespace ni.game.logic.features {
 
 		protected void addTimer(BlackboardComponent blackboardComponent, int id, TimerTween job) {
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object == null) {
 				_object = new KeyValueMap<int, TimerTween>();
-				blackboardComponent.myBlackboard.A(str_feature_timerTween, _object);
+				blackboardComponent.myBlackboard.set(str_feature_timerTween, _object);
 			}
 
-			_object.A(id, job);
+			_object.set(id, job);
 		}
 
 		protected static void removeTimer(BlackboardComponent blackboardComponent, int id, Str strWorkProgressBar) {
@@ -1322,36 +1322,36 @@ namespace ni.game.logic.features {
 			}
 
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object != null) {
-				_object.b(id);
+				_object.remove(id);
 
-				if (_object.Count == 0) {
-					blackboardComponent.myBlackboard.b(str_feature_timerTween);
+				if (_object.size()== 0) {
+					blackboardComponent.myBlackboard.remove(str_feature_timerTween);
 				}
 			}
 		}
 
 		protected static void removeTimer(BlackboardComponent blackboardComponent, int id) {
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object != null) {
-				_object.b(id);
+				_object.remove(id);
 
-				if (_object.Count == 0) {
-					blackboardComponent.myBlackboard.b(str_feature_timerTween);
+				if (_object.size()== 0) {
+					blackboardComponent.myBlackboard.remove(str_feature_timerTween);
 				}
 			}
 		}
 
 		public static TimerTween getTimerTweenForFeature(BlackboardComponent blackboardComponent, int id) {
 			KeyValueMap<int, TimerTween> _object =
-				blackboardComponent.myBlackboard.B(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
+				blackboardComponent.myBlackboard.get(str_feature_timerTween) as KeyValueMap<int, TimerTween>;
 
 			if (_object != null) {
-				return _object.B(id);
+				return _object.get(id);
 			}
 
 			return null;

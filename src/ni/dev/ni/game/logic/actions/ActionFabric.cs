@@ -15,66 +15,66 @@ namespace ni.game.logic.actions
         {
             myActionsMap = new KeyValueMap<Str, ActionBase>();
 
-            myActionsMap.put(Str.create("trace"), new TraceAction(""));
-            myActionsMap.put(SystemStrings.str_changeVariables, new ChangeVariablesAction());
-            myActionsMap.put(Str.create("spendCost"), new SpendCostAction());
-            myActionsMap.put(SystemStrings.str_createParticleEffect, new CreateParticleEffectAction());
-            myActionsMap.put(SystemStrings.str_changeMeshAnimator, new ChangeMeshAnimator());
-            myActionsMap.put(SystemStrings.str_stopMeshAnimator, new StopMeshAnimator());
-            myActionsMap.put(SystemStrings.str_startMeshAnimator, new StopMeshAnimator());
-            myActionsMap.put(SystemStrings.str_pauseMeshAnimator, new PauseMeshAnimatorAction());
-            myActionsMap.put(SystemStrings.str_unpauseMeshAnimator, new PauseMeshAnimatorAction());
-            myActionsMap.put(SystemStrings.str_changeObjName, new ChangeObjName());
-            myActionsMap.put(SystemStrings.str_changeObjNameLocale, new ChangeObjNameLocale());
-            myActionsMap.put(Str.create("changeDescription"), new ChangeDescriptionAction());
-            myActionsMap.put(Str.create("changeDarknessAlpha"), new ChangeDarknessAlphaAction());
-            myActionsMap.put(Str.create("bind"), new BindAction());
-            myActionsMap.put(Str.create("setSpeedCoefficient"), new SetSpeedCoefficientAction());
-            myActionsMap.put(Str.create("unbind"), new BindAction());
-            myActionsMap.put(SystemStrings.str_createObject, new CreateObjectAction());
-            myActionsMap.put(Str.create("changeDisplayParameters"), new ChangeParametersAction());
-            myActionsMap.put(SystemStrings.str_destroy, new DestroyAction());
-            myActionsMap.put(SystemStrings.str_show, new ShowHideAction(true));
-            myActionsMap.put(SystemStrings.str_hide, new ShowHideAction(false));
-            myActionsMap.put(Str.create("unblockSpot"), new UnblockSpotAction());
-            myActionsMap.put(SystemStrings.str_queueForWork, new QueueForWorkAction());
-            myActionsMap.put(Str.create("sendAllCharacters"), new SendAllCharacters());
-            myActionsMap.put(Str.create("sendCharacter"), new SendCharacter());
-            myActionsMap.put(Str.create("forceMoveToDot"), new ForceMoveToDot());
-            myActionsMap.put(Str.create("bindFeature"), new BindFeatureAction());
-            myActionsMap.put(Str.create("unbindFeature"), new BindFeatureAction());
-            myActionsMap.put(Str.create("writeBlackboard"), new WriteBlackboardAction());
-            myActionsMap.put(Str.create("checkBlackboard"), new CheckBlackboardAction());
-            myActionsMap.put(Str.create("checkLabel"), new CheckLabelAction());
-            myActionsMap.put(Str.create("rotateBlackboardObjectToTargetDot"), new RotateBlackboardObjectToTargetDotAction());
-            myActionsMap.put(Str.create("rotateToTarget"), new RotateToTargetAction());
-            myActionsMap.put(Str.create("fireTriggerEvent"), new FireTriggerEventAction());
-            myActionsMap.put(Str.create("fireEvent"), new FireEventAction());
-            myActionsMap.put(Str.create("addLabel"), new AddLabelAction());
-            myActionsMap.put(Str.create("removeLabel"), new RemoveLabelAction());
-            myActionsMap.put(Str.create("playSound"), new PlaySoundAction());
-            myActionsMap.put(Str.create("stopSound"), new PlaySoundAction());
-            myActionsMap.put(Str.create("playIdleAnimation"), new PlayIdleAnimationAction());
-            myActionsMap.put(Str.create("delay"), new DelayAction(0));
-            myActionsMap.put(Str.create("random"), new RandomAction());
-            myActionsMap.put(Str.create("addTweenEffect"), new AddTweenEffectAction());
-            myActionsMap.put(Str.create("teleport"), new TeleportAction());
-            myActionsMap.put(Str.create("addCheckmark"), new AddCheckmarkAction());
-            myActionsMap.put(Str.create("removeCheckmark"), new RemoveCheckmarkAction());
-            myActionsMap.put(Str.create("pushDestroy"), new PushDestroyObjectAction());
-            myActionsMap.put(Str.create("popCreateObject"), new PopCreateObjectAction());
-            myActionsMap.put(Str.create("addPart"), new AddPartAction());
-            myActionsMap.put(Str.create("removePart"), new RemovePartAction());            
-            myActionsMap.put(Str.create("doOnNearest"), new DoOnNearestAction());
-            myActionsMap.put(Str.create("clearFOW"), new clearFOWAction());            
-            myActionsMap.put(Str.create("changeBlackboardVariables"), new ChangeBlackboardVariables());
-            myActionsMap.put(Str.create("trySpendAndDo"), new TrySpendAndDoAction());
+            myActionsMap.set(Str.create("trace"), new TraceAction(""));
+            myActionsMap.set(SystemStrings.str_changeVariables, new ChangeVariablesAction());
+            myActionsMap.set(Str.create("spendCost"), new SpendCostAction());
+            myActionsMap.set(SystemStrings.str_createParticleEffect, new CreateParticleEffectAction());
+            myActionsMap.set(SystemStrings.str_changeMeshAnimator, new ChangeMeshAnimator());
+            myActionsMap.set(SystemStrings.str_stopMeshAnimator, new StopMeshAnimator());
+            myActionsMap.set(SystemStrings.str_startMeshAnimator, new StopMeshAnimator());
+            myActionsMap.set(SystemStrings.str_pauseMeshAnimator, new PauseMeshAnimatorAction());
+            myActionsMap.set(SystemStrings.str_unpauseMeshAnimator, new PauseMeshAnimatorAction());
+            myActionsMap.set(SystemStrings.str_changeObjName, new ChangeObjName());
+            myActionsMap.set(SystemStrings.str_changeObjNameLocale, new ChangeObjNameLocale());
+            myActionsMap.set(Str.create("changeDescription"), new ChangeDescriptionAction());
+            myActionsMap.set(Str.create("changeDarknessAlpha"), new ChangeDarknessAlphaAction());
+            myActionsMap.set(Str.create("bind"), new BindAction());
+            myActionsMap.set(Str.create("setSpeedCoefficient"), new SetSpeedCoefficientAction());
+            myActionsMap.set(Str.create("unbind"), new BindAction());
+            myActionsMap.set(SystemStrings.str_createObject, new CreateObjectAction());
+            myActionsMap.set(Str.create("changeDisplayParameters"), new ChangeParametersAction());
+            myActionsMap.set(SystemStrings.str_destroy, new DestroyAction());
+            myActionsMap.set(SystemStrings.str_show, new ShowHideAction(true));
+            myActionsMap.set(SystemStrings.str_hide, new ShowHideAction(false));
+            myActionsMap.set(Str.create("unblockSpot"), new UnblockSpotAction());
+            myActionsMap.set(SystemStrings.str_queueForWork, new QueueForWorkAction());
+            myActionsMap.set(Str.create("sendAllCharacters"), new SendAllCharacters());
+            myActionsMap.set(Str.create("sendCharacter"), new SendCharacter());
+            myActionsMap.set(Str.create("forceMoveToDot"), new ForceMoveToDot());
+            myActionsMap.set(Str.create("bindFeature"), new BindFeatureAction());
+            myActionsMap.set(Str.create("unbindFeature"), new BindFeatureAction());
+            myActionsMap.set(Str.create("writeBlackboard"), new WriteBlackboardAction());
+            myActionsMap.set(Str.create("checkBlackboard"), new CheckBlackboardAction());
+            myActionsMap.set(Str.create("checkLabel"), new CheckLabelAction());
+            myActionsMap.set(Str.create("rotateBlackboardObjectToTargetDot"), new RotateBlackboardObjectToTargetDotAction());
+            myActionsMap.set(Str.create("rotateToTarget"), new RotateToTargetAction());
+            myActionsMap.set(Str.create("fireTriggerEvent"), new FireTriggerEventAction());
+            myActionsMap.set(Str.create("fireEvent"), new FireEventAction());
+            myActionsMap.set(Str.create("addLabel"), new AddLabelAction());
+            myActionsMap.set(Str.create("removeLabel"), new RemoveLabelAction());
+            myActionsMap.set(Str.create("playSound"), new PlaySoundAction());
+            myActionsMap.set(Str.create("stopSound"), new PlaySoundAction());
+            myActionsMap.set(Str.create("playIdleAnimation"), new PlayIdleAnimationAction());
+            myActionsMap.set(Str.create("delay"), new DelayAction(0));
+            myActionsMap.set(Str.create("random"), new RandomAction());
+            myActionsMap.set(Str.create("addTweenEffect"), new AddTweenEffectAction());
+            myActionsMap.set(Str.create("teleport"), new TeleportAction());
+            myActionsMap.set(Str.create("addCheckmark"), new AddCheckmarkAction());
+            myActionsMap.set(Str.create("removeCheckmark"), new RemoveCheckmarkAction());
+            myActionsMap.set(Str.create("pushDestroy"), new PushDestroyObjectAction());
+            myActionsMap.set(Str.create("popCreateObject"), new PopCreateObjectAction());
+            myActionsMap.set(Str.create("addPart"), new AddPartAction());
+            myActionsMap.set(Str.create("removePart"), new RemovePartAction());            
+            myActionsMap.set(Str.create("doOnNearest"), new DoOnNearestAction());
+            myActionsMap.set(Str.create("clearFOW"), new clearFOWAction());            
+            myActionsMap.set(Str.create("changeBlackboardVariables"), new ChangeBlackboardVariables());
+            myActionsMap.set(Str.create("trySpendAndDo"), new TrySpendAndDoAction());
         }
 
 
         public static void registerAction(Str name, ActionBase actionFabric)
         {
-            myActionsMap.put(name, actionFabric);
+            myActionsMap.set(name, actionFabric);
         }
 
         public static ActionBase loadFromJson(JsonSerializer json)
@@ -88,7 +88,7 @@ namespace ni.game.logic.actions
             }
             else
             {
-                GameContext.GetInfoLogger(LogLevel.debug)?.log("red", "ActionFabric: cannot find action = " + name.String);
+                GameContext.getLogger(LogLevel.debug)?.log("red", "ActionFabric: cannot find action = " + name.String);
                 action = new NoAction();
             }
 

@@ -72,7 +72,7 @@ namespace ni.game.logic.actions
             int value;
             if (NIMathUtils.TryParse(opArray[1], out value) == false)
             {
-                GameContext.GetDebugLogger(LogLevel.debug)?.log("red", "value is invalid in expression: " + expression);
+                GameContext.getLogger(LogLevel.debug)?.log("red", "value is invalid in expression: " + expression);
                 return;
             }
 
@@ -85,16 +85,16 @@ namespace ni.game.logic.actions
             switch (op)
             {
                 case '+':
-                    blackboard.put(keyVarName, bbValue + value);
+                    blackboard.set(keyVarName, bbValue + value);
                     return;
                 case '*':
-                    blackboard.put(keyVarName, bbValue * value);
+                    blackboard.set(keyVarName, bbValue * value);
                     return;
                 case '-':
-                    blackboard.put(keyVarName, bbValue - value);
+                    blackboard.set(keyVarName, bbValue - value);
                     return;
                 case '=':
-                    blackboard.put(keyVarName, value);
+                    blackboard.set(keyVarName, value);
                     return;
             }
         }
