@@ -22,6 +22,7 @@ namespace UnityEngine
                 }
             send(all, "Update");
             send(all, "LateUpdate");
+            guiLabels.Clear();
             send(all, "OnGUI");
             for (int i = 0; i < ourDestroys.Count; i++)
                 if (ourDestroys[i].time <= Time.time)
@@ -41,6 +42,9 @@ namespace UnityEngine
                 if (mb.myStarted && !mb.myDestroyed && mb.isActiveAndEnabled)
                     mb.send(message, arg);
         }
+
+        /// <summary>The texts the GUI labels of the last frame's OnGUI showed (debug overlays), in order.</summary>
+        public static readonly List<string> guiLabels = new List<string>();
 
         /// <summary>The window gains or loses focus: OnApplicationFocus, then OnApplicationPause with the opposite.</summary>
         public static void Focus(bool hasFocus)
