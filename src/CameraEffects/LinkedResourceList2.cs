@@ -14,27 +14,27 @@ namespace CameraEffects {
 
         internal LinkedResourceList2( Resource baseRes, int resTypeID, int propType, bool contents, bool direct, IdCollection ids )
         : base( contents ) {
-            _baseResourceID    = baseRes.Id();
-            _store             = ResourceStore.B();
+            _baseResourceID    = baseRes.Id;
+            _store             = ResourceStore.Instance;
 
             if ( contents ) {
-                _store.A( new ResourceChangedHandler( _storeLinkAdded ) );
-                _store.B( new ResourceChangedHandler( _storeLinkRemoved ) );
+                _store.LinkAdded += new ResourceChangedHandler( _storeLinkAdded );
+                _store.LinkDeleted += new ResourceChangedHandler( _storeLinkRemoved );
             }
 
             _propType = propType;
             _reversePropType = propType;
-            if ( !direct && _store.e( _propType ) ) { _reversePropType = -propType; }
+            if ( !direct && _store.IsDirectedLink( _propType ) ) { _reversePropType = -propType; }
 
             _resTypeID       = resTypeID;
 
             if ( ids != null ) {
                 if ( _resTypeID == -1 ) {
-                    A( (ICollection) ids );
+                    AddRange( (ICollection) ids );
                 } else {
                     lock( ids ) {
                         foreach ( int i in ids ) {
-                            if ( _store.J( i ) == _resTypeID ) { C( i ); }
+                            if ( _store.GetTypeIdOfResource( i ) == _resTypeID ) { Add( i ); }
                         }
                     }
                 }
@@ -44,33 +44,33 @@ namespace CameraEffects {
         }
 
         public override void Dispose() {
-            _store.a( new ResourceChangedHandler( _storeLinkAdded ) );
-            _store.b( new ResourceChangedHandler( _storeLinkRemoved ) );
+            _store.LinkAdded -= new ResourceChangedHandler( _storeLinkAdded );
+            _store.LinkDeleted -= new ResourceChangedHandler( _storeLinkRemoved );
         }
 
         private void _storeLinkAdded( object _sender, LinkEventArgs _e ) {
             if ( _isMatchingLink( _e ) ) {
-                if ( !C( _e.Target() ) ) { B( _e.Target() ); }
+                if ( !Contains( _e.Target ) ) { Add( _e.Target ); }
             }
         }
 
         private void _storeLinkRemoved( object _sender, LinkEventArgs _e ) {
             if ( _isMatchingLink( _e ) ) {
-                if ( C( _e.Target() ) ) { b( _e.Target() ); }
+                if ( Contains( _e.Target ) ) { Remove( _e.Target ); }
             }
         }
 
         private bool _isMatchingLink( LinkEventArgs _e ) {
-            if ( _e.Source().Id() == _baseResourceID ) {
-                if ( _e.PropType() == _propType || _e.PropType() == _reversePropType ) {
-                    return _resTypeID == -1 || _resTypeID == _e.Target().TypeId();
+            if ( _e.Source.Id == _baseResourceID ) {
+                if ( _e.PropType == _propType || _e.PropType == _reversePropType ) {
+                    return _resTypeID == -1 || _resTypeID == _e.Target.TypeId;
                 }
             }
             return false;
         }
 
         protected internal override string Describe() {
-            return "LinkedResourceList(" + _baseResourceID.ToString() + "," + _store.B( _propType ) + "," + _resTypeID.ToString() + ")";
+            return "LinkedResourceList(" + _baseResourceID.ToString() + "," + _store.GetPropName( _propType ) + "," + _resTypeID.ToString() + ")";
         }       
     }
 
@@ -79,14 +79,14 @@ namespace CameraEffects {
         private ResourceListBase    _lhs;
         private ResourceListBase    _rhs;
 
-        internal MinusResourceList2( ResourceListBase lhs, ResourceListBase rhs ): base( lhs.f() || rhs.f() ) {
+        internal MinusResourceList2( ResourceListBase lhs, ResourceListBase rhs ): base( lhs.IsLive() || rhs.IsLive() ) {
             _lhs = lhs;
             _rhs = rhs;
             _fillFromLhs();
-            lhs.A( new ListChangedHandler( _lhsInserted ) );
-            lhs.B( new ListChangedHandler( _lhsRemoved ) );
-            rhs.A( new ListChangedHandler( _rhsInserted ) );
-            rhs.B( new ListChangedHandler( _rhsRemoved ) );
+            lhs.ResourceAdded += new ListChangedHandler( _lhsInserted );
+            lhs.ResourceDeleting += new ListChangedHandler( _lhsRemoved );
+            rhs.ResourceAdded += new ListChangedHandler( _rhsInserted );
+            rhs.ResourceDeleting += new ListChangedHandler( _rhsRemoved );
         }
 
         public override void Dispose( bool _disposing ) {
@@ -100,25 +100,25 @@ namespace CameraEffects {
         private void _fillFromLhs() {
             lock ( _lhs ) {
                 foreach ( IResourceRecord i in _lhs ) {
-                    if ( _rhs.a( i ) == -1 ) { B( i ); }
+                    if ( _rhs.IndexOf( i ) == -1 ) { Add( i ); }
                 }
             }
         }
 
         private void _lhsInserted( object _sender, ResourceIndexEventArgs _e ) {
-            if ( _rhs.a( _e.Resource() ) == -1 ) { B( _e.Resource() ); }
+            if ( _rhs.IndexOf( _e.Resource ) == -1 ) { Add( _e.Resource ); }
         }
 
         private void _lhsRemoved( object _sender, ResourceIndexEventArgs _e ) {
-            b( _e.Resource() );
+            Remove( _e.Resource );
         }
 
         private void _rhsInserted( object _sender, ResourceIndexEventArgs _e ) {
-            b( _e.Resource() );
+            Remove( _e.Resource );
         }
 
         private void _rhsRemoved( object _sender, ResourceIndexEventArgs _e ) {
-            if ( _lhs.a( _e.Resource() ) >= 0 ) { B( _e.Resource() ); }
+            if ( _lhs.IndexOf( _e.Resource ) >= 0 ) { Add( _e.Resource ); }
         }
 
         protected internal override string Describe() { return "MinusResourceList( " + _lhs.Describe() + " " + _rhs.Describe() + " )"; }

@@ -20,7 +20,7 @@ namespace Hooks
 		
 		// The property values of the resource. May not contain all values. The presence of a value can be checked by
 		// checking the _propLoadedMask flags
-		private e _props;
+		private KeyValueMap<int, object> _props;
 		
 		private string _displayName;
 		
@@ -34,7 +34,7 @@ namespace Hooks
 		internal Resource(int resID, int typeID) {
 			_ID = resID;
 			_typeID = (short) typeID;
-			_props = new e(PROP_HASH_SIZE);
+			_props = new KeyValueMap<int, object>();
 			_propLoadedMask = 0xFF;
 		}
 		
@@ -44,7 +44,7 @@ namespace Hooks
 		/// <param name="resID">ID of resource</param>
 		internal Resource(int resID) {
 			_ID = resID;
-			_typeID = (short) ResourceStore.B().i(_ID);
+			_typeID = (short) ResourceStore.Instance.GetTypeIdOfResource(_ID);
 		}
 		
 		/// <summary>
@@ -58,7 +58,7 @@ namespace Hooks
 		/// Specifies the type of the resource.
 		/// </summary>
 		public string TypeName {
-			get { return ResourceStore.B().F(_typeID); }
+			get { return ResourceStore.Instance.GetResourceTypeName(_typeID); }
 		}
 		
 		/// <summary>
@@ -81,7 +81,7 @@ namespace Hooks
 		}
 		
 		internal bool IsPersistent {
-			get { return ResourceStore.B().h(_ID); }
+			get { return ResourceStore.Instance.IsTransient(_ID); }
 		}
 		
 		private void ComputeDisplayName() {
@@ -90,7 +90,7 @@ namespace Hooks
 				_displayName = storedName;
 				return;
 			}
-			string template = ResourceStore.B().f(_typeID);
+			string template = ResourceStore.Instance.GetResourceTypeDisplayName(_typeID);
 			_displayName = string.Empty;
             if (!string.IsNullOrEmpty(template)) {
 			    if (template.IndexOf('|') >= 0) {
@@ -117,7 +117,7 @@ namespace Hooks
                     while ((pos < template.Length) && char.IsLetterOrDigit(template, pos))
                         pos++;
                     string propName = template.Substring(start, pos - start);
-                    int propID = ResourceStore.B().d(propName);
+                    int propID = ResourceStore.Instance.GetPropId(propName);
                     if (HasPropValue(propID, true)) {
                         found = true;
                         
@@ -175,7 +175,7 @@ namespace Hooks
 		/// <param name="propName">Property name</param>
 		/// <param name="value">New property value</param>
 		public void SetPropertyByName(string propName, object value) {
-			int propID = ResourceStore.B().d(propName);
+			int propID = ResourceStore.Instance.GetPropId(propName);
 			SetPropertyById(propID, value);
 		}
 		
@@ -188,7 +188,7 @@ namespace Hooks
             if (value != null)
                 ValidatePropertyValue(propID, value);
 
-			PropType propType = ResourceStore.B().C(propID);
+			PropType propType = ResourceStore.Instance.GetPropType(propID);
 			if (propType == PropType.Link) {
 				SetLinkValue(propID, (IResourceRecord) value);
 				return;
@@ -206,7 +206,7 @@ namespace Hooks
 				EnsurePropTypeLoaded(propType);
 				
 				bool isNew = false;
-				object oldValue = _props.A(propID);
+				object oldValue = _props.get(propID);
 				if (oldValue == null)
 					isNew = true;
 				else if (oldValue.Equals(value)) {
@@ -215,11 +215,11 @@ namespace Hooks
 
 				// Store in the cache on the property *before* updating the database. This ensures that if there is a request for the
 				// old value from the code triggering the update, the new value will be returned.
-				_props.A(propID, value);
+				_props.set(propID, value);
 				
 				if (!IsPersistent) {
 					if (isNew) {
-						ResourceStore.B().A(this, propID, value);
+						ResourceStore.Instance.CreateProperty(this, propID, value);
 					}
 					else {
 						if (propType == PropType.Blob) {
@@ -228,12 +228,12 @@ namespace Hooks
 								oldStream.Close();
 							}
 						}
-						ResourceStore.B().a(this, propID, value);
+						ResourceStore.Instance.UpdateProperty(this, propID, value);
 					}
 				}
 			}
 			
-			ResourceStore.B().A((IResourceRecord) this, propID);
+			ResourceStore.Instance.OnPropertyChanged((IResourceRecord) this, propID);
 			_displayName = null;
 		}
 		
@@ -244,7 +244,7 @@ namespace Hooks
 		/// <param name="value">Property value</param>
 		/// <exception cref="ResourceException">If the property value does not match the property type</exception>
 		private void ValidatePropertyValue(int propID, object value) {
-			PropType propType = ResourceStore.B().C(propID);
+			PropType propType = ResourceStore.Instance.GetPropType(propID);
 			switch(propType) {
 				case PropType.Int:
 					if (!(value is int))
@@ -286,27 +286,27 @@ namespace Hooks
 					LoadLinks();
 				}
 				
-				if (ResourceStore.B().e(propID)) {
+				if (ResourceStore.Instance.IsDirectedLink(propID)) {
 					int reversePropID = -propID;
-					g reverseLinks = GetLinkList(reversePropID);
+					IdCollection reverseLinks = GetLinkList(reversePropID);
 					if (reverseLinks != null && target != null) {
                         foreach (int linkID in reverseLinks) {
 							if (linkID == target.Id) {
-								RemoveLinkById(reversePropID, ResourceStore.B().a(linkID));
+								RemoveLinkById(reversePropID, ResourceStore.Instance.LoadResource(linkID));
 								break;
 							}
 						}
 					}
 				}
 				
-				g links = GetLinkList(propID);
+				IdCollection links = GetLinkList(propID);
 				if (links != null) {
 					for (int index = links.Count - 1; index >= 0; index--) {
-						if ((target != null) && (links.C(index) == target.Id)) {
+						if ((target != null) && (links[index] == target.Id)) {
 							found = true;
 						}
 						else {
-							RemoveLinkById(propID, ResourceStore.B().a(links.C(index)));
+							RemoveLinkById(propID, ResourceStore.Instance.LoadResource(links[index]));
 						}
 					}
 				}
@@ -322,7 +322,7 @@ namespace Hooks
 		/// </summary>
 		/// <param name="propName">Property name</param>
 		public void RemovePropertyByName(string propName) {
-			RemovePropertyById(ResourceStore.B().d(propName));
+			RemovePropertyById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -334,12 +334,12 @@ namespace Hooks
 				if (_ID == -1) {
 					throw new ResourceDeletedException();
 				}	
-				PropType propType = ResourceStore.B().C(propID);
+				PropType propType = ResourceStore.Instance.GetPropType(propID);
 				EnsurePropTypeLoaded(propType);
-				_props.c(propID);
+				_props.remove(propID);
 			
 				if (!IsPersistent) {
-					ResourceStore.B().A(this, propID);
+					ResourceStore.Instance.DeleteProperty(this, propID);
 				}
 			}
 		}
@@ -350,7 +350,7 @@ namespace Hooks
 		/// <param name="propName">Property name</param>
 		/// <returns>Property value</returns>
 		public object GetValueByName(string propName) {
-			return GetValueById(ResourceStore.B().d(propName));
+			return GetValueById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -359,13 +359,13 @@ namespace Hooks
 		/// <param name="propID">Property ID</param>
 		/// <returns>Property value</returns>
 		public object GetValueById(int propID) {
-			if (ResourceStore.B().C(propID) == PropType.Link) {
+			if (ResourceStore.Instance.GetPropType(propID) == PropType.Link) {
 				return GetLinkById(propID);
 			}
 
 			lock(this) {
-				EnsurePropTypeLoaded(ResourceStore.B().C(propID));
-				return _props.A(propID);
+				EnsurePropTypeLoaded(ResourceStore.Instance.GetPropType(propID));
+				return _props.get(propID);
 			}
 		}
 		
@@ -376,7 +376,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.String"/>
         /// or <see cref="PropType.LongString"/></exception>
 		public string GetStringByName(string propName) {
-			return GetStringById(ResourceStore.B().d(propName));
+			return GetStringById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -397,7 +397,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.Int"/></exception>
 		/// <returns>Property value</returns>
 		public int GetIntByName(string propName) {
-			return GetIntById(ResourceStore.B().d(propName));
+			return GetIntById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -421,7 +421,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.Date"/></exception>
 		/// <returns>Property value</returns>
 		public DateTime GetDateByName(string propName) {
-			return GetDateById(ResourceStore.B().d(propName));
+			return GetDateById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -445,7 +445,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.Double"/></exception>
 		/// <returns>Property value</returns>
 		public double GetDoubleByName(string propName) {
-			return GetDoubleById(ResourceStore.B().d(propName));
+			return GetDoubleById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -469,7 +469,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.Blob"/></exception>
 		/// <returns>Property value</returns>
 		public Stream GetBlobByName(string propName) {
-			return GetBlobById(ResourceStore.B().d(propName));
+			return GetBlobById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -485,8 +485,8 @@ namespace Hooks
 				// Create a new Stream for this resource so that multiple threads can access the stream at the same time without interferring with
 				// each others. Store the stream in the property cache, since it's only an expense to create a new one and this way the stream is
 				// reused each time the resource is requested.
-				stream = ResourceStore.B().a(_ID, propID);
-				_props.A(propID, stream);
+				stream = ResourceStore.Instance.OpenBlobStream(_ID, propID);
+				_props.set(propID, stream);
 			}
 			return stream;
 		}
@@ -511,7 +511,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.Link"/></exception>
 		/// <returns>Target resource</returns>
 		public IResourceRecord GetLinkByName(string propName) {
-			return GetLinkById(ResourceStore.B().d(propName));
+			return GetLinkById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -521,7 +521,7 @@ namespace Hooks
         /// <exception cref="ResourceException">The property type is not <see cref="PropType.Link"/></exception>
 		/// <returns>Target resource</returns>
 		public IResourceRecord GetLinkById(int propID) {
-			if (ResourceStore.B().C(propID) != PropType.Link) {
+			if (ResourceStore.Instance.GetPropType(propID) != PropType.Link) {
                 throw new ResourceException(propID + " is not a link property");
 			}
 
@@ -530,27 +530,27 @@ namespace Hooks
 					LoadLinks();
 				}
 				
-				g links = GetLinkList(propID);
+				IdCollection links = GetLinkList(propID);
 				if ((links != null) && (links.Count > 0)) {
-					return ResourceStore.B().a(links.C(0));
+					return ResourceStore.Instance.LoadResource(links[0]);
 				}
 				return null;
 			}
 		}
 		
-		private g GetLinkList(int propID) {
-			return (g) _props.A(propID);
+		private IdCollection GetLinkList(int propID) {
+			return (IdCollection) _props.get(propID);
 		}
 		
 		private object GetTypedValue(int propID, PropType expectedType) {
-			PropType propType = ResourceStore.B().C(propID);
+			PropType propType = ResourceStore.Instance.GetPropType(propID);
 			if ((propType != expectedType) && ((propType != PropType.LongString) || (expectedType != PropType.String))) {
-				throw new ResourceException(ResourceStore.B().B(propID) + " is not a " + expectedType + " property");
+				throw new ResourceException(ResourceStore.Instance.GetPropName(propID) + " is not a " + expectedType + " property");
 			}
 			
 			lock (this) {
 				EnsurePropTypeLoaded(propType);
-				return _props.A(propID);
+				return _props.get(propID);
 			}
 		}
 		
@@ -560,7 +560,7 @@ namespace Hooks
 		/// <param name="propName">Property name</param>
 		/// <returns>String representing the property value</returns>
 		public string GetTextByName(string propName) {
-			return GetTextById(ResourceStore.B().d(propName));
+			return GetTextById(ResourceStore.Instance.GetPropId(propName));
 		}
 		
 		/// <summary>
@@ -569,7 +569,7 @@ namespace Hooks
 		/// <param name="propID">Property ID</param>
 		/// <returns>String representing the property value</returns>
 		public string GetTextById(int propID) {
-			PropType propType = ResourceStore.B().C(propID);
+			PropType propType = ResourceStore.Instance.GetPropType(propID);
 			if (propType == PropType.Link) {
 				return GetLinkText(propID);
 			}
@@ -577,7 +577,7 @@ namespace Hooks
 			object value;
 			lock(this) {
 				EnsurePropTypeLoaded(propType);
-				value = _props.A(propID);
+				value = _props.get(propID);
 			}
 			if (value == null) {
 				return string.Empty;
@@ -590,11 +590,11 @@ namespace Hooks
 				if (!IsPropTypeLoaded(PropType.Link)) {
 					LoadLinks();
 				}
-				g links = GetLinkList(propID);
+				IdCollection links = GetLinkList(propID);
 				if (links == null) {
 					return string.Empty;
 				}
-				string first = ResourceStore.B().a(links.C(0)).DisplayName;
+				string first = ResourceStore.Instance.LoadResource(links[0]).DisplayName;
 				if (links.Count == 1) {
 					return first;
 				}
@@ -602,7 +602,7 @@ namespace Hooks
 				StringBuilder builder = new StringBuilder(first);
 				for (int index = 1; index < links.Count; index++) {
 					builder.Append(", ");
-					builder.Append(ResourceStore.B().a(links.C(index)).DisplayName);
+					builder.Append(ResourceStore.Instance.LoadResource(links[index]).DisplayName);
 				}
 				return builder.ToString();
 			}
@@ -614,7 +614,7 @@ namespace Hooks
 		/// <param name="propName">Property name</param>
 		/// <returns>True if the resource has a value for the specified property</returns>
 		public bool HasValueByName(string propName) {
-			return HasPropValue(ResourceStore.B().d(propName), false);
+			return HasPropValue(ResourceStore.Instance.GetPropId(propName), false);
 		}
 		
 		/// <summary>
@@ -627,14 +627,14 @@ namespace Hooks
 		}
 		
 		private bool HasPropValue(int propID, bool directOnly) {
-			PropType propType = ResourceStore.B().C(propID);
+			PropType propType = ResourceStore.Instance.GetPropType(propID);
 			if (propType == PropType.Link) {
 				return HasLinkValue(propID, directOnly);
 			}
 			
 			lock(this) {
 				EnsurePropTypeLoaded(propType);
-				return _props.B(propID);
+				return _props.containsKey(propID);
 			}
 		}
 		
@@ -647,7 +647,7 @@ namespace Hooks
 				if (GetLinkList(propID) != null) {
 					return true;
 				}
-				else if (!directOnly && ResourceStore.B().e(propID) && (GetLinkList(-propID) != null)) {
+				else if (!directOnly && ResourceStore.Instance.IsDirectedLink(propID) && (GetLinkList(-propID) != null)) {
 					return true;
 				}
 				return false;
@@ -657,7 +657,7 @@ namespace Hooks
 		private void EnsurePropTypeLoaded(PropType propType) {
 			if (!IsPropTypeLoaded(propType)) {
 				if (_props == null) {
-					_props = new e(PROP_HASH_SIZE);
+					_props = new KeyValueMap<int, object>();
 				}
 				
 				LoadProperties(propType);
@@ -680,7 +680,7 @@ namespace Hooks
         /// <param name="linkPropName">The name of the link property.</param>
         /// <param name="target">The target resource of the link.</param>
 		public void AddLinkByName(string linkPropName, IResourceRecord target) {
-			AddLinkById(ResourceStore.B().d(linkPropName), target);
+			AddLinkById(ResourceStore.Instance.GetPropId(linkPropName), target);
 		}
 
         /// <summary>
@@ -698,7 +698,7 @@ namespace Hooks
 				throw new ResourceDeletedException("The link target resource has been deleted");
 			}
 			
-			if (!IsPersistent && ResourceStore.B().h(target.Id)) {
+			if (!IsPersistent && ResourceStore.Instance.IsTransient(target.Id)) {
 				target.AddLinkById(-linkPropID, this);
 				return;
 			}
@@ -714,13 +714,13 @@ namespace Hooks
 			}
 			
 			if (!IsPersistent) {
-				if (ResourceStore.B().e(linkPropID)) {
+				if (ResourceStore.Instance.IsDirectedLink(linkPropID)) {
 					AddLinkEntry(targetResource, -linkPropID, this);
 				}
 				else {
 					AddLinkEntry(targetResource, linkPropID, this);
 				}
-				ResourceStore.B().A(Id, target.Id, linkPropID);
+				ResourceStore.Instance.CreateLink(Id, target.Id, linkPropID);
 			}
 			
 			_displayName = null;
@@ -739,20 +739,20 @@ namespace Hooks
                 if (!source.IsPropTypeLoaded(PropType.Link)) {
                     source.LoadLinks();
                 }
-                g links = source.GetLinkList(propID);
+                IdCollection links = source.GetLinkList(propID);
                 if (links == null) {
-                    links = new g();
-                    source._props.A(propID, links);
+                    links = new IdCollection();
+                    source._props.set(propID, links);
                 }
                 lock (links) {
-                    int index = links.c(target.Id);
+                    int index = links.BinarySearch(target.Id);
                     if (index >= 0) {
                         return false;
                     }
-                    links.A(~index, target.Id);
+                    links.Insert(~index, target.Id);
                 }
             }
-            ResourceStore.B().A((IResourceRecord) source, (IResourceRecord) target, propID);
+            ResourceStore.Instance.OnLinkAdded((IResourceRecord) source, (IResourceRecord) target, propID);
 			return true;
 		}
 		
@@ -763,7 +763,7 @@ namespace Hooks
 		/// <param name="linkPropName">Name of the property to check</param>
 		/// <param name="target">Target resource of the link</param>
 		public bool ContainsLinkByName(string linkPropName, IResourceRecord target) {
-			return ContainsLinkById(ResourceStore.B().d(linkPropName), target);
+			return ContainsLinkById(ResourceStore.Instance.GetPropId(linkPropName), target);
 		}
 		
 		/// <summary>
@@ -778,11 +778,11 @@ namespace Hooks
 					LoadLinks();
 				}
 				
-				g links = GetLinkList(linkPropID);
+				IdCollection links = GetLinkList(linkPropID);
 				if (links == null) {
 					return false;
 				}
-				return links.c(target.Id) >= 0;
+				return links.BinarySearch(target.Id) >= 0;
 			}
 		}
 		
@@ -792,7 +792,7 @@ namespace Hooks
         /// <param name="linkPropName">Name of directed link property</param>
         /// <param name="target">Target of the removed link</param>
         public void RemoveLinkByName(string linkPropName, IResourceRecord target) {
-            RemoveLinkById(ResourceStore.B().d(linkPropName), target);
+            RemoveLinkById(ResourceStore.Instance.GetPropId(linkPropName), target);
         }
 
         /// <summary>
@@ -810,7 +810,7 @@ namespace Hooks
 				throw new ResourceDeletedException();
 			}
 			
-			if (ResourceStore.B().e(linkPropID)) {
+			if (ResourceStore.Instance.IsDirectedLink(linkPropID)) {
                 RemoveLinkEntry(this, -linkPropID, targetResource);
 				if (!IsPersistent)
                     RemoveLinkEntry(targetResource, -linkPropID, this);
@@ -837,14 +837,14 @@ namespace Hooks
 					source.LoadLinks();
 				}
 				
-				g links = source.GetLinkList(propID);
+				IdCollection links = source.GetLinkList(propID);
 				if (links != null) {
 					bool removed = false;
 					bool emptied = false;
 					lock(links) {		
-						int index = links.c(target.Id);
+						int index = links.BinarySearch(target.Id);
 						if (index >= 0) {
-							links.B(index);
+							links.RemoveAt(index);
 							removed = true;
 							if (links.Count == 0) {
 								emptied = true;
@@ -853,11 +853,11 @@ namespace Hooks
 					}
 					
 					if (emptied) {
-						source._props.c(propID);
+						source._props.remove(propID);
 					}
 					
 					if (removed) {
-						ResourceStore.B().B((IResourceRecord) source, (IResourceRecord) target, propID);
+						ResourceStore.Instance.DeleteLink((IResourceRecord) source, (IResourceRecord) target, propID);
 					}
 				}
 			}
@@ -870,7 +870,7 @@ namespace Hooks
 		/// <param name="linkPropName">Name of the link property</param>
 		/// <returns>List of linked resources, possibly empty if there are no link resources. Never null.</returns>
 		public IResourceSet QueryLinksByName(string resType, string linkPropName) {
-			return CreateLinkList(resType, ResourceStore.B().d(linkPropName), false, false);
+			return CreateLinkList(resType, ResourceStore.Instance.GetPropId(linkPropName), false, false);
 		}
 		
 		/// <summary>
@@ -891,7 +891,7 @@ namespace Hooks
 		/// <param name="resType">Resource type of the linked resources, or null for any type</param>
 		/// <param name="linkPropName">Name of the link property</param>
 		public IResourceSet QueryLinksOrderedByName(string resType, string linkPropName) {
-			return CreateLinkList(resType, ResourceStore.B().d(linkPropName), true, false);
+			return CreateLinkList(resType, ResourceStore.Instance.GetPropId(linkPropName), true, false);
 		}
 		
 		/// <summary>
@@ -912,7 +912,7 @@ namespace Hooks
         /// <param name="linkPropName">Name of the link property</param>
 		/// <returns>List of linked resources, possibly empty if there are no link resources. Never null.</returns>
 		public IResourceSet QueryDirectedLinksByName(string resType, string linkPropName) {
-			int linkPropID = ResourceStore.B().d(linkPropName);
+			int linkPropID = ResourceStore.Instance.GetPropId(linkPropName);
 			CheckDirectedLinkProperty(linkPropID);
 			return CreateLinkList(resType, linkPropID, false, true);
 		}
@@ -936,7 +936,7 @@ namespace Hooks
 		/// <param name="resType">Resource type of the linked resources, or null for any type</param>
         /// <param name="linkPropName">Name of the link property</param>
 		public IResourceSet QueryDirectedLinksOrderedByName(string resType, string linkPropName) {
-			int linkPropID = ResourceStore.B().d(linkPropName);
+			int linkPropID = ResourceStore.Instance.GetPropId(linkPropName);
 			CheckDirectedLinkProperty(linkPropID);
 			return CreateLinkList(resType, linkPropID, true, true);
 		}
@@ -958,7 +958,7 @@ namespace Hooks
 		/// <param name="resType">Resource type of the linked resources, or null for any type</param>
 		/// <param name="linkPropName">Name of the link property</param>
 		public IResourceSet QueryReverseLinksByName(string resType, string linkPropName) {
-			int linkPropID = ResourceStore.B().d(linkPropName);
+			int linkPropID = ResourceStore.Instance.GetPropId(linkPropName);
 			CheckDirectedLinkProperty(linkPropID);
 			return CreateLinkList(resType, -linkPropID, false, true);
 		}
@@ -980,7 +980,7 @@ namespace Hooks
 		/// <param name="resType">Resource type of the linked resources, or null for any type</param>
 		/// <param name="linkPropName">Name of the link property</param>
 		public IResourceSet QueryReverseLinksOrderedByName(string resType, string linkPropName) {
-			int linkPropID = ResourceStore.B().d(linkPropName);
+			int linkPropID = ResourceStore.Instance.GetPropId(linkPropName);
 			CheckDirectedLinkProperty(linkPropID);
 			return CreateLinkList(resType, -linkPropID, true, true);
 		}
@@ -997,34 +997,34 @@ namespace Hooks
 		}
 		
 		private void CheckDirectedLinkProperty(int propID) {
-			if (ResourceStore.B().C(propID) != PropType.Link) {
+			if (ResourceStore.Instance.GetPropType(propID) != PropType.Link) {
                 throw new ResourceException(propID + " is not a link property");
 			}
-			if (!ResourceStore.B().e(propID)) {
+			if (!ResourceStore.Instance.IsDirectedLink(propID)) {
                 throw new ResourceException(propID + " is not a directed link property");
 			}
 		}
 		
 		private IResourceSet CreateLinkList(string resType, int propID, bool ordered, bool directed) {
-			if (!directed && ResourceStore.B().C(propID) != PropType.Link) {
+			if (!directed && ResourceStore.Instance.GetPropType(propID) != PropType.Link) {
 				throw new ResourceException(propID + " is not a link property");
 			}
-			int typeID = (resType == null) ? -1 : ResourceStore.B().g(resType);
+			int typeID = (resType == null) ? -1 : ResourceStore.Instance.GetResourceTypeId(resType);
 			
-			g links;
+			IdCollection links;
 			lock (this) {
 				if (!IsPropTypeLoaded(PropType.Link)) {
 					LoadLinks();
 				}
 				
 				links = GetLinkList(propID);
-				if (!directed && ResourceStore.B().e(propID)) {
-					g reverseLinks = GetLinkList(-propID);
+				if (!directed && ResourceStore.Instance.IsDirectedLink(propID)) {
+					IdCollection reverseLinks = GetLinkList(-propID);
 					if (links == null) {
 						links = reverseLinks;
 					}
 					else if (reverseLinks != null) {
-						links = g.A(links, reverseLinks);
+						links = IdCollection.MergeSorted(links, reverseLinks);
 					}
 				}
 			}
@@ -1047,9 +1047,9 @@ namespace Hooks
 				}
 				ArrayList result = new ArrayList();
 				
-				foreach (e.vb entry in _props) {
+				foreach (KeyValueMap<int, object>.MapEntry entry in _props) {
 					int propID = entry.Key;
-					if (ResourceStore.B().C(propID) == PropType.Link) {
+					if (ResourceStore.Instance.GetPropType(propID) == PropType.Link) {
 						if (mergeReverse && (propID < 0)) {
 							propID = -propID;
 						}
@@ -1071,10 +1071,10 @@ namespace Hooks
                 return;
             }
 
-            ResourceStore.B().a((IResourceRecord) this);
+            ResourceStore.Instance.OnResourceDeleting((IResourceRecord) this);
 
             try {
-			    ResourceStore.B().B((IResourceRecord) this);
+			    ResourceStore.Instance.DeleteProperties((IResourceRecord) this);
             }
             finally {
                 DeleteInternal();
@@ -1093,7 +1093,7 @@ namespace Hooks
 				    UnlinkAll(cascadeTargets);
                 }
 				
-				ResourceStore.B().b((IResourceRecord) this);
+				ResourceStore.Instance.DeleteResourceRecord((IResourceRecord) this);
 				
 				_ID = -1;
 			
@@ -1109,12 +1109,12 @@ namespace Hooks
 			ArrayList linkPropIDs = CollectLinkPropIds(false);
 			for (int index = 0; index < linkPropIDs.Count; index++) {
 				int propID = (int) linkPropIDs[index];
-                bool cascade = (ResourceStore.B().b(propID) & PropTypeFlags.CascadeDelete) != 0;
+                bool cascade = (ResourceStore.Instance.GetPropTypeFlags(propID) & PropTypeFlags.CascadeDelete) != 0;
 				
-				foreach (int linkID in (g) GetLinkList(propID).Clone()) {
-					Resource target = (Resource) ResourceStore.B().a(linkID);
+				foreach (int linkID in (IdCollection) GetLinkList(propID).Clone()) {
+					Resource target = (Resource) ResourceStore.Instance.LoadResource(linkID);
 					RemoveLinkEntry(this, propID, target);
-					if (ResourceStore.B().e(propID)) {
+					if (ResourceStore.Instance.IsDirectedLink(propID)) {
 						RemoveLinkEntry(target, -propID, this);
 					}
 					else {
@@ -1131,7 +1131,7 @@ namespace Hooks
 		/// Sends a notification about all changes happened inside the resource module.
 		/// </summary>
 		public void Save() {
-			ResourceStore.B().C((IResourceRecord) this);
+			ResourceStore.Instance.OnResourceSaved((IResourceRecord) this);
 		}
 		
 		/// <summary>
@@ -1139,11 +1139,11 @@ namespace Hooks
 		/// resource is no longer being accessed.
 		/// </summary>
 		public void Release() {
-			if (ResourceStore.B().c((IResourceRecord) this) == 0) {
+			if (ResourceStore.Instance.ReleaseResource((IResourceRecord) this) == 0) {
 				if (IsPersistent) {
 					SaveAll();
 				}
-				ResourceTracker.cbo((IResourceRecord) this);
+				ResourceTracker.Untrack((IResourceRecord) this);
 			}
 		}
 		
@@ -1167,7 +1167,7 @@ namespace Hooks
 				throw new ResourceDeletedException();
 			}
 			
-			IResultSet resultSet = ResourceStore.B().A(_ID, propType);
+			IResultSet resultSet = ResourceStore.Instance.SelectProperties(_ID, propType);
 			try {
 				LoadPropertiesFrom(resultSet);
 			}
@@ -1182,21 +1182,21 @@ namespace Hooks
         /// <param name="resultSet">Result set containing fields PropType and PropValue. All other fields are ignored.</param>
 		private void LoadPropertiesFrom(IResultSet resultSet) {
 			for (int index = 0; index < ((System.Collections.ICollection)resultSet).Count; index++) {
-				IRecord record = resultSet.A(index);
-				int propID = record.B("PropType");
-				object value = record.A("PropValue");
+				IRecord record = resultSet[index];
+				int propID = record.GetInt("PropType");
+				object value = record.Get("PropValue");
 				ValidatePropertyValue(propID, value);
-				_props.a(propID, value);
+				_props.set(propID, value);
 			}
 		}
 
 		private void LoadLinks() {
 			if (_props == null) {
-				_props = new e(PROP_HASH_SIZE);
+				_props = new KeyValueMap<int, object>();
 			}
 		
-			IResultSet outgoing = ResourceStore.B().l(_ID); // Outgoing links
-			IResultSet incoming = ResourceStore.B().M(_ID); // Incoming links
+			IResultSet outgoing = ResourceStore.Instance.SelectLinksFrom(_ID); // Outgoing links
+			IResultSet incoming = ResourceStore.Instance.SelectLinksTo(_ID); // Incoming links
 			int lastID = -1;
 			
 			try {
@@ -1207,19 +1207,19 @@ namespace Hooks
 				int inIndex = 0;
                 if (((System.Collections.ICollection)outgoing).Count > 0 && ((System.Collections.ICollection)incoming).Count > 0)
                 {
-                    IRecord outRecord = outgoing.A(outIndex);
-                    IRecord inRecord = incoming.A(inIndex);
+                    IRecord outRecord = outgoing[outIndex];
+                    IRecord inRecord = incoming[inIndex];
                     while ((outIndex < ((System.Collections.ICollection)outgoing).Count) && (inIndex < ((System.Collections.ICollection)incoming).Count))
                     {
-                        int targetID = outRecord.B("Id2");
-                        int sourceID = inRecord.B("Id");
+                        int targetID = outRecord.GetInt("Id2");
+                        int sourceID = inRecord.GetInt("Id");
                         if (targetID < sourceID)
                         {
                             lastID = AddLoadedLink(outRecord, "Id2", 1, lastID);
                             outIndex++;
                             if (outIndex < ((System.Collections.ICollection)outgoing).Count)
                             {
-                                outRecord = outgoing.A(outIndex);
+                                outRecord = outgoing[outIndex];
                             }
                         }
                         else
@@ -1228,18 +1228,18 @@ namespace Hooks
                             inIndex++;
                             if (inIndex < ((System.Collections.ICollection)incoming).Count)
                             {
-                                inRecord = incoming.A(inIndex);
+                                inRecord = incoming[inIndex];
                             }
                         }
                     }
                 }
 				
 				for (int index = outIndex; index < ((System.Collections.ICollection)outgoing).Count; index++) {
-					lastID = AddLoadedLink(outgoing.A(index), "Id2", 1, lastID);
+					lastID = AddLoadedLink(outgoing[index], "Id2", 1, lastID);
 				}
 				
 				for (int index = inIndex; index < ((System.Collections.ICollection)incoming).Count; index++) {
-					lastID = AddLoadedLink(incoming.A(index), "Id", -1, lastID);
+					lastID = AddLoadedLink(incoming[index], "Id", -1, lastID);
 				}
 				
 			}
@@ -1252,48 +1252,48 @@ namespace Hooks
 		}
 		
 		private int AddLoadedLink(IRecord record, string idField, int direction, int lastID) {
-			int linkedID = record.B(idField);
+			int linkedID = record.GetInt(idField);
 			if (linkedID < lastID) {
 				throw new ResourceException("Link sorting order violation for resource " + _ID);
 			}
 			
-			int propID = record.B("PropType");
-			if (ResourceStore.B().e(propID)) {
+			int propID = record.GetInt("PropType");
+			if (ResourceStore.Instance.IsDirectedLink(propID)) {
 				propID *= direction;
 			}
 			
-			g links = GetLinkList(propID);
+			IdCollection links = GetLinkList(propID);
 			if (links == null) {
-				links = new g();
-				_props.A(propID, links);
+				links = new IdCollection();
+				_props.set(propID, links);
 			}
-			links.A(linkedID);
+			links.Add(linkedID);
 			return linkedID;
 		}
 		
 		private void SaveAll() {
-			ResourceStore.B().I(_ID);
+			ResourceStore.Instance.MakePersistent(_ID);
 			
 			lock(this) {
-				foreach (e.vb entry in _props) {
-					g links = entry.Value as g;
+				foreach (KeyValueMap<int, object>.MapEntry entry in _props) {
+					IdCollection links = entry.Value as IdCollection;
 					if (links != null) {
 						for (int index = 0; index < links.Count; index++) {
                             int propID = entry.Key;
-							if (ResourceStore.B().e(propID)) {
+							if (ResourceStore.Instance.IsDirectedLink(propID)) {
                                 propID = -propID;
 							}
-                            AddLinkEntry((Resource)ResourceStore.B().a(links.C(index)), propID, this);
+                            AddLinkEntry((Resource)ResourceStore.Instance.LoadResource(links[index]), propID, this);
 							if (entry.Key < 0) {
-                                ResourceStore.B().A(links.C(index), _ID, -entry.Key);
+                                ResourceStore.Instance.CreateLink(links[index], _ID, -entry.Key);
 							}
 							else {
-                                ResourceStore.B().A(_ID, links.C(index), entry.Key);
+                                ResourceStore.Instance.CreateLink(_ID, links[index], entry.Key);
 							}
 						}
 					}
 					else {
-						ResourceStore.B().A(this, entry.Key, entry.Value);
+						ResourceStore.Instance.CreateProperty(this, entry.Key, entry.Value);
 					}
 				}
 			}
@@ -1315,7 +1315,7 @@ namespace Hooks
 			public int Count {
 				get {
 					int count = 0;
-					foreach (e.vb entry in _owner._props) {
+					foreach (KeyValueMap<int, object>.MapEntry entry in _owner._props) {
 						if (entry.Key > 0) {
 							count++;
 						}
@@ -1355,7 +1355,7 @@ namespace Hooks
 		    /// </summary>
 			public object Current {
 			    get {
-					int propID = ((e.vb) _entryEnumerator.Current).Key;
+					int propID = ((KeyValueMap<int, object>.MapEntry) _entryEnumerator.Current).Key;
 					return new ResourceProperty(_owner, propID);
 				}
 			}
@@ -1366,7 +1366,7 @@ namespace Hooks
 		    /// <returns>True if there are more properties in the resource which can be enumerated, false otherwise.</returns>
 			public bool MoveNext() {
 				while (_entryEnumerator.MoveNext()) {
-					if (((e.vb) _entryEnumerator.Current).Key > 0) {
+					if (((KeyValueMap<int, object>.MapEntry) _entryEnumerator.Current).Key > 0) {
 						return true;
 					}
 				}
@@ -1390,7 +1390,7 @@ namespace Hooks
 			/// The name of the property.
 			/// </summary>
 			public string Name {
-				get { return ResourceStore.B().B(_propID); }
+				get { return ResourceStore.Instance.GetPropName(_propID); }
 			}
 			
 			/// <summary>
@@ -1404,7 +1404,7 @@ namespace Hooks
 			/// The PropType of the property.
 			/// </summary>
 			public PropType Type {
-				get { return ResourceStore.B().C(_propID); }
+				get { return ResourceStore.Instance.GetPropType(_propID); }
 			}
 			
 			/// <summary>
@@ -1412,10 +1412,10 @@ namespace Hooks
 			/// </summary>
 			public object Value {
 				get {
-					if (ResourceStore.B().C(_propID) == PropType.Link) {
+					if (ResourceStore.Instance.GetPropType(_propID) == PropType.Link) {
 						return _owner.GetLinkById(_propID);
 					}
-					return _owner._props.A(_propID);
+					return _owner._props.get(_propID);
 				}
 			}
 		}

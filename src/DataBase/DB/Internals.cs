@@ -5,9 +5,9 @@ namespace Contracts
 {
 internal interface IResourceProvider
 {
-Hooks.tb LoadAsset( object key );
+Hooks.IndexKey LoadAsset( object key );
 
-Hooks.tb LoadDefault();
+Hooks.IndexKey LoadDefault();
 }
 
 internal interface IDatabaseCommands
@@ -20,19 +20,19 @@ void Lock();
 
 void Unlock();
 
-Hooks.tb First();
+Hooks.IndexKey First();
 
-Hooks.tb Last();
+Hooks.IndexKey Last();
 
-Hooks.tb Current();
+Hooks.IndexKey Current();
 
-void SelectRange( Collections.g list, Hooks.tb from, Hooks.tb to );
+void SelectRange( Collections.IdCollection list, Hooks.IndexKey from, Hooks.IndexKey to );
 
-void SelectSorted( Collections.g list, Hooks.tb from, IComparer comparer );
+void SelectSorted( Collections.IdCollection list, Hooks.IndexKey from, IComparer comparer );
 
-void SelectAll( Collections.g list );
+void SelectAll( Collections.IdCollection list );
 
-Hooks.tb Next( Hooks.tb item );
+Hooks.IndexKey Next( Hooks.IndexKey item );
 
 int Count
 {
@@ -46,7 +46,7 @@ get;
 
 int Find( object key, int start );
 
-void Insert( Hooks.tb item, int index );
+void Insert( Hooks.IndexKey item, int index );
 
 void Flush();
 
@@ -75,7 +75,7 @@ get;
 
 internal interface IResourceFinder
 {
-IResourceCollection OpenCollection( string name, Q query );
+IResourceCollection OpenCollection( string name, TableStructure structure );
 
 string ConnectionString
 {

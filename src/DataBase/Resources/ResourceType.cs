@@ -2,7 +2,7 @@ namespace ni.db.resources
 {
 public enum PropType
 {
-Integer,
+Int,
 String,
 Date,
 Link,

@@ -5,7 +5,7 @@ namespace Contracts
 {
 	internal abstract class ColumnCodec
 	{
-		public abstract tb ReadValue(BinaryReader reader);
+		public abstract IndexKey ReadValue(BinaryReader reader);
 
 		public abstract void WriteValue(BinaryWriter writer, object value);
 	}

@@ -6,17 +6,17 @@ namespace Contracts
 {
 	internal class BlobHandle
 	{
-		private tf _table;
+		private Table _table;
 
 		private string _id;
 
-		internal BlobHandle(tf table, string id)
+		internal BlobHandle(Table table, string id)
 		{
 			_table = table;
 			_id = id;
 		}
 
-		internal BlobHandle(tf table, Stream stream)
+		internal BlobHandle(Table table, Stream stream)
 		{
 			_table = table;
 			_id = Guid.NewGuid().ToString();
@@ -53,7 +53,7 @@ namespace Contracts
 
 		internal void Delete()
 		{
-			_table.B(_id);
+			_table.CloseBlobStreams(_id);
 			try
 			{
 				File.Delete(GetFilePath());
@@ -70,13 +70,13 @@ namespace Contracts
 
 		private string GetFilePath()
 		{
-			return Path.Combine(_table.E().a(), _id + ".blob");
+			return Path.Combine(_table.GetDirectory(), _id + ".blob");
 		}
 
 		public Stream OpenStream()
 		{
 			Stream stream = File.Open(GetFilePath(), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
-			_table.A(_id, stream);
+			_table.RegisterBlobStream(_id, stream);
 			return stream;
 		}
 	}

@@ -27,7 +27,7 @@ namespace Contracts
 
 		public abstract ColumnType GetColumnType();
 
-		internal ColumnBase(tf table, string name, int version)
+		internal ColumnBase(Table table, string name, int version)
 		{
 			_name = name;
 			_version = version;

@@ -61,25 +61,25 @@ namespace Contracts
 			writer.Write(_indexPresent);
 		}
 
-		internal ColumnBase CreateColumn(tf table, string rootDir)
+		internal ColumnBase CreateColumn(Table table, string rootDir)
 		{
 			return CreateColumnOfType(table, _type, rootDir);
 		}
 
-		internal static ColumnBase CreateColumnOfType(tf table, ColumnType type, string rootDir)
+		internal static ColumnBase CreateColumnOfType(Table table, ColumnType type, string rootDir)
 		{
 			switch (type)
 			{
 			case ColumnType.String:
-				return new StringColumn(table, rootDir, table.e());
+				return new StringColumn(table, rootDir, table.GetVersion());
 			case ColumnType.DateTime:
-				return new DateTimeColumn(table, rootDir, table.e());
+				return new DateTimeColumn(table, rootDir, table.GetVersion());
 			case ColumnType.Integer:
-				return new IntegerColumn(table, rootDir, table.e());
+				return new IntegerColumn(table, rootDir, table.GetVersion());
 			case ColumnType.Double:
-				return new DoubleColumn(table, rootDir, table.e());
+				return new DoubleColumn(table, rootDir, table.GetVersion());
 			case ColumnType.BLOB:
-				return new BlobColumn(table, rootDir, table.e());
+				return new BlobColumn(table, rootDir, table.GetVersion());
 			default:
 				throw new NotSupportedException("'" + type.ToString() + "' column type does not supported");
 			}

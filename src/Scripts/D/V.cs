@@ -9,7 +9,7 @@ namespace EditorEvents
 	{
 		private string _value;
 
-		internal StringColumn(tf table, string name, int version) : base(table, name, version)
+		internal StringColumn(Table table, string name, int version) : base(table, name, version)
 		{
 		}
 
@@ -45,7 +45,7 @@ namespace EditorEvents
 
 		public override IResourceProvider CreateDataValue()
 		{
-			return new CameraEffects.tc();
+			return new CameraEffects.StringKey();
 		}
 
 		public override ColumnType GetColumnType()

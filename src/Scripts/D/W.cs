@@ -8,9 +8,9 @@ namespace EditorEvents
 	internal class BlobColumn : ColumnBase
 	{
 		private BlobHandle _value;
-		private tf _table;
+		private Table _table;
 
-		internal BlobColumn(tf table, string name, int version) : base(table, name, version)
+		internal BlobColumn(Table table, string name, int version) : base(table, name, version)
 		{
 			_table = table;
 		}

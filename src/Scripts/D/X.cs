@@ -15,17 +15,17 @@ namespace EditorEvents
 			_secondary = secondary;
 		}
 
-		public override tb ReadValue(BinaryReader reader)
+		public override IndexKey ReadValue(BinaryReader reader)
 		{
-			tb primary = _primary.ReadValue(reader);
-			tb secondary = _secondary.ReadValue(reader);
-			return new CameraEffects.B(new Contracts.o(primary, secondary));
+			IndexKey primary = _primary.ReadValue(reader);
+			IndexKey secondary = _secondary.ReadValue(reader);
+			return new CameraEffects.CompoundKey(new Contracts.KeyPair(primary, secondary));
 		}
 
 		public override void WriteValue(BinaryWriter writer, object value)
 		{
-			_primary.WriteValue(writer, ((Contracts.o) value)._primary.a());
-			_secondary.WriteValue(writer, ((Contracts.o) value)._secondary.a());
+			_primary.WriteValue(writer, ((Contracts.KeyPair) value)._primary.GetValue());
+			_secondary.WriteValue(writer, ((Contracts.KeyPair) value)._secondary.GetValue());
 		}
 	}
 }

@@ -10,9 +10,9 @@ namespace EditorEvents
 		{
 		}
 
-		public override tb ReadValue(BinaryReader reader)
+		public override IndexKey ReadValue(BinaryReader reader)
 		{
-			return new Editor.Z(reader.ReadInt32());
+			return new Editor.IntegerKey(reader.ReadInt32());
 		}
 
 		public override void WriteValue(BinaryWriter writer, object value)

@@ -11,9 +11,9 @@ namespace EditorEvents
 		{
 		}
 
-		public override tb ReadValue(BinaryReader reader)
+		public override IndexKey ReadValue(BinaryReader reader)
 		{
-			return new CameraEffects.td(new DateTime(reader.ReadInt64()));
+			return new CameraEffects.DateTimeKey(new DateTime(reader.ReadInt64()));
 		}
 
 		public override void WriteValue(BinaryWriter writer, object value)

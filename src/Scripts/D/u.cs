@@ -10,7 +10,7 @@ namespace EditorEvents
 	{
 		private DateTime _value;
 
-		internal DateTimeColumn(tf table, string name, int version) : base(table, name, version)
+		internal DateTimeColumn(Table table, string name, int version) : base(table, name, version)
 		{
 		}
 
@@ -22,7 +22,7 @@ namespace EditorEvents
 			}
 			catch (ArgumentOutOfRangeException)
 			{
-				throw new Contracts.n("Invalid DateTime ticks value");
+				throw new Contracts.ResourceException("Invalid DateTime ticks value");
 			}
 		}
 
@@ -39,7 +39,7 @@ namespace EditorEvents
 
 		public override IResourceProvider CreateDataValue()
 		{
-			return new CameraEffects.td();
+			return new CameraEffects.DateTimeKey();
 		}
 
 		public override object GetValue()

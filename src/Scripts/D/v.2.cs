@@ -9,7 +9,7 @@ namespace EditorEvents
 	{
 		private double _value;
 
-		internal DoubleColumn(tf table, string name, int version) : base(table, name, version)
+		internal DoubleColumn(Table table, string name, int version) : base(table, name, version)
 		{
 		}
 
@@ -45,7 +45,7 @@ namespace EditorEvents
 
 		public override IResourceProvider CreateDataValue()
 		{
-			return new Editor.z();
+			return new Editor.DoubleKey();
 		}
 
 		public override ColumnType GetColumnType()

@@ -9,7 +9,7 @@ namespace EditorEvents
 	{
 		private int _value;
 
-		internal IntegerColumn(tf table, string name, int version) : base(table, name, version)
+		internal IntegerColumn(Table table, string name, int version) : base(table, name, version)
 		{
 		}
 
@@ -45,7 +45,7 @@ namespace EditorEvents
 
 		public override IResourceProvider CreateDataValue()
 		{
-			return new Editor.Z();
+			return new Editor.IntegerKey();
 		}
 
 		public override ColumnType GetColumnType()

@@ -10,9 +10,9 @@ namespace EditorEvents
 		{
 		}
 
-		public override tb ReadValue(BinaryReader reader)
+		public override IndexKey ReadValue(BinaryReader reader)
 		{
-			return new Editor.z(reader.ReadDouble());
+			return new Editor.DoubleKey(reader.ReadDouble());
 		}
 
 		public override void WriteValue(BinaryWriter writer, object value)

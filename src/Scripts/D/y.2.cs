@@ -10,9 +10,9 @@ namespace EditorEvents
 		{
 		}
 
-		public override tb ReadValue(BinaryReader reader)
+		public override IndexKey ReadValue(BinaryReader reader)
 		{
-			return new CameraEffects.tc(reader.ReadString());
+			return new CameraEffects.StringKey(reader.ReadString());
 		}
 
 		public override void WriteValue(BinaryWriter writer, object value)
