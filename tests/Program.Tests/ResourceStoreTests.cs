@@ -142,7 +142,7 @@ namespace Program.Tests
                 Assert.Equal(values[i], column.CreateDataValue().LoadAsset(values[i]).GetValue());
             }
             ColumnCodec pair = new PairCodec(codecs[2], codecs[0]);
-            pair.WriteValue(writer, new KeyPair(codecs[2].ReadValue(Reader(7)), codecs[0].ReadValue(Reader("seven"))));
+            pair.WriteValue(writer, new KeyPair(new Editor.IntegerKey(7), new CameraEffects.StringKey("seven")));
 
             BinaryReader reader = new BinaryReader(new MemoryStream(stream.ToArray()));
             for (int i = 0; i < types.Length; i++)
@@ -152,14 +152,6 @@ namespace Program.Tests
             KeyPair read = (KeyPair) pair.ReadValue(reader).GetValue();
             Assert.Equal(7, read._primary.GetValue());
             Assert.Equal("seven", read._secondary.GetValue());
-        }
-
-        private static BinaryReader Reader(object value)
-        {
-            MemoryStream stream = new MemoryStream();
-            BinaryWriter writer = new BinaryWriter(stream);
-            if (value is int) writer.Write((int) value); else writer.Write((string) value);
-            return new BinaryReader(new MemoryStream(stream.ToArray()));
         }
     }
 }
