@@ -1,5 +1,5 @@
 // Stands in for Unity's UnityEngine.Texture2D: an image's size and pixels (bottom row first, as Unity has them);
-// a PNG file's pixels are decoded when first asked for (a JPEG's are not readable).
+// an image file's pixels are decoded when first asked for.
 using System;
 using System.Collections.Generic;
 
@@ -18,7 +18,7 @@ namespace UnityEngine
             this.height = height;
         }
 
-        /// <summary>An image file's texture (its size read from the header), or null if the bytes are no PNG or JPEG.</summary>
+        /// <summary>An image file's texture (its size read from the header), or null if the bytes are no image.</summary>
         internal static Texture2D fromFile(byte[] bytes, string name) =>
             ImageConversion.readSize(bytes, out int w, out int h) ? new Texture2D(w, h) { myFile = bytes, name = name } : null;
 
@@ -31,12 +31,7 @@ namespace UnityEngine
                 myPixels = new Color[width * height];
                 if (myFile != null)
                 {
-                    if (myFile[0] != 137)
-                    {
-                        myPixels = null;
-                        throw new UnityException("Texture '" + name + "' is not readable: JPEG pixels are not decoded here");
-                    }
-                    byte[] rgba = ImageConversion.decodePng(myFile, out _, out _);
+                    byte[] rgba = ImageConversion.decode(myFile);
                     for (int y = 0; y < height; y++)
                         for (int x = 0; x < width; x++)
                         {
