@@ -1,4 +1,5 @@
 using ni.events;
+using UnityEngine;
 
 namespace Tweening
 {
@@ -11,11 +12,30 @@ namespace Tweening
         public static readonly EventRouter eventRouter = new EventRouter();
 
         private static readonly Logger myLogger = new Logger(null);
+        private static long myLastId;
 
         /// <summary>The logger of a channel; null gives the general, untagged one.</summary>
         public static Logger getLogger(LogLevel level)
         {
             return level == null ? myLogger : level.getLogger();
+        }
+
+        /// <summary>The camera the scene is seen through (the one the host made).</summary>
+        public static Camera getCamera()
+        {
+            return Camera.main;
+        }
+
+        public static bool hasCamera()
+        {
+            return Camera.main != null;
+        }
+
+        /// <summary>A new id, above every earlier one (of this run and, being time based, of earlier runs).</summary>
+        public static long nextId()
+        {
+            myLastId = System.Math.Max(myLastId + 1, System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerMillisecond);
+            return myLastId;
         }
     }
 }

@@ -16,13 +16,13 @@ namespace App {
             mySystems.add(system);
             mySystemsByClass.Add(systemType, system);
             mySystems.sort(mySystemComparator);
-            myListener.A(system);
+            myListener.OnSignal(system);
             return system;
         }
         public void RemoveSystem(IEntitySystem system) {
             if (mySystems.remove(system)) {
                 mySystemsByClass.Remove(system.GetType());
-                myListener.a(system);
+                myListener.OnSignalCleared(system);
             }
         }
         public TSystem GetSystemOfType<TSystem>(System.Type type) where TSystem : IEntitySystem {
@@ -51,11 +51,11 @@ namespace EditorEvents {
         private readonly global::App.Entity myEntity;
         public ForwardingEntity(global::App.Entity entity, long id) : base(id) {
             myEntity = entity;
-            base.A(id);
-            myEntity.A(id);
+            base.setId(id);
+            myEntity.setId(id);
             myEntity.Refresh();
-            this.A(myEntity);
-            myEntity.a(this);
+            this.setInner(myEntity);
+            myEntity.setOuter(this);
         }
         public override global::App.Entity GetEntity() {
             return myEntity;
@@ -97,7 +97,7 @@ namespace EditorEvents {
 }
 namespace Editor {
     public class BrainSystem : global::EditorEvents.GroupSystem {
-        public BrainSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(BrainComponent)}).a(), 0) {
+        public BrainSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(BrainComponent)}).build(), 0) {
         }
         public override void update(float deltaTime) {
             if (ni.game.based.LevelManager.InLevel) {
@@ -105,13 +105,13 @@ namespace Editor {
             }
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
-            entity.a<BrainComponent>(BrainComponent.index).myBrain.think();
+            entity.GetComponent<BrainComponent>(BrainComponent.index).myBrain.think();
         }
     }
     public class AnimationSystem : global::EditorEvents.GroupSystem {
         private float myDeltaTime;
         private float myDeltaTimeForGameplay;
-        public AnimationSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(AnimationComponent)}).a(), 0) {
+        public AnimationSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(AnimationComponent)}).build(), 0) {
         }
         public override void update(float deltaTime) {
             myDeltaTime = global::Tweening.GameTime.DeltaTime();
@@ -119,22 +119,22 @@ namespace Editor {
             base.update(deltaTime);
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
-            entity.a<AnimationComponent>(AnimationComponent.index).update(myDeltaTime, myDeltaTimeForGameplay);
+            entity.GetComponent<AnimationComponent>(AnimationComponent.index).update(myDeltaTime, myDeltaTimeForGameplay);
         }
     }
 }
 namespace EditorEvents {
     public abstract class GroupSystem : global::App.IEntitySystem {
-        private readonly global::App.T myGroup;
+        private readonly global::App.Group myGroup;
         protected global::Collections.IGenericIndexed<global::App.Entity> myEntities;
         protected abstract void ProcessEntity(global::App.Entity entity, float deltaTime);
-        protected GroupSystem(global::App.T group, int executeOrder = 0) : base(executeOrder) {
+        protected GroupSystem(global::App.Group group, int executeOrder = 0) : base(executeOrder) {
             myGroup = group;
         }
-        public override void Activate(global::App.Q engine) {
-            myEntities = engine.a(myGroup);
+        public override void Activate(global::App.EntityEngine engine) {
+            myEntities = engine.getEntities(myGroup);
         }
-        public override void Deactivate(global::App.Q engine) {
+        public override void Deactivate(global::App.EntityEngine engine) {
             myEntities = null;
         }
         public override void update(float deltaTime) {
@@ -147,20 +147,20 @@ namespace EditorEvents {
         public global::Collections.IGenericIndexed<global::App.Entity> GetEntities() {
             return myEntities;
         }
-        public global::App.T GetGroup() {
+        public global::App.Group GetGroup() {
             return myGroup;
         }
     }
 }
 namespace Editor {
     public class CheckpointFollowSystem : global::EditorEvents.GroupSystem {
-        public CheckpointFollowSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(PathFollowerComponent), typeof(ObjectTransform), typeof(ValueProviderComponent), typeof(GameplayTimeComponent)}).a(), 0) {
+        public CheckpointFollowSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(PathFollowerComponent), typeof(ObjectTransform), typeof(ValueProviderComponent), typeof(GameplayTimeComponent)}).build(), 0) {
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
-            if (entity.a<GameplayTimeComponent>(GameplayTimeComponent.index).gameplayTime) {
+            if (entity.GetComponent<GameplayTimeComponent>(GameplayTimeComponent.index).gameplayTime) {
                 deltaTime = global::Tweening.GameTime.GameplayDeltaTime();
             }
-            PathFollowerComponent follower = entity.a<PathFollowerComponent>(PathFollowerComponent.index);
+            PathFollowerComponent follower = entity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
             if (follower.isFollowing) {
                 System.Collections.Generic.List<UnityEngine.Vector3> checkpoints = follower.myCheckpoints;
                 int current = follower.myCurrentCheckpoint;
@@ -171,9 +171,9 @@ namespace Editor {
                     }
                     return;
                 }
-                ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+                ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 UnityEngine.Vector2 position = objectTransform.GetPosition2D();
-                float step = entity.a<ValueProviderComponent>(ValueProviderComponent.index).getValue.Invoke() * deltaTime * 60f;
+                float step = entity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue.Invoke() * deltaTime * 60f;
                 if (step > 0.25f) {
                     step = 0.25f;
                 }
@@ -192,7 +192,7 @@ namespace Editor {
                     UnityEngine.Vector3 target = checkpoints[current];
                     UnityEngine.Vector2 direction = new UnityEngine.Vector2(target.x - position.x, target.y - position.y);
                     UnityEngine.Vector2 move = direction.normalized * step;
-                    OrientationComponent orientation = entity.a<OrientationComponent>(OrientationComponent.index);
+                    OrientationComponent orientation = entity.GetComponent<OrientationComponent>(OrientationComponent.index);
                     if (orientation != null) {
                         UnityEngine.Vector2 isometricDirection = new UnityEngine.Vector2(target.x - position.x, (target.y - position.y) * 2f);
                         orientation.myIsometricOrientation = ni.ai.steering.SteeringVelocityUtils.vectorToOrientation((UnityEngine.Vector3)isometricDirection);
@@ -215,23 +215,23 @@ namespace Editor {
         }
     }
     public abstract class StoppableSystem : global::EditorEvents.GroupSystem {
-        protected StoppableSystem(global::App.T group, int executeOrder = 0) : base(group, executeOrder) {
+        protected StoppableSystem(global::App.Group group, int executeOrder = 0) : base(group, executeOrder) {
         }
         public override void update(float deltaTime) {
             base.update(deltaTime);
-            this.A(false);
+            this.setProcessing(false);
         }
     }
     public class CameraOrientationSystem : global::EditorEvents.GroupSystem {
         private const float GAP_ANGLE = 0.05f;
-        public CameraOrientationSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(OrientationComponent), typeof(MeshAnimationComponent)}).a(), 0) {
+        public CameraOrientationSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(OrientationComponent), typeof(MeshAnimationComponent)}).build(), 0) {
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
-            MeshAnimationComponent meshAnimation = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             if (meshAnimation.AutoUpdate) {
                 ni.animation.mesh.MeshAnimator animator = meshAnimation.Animator;
                 if (animator != null && animator.isActiveDeeply()) {
-                    OrientationComponent orientation = entity.a<OrientationComponent>(OrientationComponent.index);
+                    OrientationComponent orientation = entity.GetComponent<OrientationComponent>(OrientationComponent.index);
                     if (orientation != null) {
                         int camerasCount = animator.getCamerasCount();
                         int cameraIndex;
@@ -259,16 +259,16 @@ namespace Editor {
         }
     }
     public class PlaceholderSystem : global::EditorEvents.GroupSystem {
-        public PlaceholderSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(NameComponent)}).a(), 0) {
+        public PlaceholderSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(NameComponent)}).build(), 0) {
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
         }
     }
     public class PositionUpdateSystem : global::EditorEvents.GroupSystem {
-        public PositionUpdateSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(ObjectTransform)}).a(), 0) {
+        public PositionUpdateSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(ObjectTransform)}).build(), 0) {
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
-            ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             if (objectTransform.AutoUpdate) {
                 try {
                     objectTransform.ApplyTransform();
@@ -283,10 +283,10 @@ namespace Editor {
         }
     }
     public class ObjectUpdateSystem : global::EditorEvents.GroupSystem {
-        public ObjectUpdateSystem() : base(global::Tweening.GameContext.entityEngine.A(new System.Type[]{typeof(ObjectReference)}).a(), 0) {
+        public ObjectUpdateSystem() : base(global::Tweening.GameContext.entityEngine.createFilter(new System.Type[]{typeof(ObjectReference)}).build(), 0) {
         }
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
-            ObjectReference reference = entity.a<ObjectReference>(ObjectReference.index);
+            ObjectReference reference = entity.GetComponent<ObjectReference>(ObjectReference.index);
             if (reference.myIsUpdate && reference.myBaseObject.isActiveDeeply()) {
                 reference.myBaseObject._update();
             }
@@ -304,14 +304,14 @@ namespace Editor {
             myBlackboard.clear();
         }
         public readonly global::Collections.KeyValueMap<ni.utils.str.Str, object> myBlackboard = new global::Collections.KeyValueMap<ni.utils.str.Str, object>();
-        public static readonly int index = global::App.ComponentRegistry.A(typeof(BlackboardComponent)).A();
+        public static readonly int index = global::App.ComponentMetaRegistry.Register(typeof(BlackboardComponent)).GetIndex();
     }
     public class BrainComponent : global::EditorEvents.ComponentKey {
         public ni.ai.b3.Blackboard myBrain;
         public override void Reset() {
             myBrain = null;
         }
-        public static readonly int index = global::App.ComponentRegistry.A(typeof(BrainComponent)).A();
+        public static readonly int index = global::App.ComponentMetaRegistry.Register(typeof(BrainComponent)).GetIndex();
     }
     public class AnimationComponent : global::EditorEvents.ComponentKey {
         private bool myPause;
@@ -427,7 +427,7 @@ namespace Editor {
         private bool myIsUpdate = true;
         private bool myPlaying = true;
         private bool myEnableAtRuntime = true;
-        public static readonly int index = global::App.ComponentRegistry.A(typeof(AnimationComponent)).A();
+        public static readonly int index = global::App.ComponentMetaRegistry.Register(typeof(AnimationComponent)).GetIndex();
     }
     public class DotComponent : global::EditorEvents.ComponentKey {
         public override void Reset() {
@@ -469,7 +469,7 @@ namespace Editor {
             myDots.remove(dot);
         }
         public System.Collections.Generic.List<ni.game.spots.Dot> CollectDots(System.Collections.Generic.List<ni.game.spots.Dot> result) {
-            return myDots.remove(result);
+            return this.GetDots().CopyTo(result);
         }
         public ni.game.spots.Dot FindDotById(long id) {
             for (int i = 0; i < myDots.size(); i++) {
@@ -634,8 +634,8 @@ namespace Editor {
         }
         public static void SyncDotsByData(global::App.Entity source, global::App.Entity target, ni.utils.str.Str data) {
             if (!ni.utils.str.Str.isNullOrEmpty(data)) {
-                DotComponent sourceComponent = source.a<DotComponent>(index);
-                global::Collections.ActionList<ni.game.spots.Dot> targetDots = target.a<DotComponent>(index).myDots;
+                DotComponent sourceComponent = source.GetComponent<DotComponent>(index);
+                global::Collections.ActionList<ni.game.spots.Dot> targetDots = target.GetComponent<DotComponent>(index).myDots;
                 global::Collections.ActionList<ni.game.spots.Dot> sourceDots;
                 for (int i = targetDots.size() - 1; i >= 0; i--) {
                     if (ReferenceEquals(targetDots.get(i).myData, data)) {
@@ -663,7 +663,7 @@ namespace Editor {
         }
         public static ni.game.spots.Dot FindDotOnEntity(global::App.Entity entity, ni.utils.str.Str data) {
             if (!ni.utils.str.Str.isNullOrEmpty(data)) {
-                DotComponent component = entity.a<DotComponent>(index);
+                DotComponent component = entity.GetComponent<DotComponent>(index);
                 if (component != null) {
                     return component.LookupDotByData(data);
                 }
@@ -761,7 +761,7 @@ namespace Editor {
         }
         public static UnityEngine.Vector3 GetDotPosition(global::App.Entity entity, ni.utils.str.Str data = null) {
             ni.game.spots.Dot dot = FindDotOnEntity(entity, data);
-            ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             if (objectTransform == null) {
                 return UnityEngine.Vector3.zero;
             }
@@ -772,7 +772,7 @@ namespace Editor {
         }
         public static UnityEngine.Vector3 ComputeDotWorldPosition(global::App.Entity entity, ni.game.spots.Dot dot, ObjectTransform objectTransform = null, bool absoluteScale = false) {
             if (objectTransform == null) {
-                objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+                objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             }
             if (dot != null) {
                 float scaleX = objectTransform.GetScaleX();
@@ -819,7 +819,7 @@ namespace Editor {
         }
         private readonly global::Collections.ActionList<ni.game.spots.Dot> myDots = new global::Collections.ActionList<ni.game.spots.Dot>(8);
         private readonly System.Collections.Generic.HashSet<long> myBusyDots = new System.Collections.Generic.HashSet<long>();
-        public static readonly int index = global::App.ComponentRegistry.A(typeof(DotComponent)).A();
+        public static readonly int index = global::App.ComponentMetaRegistry.Register(typeof(DotComponent)).GetIndex();
         private static readonly global::Collections.KeyValueMap<long, ni.game.spots.Dot> myLocalDotsById = new global::Collections.KeyValueMap<long, ni.game.spots.Dot>();
         private static readonly global::Collections.KeyValueMap<long, ni.game.spots.Dot> myGlobalDotsById = new global::Collections.KeyValueMap<long, ni.game.spots.Dot>();
         private static readonly global::Collections.KeyValueMap<ni.utils.str.Str, global::Collections.ActionList<ni.game.spots.Dot>> myGlobalDotsByOwner = new global::Collections.KeyValueMap<ni.utils.str.Str, global::Collections.ActionList<ni.game.spots.Dot>>();

@@ -28,6 +28,14 @@ namespace UnityEngine
                 obj.destroyNow();
         }
 
+        /// <summary>Keeps a root GameObject when scenes are unloaded: it moves to the first scene, which is never unloaded.</summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null)
+                SceneManagement.SceneManager.MoveGameObjectToScene(go, SceneManagement.SceneManager.GetSceneAt(0));
+        }
+
         internal virtual void destroyNow() => myDestroyed = true;
 
         /// <summary>Clones a GameObject with its children and components (fields copied), or a component's whole GameObject.</summary>

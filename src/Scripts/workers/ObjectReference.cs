@@ -6,7 +6,7 @@ namespace Editor
 {
 	public class ObjectReference : ComponentKey
 	{
-		public static readonly int index = ComponentRegistry.Get(typeof(ObjectReference)).GetIndex();
+		public static readonly int index = ComponentMetaRegistry.Register(typeof(ObjectReference)).GetIndex();
 		public BaseObject myBaseObject;
 		public bool myIsUpdate;
 

@@ -12,7 +12,7 @@ namespace Editor
 {
 	public class ObjectTransform : ComponentKey
 	{
-		public static readonly int index = ComponentRegistry.Get(typeof(ObjectTransform)).GetIndex();
+		public static readonly int index = ComponentMetaRegistry.Register(typeof(ObjectTransform)).GetIndex();
 		public static readonly LayerComparer myDecorComparator = new LayerComparer();
 
 		public static readonly float LAYERS_DISTANCE = 100f / GameSettings.LayersNumber();

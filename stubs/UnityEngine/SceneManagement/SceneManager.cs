@@ -39,6 +39,13 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
+        /// <summary>Moves a root GameObject (with its children) into the scene.</summary>
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go.transform.parent == null)
+                go.myScene = scene;
+        }
+
         /// <summary>Scenes come only from CreateScene here: the build holds no scene files to load.</summary>
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {

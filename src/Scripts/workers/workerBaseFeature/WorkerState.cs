@@ -7,7 +7,7 @@ namespace Editor
 {
 	public class WorkerState : ComponentKey
 	{
-		public static readonly int index = ComponentRegistry.Get(typeof(WorkerState)).GetIndex();
+		public static readonly int index = ComponentMetaRegistry.Register(typeof(WorkerState)).GetIndex();
 		public AddEntityToQueueEvent myWorkRequest;
 		public WorkerBaseFeature myWorkerBaseFeature;
 		public EntityBindings myGameObjectDescriptorComponent;

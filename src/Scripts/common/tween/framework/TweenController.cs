@@ -11,7 +11,7 @@ namespace Editor
 	
 	public class TweenController : ComponentKey
 	{
-		public static readonly int index = ComponentRegistry.Get(typeof(TweenController)).GetIndex();
+		public static readonly int index = ComponentMetaRegistry.Register(typeof(TweenController)).GetIndex();
 		private readonly PriorityWorkQueue myTweens = new PriorityWorkQueue(tweenNameComparer);
 		private readonly List<ITweener> myNoNameTweens = new List<ITweener>();
 

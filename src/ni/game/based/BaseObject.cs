@@ -1,0 +1,977 @@
+using System;
+using System.Collections.Generic;
+using App;
+using Audio;
+using Editor;
+using EditorEvents;
+using ni.animation;
+using ni.animation.mesh;
+using ni.events;
+using ni.serialization;
+using ni.ui;
+using ni.ui.dragdrop;
+using ni.utils.str;
+using Tweening;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace ni.game.based
+{
+    /// <summary>
+    ///     A scene object: a behaviour on its own GameObject, with its entity (transform data, renderer,
+    ///     update reference), its named children, its hover collider and mouse handlers, its event
+    ///     listeners and destroy handlers, its parts, and its JSON description.
+    /// </summary>
+    public class BaseObject : MonoBehaviour, IAlphable, IDestroyable
+    {
+        private const string KEY_CLASS = "class";
+        private const string KEY_NAME = "name";
+        private const string KEY_Z = "z";
+        private const string KEY_ACTIVE = "active";
+        private const string KEY_CHILDREN = "children";
+
+        /// <summary>The hover colliders of the scene and the objects they belong to.</summary>
+        private static readonly Dictionary<Collider, BaseObject> ourHoverColliders = new Dictionary<Collider, BaseObject>();
+        private static readonly RaycastHit[] ourHits = new RaycastHit[64];
+        private static BaseObject ourHovered;
+        private static BaseObject ourPressed;
+        private static bool ourPressedRight;
+        private static Vector3 ourLastMouse;
+
+        public RendererHolder rendererHolder;
+        public ActionCallback myLBClickDelegate;
+        public readonly DragDropHelper DDHelper = new DragDropHelper();
+
+        protected Str myName = Str.Empty;
+        protected Collider myCollider;
+        protected bool myNeedInternalLayout = true;
+
+        private ForwardingEntity myEntity;
+        private ObjectTransform myTransformData;
+        private BaseObject myParent;
+        private readonly LinkedList<BaseObject> myChildren = new LinkedList<BaseObject>();
+        private readonly HashSet<BaseObject> myNotSerializedChildren = new HashSet<BaseObject>();
+        private readonly List<SequencePart> myParts = new List<SequencePart>();
+        private readonly List<IListenerHolder> myListeners = new List<IListenerHolder>();
+        private readonly Hook myDestroyHook = new Hook();
+        private WindowsLayer myWindowLayer;
+        private Collider myHoverCollider;
+        private Renderer myHoverAlphaRenderer;
+        private ActionCallback myHoverEnterDelegate;
+        private ActionCallback myHoverLeaveDelegate;
+        private ActionCallback myRBClickDelegate;
+        private bool myIsMouseHovered;
+        private bool myIsAlive = true;
+        private bool myVisible = true;
+        private bool myHasMaxAABB;
+        private Bounds myMaxAABB;
+
+        public bool DispatchChildren { get; set; }
+
+        public PartTypeEnum PartType { get; set; }
+
+        /// <summary>Creates a GameObject holding a new object of the given type (T when null).</summary>
+        public static T createObject<T>(Type type = null, bool callOnCreate = true) where T : BaseObject
+        {
+            Type objectType = type ?? typeof(T);
+            var gameObject = new GameObject(objectType.Name);
+            var baseObject = (T)gameObject.AddComponent(objectType);
+            if (callOnCreate)
+            {
+                baseObject.onCreated();
+            }
+            return baseObject;
+        }
+
+        private void Awake()
+        {
+            EntityEngine engine = GameContext.entityEngine;
+            myEntity = engine.createEntity();
+            ObjectReference reference = myEntity.GetComponent<ObjectReference>(engine.getComponentKey<ObjectReference>());
+            reference.myBaseObject = this;
+            myEntity.GetComponent<RendererComponent>(engine.getComponentKey<RendererComponent>());
+            onBaseObjectConstructed(myEntity);
+            engine.addEntity(myEntity);
+        }
+
+        /// <summary>Called once the entity of a new object exists, before it joins the engine.</summary>
+        protected virtual void onBaseObjectConstructed(ForwardingEntity thisEntity)
+        {
+        }
+
+        /// <summary>Called when the object is made (or read from its description) and ready.</summary>
+        protected virtual void onCreated()
+        {
+        }
+
+        public void explicitOnCreated()
+        {
+            onCreated();
+        }
+
+        public ForwardingEntity getEntity()
+        {
+            return myEntity;
+        }
+
+        /// <summary>The entity's transform data; made on first use from the object's current transform.</summary>
+        public ObjectTransform TransformDataComponent
+        {
+            get
+            {
+                if (myTransformData == null)
+                {
+                    myTransformData = myEntity.GetComponent<ObjectTransform>(GameContext.entityEngine.getComponentKey<ObjectTransform>());
+                    Vector3 position = transform.localPosition;
+                    myTransformData.SetPosition(position);
+                    myTransformData.SetScale(transform.localScale.x, transform.localScale.y);
+                    myTransformData.SetXYAngle(transform.localEulerAngles.z);
+                    myTransformData.SetBaseObject(this);
+                }
+                return myTransformData;
+            }
+        }
+
+        public Transform _sys_transform
+        {
+            get { return transform; }
+        }
+
+        public Str getName()
+        {
+            return myName;
+        }
+
+        public void setName(Str name)
+        {
+            myName = name;
+        }
+
+        #region children
+
+        public BaseObject Parent
+        {
+            get { return myParent; }
+            set
+            {
+                if (value != null)
+                {
+                    value.addChild(this);
+                }
+                else
+                {
+                    detachFromParent();
+                    transform.SetParent(null, false);
+                }
+            }
+        }
+
+        private void detachFromParent()
+        {
+            if (myParent != null)
+            {
+                myParent.myChildren.Remove(this);
+                myParent.myNotSerializedChildren.Remove(this);
+                myParent = null;
+            }
+        }
+
+        /// <summary>Makes the object a child of this one, keeping its local position.</summary>
+        public void addChild(BaseObject child)
+        {
+            child.detachFromParent();
+            child.myParent = this;
+            myChildren.AddLast(child);
+            child.transform.SetParent(transform, false);
+        }
+
+        /// <summary>
+        ///     Makes the object a child of this one at the given local position; a child that is not
+        ///     serializable is not written into this object's description.
+        /// </summary>
+        public void addChild(BaseObject child, Vector3 position, bool isSerializable = true)
+        {
+            addChild(child);
+            if (!isSerializable)
+            {
+                myNotSerializedChildren.Add(child);
+            }
+            child.transform.localPosition = position;
+            if (child.myTransformData != null)
+            {
+                child.myTransformData.SetPosition(position);
+            }
+        }
+
+        public LinkedList<BaseObject> getChildren()
+        {
+            return myChildren;
+        }
+
+        /// <summary>The first object of type T named so among the descendants, nearest first.</summary>
+        public T getChildByName<T>(string childName) where T : BaseObject
+        {
+            return _findChildByNameDeep(childName) as T;
+        }
+
+        public BaseObject getChildByName(string childName)
+        {
+            return _findChildByNameDeep(childName);
+        }
+
+        public BaseObject _findChildByNameDeep(string childName)
+        {
+            foreach (BaseObject child in myChildren)
+            {
+                if (child.name == childName)
+                {
+                    return child;
+                }
+            }
+            foreach (BaseObject child in myChildren)
+            {
+                BaseObject found = child._findChildByNameDeep(childName);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Visits the children of type T (and theirs, when deep) until the visitor returns false.</summary>
+        public bool forEachChildren<T>(Func<T, bool> visitor, bool deep = false) where T : BaseObject
+        {
+            foreach (BaseObject child in new List<BaseObject>(myChildren))
+            {
+                T typed = child as T;
+                if (typed != null && !visitor(typed))
+                {
+                    return false;
+                }
+                if (deep && !child.forEachChildren(visitor, true))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>The window this object lies in: the nearest of itself and its parents that a window layer holds.</summary>
+        public BaseObject getParentWindow()
+        {
+            for (BaseObject current = this; current != null; current = current.myParent)
+            {
+                if (current.myWindowLayer != null)
+                {
+                    return current;
+                }
+            }
+            return null;
+        }
+
+        public void _setWindowLayer(WindowsLayer windowLayer)
+        {
+            myWindowLayer = windowLayer;
+        }
+
+        /// <summary>Runs a window event whose target lies in this object; says whether it did.</summary>
+        public bool dispatchEvent(WindowEvent windowEvent)
+        {
+            if (windowEvent.Target is BaseObject target && (target == this || DispatchChildren && target.isDescendantOf(this)))
+            {
+                windowEvent.dispatch();
+                return true;
+            }
+            return false;
+        }
+
+        private bool isDescendantOf(BaseObject ancestor)
+        {
+            for (BaseObject current = myParent; current != null; current = current.myParent)
+            {
+                if (current == ancestor)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        #endregion
+
+        #region activity
+
+        public void setActive(bool isActive)
+        {
+            gameObject.SetActive(isActive);
+            onSetActive(isActive);
+        }
+
+        protected virtual void onSetActive(bool isActive)
+        {
+        }
+
+        public bool isActive()
+        {
+            return gameObject.activeSelf;
+        }
+
+        public bool isActiveDeeply()
+        {
+            return myIsAlive && gameObject.activeInHierarchy;
+        }
+
+        public bool Visible
+        {
+            get { return myVisible; }
+            set
+            {
+                myVisible = value;
+                if (rendererHolder != null)
+                {
+                    rendererHolder.Enabled = value;
+                }
+            }
+        }
+
+        public bool isAlive()
+        {
+            return myIsAlive && this != null;
+        }
+
+        #endregion
+
+        #region updates and events
+
+        public void registerForUpdates()
+        {
+            myEntity.GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = true;
+        }
+
+        public void unRegisterForUpdates()
+        {
+            myEntity.GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = false;
+        }
+
+        /// <summary>The frame update of an object registered for updates (ObjectUpdateSystem).</summary>
+        public void _update()
+        {
+            onUpdateEvent();
+        }
+
+        protected virtual void onUpdateEvent()
+        {
+        }
+
+        /// <summary>Listens to events of type T until the object is destroyed.</summary>
+        public IListenerHolder listenEvents<T>(EventCallback<T> callback) where T : AbstractEvent
+        {
+            IListenerHolder holder = GameContext.eventRouter.registerListener(callback);
+            myListeners.Add(holder);
+            return holder;
+        }
+
+        public void unlistenAllEvents()
+        {
+            for (int i = 0; i < myListeners.Count; i++)
+            {
+                myListeners[i].unlisten();
+            }
+            myListeners.Clear();
+        }
+
+        public void captureWheelEvent(float wheel, EventDispatcher.Event wheelEvent)
+        {
+        }
+
+        public void bubbleWheelEvent(float wheel, EventDispatcher.Event wheelEvent)
+        {
+        }
+
+        #endregion
+
+        #region destroy
+
+        public void addDestroyHandler(HookHandler handler, Str key = null)
+        {
+            myDestroyHook.addHandler(handler, key);
+        }
+
+        /// <summary>Destroys the object and its children: destroy handlers, listeners, entity, GameObject.</summary>
+        public void destroy()
+        {
+            if (!myIsAlive)
+            {
+                return;
+            }
+            myIsAlive = false;
+            onDestroyEvent();
+            foreach (BaseObject child in new List<BaseObject>(myChildren))
+            {
+                child.destroy();
+            }
+            detachFromParent();
+            Object.Destroy(gameObject);
+        }
+
+        public static void destroy(Object obj, float delay = 0f)
+        {
+            Object.Destroy(obj, delay);
+        }
+
+        /// <summary>What destroying does for this object; overrides call the base.</summary>
+        protected virtual void onDestroyEvent()
+        {
+            myDestroyHook.processHandlers();
+            unlistenAllEvents();
+            clearHoverCollider();
+            if (ourHovered == this)
+            {
+                ourHovered = null;
+            }
+            if (ourPressed == this)
+            {
+                ourPressed = null;
+            }
+            GameContext.entityEngine.destroyEntity(myEntity);
+        }
+
+        private void OnDestroy()
+        {
+            if (myIsAlive)
+            {
+                myIsAlive = false;
+                onDestroyEvent();
+                detachFromParent();
+            }
+        }
+
+        #endregion
+
+        #region rendering
+
+        public virtual void setAlpha(float value)
+        {
+            if (rendererHolder != null)
+            {
+                rendererHolder.setAlpha(value);
+                rendererHolder.updateShader();
+            }
+        }
+
+        public virtual float getAlpha()
+        {
+            return rendererHolder != null ? rendererHolder.getAlpha() : 1f;
+        }
+
+        public void setDarken(bool darken, bool forcedMode = false)
+        {
+            if (rendererHolder != null)
+            {
+                rendererHolder._setDarken(darken, forcedMode);
+            }
+            for (int i = 0; i < myParts.Count; i++)
+            {
+                myParts[i].mySequencePart.setDarken(darken, forcedMode);
+            }
+        }
+
+        public void applyModifications()
+        {
+            onApplyModifications();
+        }
+
+        protected virtual void onApplyModifications()
+        {
+        }
+
+        public virtual Str getAnimatorType()
+        {
+            return Str.Empty;
+        }
+
+        #endregion
+
+        #region parts
+
+        public static bool isTechPartType(PartTypeEnum partType)
+        {
+            return partType == PartTypeEnum.shadow || partType == PartTypeEnum.hotzone || partType == PartTypeEnum.bounds;
+        }
+
+        public List<SequencePart> getParts()
+        {
+            return myParts;
+        }
+
+        public bool isComposite()
+        {
+            return myParts.Count > 0;
+        }
+
+        /// <summary>Adds a part object under this one at the given offset.</summary>
+        public void addPart(Str partName, BaseObject part, Vector3 offset, PartTypeEnum partType, bool independent)
+        {
+            part.PartType = partType;
+            part.name = partName.String;
+            myParts.Add(new SequencePart { mySequenceName = partName, mySequencePart = part, myIndependent = independent });
+            addChild(part, offset, false);
+        }
+
+        public void removePart(BaseObject part)
+        {
+            for (int i = myParts.Count - 1; i >= 0; i--)
+            {
+                if (myParts[i].mySequencePart == part)
+                {
+                    myParts.RemoveAt(i);
+                }
+            }
+            if (part.myParent == this)
+            {
+                part.detachFromParent();
+            }
+        }
+
+        public bool hasPartType(PartTypeEnum partType)
+        {
+            for (int i = 0; i < myParts.Count; i++)
+            {
+                if (myParts[i].mySequencePart.PartType == partType)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Keeps the Up parts in front of the objects of the given layer at depth y.</summary>
+        public void updateUpPartsPosition(int layer, float y)
+        {
+            for (int i = 0; i < myParts.Count; i++)
+            {
+                BaseObject part = myParts[i].mySequencePart;
+                if (part.PartType == PartTypeEnum.Up || part.PartType == PartTypeEnum.FastUp)
+                {
+                    Vector3 position = part.transform.localPosition;
+                    float ownZ = ObjectTransform.ComputeDepth(layer, y);
+                    float upZ = -(layer + 1) * ObjectTransform.LAYERS_DISTANCE + 0.001f;
+                    part.transform.localPosition = new Vector3(position.x, position.y, upZ - ownZ);
+                }
+            }
+        }
+
+        #endregion
+
+        #region bounds
+
+        /// <summary>The local box of what the object draws now.</summary>
+        public virtual Bounds calculateFrameAABB()
+        {
+            MeshFilter meshFilter = GetComponent<MeshFilter>();
+            if (meshFilter != null && meshFilter.sharedMesh != null)
+            {
+                return meshFilter.sharedMesh.bounds;
+            }
+            return new Bounds(Vector3.zero, Vector3.zero);
+        }
+
+        /// <summary>The largest local box the object may draw (set, or its frame box).</summary>
+        public virtual Bounds calculateMaxAABB()
+        {
+            return myHasMaxAABB ? myMaxAABB : calculateFrameAABB();
+        }
+
+        public void setMaxAABB(Bounds aabb)
+        {
+            myMaxAABB = aabb;
+            myHasMaxAABB = true;
+        }
+
+        public Bounds calculateMaxAABBForPartType(PartTypeEnum partType)
+        {
+            var aabb = new Bounds();
+            bool found = false;
+            for (int i = 0; i < myParts.Count; i++)
+            {
+                BaseObject part = myParts[i].mySequencePart;
+                if (part.PartType == partType)
+                {
+                    Bounds partAABB = part.calculateMaxAABB();
+                    partAABB.center += part.transform.localPosition;
+                    if (found)
+                    {
+                        aabb.Encapsulate(partAABB);
+                    }
+                    else
+                    {
+                        aabb = partAABB;
+                        found = true;
+                    }
+                }
+            }
+            return aabb;
+        }
+
+        /// <summary>The local depth of the object's nearest-to-bottom drawn point.</summary>
+        public float calculateBottomLocalZ()
+        {
+            return calculateMaxAABB().max.z;
+        }
+
+        public static bool areIntersected(Vector3 position0, Bounds aabb0, Vector3 position1, Bounds aabb1)
+        {
+            return position0.x + aabb0.min.x < position1.x + aabb1.max.x && position1.x + aabb1.min.x < position0.x + aabb0.max.x
+                && position0.y + aabb0.min.y < position1.y + aabb1.max.y && position1.y + aabb1.min.y < position0.y + aabb0.max.y;
+        }
+
+        #endregion
+
+        #region colliders and mouse
+
+        public virtual Collider getCollider()
+        {
+            return myCollider;
+        }
+
+        /// <summary>Gives the object a collider (the given one, or one from its mesh) and makes it hoverable.</summary>
+        public void addCollider(Collider collider)
+        {
+            if (collider == null)
+            {
+                collider = GetComponent<MeshCollider>() ?? gameObject.AddComponent<MeshCollider>();
+            }
+            myCollider = collider;
+            updateCollider();
+            registerForUpdates();
+            registerHoverCollider(collider);
+        }
+
+        /// <summary>Fits the collider to what the object draws now.</summary>
+        public virtual void updateCollider()
+        {
+            MeshCollider meshCollider = myCollider as MeshCollider;
+            MeshFilter meshFilter = GetComponent<MeshFilter>();
+            if (meshCollider != null && meshFilter != null)
+            {
+                meshCollider.sharedMesh = meshFilter.sharedMesh;
+            }
+        }
+
+        /// <summary>The collider that hovers and clicks this object; alpha is tested against the renderer when given.</summary>
+        public void registerHoverCollider(Collider collider, Renderer alphaRenderer = null)
+        {
+            clearHoverCollider();
+            myHoverCollider = collider;
+            myHoverAlphaRenderer = alphaRenderer;
+            if (collider != null)
+            {
+                ourHoverColliders[collider] = this;
+            }
+        }
+
+        public Collider getHoverCollider()
+        {
+            return myHoverCollider;
+        }
+
+        public void clearHoverCollider()
+        {
+            if (myHoverCollider != null)
+            {
+                ourHoverColliders.Remove(myHoverCollider);
+                myHoverCollider = null;
+            }
+            if (myIsMouseHovered)
+            {
+                hoverLeave();
+            }
+        }
+
+        public virtual bool testAlphaForHit(RaycastHit hit)
+        {
+            if (myHoverAlphaRenderer != null)
+            {
+                return testAlphaForHit(hit, myHoverAlphaRenderer);
+            }
+            return rendererHolder == null || !rendererHolder.useAlphaWithCollider || rendererHolder.testAlphaForHit(hit);
+        }
+
+        /// <summary>Whether the renderer's texture is visible (not transparent) at the hit point.</summary>
+        public static bool testAlphaForHit(RaycastHit hit, Renderer renderer)
+        {
+            Texture2D texture = renderer != null && renderer.sharedMaterial != null ? renderer.sharedMaterial.mainTexture as Texture2D : null;
+            if (texture == null)
+            {
+                return true;
+            }
+            Vector2 uv = hit.textureCoord;
+            return texture.GetPixel((int)(uv.x * texture.width), (int)(uv.y * texture.height)).a > 0.01f;
+        }
+
+        public void addOnHoverEnterDelegate(ActionCallback callback)
+        {
+            myHoverEnterDelegate += callback;
+        }
+
+        public void removeOnHoverEnterDelegate(ActionCallback callback)
+        {
+            myHoverEnterDelegate -= callback;
+        }
+
+        public void addOnHoverLeaveDelegate(ActionCallback callback)
+        {
+            myHoverLeaveDelegate += callback;
+        }
+
+        public void removeOnHoverLeaveDelegate(ActionCallback callback)
+        {
+            myHoverLeaveDelegate -= callback;
+        }
+
+        public void addLBClickListener(ActionCallback listener)
+        {
+            myLBClickDelegate += listener;
+        }
+
+        public void removeLBClickListener(ActionCallback listener)
+        {
+            myLBClickDelegate -= listener;
+        }
+
+        public void setLBClickListener(ActionCallback listener)
+        {
+            myLBClickDelegate = listener;
+        }
+
+        public void setRBClickListener(ActionCallback listener)
+        {
+            myRBClickDelegate = listener;
+        }
+
+        public void setDDListeners(ActionCallback onDragBegin, DragDropHelper.DragDelegate onDrag, ActionCallback onDragEnd)
+        {
+            DDHelper.myStartDragDelegate = onDragBegin;
+            DDHelper.myDragDelegate = onDrag;
+            DDHelper.myStopDragDelegate = onDragEnd;
+        }
+
+        public void enableDD(bool isEnabled)
+        {
+            DDHelper.Enabled = isEnabled;
+        }
+
+        public bool isMouseHovered()
+        {
+            return myIsMouseHovered;
+        }
+
+        /// <summary>Whether the mouse is over this object or one of its descendants.</summary>
+        public bool isMouseHoveredDeeply()
+        {
+            return ourHovered != null && (ourHovered == this || ourHovered.isDescendantOf(this));
+        }
+
+        private void hoverEnter()
+        {
+            myIsMouseHovered = true;
+            if (myHoverEnterDelegate != null)
+            {
+                myHoverEnterDelegate();
+            }
+        }
+
+        private void hoverLeave()
+        {
+            myIsMouseHovered = false;
+            if (myHoverLeaveDelegate != null)
+            {
+                myHoverLeaveDelegate();
+            }
+        }
+
+        protected virtual void onMouseDown(bool isRButton = false)
+        {
+        }
+
+        protected virtual void onMouseUp(bool isRButton = false)
+        {
+            if (ourHovered != this)
+            {
+                return;
+            }
+            if (!isRButton && myLBClickDelegate != null)
+            {
+                myLBClickDelegate();
+            }
+            else if (isRButton && myRBClickDelegate != null)
+            {
+                myRBClickDelegate();
+            }
+        }
+
+        /// <summary>The mouse moved by delta (screen) with the button held down on this object, now at mouse.</summary>
+        protected virtual void onDrag(Vector3 delta, Vector3 mouse)
+        {
+            DDHelper.drag(transform.position, delta, mouse);
+        }
+
+        /// <summary>
+        ///     One frame of mouse input: the nearest visible hover collider under the pointer gets hovered,
+        ///     the buttons go down and up on it, and the object pressed is dragged while a button is held.
+        /// </summary>
+        public static void processMouse(Camera camera)
+        {
+            Vector3 mouse = Input.mousePosition;
+            BaseObject hovered = null;
+            if (camera != null)
+            {
+                int count = Physics.RaycastNonAlloc(camera.ScreenPointToRay(mouse), ourHits);
+                float nearest = float.MaxValue;
+                for (int i = 0; i < count; i++)
+                {
+                    if (ourHits[i].distance < nearest && ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject candidate)
+                        && candidate.isActiveDeeply() && candidate.isAccessibleForEvents() && candidate.testAlphaForHit(ourHits[i]))
+                    {
+                        hovered = candidate;
+                        nearest = ourHits[i].distance;
+                    }
+                }
+            }
+
+            if (hovered != ourHovered)
+            {
+                BaseObject left = ourHovered;
+                ourHovered = hovered;
+                if (left != null && left.myIsMouseHovered)
+                {
+                    left.hoverLeave();
+                }
+                if (hovered != null)
+                {
+                    hovered.hoverEnter();
+                }
+            }
+
+            if (ourPressed != null && (Input.GetMouseButton(ourPressedRight ? 1 : 0)) && mouse != ourLastMouse)
+            {
+                ourPressed.onDrag(mouse - ourLastMouse, mouse);
+            }
+            for (int button = 0; button < 2; button++)
+            {
+                if (Input.GetMouseButtonDown(button) && ourHovered != null)
+                {
+                    ourPressed = ourHovered;
+                    ourPressedRight = button == 1;
+                    ourPressed.onMouseDown(ourPressedRight);
+                }
+                if (Input.GetMouseButtonUp(button) && ourPressed != null && ourPressedRight == (button == 1))
+                {
+                    BaseObject released = ourPressed;
+                    ourPressed = null;
+                    released.DDHelper.stopDrag();
+                    released.onMouseUp(button == 1);
+                }
+            }
+            ourLastMouse = mouse;
+        }
+
+        /// <summary>Whether no modal window above this object's window takes the events.</summary>
+        private bool isAccessibleForEvents()
+        {
+            BaseObject window = getParentWindow();
+            return window == null || window.myWindowLayer.isWindowAccessibleForEvents(window);
+        }
+
+        #endregion
+
+        #region serialization
+
+        /// <summary>Writes the object's class, name, transform data and serializable children.</summary>
+        public virtual void serialize(JsonSerializer serializer)
+        {
+            serializer.add(KEY_CLASS, GetType().ToString());
+            serializer.add(KEY_NAME, name);
+            serializeTransformData(serializer);
+            if (!isActive())
+            {
+                serializer.add(KEY_ACTIVE, false);
+            }
+            JsonSerializer.Array children = null;
+            foreach (BaseObject child in myChildren)
+            {
+                if (!myNotSerializedChildren.Contains(child))
+                {
+                    if (children == null)
+                    {
+                        children = serializer.addArray(KEY_CHILDREN, null);
+                    }
+                    child.serialize(children.addItem());
+                }
+            }
+        }
+
+        public virtual void unSerialize(JsonSerializer serializer)
+        {
+            _unSerializeImpl(serializer, true);
+        }
+
+        /// <summary>Reads what serialize writes, making the children of their classes; then onCreated when asked.</summary>
+        protected virtual void _unSerializeImpl(JsonSerializer serializer, bool callOnCreate)
+        {
+            name = serializer.getString(KEY_NAME, name);
+            unSerializeTransformData(serializer);
+            JsonSerializer.Array children = serializer.getArray(KEY_CHILDREN);
+            if (children != null)
+            {
+                for (int i = 0; i < children.size(); i++)
+                {
+                    JsonSerializer childSerializer = children.getItem(i);
+                    Type childType = findType(childSerializer.getString(KEY_CLASS, typeof(DisplayObject).FullName));
+                    BaseObject child = createObject<BaseObject>(childType, false);
+                    addChild(child);
+                    child.unSerialize(childSerializer);
+                }
+            }
+            if (!serializer.getBool(KEY_ACTIVE, true))
+            {
+                setActive(false);
+            }
+            if (callOnCreate)
+            {
+                onCreated();
+            }
+        }
+
+        private static Type findType(string className)
+        {
+            Type type = typeof(BaseObject).Assembly.GetType(className);
+            if (type == null)
+            {
+                throw new ParseException("Unknown object class: " + className);
+            }
+            return type;
+        }
+
+        public void serializeTransformData(JsonSerializer serializer)
+        {
+            ObjectTransform transformData = TransformDataComponent;
+            transformData.serialize(serializer);
+            if (transformData.z != 0f)
+            {
+                serializer.add(KEY_Z, transformData.z);
+            }
+        }
+
+        public void unSerializeTransformData(JsonSerializer serializer)
+        {
+            ObjectTransform transformData = TransformDataComponent;
+            transformData.unSerialize(serializer);
+            transformData.z = serializer.getFloat(KEY_Z, 0f);
+            transformData.ApplyTransform();
+        }
+
+        #endregion
+    }
+}
