@@ -1658,7 +1658,7 @@ namespace rescueteam
             for (int layer = 0; layer < GameSettings.LayersNumber(); ++layer)
             {
                 IIndexedCollection<ForwardingEntity> entities = getEntities(layer);
-                for (int index = 0; index < entities.Count(); ++index)
+                for (int index = 0; index < entities.size(); ++index)
                 {
                     ForwardingEntity entity = entities.get(index);
 
@@ -1682,7 +1682,7 @@ namespace rescueteam
                         {
                             var featuresMenu = featuresMenuFeature.getFeaturesInMenu();
                             ActorWorkFeature foundActorWorkFeature = null;
-                            for (int i = 0; i < featuresMenu.Count(); ++i)
+                            for (int i = 0; i < featuresMenu.size(); ++i)
                             {
                                 if (featuresMenu.get(i).GetType() == typeof(ActorWorkFeature))
                                 {

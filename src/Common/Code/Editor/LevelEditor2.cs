@@ -470,7 +470,7 @@ namespace Editor
 
         private void CopySelectionToClipboard()
         {
-            for (int i = 0; i < myClipboardEntities.Count(); i++)
+            for (int i = 0; i < myClipboardEntities.size(); i++)
             {
                 ForwardingEntity oldEntity = myClipboardEntities.get(i);
                 if (oldEntity.isAlive())
@@ -501,7 +501,7 @@ namespace Editor
         {
             SelectionManager.DeselectAll(this, false);
             EELevelObject lobj = (EELevelObject)LevelObject.getLevelObject();
-            for (int i = 0; i < myClipboardEntities.Count(); i++)
+            for (int i = 0; i < myClipboardEntities.size(); i++)
             {
                 ForwardingEntity clone = SpotEditorUtils.CloneWithOffset(myClipboardEntities.get(i), default(Vector2));
                 SetupEntityInteraction(clone);
@@ -1079,7 +1079,7 @@ namespace Editor
                     for (int i = 0; i < GameSettings.LayersNumber(); i++)
                     {
                         IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                        for (int j = entities.Count() - 1; j >= 0; j--)
+                        for (int j = entities.size() - 1; j >= 0; j--)
                         {
                             ForwardingEntity entity_ = entities.get(j);
                             SetupEntityInteraction(entity_);
@@ -1202,7 +1202,7 @@ namespace Editor
         public void RemoveSpotForDot(Dot dot)
         {
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1215,7 +1215,7 @@ namespace Editor
         public Spot FindSpotForDot(Dot dot)
         {
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1598,7 +1598,7 @@ namespace Editor
                 return;
             }
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1802,7 +1802,7 @@ namespace Editor
         {
             LevelEditorConfig.SetBool("GlobalShowSpotsCheckbox", visible, true);
             IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.getFamily(new Type[] { typeof(SpotComponent) }).getMask());
-            for (int i = 0; i < spots.Count(); i++)
+            for (int i = 0; i < spots.size(); i++)
             {
                 ForwardingEntity entity = (ForwardingEntity)spots.get(i).GetEntity();
                 ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
@@ -1861,7 +1861,7 @@ namespace Editor
             for (int i = 0; i < GameSettings.LayersNumber(); i++)
             {
                 IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                for (int j = entities.Count() - 1; j >= 0; j--)
+                for (int j = entities.size() - 1; j >= 0; j--)
                 {
                     ForwardingEntity entity = entities.get(j);
                     ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);

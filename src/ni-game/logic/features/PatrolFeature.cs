@@ -101,7 +101,7 @@ namespace ni.game.logic.features
 					Str posNameA = Str.create(myDotNameA.String + SystemStrings.str_position.String);
 					Str posNameB = Str.create(myDotNameB.String + SystemStrings.str_position.String);
 
-					if (blackboardComponent.myBlackboard.contains(posNameA) && blackboardComponent.myBlackboard.contains(posNameB))
+					if (blackboardComponent.myBlackboard.containsKey(posNameA) && blackboardComponent.myBlackboard.containsKey(posNameB))
 					{
 						positionA = (Vector3) blackboardComponent.myBlackboard.get(posNameA);
 						positionB = (Vector3) blackboardComponent.myBlackboard.get(posNameB);

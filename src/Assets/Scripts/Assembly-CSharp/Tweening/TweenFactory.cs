@@ -99,8 +99,8 @@ namespace Tweening
             {
                 for (var i = 0; i < alphableChildren.Count; i++)
                 {
-                    float alpha0 = alphableChildren[i].GetValue();
-                    alphableChildren[i].GetKey().setAlpha(((float)_action) * alpha0);
+                    float alpha0 = alphableChildren[i].getSecond();
+                    alphableChildren[i].getFirst().setAlpha(((float)_action) * alpha0);
                 }
             }, show);
 

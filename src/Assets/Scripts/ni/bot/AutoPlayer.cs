@@ -220,8 +220,8 @@ namespace App {
             myBotJob = GameContext.gameplayProcessor.Schedule(3000, delegate() {
                 IGenericIndexed<Entity> entities =
                     GameContext.entityEngine.GetEntities(GameContext.entityEngine.GetGroup(new[] {typeof(MeshAnimationComponent), typeof(NameComponent), typeof(EntityBindings)}).GetMask());
-                for (int i = 0; i < entities.Count(); i++) {
-                    ForwardingEntity fsmBinder = (ForwardingEntity)entities.Get(i).GetOwner();
+                for (int i = 0; i < entities.size(); i++) {
+                    ForwardingEntity fsmBinder = (ForwardingEntity)entities.get(i).GetOwner();
 
                     if (fsmBinder.GetComponent<ObjectTransform>(ObjectTransform.index).IsDecor()) {
                         continue;

@@ -339,7 +339,7 @@ namespace rescueteam.ui
                     {
                         myLevelBoostersPanel.setSpecialResourceComponentValue(boosterIcon, 1);
                         
-                        if (myBoostersProgressTweens.ContainsKey(boosterIcon))
+                        if (myBoostersProgressTweens.containsKey(boosterIcon))
                         {
                             ITweener tween = myBoostersProgressTweens.get(boosterIcon);
                             tween.Rewind();

@@ -61,7 +61,7 @@ namespace rescueteam.logic.features
             IListenerHolder finishWorkOnItemEventListenerHolder = null;
             finishWorkOnItemEventListenerHolder = GameContext.eventRouter.registerListener(delegate (FinishWorkOnItemEvent evt) {
                 if(evt.myEntity == entity) {
-                    bbc.myBlackboard.setValue(strRunAroundCancelFlag, false);
+                    bbc.myBlackboard.set(strRunAroundCancelFlag, false);
                     finishWorkOnItemEventListenerHolder.unlisten();
                 }
             });
@@ -87,7 +87,7 @@ namespace rescueteam.logic.features
                     if(!bbc.myBlackboard.getValue<bool>(strRunAroundCancelFlag)) { 
                         runAroundPosition(entity, sourcePosition);
                     } else {
-                        bbc.myBlackboard.removeValue(strRunAroundCancelFlag);
+                        bbc.myBlackboard.remove(strRunAroundCancelFlag);
                     }
                     
                 }, strRunAroundCancelFlag.String, false);
