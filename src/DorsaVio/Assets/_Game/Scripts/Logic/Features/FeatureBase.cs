@@ -1327,7 +1327,7 @@ namespace ni.game.logic.features {
 			if (_object != null) {
 				_object.remove(id);
 
-				if (_object.size()== 0) {
+				if (_object.size() == 0) {
 					blackboardComponent.myBlackboard.remove(str_feature_timerTween);
 				}
 			}
@@ -1340,7 +1340,7 @@ namespace ni.game.logic.features {
 			if (_object != null) {
 				_object.remove(id);
 
-				if (_object.size()== 0) {
+				if (_object.size() == 0) {
 					blackboardComponent.myBlackboard.remove(str_feature_timerTween);
 				}
 			}
