@@ -20,11 +20,6 @@ namespace ni.utils.json
             return sb;
         }
 
-        public override string ToString()
-        {
-            return ToString(new StringBuilder()).ToString();
-        }
-
         internal abstract void write(StringBuilder sb, string indent, string margin);
 
         public static explicit operator string(JSONNode node)
