@@ -302,7 +302,7 @@ namespace App {
                                                 ni.utils.calc.CalcVarBase varBaseChange = changes[i];
                                                 int treshold = 100;
                                                 if (varBaseChange
-                                                        .getValue() <
+                                                        .getValue().asFloat() <
                                                     5.0f) {
                                                     treshold = 5;
                                                 }

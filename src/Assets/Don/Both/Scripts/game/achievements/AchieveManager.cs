@@ -180,7 +180,7 @@ namespace ni.game.achievements
 					for (int i=0;i< evt.RESOURCES.Count;++i)
                     {
 						var r = evt.RESOURCES[i];
-						AchieveManager.reduceAchieveCounter(r.getName(), r.getValue());
+						AchieveManager.reduceAchieveCounter(r.getName(), r.getValue().asFloat());
 					}
 				});
 			}
