@@ -160,7 +160,7 @@ namespace rescueteam.ui
 			circle.rendererHolder.setAlpha(1);
 			circle.rendererHolder.updateShader();
 			TweenManager.addTween(TweenFactory.BuildTransformRangeTween(circle.transform, 0.3f, 2.4f, true, 3));
-			TweenManager.addTween(new FloatTween(3, 0f, 0.001f, EaseFunctions2.linear, value =>
+			TweenManager.addTween(new FloatTween(3, 0f, 0.001f, EaseFunctions2.Linear, value =>
 			{
 				circle.transform.localPosition = new Vector3(circle.transform.localPosition.x, circle.transform.localPosition.y, circlePosition.z + (float) value);
 			}, true));

@@ -138,11 +138,11 @@ namespace EditorPanels
 								{
 									if (o)
 									{
-										TweenManager.A(r2);
+										TweenManager.addTween(r2);
 									}
 									else
 									{
-										TweenManager.a(r2);
+										TweenManager.removeTween(r2);
 									}
 								}
 							}

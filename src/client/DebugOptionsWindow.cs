@@ -201,11 +201,11 @@ namespace EditorWindows
 							{
 								if (p)
 								{
-									TweenManager.A(w);
+									TweenManager.addTween(w);
 								}
 								else
 								{
-									TweenManager.a(w);
+									TweenManager.removeTween(w);
 								}
 							}
 						}

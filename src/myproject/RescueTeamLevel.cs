@@ -530,7 +530,7 @@ namespace rescueteam
                     myStartLevelText.setActive(false);
                 }
 
-                TweenManager.stopAndFree(myStartLevelTextTween);
+                TweenManager.removeTween(myStartLevelTextTween);
 
                 if (myAddLabelActionEventListenerHolder != null)
                 {
@@ -550,7 +550,7 @@ namespace rescueteam
                     myBoosterUpgradeProductionListenerHolder = null;
                 }
 
-                TweenManager.stopAndFree(myLevelStartWindowTween);
+                TweenManager.removeTween(myLevelStartWindowTween);
                 if (myLevelStartWindow != null)
                 {
                     myLevelStartWindow.removeOnHideDelegate(showStartLevelText);
@@ -988,7 +988,7 @@ namespace rescueteam
                 if (evt.ROLE == RescueTeamStrings.str_helicopter)
                 {
                     ITweener helicopterTween = EntityUtils.getTweenFromTweenComponent(evt.myWorker, str_landingTween);
-                    if (helicopterTween != null && TweenManager.isRunning(helicopterTween))
+                    if (helicopterTween != null && TweenManager.isTweenRunning(helicopterTween))
                     {
                         UnitWorkQueue.busyWorker(evt.ROLE, evt.myWorker);
                     }
@@ -1063,7 +1063,7 @@ namespace rescueteam
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work1);
-                            TweenManager.addAndStart(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
+                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
                         }, "SetHelicopterAnimationJob");
 
                         FloatFunc speedOriginalDelegate = evt.myEntity.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
@@ -1115,7 +1115,7 @@ namespace rescueteam
                         meshAnimatorComponent.Animator().setCurrentSequenceFPS(30f);
                     });
 
-                    TweenManager.addAndStart(setSpeedTween);
+                    TweenManager.addTween(setSpeedTween);
 
                     PathFollowerComponent pathFollowerComponent = evt.myWorker.get<PathFollowerComponent>(PathFollowerComponent.index);
 
@@ -1183,7 +1183,7 @@ namespace rescueteam
                     }
                 }, true);
 
-            TweenManager.addAndStart(takeOffTween);
+            TweenManager.addTween(takeOffTween);
 
             takeOffTween.SetCallback(() =>
             {
@@ -1220,7 +1220,7 @@ namespace rescueteam
                     }
                 }, true);
 
-            TweenManager.addAndStart(landingTween);
+            TweenManager.addTween(landingTween);
 
             landingTween.SetCallback(() =>
             {
@@ -1303,7 +1303,7 @@ namespace rescueteam
             if (myWaitForFirstClick)
             {
                 myStartLevelText.setActive(true);
-                TweenManager.addAndStart(myStartLevelTextTween);
+                TweenManager.addTween(myStartLevelTextTween);
                 myStartGameplay = false;
             }
 
@@ -1314,7 +1314,7 @@ namespace rescueteam
                     if (!GameTime.IsGameplayPaused() && !myStartGameplay)
                     {
                         myStartLevelText.setActive(false);
-                        TweenManager.stopAndFree(myStartLevelTextTween);
+                        TweenManager.removeTween(myStartLevelTextTween);
                         myStartGameplay = true;
                         GameContext.eventRouter.fireEvent(new ActionEvent("gameplay:started", (BaseObject) null));
                     }
@@ -1346,12 +1346,12 @@ namespace rescueteam
 
             LogicHelper.removeDarkenFromWindow(myLevelStartWindow);
             myLevelStartWindowTween.Rewind();
-            TweenManager.addAndStart(myLevelStartWindowTween);
+            TweenManager.addTween(myLevelStartWindowTween);
         }
 
         public void addSpecialSelector(Entity targetEntity)
         {
-            TweenManager.stopAndFree(mySpecialSelectorTween);
+            TweenManager.removeTween(mySpecialSelectorTween);
 
             if (mySpecialSelector == null)
             {
@@ -1382,7 +1382,7 @@ namespace rescueteam
 
         public void removeSpecialSelector()
         {
-            TweenManager.stopAndFree(mySpecialSelectorTween);
+            TweenManager.removeTween(mySpecialSelectorTween);
 
             if (mySpecialSelector == null)
                 return;

@@ -45,7 +45,7 @@ namespace ni.game.tutorial
         {
             base.onCreated();
             registerForUpdates();
-            addDestroyHandler(new HookHandler(() => TweenManager.destroy(myClickToContinueTextTween)));
+            addDestroyHandler(new HookHandler(() => TweenManager.removeTween(myClickToContinueTextTween)));
         }
 
         public void setBoxText(string text)
@@ -113,9 +113,9 @@ namespace ni.game.tutorial
             {
                 if (myClickToContinueTextTween == null)
                 {
-                    myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myClickToContinueText, false, 1.0f, 0.0f, 1.0f, null), false).setLooped(true);
+                    myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myClickToContinueText, false, 1.0f, 0.0f, 1.0f, null), false).Play(true);
                 }
-                TweenManager.runTween(myClickToContinueTextTween);
+                TweenManager.addTween(myClickToContinueTextTween);
             }
             
             myTutorialText = getChildByName<TextObjectTMP>("TutorialText");

@@ -87,7 +87,7 @@ namespace ni.game.logic
             {
                 if (myGameplayTweens[_i] != null)
                 {
-                    TweenManager.destroy(myGameplayTweens[_i]);
+                    TweenManager.removeTween(myGameplayTweens[_i]);
                 }
             }
             myGameplayTweens.Clear();
@@ -115,7 +115,7 @@ namespace ni.game.logic
                         ITweener _seq = new TweenGroup(new ITweener[]
                         {
                             TweenFactory.BuildTransformTopHopTween(_tooltip.transform),
-                            new FloatTween(0.25f, 1, 0, EaseFunctions2.linear, value =>
+                            new FloatTween(0.25f, 1, 0, EaseFunctions2.Linear, value =>
                             {
                                 float _value = (float) value;
                                 _tooltip.setAlpha(_value);
@@ -124,7 +124,7 @@ namespace ni.game.logic
 
                         _seq.SetCallback(() => freeFlyingResourceWindow(_resource.getName(), _tooltip));
                         myGameplayTweens.Add(_seq);
-                        TweenManager.runTween(_seq);
+                        TweenManager.addTween(_seq);
                     }, "FlyingResourceCountJob");
                 }
             }

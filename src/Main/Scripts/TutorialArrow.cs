@@ -33,9 +33,9 @@ namespace ni.game.tutorial
                         transform.position = _startPos + transform.right * _value;
                     }, false)
                 }, false
-            ).setLooped(true);
+            ).Play(true);
 
-            ITweener _tween = TweenManager.runTween(_tween1);
+            ITweener _tween = TweenManager.addTween(_tween1);
             addDestroyHandler(new HookHandler(() => _tween.destroy(false)));
         }
     }

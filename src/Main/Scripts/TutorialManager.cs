@@ -147,10 +147,10 @@ namespace ni.game.tutorial
 			}
 			else
 			{
-				TweenManager.destroy(_tween);
+				TweenManager.removeTween(_tween);
 				_tween.Rewind();
 			}
-			TweenManager.runTween(_tween);
+			TweenManager.addTween(_tween);
 		}
 
 		public static void removeObject(ForwardingEntity entity)

@@ -291,7 +291,7 @@ namespace ni
 						{
 							newEntityTween.SetCallback(() => finishProcess(entity, newEntity));
 							newEntityTween.Rewind();
-							TweenManager.modifyCommonSpeed(newEntityTween);
+							TweenManager.addTween(newEntityTween);
 							entity.GetComponent<TweenController>(TweenController.index).AddTween(SystemStrings.str_produceTween, newEntityTween);
 						}
 						else

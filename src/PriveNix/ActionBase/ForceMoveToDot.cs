@@ -169,7 +169,7 @@ namespace ni
 
 						if (myIsLinearMovement)
 						{
-							forceMoveTween = TweenFactory.BuildEntityPathTween((Entity)entity, entityPos, destinationPosition + myOffset, true, myTravelTime, EaseFunctions2.linear);
+							forceMoveTween = TweenFactory.BuildEntityPathTween((Entity)entity, entityPos, destinationPosition + myOffset, true, myTravelTime, EaseFunctions2.Linear);
 						}
 						else
 						{
@@ -193,7 +193,7 @@ namespace ni
 								}
 							});
 							forceMoveTween.Rewind();
-							TweenManager.modifyCommonSpeed(forceMoveTween);
+							TweenManager.addTween(forceMoveTween);
 							entity.GetComponent<TweenController>(TweenController.index).AddTween(str_forceMoveTween, forceMoveTween);
 						}
 					}

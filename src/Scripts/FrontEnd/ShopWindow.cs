@@ -210,7 +210,7 @@ namespace rescueteam.ui
 					myCoinsTween.destroy(false);
 				}
 				
-				myCoinsTween = new FloatTween(1f, oldTotalCoins, newTotalCoins, EaseFunctions2.linear, value =>
+				myCoinsTween = new FloatTween(1f, oldTotalCoins, newTotalCoins, EaseFunctions2.Linear, value =>
 				{
 					myShopPointsText.setTextAsIs(StringUtils.formatInt(TypeConvert.asInt(value)));
 				}, false);

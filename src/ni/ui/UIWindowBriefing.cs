@@ -58,8 +58,8 @@ namespace ni.ui {
                     blurComponent.updateShader();
                 }, false)
             };
-            ITweener tweenBrightness = TweenManager.add(new TweenGroup(brightnessSteps, false));
-            ITweener tweenBlur = TweenManager.add(new FloatTween(0.5f, 0.0f, 30,
+            ITweener tweenBrightness = TweenManager.addTween(new TweenGroup(brightnessSteps, false));
+            ITweener tweenBlur = TweenManager.addTween(new FloatTween(0.5f, 0.0f, 30,
                 null,
                 value => {
                     blurComponent._Radius = (float)value;

@@ -494,7 +494,7 @@ namespace ni.game.based
 			rain.getEntity().GetComponent<TweenController>(TweenController.index)
 				.AddTween(Str.create("lightning"), tweenGroup);
 
-			TweenManager.add(tweenGroup);
+			TweenManager.addTween(tweenGroup);
 
 			if (!GameContext.isInEditorMode())
 			{
@@ -558,7 +558,7 @@ namespace ni.game.based
 			entity.GetComponent<TweenController>(TweenController.index)
 				.AddTween(Str.create("lightning"), tweenGroup);
 
-			TweenManager.add(tweenGroup);
+			TweenManager.addTween(tweenGroup);
 
 			if (!GameContext.isInEditorMode())
 			{
@@ -572,7 +572,7 @@ namespace ni.game.based
 
 		ITweener createLightnessTween(float duration, float startValue, float finishValue, RendererHolder rh)
 		{
-			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
+			return new FloatTween(duration, startValue, finishValue, EaseFunctions2.Linear, (object value) =>
 			{
 				float val = (float)value;
 				rh.setAlpha(val);
@@ -582,7 +582,7 @@ namespace ni.game.based
 
 		ITweener createCameraLightnessTween(float duration, float startValue, float finishValue)
 		{
-			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
+			return new FloatTween(duration, startValue, finishValue, EaseFunctions2.Linear, (object value) =>
 			{
 				float val = (float)value;
 				var proc = ComponentUtils.getOrAddComponent<HsbaEffect>(GameContext.getCamera());

@@ -13,7 +13,6 @@ using ni.animation;
 using ni.utils.str;
 using ni.events;
 using ni.game.spots;
-using ni.tweening.defaults;
 using ni.game.logic.features;
 using Tweening;
 using Collections;
@@ -955,9 +954,9 @@ namespace ni.game.based
                     {
                         mySpecialSelectorTween = new TweenGroup(new ITweener[]
                         {
-                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 0f, 1f, 1f, TweenEaseFadeIn.fadeIn),
+                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 0f, 1f, 1f, EaseFunctions.QuadOut),
                             new DelayTween(2f),
-                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 1f, 0f, 1f, TweenEaseFadeOut.fadeOut)
+                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 1f, 0f, 1f, EaseFunctions2.EaseIn)
                         }, true);
                         mySpecialSelectorTween.SetCallback(() => removeSpecialSelector());
                     }

@@ -164,7 +164,7 @@ namespace rescueteam.ui
 
 							if (myTimeProgressBarBlinkingTween == null)
 							{
-								myTimeProgressBarBlinkingTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myTimeProgressBar.myMeshAnimator.rendererHolder, false, 1f, 0f, 1f, null), false).setLooped(true);
+								myTimeProgressBarBlinkingTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myTimeProgressBar.myMeshAnimator.rendererHolder, false, 1f, 0f, 1f, null), false).Play(true);
 							}
 
 							myTimeProgressBarBlinkingTween.Rewind();

@@ -265,23 +265,23 @@ namespace ni.game.logic.actions
 				case "EaseExponential.easeIn":
 					return EaseExponential.easeIn;
 				case "EaseExponential.easeOut":
-					return EaseExponential.easeOut;
+					return EaseExponential.Standard;
 				case "EaseExponential.easeInOut":
 					return EaseExponential.easeInOut;
 				case "EaseExponential.easeOutIn":
 					return EaseExponential.easeOutIn;
 				case "EaseQuadratic.easeIn":
-					return EaseFunctions.easeIn;
+					return EaseFunctions2.EaseIn;
 				case "EaseQuadratic.easeOut":
-					return EaseFunctions.easeOut;
+					return EaseFunctions.QuadOut;
 				case "EaseQuadratic.easeInOut":
-					return EaseFunctions.easeInOut;
+					return EaseFunctions2.QuadInOut;
 				case "EaseQuadratic.easeOutIn":
 					return EaseFunctions.easeOutIn;
 				case "EaseLinear.easeNone":
-					return EaseFunctions2.easeNone;
+					return EaseFunctions2.Linear;
 				default:
-					return EaseFunctions2.easeNone;
+					return EaseFunctions2.Linear;
 			}
 		}
 

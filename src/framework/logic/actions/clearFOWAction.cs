@@ -58,7 +58,7 @@ namespace ni.game.logic.actions
 						createdTween.destroy( false );
 					}
 					
-					createdTween = new FloatTween( tryGetLevelString( myCustomTime, 5), 1f, 0f, EaseFunctions.easeInOut,
+					createdTween = new FloatTween( tryGetLevelString( myCustomTime, 5), 1f, 0f, EaseFunctions2.QuadInOut,
 						 ( value ) =>
 						 {
 							float val = (float)value;

@@ -520,7 +520,7 @@ namespace Tweening
 
             if (NIMathUtils.randomNormal(0, 2) == 0) // dynamic random to type of movement
             {
-                return new FloatTween(gravity, 0f, 1f, new InterpolateFunction(EaseExponential.InOut),
+                return new FloatTween(gravity, 0f, 1f, new InterpolateFunction(EaseExponential.easeInOut),
                 _action =>
                 {
                     transformDataComponent.x = NIMathUtils.roundXdigits(x0 + (destination.x - x0) * (float)_action, 2);
@@ -530,7 +530,7 @@ namespace Tweening
             }
             else
             {
-                return new FloatTween(gravity, 0f, 1f, new InterpolateFunction(EaseExponential.InOut),
+                return new FloatTween(gravity, 0f, 1f, new InterpolateFunction(EaseExponential.easeInOut),
                 _action =>
                 {
                     transformDataComponent.x = NIMathUtils.roundXdigits(x0 + (destination.x - x0) * (float)_action, 2);

@@ -143,7 +143,7 @@ namespace rescueteam.ui
                 {
                     float result = (float)value;
                     this.transform.localScale = new Vector3(result, result, this.transform.localScale.z);
-                }, false), new FloatTween(0.1f, 1.06f, 1f, EaseFunctions2.Quadratic, delegate (object value)
+                }, false), new FloatTween(0.1f, 1.06f, 1f, EaseFunctions2.QuadInOut, delegate (object value)
                 {
                     float result = (float)value;
                     this.transform.localScale = new Vector3(result, result, this.transform.localScale.z);
@@ -151,7 +151,7 @@ namespace rescueteam.ui
             }
 
             myTween1.Rewind();
-            TweenManager.run(myTween1);
+            TweenManager.addTween(myTween1);
 
             if (this.myTween2 == null)
             {
@@ -162,7 +162,7 @@ namespace rescueteam.ui
             }
 
             myTween2.Rewind();
-            TweenManager.run(myTween2);
+            TweenManager.addTween(myTween2);
 
             if (this.myClickToContinueText != null)
             {
@@ -171,7 +171,7 @@ namespace rescueteam.ui
                     myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(this.myClickToContinueText, false, 1f, 0f, 1f, null), false).Play(true);
                 }
 
-                TweenManager.run(myClickToContinueTextTween);
+                TweenManager.addTween(myClickToContinueTextTween);
             }
         }
 
@@ -179,17 +179,17 @@ namespace rescueteam.ui
         {
             if (myTween1 != null)
             {
-                TweenManager.stop(myTween1);
+                TweenManager.removeTween(myTween1);
             }
 
             if (myTween2 != null)
             {
-                TweenManager.stop(myTween2);
+                TweenManager.removeTween(myTween2);
             }
 
             if (myClickToContinueTextTween != null)
             {
-                TweenManager.stop(myClickToContinueTextTween);
+                TweenManager.removeTween(myClickToContinueTextTween);
             }
 
             if (this.myOkButton != null)

@@ -25,7 +25,7 @@ namespace rescueteam.ui
 
             this.myClickToContinueText = this.getChildByName<TextObjectTMP>("ClickToContinueText");
             this.myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(this.myClickToContinueText, false, 1f, 0f, 1f, null), false).Play(true);
-            TweenManager.run(this.myClickToContinueTextTween);
+            TweenManager.addTween(this.myClickToContinueTextTween);
 
             GameContext.jobProcessor.Schedule(clickListenerDelayInMilliseconds, delegate
             {
@@ -39,7 +39,7 @@ namespace rescueteam.ui
             {
                 if (this.myClickToContinueTextTween != null)
                 {
-                    TweenManager.stop(this.myClickToContinueTextTween);
+                    TweenManager.removeTween(this.myClickToContinueTextTween);
                     myClickToContinueTextTween.destroy(false);
                 }
 

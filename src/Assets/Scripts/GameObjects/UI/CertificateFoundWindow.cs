@@ -112,7 +112,7 @@ namespace rescueteam.ui
                 {
                     float result = (float)value;
                     this.transform.localScale = new Vector3(result, result, this.transform.localScale.z);
-                }, false), new FloatTween(0.1f, 1.06f, 1f, EaseFunctions2.Quadratic, delegate (object value)
+                }, false), new FloatTween(0.1f, 1.06f, 1f, EaseFunctions2.QuadInOut, delegate (object value)
                 {
                     float result = (float)value;
                     this.transform.localScale = new Vector3(result, result, this.transform.localScale.z);
@@ -120,7 +120,7 @@ namespace rescueteam.ui
             }
 
             myTween1.Rewind();
-            TweenManager.run(myTween1);
+            TweenManager.addTween(myTween1);
 
             if (this.myTween2 == null)
             {
@@ -131,19 +131,19 @@ namespace rescueteam.ui
             }
 
             myTween2.Rewind();
-            TweenManager.run(myTween2);
+            TweenManager.addTween(myTween2);
         }
 
         protected override void onHide()
         {
             if (myTween1 != null)
             {
-                TweenManager.stop(myTween1);
+                TweenManager.removeTween(myTween1);
             }
 
             if (myTween2 != null)
             {
-                TweenManager.stop(myTween2);
+                TweenManager.removeTween(myTween2);
             }
 
             if (this.myOkButton != null)

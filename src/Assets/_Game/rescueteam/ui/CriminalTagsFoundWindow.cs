@@ -205,7 +205,7 @@ namespace rescueteam.ui
             }
             
             myTween1.Rewind();
-            TweenManager.add(myTween1);
+            TweenManager.addTween(myTween1);
             
             if(myTween2 == null)
             {
@@ -216,19 +216,19 @@ namespace rescueteam.ui
             }
             
             myTween2.Rewind();
-            TweenManager.add(myTween2);
+            TweenManager.addTween(myTween2);
         }
         
         protected override void onHide()
         {
             if(myTween1 != null)
             {
-                TweenManager.remove(myTween1);
+                TweenManager.removeTween(myTween1);
             }
 
             if(myTween2 != null)
             {
-                TweenManager.remove(myTween2);
+                TweenManager.removeTween(myTween2);
             }
             
             if(myOkButton != null)

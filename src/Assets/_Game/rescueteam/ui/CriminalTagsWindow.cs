@@ -57,7 +57,7 @@ namespace rescueteam.ui
                 {
                     var tween = TweenFactory.BuildAlphableFadeTween(criminalTag, false, 0f, 1f, 2f, EaseFunctions.Smooth);
                     
-                    TweenManager.add(tween);
+                    TweenManager.addTween(tween);
                     
                     addDestroyHandler(delegate ()
                     {

@@ -42,7 +42,7 @@ namespace rescueteam.ui
                 
                 var tween = TweenFactory.BuildRaiseAndFadeSequence(tooltipPopup, false, 0.5f);
                 
-                TweenManager.add(tween);
+                TweenManager.addTween(tween);
                 
                 tooltipPopup.addDestroyHandler(delegate ()
                 {

@@ -311,7 +311,7 @@ namespace rescueteam.ui
             {
                 if (myGameplayTweens[i] != null)
                 {
-                    TweenManager.free(myGameplayTweens[i]);
+                    TweenManager.removeTween(myGameplayTweens[i]);
                 }
             }
             
@@ -343,15 +343,15 @@ namespace rescueteam.ui
                         {
                             ITweener tween = myBoostersProgressTweens.get(boosterIcon);
                             tween.Rewind();
-                            TweenManager.start(tween);
+                            TweenManager.addTween(tween);
                         }
                         else
                         {
-                            ITweener valueBoosterTween = new FloatTween((float)(GameContext.logicManager.getVariableValueAsInt(Str.create(boosterName.String + ".duration")) / 1000), 1f, 0f, EaseFunctions2.linear, delegate(object value)
+                            ITweener valueBoosterTween = new FloatTween((float)(GameContext.logicManager.getVariableValueAsInt(Str.create(boosterName.String + ".duration")) / 1000), 1f, 0f, EaseFunctions2.Linear, delegate(object value)
                             {
                                 myLevelBoostersPanel.setSpecialResourceComponentProgressBarValue(boosterIcon, (float)value);
                             }, true);
-                            TweenManager.start(valueBoosterTween);
+                            TweenManager.addTween(valueBoosterTween);
                             myBoostersProgressTweens.set(boosterIcon, valueBoosterTween);
                         }
                         
@@ -360,7 +360,7 @@ namespace rescueteam.ui
                     else
                     {
                         myLevelBoostersPanel.setSpecialResourceComponentValue(boosterIcon, 0);
-                        TweenManager.free(myBoostersProgressTweens.get(boosterIcon));
+                        TweenManager.removeTween(myBoostersProgressTweens.get(boosterIcon));
                     }
                 });
                 

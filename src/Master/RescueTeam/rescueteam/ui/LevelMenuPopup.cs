@@ -75,7 +75,7 @@ namespace rescueteam.ui
 					showNow();
 					ITweener scaleTween = TweenFactory.BuildTransformDropTween(transform, false, 0.5f);
 					scaleTween.Rewind();
-					TweenManager.start(scaleTween);
+					TweenManager.addTween(scaleTween);
 				}
 			});
 			

@@ -718,7 +718,7 @@ namespace App
         {
             GameContext.shortcutManager.registerShortcutAction(strShortcutGameplayTimeSlow, new ActionCallback(delegate
             {
-                TweenManager.A(new FloatTween(1.5f, 1f, 0f, new InterpolateFunction(EaseFunctions.A), delegate (object value)
+                TweenManager.addTween(new FloatTween(1.5f, 1f, 0f, new InterpolateFunction(EaseFunctions.QuadOut), delegate (object value)
                 {
                     GameTime.SetGameplayTimeScale((float)value);
                 }, false));
@@ -732,7 +732,7 @@ namespace App
         {
             GameContext.shortcutManager.registerShortcutAction(strShortcutGameplayTimeFast, new ActionCallback(delegate
             {
-                TweenManager.A(new FloatTween(1.5f, 0f, 1f, new InterpolateFunction(EaseFunctions.a), delegate (object value)
+                TweenManager.addTween(new FloatTween(1.5f, 0f, 1f, new InterpolateFunction(EaseFunctions.Smooth), delegate (object value)
                 {
                     GameTime.SetGameplayTimeScale((float)value);
                 }, false));

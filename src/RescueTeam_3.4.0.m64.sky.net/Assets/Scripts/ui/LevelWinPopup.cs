@@ -119,7 +119,7 @@ namespace rescueteam.ui
 									star.transform.localPosition=new Vector3(xx,star.transform.localPosition.y,pos0.z+0.1f);
 									star.TransformDataComponent.setPosition(new Vector3(xx, star.TransformDataComponent.y,pos0.z+0.1f));
 								}), false),
-							new FloatTween(1f, a, pos0.x, new InterpolateFunction(EaseExponential.Out), 
+							new FloatTween(1f, a, pos0.x, new InterpolateFunction(EaseExponential.Standard), 
 								new ObjectHandler((object value) => {
 									float xx=(float)value;
 									star.transform.localPosition=new Vector3(xx,star.transform.localPosition.y,pos0.z);
@@ -134,7 +134,7 @@ namespace rescueteam.ui
 									star.transform.localPosition=new Vector3(star.transform.localPosition.x, yy, star.transform.localPosition.z);
 									star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.x, yy, star.TransformDataComponent.z));
 								}), false),
-							new FloatTween(1f, pos0.y+3, pos0.y, new InterpolateFunction(EaseExponential.Out), 
+							new FloatTween(1f, pos0.y+3, pos0.y, new InterpolateFunction(EaseExponential.Standard), 
 								new ObjectHandler((object value) => {
 									float yy=(float)value;
 									star.transform.localPosition=new Vector3(star.transform.localPosition.x, yy, star.transform.localPosition.z);
@@ -161,7 +161,7 @@ namespace rescueteam.ui
 								star.transform.localScale=new Vector3(sc, sc, 1f);
 								star.TransformDataComponent.setScale(sc, sc);
 							}), false),
-						new FloatTween(0.15f, 1.64f, 1f, new InterpolateFunction(EaseExponential.Out), 
+						new FloatTween(0.15f, 1.64f, 1f, new InterpolateFunction(EaseExponential.Standard), 
 							new ObjectHandler((object value) => {
 								float sc=(float)value;
 								star.transform.localScale=new Vector3(sc, sc, 1f);
@@ -172,10 +172,10 @@ namespace rescueteam.ui
 					FloatTween rotateTween=TweenFactory.BuildTransformRotationTween(star.transform, 1f, 2.3f);
 					myTweens.Add(rotateTween);
 					myJobs.Add(GameContext.jobProcessor.Schedule((int)(i*400f), new VoidAction(() => {
-						TweenManager.StartTween(rotateTween);
-						TweenManager.StartTween(starTweenX);
-						TweenManager.StartTween(starTweenY);
-						TweenManager.StartTween(scaleTween);
+						TweenManager.addTween(rotateTween);
+						TweenManager.addTween(starTweenX);
+						TweenManager.addTween(starTweenY);
+						TweenManager.addTween(scaleTween);
 					}), "startStarTweenJob"+i.ToString(), false, 0));
 				}else{
 					myStars[i].setActive(false);

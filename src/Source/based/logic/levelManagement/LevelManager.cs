@@ -18,7 +18,7 @@ namespace ni.game.based {
         private static bool myInLevel = false;
         private bool myFading = false;
         private int sceneCounter = 0;
-        private Collections.FloatTween myShadingTween = null;
+        private FloatTween myShadingTween = null;
         private bool myShadingOut = false;
         private int myPrevLevelNum = -1;
 
@@ -186,7 +186,7 @@ namespace ni.game.based {
                 this.myTint._Intensity = 0;
                 this.myTint.updateShader();
             }
-            this.myShadingTween = new Collections.FloatTween(0.5f, 0, 1, EaseFunctions2.Linear, (object value) => {
+            this.myShadingTween = new FloatTween(0.5f, 0, 1, EaseFunctions2.Linear, (object value) => {
                 if (this.myShadingOut) {
                     return;
                 }
@@ -216,7 +216,7 @@ namespace ni.game.based {
             this.myTint.updateShader();
             this.getShadeWindow().transform.localPosition = UnityEngine.Vector3.zero;
             this.destroyTween();
-            this.myShadingTween = new Collections.FloatTween(shadingTime, 1, 0, EaseExponential.EaseOut, (object value) => {
+            this.myShadingTween = new FloatTween(shadingTime, 1, 0, EaseExponential.Standard, (object value) => {
                 this.myTint._Intensity = (float)value;
                 this.myTint.updateShader();
             }, false);

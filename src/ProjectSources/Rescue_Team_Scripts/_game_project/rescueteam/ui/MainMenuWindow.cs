@@ -394,7 +394,7 @@ namespace rescueteam.ui
                                             {
                                                 MeshAnimator playButtonExtraMeshAnimator = myPlayButtonExtra.myMeshAnimator;
                                                 ITweener tween = TweenFactory.BuildEffectPulseSequence(playButtonExtraMeshAnimator, false);
-                                                TweenManager.useTween(tween);
+                                                TweenManager.addTween(tween);
                                                 
                                                 myPlayButtonExtra.addDestroyHandler(() =>
                                                 {
@@ -425,7 +425,7 @@ namespace rescueteam.ui
                                         });
                                     }
                                     myExtraUnlockingTween1.Rewind();
-                                    TweenManager.useTween(myExtraUnlockingTween1);
+                                    TweenManager.addTween(myExtraUnlockingTween1);
 
                                     if (myExtraUnlockingTween2 == null)
                                     {
@@ -442,7 +442,7 @@ namespace rescueteam.ui
                                         });
                                     }
                                     myExtraUnlockingTween2.Rewind();
-                                    TweenManager.useTween(myExtraUnlockingTween2);
+                                    TweenManager.addTween(myExtraUnlockingTween2);
                                     GameContext.userProfile.setBool(GameContext.gameMode()?.ToString() + "_EXTRA_UNLOCKING_SHOWN", true);
                                     GameContext.userProfile.save(false);
                                 };

@@ -159,7 +159,7 @@ namespace rescueteam.ui
 						anim.AddTween(SystemStrings.str_show, tween);
 					}
 					tween.Rewind();
-					TweenManager.StartTween(tween);
+					TweenManager.addTween(tween);
 				}else{
 					myTaskCheckbox0.setActive(true);
 					myTaskCheckbox1.setActive(false);

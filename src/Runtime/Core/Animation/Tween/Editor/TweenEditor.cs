@@ -23,7 +23,7 @@ namespace Tweening
         // member variables
         // ease functions
 
-        InterpolateFunction myTweenFunction = EaseFunctions2.floatFunction;
+        InterpolateFunction myTweenFunction = EaseFunctions2.Linear;
         private ObjectHandler myTweenSetter;
 
         private string currentActionMode = "position";
@@ -117,7 +117,7 @@ namespace Tweening
         {
             if (iTweenPlaying != null)
             {
-                TweenManager.stopTween(iTweenPlaying);
+                TweenManager.removeTween(iTweenPlaying);
                 iTweenPlaying = null;
             }
             cube.position = new Vector3(-10,-4,0);
@@ -137,7 +137,7 @@ namespace Tweening
 	        
             iTweenPlaying = tween;
             iTweenPlaying.SetCallback(new VoidHandler(resetCube));
-            TweenManager.playTween(iTweenPlaying);
+            TweenManager.addTween(iTweenPlaying);
         }
 
         void HandleTempTweenSettingsAndPlayUi()

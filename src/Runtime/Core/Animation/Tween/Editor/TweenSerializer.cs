@@ -64,7 +64,7 @@ namespace Tweening
                 {
                     var item = tweenArray.getItem(i);
 
-                    tweenChain.append(loadFromSerializer(item, objTarget, isFullSet));
+                    tweenChain.add(loadFromSerializer(item, objTarget, isFullSet));
                 }
             }
             return tweenChain;

@@ -246,7 +246,7 @@ namespace ni.game.logic.features
                     finishProcess(entity, newEntity);
                 });
                 tween.Rewind();
-                TweenManager.Play(tween);
+                TweenManager.addTween(tween);
 
                 entity.GetComponent<TweenController>(TweenController.index).AddTween(SystemStrings.str_produceTween, tween);
             }

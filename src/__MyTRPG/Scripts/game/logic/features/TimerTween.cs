@@ -124,11 +124,11 @@ namespace ni.game.logic.features
         public void setSpeedCoeff(float coeff)
         {
             mySpeedCoeff = coeff;
-            TweenManager.Kill(myTween);
+            TweenManager.removeTween(myTween);
             initTween(myCurrentValue);
             if (isRunning)
             {
-                TweenManager.Play(myTween);
+                TweenManager.addTween(myTween);
             }
 
         }
@@ -148,11 +148,11 @@ namespace ni.game.logic.features
             myBaseTime = time;
             if (myTween != null)
             {
-                TweenManager.Kill(myTween);
+                TweenManager.removeTween(myTween);
                 initTween();
                 if (isRunning)
                 {
-                    TweenManager.Play(myTween);
+                    TweenManager.addTween(myTween);
                 }
             }
         }
@@ -164,13 +164,13 @@ namespace ni.game.logic.features
 
         public void start()
         {
-            TweenManager.Play(myTween);
+            TweenManager.addTween(myTween);
             isRunning = true;
         }
 
         public void stop()
         {
-            TweenManager.Kill(myTween);
+            TweenManager.removeTween(myTween);
             isRunning = false;
         }
     }

@@ -293,7 +293,7 @@ namespace rescueteam.ui
 					
 					tweenVariablerRanksButtonBack.Rewind();
 					
-					TweenManager.Play(tweenVariablerRanksButtonBack);
+					TweenManager.addTween(tweenVariablerRanksButtonBack);
 					
 					myBonusActives[index].myMeshAnimator.setCurrentSequenceFPS(30f);
 					activeBonusRenderComponent.StartPlaying();
@@ -318,7 +318,7 @@ namespace rescueteam.ui
 					
 					tweenVariablerRanksButtonBack.Rewind();
 					
-					TweenManager.Play(tweenVariablerRanksButtonBack);
+					TweenManager.addTween(tweenVariablerRanksButtonBack);
 				}
 				else
 				{

@@ -147,7 +147,7 @@ namespace rescueteam.logic.features
 
                     macNew.Animator().addCollider(null);
 
-                    TweenManager.runTween(tween);
+                    TweenManager.addTween(tween);
 
                     newEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index).onFinish = delegate () {
                         if (!tween.IsRunning())

@@ -123,14 +123,14 @@ namespace rescueteam.logic.actions {
                         Vector3 deltaPosition = ComponentUtils.WithZ(myProgressbarControlPosition1 - myProgressbarControlPosition0);
                         Vector3 deltaScale = Vector3.one - progressbarControlScale0;
 
-                        this.myProgressbarControlMovingTweenUp = new FloatTween(1.5f, 0, 1, EaseFunctions.EaseInOut, delegate (object val) {
+                        this.myProgressbarControlMovingTweenUp = new FloatTween(1.5f, 0, 1, EaseFunctions2.QuadInOut, delegate (object val) {
                             float fVal = (float)val;
                             myProgressbarControl.transform.position = myProgressbarControlPosition0 + deltaPosition * fVal;
                             myProgressbarControl.transform.localScale = progressbarControlScale0 + deltaScale * fVal;
                         }, false);
                     }
                     this.myProgressbarControlMovingTweenUp.Rewind();
-                    TweenManager.Add(myProgressbarControlMovingTweenUp);
+                    TweenManager.addTween(myProgressbarControlMovingTweenUp);
 
                     GameContext.audioManager.PlaySound("alarm");
 
@@ -153,7 +153,7 @@ namespace rescueteam.logic.actions {
                 }
             });
 
-            TweenManager.Add((ITweener)this.myProgressbarTween);
+            TweenManager.addTween((ITweener)this.myProgressbarTween);
 
             myActionEventListener = GameContext.eventRouter.registerListener<ActionEvent>(delegate (ActionEvent evt) {
                 if (evt.ACTION == "beforeLevelUnLoaded" && myProgressbarControl != null) {
@@ -164,29 +164,29 @@ namespace rescueteam.logic.actions {
             myDeliveryListenerHolder = GameContext.eventRouter.registerListener<ActionEvent>(delegate (ActionEvent evt) {
                 switch (evt.ACTION) {
                 case "thermometer:continue":
-                    if (this.myProgressbarTween != null && !TweenManager.Contains(this.myProgressbarTween)) {
+                    if (this.myProgressbarTween != null && !TweenManager.isTweenRunning(this.myProgressbarTween)) {
                         this.myProgressbarTween.Resume();
-                        TweenManager.Add((ITweener)this.myProgressbarTween);
+                        TweenManager.addTween((ITweener)this.myProgressbarTween);
                     }
                     break;
                 case "thermometer:freeze":
-                    TweenManager.Remove(this.myProgressbarTween);
+                    TweenManager.removeTween(this.myProgressbarTween);
                     break;
                 case "thermometer:restart":
                     this.myProgressbarTween.Rewind();
-                    if (!TweenManager.Contains(this.myProgressbarTween)) {
-                        TweenManager.Add((ITweener)this.myProgressbarTween);
+                    if (!TweenManager.isTweenRunning(this.myProgressbarTween)) {
+                        TweenManager.addTween((ITweener)this.myProgressbarTween);
                     }
 
-                    TweenManager.Remove(myProgressbarControlMovingTweenUp);
+                    TweenManager.removeTween(myProgressbarControlMovingTweenUp);
 
-                    if (!TweenManager.Contains(myProgressbarControlMovingTweenDown)) {
+                    if (!TweenManager.isTweenRunning(myProgressbarControlMovingTweenDown)) {
                         Vector3 deltaPosition = ComponentUtils.WithZ(myProgressbarControl.transform.position - myProgressbarControlPosition0);
                         Vector3 deltaScale = myProgressbarControl.transform.localScale - progressbarControlScale0;
 
                         GameContext.audioManager.PlaySound("temperature_stop");
 
-                        this.myProgressbarControlMovingTweenDown = new FloatTween(1.5f, 1, 0, EaseFunctions.EaseInOut, delegate (object val) {
+                        this.myProgressbarControlMovingTweenDown = new FloatTween(1.5f, 1, 0, EaseFunctions2.QuadInOut, delegate (object val) {
                             float fVal = (float)val;
                             myProgressbarControl.transform.position = myProgressbarControlPosition0 + deltaPosition * fVal;
                             myProgressbarControl.transform.localScale = progressbarControlScale0 + deltaScale * fVal;
@@ -198,7 +198,7 @@ namespace rescueteam.logic.actions {
                             myProgressbarControlMovingTweenDown.destroy();
                         });
 
-                        TweenManager.Add(myProgressbarControlMovingTweenDown);
+                        TweenManager.addTween(myProgressbarControlMovingTweenDown);
                     }
 
                     GameContext.logicManager.setVariableValue(str_canCallPlane, 1);
@@ -219,9 +219,9 @@ namespace rescueteam.logic.actions {
                     }
 
                     RescueTeamUIHelper.removeCirclesEffect(entity);
-                    TweenManager.Remove(myProgressbarTween);
-                    TweenManager.Remove(myProgressbarControlMovingTweenDown);
-                    TweenManager.Remove(myProgressbarControlMovingTweenUp);
+                    TweenManager.removeTween(myProgressbarTween);
+                    TweenManager.removeTween(myProgressbarControlMovingTweenDown);
+                    TweenManager.removeTween(myProgressbarControlMovingTweenUp);
 
                     ChangeObjName.changeObjName(entity, Str.create("thermometerStopped"));
 
@@ -245,9 +245,9 @@ namespace rescueteam.logic.actions {
                     this.myActionEventListener.unlisten();
                 }
 
-                TweenManager.Remove(this.myProgressbarTween);
-                TweenManager.Remove(this.myProgressbarControlMovingTweenUp);
-                TweenManager.Remove(this.myProgressbarControlMovingTweenDown);
+                TweenManager.removeTween(this.myProgressbarTween);
+                TweenManager.removeTween(this.myProgressbarControlMovingTweenUp);
+                TweenManager.removeTween(this.myProgressbarControlMovingTweenDown);
             });
 
             complete.Invoke();

@@ -957,9 +957,9 @@ namespace ni.game.logic.features {
 						TweenFactory.BuildAlphableFadeTween(indicator, true, 0, 1, 0.5f, null),
 						new FloatTween(showOffsetTime, 0, 1, null, (value) => { }, false),
 						TweenFactory.BuildAlphableFadeTween(indicator, true, 1, 0, 0.5f, null)
-					}, false).a(true);
+					}, false).Play(true);
 
-				TweenManager.A(showAndHideIndicatorTween);
+				TweenManager.addTween(showAndHideIndicatorTween);
 			}
 
 			gameObjectDescriptorComponent.AddUnbind(this, () => {
@@ -967,7 +967,7 @@ namespace ni.game.logic.features {
 					indicatorListener.unlisten();
 
 				if (showAndHideIndicatorTween != null)
-					TweenManager.a(showAndHideIndicatorTween);
+					TweenManager.removeTween(showAndHideIndicatorTween);
 
 				GameContext.gameplayProcessor.Cancel(updateIndicatorJob);
 
@@ -1053,7 +1053,7 @@ namespace ni.game.logic.features {
 						EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(),
 							SystemStrings.str_tweenHideProgressBar);
 
-						TweenManager.A(setupShowProgressBarTween(progressBar));
+						TweenManager.addTween(setupShowProgressBarTween(progressBar));
 					}, "show PBar", false, 0);
 				};
 
@@ -1064,7 +1064,7 @@ namespace ni.game.logic.features {
 						EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(),
 							SystemStrings.str_tweenShowProgressBar);
 
-						TweenManager.A(setupHideProgressBarTween(progressBar));
+						TweenManager.addTween(setupHideProgressBarTween(progressBar));
 					}, "hide PBar", false, 0);
 				};
 
@@ -1101,7 +1101,7 @@ namespace ni.game.logic.features {
 				SystemStrings.str_tweenHideProgressBar);
 
 			if (tween == null) {
-				tween = new FloatTween(0.3f, progressBar.getAlpha(), 1, EaseFunctions.A,
+				tween = new FloatTween(0.3f, progressBar.getAlpha(), 1, EaseFunctions.QuadOut,
 					(value) => { progressBar.setAlpha((float) value); }, true);
 
 				EntityUtils.addTweenToTweenComponent(progressBar.getEntity(),
@@ -1109,7 +1109,7 @@ namespace ni.game.logic.features {
 					tween, true);
 			}
 
-			TweenManager.a(tween);
+			TweenManager.removeTween(tween);
 
 			tween.Rewind();
 
@@ -1121,7 +1121,7 @@ namespace ni.game.logic.features {
 				SystemStrings.str_tweenHideProgressBar);
 
 			if (tween == null) {
-				tween = new FloatTween(0.3f, progressBar.getAlpha(), 0, EaseFunctions.a,
+				tween = new FloatTween(0.3f, progressBar.getAlpha(), 0, EaseFunctions.Smooth,
 					(value) => { progressBar.setAlpha((float) value); }, true);
 
 				EntityUtils.addTweenToTweenComponent(progressBar.getEntity(),
@@ -1129,7 +1129,7 @@ namespace ni.game.logic.features {
 					tween, true);
 			}
 
-			TweenManager.a(tween);
+			TweenManager.removeTween(tween);
 
 			tween.Rewind();
 

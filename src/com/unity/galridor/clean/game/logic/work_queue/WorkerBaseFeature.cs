@@ -232,7 +232,7 @@ namespace ni.game.logic.workqueue
 								EntityUtils.addTweenToTweenComponent(blockerEntity, TweenFactory.str_pulseScaleForBlockerEntityEffect, tweenScale, false);
 							}
 							tweenScale.Rewind();
-							TweenManager.Add(tweenScale);
+							TweenManager.addTween(tweenScale);
 							myBlockersTweens.Add(tweenScale);
 						}
 					}
@@ -463,7 +463,7 @@ namespace ni.game.logic.workqueue
 				ITweener intaValueTween = TweenFactory.BuildLiveEntityAlphaScaleSequence(waypointEntity, 0.2f, progress, true, true);
 				if (intaValueTween != null)
 				{
-					TweenManager.Add(intaValueTween);
+					TweenManager.addTween(intaValueTween);
 					renderingComponent.AddTween(str_waypoint, intaValueTween);
 				}
 			}

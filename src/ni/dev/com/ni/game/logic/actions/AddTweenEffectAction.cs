@@ -56,7 +56,7 @@ namespace ni.game.logic.actions
 
                             EntityUtils.addTweenToTweenComponent(entity, str_pulseBrightness, pulseBrightnessTween,
                                 false);
-                            TweenManager.applyTween(pulseBrightnessTween);
+                            TweenManager.addTween(pulseBrightnessTween);
 
                             var job = GameContext.gameplayProcessor.Schedule(
                                 myDuration,
@@ -86,14 +86,14 @@ namespace ni.game.logic.actions
                         ITweener pulseScaleTween =
                             TweenFactory.BuildEntityPulseSequence(entity, true, 1.0f, 0.8f, 1.0f);
                         EntityUtils.addTweenToTweenComponent(entity, str_pulseScale, pulseScaleTween, false);
-                        TweenManager.applyTween(pulseScaleTween);
+                        TweenManager.addTween(pulseScaleTween);
 
                         GameContext.gameplayProcessor.Schedule(myDuration, () =>
                         {
                             if (pulseScaleTween != null)
                             {
                                 pulseScaleTween.Stop(false);
-                                TweenManager.stopTween(pulseScaleTween);
+                                TweenManager.removeTween(pulseScaleTween);
                                 pulseScaleTween.destroy(false);
                             }
                         }, "stopPulseScaleJob", false, 0);
@@ -106,7 +106,7 @@ namespace ni.game.logic.actions
                             0.0f,
                             1.0f, 3.0f, null);
                         EntityUtils.addTweenToTweenComponent(entity, str_clearWater, clearWaterTween, false);
-                        TweenManager.applyTween(clearWaterTween);
+                        TweenManager.addTween(clearWaterTween);
                         break;
                 }
             }

@@ -170,22 +170,22 @@ namespace rescueteam.ui
                     TweenFactory.BuildTransformStretchTween(
                         myLeftCharacter.transform, false, getShowFrameTime() / 2);
                     
-                TweenManager.StopTween(myLeftCharacterZoomOutTween);
+                TweenManager.removeTween(myLeftCharacterZoomOutTween);
                 myLeftCharacterZoomOutTween.Rewind();
                     
                 myLeftCharacterZoomOutTween.SetCallback(() =>
                 {
                     myLeftCharacter.setMesh(resName);
                     myLeftCharacter.myMeshAnimator.setDarken(false, false);
-                    TweenManager.StartTween(myLeftCharacterZoomInTween);
+                    TweenManager.addTween(myLeftCharacterZoomInTween);
                 });
-                TweenManager.StartTween(myLeftCharacterZoomOutTween);
+                TweenManager.addTween(myLeftCharacterZoomOutTween);
                     
                 myLeftCharacterZoomInTween ??=
                     TweenFactory.BuildTransformDropTween(
                         myLeftCharacter.transform, false, getShowFrameTime() / 2);
 
-                TweenManager.StopTween(myLeftCharacterZoomInTween);
+                TweenManager.removeTween(myLeftCharacterZoomInTween);
                 myLeftCharacterZoomInTween.Rewind();
                     
             }
@@ -206,22 +206,22 @@ namespace rescueteam.ui
                 myRightCharacterZoomOutTween ??=
                     TweenFactory.BuildTransformStretchTween(
                         myRightCharacter.transform, false, getShowFrameTime() / 2);
-                TweenManager.StopTween(myRightCharacterZoomOutTween);
+                TweenManager.removeTween(myRightCharacterZoomOutTween);
                 myRightCharacterZoomOutTween.Rewind();
                     
                 myRightCharacterZoomOutTween.SetCallback(() =>
                 {
                     myRightCharacter.setMesh(resName);
                     myRightCharacter.myMeshAnimator.setDarken(false, false);
-                    TweenManager.StartTween(myRightCharacterZoomInTween);
+                    TweenManager.addTween(myRightCharacterZoomInTween);
                 });
-                TweenManager.StartTween(myRightCharacterZoomOutTween);
+                TweenManager.addTween(myRightCharacterZoomOutTween);
                     
                 myRightCharacterZoomInTween ??=
                     TweenFactory.BuildTransformDropTween(
                         myRightCharacter.transform, false, getShowFrameTime() / 2);
 
-                TweenManager.StopTween(myRightCharacterZoomInTween);
+                TweenManager.removeTween(myRightCharacterZoomInTween);
                 myRightCharacterZoomInTween.Rewind();
             }
             else
@@ -243,13 +243,13 @@ namespace rescueteam.ui
 
         public override bool isAnyTweenWorking()
         {
-            return TweenManager.IsTweenRunning(myLeftCharacterZoomOutTween) ||
-                   TweenManager.IsTweenRunning(myLeftCharacterZoomInTween) ||
-                   TweenManager.IsTweenRunning(myTextBoxZoomOutTween) ||
-                   TweenManager.IsTweenRunning(myTextBoxZoomInTween) ||
-                    TweenManager.IsTweenRunning(myRightCharacterZoomOutTween) ||
-                    TweenManager.IsTweenRunning(myRightCharacterZoomInTween) ||
-                    TweenManager.IsTweenRunning(myTextBoxAlphaTween);
+            return TweenManager.isTweenRunning(myLeftCharacterZoomOutTween) ||
+                   TweenManager.isTweenRunning(myLeftCharacterZoomInTween) ||
+                   TweenManager.isTweenRunning(myTextBoxZoomOutTween) ||
+                   TweenManager.isTweenRunning(myTextBoxZoomInTween) ||
+                    TweenManager.isTweenRunning(myRightCharacterZoomOutTween) ||
+                    TweenManager.isTweenRunning(myRightCharacterZoomInTween) ||
+                    TweenManager.isTweenRunning(myTextBoxAlphaTween);
         }
 
         public override void destroyTweens()
@@ -316,16 +316,16 @@ namespace rescueteam.ui
                     };
 
                     myTextBoxZoomInTween = new TweenGroup(tweens, false);
-                    TweenManager.StartTween(myTextBoxZoomInTween);
+                    TweenManager.addTween(myTextBoxZoomInTween);
 
                     myTextBoxAlphaTween = createAlphaTween(getShowFrameTime() / 4, 0, 1, isLeftText);
-                    TweenManager.StartTween(myTextBoxAlphaTween);
+                    TweenManager.addTween(myTextBoxAlphaTween);
                 });
 
-                TweenManager.StartTween(myTextBoxZoomOutTween);
+                TweenManager.addTween(myTextBoxZoomOutTween);
                 
                 myTextBoxAlphaTween = createAlphaTween(getShowFrameTime() / 4, 1, 0, myLastTextBoxWasLeft);
-                TweenManager.StartTween(myTextBoxAlphaTween);
+                TweenManager.addTween(myTextBoxAlphaTween);
             }
             else
             {
