@@ -79,7 +79,7 @@ namespace CameraEffects
       GameObjectDescriptor gameObjectDescriptor1 = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(Str.create(str2));
       if (gameObjectDescriptor1 != null)
       {
-        MeshAnimatorRenderingHolder myMeshAnimator = this.myDescriptorIndicatorObjName.myMeshAnimator;
+        MeshAnimator myMeshAnimator = this.myDescriptorIndicatorObjName.myMeshAnimator;
         myMeshAnimator.rendererHolder.setColor(Color.green);
         ResourceHandle<Texture> variable = GameContext.resourceManager.GetResource<Texture>(SystemStrings.str_whitePixelPath);
         myMeshAnimator.rendererHolder.setTexture(variable.GetObject());
@@ -93,7 +93,7 @@ namespace CameraEffects
       }
       else
       {
-        MeshAnimatorRenderingHolder meshAnimatorRenderingHolder = this.myDescriptorIndicatorObjName.myMeshAnimator;
+        MeshAnimator meshAnimatorRenderingHolder = this.myDescriptorIndicatorObjName.myMeshAnimator;
         meshAnimatorRenderingHolder.rendererHolder.setColor(Color.red);
         ResourceHandle<Texture> variable1 = GameContext.resourceManager.GetResource<Texture>(SystemStrings.str_whitePixelPath);
         meshAnimatorRenderingHolder.rendererHolder.setTexture(variable1.GetObject());
@@ -103,7 +103,7 @@ namespace CameraEffects
       GameObjectDescriptor gameObjectDescriptor2 = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(Str.create(str));
       if (gameObjectDescriptor2 != null)
       {
-        MeshAnimatorRenderingHolder variable191 = this.myDescriptorIndicatorSequence.myMeshAnimator;
+        MeshAnimator variable191 = this.myDescriptorIndicatorSequence.myMeshAnimator;
         variable191.rendererHolder.setColor(Color.green);
         ResourceHandle<Texture> variable2 = GameContext.resourceManager.GetResource<Texture>(SystemStrings.str_whitePixelPath);
         variable191.rendererHolder.setTexture(variable2.GetObject());
@@ -117,7 +117,7 @@ namespace CameraEffects
       }
       else
       {
-        MeshAnimatorRenderingHolder meshAnimatorRenderingHolder1 = this.myDescriptorIndicatorSequence.myMeshAnimator;
+        MeshAnimator meshAnimatorRenderingHolder1 = this.myDescriptorIndicatorSequence.myMeshAnimator;
         meshAnimatorRenderingHolder1.rendererHolder.setColor(Color.red);
         ResourceHandle<Texture> variable3 = GameContext.resourceManager.GetResource<Texture>(SystemStrings.str_whitePixelPath);
         meshAnimatorRenderingHolder1.rendererHolder.setTexture(variable3.GetObject());
@@ -127,7 +127,7 @@ namespace CameraEffects
       GameObjectDescriptor gameObjectDescriptor = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(name);
       if (gameObjectDescriptor != null)
       {
-        MeshAnimatorRenderingHolder meshAnimatorRenderingHolder2 = this.myDescriptorIndicatorName.myMeshAnimator;
+        MeshAnimator meshAnimatorRenderingHolder2 = this.myDescriptorIndicatorName.myMeshAnimator;
         meshAnimatorRenderingHolder2.rendererHolder.setColor(Color.green);
         ResourceHandle<Texture> variable4 = GameContext.resourceManager.GetResource<Texture>(SystemStrings.str_whitePixelPath);
         meshAnimatorRenderingHolder2.rendererHolder.setTexture(variable4.GetObject());
@@ -140,7 +140,7 @@ namespace CameraEffects
         meshAnimatorRenderingHolder2.setLBClickListener(new ActionCallback(objNameFileOpener.Open));
         return;
       }
-      MeshAnimatorRenderingHolder variable341 = this.myDescriptorIndicatorName.myMeshAnimator;
+      MeshAnimator variable341 = this.myDescriptorIndicatorName.myMeshAnimator;
       variable341.rendererHolder.setColor(Color.red);
       ResourceHandle<Texture> variable342 = GameContext.resourceManager.GetResource<Texture>(SystemStrings.str_whitePixelPath);
       variable341.rendererHolder.setTexture(variable342.GetObject());

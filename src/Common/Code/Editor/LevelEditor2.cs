@@ -1765,8 +1765,8 @@ namespace Editor
             Vector4 rgbt = part.rendererHolder.getRGBT();
             KeyParameter.ColorParameter colorParameter = new KeyParameter.ColorParameter();
             colorParameter.Hue = hsba.x;
-            colorParameter.Saturation = hsba.y;
-            colorParameter.Brightness = hsba.z;
+            colorParameter.Saturation = hsba.y * 100;
+            colorParameter.Brightness = hsba.z * 100;
             colorParameter.Alpha = hsba.w;
             colorParameter.RedTint = rgbt.x;
             colorParameter.GreenTint = rgbt.y;
@@ -1781,17 +1781,17 @@ namespace Editor
             {
                 if (playback.IsPlaying())
                 {
-                    keyFrame.myCommands.Add(new PlayCommand());
+                    keyFrame.myCommands.add(new PlayCommand());
                 }
                 else
                 {
-                    keyFrame.myCommands.Add(new StopCommand());
+                    keyFrame.myCommands.add(new StopCommand());
                 }
             }
-            keyFrame.myCommands.Add(new VisibleCommand(part.Visible));
+            keyFrame.myCommands.add(new VisibleCommand(part.Visible));
             if (animationComponent != null && animationComponent.Animator().getCurrentSequence().myFPS != 30f)
             {
-                keyFrame.myCommands.Add(new SetFPSCommand((int)animationComponent.Animator().getCurrentSequence().myFPS));
+                keyFrame.myCommands.add(new SetFPSCommand((int)animationComponent.Animator().getCurrentSequence().myFPS));
             }
             JsonSerializer serializer = new JsonSerializer();
             keyFrame.serialize(serializer);

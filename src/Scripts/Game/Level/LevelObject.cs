@@ -527,8 +527,8 @@ namespace ni.game.based
 
 			blackHolder.setAlpha(1f);
 			blackHolder.IsBlending = true;
-			blackHolder.SrcMode = BlendingMode.One;
-			blackHolder.DstMode = BlendingMode.OneMinusSrcAlpha;
+			blackHolder.SrcMode = (int)UnityEngine.Rendering.BlendMode.One;
+			blackHolder.DstMode = (int)UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha;
 			blackHolder.updateShader();
 
 			whiteHolder.setAlpha(0f);

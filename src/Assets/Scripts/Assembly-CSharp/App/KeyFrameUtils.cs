@@ -72,13 +72,13 @@ public static class KeyFrameUtils
         if (temPlayable != null)
         {
             if (temPlayable.IsPlaying())
-                keyFrame.myCommands.b(new PlayCommand());
+                keyFrame.myCommands.add(new PlayCommand());
             else
-                keyFrame.myCommands.b(new StopCommand());
+                keyFrame.myCommands.add(new StopCommand());
         }
         if (part.Visible)
-            keyFrame.myCommands.b(new VisibleCommand(true));
-        else keyFrame.myCommands.b(new VisibleCommand(false));
+            keyFrame.myCommands.add(new VisibleCommand(true));
+        else keyFrame.myCommands.add(new VisibleCommand(false));
 
         return keyFrame;
     }
@@ -90,18 +90,18 @@ public static class KeyFrameUtils
 
     public static void SetVisible(KeyFrame keyFrame, bool visible)
     {
-        for (int i = 0; i < keyFrame.myCommands.A(); i++)
+        for (int i = 0; i < keyFrame.myCommands.size(); i++)
         {
-            if (keyFrame.myCommands.b(i).GetType() == typeof(VisibleCommand))
+            if (keyFrame.myCommands.get(i).GetType() == typeof(VisibleCommand))
             {
-                keyFrame.myCommands.A(i);
+                keyFrame.myCommands.removeAt(i);
                 break;
             }
         }
 
         if (visible)
-            keyFrame.myCommands.b(new VisibleCommand(true));
-        else keyFrame.myCommands.b(new VisibleCommand(false));
+            keyFrame.myCommands.add(new VisibleCommand(true));
+        else keyFrame.myCommands.add(new VisibleCommand(false));
 
     }
 }

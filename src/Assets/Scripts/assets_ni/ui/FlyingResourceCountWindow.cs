@@ -44,12 +44,12 @@ namespace ni.ui
 				myResourceIconName = resName;
 				myResourceIcon = createObject<MeshAnimatorObject>(null, false);
 				myResourceIcon.name = "ResourceIcon";
-				myResourceIcon.loadFromResource(resName);
+				myResourceIcon.setMesh(resName);
 				myResourceIcon.setSequence(myResourceIcon.myMeshAnimator.getDefaultSequence());
 				addChild(myResourceIcon);
 
 				UnityEngine.Bounds bounds = myResourceIcon.myMeshAnimator.calculateFrameAABB();
-				UnityEngine.Vector3 aabbSize = myResourceIcon.getAABBSize();
+				UnityEngine.Vector3 aabbSize = myResourceIcon.getBoundsSize();
 				float iconSizeX = aabbSize.x;
 				float iconSizeY = aabbSize.y;
 				if (iconSizeX == 0)

@@ -95,7 +95,7 @@ namespace rescueteam.ui
 			{
 				myTaskText=getChildByName<TextObjectTMP>("taskText");
 				myTaskCompleteLine=getChildByName<MeshAnimatorObject>("taskCompleteLine");
-				myTaskCompleteLineOriginalWidth=myTaskCompleteLine.getAABBSize().x;
+				myTaskCompleteLineOriginalWidth=myTaskCompleteLine.getBoundsSize().x;
 				myTaskCheckbox0=getChildByName<MeshAnimatorObject>("taskCheckbox0");
 				myTaskCheckbox1=getChildByName<MeshAnimatorObject>("taskCheckbox1");
 			}
