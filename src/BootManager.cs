@@ -506,13 +506,13 @@ namespace rescueteam {
 					WorkerState unitWorkComponent = character.GetComponent<WorkerState>(WorkerState.index);
 					if (unitWorkComponent == null)
 					{
-						unitWorkComponent = character.GetComponent<WorkerState>(GameContext.entityEngine.createComponent<WorkerState>());
+						unitWorkComponent = character.GetComponent<WorkerState>(GameContext.entityEngine.getComponentKey<WorkerState>());
 					}
 
 					ValueProviderComponent speedComponent = character.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
 					if ( speedComponent == null )
 					{
-					    speedComponent = character.GetComponent<ValueProviderComponent>(GameContext.entityEngine.createComponent<ValueProviderComponent>());
+					    speedComponent = character.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponentKey<ValueProviderComponent>());
 					}
 					
 					switch ( EntityUtils.getMeshAnimatorName(character).String )
@@ -546,13 +546,13 @@ namespace rescueteam {
 			    WorkerState unitWorkComponent = people.GetComponent<WorkerState>(WorkerState.index);
 			    if ( unitWorkComponent == null )
 			    {
-			        unitWorkComponent = people.GetComponent<WorkerState>(GameContext.entityEngine.createComponent<WorkerState>());
+			        unitWorkComponent = people.GetComponent<WorkerState>(GameContext.entityEngine.getComponentKey<WorkerState>());
 			    }
 			
 			    ValueProviderComponent speedComponent = people.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
 			    if ( speedComponent == null )
 			    {
-			        speedComponent = people.GetComponent<ValueProviderComponent>(GameContext.entityEngine.createComponent<ValueProviderComponent>());
+			        speedComponent = people.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponentKey<ValueProviderComponent>());
 			    }
 					
 			    speedComponent.getValue = new FloatFunc(delegate{ return GameConfig.CharacterSpeed() * EELevelObject.myCharacterRunSpeedCoeff; });
@@ -1049,11 +1049,11 @@ namespace rescueteam {
 			base.Update ();
 			if (GameSettings.AdjustCamera() && !GameContext.isOnPauseByEscape())
 			{
-				CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getMainCamera(), 5.4f);
-				CameraUtils.excludeLayer(GameContext.getMainCamera(), "Offscreen");
-				CameraUtils.excludeLayer(GameContext.getMainCamera(), "Offscreen1");
-				CameraUtils.excludeLayer(GameContext.getMainCamera(), "CompoundButton");
-				CameraUtils.excludeLayer(GameContext.getMainCamera(), "SlideArea");
+				CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), 5.4f);
+				CameraUtils.excludeLayer(GameContext.getCamera(), "Offscreen");
+				CameraUtils.excludeLayer(GameContext.getCamera(), "Offscreen1");
+				CameraUtils.excludeLayer(GameContext.getCamera(), "CompoundButton");
+				CameraUtils.excludeLayer(GameContext.getCamera(), "SlideArea");
 			}
 		}
 		

@@ -49,14 +49,10 @@ namespace App
             refresh(entity);
         }
 
-        /// <summary>Takes the entity out of the engine and releases its components; its scene object is destroyed.</summary>
-        public void destroyEntity(Entity entity)
+        /// <summary>Takes the entity out of the engine (and its groups); it keeps its components.</summary>
+        public void removeEntity(Entity entity)
         {
             entity = entity.Unwrap();
-            if (!entity.isAlive())
-            {
-                return;
-            }
             if (entity.myEngine == this)
             {
                 for (int i = 0; i < myGroups.Count; i++)
@@ -66,6 +62,17 @@ namespace App
                 myEntities.remove(entity);
                 entity.myEngine = null;
             }
+        }
+
+        /// <summary>Takes the entity out of the engine and releases its components; its scene object is destroyed.</summary>
+        public void destroyEntity(Entity entity)
+        {
+            entity = entity.Unwrap();
+            if (!entity.isAlive())
+            {
+                return;
+            }
+            removeEntity(entity);
             ObjectReference reference = entity.GetComponent<ObjectReference>(ObjectReference.index);
             BaseObject baseObject = reference != null ? reference.myBaseObject : null;
             entity.Release();

@@ -103,8 +103,8 @@ namespace EditorWindows
 
         public bool LoadRendererState(Entity e)
         {
-            RendererComponent pMap = e.get<RendererComponent>(RendererComponent.index);
-            ObjectTransform pBase = e.get<ObjectTransform>(ObjectTransform.index);
+            RendererComponent pMap = e.GetComponent<RendererComponent>(RendererComponent.index);
+            ObjectTransform pBase = e.GetComponent<ObjectTransform>(ObjectTransform.index);
             if (pMap == null || pBase == null || pBase.GetBaseObject() == null || pMap.rendererHolder == null)
             {
                 return false;

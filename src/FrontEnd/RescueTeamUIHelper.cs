@@ -119,7 +119,7 @@ namespace rescueteam.ui
 				circlesColor = SystemStrings.str_green;
 			}
 			removeCirclesEffect(entity);
-			MeshAnimationComponent meshAnimationComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent meshAnimationComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			GameContext.gameplayProcessor.Schedule(0, () => _runCircle(meshAnimationComponent.Animator(), circlesColor), "FirstCircleRunnerJob");
 			if (circlesCount > 1)
 			{

@@ -62,7 +62,7 @@ namespace CameraEffects
 		public bool ApplyFromEntity(Entity g)
 		{
 			reset();
-			ObjectTransform h = g.a<ObjectTransform>(ObjectTransform.index);
+			ObjectTransform h = g.GetComponent<ObjectTransform>(ObjectTransform.index);
 			return h != null && ShowForObject(h.GetBaseObject());
 		}
 

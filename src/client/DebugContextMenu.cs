@@ -130,7 +130,7 @@ namespace EditorPanels
 						for (int v = u.size() - 1; v >= 0; v--)
 						{
 							ForwardingEntity w = u.get(v);
-							TweenController x = w.a<TweenController>(TweenController.index);
+							TweenController x = w.GetComponent<TweenController>(TweenController.index);
 							if (x != null)
 							{
 								ITweener r2 = x.FindTween(ni.game.logic.SystemStrings.str_indicator);

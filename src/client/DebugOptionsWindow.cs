@@ -193,7 +193,7 @@ namespace EditorWindows
 					IIndexedCollection<ForwardingEntity> t = q.getEntities(s);
 					for (int u = t.size() - 1; u >= 0; u--)
 					{
-						TweenController v = t.get(u).a<TweenController>(TweenController.index);
+						TweenController v = t.get(u).GetComponent<TweenController>(TweenController.index);
 						if (v != null)
 						{
 							ITweener w = v.FindTween(ni.game.logic.SystemStrings.str_indicator);

@@ -335,7 +335,7 @@ namespace rescueteam
         {
             base.onEntityLoaded(layer, entity);
 
-            NameComponent spotComp = entity.get<NameComponent>(NameComponent.index);
+            NameComponent spotComp = entity.GetComponent<NameComponent>(NameComponent.index);
 
             if (GameContext.isEditor())
                 return;
@@ -348,7 +348,7 @@ namespace rescueteam
 
             if (spotComp.GameObjectType() == str_liftcable)
             {
-                MeshAnimationComponent transformMeshComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                MeshAnimationComponent transformMeshComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                 transformMeshComponent.Animator().rendererHolder.setAlpha(0.0f);
                 transformMeshComponent.Animator().rendererHolder.updateShader();
             }
@@ -1030,12 +1030,12 @@ namespace rescueteam
 
                     if (entityRole.String.Contains("helicopter"))
                     {
-                        PathFollowerComponent pathFollowerComponent = entity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                        PathFollowerComponent pathFollowerComponent = entity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
                         helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent);
                         pathFollowerComponent.onFinish = () =>
                         {
-                            FloatFunc speedOriginalDelegate = entity.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                            FloatFunc speedOriginalDelegate = entity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                             helicopterLanding(entity, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner);
                         };
                     }
@@ -1102,8 +1102,8 @@ namespace rescueteam
             {
                 if (evt.myActorRole.String.StartsWith("helicopter"))
                 {
-                    FloatFunc speedOriginalDelegate = evt.myWorker.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
-                    MeshAnimationComponent meshAnimatorComponent = evt.myWorker.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                    FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                    MeshAnimationComponent meshAnimatorComponent = evt.myWorker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
                     ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime() / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
                     {
@@ -1117,7 +1117,7 @@ namespace rescueteam
 
                     TweenManager.addAndStart(setSpeedTween);
 
-                    PathFollowerComponent pathFollowerComponent = evt.myWorker.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myWorker.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
                     helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance());
 
@@ -1127,7 +1127,7 @@ namespace rescueteam
                     {
                         helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance(), () =>
                         {
-                            if (!evt.myTarget.get<LabelComponent>(LabelComponent.index).myLabels.Contains(
+                            if (!evt.myTarget.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(
                                 Str.create("blockHidding")))
                             {
                                EntityUtils.showEntity(false, evt.myTarget);
@@ -1161,14 +1161,14 @@ namespace rescueteam
 
         private void helicopterTakeOff(Entity helicopter, FloatFunc speedDelegateOnFinish)
         {
-            MeshAnimationComponent transformMeshComponent = helicopter.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent transformMeshComponent = helicopter.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             BaseObject shadow = transformMeshComponent.Animator().getShadow();
             Vector3 shadowOriginalPosition = shadow != null ? shadow.transform.localPosition : new Vector3();
 
-            ValueProviderComponent speedComponent = helicopter.get<ValueProviderComponent>(ValueProviderComponent.index);
+            ValueProviderComponent speedComponent = helicopter.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             speedComponent.getValue = () => { return 0f; };
 
-            ObjectTransform transformDataComponent = helicopter.get<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform transformDataComponent = helicopter.GetComponent<ObjectTransform>(ObjectTransform.index);
             float y0 = transformDataComponent.y;
 
             ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime() / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
@@ -1195,12 +1195,12 @@ namespace rescueteam
 
         private void helicopterLanding(Entity helicopter, FloatFunc speedDelegateOnFinish, Entity target, Str dotName = null, float landingDistance = 0f, ActionCallback complete = null)
         {
-            MeshAnimationComponent transformMeshComponent = helicopter.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent transformMeshComponent = helicopter.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             BaseObject shadow = transformMeshComponent.Animator().getShadow();
             Vector3 shadowOriginalPosition = shadow != null ? shadow.transform.localPosition : new Vector3();
 
-            ObjectTransform transformDataComponent = helicopter.get<ObjectTransform>(ObjectTransform.index);
-            ValueProviderComponent speedComponent = helicopter.get<ValueProviderComponent>(ValueProviderComponent.index);
+            ObjectTransform transformDataComponent = helicopter.GetComponent<ObjectTransform>(ObjectTransform.index);
+            ValueProviderComponent speedComponent = helicopter.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             speedComponent.getValue = () => { return 0f; };
 
             float x0 = transformDataComponent.x;
@@ -1272,7 +1272,7 @@ namespace rescueteam
             {
                 myStartLevelText = BaseObject.createObject<TextObjectTMP>(null);
                 myStartLevelText.name = "ClickToStartText";
-                ComponentUtils.setupRectTransform(myStartLevelText.getRectTransform(), 1f);
+                ComponentUtils.setScale(myStartLevelText.getRectTransform(), 1f);
                 myStartLevelText.setAlignment("Center");
                 myStartLevelText.setFontStyle(Str.create("ArialBoldWhite38_OutlineDarkRed"));
                 myStartLevelText.setText("%click_to_continue%", "");
@@ -1371,7 +1371,7 @@ namespace rescueteam
             AnimationComponent animationComponent = mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index);
             animationComponent.StartPlaying();
             GridgroundLayer.addChild(mySpecialSelector, new Vector3());
-            ObjectTransform transformDataComponent = targetEntity.get<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform transformDataComponent = targetEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
             mySpecialSelector.transform.localPosition = new Vector3(transformDataComponent.x, transformDataComponent.y, transformDataComponent.z + 0.1f);
             mySpecialSelector.rendererHolder.setAlpha(1.0f);
             mySpecialSelector.rendererHolder.updateShader();
@@ -1556,13 +1556,13 @@ namespace rescueteam
         private void createFlashOverResource(ForwardingEntity entity)
         {
             ForwardingEntity effectFlashEntity = GameContext.gameObjectDescriptorManager.createAndBindEntity(str_effectResPickupName, false);
-            MeshAnimator meshAnimator = effectFlashEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
+            MeshAnimator meshAnimator = effectFlashEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
 
             meshAnimator.rendererHolder.setHSBA(new Vector4(0, 0, 0, 0));
             meshAnimator.rendererHolder.updateShader();
 
-            ObjectTransform effectInGameObjectTransformData = effectFlashEntity.get<ObjectTransform>(ObjectTransform.index);
-            ObjectTransform gameObjectTransformData = entity.get<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform effectInGameObjectTransformData = effectFlashEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform gameObjectTransformData = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             effectInGameObjectTransformData.SetLayer(gameObjectTransformData.GetLayer());
             UnitsManager.placeEntityAtDot(effectFlashEntity, str_effectDotName, entity, false, 0f, 0f, -0.001f);
             effectInGameObjectTransformData.SetScale(0.5f, 0.5f);
@@ -1581,7 +1581,7 @@ namespace rescueteam
 
         private void gatherItem(ForwardingEntity entity)
         {
-            EntityBindings gameObjectDescriptorComponent = entity.get<EntityBindings>(EntityBindings.index);
+            EntityBindings gameObjectDescriptorComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
             if (gameObjectDescriptorComponent != null)
             {
                 FeatureBase feature = gameObjectDescriptorComponent.myGameObjectDescriptor.getFeature(SystemStrings.str_queueForWork);
@@ -1612,7 +1612,7 @@ namespace rescueteam
                             List<WorkerBaseFeature> workerBaseAll = UnitWorkQueue.getWorkerBases(SystemStrings.str_worker);
                             if (workerBaseAll != null && workerBaseAll.Count > 0)
                             {
-                                Vector3 shadowPosition = workerBaseAll[0].myWorkerBaseEntity.get<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
+                                Vector3 shadowPosition = workerBaseAll[0].myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
                                 GameContext.eventRouter.fireEvent(new ResourcesAddedEvent(changeValues, shadowPosition));
                             }
                         }
@@ -1662,7 +1662,7 @@ namespace rescueteam
                 {
                     ForwardingEntity entity = entities.get(index);
 
-                    MeshAnimationComponent transformMeshComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                    MeshAnimationComponent transformMeshComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     MeshAnimator meshAnimator = transformMeshComponent.Animator();
 
                     GameObjectDescriptor gameObjectDescriptor = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(entity);
@@ -1708,7 +1708,7 @@ namespace rescueteam
                                     meshAnimator.transform.position = position;
                                     result = true;
 
-                                    entity.get<RendererComponent>(RendererComponent.index).rendererHolder = meshAnimator.rendererHolder;
+                                    entity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = meshAnimator.rendererHolder;
                                 }
                             }
                         }

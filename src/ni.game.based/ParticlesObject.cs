@@ -21,7 +21,7 @@ namespace ni.game.based {
             myRenderer = myParticleSystem.GetComponent<ParticleSystemRenderer>();
 
             rendererHolder = new RendererHolder(myRenderer, TransformDataComponent, () => true);
-            getEntity().get<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
+            getEntity().GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
             rendererHolder.allocMaterial("ParticleSystem", MaterialUtils.shaderHSBA);
         }
 

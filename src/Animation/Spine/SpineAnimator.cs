@@ -24,9 +24,9 @@ namespace ni.animation.mesh
 
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
-            thisEntity.GetComponent<SpineAnimatorComponent>(GameContext.entityEngine.B<SpineAnimatorComponent>()).spineAnimator = this;
+            thisEntity.GetComponent<SpineAnimatorComponent>(GameContext.entityEngine.getComponentKey<SpineAnimatorComponent>()).spineAnimator = this;
 
-            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.B<AnimationComponent>());
+            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.getComponentKey<AnimationComponent>());
             myDeltaTimeUpdaterComponent.Bind(this, true);
         }
 
@@ -77,7 +77,7 @@ namespace ni.animation.mesh
             runtimeSkeletonAnimation.AnimationState.SetAnimation(0, "animation", true);
             runtimeSkeletonAnimation.transform.SetParent(transform);
 
-            rendererHolder = new SpineRendererHolder(ComponentUtils.A<MeshRenderer>(this), this);
+            rendererHolder = new SpineRendererHolder(ComponentUtils.getOrCreateComponent<MeshRenderer>(this), this);
             getEntity().GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
         }
 
@@ -85,7 +85,7 @@ namespace ni.animation.mesh
         {
             if (myCollider == null)
             {
-                myCollider = ComponentUtils.A<MeshCollider>(runtimeSkeletonAnimation);
+                myCollider = ComponentUtils.getOrCreateComponent<MeshCollider>(runtimeSkeletonAnimation);
             }
 
             return myCollider;

@@ -139,8 +139,8 @@ namespace ni.animation.mesh
                 float z = splineAnimator._sys_transform.position.z - 0.0001f * frameData.getFloat("order", 0f);
                 _sys_transform.localPosition = new Vector3(x, y, 0f);
 
-                ComponentUtils.A(_sys_transform, z);
-                TransformDataComponent.A(_sys_transform.localPosition);
+                ComponentUtils.setZPosition(_sys_transform, z);
+                TransformDataComponent.SetPosition(_sys_transform.localPosition);
             }
 
             private void _prepareFrameData(Frame frame)
@@ -254,12 +254,12 @@ namespace ni.animation.mesh
 
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
-            thisEntity.GetComponent<SplineAnimatorComponent>(GameContext.entityEngine.B<SplineAnimatorComponent>()).splineAnimator = this;
+            thisEntity.GetComponent<SplineAnimatorComponent>(GameContext.entityEngine.getComponentKey<SplineAnimatorComponent>()).splineAnimator = this;
 
-            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.B<AnimationComponent>());
+            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.getComponentKey<AnimationComponent>());
             myDeltaTimeUpdaterComponent.Bind(this, true);
 
-            rendererHolder = new SplineRendererHolder(ComponentUtils.A<MeshRenderer>(this), this);
+            rendererHolder = new SplineRendererHolder(ComponentUtils.getOrCreateComponent<MeshRenderer>(this), this);
             thisEntity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
         }
 
@@ -303,7 +303,7 @@ namespace ni.animation.mesh
 
             if (myCollider == null)
             {
-                myCollider = ComponentUtils.A<MeshCollider>(this);
+                myCollider = ComponentUtils.getOrCreateComponent<MeshCollider>(this);
                 ((MeshCollider)myCollider).cookingOptions = MeshColliderCookingOptions.None;
 
                 addComponent<MeshFilter>().mesh = myMesh;

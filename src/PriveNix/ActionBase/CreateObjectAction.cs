@@ -283,7 +283,7 @@ namespace ni
 						Vector3 fromPosition = tdcOld.GetPosition3D();
 						Vector3 positionFrom = dotFrom == null ? fromPosition : fromPosition + dotFrom.myPosition;
 						Vector3 positionTo = DotComponent.GetDotPosition((Entity)entity, myDot);
-						ComponentUtils.withZ(positionFrom, positionTo.z);
+						ComponentUtils.WithZ(positionFrom, positionTo.z);
 
 						ITweener newEntityTween = TweenFactory.BuildEntityPathTween((Entity)newEntity, positionFrom, positionTo, true, 0.3f, null);
 
@@ -307,7 +307,7 @@ namespace ni
 
 							ParticlesObject newParticles = ParticlesEffects.trailParticleSystem();
 							tdcNew.GetBaseObject().addChild(newParticles, Vector3.zero, false);
-							newParticles.transform.localPosition = ComponentUtils.withZ(newParticles.transform.localPosition, -100f);
+							newParticles.transform.localPosition = ComponentUtils.WithZ(newParticles.transform.localPosition, -100f);
 							particlesComponent.AddParticle(Str.create("test"), newParticles);
 							newParticles.play();
 						}

@@ -84,7 +84,7 @@ namespace EditorWindows
             bool flag = entity != null;
             if (flag)
             {
-                entity.GetComponentByIndex<Editor.MeshAnimationComponent>(Editor.MeshAnimationComponent.index).UpdatePanel();
+                entity.GetComponent<Editor.MeshAnimationComponent>(Editor.MeshAnimationComponent.index).UpdatePanel();
             }
             bool flag2 = entity != null && this.myTransformPropertiesPanel.BindEntity(entity);
             if (flag2)
@@ -110,7 +110,7 @@ namespace EditorWindows
 
         protected override void onDrag(Vector3 previousPosition, Vector3 screenPosition)
         {
-            float x = GameContext.GetCamera().ScreenToWorldPoint(screenPosition).x;
+            float x = GameContext.getCamera().ScreenToWorldPoint(screenPosition).x;
             bool flag = x > CameraUtils.getRightTopPoint().x;
             if (flag)
             {

@@ -104,7 +104,7 @@ namespace EditorWindows
 			SpriteObject spriteObject = BaseObject.createObject<SpriteObject>(null, true);
 			spriteObject.setSprite(Str.create("Textures/editor/plus_icon"), false);
 			this.myShowUIButton.addChild(spriteObject, Vector3.zero, false);
-			ComponentUtils.SetLocalZ(spriteObject.transform, -0.001f);
+			ComponentUtils.setLocalZ(spriteObject.transform, -0.001f);
 			this.myMainWindow.addChild(this.myShowUIButton, Vector3.zero, false);
 			this.myShowUIButton.setActive(false);
 			bool flag = this.myShowUIButton != null;

@@ -32,7 +32,7 @@ namespace App
   {
     public static void SetHoverEnabled(Entity entity, bool enabled)
     {
-      SpotComponent spotComponent = entity.a<SpotComponent>(SpotComponent.index);
+      SpotComponent spotComponent = entity.GetComponent<SpotComponent>(SpotComponent.index);
       if (spotComponent != null)
       {
         Collider hoverCollider = spotComponent.mySpot.getHoverCollider();
@@ -49,7 +49,7 @@ namespace App
       }
       else
       {
-        ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+        ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
         if (objectTransform != null)
         {
           BaseObject baseObject = objectTransform.GetBaseObject();
@@ -69,13 +69,13 @@ namespace App
 
     public static void AddSpotChild(Entity entity, Spot spot)
     {
-      SpotComponent spotComponent = entity.a<SpotComponent>(SpotComponent.index);
+      SpotComponent spotComponent = entity.GetComponent<SpotComponent>(SpotComponent.index);
       if (spotComponent != null)
       {
         spotComponent.mySpot.addChild(spot, new Vector3(), false);
         return;
       }
-      ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+      ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
       if (objectTransform != null)
       {
         objectTransform.GetBaseObject().addChild(spot, new Vector3(), false);
@@ -84,7 +84,7 @@ namespace App
 
     public static void SetupSpotInteraction(Entity entity, ActionCallback onClick, ActionCallback onDragBegin, ni.ui.dragdrop.DragDropHelper.DragDelegate onDrag, ActionCallback onDragEnd, ActionCallback onHoverEnter, ActionCallback onHoverLeave)
     {
-      SpotComponent spotComponent = entity.a<SpotComponent>(SpotComponent.index);
+      SpotComponent spotComponent = entity.GetComponent<SpotComponent>(SpotComponent.index);
       if (spotComponent != null)
       {
         spotComponent.mySpot.myClickDelegate = onClick;
@@ -94,7 +94,7 @@ namespace App
         spotComponent.mySpot.enableDD(true);
         return;
       }
-      ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+      ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
       if (objectTransform != null)
       {
         BaseObject baseObject = objectTransform.GetBaseObject();
@@ -108,7 +108,7 @@ namespace App
 
     public static void RebuildSpotsFromDots(Entity entity, ISpotManager spotManager)
     {
-      DotComponent dotComponent = entity.a<DotComponent>(DotComponent.index);
+      DotComponent dotComponent = entity.GetComponent<DotComponent>(DotComponent.index);
       if (dotComponent != null)
       {
         ActionList<Spot> spots = spotManager.GetSpotsForDots();
@@ -132,7 +132,7 @@ namespace App
 
     public static void SetDotsVisible(Entity entity, bool visible, ISpotManager spotManager)
     {
-      DotComponent dotComponent = entity.a<DotComponent>(DotComponent.index);
+      DotComponent dotComponent = entity.GetComponent<DotComponent>(DotComponent.index);
       if (dotComponent != null)
       {
         IGenericIndexed<Dot> dots = dotComponent.GetDots();
@@ -162,7 +162,7 @@ namespace App
     {
       if (!show || LevelEditorConfig.GetBool("ShowHotzoneCheckbox", false))
       {
-        MeshAnimationComponent meshAnimation = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+        MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
         if (meshAnimation != null && meshAnimation.Animator() != null)
         {
           List<SequencePart> parts = meshAnimation.Animator().getParts();
@@ -189,8 +189,8 @@ namespace App
     {
       ForwardingEntity clone = ni.utils.EntityUtils.cloneEntity(entity);
       SetHoverEnabled((Entity)clone, true);
-      ObjectTransform sourceTransform = entity.a<ObjectTransform>(ObjectTransform.index);
-      ObjectTransform cloneTransform = clone.a<ObjectTransform>(ObjectTransform.index);
+      ObjectTransform sourceTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
+      ObjectTransform cloneTransform = clone.GetComponent<ObjectTransform>(ObjectTransform.index);
       cloneTransform.x = sourceTransform.x + offset.x;
       cloneTransform.y = sourceTransform.y + offset.y;
       return clone;
@@ -198,7 +198,7 @@ namespace App
 
     public static void SetSelectorVisible(Entity entity, bool visible, ISpotManager spotManager)
     {
-      SpotComponent spotComponent = entity.a<SpotComponent>(SpotComponent.index);
+      SpotComponent spotComponent = entity.GetComponent<SpotComponent>(SpotComponent.index);
       if (spotComponent != null)
       {
         if (visible)
@@ -224,7 +224,7 @@ namespace App
           return;
         }
       }
-      if (entity.a<MeshAnimationComponent>(MeshAnimationComponent.index) != null)
+      if (entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index) != null)
       {
         SpotEditorUtils.SetDotsVisible(entity, visible, spotManager);
       }

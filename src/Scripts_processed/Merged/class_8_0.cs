@@ -59,13 +59,13 @@ namespace CameraEffects
       {
         return;
       }
-      MeshAnimationComponent meshAnimation = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+      MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
       if (meshAnimation == null)
       {
         return;
       }
-      NameComponent nameComponent = SelectionManager.GetSingleSelected().a<NameComponent>(NameComponent.index);
-      ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+      NameComponent nameComponent = SelectionManager.GetSingleSelected().GetComponent<NameComponent>(NameComponent.index);
+      ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
       Str name = objectTransform.GetBaseObject().getName();
       if (objectTransform.GetBaseObject() as MeshAnimator != null)
       {

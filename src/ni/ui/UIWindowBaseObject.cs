@@ -151,7 +151,7 @@ namespace ni.ui
 			myWindowSize = size;
 			if (myWindowSize != Vector2.zero)
 			{
-				myBoxCollider = ComponentUtils.getOrAddComponent<BoxCollider>(this);
+				myBoxCollider = ComponentUtils.getOrCreateComponent<BoxCollider>(this);
 				myBoxCollider.size = new Vector3(getWindowSize().x, getWindowSize().y, 0f);
 				registerHoverCollider(myBoxCollider, null);
 			}
@@ -167,7 +167,7 @@ namespace ni.ui
 				float maxX = CameraUtils.getMaxX();
 				float scaleX = maxX > corner.x ? maxX / corner.x : 1f;
 				blurScreen.transform.localScale = new Vector3(scaleX, 1f, 1f);
-				blurScreen.TransformDataComponent.setScaleX(scaleX);
+				blurScreen.TransformDataComponent.SetScaleX(scaleX);
 			}
 		}
 

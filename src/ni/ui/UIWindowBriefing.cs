@@ -46,7 +46,7 @@ namespace ni.ui {
             blurComponent._Resolution = 2000;
             blurComponent.updateShader();
 
-            ComponentUtils.setWorldZ(cameraTex.transform, 11);
+            ComponentUtils.setZPosition(cameraTex.transform, 11);
 
             ITweener[] brightnessSteps = new ITweener[] {
                 new FloatTween(0.5f, 1.0f, 1.05f, new InterpolateFunction(EaseExponential.Standard), value => {

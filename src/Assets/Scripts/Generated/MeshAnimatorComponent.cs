@@ -73,7 +73,7 @@ namespace EditorPanels
 
         public bool TrySetEntity(Entity entity)
         {
-            var meshAnimator = entity.Get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var meshAnimator = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             return meshAnimator != null && ShowMeshAnimator(meshAnimator.Animator());
         }

@@ -80,7 +80,7 @@ namespace EditorWindows
 
         public bool TrySetEntity(Entity entity)
         {
-            var meshAnimator = entity.Get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var meshAnimator = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             return meshAnimator != null && ShowMeshAnimator(meshAnimator.Animator());
         }

@@ -59,10 +59,10 @@ namespace EditorPanels
                 return true;
             }
             mySequencePartsList.initialize(myMeshAnimatorEditor.GetPartNames());
-            NameComponent mhf = entity.getModule<NameComponent>(NameComponent.index);
+            NameComponent mhf = entity.GetComponent<NameComponent>(NameComponent.index);
             mySequencePartsList.setSelectedItem(mhf.NameComponentData);
             mySequencePartTypeList.initialize(System.Enum.GetNames(typeof(PartTypeEnum)));
-            MeshAnimationComponent mesh = entity.getModule<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent mesh = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             mySequencePartTypeList.setSelectedItem(Str.create(mesh.Animator.PartType.ToString()));
             return true;
         }

@@ -68,8 +68,8 @@ namespace EditorWindows
                 {
                     Str name = myMainPanel.GetSelectedObjectName();
                     Entity optc = myMeshAnimatorEditor.AddPart(name, name, PartTypeEnum.normal, true);
-                    MeshAnimationComponent meshModule = optc.getModule<MeshAnimationComponent>(MeshAnimationComponent.index);
-                    NameComponent partModule = optc.getModule<NameComponent>(NameComponent.index);
+                    MeshAnimationComponent meshModule = optc.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+                    NameComponent partModule = optc.GetComponent<NameComponent>(NameComponent.index);
                     
                     myMeshAnimatorEditor.InsertPartKeyFrames(partModule.NameComponentData, meshModule.Animator, 0, true, false);
                     
@@ -173,7 +173,7 @@ namespace EditorWindows
             {
                 myMeshAnimatorEditor.OnEditorRefresh();
                 myMeshAnimatorEditor.ClearSelection(true);
-                AnimationComponent animation = meshAnimatorObject.getEntity().getModule<AnimationComponent>(AnimationComponent.index);
+                AnimationComponent animation = meshAnimatorObject.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
                 animation.SetPause(false);
                 animation.StartPlaying();
             }
@@ -185,7 +185,7 @@ namespace EditorWindows
             if (meshAnimatorObject != null)
             {
                 myMeshAnimatorEditor.OnEditorRefresh();
-                meshAnimatorObject.getEntity().getModule<AnimationComponent>(AnimationComponent.index).SetPause(true);
+                meshAnimatorObject.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index).SetPause(true);
             }
         }
 

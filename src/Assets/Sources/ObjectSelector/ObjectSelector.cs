@@ -63,7 +63,7 @@ namespace ni.game.logic
 					KeyValueMap<ForwardingEntity, ScheduledJob> checkers = checkerEntry.Value;
 					if ( checkers != null )
 					{
-						removeSelectChecker( (ForwardingEntity)entity.getHandle(), checkers);
+						removeSelectChecker( (ForwardingEntity)entity.Unwrap(), checkers);
 					}
 				}
 			}
@@ -77,7 +77,7 @@ namespace ni.game.logic
 					KeyValueMap<ForwardingEntity, ForwardingEntity> selects = selectsEntry.Value;
 					if ( selects != null )
 					{
-						removeSelect( (ForwardingEntity)entity.getHandle(), selects);
+						removeSelect( (ForwardingEntity)entity.Unwrap(), selects);
 					}
 				}
 			}
@@ -114,7 +114,7 @@ namespace ni.game.logic
 
 			Bounds baseObjectMaxAABB = obj.calculateMaxAABB ();
 
-			ObjectTransform entityTransformable = entity.getComponent<ObjectTransform> (ObjectTransform.index);
+			ObjectTransform entityTransformable = entity.GetComponent<ObjectTransform> (ObjectTransform.index);
 
 			Vector3 basePosition = obj.transform.position;
 			float bottomZ = basePosition.z + obj.calculateBottomLocalZ();
@@ -127,9 +127,9 @@ namespace ni.game.logic
 				for (int j = layerEntities.size () - 1; j >= 0; j--)
 				{
 					ForwardingEntity otherEntity = layerEntities.get (j);
-					if( otherEntity.isAlive () && otherEntity.getComponent<SpotComponent>(SpotComponent.index) == null )
+					if( otherEntity.isAlive () && otherEntity.GetComponent<SpotComponent>(SpotComponent.index) == null )
 					{
-						ObjectTransform otherEntityTransformable = otherEntity.getComponent<ObjectTransform> (ObjectTransform.index);
+						ObjectTransform otherEntityTransformable = otherEntity.GetComponent<ObjectTransform> (ObjectTransform.index);
 					
 						if (otherEntityTransformable != null) {
 							ni.game.based.BaseObject otherObj = otherEntityTransformable.GetBaseObject();
@@ -161,10 +161,10 @@ namespace ni.game.logic
 		public static void addObjectSelector(Str selectorName, ForwardingEntity entity, Str customSelectorResourceName = null)
 		{
 			KeyValueMap<ForwardingEntity, ForwardingEntity> selects = getSelects(selectorName);
-			if (selects.get ((ForwardingEntity)entity.getHandle()) != null)
+			if (selects.get ((ForwardingEntity)entity.Unwrap()) != null)
 				return;
 
-			MeshAnimationComponent renderableComponent = entity.getComponent<MeshAnimationComponent> (MeshAnimationComponent.index);
+			MeshAnimationComponent renderableComponent = entity.GetComponent<MeshAnimationComponent> (MeshAnimationComponent.index);
 
 			if (renderableComponent == null)
 				return;
@@ -189,7 +189,7 @@ namespace ni.game.logic
 				selectorEntity = myMesh.getEntity ();
 			}
 			
-			LabelComponent entityDollyPositionable = entity.getComponent<LabelComponent> (LabelComponent.index);
+			LabelComponent entityDollyPositionable = entity.GetComponent<LabelComponent> (LabelComponent.index);
 			float scaleXCorrection = entityDollyPositionable.GetSelectorScaleX();
 			float scaleYCorrection = entityDollyPositionable.GetSelectorScaleY();
 
@@ -233,15 +233,15 @@ namespace ni.game.logic
                     anim.setSequence(sequence, SequenceSwitchType.Normal);
                 }
             }
-			selects.set (entity, (ForwardingEntity)selectorEntity.getHandle ());
+			selects.set (entity, (ForwardingEntity)selectorEntity.Unwrap ());
 			
-			MeshAnimationComponent selectorGameObject = selectorEntity.getComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent selectorGameObject = selectorEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			MeshAnimator selectorMA = selectorGameObject.Animator();
 			ni.game.based.EELevelObject lo = (ni.game.based.EELevelObject)ni.game.based.LevelObject.getLevelObject();
 			lo.GridgroundLayer.addChild(selectorMA, Vector3.zero, false);
 			
-			ObjectTransform selectorTransform = selectorEntity.getComponent<ObjectTransform> (ObjectTransform.index);
-			ObjectTransform entityTransform = entity.getComponent<ObjectTransform> (ObjectTransform.index);
+			ObjectTransform selectorTransform = selectorEntity.GetComponent<ObjectTransform> (ObjectTransform.index);
+			ObjectTransform entityTransform = entity.GetComponent<ObjectTransform> (ObjectTransform.index);
 			selectorTransform.SetScale (scaleXCorrection * Mathf.Abs(entityTransform.GetScaleX()), scaleYCorrection * Mathf.Abs(entityTransform.GetScaleY()));
 			selectorTransform.ApplyTransform();
 
@@ -335,13 +335,13 @@ namespace ni.game.logic
 				},
 				"selectChecker"
 				);
-			getSelectChecker (selectorName).set ((ForwardingEntity)entity.getHandle(), job);
+			getSelectChecker (selectorName).set ((ForwardingEntity)entity.Unwrap(), job);
 		}
 
 		public static void removeObjectSelector(Str selectorName, ForwardingEntity entity)
 		{
-			removeSelectChecker((ForwardingEntity)entity.getHandle(), getSelectChecker (selectorName));
-			removeSelect((ForwardingEntity)entity.getHandle(), getSelects (selectorName));
+			removeSelectChecker((ForwardingEntity)entity.Unwrap(), getSelectChecker (selectorName));
+			removeSelect((ForwardingEntity)entity.Unwrap(), getSelects (selectorName));
 		}
 		#endregion
 		
@@ -354,7 +354,7 @@ namespace ni.game.logic
 			if (selectEntity != null){
 				selects.set (entity, null);
 				
-				MeshAnimationComponent selectEntityComponent = selectEntity.getComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+				MeshAnimationComponent selectEntityComponent = selectEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 				HookHandler hook = selectEntityComponent.Animator().getHandlerAndRemove (ObjectSelector.str_selectorTween);
 			
 				if(hook != null)
@@ -381,9 +381,9 @@ namespace ni.game.logic
 			if (GameContext.isSelectorsDisabled() || !entity.isAlive ()  )
 				return null;
 			
-			EntityBindings gdc = entity.getComponent<EntityBindings>(EntityBindings.index);
+			EntityBindings gdc = entity.GetComponent<EntityBindings>(EntityBindings.index);
 
-			BlackboardComponent blackboardCmpnt = entity.getComponent<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardCmpnt = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			if ( gdc == null ) {
 				return null;
@@ -502,7 +502,7 @@ namespace ni.game.logic
 		
 		private static Str checkMenuFeatures(Entity entity, List<ni.game.logic.features.FeatureBase> featuresInMenu)
 		{
-			EntityBindings gdc = entity.getComponent<EntityBindings>(EntityBindings.index);
+			EntityBindings gdc = entity.GetComponent<EntityBindings>(EntityBindings.index);
 			ActorWorkFeature actorWorkFeature = (ActorWorkFeature)featuresInMenu[0];
 			if ( ni.game.logic.workqueue.WorkerBaseFeature.isAllRequiredPathsPassable(entity, actorWorkFeature) )
 			{
@@ -533,7 +533,7 @@ namespace ni.game.logic
 
 		private static Str getDefinedColor(Entity entity)
 		{
-			BlackboardComponent blackboardCmpnt = entity.getComponent<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardCmpnt = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 			
 			if (blackboardCmpnt.myBlackboard.containsKey (SystemStrings.str_definedSelectorColor))
 			{
@@ -541,7 +541,7 @@ namespace ni.game.logic
 			}
 			else 
 			{
-				EntityBindings gdc = entity.getComponent<EntityBindings>(EntityBindings.index);
+				EntityBindings gdc = entity.GetComponent<EntityBindings>(EntityBindings.index);
 
 				return gdc.myGameObjectDescriptor.getSelectorColor();
 			}

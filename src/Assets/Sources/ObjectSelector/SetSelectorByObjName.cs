@@ -92,10 +92,10 @@ namespace ni.game.logic
         }
         static void tryAddObjectSelector(ForwardingEntity foundEntity, Str customSelectorResourceName = null)
         {
-            MeshAnimationComponent renderableComponent = foundEntity.getComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent renderableComponent = foundEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             if (renderableComponent != null && renderableComponent.Animator() != null && renderableComponent.Animator().isActive())
             {
-                EntityBindings obdsC = foundEntity.getComponent<EntityBindings>(EntityBindings.index);
+                EntityBindings obdsC = foundEntity.GetComponent<EntityBindings>(EntityBindings.index);
                 if (obdsC != null && obdsC.myGameObjectDescriptor != null)
                 {
                     if (GameContext.gameObjectDescriptorManager.isEntityBindedToRole(obdsC.myGameObjectDescriptor.getRole(), foundEntity))

@@ -298,7 +298,7 @@ namespace ni.core
                 {
                     FpsStats myFpsMeter = GameContext.getCamera().GetComponent<FpsStats>();
                     if (myFpsMeter == null) {
-                        ComponentUtils.createComponent<FpsStats>(GameContext.getCamera());
+                        ComponentUtils.addComponent<FpsStats>(GameContext.getCamera());
                     } else {
                         BaseObject.destroy(myFpsMeter, 0);
                     }
@@ -1034,9 +1034,9 @@ namespace ni.core
         {
             ObjectSelector.removeAllSelectsForEntity(entity);
             
-            entity.getNode<ObjectTransform>(ObjectTransform.index).GetBaseObject().setLBClickListener(null);
+            entity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().setLBClickListener(null);
           
-            var infoBlackboard = entity.getNode<BlackboardComponent>(BlackboardComponent.index);
+            var infoBlackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             if (infoBlackboard != null) {
                 infoBlackboard.myBlackboard.removeProperty(SystemStrings.str_descriptionText);
             }
@@ -1048,8 +1048,8 @@ namespace ni.core
 
         private static void arrangeIndicators(ForwardingEntity entity)
         {
-            var entityBindings = entity.getNode<EntityBindings>(EntityBindings.index);
-            var objectTransform = entity.getNode<ObjectTransform>(ObjectTransform.index);
+            var entityBindings = entity.GetComponent<EntityBindings>(EntityBindings.index);
+            var objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             var sceneObject = objectTransform.GetBaseObject();
             var frame = sceneObject.calculateFrameAABB();
 
@@ -1128,7 +1128,7 @@ namespace ni.core
 
         private static void removeIndicators(ForwardingEntity entity)
         {
-            var renderObject = entity.getNode<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
+            var renderObject = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
             var indicator = renderObject.getPart(SystemStrings.str_indicator);
             if (indicator != null && indicator.isAlive()) {
                 renderObject.removePart(indicator);
@@ -1138,7 +1138,7 @@ namespace ni.core
 
         private static void arrangeIndicator(ForwardingEntity entity, BaseObject indicator, Vector3 indicatorsPosition, float xCorrector, float yCorrector, bool isMoving)
         {
-            var objectTransform = entity.getNode<ObjectTransform>(ObjectTransform.index);
+            var objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 	        var levelObject = LevelObject.getLevelObject();
 
             // так как к плашке не применяется масштаб и угол остальных объектов, придется вычислить нужное смещение самим
@@ -1170,12 +1170,12 @@ namespace ni.core
                 }
 
                 indicator.addDestroyHandler(() => {
-                    var tweenController = entity.getNode<TweenController>(TweenController.index);
+                    var tweenController = entity.GetComponent<TweenController>(TweenController.index);
                     tweenController.destroyTween(SystemStrings.str_indicator);
                 }, null);
 
-                if (entity.getNode<TweenController>(TweenController.index) != null) {
-                    entity.getNode<TweenController>(TweenController.index).AddTween(SystemStrings.str_indicator, tweenArray);
+                if (entity.GetComponent<TweenController>(TweenController.index) != null) {
+                    entity.GetComponent<TweenController>(TweenController.index).AddTween(SystemStrings.str_indicator, tweenArray);
                 }
             }
         }

@@ -281,9 +281,9 @@ namespace Editor {
 
         private  ForwardingEntity loadMainAsMeshAnimator (Str path){
             ForwardingEntity entity = ni.utils.EntityUtils.createEntityWithCommonComponents (null);
-            MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentType<MeshAnimationComponent> ());
+            MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentKey<MeshAnimationComponent> ());
             baseComponent.Animator = (ni.animation.mesh.MeshAnimator) ni.animation.AnimatorRegistry.createFromResource (path, true, false, false);
-            RendererComponent renderComp = entity.GetComponent<RendererComponent>(GameContext.entityEngine.getComponentType<RendererComponent>());
+            RendererComponent renderComp = entity.GetComponent<RendererComponent>(GameContext.entityEngine.getComponentKey<RendererComponent>());
             renderComp.rendererHolder = baseComponent.Animator.rendererHolder;
 
             myMainMeshAnimator = baseComponent.Animator;
@@ -306,12 +306,12 @@ namespace Editor {
                 ForwardingEntity entity = ni.utils.EntityUtils.createEntityWithCommonComponents (null);
 
                 ObjectTransform transform = entity.GetComponent<ObjectTransform> (ObjectTransform.index);
-                MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentType<MeshAnimationComponent> ());
+                MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentKey<MeshAnimationComponent> ());
 
                 baseComponent.AutoUpdate = false;
                 baseComponent.Animator = (ni.animation.mesh.MeshAnimator) ni.animation.AnimatorRegistry.createFromResource (path, true, false, false);
 
-                entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentType<RendererComponent> ()).rendererHolder = baseComponent.Animator.rendererHolder;
+                entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentKey<RendererComponent> ()).rendererHolder = baseComponent.Animator.rendererHolder;
 
                 transform.SetBaseObject (baseComponent.Animator);
                 transform.AutoUpdate = true;
@@ -364,12 +364,12 @@ namespace Editor {
             if ((parts.mySequencePart.GetType().IsSubclassOf(typeof (ni.animation.mesh.MeshAnimator))) ||
                 (parts.mySequencePart.GetType() == typeof(ni.animation.mesh.MeshAnimator))){
 
-                MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentType<MeshAnimationComponent> ());
+                MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentKey<MeshAnimationComponent> ());
                 baseComponent.AutoUpdate = false;
                 baseComponent.Animator = parts.mySequencePart as ni.animation.mesh.MeshAnimator;
             }
 
-            entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentType<RendererComponent> ()).rendererHolder = parts.mySequencePart.rendererHolder;
+            entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentKey<RendererComponent> ()).rendererHolder = parts.mySequencePart.rendererHolder;
 
             if (ni.game.based.BaseObject.isTechPartType (parts.mySequencePart.PartType)) {
                 parts.mySequencePart.rendererHolder.setAlpha (100f);

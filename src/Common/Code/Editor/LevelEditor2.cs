@@ -768,7 +768,7 @@ namespace Editor
         public ForwardingEntity CreateEntityAtMouse(Str str)
         {
             Vector3 mousePoint = WindowManager.getMousePoint();
-            mousePoint = GameContext.createUICamera().ScreenToWorldPoint(mousePoint);
+            mousePoint = GameContext.getCamera().ScreenToWorldPoint(mousePoint);
             return CreateEntityAt(str, mousePoint);
         }
 
@@ -1071,8 +1071,8 @@ namespace Editor
                 }
                 levelEditorMainWindow.showNow();
                 levelEditorMainWindow.RefreshPanels();
-                myRubberBand = ComponentUtils.EnsureComponent<RubberBand>(levelEditorMainWindow);
-                ComponentUtils.EnsureComponent<WorkScreen4x3>(levelEditorMainWindow);
+                myRubberBand = ComponentUtils.getOrCreateComponent<RubberBand>(levelEditorMainWindow);
+                ComponentUtils.getOrCreateComponent<WorkScreen4x3>(levelEditorMainWindow);
                 EELevelObject levelObject = LevelObject.getLevelObject() as EELevelObject;
                 if (levelObject != null)
                 {
@@ -1092,14 +1092,14 @@ namespace Editor
                 }
                 GameContext.cursorManager.setSystemCursor();
                 GameTime.SetPausedByLevelLogic(false);
-                GameContext.createUICamera().backgroundColor = StringUtils.fromHex("314D79");
+                GameContext.getCamera().backgroundColor = StringUtils.fromHex("314D79");
                 return;
             }
             DebugTools.CloseLevelEditor();
             levelEditorMainWindow.HideAllWindows();
             GameContext.cursorManager.refresh();
             ManuscriptEngine.allowExecution(true);
-            GameContext.createUICamera().backgroundColor = Color.black;
+            GameContext.getCamera().backgroundColor = Color.black;
             destroy();
         }
 
@@ -1321,7 +1321,7 @@ namespace Editor
             ma.setSequence(ma.getDefaultSequence(), SequenceSwitchType.Normal);
             spot.addChild(ma, default(Vector3), false);
             ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
-            ComponentUtils.SetPositionZ(ma.transform, component.GetBaseObject().transform.position.z + 0.001f);
+            ComponentUtils.setZPosition(ma.transform, component.GetBaseObject().transform.position.z + 0.001f);
             ma.removeCollider();
             LabelComponent labelComponent = entity.GetComponent<LabelComponent>(LabelComponent.index);
             bool isSmall = dot.myData == SystemStrings.str_smallSelector;
@@ -1378,7 +1378,7 @@ namespace Editor
             spot.name = dot.myId.ToString();
             SpotEditorUtils.AddSpotChild(entity, spot);
             spot.transform.localPosition = new Vector3(x, y, dot.myPosition.z);
-            ComponentUtils.SetPositionZ(spot.transform, 0f);
+            ComponentUtils.setZPosition(spot.transform, 0f);
             spot.addCollider();
             spot.enableDD(true);
             spot.setDDListeners(null, delta =>
@@ -1801,7 +1801,7 @@ namespace Editor
         public static void SetSpotsVisible(bool visible)
         {
             LevelEditorConfig.SetBool("GlobalShowSpotsCheckbox", visible, true);
-            IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.getFamily(new Type[] { typeof(SpotComponent) }).getMask());
+            IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.createFilter(new Type[] { typeof(SpotComponent) }).build());
             for (int i = 0; i < spots.Count(); i++)
             {
                 ForwardingEntity entity = (ForwardingEntity)spots.get(i).GetEntity();
@@ -1829,7 +1829,7 @@ namespace Editor
                 myContextMenu.setActive(true);
                 GameContext.windowManager.addWindow(myContextMenu, WindowType.SystemTopNoModal);
                 Vector3 menuPosition = myContextMenu.transform.position;
-                Vector3 mousePosition = GameContext.createUICamera().ScreenToWorldPoint(WindowManager.getMousePoint());
+                Vector3 mousePosition = GameContext.getCamera().ScreenToWorldPoint(WindowManager.getMousePoint());
                 myContextMenu.transform.position = new Vector3(mousePosition.x, mousePosition.y, menuPosition.z);
             }
         }
@@ -1865,7 +1865,7 @@ namespace Editor
                 {
                     ForwardingEntity entity = entities.get(j);
                     ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
-                    if (event_.bounds.Contains(GameContext.createUICamera().WorldToViewportPoint(component.GetBaseObject().transform.position)))
+                    if (event_.bounds.Contains(GameContext.getCamera().WorldToViewportPoint(component.GetBaseObject().transform.position)))
                     {
                         if (isShift)
                         {

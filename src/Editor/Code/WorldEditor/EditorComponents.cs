@@ -768,7 +768,7 @@ namespace CameraEffects
             }
 
             var mouse = ni.ui.WindowManager.getMousePoint();
-            mouse = GameContext.GetCamera().ScreenToWorldPoint(mouse);
+            mouse = GameContext.getCamera().ScreenToWorldPoint(mouse);
 
             FogOfWarComponent.myBrush.transform.position = new Vector3(
                 mouse.x, mouse.y,
@@ -788,7 +788,7 @@ namespace CameraEffects
 
         private void updateFOWAlpha(bool fadeIn)
         {
-            var ray = GameContext.GetCamera()
+            var ray = GameContext.getCamera()
                 .ScreenPointToRay(ni.ui.WindowManager
                     .getMousePoint());
 

@@ -30,14 +30,14 @@ namespace rescueteam.ai
         
         public override NodeResult doJob(ForwardingEntity worker, Blackboard blackboard, NodeResult childResult = NodeResult.Running)
         {
-            var request = worker.get<WorkerState>(WorkerState.index);
+            var request = worker.GetComponent<WorkerState>(WorkerState.index);
             var target = request.myWorkRequest.myEntity;
             var targetposition = target.get<ObjectTransform>(ObjectTransform.index);
             target.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().setActive(false);
-            var workerPosition = worker.get<ObjectTransform>(ObjectTransform.index);
-            var animator = worker.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var workerPosition = worker.GetComponent<ObjectTransform>(ObjectTransform.index);
+            var animator = worker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             animator.Animator().setActive(false);
-            var destination = ((ForwardingEntity)worker.get<BlackboardComponent>(BlackboardComponent.index).myBlackboard.get(RescueTeamStrings.str_swimARole)).get<ObjectTransform>(ObjectTransform.index).GetPosition2D();
+            var destination = ((ForwardingEntity)worker.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.GetComponent(RescueTeamStrings.str_swimARole)).GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition2D();
             workerPosition.SetPosition(destination.x - xoffset, destination.y);
             target.get<PathFollowerComponent>(PathFollowerComponent.index).Reset();
             targetposition.SetPosition(destination.x + xoffset, destination.y);
@@ -49,8 +49,8 @@ namespace rescueteam.ai
 
         private void processTargetLanding(ForwardingEntity target)
         {
-            var nameComponent = target.get<NameComponent>(NameComponent.index);
-            var macHuman = target.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var nameComponent = target.GetComponent<NameComponent>(NameComponent.index);
+            var macHuman = target.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             if (nameComponent.Name() == str_angrywaterbug)
             {
@@ -74,17 +74,17 @@ namespace rescueteam.ai
             var bases = GameContext.gameObjectDescriptorManager.getEntitiesWithRole(RescueTeamStrings.str_rescuebase);
             if (bases != null)
             {
-                var speedOrigin = entity.get<ValueProviderComponent>(ValueProviderComponent.index);
-                var agentPos = entity.get<BlackboardComponent>(BlackboardComponent.index);
+                var speedOrigin = entity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
+                var agentPos = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 speedOrigin.getValue = (FloatFunc)agentPos.myBlackboard.get(RescueTeamStrings.str_originalSpeed);
 
                 var point = bases[0];
                 UnitsManager.sendCharacterToFollowTarget(entity, point, SystemStrings.str_spawn_character, null);
-                var brainComponent = entity.get<BrainComponent>(BrainComponent.index);
+                var brainComponent = entity.GetComponent<BrainComponent>(BrainComponent.index);
                 brainComponent.myBrain = new Blackboard(entity, null);
                 brainComponent.myBrain.setRootTask(AIEngine.getBTree(SystemStrings.str_pathFollowing));
-                var answer = entity.get<BlackboardComponent>(BlackboardComponent.index);
-                var macHuman = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                var answer = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
+                var macHuman = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                 ActionCallback hook = () =>
                 {
                     macHuman.Animator().setActive(false);

@@ -15,18 +15,18 @@ namespace rescueteam.ai
         
         public override NodeResult doJob(ForwardingEntity worker, Blackboard blackboard, NodeResult childResult = NodeResult.Running)
         {
-            var request = worker.get<WorkerState>(WorkerState.index).myWorkRequest;
+            var request = worker.GetComponent<WorkerState>(WorkerState.index).myWorkRequest;
             var human = request.myEntity;
-            var agent = worker.get<BlackboardComponent>(BlackboardComponent.index);
+            var agent = worker.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             var waterEntrance = (ForwardingEntity) agent.myBlackboard.get(RescueTeamStrings.str_swimBRole);
-            var place = waterEntrance.get<ObjectTransform>(ObjectTransform.index);
+            var place = waterEntrance.GetComponent<ObjectTransform>(ObjectTransform.index);
             var position = new Vector3(place.x, place.y, (float)place.GetLayer());
-            var pathFollowerComponent = worker.get<PathFollowerComponent>(PathFollowerComponent.index);
+            var pathFollowerComponent = worker.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
             pathFollowerComponent.Reset();
             pathFollowerComponent.isFollowing = true;
             pathFollowerComponent.myCheckpoints.Add(position);
             pathFollowerComponent.myAtPlace = () => WorkerBaseFeature.atPlace(worker, pathFollowerComponent, waterEntrance, false);
-            var speedFollower = worker.get<ValueProviderComponent>(ValueProviderComponent.index);
+            var speedFollower = worker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             var speedHuman = human.get<ValueProviderComponent>(ValueProviderComponent.index);
             var humanAgent = human.get<BlackboardComponent>(BlackboardComponent.index);
             humanAgent.myBlackboard.set(RescueTeamStrings.str_originalSpeed, speedHuman.getValue);

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using ni.modules;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;
-using ni.game.gui;
 using UnityEngine;
 using ni.game.based;
-using ni.game.logic.display;
 using ni.game.logic.features;
 using ni.game.logic.actions;
-using ni.debug;
 using ni.game.logic.craft;
 using Tweening;
 using Collections;
@@ -90,7 +86,7 @@ namespace ni.game.logic
             Str baseRole = serializer.getStr("baseRole");
             if (!Str.isNullOrEmpty(baseRole))
             {
-                myBaseRole = baseRole.split(new char[] { ';' });
+                myBaseRole = baseRole.split(';');
             }
 
             mySpotBlocker = serializer.getBool("spotBlocker", false);
@@ -158,19 +154,19 @@ namespace ni.game.logic
                 GameObjectDescriptorManager.bindHook.Invoke(entity);
             }
 
-            if (entity.get<ObjectTransform>(ObjectTransform.index) is ObjectTransform transform)
+            if (entity.GetComponent<ObjectTransform>(ObjectTransform.index) is ObjectTransform transform)
             {
                 transform.GetBaseObject().addLBClickListener(() =>
                 {
                     GameContext.eventRouter.fireEvent<EntityClickEvent>(new EntityClickEvent(entity));
-                    if(entity.get<NameComponent>(NameComponent.index) is NameComponent nameComponent)
+                    if(entity.GetComponent<NameComponent>(NameComponent.index) is NameComponent nameComponent)
                     {
                         nameComponent.FireNameEvents("buttonClick");
                     }
                 });
             }
 
-            EntityBindings callback = entity.get<EntityBindings>(EntityBindings.index);
+            EntityBindings callback = entity.GetComponent<EntityBindings>(EntityBindings.index);
 
             if ( callback != null )
             {

@@ -64,7 +64,7 @@ namespace ni.game.logic
 
         public static void bindFeature(ForwardingEntity entity, Str featureName, bool isBind = true)
         {
-            var descriptor = entity.get<EntityBindings>(EntityBindings.index);
+            var descriptor = entity.GetComponent<EntityBindings>(EntityBindings.index);
             if ( null != descriptor )
             {
                 var feature = descriptor.myGameObjectDescriptor.getFeature(featureName);
@@ -215,8 +215,8 @@ namespace ni.game.logic
                 handler.Invoke(entity, role);
             }
             
-            entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().setSequence(descriptor.getSequence(), SequenceSwitchType.New);
-            var transformComponent = entity.get<ObjectTransform>(ObjectTransform.index);
+            entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().setSequence(descriptor.getSequence(), SequenceSwitchType.New);
+            var transformComponent = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             ((EELevelObject)LevelObject.getLevelObject()).GridgroundLayer.addChild(transformComponent.GetBaseObject(), new Vector3(0,0,0), false);
             if (bind)
             {
@@ -250,11 +250,11 @@ namespace ni.game.logic
                 return;
             }
 
-            EntityBindings DescriptorComponent = entity.get<EntityBindings>(EntityBindings.index);
+            EntityBindings DescriptorComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
                 
             if (DescriptorComponent == null)
             {
-                DescriptorComponent = entity.add<EntityBindings>(GameContext.entityEngine.create<EntityBindings>());
+                DescriptorComponent = entity.GetComponent<EntityBindings>(GameContext.entityEngine.getComponentKey<EntityBindings>());
             }
             else if (DescriptorComponent.myGameObjectDescriptor != null)
             {
@@ -272,12 +272,12 @@ namespace ni.game.logic
 
         public GameObjectDescriptor getGameObjectDescriptor(ForwardingEntity entity)
         {
-            var renderableComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var renderableComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             if (renderableComponent == null)
             {
                 return null;
             }
-            var namingComponent =  entity.get<NameComponent>(NameComponent.index);
+            var namingComponent =  entity.GetComponent<NameComponent>(NameComponent.index);
             return this.getGameObjectDescriptor(renderableComponent.Animator().getName(), 
                 renderableComponent.Animator().getCurrentSequenceName(), namingComponent.NameComponentData());
         }
@@ -316,13 +316,13 @@ namespace ni.game.logic
                 entityCollection = new List<ForwardingEntity>();
                 myEntityRoles.set(role, entityCollection);
             }
-            entityCollection.Add((ForwardingEntity)entity.getAttachee());
+            entityCollection.Add((ForwardingEntity)entity.Unwrap());
         }
 
         public void _removeRole(Str role, Entity entity)
         {
             var entityCollection = myEntityRoles.get(role);
-            entityCollection?.Remove((ForwardingEntity)entity.getAttachee());
+            entityCollection?.Remove((ForwardingEntity)entity.Unwrap());
         }
         
 

@@ -585,7 +585,7 @@ namespace ni.game.based
 			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
 			{
 				float val = (float)value;
-				var proc = ComponentUtils.getOrAddComponent<HsbaEffect>(GameContext.getCamera());
+				var proc = ComponentUtils.getOrCreateComponent<HsbaEffect>(GameContext.getCamera());
 				Vector4 oldAdjust = proc._HSLAAdjust;
 				proc._HSLAAdjust = new Vector4(oldAdjust.x, oldAdjust.y,
 					val,

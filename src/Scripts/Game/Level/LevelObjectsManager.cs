@@ -93,7 +93,7 @@ namespace ni.game.based
 		/// </summary>
 		public void changeIsDecorFlag(ObjectTransform transformComponent)
 		{
-			var entity = (ForwardingEntity)((ComponentKey)transformComponent).getOwner().getEntity();
+			var entity = (ForwardingEntity)((ComponentKey)transformComponent).GetOwner().getEntity();
 			bool res;
 			int layer = transformComponent.GetLayer();
 

@@ -179,7 +179,7 @@ namespace ni.game.based
         {
             buildGraph();
 
-            IGenericIndexed<Entity> entities = GameContext.entityEngine.getEntitiesCollection(GameContext.entityEngine.
+            IGenericIndexed<Entity> entities = GameContext.entityEngine.getEntities(GameContext.entityEngine.
                 createFilter(typeof(EntityBindings)).build());
 
             GameContext.entityEngine.addCollectionListener(
@@ -188,7 +188,7 @@ namespace ni.game.based
 
             for (int i = 0; i < entities.size(); i++)
             {
-                ForwardingEntity entity = (ForwardingEntity)entities.get(i).getEntity();
+                ForwardingEntity entity = (ForwardingEntity)entities.get(i).Unwrap();
 
                 EntityBindings gameObjectDataComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
                 if (gameObjectDataComponent.myGameObjectDescriptor != null)
@@ -271,7 +271,7 @@ namespace ni.game.based
             });
 
             IGenericIndexed<Entity> entitiesWithLogicStepManagerComponent = GameContext.entityEngine.
-                getEntitiesCollection(
+                getEntities(
                 GameContext.entityEngine.createFilter(
                     typeof(AnimationComponent)).
                     build());
@@ -371,11 +371,11 @@ namespace ni.game.based
         private void updateUpPositions()
         {
             
-            IGenericIndexed<Entity> upSpriteRendererIntercepterEntities = GameContext.entityEngine.getEntitiesCollection(
+            IGenericIndexed<Entity> upSpriteRendererIntercepterEntities = GameContext.entityEngine.getEntities(
                 GameContext.entityEngine.createFilter(typeof(MeshAnimationComponent), typeof(NameComponent)).build());
             for (int i = 0; i < upSpriteRendererIntercepterEntities.size(); ++i)
             {
-                ForwardingEntity sourceEntity = (ForwardingEntity)upSpriteRendererIntercepterEntities.get(i).getEntity();
+                ForwardingEntity sourceEntity = (ForwardingEntity)upSpriteRendererIntercepterEntities.get(i).Unwrap();
                 ObjectTransform transformDataComponent = sourceEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 if (transformDataComponent != null && transformDataComponent.GetBaseObject() != null)
                 {
@@ -620,7 +620,7 @@ namespace ni.game.based
 
             entity.GetComponent<ObjectTransform>(ObjectTransform.index).SetLayer(layerInEditor);
 
-            DotComponent dotComponent = entity.GetComponent<DotComponent>((ComponentKey)GameContext.entityEngine.getComponentIndex<DotComponent>());
+            DotComponent dotComponent = entity.GetComponent<DotComponent>((ComponentKey)GameContext.entityEngine.getComponentKey<DotComponent>());
             dotComponent.Reset();
             dotComponent.AddGlobalDotsByOwner(objectName.GameObjectType());
 
@@ -767,10 +767,10 @@ namespace ni.game.based
                 NameComponent objectName = entity.GetComponent<NameComponent>(NameComponent.index);
                 if (!Str.isNullOrEmpty(objectName.NameComponentData()))
                 {
-                    NameComponent.RemoveNamedEntity(objectName.NameComponentData(), (ForwardingEntity)entity.getEntity());
+                    NameComponent.RemoveNamedEntity(objectName.NameComponentData(), (ForwardingEntity)entity.Unwrap());
                 }
 
-				LabelComponent.RemoveEntityLabels((ForwardingEntity)entity.getEntity());
+				LabelComponent.RemoveEntityLabels((ForwardingEntity)entity.Unwrap());
             }
         }
 

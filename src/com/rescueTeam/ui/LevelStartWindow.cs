@@ -71,7 +71,7 @@ namespace rescueteam.ui
 						myDescriptionText.setText(myDescriptionTextString);
 					}
 
-					myDescriptionText.transform.localPosition = ComponentUtils.createV(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
+					myDescriptionText.transform.localPosition = ComponentUtils.WithY(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
 				}
 
 				MeshAnimatorObject myIcon = getChildByName<MeshAnimatorObject>("Icon");

@@ -144,13 +144,13 @@ namespace ni.game.logic.features
 
 			if (!myOnlyInExtraMode)
 			{
-				trySetupMenuIndicators(entity, entity.get<EntityBindings>(EntityBindings.index));
+				trySetupMenuIndicators(entity, entity.GetComponent<EntityBindings>(EntityBindings.index));
 			}
 			else
 			{
 				if (LogicHelper.isExtraModeAvailable())
 				{
-					trySetupMenuIndicators(entity, entity.get<EntityBindings>(EntityBindings.index));
+					trySetupMenuIndicators(entity, entity.GetComponent<EntityBindings>(EntityBindings.index));
 				}
 			}
 		}
@@ -158,7 +158,7 @@ namespace ni.game.logic.features
 		public override void doActions(ForwardingEntity entity, ActionCallback completed = null)
 		{
 
-			BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 			
 			if (blackboardComponent.myBlackboard.get(SystemStrings.str_acceptedForWork) == null)
 			{

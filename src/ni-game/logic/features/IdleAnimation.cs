@@ -124,12 +124,12 @@ namespace ni.game.logic.features
 		{
 			base.bind(entity);
 
-			BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			blackboardComponent.myBlackboard.set(SystemStrings.str_worker_parked, true);
 			blackboardComponent.myBlackboard.set(Str.create("IdleAnimationFeature" + myId), true);
 			
-			MeshAnimationComponent meshAnimatorComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent meshAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			
 			for (int i = 0; i < myAnimations.size(); i++)
 			{
@@ -140,8 +140,8 @@ namespace ni.game.logic.features
 
 		public override void unbind(ForwardingEntity entity)
 		{
-			BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
-			MeshAnimationComponent meshAnimatorComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
+			MeshAnimationComponent meshAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
 			Str str_featureId =  Str.create("IdleAnimationFeature" + myId);
 			if (!blackboardComponent.myBlackboard.containsKey(str_featureId))

@@ -26,7 +26,7 @@ namespace ni.game.logic.features
 		{
 			base.bind(entity);
 
-			BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			IListenerHolder listener = blackboardComponent.myBlackboard.get(str_OnTriggerEventFeatureData) as IListenerHolder;
 			if (listener != null)
@@ -58,7 +58,7 @@ namespace ni.game.logic.features
 		{
 			base.unbind(entity);
 
-			BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			IListenerHolder listener = blackboardComponent.myBlackboard.get(str_OnTriggerEventFeatureData) as IListenerHolder;
 			if (listener != null)

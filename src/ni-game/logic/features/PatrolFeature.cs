@@ -142,18 +142,18 @@ namespace ni.game.logic.features
 
 			if (spotA != null && spotB != null && spotA != spotB)
 			{
-				ObjectTransform transformDataComponent = entity.get<ObjectTransform>(ObjectTransform.index);
-				EntityBindings displayObjectDescriptorComponent = entity.get<EntityBindings>(EntityBindings.index);
-				BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
-				MeshAnimationComponent meshAnimatorComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
-				OrientationComponent orientationComponent = entity.get<OrientationComponent>(OrientationComponent.index);
+				ObjectTransform transformDataComponent = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
+				EntityBindings displayObjectDescriptorComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
+				BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
+				MeshAnimationComponent meshAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+				OrientationComponent orientationComponent = entity.GetComponent<OrientationComponent>(OrientationComponent.index);
 				
 				if (isSpeedChanged)
 				{
-					ValueProviderComponent deltaValueComponent = entity.get<ValueProviderComponent>(ValueProviderComponent.index);
+					ValueProviderComponent deltaValueComponent = entity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
 					deltaValueComponent.getValue = () =>
 					{
-						BlackboardComponent moventBlackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+						BlackboardComponent moventBlackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 						if (moventBlackboardComponent != null)
 						{
 							if (moventBlackboardComponent.myBlackboard.get(SystemStrings.str_disableMoving) != null ||
@@ -170,7 +170,7 @@ namespace ni.game.logic.features
 				blackboardComponent.myBlackboard.set(str_SpotA, spotA);
 				blackboardComponent.myBlackboard.set(str_SpotB, spotB);
 
-				PathFollowerComponent pathFollowerComponent = entity.get<PathFollowerComponent>(PathFollowerComponent.index);
+				PathFollowerComponent pathFollowerComponent = entity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
 				ScheduledJob idleJob = null;
 				bool toA = true;
@@ -285,14 +285,14 @@ namespace ni.game.logic.features
 			setRunSequence(entity);
 
 			entity
-				.get<BlackboardComponent>(BlackboardComponent.index)
+				.GetComponent<BlackboardComponent>(BlackboardComponent.index)
 				.myBlackboard
 				.add(SystemStrings.str_actionsAtPlace, voidDelegate);
 		}
 
 		private void setRunSequence(Entity entity)
 		{
-			MeshAnimationComponent meshAnimatorComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent meshAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
 			if (Str.isNullOrEmpty(mySequenceRun))
 			{
@@ -338,7 +338,7 @@ namespace ni.game.logic.features
 
 		private static void sendOnPath(ForwardingEntity entity, List<Node<SpotNode>> path)
 		{
-			PathFollowerComponent pathFollowerComponent = entity.get<PathFollowerComponent>(PathFollowerComponent.index);
+			PathFollowerComponent pathFollowerComponent = entity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 			
 			pathFollowerComponent.Reset();
 			pathFollowerComponent.isFollowing = true;
@@ -356,7 +356,7 @@ namespace ni.game.logic.features
 				}
 			}
 
-            BrainComponent btreeComponent = entity.get<BrainComponent>(BrainComponent.index);
+            BrainComponent btreeComponent = entity.GetComponent<BrainComponent>(BrainComponent.index);
             btreeComponent.myBrain = new Blackboard(entity);
             btreeComponent.myBrain.setRootTask(AIEngine.getBTree(SystemStrings.str_pathFollowing));
 		}
@@ -374,9 +374,9 @@ namespace ni.game.logic.features
 		public override void unbind(ForwardingEntity entity)
 		{
 			base.unbind(entity);
-			entity.get<PathFollowerComponent>(PathFollowerComponent.index).Reset();
+			entity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index).Reset();
 
-			BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 			
 			blackboardComponent.myBlackboard.remove(SystemStrings.str_actionsAtPlace);
 

@@ -7,6 +7,7 @@ using EditorEvents;
 using ni.animation;
 using ni.animation.mesh;
 using ni.events;
+using ni.game.based.text;
 using ni.serialization;
 using ni.ui;
 using ni.ui.dragdrop;
@@ -35,6 +36,7 @@ namespace ni.game.based
         private static readonly RaycastHit[] ourHits = new RaycastHit[64];
         private static BaseObject ourHovered;
         private static BaseObject ourPressed;
+        private static BaseObject ourDragged;
         private static bool ourPressedRight;
         private static Vector3 ourLastMouse;
 
@@ -63,6 +65,7 @@ namespace ni.game.based
         private bool myIsMouseHovered;
         private bool myIsAlive = true;
         private bool myVisible = true;
+        private bool myEnabled = true;
         private bool myHasMaxAABB;
         private Bounds myMaxAABB;
 
@@ -219,6 +222,25 @@ namespace ni.game.based
             return _findChildByNameDeep(childName);
         }
 
+        /// <summary>Sets the (localized) text of the named text child.</summary>
+        public void setText(string childName, string text, string postfix = "")
+        {
+            TextObjectTMP textObject = getChildByName<TextObjectTMP>(childName);
+            if (textObject != null)
+            {
+                textObject.setText(text, postfix);
+            }
+        }
+
+        public void setTextAsIs(string childName, string text)
+        {
+            TextObjectTMP textObject = getChildByName<TextObjectTMP>(childName);
+            if (textObject != null)
+            {
+                textObject.setTextAsIs(text);
+            }
+        }
+
         public BaseObject _findChildByNameDeep(string childName)
         {
             foreach (BaseObject child in myChildren)
@@ -328,10 +350,27 @@ namespace ni.game.based
             set
             {
                 myVisible = value;
-                if (rendererHolder != null)
-                {
-                    rendererHolder.Enabled = value;
-                }
+                _sys_setEnabled();
+            }
+        }
+
+        public void setEnabled(bool isEnabled)
+        {
+            myEnabled = isEnabled;
+            _sys_setEnabled();
+        }
+
+        public bool isEnabled()
+        {
+            return myEnabled;
+        }
+
+        /// <summary>Draws the object only while it is both enabled and visible.</summary>
+        protected virtual void _sys_setEnabled()
+        {
+            if (rendererHolder != null)
+            {
+                rendererHolder.Enabled = isEnabled() && Visible;
             }
         }
 
@@ -433,6 +472,7 @@ namespace ni.game.based
             if (ourPressed == this)
             {
                 ourPressed = null;
+                ourDragged = null;
             }
             GameContext.entityEngine.destroyEntity(myEntity);
         }
@@ -475,6 +515,35 @@ namespace ni.game.based
             {
                 myParts[i].mySequencePart.setDarken(darken, forcedMode);
             }
+        }
+
+        /// <summary>Makes the object drawn: a mesh renderer and its holder, bound to the entity.</summary>
+        public void initializeRendererHolder()
+        {
+            MeshRenderer meshRenderer = GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+            rendererHolder = new RendererHolder(meshRenderer, TransformDataComponent, () => true);
+            myEntity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
+        }
+
+        /// <summary>The entity's animation component (the one updating this object, when bound).</summary>
+        public AnimationComponent Animation
+        {
+            get { return myEntity.GetComponent<AnimationComponent>(AnimationComponent.index); }
+        }
+
+        /// <summary>The frame update the animation component gives a bound object.</summary>
+        public virtual void update(float deltaTime, float gameplayDeltaTime)
+        {
+        }
+
+        /// <summary>Ends the object's animation; true when it has ended now (the callback is called).</summary>
+        public virtual bool _sys_stopFinalization(ActionCallback endOfAnimation, SequenceSwitchType sequenceSwitchType = SequenceSwitchType.Normal)
+        {
+            if (endOfAnimation != null)
+            {
+                endOfAnimation();
+            }
+            return true;
         }
 
         public void applyModifications()
@@ -532,6 +601,18 @@ namespace ni.game.based
             {
                 part.detachFromParent();
             }
+        }
+
+        public BaseObject getPart(Str partName)
+        {
+            for (int i = 0; i < myParts.Count; i++)
+            {
+                if (myParts[i].mySequenceName == partName)
+                {
+                    return myParts[i].mySequencePart;
+                }
+            }
+            return null;
         }
 
         public bool hasPartType(PartTypeEnum partType)
@@ -648,6 +729,20 @@ namespace ni.game.based
             registerHoverCollider(collider);
         }
 
+        /// <summary>Takes the object's collider away (it is no longer hovered or clicked).</summary>
+        public void removeCollider()
+        {
+            if (myCollider != null)
+            {
+                if (myHoverCollider == myCollider)
+                {
+                    clearHoverCollider();
+                }
+                Object.Destroy(myCollider);
+                myCollider = null;
+            }
+        }
+
         /// <summary>Fits the collider to what the object draws now.</summary>
         public virtual void updateCollider()
         {
@@ -762,6 +857,18 @@ namespace ni.game.based
             DDHelper.Enabled = isEnabled;
         }
 
+        /// <summary>The object under the mouse now, if any.</summary>
+        public static BaseObject getHoveredObject()
+        {
+            return ourHovered;
+        }
+
+        /// <summary>The object being dragged with the mouse now, if any.</summary>
+        public static BaseObject DraggedObject
+        {
+            get { return ourDragged; }
+        }
+
         public bool isMouseHovered()
         {
             return myIsMouseHovered;
@@ -856,6 +963,7 @@ namespace ni.game.based
 
             if (ourPressed != null && (Input.GetMouseButton(ourPressedRight ? 1 : 0)) && mouse != ourLastMouse)
             {
+                ourDragged = ourPressed;
                 ourPressed.onDrag(mouse - ourLastMouse, mouse);
             }
             for (int button = 0; button < 2; button++)
@@ -870,6 +978,7 @@ namespace ni.game.based
                 {
                     BaseObject released = ourPressed;
                     ourPressed = null;
+                    ourDragged = null;
                     released.DDHelper.stopDrag();
                     released.onMouseUp(button == 1);
                 }

@@ -42,7 +42,7 @@ namespace ni.ui.dragdrop
             {
                 return false;
             }
-            Vector3 pos = GameContext.getMainCamera().ScreenToWorldPoint(mouse);
+            Vector3 pos = GameContext.getCamera().ScreenToWorldPoint(mouse);
             if (!myDrag)
             {
                 myDrag = true;

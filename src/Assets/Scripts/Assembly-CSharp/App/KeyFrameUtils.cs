@@ -33,11 +33,11 @@ public static class KeyFrameUtils
 
     public static KeyFrame FillKeyFrame(KeyFrame keyFrame, Str partName, Entity entity, int frame = 0)
     {
-        var transform = entity.a<ObjectTransform>(ObjectTransform.index);
+        var transform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
         BaseObject part = transform.GetBaseObject();
         keyFrame.myPart = part;
         keyFrame.myPartName = partName;
-        MeshAnimationComponent meshAnimation = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+        MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
         if (meshAnimation != null)
         {
             MeshAnimator animator = meshAnimation.Animator();
@@ -68,7 +68,7 @@ public static class KeyFrameUtils
         colorParameter.Tint = tempRGBT.w;
         keyFrame.addTweenParameters(colorParameter);
         keyFrame.myCommands = new ActionList<KeyFrameCommand>(8);
-        AnimationComponent temPlayable = entity.a<AnimationComponent>(AnimationComponent.index);
+        AnimationComponent temPlayable = entity.GetComponent<AnimationComponent>(AnimationComponent.index);
         if (temPlayable != null)
         {
             if (temPlayable.IsPlaying())

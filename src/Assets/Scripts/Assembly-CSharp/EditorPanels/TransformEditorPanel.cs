@@ -66,8 +66,8 @@ public class TransformEditorPanel : FoldableComponent
         if (ApplyFoldState())
             return true;
 
-        ObjectTransform transformDataComponentOfObject = entity.a<ObjectTransform>(ObjectTransform.index);
-		var tempMeshAnimator = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+        ObjectTransform transformDataComponentOfObject = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
+		var tempMeshAnimator = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
         if (transformDataComponentOfObject != null)
         {
             myTransformDataComponentOfObject = transformDataComponentOfObject;
@@ -83,7 +83,7 @@ public class TransformEditorPanel : FoldableComponent
                 myTransformDataComponentOfObject.y = value;
                 GameContext.eventRouter.fireEvent(new EditorEvent());
             });
-            var temp = entity.a<NameComponent>(NameComponent.index).GameObjectType();
+            var temp = entity.GetComponent<NameComponent>(NameComponent.index).GameObjectType();
             var regItem = ObjectTransform.GetOrCreateTransformData(temp);
             myScaleXControl.setOnValueChangeDelegate(value =>
             {

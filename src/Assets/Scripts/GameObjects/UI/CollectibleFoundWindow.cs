@@ -186,7 +186,7 @@ namespace rescueteam.ui
             this.transform.localScale = new Vector3(0.6f, 0.6f, this.transform.localScale.z);
 
             var endValue = -0.3f;
-            ComponentUtils.setY(this.transform, endValue);
+            ComponentUtils.setPositionY(this.transform, endValue);
 
             if (this.myTween1 == null)
             {

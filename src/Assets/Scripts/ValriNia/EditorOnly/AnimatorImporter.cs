@@ -872,7 +872,7 @@ namespace ni.animation
 							if (part.alignment != 0 && part.sequences.IndexOf(Str.create(ssSequence.Name)) != -1)
 							{
 								BaseObject left = editor.GetMainMeshAnimator().getPart(baseObjectName);
-								MeshAnimationComponent srLeft = left.getEntity().getComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+								MeshAnimationComponent srLeft = left.getEntity().GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 								srLeft.Animator().setSequence(Str.create(ssSequence.Name), SequenceSwitchType.Force);
 								srLeft.Animator().setFrame(0);
 								BaseObject leftBody = editor.GetMainMeshAnimator().getPart(part.name);

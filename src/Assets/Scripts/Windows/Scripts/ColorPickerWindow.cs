@@ -18,8 +18,8 @@ namespace ni.ui
             prefabObject.createPrefab();
             prefabObject.transform.parent = UIHelper.getOrCreateCanvas().transform;
             prefabObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-            ComponentUtils.A<ClickAction>(ComponentUtils.a(ComponentUtils.a(prefabObject.transform, "TitleContainer").transform, "ColorImage")).addClickDelegate(() => prefabObject.destroyPrefabInstance());
-            Transform transform = ComponentUtils.a(prefabObject.transform, "ColorField");
+            ComponentUtils.getOrCreateComponent<ClickAction>(ComponentUtils.findChild(ComponentUtils.findChild(prefabObject.transform, "TitleContainer").transform, "ColorImage")).addClickDelegate(() => prefabObject.destroyPrefabInstance());
+            Transform transform = ComponentUtils.findChild(prefabObject.transform, "ColorField");
             InputField component1 = transform.GetComponent<InputField>();
             component1.onValueChanged.AddListener((string ev) =>
             {

@@ -28,7 +28,7 @@ namespace ni.ui
 			myResourceCount = createObject<TextObjectTMP>();
 			addChild(myResourceCount);
 			myResourceCount.name = "ResourceCount";
-			ComponentUtils.setTransformModifier(myResourceCount.getRectTransform(), 1f);
+			ComponentUtils.setScale(myResourceCount.getRectTransform(), 1f);
 			myResourceCount.getRectTransform().pivot = new UnityEngine.Vector2(0, 0.5f);
 			myResourceCount.setAlignment("Left");
 		}

@@ -54,7 +54,7 @@ namespace ni.game.logic.actions
                     pf.SetPosition(DotComponent.GetDotPosition(entity, myDot));
                     pf.z = pf.z - 0.005f;
                     pf.ApplyTransform();
-                    e.WithComponent(GameContext.entityEngine.getComponent<BlackboardComponent>());
+                    e.WithComponent(GameContext.entityEngine.getComponentKey<BlackboardComponent>());
                     e.GetComponent<NameComponent>(NameComponent.index).SetNameComponentData(myObjName);
                     GameContext.gameObjectDescriptorManager.bindEntity(e);
                     complete.Invoke();

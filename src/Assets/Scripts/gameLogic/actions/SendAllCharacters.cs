@@ -79,10 +79,10 @@ namespace ni.game.logic.actions
                 return;
             }
 
-            character.WithComponent(GameContext.entityEngine.getComponent<PathFollowerComponent>());
-            character.WithComponent(GameContext.entityEngine.getComponent<OrientationComponent>());
-            character.WithComponent(GameContext.entityEngine.getComponent<BrainComponent>());
-            character.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponent<ValueProviderComponent>()).getValue = () => { return mySpeed; };
+            character.WithComponent(GameContext.entityEngine.getComponentKey<PathFollowerComponent>());
+            character.WithComponent(GameContext.entityEngine.getComponentKey<OrientationComponent>());
+            character.WithComponent(GameContext.entityEngine.getComponentKey<BrainComponent>());
+            character.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponentKey<ValueProviderComponent>()).getValue = () => { return mySpeed; };
             var subBrain = character.GetComponent<BrainComponent>(BrainComponent.index);
             subBrain.myBrain = new Blackboard(character);
             subBrain.myBrain.setRootTask(AIEngine.getBTree(SystemStrings.str_pathFollowing));

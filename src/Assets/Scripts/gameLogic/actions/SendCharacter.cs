@@ -151,12 +151,12 @@ namespace ni.game.logic.actions
                 }
                 else
                 {
-                    entity.WithComponent(GameContext.entityEngine.getComponent<OrientationComponent>());
+                    entity.WithComponent(GameContext.entityEngine.getComponentKey<OrientationComponent>());
                 }
 
-                entity.WithComponent(GameContext.entityEngine.getComponent<PathFollowerComponent>());
-                entity.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponent<ValueProviderComponent>()).getValue = () => { return mySpeed; };
-                entity.WithComponent(GameContext.entityEngine.getComponent<BrainComponent>());
+                entity.WithComponent(GameContext.entityEngine.getComponentKey<PathFollowerComponent>());
+                entity.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponentKey<ValueProviderComponent>()).getValue = () => { return mySpeed; };
+                entity.WithComponent(GameContext.entityEngine.getComponentKey<BrainComponent>());
                 if (myIgnoreSpots)
                 {
                     sendIgnoringSpots(entity, target, myTargetDot);
@@ -264,7 +264,7 @@ namespace ni.game.logic.actions
             if (followPathComponent == null)
             {
                 followPathComponent =
-                    character.GetComponent<PathFollowerComponent>(GameContext.entityEngine.getComponent<PathFollowerComponent>());
+                    character.GetComponent<PathFollowerComponent>(GameContext.entityEngine.getComponentKey<PathFollowerComponent>());
             }
 
             var layer = target.GetComponent<ObjectTransform>(ObjectTransform.index).GetLayer() + zOffset;

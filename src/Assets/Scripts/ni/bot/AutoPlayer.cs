@@ -159,8 +159,8 @@ namespace App {
 
         private static MeshAnimator FindAnimatorAt(Vector3 position) {
             int num = Physics.RaycastNonAlloc(
-                GameContext.GetCamera()
-                    .ScreenPointToRay(GameContext.GetCamera()
+                GameContext.getCamera()
+                    .ScreenPointToRay(GameContext.getCamera()
                         .WorldToScreenPoint(new Vector3(position.x, position.y, 1000f))),
                 myRaycastHits, float.PositiveInfinity);
             for (int i = 0; i < num; i++) {
@@ -219,7 +219,7 @@ namespace App {
 
             myBotJob = GameContext.gameplayProcessor.Schedule(3000, delegate() {
                 IGenericIndexed<Entity> entities =
-                    GameContext.entityEngine.GetEntities(GameContext.entityEngine.GetGroup(new[] {typeof(MeshAnimationComponent), typeof(NameComponent), typeof(EntityBindings)}).GetMask());
+                    GameContext.entityEngine.getEntities(GameContext.entityEngine.createFilter(new[] {typeof(MeshAnimationComponent), typeof(NameComponent), typeof(EntityBindings)}).build());
                 for (int i = 0; i < entities.Count(); i++) {
                     ForwardingEntity fsmBinder = (ForwardingEntity)entities.Get(i).GetOwner();
 

@@ -203,7 +203,7 @@ namespace EditorWindows
             if(LevelEditor2.myIsMovingLevel)
             {
                 LevelEditor2.myRubberBand.enabled = false;
-                Vector2 worldMousePoint = (Vector2)GameContext.getWorldCamera().ScreenToWorldPoint(WindowManager.getMousePoint());
+                Vector2 worldMousePoint = (Vector2)GameContext.getCamera().ScreenToWorldPoint(WindowManager.getMousePoint());
 
                 if(myWasMovingLevel)
                 {
@@ -360,9 +360,9 @@ namespace EditorWindows
             myRenderingWindow.ResetPosition();
             myFOWWindow.ResetPosition();
 
-            myPropertiesWindow.transform.position = ComponentUtils.changePositionToScreenPoint(myPropertiesWindow.transform.position, CameraUtils.getRightTopPoint().x - myPropertiesWindow.getWindowSize().x / 2.0f);
-            myLayersWindow.transform.position = ComponentUtils.changePositionToScreenPoint(myLayersWindow.transform.position, CameraUtils.getRightTopPoint().x - myLayersWindow.getWindowSize().x / 2.0f);
-            myGlobalsWindow.transform.position = ComponentUtils.changePositionToScreenPoint(myGlobalsWindow.transform.position, CameraUtils.getRightTopPoint().x - myGlobalsWindow.getWindowSize().x / 2.0f);
+            myPropertiesWindow.transform.position = ComponentUtils.WithX(myPropertiesWindow.transform.position, CameraUtils.getRightTopPoint().x - myPropertiesWindow.getWindowSize().x / 2.0f);
+            myLayersWindow.transform.position = ComponentUtils.WithX(myLayersWindow.transform.position, CameraUtils.getRightTopPoint().x - myLayersWindow.getWindowSize().x / 2.0f);
+            myGlobalsWindow.transform.position = ComponentUtils.WithX(myGlobalsWindow.transform.position, CameraUtils.getRightTopPoint().x - myGlobalsWindow.getWindowSize().x / 2.0f);
             LevelEditorConfig.SetFloat("AdditionalWindowPositionX", CameraUtils.getRightTopPoint().x - myPropertiesWindow.getWindowSize().x / 2.0f, true);
         }
         public void HideAllWindows()

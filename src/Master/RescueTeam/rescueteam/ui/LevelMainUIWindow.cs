@@ -133,12 +133,12 @@ namespace rescueteam.ui
                                     App.Entity worldPositionPaw = (App.Entity)EntityUtils.getObjectFromBlackboard(workerBaseFeatures[0].myWorkerBaseEntity, SystemStrings.str_creator);
                                     if (worldPositionPaw != null)
                                     {
-                                        position = worldPositionPaw.wpropObject<ObjectTransform>(ObjectTransform.index).GetPosition3D();
+                                        position = worldPositionPaw.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
                                     }
                                 }
                                 else
                                 {
-                                    position = workerBaseFeatures[0].myWorkerBaseEntity.wpropObject<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
+                                    position = workerBaseFeatures[0].myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
                                 }
                                 
                             }

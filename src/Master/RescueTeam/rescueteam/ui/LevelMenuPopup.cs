@@ -59,8 +59,8 @@ namespace rescueteam.ui
 					{
 						myTargetEntity = evt.myEntity;
 						
-						MeshAnimationComponent tile = myTargetEntity.wpropObject<MeshAnimationComponent>(MeshAnimationComponent.index);
-						Vector3 pos = myTargetEntity.wpropObject<ObjectTransform>(ObjectTransform.index).GetRoundedPosition();
+						MeshAnimationComponent tile = myTargetEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+						Vector3 pos = myTargetEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetRoundedPosition();
 						
 						if (tile != null && tile.Animator() != null)
 						{
@@ -109,7 +109,7 @@ namespace rescueteam.ui
 		{
 			if (myTargetEntity != null)
 			{
-				MeshAnimationComponent tile = myTargetEntity.wpropObject<MeshAnimationComponent>(MeshAnimationComponent.index);
+				MeshAnimationComponent tile = myTargetEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 				if (tile != null && tile.Animator() != null)
 				{
 					tile.Animator().addCollider(null);

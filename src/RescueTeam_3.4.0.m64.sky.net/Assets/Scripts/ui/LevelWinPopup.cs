@@ -117,13 +117,13 @@ namespace rescueteam.ui
 								new ObjectHandler((object value) => {
 									float xx=(float)value;
 									star.transform.localPosition=new Vector3(xx,star.transform.localPosition.y,pos0.z+0.1f);
-									star.TransformDataComponent.setPosition(new Vector3(xx, star.TransformDataComponent.y,pos0.z+0.1f));
+									star.TransformDataComponent.SetPosition(new Vector3(xx, star.TransformDataComponent.y,pos0.z+0.1f));
 								}), false),
 							new FloatTween(1f, a, pos0.x, new InterpolateFunction(EaseExponential.Out), 
 								new ObjectHandler((object value) => {
 									float xx=(float)value;
 									star.transform.localPosition=new Vector3(xx,star.transform.localPosition.y,pos0.z);
-									star.TransformDataComponent.setPosition(new Vector3(xx, star.TransformDataComponent.y,pos0.z));
+									star.TransformDataComponent.SetPosition(new Vector3(xx, star.TransformDataComponent.y,pos0.z));
 								}), false)
 						}, false);
 						myTweens.Add(starTweenX);
@@ -132,13 +132,13 @@ namespace rescueteam.ui
 								new ObjectHandler((object value) => {
 									float yy=(float)value;
 									star.transform.localPosition=new Vector3(star.transform.localPosition.x, yy, star.transform.localPosition.z);
-									star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.x, yy, star.TransformDataComponent.z));
+									star.TransformDataComponent.SetPosition(new Vector3(star.TransformDataComponent.x, yy, star.TransformDataComponent.z));
 								}), false),
 							new FloatTween(1f, pos0.y+3, pos0.y, new InterpolateFunction(EaseExponential.Out), 
 								new ObjectHandler((object value) => {
 									float yy=(float)value;
 									star.transform.localPosition=new Vector3(star.transform.localPosition.x, yy, star.transform.localPosition.z);
-									star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.x, yy, star.TransformDataComponent.z));
+									star.TransformDataComponent.SetPosition(new Vector3(star.TransformDataComponent.x, yy, star.TransformDataComponent.z));
 								}),false)
 						}, false);
 						int local_i=i;
@@ -153,19 +153,19 @@ namespace rescueteam.ui
 							new ObjectHandler((object value) => {
 								float sc=(float)value;
 								star.transform.localScale=new Vector3(sc, sc, 1f);
-								star.TransformDataComponent.setScale(sc, sc);
+								star.TransformDataComponent.SetScale(sc, sc);
 							}), false),
 						new FloatTween(0.15f, 0.94f, 1.64f, new InterpolateFunction(EaseExponential.Standard), 
 							new ObjectHandler((object value) => {
 								float sc=(float)value;
 								star.transform.localScale=new Vector3(sc, sc, 1f);
-								star.TransformDataComponent.setScale(sc, sc);
+								star.TransformDataComponent.SetScale(sc, sc);
 							}), false),
 						new FloatTween(0.15f, 1.64f, 1f, new InterpolateFunction(EaseExponential.Out), 
 							new ObjectHandler((object value) => {
 								float sc=(float)value;
 								star.transform.localScale=new Vector3(sc, sc, 1f);
-								star.TransformDataComponent.setScale(sc, sc);
+								star.TransformDataComponent.SetScale(sc, sc);
 							}), false)
 					}, false);
 					myTweens.Add(scaleTween);

@@ -120,7 +120,7 @@ namespace Editor
 			myNoNameTweens.Clear();
 		}
 
-		public override void Update()
+		public void Update()
 		{
 		}
 

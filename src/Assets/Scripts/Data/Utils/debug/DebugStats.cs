@@ -123,7 +123,7 @@ namespace ni.utils.debug {
             GUI.Label(TrianglesRect, "Triangles: " + totalTriangles.ToString(), getStyle());
             GUI.Label(VideoMemoryRect, "Video Mem: " + SystemInfo.graphicsMemorySize.ToString(), getStyle());
             GUI.Label(MeshCountRect, "Meshes: " + MeshUtils.getMeshCount().ToString(), getStyle());
-            GUI.Label(EntitiesCountRect, "Entities: " + GameContext.entityEngine.GetEntities().GetCount().ToString(), getStyle());
+            GUI.Label(EntitiesCountRect, "Entities: " + GameContext.entityEngine.getEntities().size().ToString(), getStyle());
             GUI.Label(TotalMaterialCountRect, "Materials: " + MaterialUtils.getMaterialsCount().ToString(), getStyle());
             GUI.Label(StrInfoRect, "Str total: " + Str.StrCount.ToString() + " Str symbols = " + Str.SymbolsCount.ToString(), getStyle());
             GUI.Label(StrMaxInfoRect, "Str max length: " + Str.MaxStrLength.ToString(), getStyle());

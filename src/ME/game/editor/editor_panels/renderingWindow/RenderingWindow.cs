@@ -52,13 +52,13 @@ namespace EditorWindows {
             }
         }
         protected override void onDrag(Vector3 diffrencePosition, Vector3 newPosition) {
-            float xPos = GameContext.GetCamera().ScreenToWorldPoint(newPosition).x;
+            float xPos = GameContext.getCamera().ScreenToWorldPoint(newPosition).x;
             if ( xPos > CameraUtils.getRightTopPoint().x ) {
                 xPos = CameraUtils.getRightTopPoint().x;
             } else if ( xPos < CameraUtils.getLeftTopPoint().x ) {
                 xPos = CameraUtils.getLeftTopPoint().x;
             }
-            float yPos = GameContext.GetCamera().ScreenToWorldPoint(newPosition).y;
+            float yPos = GameContext.getCamera().ScreenToWorldPoint(newPosition).y;
             if ( yPos > CameraUtils.getRightTopPoint().y ) {
                 yPos = CameraUtils.getRightTopPoint().y;
             } else if ( yPos < CameraUtils.getLeftBottomPoint().y ) {

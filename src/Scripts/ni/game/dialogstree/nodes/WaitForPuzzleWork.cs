@@ -32,8 +32,8 @@ namespace EditorEvents {
 
         private NodeResult doWorkQueueJob(ForwardingEntity worker, Blackboard blackboard, NodeResult result = NodeResult.Running) {
             Blackboard.StackEntry currentNode = blackboard.getCurrentNode();
-            BlackboardComponent workerBlackboardComponent = worker.a<BlackboardComponent>(BlackboardComponent.index);
-            WorkerState workerState = worker.a<WorkerState>(WorkerState.index);
+            BlackboardComponent workerBlackboardComponent = worker.GetComponent<BlackboardComponent>(BlackboardComponent.index);
+            WorkerState workerState = worker.GetComponent<WorkerState>(WorkerState.index);
 
             AddEntityToQueueEvent workRequest = workerState.myWorkRequest;
             ForwardingEntity itemWorkOn = workRequest.myEntity;
@@ -46,15 +46,15 @@ namespace EditorEvents {
             ActorWorkFeature workRequestWorkFeature = workRequest.myActorWorkFeature;
             List<Str> workRequestActorRoles = workRequestWorkFeature.getActorRoles();
 
-            BlackboardComponent workRequestBlackboardComponent = itemWorkOn.a<BlackboardComponent>(BlackboardComponent.index);
+            BlackboardComponent workRequestBlackboardComponent = itemWorkOn.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
-            MeshAnimationComponent personMeshAnimationComponent = worker.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent personMeshAnimationComponent = worker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             MeshAnimator personMeshAnimator = personMeshAnimationComponent.Animator();
 
-            EntityBindings personBindings = worker.a<EntityBindings>(EntityBindings.index);
+            EntityBindings personBindings = worker.GetComponent<EntityBindings>(EntityBindings.index);
             Str personRole = personBindings.myGameObjectDescriptor.getRole();
 
-            EntityBindings workRequestBindings = itemWorkOn.a<EntityBindings>(EntityBindings.index);
+            EntityBindings workRequestBindings = itemWorkOn.GetComponent<EntityBindings>(EntityBindings.index);
             workerBlackboardComponent.myBlackboard.set(SystemStrings.str_lastWorkedItem, workRequestBindings.myGameObjectDescriptor.getRole());
 
             float workTime = workRequestWorkFeature.getWorkTime() / 1000f;
@@ -189,7 +189,7 @@ namespace EditorEvents {
 
                 for (int j = 0; j < workRequestWorkFeature.getActorRoles().Count; j++) {
                     myDotsResult.clear();
-                    DotComponent workRequestDotComponent = itemWorkOn.a<DotComponent>(DotComponent.index);
+                    DotComponent workRequestDotComponent = itemWorkOn.GetComponent<DotComponent>(DotComponent.index);
                     workRequestDotComponent.CollectDotsByData(workRequestWorkFeature.getActorData(workRequestWorkFeature.getActorRoles()[j], 0).myInteractionDot, myDotsResult);
 
                     for (int k = 0; k < myDotsResult.size(); k++) {
@@ -201,8 +201,8 @@ namespace EditorEvents {
 
                 if (featureBase != null) {
                     featureBase.doActions(itemWorkOn, new ActionCallback(() => {
-                        ObjectTransform itemTransform = itemWorkOn.a<ObjectTransform>(ObjectTransform.index);
-                        ParticlesComponent particlesComponent = itemWorkOn.a<ParticlesComponent>(ParticlesComponent.index);
+                        ObjectTransform itemTransform = itemWorkOn.GetComponent<ObjectTransform>(ObjectTransform.index);
+                        ParticlesComponent particlesComponent = itemWorkOn.GetComponent<ParticlesComponent>(ParticlesComponent.index);
 
                         if (particlesComponent != null) {
                             ParticlesObject particlesObject = particlesComponent.FindParticle(SystemStrings.str_workCompleted);
@@ -263,7 +263,7 @@ namespace EditorEvents {
                 PlaySoundAction.stopAudioSource(worker, workRequestWorkFeature.mySoundLabel);
             }
 
-            AnimationComponent workerStateComponent = worker.a<AnimationComponent>(AnimationComponent.index);
+            AnimationComponent workerStateComponent = worker.GetComponent<AnimationComponent>(AnimationComponent.index);
             workerStateComponent.Stop(new ActionCallback(() => {
                 if (workerBlackboardComponent.myBlackboard.containsKey(str_originalWorkFPS)) {
                     workRequestBlackboardComponent.myBlackboard.set(personRole, null);
@@ -279,8 +279,8 @@ namespace EditorEvents {
         }
 
         private NodeResult doObjectWorkJob(ForwardingEntity worker) {
-            BlackboardComponent blackboardComponent = worker.a<BlackboardComponent>(BlackboardComponent.index);
-            WorkerState workerState = worker.a<WorkerState>(WorkerState.index);
+            BlackboardComponent blackboardComponent = worker.GetComponent<BlackboardComponent>(BlackboardComponent.index);
+            WorkerState workerState = worker.GetComponent<WorkerState>(WorkerState.index);
             ForwardingEntity target = workerState.myWorkRequest.myEntity;
 
             if ((Str) blackboardComponent.myBlackboard.get(SystemStrings.str_workingProcess) != SystemStrings.str_arrived) {
@@ -297,7 +297,7 @@ namespace EditorEvents {
         }
 
         public override NodeResult doJob(ForwardingEntity worker, Blackboard blackboard, NodeResult result = NodeResult.Running) {
-            if (worker.a<WorkerState>(WorkerState.index).myWorkRequest.myIsActorWorkFeature) {
+            if (worker.GetComponent<WorkerState>(WorkerState.index).myWorkRequest.myIsActorWorkFeature) {
                 return doWorkQueueJob(worker, blackboard, result);
             }
 
@@ -364,14 +364,14 @@ namespace EditorEvents {
         }
         
         private static void addProgressBar(ForwardingEntity entity, BlackboardComponent blackboardComponent, Str progressBarResourceName, bool addUnitHeight = true) {
-            MeshAnimationComponent myMeshAnimationComponent = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent myMeshAnimationComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             ProgressBarControl progressBar = ProgressBarControl.getFromPool(progressBarResourceName);
             activeProgressBars.Add(progressBar);
             progressBar.setActive(true);
             
             blackboardComponent.myBlackboard.set(str_workProgressBar, progressBar);
-            ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 
             float offsetHeight = myMeshAnimationComponent.Animator().getBoundsMaxY(objectTransform) + 0.08f ;
 

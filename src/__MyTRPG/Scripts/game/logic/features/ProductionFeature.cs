@@ -237,7 +237,7 @@ namespace ni.game.logic.features
             Vector3 itemOnBuildingPosition = destinationDot == null ? localItemOnBuildingPosition : localItemOnBuildingPosition + destinationDot.myPosition;
 
             Vector3 proSpawnDot = DotComponent.GetDotPosition((Entity)entity, SystemStrings.str_spawn_item);
-            ComponentUtils.SetZPosition(itemOnBuildingPosition, proSpawnDot.z);
+            ComponentUtils.WithZ(itemOnBuildingPosition, proSpawnDot.z);
             ITweener tween = TweenFactory.BuildEntityPathTween((Entity)newEntity, itemOnBuildingPosition, proSpawnDot, true, 0.3f, null);
             if (tween != null)
             {
@@ -277,7 +277,7 @@ namespace ni.game.logic.features
 
                 ParticlesObject particles = ParticlesEffects.trailParticleSystem();
                 newEntityPositionComponent.GetBaseObject().addChild(particles);
-                particles.transform.localPosition = ComponentUtils.SetZPosition(particles.transform.localPosition, -100);
+                particles.transform.localPosition = ComponentUtils.WithZ(particles.transform.localPosition, -100);
                 particleComponent.AddParticle(ni.utils.str.Str.create("test"), particles);
                 particles.play();
             }

@@ -119,7 +119,7 @@ namespace rescueteam.ui
 			myBonusInfoTooltip = BaseObject.createObject<InfoTooltip>(null, true);
 			myBonusInfoTooltip.myText = "BonusInfoTooltip";
 			Vector3 pos = myBonusInfoTooltip.myPositionOffset;
-			myBonusInfoTooltip.myPositionOffset = ComponentUtils.setY(pos, pos.y + 0.3f);
+			myBonusInfoTooltip.myPositionOffset = ComponentUtils.WithY(pos, pos.y + 0.3f);
 			
 			myBonusInfoTooltip.setup(null);
 
@@ -621,20 +621,20 @@ namespace rescueteam.ui
 			{
 				case 1:
 					{
-						myBonuses[1].transform.localPosition = ComponentUtils.setX(myBonuses[1].transform.localPosition, 0.43f);
+						myBonuses[1].transform.localPosition = ComponentUtils.WithX(myBonuses[1].transform.localPosition, 0.43f);
 					};
 					break;
 				case 2:
 					{
-						myBonuses[1].transform.localPosition = ComponentUtils.setX(myBonuses[1].transform.localPosition, -0.02f);
-						myBonuses[2].transform.localPosition = ComponentUtils.setX(myBonuses[2].transform.localPosition, 1.21f);
+						myBonuses[1].transform.localPosition = ComponentUtils.WithX(myBonuses[1].transform.localPosition, -0.02f);
+						myBonuses[2].transform.localPosition = ComponentUtils.WithX(myBonuses[2].transform.localPosition, 1.21f);
 					};
 					break;
 				case 3:
 					{
-						myBonuses[1].transform.localPosition = ComponentUtils.setX(myBonuses[1].transform.localPosition, -0.8f);
-						myBonuses[2].transform.localPosition = ComponentUtils.setX(myBonuses[2].transform.localPosition, 0.43f);
-						myBonuses[3].transform.localPosition = ComponentUtils.setX(myBonuses[3].transform.localPosition, 1.66f);
+						myBonuses[1].transform.localPosition = ComponentUtils.WithX(myBonuses[1].transform.localPosition, -0.8f);
+						myBonuses[2].transform.localPosition = ComponentUtils.WithX(myBonuses[2].transform.localPosition, 0.43f);
+						myBonuses[3].transform.localPosition = ComponentUtils.WithX(myBonuses[3].transform.localPosition, 1.66f);
 					};
 					break;
 			}

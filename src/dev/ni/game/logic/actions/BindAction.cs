@@ -65,7 +65,7 @@ namespace ni.game.logic.actions
                 }
                 else
                 {
-                    EntityBindings bindings = entity.get<EntityBindings>(EntityBindings.index);
+                    EntityBindings bindings = entity.GetComponent<EntityBindings>(EntityBindings.index);
                     if (bindings != null && bindings.myGameObjectDescriptor != null)
                     {
                         bindings.myGameObjectDescriptor.unbind(entity);

@@ -50,13 +50,13 @@ namespace EditorWindows
     }
 
     protected override void onDrag(UnityEngine.Vector3 dragPoint, UnityEngine.Vector3 mousePos) {
-      float xPos = GameContext.GetCamera().ScreenToWorldPoint(mousePos).x;
+      float xPos = GameContext.getCamera().ScreenToWorldPoint(mousePos).x;
       if (xPos > CameraUtils.getRightTopPoint().x)
         xPos = CameraUtils.getRightTopPoint().x;
       else if (xPos < CameraUtils.getLeftTopPoint().x)
         xPos = CameraUtils.getLeftTopPoint().x;
 
-      float yPos = GameContext.GetCamera().ScreenToWorldPoint(mousePos).y;
+      float yPos = GameContext.getCamera().ScreenToWorldPoint(mousePos).y;
       if (yPos > CameraUtils.getRightTopPoint().y)
         yPos = CameraUtils.getRightTopPoint().y;
       else if (yPos < CameraUtils.getLeftBottomPoint().y)

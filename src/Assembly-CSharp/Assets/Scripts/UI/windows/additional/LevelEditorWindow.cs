@@ -44,13 +44,13 @@ namespace EditorWindows
     }
 
     protected override void onDrag(UnityEngine.Vector3 dragPoint, UnityEngine.Vector3 mousePos) {
-      float xPos = GameContext.GetCamera().ScreenToWorldPoint(mousePos).x;
+      float xPos = GameContext.getCamera().ScreenToWorldPoint(mousePos).x;
       if (xPos > CameraUtils.getRightTopPoint().x)
         xPos = CameraUtils.getRightTopPoint().x;
       else if (xPos < CameraUtils.getLeftTopPoint().x)
         xPos = CameraUtils.getLeftTopPoint().x;
 
-      transform.position = ComponentUtils.SetX(transform.position, xPos);
+      transform.position = ComponentUtils.WithX(transform.position, xPos);
 
       LevelEditorConfig.SetFloat("AdditionalWindowPositionX", xPos);
     }

@@ -56,7 +56,7 @@ namespace EditorPanels {
         
         public bool ShowEntity(Entity entity)
         {
-            MeshAnimationComponent meshAnimationComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent meshAnimationComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             return meshAnimationComponent != null && ShowMeshAnimator(meshAnimationComponent.Animator());
         }

@@ -107,11 +107,11 @@ namespace EditorPanels
                     for (int entityIndex = entities.size() - 1; entityIndex >= 0; entityIndex--)
                     {
                         Entity entity = entities.get(entityIndex);
-                        NameComponent nameComponent = entity.get<NameComponent>(NameComponent.index);
+                        NameComponent nameComponent = entity.GetComponent<NameComponent>(NameComponent.index);
                         
                         if (object.ReferenceEquals(currentMeshAnimator, nameComponent.GameObjectType()) && entity.HasIndex(MeshAnimationComponent.index))
                         {
-                            ni.animation.mesh.MeshAnimator meshAnimator = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
+                            ni.animation.mesh.MeshAnimator meshAnimator = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
                             if (meshAnimator != null)
                             {
                                 meshAnimator.setSequenceFPS(currentSequence, newFPS);

@@ -70,12 +70,12 @@ namespace EditorPanels
 
             for (int index = 0; index < selected.Count; index++)
             {
-                ObjectTransform objectTransform = selected[index].get<ObjectTransform>(ObjectTransform.index);
+                ObjectTransform objectTransform = selected[index].GetComponent<ObjectTransform>(ObjectTransform.index);
                 bool decor = objectTransform.IsDecor();
 
                 for (int index2 = index + 1; index2 < selected.Count; index2++)
                 {
-                    objectTransform = selected[index2].get<ObjectTransform>(ObjectTransform.index);
+                    objectTransform = selected[index2].GetComponent<ObjectTransform>(ObjectTransform.index);
                     
                     if (decor != objectTransform.IsDecor())
                     {
@@ -85,7 +85,7 @@ namespace EditorPanels
                 }
             }
 
-            myDecorCheckbox.setChecked(selected[0].get<ObjectTransform>(ObjectTransform.index).IsDecor());
+            myDecorCheckbox.setChecked(selected[0].GetComponent<ObjectTransform>(ObjectTransform.index).IsDecor());
             
             return false;
         }
@@ -96,7 +96,7 @@ namespace EditorPanels
             bool isDecor = myDecorCheckbox.isChecked();
             for (int index = 0; index < selected.Count; index++)
             {
-                ObjectTransform objectTransform = selected[index].get<ObjectTransform>(ObjectTransform.index);
+                ObjectTransform objectTransform = selected[index].GetComponent<ObjectTransform>(ObjectTransform.index);
                 objectTransform.SetIsDecor(isDecor);
                 GameContext.eventRouter.fireEvent(new LayerChangedEvent(null, -1, objectTransform.GetLayer()));
             }

@@ -41,10 +41,10 @@ namespace EditorPanels
             List<ForwardingEntity> selectedEntities = SelectionManager.GetSelectedObjects();
             
             bool setCategoryToSelector = true;
-            string category = ni.animation.AnimatorRegistry.getCategory(selectedEntities[0].get<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName());
+            string category = ni.animation.AnimatorRegistry.getCategory(selectedEntities[0].GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName());
             for (int index = 0; index < selectedEntities.Count; index++)
             {
-                if (category != ni.animation.AnimatorRegistry.getCategory(selectedEntities[index].get<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName()))
+                if (category != ni.animation.AnimatorRegistry.getCategory(selectedEntities[index].GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName()))
                 {
                     setCategoryToSelector = false;
                     
@@ -79,7 +79,7 @@ namespace EditorPanels
             List<ForwardingEntity> selectedEntities = SelectionManager.GetSelectedObjects();
             for (int index = 0; index < selectedEntities.Count; index++)
             {
-                ni.animation.AnimatorRegistry.removeObjectCategoryFromRegistry(selectedEntities[index].get<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName().String);
+                ni.animation.AnimatorRegistry.removeObjectCategoryFromRegistry(selectedEntities[index].GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName().String);
             }
             
             ni.animation.AnimatorRegistry.saveRegistry();

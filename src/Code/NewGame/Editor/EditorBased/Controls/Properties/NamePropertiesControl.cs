@@ -87,7 +87,7 @@ namespace EditorPanels
                 return true;
             }
             
-            NameComponent nameComponent = entity.get<NameComponent>(NameComponent.index);
+            NameComponent nameComponent = entity.GetComponent<NameComponent>(NameComponent.index);
             
             if (nameComponent != null)
             {
@@ -102,7 +102,7 @@ namespace EditorPanels
                 myNameLocaleInputField.setValue(string.Empty, false);
             }
             
-            LabelComponent labelsComponent = entity.get<LabelComponent>(LabelComponent.index);
+            LabelComponent labelsComponent = entity.GetComponent<LabelComponent>(LabelComponent.index);
 
             if (labelsComponent != null)
             {

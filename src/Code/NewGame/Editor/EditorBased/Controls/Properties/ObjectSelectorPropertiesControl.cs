@@ -75,7 +75,7 @@ namespace EditorPanels
             Entity entity = SelectionManager.GetSingleSelected();
             if (entity != null)
             {
-                return entity.get<LabelComponent>(LabelComponent.index);
+                return entity.GetComponent<LabelComponent>(LabelComponent.index);
             }
             
             return null;

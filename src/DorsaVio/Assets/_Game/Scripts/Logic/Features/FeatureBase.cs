@@ -352,7 +352,7 @@ namespace ni.game.logic.features {
 
 		protected bool checkPath(ForwardingEntity entity) {
 			ActorWorkFeature actorWorkFeature =
-				(ActorWorkFeature) entity.a<EntityBindings>(EntityBindings.index).myGameObjectDescriptor.getFeature(
+				(ActorWorkFeature) entity.GetComponent<EntityBindings>(EntityBindings.index).myGameObjectDescriptor.getFeature(
 					SystemStrings.str_actorWork);
 
 			WorkerBaseFeature worker;
@@ -399,7 +399,7 @@ namespace ni.game.logic.features {
 			bool isEnableHighlight;
 
 			if (conditionDelegate == null) {
-				BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+				BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 				isEnableHighlight =
 					blackboardComponent != null && blackboardComponent.myBlackboard.get(
@@ -461,7 +461,7 @@ namespace ni.game.logic.features {
 		}
 
 		public virtual void bind(ForwardingEntity entity) {
-			EntityBindings gameObjectDescriptorComponent = entity.a<EntityBindings>(EntityBindings.index);
+			EntityBindings gameObjectDescriptorComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
 
 			if (myCostVarName != Str.Empty) {
 				updateCostFromVar();
@@ -479,7 +479,7 @@ namespace ni.game.logic.features {
 				setupIndicator(entity, gameObjectDescriptorComponent, myIndicator);
 			}
 
-			BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			// bind features and call actions
 			JsonSerializer.Array conditionsArray = myFeatureJson.getArray("conditions");
@@ -661,7 +661,7 @@ namespace ni.game.logic.features {
 
 		private void processHoverLeaveCondition(ForwardingEntity entity, ConditionBlock conditionBlock, Str conditionType,
 			EntityBindings gameObjectDescriptorComponent, BlackboardComponent blackboardComponent) {
-			MeshAnimationComponent spriteAnimatorComponent = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent spriteAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			BaseObject meshAnimator = spriteAnimatorComponent.Animator();
 
 			meshAnimator.addCollider(null);
@@ -690,7 +690,7 @@ namespace ni.game.logic.features {
 
 		private void processHoverEnterCondition(ForwardingEntity entity, ConditionBlock conditionBlock, Str conditionType,
 			EntityBindings gameObjectDescriptorComponent, BlackboardComponent blackboardComponent) {
-			MeshAnimationComponent spriteAnimatorComponent = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent spriteAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			BaseObject meshAnimator = spriteAnimatorComponent.Animator();
 
 			meshAnimator.addCollider(null);
@@ -727,7 +727,7 @@ namespace ni.game.logic.features {
 
 		private void processClickCondition(ForwardingEntity entity, ConditionBlock conditionBlock, Str conditionType,
 			EntityBindings gameObjectDescriptorComponent, BlackboardComponent blackboardComponent) {
-			MeshAnimationComponent spriteAnimatorComponent = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent spriteAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			MeshAnimator meshAnimator = spriteAnimatorComponent.Animator();
 
 			meshAnimator.addCollider(null);
@@ -762,7 +762,7 @@ namespace ni.game.logic.features {
 				meshAnimator.removeLBClickListener(leftButtonClickListenerHolder);
 				meshAnimator.setRBClickListener(null);
 
-				entity.a<ObjectReference>(ObjectReference.index).myIsUpdate = true;
+				entity.GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = true;
 			});
 		}
 
@@ -912,7 +912,7 @@ namespace ni.game.logic.features {
 		public void setupIndicator(ForwardingEntity entity, EntityBindings gameObjectDescriptorComponent,
 			Str indicatorName) {
 			MeshAnimator indicator = getIndicatorMA(indicatorName);
-			ObjectTransform spriteAnimatorComponent = entity.a<ObjectTransform>(ObjectTransform.index);
+			ObjectTransform spriteAnimatorComponent = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 			BaseObject meshAnimator = spriteAnimatorComponent.GetBaseObject();
 
 			meshAnimator.addPart(SystemStrings.str_indicator, indicator, Vector3.zero, PartTypeEnum.indicator, true);
@@ -1027,12 +1027,12 @@ namespace ni.game.logic.features {
 		}
 
 		protected void setupTimerProgressBar(ForwardingEntity entity, Str timerCondition) {
-			ObjectTransform spriteAnimatorComponent = entity.a<ObjectTransform>(ObjectTransform.index);
+			ObjectTransform spriteAnimatorComponent = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 
 			EntityBindings gameObjectDescriptorComponent =
-				entity.a<EntityBindings>(EntityBindings.index);
+				entity.GetComponent<EntityBindings>(EntityBindings.index);
 
-			BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			if (timerCondition.Equals(SystemStrings.str_timerProgressBarAlways)) {
 				BaseObject progressBar = createProgressBar(this, entity, blackboardComponent, myStrWorkProgressBar);
@@ -1173,7 +1173,7 @@ namespace ni.game.logic.features {
 			BlackboardComponent blackboardComponent, Str progressBarId) {
 			BaseObject progressBar = null;
 
-			ObjectTransform spriteAnimatorComponent = entity.a<ObjectTransform>(ObjectTransform.index);
+			ObjectTransform spriteAnimatorComponent = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 
 			spriteAnimatorComponent.ApplyTransform();
 
@@ -1183,7 +1183,7 @@ namespace ni.game.logic.features {
 				if (feature.myTimerProgressBarType == str_progressBarTypeDigits) {
 					progressBar = createDigitalProgressControl(feature.myTimerProgressBarResName, feature.getTimeForTimerTween());
 
-					float yOffset = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getBoundsMaxY(spriteAnimatorComponent) + 0.1f;
+					float yOffset = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getBoundsMaxY(spriteAnimatorComponent) + 0.1f;
 
 					pos = new Vector3(0, yOffset, ProgressBarControl.PROGRESSBAR_Z - spriteAnimatorComponent.z);
 				}
@@ -1227,7 +1227,7 @@ namespace ni.game.logic.features {
 		}
 
 		public bool hasTimerTween(ForwardingEntity entity) {
-			BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			return getTimerTweenForFeature(blackboardComponent, myId) != null;
 		}
@@ -1244,7 +1244,7 @@ namespace ni.game.logic.features {
 			bool isRepeatable,
 			SortedDictionary<float, ActionCallback> timerCheckpoints,
 			ActionCallback tweenCompletedDelegate) {
-			BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 			TimerTween tween = new TimerTween(
 				getTimeForTimerTween(),
@@ -1262,7 +1262,7 @@ namespace ni.game.logic.features {
 		}
 
 		public void cancelTimerTween(ForwardingEntity entity) {
-			BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 			TimerTween tween = getTimerTweenForFeature(blackboardComponent, myId);
 
 			if (tween != null) {
@@ -1284,7 +1284,7 @@ namespace ni.game.logic.features {
 		}
 
 		public void restartTimerTween(ForwardingEntity entity) {
-			BlackboardComponent blackboardComponent = entity.a<BlackboardComponent>(BlackboardComponent.index);
+			BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 			TimerTween tween = getTimerTweenForFeature(blackboardComponent, myId);
 
 			if (tween != null) {
@@ -1299,7 +1299,7 @@ namespace ni.game.logic.features {
 		}
 
 		public virtual void unbind(ForwardingEntity entity) {
-			EntityBindings gameObjectDescriptorComponent = entity.a<EntityBindings>(EntityBindings.index);
+			EntityBindings gameObjectDescriptorComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
 
 			gameObjectDescriptorComponent.UnbindFeature(this);
 		}

@@ -140,7 +140,7 @@ namespace ni.game.logic.actions
                     if (_entityForConditions != null)
                     {
                         BlackboardComponent blackboard =
-                            _entityForConditions.get<BlackboardComponent>(BlackboardComponent.index);
+                            _entityForConditions.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                         if (blackboard.myBlackboard.containsKey(varName))
                         {
                             blackboardValue = (int) blackboard.myBlackboard.get(varName);
@@ -235,11 +235,11 @@ namespace ni.game.logic.actions
                 BlackboardComponent blackboard;
                 if (forCreatedObject)
                 {
-                    blackboard = newEntity.get<BlackboardComponent>(BlackboardComponent.index);
+                    blackboard = newEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 }
                 else
                 {
-                    blackboard = caller.get<BlackboardComponent>(BlackboardComponent.index);
+                    blackboard = caller.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 }
 
 
@@ -249,7 +249,7 @@ namespace ni.game.logic.actions
                     if (arr[1].IndexOf("$blackboard.") != -1)
                     {
                         string s = arr[1].Substring("$blackboard.".Length);
-                        value = caller.get<BlackboardComponent>(BlackboardComponent.index).myBlackboard
+                        value = caller.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard
                             .get(Str.create(s));
                     }
                     else if (arr[1] == "this")

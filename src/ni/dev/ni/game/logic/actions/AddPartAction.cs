@@ -52,9 +52,9 @@ namespace ni.game.logic.actions
             if (checkAllConditions(entity))
             {
                 MeshAnimator entityMesh =
-                    entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
-                EntityBindings bindings = entity.get<EntityBindings>(EntityBindings.index);
-                DotComponent dotComponent = entity.get<DotComponent>(DotComponent.index);
+                    entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
+                EntityBindings bindings = entity.GetComponent<EntityBindings>(EntityBindings.index);
+                DotComponent dotComponent = entity.GetComponent<DotComponent>(DotComponent.index);
                 Str levelString =
                     LevelObject.getLevelObject().getLevelString(myLevelString);
                 if (levelString != Str.Empty)
@@ -113,8 +113,8 @@ namespace ni.game.logic.actions
 
         private Vector3 getPartPosition(ForwardingEntity entity)
         {
-            ObjectTransform objectTransform = entity.get<ObjectTransform>(ObjectTransform.index);
-            DotComponent dotComponent = entity.get<DotComponent>(DotComponent.index);
+            ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
+            DotComponent dotComponent = entity.GetComponent<DotComponent>(DotComponent.index);
             Vector3 position = Vector3.zero;
             Dot dot = dotComponent.LookupDotByData(myDot);
             if (dot != null)

@@ -32,7 +32,7 @@ namespace ni.game.logic.actions
 
             if (checkAllConditions(entity))
             {
-                BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+                BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 processAllOperations(blackboardComponent.myBlackboard, myVariablesString);
             }
 

@@ -635,7 +635,7 @@ namespace ni.game.logic.workqueue
         {
             if (entity.isAlive())
             {
-                GameContext.entityEngine.deleteEntity(entity);
+                GameContext.entityEngine.destroyEntity(entity);
             }
             
         }

@@ -62,8 +62,8 @@ namespace Editor
 
         public static Entity FindEntityWithTag(Str tag)
         {
-            IGenericIndexed<Entity> entities = GameContext.entityEngine.GetEntities(GameContext.entityEngine
-                .GetFamily(new[] { typeof(MeshAnimationComponent), typeof(TagComponent) }).GetMask());
+            IGenericIndexed<Entity> entities = GameContext.entityEngine.getEntities(GameContext.entityEngine
+                .createFilter(new[] { typeof(MeshAnimationComponent), typeof(TagComponent) }).build());
             for (var i = 0; i < entities.Count(); i++)
             {
                 var entity = (ForwardingEntity) entities.get(i).Unwrap();

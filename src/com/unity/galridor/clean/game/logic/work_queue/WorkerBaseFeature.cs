@@ -93,7 +93,7 @@ namespace ni.game.logic.workqueue
 
 				BaseObject ba = BaseObject.createObject<BaseObject>(null, true);
 				myWorkerBaseEntity = ba.getEntity();
-				myWorkerBaseEntity.WithComponent(GameContext.entityEngine.CreateComponent<PlaceholderComponent>());
+				myWorkerBaseEntity.WithComponent(GameContext.entityEngine.getComponentKey<PlaceholderComponent>());
 
 				ObjectTransform tdc = myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
 				tdc.SetBaseObject(ba);
@@ -145,7 +145,7 @@ namespace ni.game.logic.workqueue
 				ForwardingEntity impossiblePoint = myImpossiblePath[i];
 				if (impossiblePoint.isAlive())
 				{
-					GameContext.entityEngine.DestroyEntity(impossiblePoint);
+					GameContext.entityEngine.destroyEntity(impossiblePoint);
 				}
 			}
 			myImpossiblePath.Clear();

@@ -51,7 +51,7 @@ namespace ni.game.logic.actions
 
             if (checkAllConditions(entity))
             {
-                LabelComponent labelComponent = entity.get<LabelComponent>(LabelComponent.index);
+                LabelComponent labelComponent = entity.GetComponent<LabelComponent>(LabelComponent.index);
                 if (labelComponent != null)
                 {
                     labelComponent.AddLabel(this.myLabel);

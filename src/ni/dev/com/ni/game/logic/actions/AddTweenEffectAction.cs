@@ -48,7 +48,7 @@ namespace ni.game.logic.actions
                 switch (myEffect)
                 {
                     case "pulseBrightness":
-                        ObjectTransform objectTransform = entity.get<ObjectTransform>(ObjectTransform.index);
+                        ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                         if (objectTransform != null)
                         {
                             ITweener pulseBrightnessTween =
@@ -101,7 +101,7 @@ namespace ni.game.logic.actions
                     case "clearWater":
                         Vector3 vector = new Vector3(0.0f, 0.0f, 0.0f);
                         ITweener clearWaterTween = TweenFactory.BuildRendererHsbaLerpTween(
-                            entity.get<ObjectTransform>(ObjectTransform.index).GetBaseObject().rendererHolder, true,
+                            entity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().rendererHolder, true,
                             vector,
                             0.0f,
                             1.0f, 3.0f, null);

@@ -347,9 +347,9 @@ namespace rescueteam.ui
                 myTextBoxLeft.applyModifications();
             
                 myDialogTextLeft.transform.localPosition =
-                    ComponentUtils.AddY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2);
                 myTextBoxLeft.transform.localPosition =
-                    ComponentUtils.AddY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2);
                 setTextBoxAlpha(0, isLeftText: false);
             }
             else
@@ -361,9 +361,9 @@ namespace rescueteam.ui
                 myTextBoxRight.applyModifications();
             
                 myDialogTextRight.transform.localPosition =
-                    ComponentUtils.AddY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2);
                 myTextBoxRight.transform.localPosition =
-                    ComponentUtils.AddY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2);
                 setTextBoxAlpha(0, isLeftText: true);
             }
         }

@@ -38,7 +38,7 @@ namespace rescueteam.ui
         protected override int onUpdateInformation()
         {
             int currentLine = 0;
-            EntityBindings gameObjectEntity = myLastEntity.get<EntityBindings>(EntityBindings.index);
+            EntityBindings gameObjectEntity = myLastEntity.GetComponent<EntityBindings>(EntityBindings.index);
 
             if (gameObjectEntity != null)
             {
@@ -141,7 +141,7 @@ namespace rescueteam.ui
                     }
                 }
 
-                BlackboardComponent label = myLastEntity.get<BlackboardComponent>(BlackboardComponent.index);
+                BlackboardComponent label = myLastEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 updateDescription(label, actorWorkFeature, gameObjectEntity);
 
                 if (myType == LevelInfoPopupType.RequiredResourcesAndWorkers)

@@ -48,7 +48,7 @@ namespace Editor
             myCheckpoints.Clear();
         }
 
-        public override void OnDispose()
+        public override void OnRelease()
         {
         }
     }

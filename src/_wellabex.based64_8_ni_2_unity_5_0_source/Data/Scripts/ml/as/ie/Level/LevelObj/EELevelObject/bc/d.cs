@@ -91,8 +91,8 @@ namespace EditorPanels
 
         public bool PopulateFromEntity(Entity regData)
         {
-            RendererComponent r = regData.a<RendererComponent>(RendererComponent.index);
-            ObjectTransform v = regData.a<ObjectTransform>(ObjectTransform.index);
+            RendererComponent r = regData.GetComponent<RendererComponent>(RendererComponent.index);
+            ObjectTransform v = regData.GetComponent<ObjectTransform>(ObjectTransform.index);
             if ((r == null) || ((v == null) || ((v.GetBaseObject() == null) || (r.rendererHolder == null))))
             {
                 return false;

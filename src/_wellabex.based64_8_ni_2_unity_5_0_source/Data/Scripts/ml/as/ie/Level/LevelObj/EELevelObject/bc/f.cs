@@ -39,9 +39,9 @@ namespace EditorPanels
             if (!this.ApplyFoldState())
             {
                 ForwardingEntity c = SelectionManager.GetSingleSelected();
-                if (c.a<TagComponent>(TagComponent.index) != null)
+                if (c.GetComponent<TagComponent>(TagComponent.index) != null)
                 {
-                    this.myTagsInputField.setValue(regData.a<TagComponent>(TagComponent.index).myTags, true);
+                    this.myTagsInputField.setValue(regData.GetComponent<TagComponent>(TagComponent.index).myTags, true);
                     return true;
                 }
                 return false;
@@ -59,7 +59,7 @@ namespace EditorPanels
                 ForwardingEntity c = SelectionManager.GetSingleSelected();
                 if ((c != null) && c.HasIndex(TagComponent.index))
                 {
-                    c.a<TagComponent>(TagComponent.index).myTags = value.Trim();
+                    c.GetComponent<TagComponent>(TagComponent.index).myTags = value.Trim();
                 }
             }
         }

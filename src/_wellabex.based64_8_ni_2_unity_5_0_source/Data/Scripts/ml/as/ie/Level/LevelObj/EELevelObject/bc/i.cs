@@ -65,10 +65,10 @@ namespace EditorPanels
                     for (int j = entities.size() - 1; j >= 0; j--)
                     {
                         Entity e = entities.get(j);
-                        NameComponent o = e.a<NameComponent>(NameComponent.index);
+                        NameComponent o = e.GetComponent<NameComponent>(NameComponent.index);
                         if ((object) objectType == (object) o.GameObjectType())
                         {
-                            ObjectTransform v = e.a<ObjectTransform>(ObjectTransform.index);
+                            ObjectTransform v = e.GetComponent<ObjectTransform>(ObjectTransform.index);
                             if (transformDataDelegate != null)
                             {
                                 transformDataDelegate(v);
