@@ -1262,7 +1262,7 @@ namespace rescueteam {
 				case "GOTO_EXTRA_MAP_FROM_LOBBY":
 				case "GOTO_EXTRA_MAP":
 					GameContext.userProfile.putStringValue(SystemStrings.str_lastMapEntered.String, str_DataWindows_mapExtra.String);
-					if (GameContext.userProfile.getBoolValue("EXTRA_MAP_COMICS_PLAYED", false) || (GameSettings.DebugMode() && !DebugConfig.getBool("ShowComicsAndDialogs", true)))
+					if (GameContext.userProfile.hasFlagValue("EXTRA_MAP_COMICS_PLAYED", false) || (GameSettings.DebugMode() && !DebugConfig.getBool("ShowComicsAndDialogs", true)))
 					{
 						GameContext.levelManager.loadLevelOrWindow(str_DataWindows_mapExtra, 0);
 					}
@@ -1279,7 +1279,7 @@ namespace rescueteam {
 				case "GOTO_MAP_FROM_LOBBY":
 				case "GOTO_MAP":
 					GameContext.userProfile.putStringValue(SystemStrings.str_lastMapEntered.String, str_DataWindows_map.String);
-					if (GameContext.userProfile.getBoolValue("MAP_COMICS_PLAYED", false) || (GameSettings.DebugMode() && !DebugConfig.getBool("ShowComicsAndDialogs", true)))
+					if (GameContext.userProfile.hasFlagValue("MAP_COMICS_PLAYED", false) || (GameSettings.DebugMode() && !DebugConfig.getBool("ShowComicsAndDialogs", true)))
 					{
 						GameContext.levelManager.loadLevelOrWindow(str_DataWindows_map, 0);
 					}

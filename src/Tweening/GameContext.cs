@@ -1,4 +1,5 @@
 using ni.events;
+using ni.game.logic;
 
 namespace Tweening
 {
@@ -9,6 +10,10 @@ namespace Tweening
     {
         public static readonly ErrorManager errorManager = new ErrorManager();
         public static readonly EventRouter eventRouter = new EventRouter();
+        /// <summary>The logic variables of the game being played.</summary>
+        public static readonly LogicManager logicManager = new LogicManager();
+        /// <summary>The logic variables kept whatever is played (modes, last level).</summary>
+        public static readonly LogicManager globalLogicManager = new LogicManager();
 
         private static readonly Logger myLogger = new Logger(null);
 

@@ -1396,7 +1396,7 @@ namespace rescueteam
 
         private void afterTutorialCommandExecuteHolder(Manuscript manuscript, IManuscriptExpression manuscriptExpression)
         {
-            if (!GameContext.userProfile.getBool("CURRENT_HINT_CHECKBOX_STATE", true))
+            if (!GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", true))
             {
                 manuscript.setType(str_tutorial_);
                 ManuscriptEngine.enableScriptsForType(SystemStrings.str_tutorial, false);

@@ -86,10 +86,10 @@ namespace ni.game.tutorial
 
             if (myHideTutorialsCheckbox != null)
             {
-                myHideTutorialsCheckbox.setChecked(!GameContext.userProfile.getBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+                myHideTutorialsCheckbox.setChecked(!GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
                 myHideTutorialsCheckbox.addListener(delegate
                 {
-                    GameContext.userProfile.setValue("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());
+                    GameContext.userProfile.putBoolValue("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());
                     GameContext.userProfile.save(false);
                 });
             

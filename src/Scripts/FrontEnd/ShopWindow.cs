@@ -260,7 +260,7 @@ namespace rescueteam.ui
 		private void setupItemSlots()
 		{
 			string gameplayMode = GameContext.getGameplayMode().String;
-			int totalCoins = GameContext.userProfile.getInt(gameplayMode + "_SHOP_POINTS");
+			int totalCoins = GameContext.userProfile.getIntValue(gameplayMode + "_SHOP_POINTS");
 			List<ShopItemInfo> shopItemInfo = myShopItemsByCategory[myPageNumber];
 			for (int i = 0; i < SHOPITEMSLOTCOUNT; i++)
 			{
@@ -308,8 +308,8 @@ namespace rescueteam.ui
 							GameContext.audioManager.playEvent("achiev_recieved");
 							animateCoinText(totalCoins, totalCoins - itemCost);
 							totalCoins -= itemCost;
-							GameContext.userProfile.setValue(gameplayMode + "_SHOP_POINTS", totalCoins);
-							GameContext.userProfile.setValue(gameplayMode + "_SHOP_ITEM_PURCHASED_" + currItemInfo.myNumber, true);
+							GameContext.userProfile.putIntValue(gameplayMode + "_SHOP_POINTS", totalCoins);
+							GameContext.userProfile.putBoolValue(gameplayMode + "_SHOP_ITEM_PURCHASED_" + currItemInfo.myNumber, true);
 							ShopManager.getShopItem(myShopItemsNames[currItemInfo.myNumber]).applyModifiers();
 							
 							GameContext.userProfile.save(false);

@@ -153,7 +153,7 @@ namespace ni.core
             GameContext.eventRouter.registerListener<LevelUnLoadedEvent>((evt) =>
             {
                 AchieveManager.save("achieve");
-                GameContext.userProfile._sys_save(false);
+                GameContext.userProfile.save(false);
                 ManuscriptEngine.removeAll();
                 TweenManager.destroyGameplayTweens();
                 if (myCurrentDialog != null)
@@ -220,7 +220,7 @@ namespace ni.core
 
         public static void tryToChangePlayer(int playerIndex, ActionCallback complete = null)
         {
-            if(GameContext.userProfile.getCurrentPlayerIndex() == 0) {
+            if(GameContext.userProfile.getPlayersCount() == 0) {
                 GameContext.jobProcessor.Schedule(100, delegate
                 {
                     GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0(), WindowType.System, null);
@@ -237,7 +237,7 @@ namespace ni.core
                     {
                         InfoWindow infoWindow = GameContext.windowManager.openWindowWithFog<InfoWindow>(GameSettings.InfoWindowPath(), WindowType.System, null);
                         infoWindow.setInfoText(String.Format(GameContext.locale.getString(PROFILE_ERROR), GameContext.userProfile.getPlayerName(playerIndex)));
-                        GameContext.userProfile.delPlayer(playerIndex);
+                        GameContext.userProfile.deletePlayer(playerIndex);
                         infoWindow.setClosedDelegate(() => {
                             tryToChangePlayer(0);
                         });
@@ -534,7 +534,7 @@ namespace ni.core
         protected virtual void onLevelLoadedHandler(LevelLoadedEvent anEvent) {
             GameContext.startExecCameraActions();
             if((!GameSettings.DebugMode() && LogicHelper.isLevelWasCompletedFullNumber(anEvent.levelObject.getLevelNum()))
-                || !GameContext.userProfile.getPropertyAsBool("CURRENT_HINT_CHECKBOX_STATE", true) ) {
+                || !GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", true) ) {
                 ManuscriptEngine.removeScriptsByType(SystemStrings.str_tutorial);
             } else {
                 ManuscriptEngine.addCompletedDelegateForScriptsByType(SystemStrings.str_tutorial, delegate
@@ -561,7 +561,7 @@ namespace ni.core
         protected virtual void onChangePlayerHandler(PlayerChangedEvent evt)
         {
             LogicHelper.setTutorialsPermissions();
-            Str gameplayMode = GameContext.userProfile.getProperty(SystemStrings.str_gameplayMode.String);
+            Str gameplayMode = GameContext.userProfile.getStringValue(SystemStrings.str_gameplayMode.String);
             if (!Str.isNullOrEmpty(gameplayMode)) {
                 GameContext.setGameplayMode(gameplayMode, false);
             } else {
@@ -1014,7 +1014,7 @@ namespace ni.core
 
         public static void loadCameraFilterIfNecessary() {
             if (GameContext.hasCamera()) {
-                var saturation = GameContext.userProfile.getPropertyAsFloat(GameContext.userProfile.getCurrentPlayerId(), "HSBA.saturation", 0);
+                var saturation = GameContext.userProfile.getFloat(GameContext.userProfile.getCurrentPlayerId(), "HSBA.saturation", 0);
                 if (NIMathUtils.notZero(saturation)) {
                     var cameraFilter = ComponentUtils.getOrCreateComponent<HsbaEffect>(GameContext.getCamera().gameObject); 
                     cameraFilter._HSLAAdjust = new Vector4(0, saturation , 0, 1);

@@ -65,7 +65,7 @@ namespace ni.ui
                 {
                     if (this.mySelectedPlayerIndex < 0)
                         return;
-                    if (GameContext.userProfile.A() > 1)
+                    if (GameContext.userProfile.getPlayersCount() > 1)
                     {
                         DeletePlayerWindow windowWithFog = GameContext.windowManager.openWindowWithFog<DeletePlayerWindow>(this.myDeletePlayerWindowPath, WindowType.System);
                         windowWithFog.setClosedDelegate(() => this.setup());
@@ -78,12 +78,12 @@ namespace ni.ui
             if (childByName3 != null)
                 childByName3.addListener((NIButtonBaseMesh.onButtonPressed) (btn =>
                 {
-                    if (GameContext.userProfile.A() >= GameSettings.MaxPlayerProfilesNumber())
+                    if (GameContext.userProfile.getPlayersCount() >= GameSettings.MaxPlayerProfilesNumber())
                         GameContext.windowManager.openWindowWithFog<InfoWindow>(this.myInfoWindowPath, WindowType.System).setInfoText("%REACHED_MAXIMUM_PLAYERS_NUMBER%");
                     else
                         GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(this.myCreatePlayerWindowPath1, WindowType.System).setClosedDelegate(() => this.setup());
                 }));
-            this.listenEvents<Collections.u>((EventCallback<Collections.u>) (evt => this.setup()));
+            this.listenEvents<Collections.PlayerChangedEvent>((EventCallback<Collections.PlayerChangedEvent>) (evt => this.setup()));
             this.setup();
         }
 
@@ -91,19 +91,19 @@ namespace ni.ui
 
         private void setup()
         {
-            this.myLoggedPlayerIndex = GameContext.userProfile.B();
-            this.mySelectedPlayerIndex = GameContext.userProfile.B();
+            this.myLoggedPlayerIndex = GameContext.userProfile.getCurrentPlayerId();
+            this.mySelectedPlayerIndex = GameContext.userProfile.getCurrentPlayerId();
             this.mySlider.resetContent();
             IGridLayout contentContainer = this.mySlider.getContentContainer();
             contentContainer.setGridItemTemplate(this.myPlayerNameItemTemplatePath);
             contentContainer.setParameters(1U, 0U, 0.0f, this.myPlayerNameItemGap);
-            contentContainer.setup((uint) GameContext.userProfile.A(), (OnProvideViewDelegate) ((id, control) =>
+            contentContainer.setup((uint) GameContext.userProfile.getPlayersCount(), (OnProvideViewDelegate) ((id, control) =>
             {
                 BaseObject baseObject = (BaseObject) control;
                 int playerIndexByLayoutItemId = this.getPlayerIndexByLayoutItemId(id);
                 NIButtonMesh playerButton = baseObject.getChildByName<NIButtonMesh>("PlayerButton");
                 TextObjectTMP playerTextName = baseObject.getChildByName<TextObjectTMP>("PlayerName");
-                playerTextName.setTextAsIs(GameContext.userProfile.A(playerIndexByLayoutItemId));
+                playerTextName.setTextAsIs(GameContext.userProfile.getPlayerName(playerIndexByLayoutItemId));
                 if (playerButton == null)
                     return;
                 playerButton.setMesh(playerIndexByLayoutItemId == this.mySelectedPlayerIndex ? this.myProfileActiveButtonName : this.myProfileNotActiveButtonName);
@@ -144,15 +144,15 @@ namespace ni.ui
         private int getPlayerIndexByLayoutItemId(int id)
         {
             if (id == 0)
-                return GameContext.userProfile.B();
-            return id <= GameContext.userProfile.B() ? id - 1 : id;
+                return GameContext.userProfile.getCurrentPlayerId();
+            return id <= GameContext.userProfile.getCurrentPlayerId() ? id - 1 : id;
         }
 
         private int getLayoutItemIdByPlayerIndex(int playerIndex)
         {
-            if (playerIndex == GameContext.userProfile.B())
+            if (playerIndex == GameContext.userProfile.getCurrentPlayerId())
                 return 0;
-            return playerIndex <= GameContext.userProfile.B() ? playerIndex + 1 : playerIndex;
+            return playerIndex <= GameContext.userProfile.getCurrentPlayerId() ? playerIndex + 1 : playerIndex;
         }
     }
 }

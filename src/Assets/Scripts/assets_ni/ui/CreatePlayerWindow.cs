@@ -106,7 +106,7 @@ namespace ni.ui
 						var playerName = myUserNameInputField.getText();
 						if (GameContext.userProfile.isPlayerNameUnique(playerName))
 						{
-							GameContext.userProfile.setLastPlayerIndex(GameContext.userProfile.getLastPlayerIndex() - 1);
+							GameContext.userProfile.createPlayer(playerName);
 							if (myClosedDelegate != null)
 							{
 								myClosedDelegate();

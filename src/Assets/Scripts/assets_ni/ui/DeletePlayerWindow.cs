@@ -33,7 +33,7 @@ namespace ni.ui
 			myPlayerIndex = index;
 			if (index >= 0)
 			{
-				setSecondText(GameContext.userProfile.getPlayerNameProfile(index));
+				setSecondText(GameContext.userProfile.getPlayerName(index));
 			}
 		}
 	}

@@ -204,7 +204,7 @@ namespace App {
 
         private void StartFullBot() {
             OptionsWindow.lastTutorialScriptsState = false;
-            GameContext.userProfile.SetBool("CURRENT_HINT_CHECKBOX_STATE", false);
+            GameContext.userProfile.putBoolValue("CURRENT_HINT_CHECKBOX_STATE", false);
             myFullBotJob = GameContext.jobProcessor.Schedule(3000, Step, "FullBotJob", true, 0);
             myStarted = true;
         }

@@ -82,9 +82,9 @@ namespace rescueteam.ui
 
             var profileId = GameContext.getCurrentProfileId().String;
 
-            if(GameContext.userProfile.getInt(profileId + "_EVIDENCE_COUNT") < foundEvidenceCount)
+            if(GameContext.userProfile.getIntValue(profileId + "_EVIDENCE_COUNT") < foundEvidenceCount)
             {
-                GameContext.userProfile.setInt(profileId + "_EVIDENCE_COUNT", foundEvidenceCount);
+                GameContext.userProfile.putIntValue(profileId + "_EVIDENCE_COUNT", foundEvidenceCount);
                 
                 GameContext.audioManager.playSound("achiev_recieved", false, 8, false);
             }

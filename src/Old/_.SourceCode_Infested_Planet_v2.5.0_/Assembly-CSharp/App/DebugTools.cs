@@ -230,7 +230,7 @@ namespace App
             }
 
             Str gameType = GameContext.gameMode();
-            GameContext.userProfile.A(gameType + "_LAST_PLAYED_LEVEL", firstNotPassedLevel);
+            GameContext.userProfile.putIntValue(gameType + "_LAST_PLAYED_LEVEL", firstNotPassedLevel);
             LogicHelper.writeLevelInfoToProfile(gameType.String, firstNotPassedLevel, 0);
             Tweening.Logger logger = GameContext.getLogger(LogLevel.debug);
             if (logger != null)

@@ -221,20 +221,20 @@ namespace ni.game.logic
 		{
 			if (isExtraMode())
 			{
-				GameContext.userProfile.setFlags(gameplayMode + "_WAS_LAST_PLAYED_EXTRA_LEVEL_COMPLETED", true);
-				GameContext.userProfile.setFlags(gameplayMode + "_COMPLETED_EXTRA_LEVEL_" + levelNum, true);
+				GameContext.userProfile.putBoolValue(gameplayMode + "_WAS_LAST_PLAYED_EXTRA_LEVEL_COMPLETED", true);
+				GameContext.userProfile.putBoolValue(gameplayMode + "_COMPLETED_EXTRA_LEVEL_" + levelNum, true);
 			}
 			else
 			{
-				GameContext.userProfile.setFlags(gameplayMode + "_WAS_LAST_PLAYED_LEVEL_COMPLETED", true);
-				GameContext.userProfile.setFlags(gameplayMode + "_COMPLETED_LEVEL_" + levelNum, true);
+				GameContext.userProfile.putBoolValue(gameplayMode + "_WAS_LAST_PLAYED_LEVEL_COMPLETED", true);
+				GameContext.userProfile.putBoolValue(gameplayMode + "_COMPLETED_LEVEL_" + levelNum, true);
 			}
 			int cnt = GameContext.userProfile.getIntValue(gameplayMode + "_PLAY_TIMES_LEVEL_" + levelNum);
-			GameContext.userProfile.setIntValue(gameplayMode + "_PLAY_TIMES_LEVEL_" + levelNum, cnt + 1);
+			GameContext.userProfile.putIntValue(gameplayMode + "_PLAY_TIMES_LEVEL_" + levelNum, cnt + 1);
 			int bestTime = GameContext.userProfile.getIntValue(gameplayMode + "_BEST_TIME_LEVEL_" + levelNum);
 			if ((bestTime > 0 && levelTime > 0 && levelTime < bestTime) || (bestTime <= 0))
 			{
-				GameContext.userProfile.setIntValue(gameplayMode + "_BEST_TIME_LEVEL_" + levelNum, levelTime);
+				GameContext.userProfile.putIntValue(gameplayMode + "_BEST_TIME_LEVEL_" + levelNum, levelTime);
 				bestTime = levelTime;
 			}
 			GameContext.logicManager.setVariableValue(SystemStrings.str_lastLevelBestTime, bestTime);
@@ -329,7 +329,7 @@ namespace ni.game.logic
 		//---------------------------------------------------
 		public static void setTutorialsPermissions()
 		{
-			bool chkBoxMode = GameContext.userProfile.getBoolValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints());
+			bool chkBoxMode = GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints());
 			ManuscriptEngine.enableScriptsForType(SystemStrings.str_tutorial, chkBoxMode);
 			OptionsWindow.lastTutorialScriptsState = chkBoxMode;
 		}

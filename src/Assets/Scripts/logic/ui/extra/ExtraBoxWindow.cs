@@ -438,7 +438,7 @@ namespace rescueteam.ui.extra
 
             for (int i = collectionsCount; i >= 1; i--)
             {
-                var needShow = GameContext.userProfile.getValue(GameContext.getProfileName() + "_gmextrasectwoitm_found_" + i, false);
+                var needShow = GameContext.userProfile.hasFlagValue(GameContext.getProfileName() + "_gmextrasectwoitm_found_" + i, false);
                 
                 BaseObject gmextrasectwoitm = getChildByName<BaseObject>("gmextrasectwoitm" + i);
                 if (gmextrasectwoitm != null)

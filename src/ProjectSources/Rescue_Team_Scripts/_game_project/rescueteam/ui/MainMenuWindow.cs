@@ -119,7 +119,7 @@ namespace rescueteam.ui
         {
             base.onCreated();
 
-            if(!GameContext.userProfile.getBool())
+            if(!GameContext.userProfile.hasCurrentPlayer())
             {
                 setAllButtonsEnabled(false);
             }
@@ -142,7 +142,7 @@ namespace rescueteam.ui
 
             listenEvents<PlayerChangedEvent>(evt =>
             {
-                var userName = GameContext.userProfile.getUserName();
+                var userName = GameContext.userProfile.getActivePlayerName();
                 setUserName(userName);
                 myUserName.setActive(true);
                 setAllButtonsEnabled(true);
@@ -202,7 +202,7 @@ namespace rescueteam.ui
 
             setUserNamePosition();
 
-            string userName = GameContext.userProfile.getBool() ? GameContext.userProfile.getUserName() : string.Empty;
+            string userName = GameContext.userProfile.hasCurrentPlayer() ? GameContext.userProfile.getActivePlayerName() : string.Empty;
             if (!string.IsNullOrEmpty(userName))
             {
                 setUserName(userName);
@@ -307,7 +307,7 @@ namespace rescueteam.ui
                 playModeHoverZone.addOnHoverLeaveDelegate(() => myGameplayModesTooltip.hidePopup(false));
             }
 
-            if (GameContext.userProfile.getBool())
+            if (GameContext.userProfile.hasCurrentPlayer())
             {
                 LogicHelper.setTutorialsPermissions();
             }
@@ -342,7 +342,7 @@ namespace rescueteam.ui
 
         public void setGameMode()
         {
-            currentGamePlayMode = Str.create(GameContext.userProfile.getString("gameplayMode"));
+            currentGamePlayMode = GameContext.userProfile.getStringValue("gameplayMode");
             if (Str.isNullOrEmpty(currentGamePlayMode))
             {
                 currentGamePlayMode = GameContext.getWellName(0);
@@ -364,7 +364,7 @@ namespace rescueteam.ui
 
                 if (LogicHelper.isExtraModeAvailable())
                 {
-                    if (!GameContext.userProfile.getBool(GameContext.gameMode()?.ToString() + "_EXTRA_UNLOCKING_SHOWN"))
+                    if (!GameContext.userProfile.hasFlagValue(GameContext.gameMode()?.ToString() + "_EXTRA_UNLOCKING_SHOWN"))
                     {
                         if (!(GameSettings.DebugMode() && GameSettings.CheatMode()))
                         {
@@ -443,7 +443,7 @@ namespace rescueteam.ui
                                     }
                                     myExtraUnlockingTween2.Rewind();
                                     TweenManager.useTween(myExtraUnlockingTween2);
-                                    GameContext.userProfile.setBool(GameContext.gameMode()?.ToString() + "_EXTRA_UNLOCKING_SHOWN", true);
+                                    GameContext.userProfile.putBoolValue(GameContext.gameMode()?.ToString() + "_EXTRA_UNLOCKING_SHOWN", true);
                                     GameContext.userProfile.save(false);
                                 };
                                 AnyClickWindow showSecondTutorialBonusGratz = GameContext.windowManager.openWindow<AnyClickWindow>

@@ -44,7 +44,7 @@ namespace rescueteam.ui.extra
 			setupNavigationButtons(levelNumber);
 			
 			Str locationName = GameContext.getCurrentLocationName();
-			int starsAmount = GameContext.userProfile.getShopItemInt(locationName?.ToString() + "_STARS_LEVEL_" + levelNumber);
+			int starsAmount = GameContext.userProfile.getIntValue(locationName?.ToString() + "_STARS_LEVEL_" + levelNumber);
 			for (int i = 0; i < 3; i++)
 			{
 				getChildByName<MeshAnimatorObject>("Star" + i).setActive(i < starsAmount);
@@ -70,7 +70,7 @@ namespace rescueteam.ui.extra
 				}
 				setTextAsIs("3starsTime", StringUtils.millisecondsToMMSSTimeString(threeStarLevelTime));
 				
-				int bestTime = GameContext.userProfile.getShopItemInt(locationName?.ToString() + "_BEST_TIME_LEVEL_" + levelNumber);
+				int bestTime = GameContext.userProfile.getIntValue(locationName?.ToString() + "_BEST_TIME_LEVEL_" + levelNumber);
 				setTextAsIs("yourTime", StringUtils.millisecondsToMMSSTimeString(bestTime));
 			}
 			else

@@ -126,7 +126,7 @@ namespace ni.game.achievements
 
 			for (int i = 0; i < myAchievements.Count; i++)
 			{
-				myAchievements[i].setCompleted(GameContext.userProfile.getBool(currGameplayMode + "_" + "ACHIEVE_COMPLETED_" + myAchievements[i].getId()));
+				myAchievements[i].setCompleted(GameContext.userProfile.hasFlagValue(currGameplayMode + "_" + "ACHIEVE_COMPLETED_" + myAchievements[i].getId()));
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace ni.game.achievements
 
 				if (achieve.getCompleted())
 				{
-					GameContext.userProfile.setBool(currGameplayMode + "_" + "ACHIEVE_COMPLETED_" + achieve.getId(), true);
+					GameContext.userProfile.putBoolValue(currGameplayMode + "_" + "ACHIEVE_COMPLETED_" + achieve.getId(), true);
 				}
 			}
 		}

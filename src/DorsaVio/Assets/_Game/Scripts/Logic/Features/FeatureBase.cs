@@ -556,10 +556,10 @@ namespace ni.game.logic.features {
 				}
 
 				if (!isRevert) {
-					return GameContext.userProfile.a(varName.String) >= value;
+					return GameContext.userProfile.getIntValue(varName.String) >= value;
 				}
 				else {
-					return GameContext.userProfile.a(varName.String) < value;
+					return GameContext.userProfile.getIntValue(varName.String) < value;
 				}
 			});
 
