@@ -41,7 +41,7 @@ namespace App
 
         public void UnloadUnused()
         {
-            GameContext.locale.a().ReleaseResources();
+            GameContext.locale.GetLocaleId().ReleaseResources();
             myCommonLocaleRes.ReleaseResources();
 
             Resources.UnloadUnusedAssets();
@@ -52,7 +52,7 @@ namespace App
         {
             myResourceStub.SetType(typeof(Sprite));
             myResourceStub.SetPath(resPath);
-            GameContext.locale.a().myPreloadedResources.Remove(myResourceStub);
+            GameContext.locale.GetLocaleId().myPreloadedResources.Remove(myResourceStub);
             myCommonLocaleRes.myPreloadedResources.Remove(myResourceStub);
 
             Resources.UnloadAsset(GetResource<Sprite>(resPath).GetObject());
@@ -94,7 +94,7 @@ namespace App
 
         public ResourceHandle<TResource>[] LoadAllAssets<TResource>(Str resPath) where TResource : Object
         {
-            ResourceCache locale = GameContext.locale.a();
+            ResourceCache locale = GameContext.locale.GetLocaleId();
 
             ResourceHandle<TResource>[] result = LoadAllFromCache<TResource>(locale, resPath);
 
@@ -137,7 +137,7 @@ namespace App
 
         private ResourceHandle<TResource> LoadResource<TResource>(Str resPath, int nestedCall) where TResource : Object
         {
-            ResourceCache locale = GameContext.locale.a();
+            ResourceCache locale = GameContext.locale.GetLocaleId();
 
             if (locale == null || locale.GetLocale().String.Length == 0)
             {

@@ -139,14 +139,14 @@ namespace ni.core
 
             if (GameContext.locale != null)
             {
-                GameContext.COMPANY_NAME = GameContext.locale.getString(SystemStrings.str_companyNameKey);
-                GameContext.PRODUCT_NAME = GameContext.locale.getString(SystemStrings.str_productNameKey);
+                GameContext.COMPANY_NAME = GameContext.locale.LocalizeKey(SystemStrings.str_companyNameKey);
+                GameContext.PRODUCT_NAME = GameContext.locale.LocalizeKey(SystemStrings.str_productNameKey);
             }
 
             LocaleLoadedEvent.addListener((evt) =>
             {
-                GameContext.COMPANY_NAME     = GameContext.locale.getString(SystemStrings.str_companyNameKey);
-                GameContext.PRODUCT_NAME     = GameContext.locale.getString(SystemStrings.str_productNameKey);
+                GameContext.COMPANY_NAME     = GameContext.locale.LocalizeKey(SystemStrings.str_companyNameKey);
+                GameContext.PRODUCT_NAME     = GameContext.locale.LocalizeKey(SystemStrings.str_productNameKey);
 
             });
             
@@ -236,7 +236,7 @@ namespace ni.core
                     GameContext.jobProcessor.Schedule(0, delegate
                     {
                         InfoWindow infoWindow = GameContext.windowManager.openWindowWithFog<InfoWindow>(GameSettings.InfoWindowPath(), WindowType.System, null);
-                        infoWindow.setInfoText(String.Format(GameContext.locale.getString(PROFILE_ERROR), GameContext.userProfile.getPlayerName(playerIndex)));
+                        infoWindow.setInfoText(String.Format(GameContext.locale.LocalizeKey(PROFILE_ERROR), GameContext.userProfile.getPlayerName(playerIndex)));
                         GameContext.userProfile.deletePlayer(playerIndex);
                         infoWindow.setClosedDelegate(() => {
                             tryToChangePlayer(0);
@@ -313,7 +313,7 @@ namespace ni.core
             }, () => true);
                 
 
-            GameContext.locale.setLanguage(GameSettings.Locale());
+            GameContext.locale.LoadLocale(GameSettings.Locale());
             Color c = GameContext.getCamera().backgroundColor;
             c = Color.black;
             c.a = 1;
@@ -414,9 +414,9 @@ namespace ni.core
             addLoadingJob(delegate
             {
                 if (GameSettings.CollectorsEdition()) {
-                    setWindowTitle(Application.productName, GameContext.locale.getString(SystemStrings.str_productNameCEKey));
+                    setWindowTitle(Application.productName, GameContext.locale.LocalizeKey(SystemStrings.str_productNameCEKey));
                 } else {
-                    setWindowTitle(Application.productName, GameContext.locale.getString(SystemStrings.str_productNameKey));
+                    setWindowTitle(Application.productName, GameContext.locale.LocalizeKey(SystemStrings.str_productNameKey));
                 }
                 
                 //  clean all existing scenes

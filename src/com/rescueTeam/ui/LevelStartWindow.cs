@@ -50,7 +50,7 @@ namespace rescueteam.ui
 			{
 				myStartButton.setEnabled(true);
 
-				setTextAsIs("Title", string.Format(GameContext.locale.getString(Str.create("%level_number%")), level.getLevelNum()));
+				setTextAsIs("Title", string.Format(GameContext.locale.LocalizeKey(Str.create("%level_number%")), level.getLevelNum()));
 
 				if (myDescriptionTitle != null)
 				{
@@ -99,7 +99,7 @@ namespace rescueteam.ui
 					{
 						Task t = level.getTask(ic);
 
-						string taskString = GameContext.locale.get(t.getLocalizedName());
+						string taskString = GameContext.locale.Localize(t.getLocalizedName());
 
 						if (taskString.Contains("{0}"))
 							tasksText.setText(string.Format(taskString, StringUtils.formatAsInt(t.getSubCondition(0).getValue())));

@@ -223,7 +223,7 @@ namespace rescueteam.ui
 
 		public void setLevelNumberText(Str levelNumber)
 		{
-			setTextAsIs("LevelNumberText", string.Format(GameContext.locale.getString(Str.create("%level_number%")), levelNumber));
+			setTextAsIs("LevelNumberText", string.Format(GameContext.locale.LocalizeKey(Str.create("%level_number%")), levelNumber));
 		}
 
 		public void cancelTimeProgressbarUpdateJob()

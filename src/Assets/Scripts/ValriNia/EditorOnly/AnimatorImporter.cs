@@ -684,7 +684,7 @@ namespace ni.animation
 		private static void postProcessForComposites()
 		{
 			RendererHolder.clearCache();
-			GameContext.locale.setLocale(GameSettings.Locale());
+			GameContext.locale.LoadLocale(GameSettings.Locale());
 			AnimatorObjectSerializer finalObject;
 			CompositeAnimatorEditor editor = new CompositeAnimatorEditor(null);
 			for (int i = 0; i < toRename.Count; i++)

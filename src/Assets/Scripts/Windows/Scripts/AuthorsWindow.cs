@@ -35,7 +35,7 @@ namespace ni.ui
         private uint getItemsCount()
         {
             uint num = 0;
-            while (GameContext.locale.a(Str.create("%credits_" + (num + 1U) + "%")) != "%credits_" + (num + 1U) + "%")
+            while (GameContext.locale.LocalizeKey(Str.create("%credits_" + (num + 1U) + "%")) != "%credits_" + (num + 1U) + "%")
                 ++num;
             return num;
         }

@@ -55,7 +55,7 @@ namespace ni.ui
 			GameContext.eventRouter.fireEvent(new MainMenuHidePopupEvent());
 
 			myUserNameInputField = getChildByName<InputFieldObject>("UserNameInputField");
-			myUserNameInputField.setText(GameContext.locale.get(NEW_PLAYER_NAME));
+			myUserNameInputField.setText(GameContext.locale.LocalizeKey(NEW_PLAYER_NAME));
 			myCorrectFieldL = getChildByName<MeshAnimatorObject>("correctFieldL");
 			myCorrectFieldR = getChildByName<MeshAnimatorObject>("correctFieldR");
 			myIncorrectFieldL = getChildByName<MeshAnimatorObject>("incorrectFieldL");
@@ -115,7 +115,7 @@ namespace ni.ui
 						}
 						else
 						{
-							setErrorText(string.Format(GameContext.locale.get(PLAYER_ALREADY_EXISTS), playerName));
+							setErrorText(string.Format(GameContext.locale.LocalizeKey(PLAYER_ALREADY_EXISTS), playerName));
 						}
 					}
 					else

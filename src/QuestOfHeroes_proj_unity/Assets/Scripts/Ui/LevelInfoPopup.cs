@@ -587,7 +587,7 @@ namespace ni.ui
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
-			string secondLocale = GameContext.locale.getLocalizedText(str_timeWordLocale);
+			string secondLocale = GameContext.locale.LocalizeKey(str_timeWordLocale);
 			string text;
 			if ((autoProductionTime > 0) && (itemProductionTime > 0))
 			{
@@ -635,7 +635,7 @@ namespace ni.ui
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
-			string secondLocale = GameContext.locale.getLocalizedText(str_timeWordLocale);
+			string secondLocale = GameContext.locale.LocalizeKey(str_timeWordLocale);
 
 			string text = "";
 
@@ -704,7 +704,7 @@ namespace ni.ui
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
-			string secondLocale = GameContext.locale.getLocalizedText(str_timeWordLocale);
+			string secondLocale = GameContext.locale.LocalizeKey(str_timeWordLocale);
 			string text;
 			if ((autoProductionTime > 0) && (itemProductionTime > 0))
 			{
@@ -802,7 +802,7 @@ namespace ni.ui
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
-			string secondLocale = GameContext.locale.getLocalizedText(str_timeWordLocale);
+			string secondLocale = GameContext.locale.LocalizeKey(str_timeWordLocale);
 			string text;
 			if ((autoProductionTime > 0) && (itemProductionTime > 0))
 			{

@@ -237,12 +237,12 @@ namespace rescueteam.ui.extra
                                                        }
 
                                                        var currentMusicFileSavePath = EXTRA_CONTENT_SAVES_PATH + "/" +
-                                                                                      GameContext.locale.getValue(
+                                                                                      GameContext.locale.Localize(
                                                                                           StringUtils.asLocalizationKey("music_file_" + myExtraMusicFileNames[id])) + ".mp3";
                                                        GameContext.resourceManager.ExportTextAsset(Str.create("Extra/Audio/Bin/" + myExtraMusicFileNames[id]),
                                                                                                    currentMusicFileSavePath);
 
-                                                       var hotizontalBarMsg = GameContext.locale.getValue("%extra_music_saved_to%");
+                                                       var hotizontalBarMsg = GameContext.locale.Localize("%extra_music_saved_to%");
                                                        hotizontalBarMsg =
                                                            StringUtils.replaceFirst(hotizontalBarMsg,
                                                                                     "{}",
@@ -434,7 +434,7 @@ namespace rescueteam.ui.extra
             mySlider.setActive(false);
             myCollectionContainer.setActive(true);
 
-            setTextAsIs("subTitle", GameContext.locale.getValue("%collection_btn%"));
+            setTextAsIs("subTitle", GameContext.locale.Localize("%collection_btn%"));
 
             for (int i = collectionsCount; i >= 1; i--)
             {
@@ -520,7 +520,7 @@ namespace rescueteam.ui.extra
                                                                           myExtraArtFileNames[id] + ".jpg";
                                                        GameContext.resourceManager.SaveAsJpg(Str.create(artBigPath + System.IO.Path.DirectorySeparatorChar.ToString() + myExtraArtFileNames[id]), saveFilePath);
 
-                                                       var hotizontalBarMsg = GameContext.locale.getValue("%extra_art_saved_to%");
+                                                       var hotizontalBarMsg = GameContext.locale.Localize("%extra_art_saved_to%");
                                                        hotizontalBarMsg = StringUtils.replaceFirst(hotizontalBarMsg, "{}", saveFilePath);
                                                        setupHorizontalBar(hotizontalBarMsg);
 
@@ -589,11 +589,11 @@ namespace rescueteam.ui.extra
 
             if (levelNumber > GameSettings.LevelsNumber())
             {
-                levelText.setTextAsIs(String.Format(GameContext.locale.get(Str.create("%level_number%")), levelNumber - GameSettings.LevelsNumber()));
+                levelText.setTextAsIs(String.Format(GameContext.locale.LocalizeKey(Str.create("%level_number%")), levelNumber - GameSettings.LevelsNumber()));
             }
             else
             {
-                levelText.setTextAsIs(String.Format(GameContext.locale.get(Str.create("%level_number%")), levelNumber));
+                levelText.setTextAsIs(String.Format(GameContext.locale.LocalizeKey(Str.create("%level_number%")), levelNumber));
             }
 
             MeshAnimatorObject locker = item.getChildByName<MeshAnimatorObject>("locker");

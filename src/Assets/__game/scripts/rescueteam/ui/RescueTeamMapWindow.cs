@@ -70,7 +70,7 @@ namespace rescueteam.ui
 
             if (myTextBarMultiline && myInfoText != null) {
                 RescueTeamUIHelper.setBottomPanelPositionAndSize(myTextBarMultiline, myInfoText);
-                string passedLvlText = GameContext.locale.loc(PASSED_LEVELS);
+                string passedLvlText = GameContext.locale.LocalizeKey(PASSED_LEVELS);
                 passedLvlText = string.Format(passedLvlText,
                     StringUtils.formatAsInt(LogicHelper.getPassedLevelsCount()),
                     (LogicHelper.isExtraMode() ? GameSettings.ExtraLevelsNumber() : GameSettings.LevelsNumber()).ToString());

@@ -154,7 +154,7 @@ namespace rescueteam.ui
                 }
                 else
                 {
-                    myWelcomeText.setText(string.Format(GameContext.locale.getText(str_helloPlayerKey), userName), "");
+                    myWelcomeText.setText(string.Format(GameContext.locale.LocalizeKey(str_helloPlayerKey), userName), "");
                     myWelcomeText.setActive(true);
                     myWelcomeTextHideJob = GameContext.jobProcessor.Schedule(5000, () =>
                     {

@@ -100,16 +100,16 @@ namespace rescueteam.ui
             myPlayedTime.Text.setText(string.Empty);
             myBestTime.Text.setText(string.Empty);
 
-            string text = GameContext.locale.getText(LEVEL_NOT_AVAILABLE);
+            string text = GameContext.locale.LocalizeKey(LEVEL_NOT_AVAILABLE);
             if (levelNumber <= LogicHelper.getFirstNotPassedLevel() || GameSettings.DebugMode() && GameSettings.CheatMode())
             {
                 var playedTimesCount = GameContext.userProfile.getIntValue(mode + "_PLAY_TIMES_LEVEL_" + levelNumber.ToString());
-                text = string.Format(GameContext.locale.getText(LEVEL_PLAYED_TIMES), StringUtils.formatInt(playedTimesCount));
+                text = string.Format(GameContext.locale.LocalizeKey(LEVEL_PLAYED_TIMES), StringUtils.formatInt(playedTimesCount));
 
                 myPlayedTime.Text.setText(text);
                 if (GameContext.hasBestTimes())
                 {
-                    string t = string.Format(GameContext.locale.getText(best_time_with_value), StringUtils.millisecondsToMMSSTimeString(GameContext.userProfile.getIntValue(mode + "_BEST_TIME_LEVEL_" + levelNumber.ToString())));
+                    string t = string.Format(GameContext.locale.LocalizeKey(best_time_with_value), StringUtils.millisecondsToMMSSTimeString(GameContext.userProfile.getIntValue(mode + "_BEST_TIME_LEVEL_" + levelNumber.ToString())));
                     myBestTime.Text.setText(t);
                 }
             }

@@ -103,14 +103,14 @@ namespace rescueteam.ui
 			public void initialize (Task task)
 			{
 				setActive(true);
-				string localizedTaskText=GameContext.locale.translate(task.getLocalizedName());
+				string localizedTaskText=GameContext.locale.Localize(task.getLocalizedName());
 				if(localizedTaskText.Contains("{0}")){			
 					string finishVal=StringUtils.formatAsInt(task.getSubCondition(0).getValue());
 					Task.TriggerEventDelegate triggerEventDelegate=delegate(TriggerEvent evt) {
 						if(!task.isComplete() && evt.TRIGGER_SUB_CONDITION.getOp()==">="){
 							int max=TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getValue());
 							int val=TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getCalcVar().getValue());
-							string format=string.Format(GameContext.locale.getText(RescueTeamStrings.str_taskTemplateKey), StringUtils.formatInt(val), StringUtils.formatInt(max));
+							string format=string.Format(GameContext.locale.LocalizeKey(RescueTeamStrings.str_taskTemplateKey), StringUtils.formatInt(val), StringUtils.formatInt(max));
 							myTaskText.setTextAsIs(string.Format(localizedTaskText, format));
 							setTaskCompleteLinePosition();
 						}else{
@@ -118,7 +118,7 @@ namespace rescueteam.ui
 							setTaskCompleteLinePosition();
 						}
 					};
-					string format0=string.Format(GameContext.locale.getText(RescueTeamStrings.str_taskTemplateKey), 
+					string format0=string.Format(GameContext.locale.LocalizeKey(RescueTeamStrings.str_taskTemplateKey), 
 						StringUtils.formatAsInt(task.getSubCondition(0).getCalcVar().getValue()), finishVal);
 					string format1=string.Format(localizedTaskText, format0);
 					myTaskText.setTextAsIs(format1);

@@ -340,7 +340,7 @@ namespace rescueteam.ui
         {
             if (isLeftText)
             {
-                myDialogTextLeft.setTextAsIs(string.Format(GameContext.locale.translate(text), GameContext.userProfile.getActivePlayerName()));
+                myDialogTextLeft.setTextAsIs(string.Format(GameContext.locale.Localize(text), GameContext.userProfile.getActivePlayerName()));
             
                 float textHeight = myDialogTextLeft.getTextHeight();
                 myTextBoxLeft.setPartHeight(2, Mathf.Max(textHeight - 1.64f, 0));
@@ -354,7 +354,7 @@ namespace rescueteam.ui
             }
             else
             {
-                myDialogTextRight.setTextAsIs(string.Format(GameContext.locale.translate(text), GameContext.userProfile.getActivePlayerName()));
+                myDialogTextRight.setTextAsIs(string.Format(GameContext.locale.Localize(text), GameContext.userProfile.getActivePlayerName()));
         
                 float textHeight = myDialogTextRight.getTextHeight();
                 myTextBoxRight.setPartHeight(2, Mathf.Max(textHeight - 1.64f, 0));
