@@ -38,7 +38,7 @@ deltaTimeUpdaterComponent.Stop(() =>
 {
 ni.utils.EntityUtils.setCamera(entity);
 meshAnimatorComponent.Animator().setSequence(idle.name, SequenceSwitchType.Normal);
-GameContext.audioManager.A("worker_happy", false, AudioSourceArrayType.Sfx);
+GameContext.audioManager.playSound("worker_happy", false);
 deltaTimeUpdaterComponent.StartPlaying();
 
 }, SequenceSwitchType.Normal);

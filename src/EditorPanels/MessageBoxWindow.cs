@@ -10,7 +10,7 @@ namespace EditorPanels
 		protected override void onCreated()
 		{
 			base.onCreated();
-			GameContext.audioManager.A("flying scrolls", false, 8, false);
+			GameContext.audioManager.playSound("flying scrolls", false, 8, false);
 			NIButton okButton = base.getChildByName<NIButton>("OK_btn");
 			if (okButton != null)
 			{
@@ -20,7 +20,7 @@ namespace EditorPanels
 		}
 		private void onOkPressed(NIButtonBase button)
 		{
-			GameContext.audioManager.A("flying scrolls_1", false, 8, false);
+			GameContext.audioManager.playSound("flying scrolls_1", false, 8, false);
 			this.destroy();
 		}
 	}

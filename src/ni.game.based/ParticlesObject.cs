@@ -30,7 +30,7 @@ namespace ni.game.based {
         }
 
         public void setTexture(Str textureName, int srcMode = (int)BlendMode.SrcAlpha, int dstMode = (int)BlendMode.OneMinusSrcAlpha) {
-            var tex2D = GameContext.resourceManager.find<Texture>(textureName);
+            var tex2D = GameContext.resourceManager.GetResource<Texture>(textureName);
             rendererHolder.setTexture(tex2D.GetObject());
             rendererHolder.updateShader();
         }
@@ -41,7 +41,7 @@ namespace ni.game.based {
             JsonSerializer maJson = AnimatorRegistry.getJson(maName);
             if (maJson != null) {
                 Str atlasName = maJson.getStr("atlas");
-                var tex2D = GameContext.resourceManager.find<Texture>(atlasName);
+                var tex2D = GameContext.resourceManager.GetResource<Texture>(atlasName);
 
                 rendererHolder.setTexture(tex2D.GetObject());
 

@@ -82,7 +82,7 @@ namespace ni.game.based {
             }
 
             myResPath = resPath;
-            ResourceHandle<GameObject> resFinder = GameContext.resourceManager.find<GameObject>(resPath);
+            ResourceHandle<GameObject> resFinder = GameContext.resourceManager.GetResource<GameObject>(resPath);
             if (resFinder == null)
                 throw new LoadException("Cannot find resource: " + resPath);
 

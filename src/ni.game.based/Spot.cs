@@ -42,7 +42,7 @@ namespace ni.game.based {
                 uvPoints[i] = new Vector2(x + 0.02f, 0.5f);
             }
 
-            var texture = GameContext.resourceManager.find<Texture>(str_Textures_temp_spots);
+            var texture = GameContext.resourceManager.GetResource<Texture>(str_Textures_temp_spots);
 
             rendererHolder = new RendererHolder(addComponent<MeshRenderer>(), TransformDataComponent, () => true);
 			rendererHolder.allocMaterial("spot", MaterialUtils.shaderComplexTint);
@@ -73,7 +73,7 @@ namespace ni.game.based {
         public void setCustomColor(string colorCode) {
             if (!isCustomColor) {
                 setFrame(0);
-                var texture = GameContext.resourceManager.find<Texture>(str_Textures_temp_white);
+                var texture = GameContext.resourceManager.GetResource<Texture>(str_Textures_temp_white);
                 rendererHolder.setTexture(texture.GetObject());
                 isCustomColor = true;
             }

@@ -54,17 +54,17 @@ namespace ni.animation.mesh
             name = "SA: " + myName;
 
             ni.utils.str.Str atlasName = serializer.getStr("atlas");
-            ResourceHandle<TextAsset> atlasTextResource = GameContext.resourceManager.b<TextAsset>(ni.utils.str.Str.create(atlasName.String + ".atlas"));
+            ResourceHandle<TextAsset> atlasTextResource = GameContext.resourceManager.GetResource<TextAsset>(ni.utils.str.Str.create(atlasName.String + ".atlas"));
             atlasText = atlasTextResource.GetObject();
 
-            ResourceHandle<Material> materialResource = GameContext.resourceManager.b<Material>(ni.utils.str.Str.create(atlasName.String + "_Material"));
+            ResourceHandle<Material> materialResource = GameContext.resourceManager.GetResource<Material>(ni.utils.str.Str.create(atlasName.String + "_Material"));
             materialPropertySource = materialResource.GetObject();
 
-            ResourceHandle<Texture2D> textureResource = GameContext.resourceManager.b<Texture2D>(atlasName);
+            ResourceHandle<Texture2D> textureResource = GameContext.resourceManager.GetResource<Texture2D>(atlasName);
             textures = new Texture2D[1];
             textures[0] = textureResource.GetObject();
 
-            ResourceHandle<TextAsset> skeletonJsonResource = GameContext.resourceManager.b<TextAsset>(atlasName);
+            ResourceHandle<TextAsset> skeletonJsonResource = GameContext.resourceManager.GetResource<TextAsset>(atlasName);
             skeletonJson = skeletonJsonResource.GetObject();
 
             Spine.Unity.SpineAtlasAsset atlas = Spine.Unity.SpineAtlasAsset.CreateRuntimeInstance(atlasText, textures, materialPropertySource, true);

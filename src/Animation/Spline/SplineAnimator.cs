@@ -288,7 +288,7 @@ namespace ni.animation.mesh
             name = "SA: " + myName;
 
             ni.utils.str.Str atlasName = serializer.getStr("atlas");
-            ResourceHandle<Texture> resource = GameContext.resourceManager.b<Texture>(atlasName);
+            ResourceHandle<Texture> resource = GameContext.resourceManager.GetResource<Texture>(atlasName);
 
             rendererHolder.allocMaterial("splineAnimator", MaterialUtils.shaderHSBA);
             rendererHolder.setTexture(resource.GetObject());

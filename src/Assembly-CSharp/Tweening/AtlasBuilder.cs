@@ -34,7 +34,7 @@ namespace Tweening {
                     "Assets/Resources/Common/".Length);
                 var fileName = FileExplorerLauncher.getFileNameWithoutExtension(file);
                 names[fileIndex] = fileName;
-                textures[fileIndex] = GameContext.resourceManager.b<Texture2D>(Str.create(folderPath + "/" + fileName)).B();
+                textures[fileIndex] = GameContext.resourceManager.GetResource<Texture2D>(Str.create(folderPath + "/" + fileName)).GetObject();
             }
 
             var serializer = new JsonSerializer();

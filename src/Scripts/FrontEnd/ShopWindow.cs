@@ -305,7 +305,7 @@ namespace rescueteam.ui
 						currSlot.myPurchaseButton.removeAllListeners();
 						currSlot.myPurchaseButton.addListener(btn =>
 						{
-							GameContext.audioManager.playEvent("achiev_recieved");
+							GameContext.audioManager.playSound("achiev_recieved");
 							animateCoinText(totalCoins, totalCoins - itemCost);
 							totalCoins -= itemCost;
 							GameContext.userProfile.putIntValue(gameplayMode + "_SHOP_POINTS", totalCoins);

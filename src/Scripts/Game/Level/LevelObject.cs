@@ -420,7 +420,7 @@ namespace ni.game.based
 			}
 
 			meshRenderer.sharedMaterial = MaterialUtils.allocMaterialHSBA("FogShaderMaterial");
-			var tex = GameContext.resourceManager.getResource<Texture>(ni.game.logic.SystemStrings.str_blackPixelPath);
+			var tex = GameContext.resourceManager.GetResource<Texture>(ni.game.logic.SystemStrings.str_blackPixelPath);
 			meshRenderer.sharedMaterial.mainTexture = tex.GetObject();
 			meshRenderer.sharedMaterial.SetVector("_HSLAAdjust", new Vector4(0, 0, 0, darknessAlpha));
 

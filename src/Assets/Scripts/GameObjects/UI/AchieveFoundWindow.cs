@@ -219,7 +219,7 @@ namespace rescueteam.ui
                 this.myAchieveIcon.setMesh(achieve.getIcon());
             }
 
-            GameContext.audioManager.playSnd("achiev_recieved", false, 8, false);
+            GameContext.audioManager.playSound("achiev_recieved", false, 8, false);
 
             this.showNow();
             isWindowShown = true;

@@ -1316,7 +1316,7 @@ namespace ni.animation
 			if (directory == null)
 				return;
 			string loc = directory.Replace(localePath + "/", string.Empty);
-			Texture2D tex = GameContext.resourceManager.loadAsset<Texture2D>(Str.create(loc + "/" + fileNameWithoutExt.String)).GetObject();
+			Texture2D tex = GameContext.resourceManager.GetResource<Texture2D>(Str.create(loc + "/" + fileNameWithoutExt.String)).GetObject();
 			TextFile luaReader = new TextFile(xmlFile, Encoding.ASCII);
 			string txt = luaReader.ReadAll();
 			XmlDocument xmlDoc = new XmlDocument();
@@ -1411,7 +1411,7 @@ namespace ni.animation
 				{
 					string texName = folder.Replace(localePath + "/", "");
 					Str sourcePath = Str.create(texName + "/" + name);
-					ResourceHandle<Texture2D> sourceTexture = GameContext.resourceManager.getAsset<Texture2D>(sourcePath);
+					ResourceHandle<Texture2D> sourceTexture = GameContext.resourceManager.GetResource<Texture2D>(sourcePath);
 					if (sourceTexture == null)
 					{
 						Debug.LogError("cannot load texture: " + sourcePath);

@@ -75,7 +75,7 @@ namespace ni.ui
             {
                 if (!evt.isLeftButtonClick || this.currentDialog == null || !this.currentDialog.canStartNextFrame() || !this.isActiveDeeply() || (this.mySkipButton != null && this.mySkipButton.isPressed()))
                     return;
-                GameContext.audioManager.A("ui/button_click", false, 8, false);
+                GameContext.audioManager.playSound("ui/button_click", false, 8, false);
                 this.currentDialog.cancelJob();
                 this.currentDialog.startNextFrame();
             }));

@@ -135,7 +135,7 @@ namespace ni.game.logic.actions
                     GameContext.audioManager.stopAudioSource(source);
                 }
 
-                source = GameContext.audioManager.getAudioSource(soundPath, true, sameCountLimit);
+                source = GameContext.audioManager.playSound(soundPath, true, sameCountLimit);
                 if (source == null)
                 {
                     soundComponent.myBlackboard.removeObject(soundLabel);
@@ -146,7 +146,7 @@ namespace ni.game.logic.actions
             }
             else
             {
-                var audioSource = GameContext.audioManager.getAudioSource(soundPath, false, 3);
+                var audioSource = GameContext.audioManager.playSound(soundPath, false, 3);
                 if (audioSource == null)
                 {
                     return;
@@ -163,7 +163,7 @@ namespace ni.game.logic.actions
                     var repeater = GameContext.jobProcessor.Schedule((int) (period * 1000 + delayBetweenSounds),
                         delegate
                         {
-                            GameContext.audioManager.getAudioSource(soundPath, false, 8, false);
+                            GameContext.audioManager.playSound(soundPath, false, 8, false);
                         }, "soundRepeater", true, count - 1);
 
                     LevelObject.getLevelObject().addDestroyHandler(new HookHandler(() =>

@@ -70,7 +70,7 @@ namespace rescueteam.ui
 						}
 					}
 					
-					GameContext.audioManager.play2DOneShotVariableSound("ui/button", false, 3);
+					GameContext.audioManager.playSound("ui/button", false, 3);
 					
 					showNow();
 					ITweener scaleTween = TweenFactory.BuildTransformDropTween(transform, false, 0.5f);

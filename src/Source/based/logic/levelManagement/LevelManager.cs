@@ -130,7 +130,7 @@ namespace ni.game.based {
                 UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
             }
             this.myScenes.Clear();
-            GameContext.resourceManager.unloadUnusedResources();
+            GameContext.resourceManager.UnloadUnused();
         }
 
         public string sceneName() {

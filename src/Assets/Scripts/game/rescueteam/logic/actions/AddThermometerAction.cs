@@ -117,7 +117,7 @@ namespace rescueteam.logic.actions {
                 this.setProgressBarValue(fValue);
                 if (fValue >= timeCoeff && !myIsProgressbarOnTop) {
                     myIsProgressbarOnTop = true;
-                    GameContext.audioManager.PlaySound("thermometer_fly");
+                    GameContext.audioManager.playSound("thermometer_fly");
 
                     if (this.myProgressbarControlMovingTweenUp == null) {
                         Vector3 deltaPosition = ComponentUtils.WithZ(myProgressbarControlPosition1 - myProgressbarControlPosition0);
@@ -132,7 +132,7 @@ namespace rescueteam.logic.actions {
                     this.myProgressbarControlMovingTweenUp.Rewind();
                     TweenManager.Add(myProgressbarControlMovingTweenUp);
 
-                    GameContext.audioManager.PlaySound("alarm");
+                    GameContext.audioManager.playSound("alarm");
 
                     RescueTeamUIHelper.addCirclesEffect(entity, SystemStrings.str_red, 100500);
                 }
@@ -184,7 +184,7 @@ namespace rescueteam.logic.actions {
                         Vector3 deltaPosition = ComponentUtils.WithZ(myProgressbarControl.transform.position - myProgressbarControlPosition0);
                         Vector3 deltaScale = myProgressbarControl.transform.localScale - progressbarControlScale0;
 
-                        GameContext.audioManager.PlaySound("temperature_stop");
+                        GameContext.audioManager.playSound("temperature_stop");
 
                         this.myProgressbarControlMovingTweenDown = new FloatTween(1.5f, 1, 0, EaseFunctions.EaseInOut, delegate (object val) {
                             float fVal = (float)val;
@@ -193,7 +193,7 @@ namespace rescueteam.logic.actions {
                         }, false);
 
                         myProgressbarControlMovingTweenDown.SetCallback(delegate () {
-                            GameContext.audioManager.PlaySound("temperature_start");
+                            GameContext.audioManager.playSound("temperature_start");
                             myIsProgressbarOnTop = false;
                             myProgressbarControlMovingTweenDown.destroy();
                         });
