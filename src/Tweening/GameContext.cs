@@ -1,5 +1,6 @@
 using ni.events;
 using ni.game.logic;
+using UnityEngine;
 
 namespace Tweening
 {
@@ -16,11 +17,30 @@ namespace Tweening
         public static readonly LogicManager globalLogicManager = new LogicManager();
 
         private static readonly Logger myLogger = new Logger(null);
+        private static long myLastId;
 
         /// <summary>The logger of a channel; null gives the general, untagged one.</summary>
         public static Logger getLogger(LogLevel level)
         {
             return level == null ? myLogger : level.getLogger();
+        }
+
+        /// <summary>The camera the scene is seen through (the one the host made).</summary>
+        public static Camera getCamera()
+        {
+            return Camera.main;
+        }
+
+        public static bool hasCamera()
+        {
+            return Camera.main != null;
+        }
+
+        /// <summary>A new id, above every earlier one (of this run and, being time based, of earlier runs).</summary>
+        public static long nextId()
+        {
+            myLastId = System.Math.Max(myLastId + 1, System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerMillisecond);
+            return myLastId;
         }
     }
 }
