@@ -55,7 +55,7 @@ namespace ni.ui
 			GameContext.eventRouter.fireEvent(new MainMenuHidePopupEvent());
 
 			myUserNameInputField = getChildByName<InputFieldObject>("UserNameInputField");
-			myUserNameInputField.setText(GameContext.locale.get(NEW_PLAYER_NAME));
+			myUserNameInputField.setText(GameContext.locale.LocalizeKey(NEW_PLAYER_NAME));
 			myCorrectFieldL = getChildByName<MeshAnimatorObject>("correctFieldL");
 			myCorrectFieldR = getChildByName<MeshAnimatorObject>("correctFieldR");
 			myIncorrectFieldL = getChildByName<MeshAnimatorObject>("incorrectFieldL");
@@ -106,7 +106,7 @@ namespace ni.ui
 						var playerName = myUserNameInputField.getText();
 						if (GameContext.userProfile.isPlayerNameUnique(playerName))
 						{
-							GameContext.userProfile.setLastPlayerIndex(GameContext.userProfile.getLastPlayerIndex() - 1);
+							GameContext.userProfile.createPlayer(playerName);
 							if (myClosedDelegate != null)
 							{
 								myClosedDelegate();
@@ -115,7 +115,7 @@ namespace ni.ui
 						}
 						else
 						{
-							setErrorText(string.Format(GameContext.locale.get(PLAYER_ALREADY_EXISTS), playerName));
+							setErrorText(string.Format(GameContext.locale.LocalizeKey(PLAYER_ALREADY_EXISTS), playerName));
 						}
 					}
 					else
