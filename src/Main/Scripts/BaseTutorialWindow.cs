@@ -45,7 +45,7 @@ namespace ni.game.tutorial
         {
             base.onCreated();
             registerForUpdates();
-            addDestroyHandler(new HookHandler(() => TweenManager.destroy(myClickToContinueTextTween)));
+            addDestroyHandler(new HookHandler(() => TweenManager.removeTween(myClickToContinueTextTween)));
         }
 
         public void setBoxText(string text)
@@ -86,10 +86,10 @@ namespace ni.game.tutorial
 
             if (myHideTutorialsCheckbox != null)
             {
-                myHideTutorialsCheckbox.setChecked(!GameContext.userProfile.getBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+                myHideTutorialsCheckbox.setChecked(!GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
                 myHideTutorialsCheckbox.addListener(delegate
                 {
-                    GameContext.userProfile.setValue("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());
+                    GameContext.userProfile.putBoolValue("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());
                     GameContext.userProfile.save(false);
                 });
             
@@ -113,9 +113,9 @@ namespace ni.game.tutorial
             {
                 if (myClickToContinueTextTween == null)
                 {
-                    myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myClickToContinueText, false, 1.0f, 0.0f, 1.0f, null), false).setLooped(true);
+                    myClickToContinueTextTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myClickToContinueText, false, 1.0f, 0.0f, 1.0f, null), false).Play(true);
                 }
-                TweenManager.runTween(myClickToContinueTextTween);
+                TweenManager.addTween(myClickToContinueTextTween);
             }
             
             myTutorialText = getChildByName<TextObjectTMP>("TutorialText");

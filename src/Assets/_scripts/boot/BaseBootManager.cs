@@ -139,21 +139,21 @@ namespace ni.core
 
             if (GameContext.locale != null)
             {
-                GameContext.COMPANY_NAME = GameContext.locale.getString(SystemStrings.str_companyNameKey);
-                GameContext.PRODUCT_NAME = GameContext.locale.getString(SystemStrings.str_productNameKey);
+                GameContext.COMPANY_NAME = GameContext.locale.LocalizeKey(SystemStrings.str_companyNameKey);
+                GameContext.PRODUCT_NAME = GameContext.locale.LocalizeKey(SystemStrings.str_productNameKey);
             }
 
             LocaleLoadedEvent.addListener((evt) =>
             {
-                GameContext.COMPANY_NAME     = GameContext.locale.getString(SystemStrings.str_companyNameKey);
-                GameContext.PRODUCT_NAME     = GameContext.locale.getString(SystemStrings.str_productNameKey);
+                GameContext.COMPANY_NAME     = GameContext.locale.LocalizeKey(SystemStrings.str_companyNameKey);
+                GameContext.PRODUCT_NAME     = GameContext.locale.LocalizeKey(SystemStrings.str_productNameKey);
 
             });
             
             GameContext.eventRouter.registerListener<LevelUnLoadedEvent>((evt) =>
             {
                 AchieveManager.save("achieve");
-                GameContext.userProfile._sys_save(false);
+                GameContext.userProfile.save(false);
                 ManuscriptEngine.removeAll();
                 TweenManager.destroyGameplayTweens();
                 if (myCurrentDialog != null)
@@ -220,7 +220,7 @@ namespace ni.core
 
         public static void tryToChangePlayer(int playerIndex, ActionCallback complete = null)
         {
-            if(GameContext.userProfile.getCurrentPlayerIndex() == 0) {
+            if(GameContext.userProfile.getPlayersCount() == 0) {
                 GameContext.jobProcessor.Schedule(100, delegate
                 {
                     GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0(), WindowType.System, null);
@@ -236,8 +236,8 @@ namespace ni.core
                     GameContext.jobProcessor.Schedule(0, delegate
                     {
                         InfoWindow infoWindow = GameContext.windowManager.openWindowWithFog<InfoWindow>(GameSettings.InfoWindowPath(), WindowType.System, null);
-                        infoWindow.setInfoText(String.Format(GameContext.locale.getString(PROFILE_ERROR), GameContext.userProfile.getPlayerName(playerIndex)));
-                        GameContext.userProfile.delPlayer(playerIndex);
+                        infoWindow.setInfoText(String.Format(GameContext.locale.LocalizeKey(PROFILE_ERROR), GameContext.userProfile.getPlayerName(playerIndex)));
+                        GameContext.userProfile.deletePlayer(playerIndex);
                         infoWindow.setClosedDelegate(() => {
                             tryToChangePlayer(0);
                         });
@@ -313,7 +313,7 @@ namespace ni.core
             }, () => true);
                 
 
-            GameContext.locale.setLanguage(GameSettings.Locale());
+            GameContext.locale.LoadLocale(GameSettings.Locale());
             Color c = GameContext.getCamera().backgroundColor;
             c = Color.black;
             c.a = 1;
@@ -414,9 +414,9 @@ namespace ni.core
             addLoadingJob(delegate
             {
                 if (GameSettings.CollectorsEdition()) {
-                    setWindowTitle(Application.productName, GameContext.locale.getString(SystemStrings.str_productNameCEKey));
+                    setWindowTitle(Application.productName, GameContext.locale.LocalizeKey(SystemStrings.str_productNameCEKey));
                 } else {
-                    setWindowTitle(Application.productName, GameContext.locale.getString(SystemStrings.str_productNameKey));
+                    setWindowTitle(Application.productName, GameContext.locale.LocalizeKey(SystemStrings.str_productNameKey));
                 }
                 
                 //  clean all existing scenes
@@ -534,7 +534,7 @@ namespace ni.core
         protected virtual void onLevelLoadedHandler(LevelLoadedEvent anEvent) {
             GameContext.startExecCameraActions();
             if((!GameSettings.DebugMode() && LogicHelper.isLevelWasCompletedFullNumber(anEvent.levelObject.getLevelNum()))
-                || !GameContext.userProfile.getPropertyAsBool("CURRENT_HINT_CHECKBOX_STATE", true) ) {
+                || !GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", true) ) {
                 ManuscriptEngine.removeScriptsByType(SystemStrings.str_tutorial);
             } else {
                 ManuscriptEngine.addCompletedDelegateForScriptsByType(SystemStrings.str_tutorial, delegate
@@ -561,7 +561,7 @@ namespace ni.core
         protected virtual void onChangePlayerHandler(PlayerChangedEvent evt)
         {
             LogicHelper.setTutorialsPermissions();
-            Str gameplayMode = GameContext.userProfile.getProperty(SystemStrings.str_gameplayMode.String);
+            Str gameplayMode = GameContext.userProfile.getStringValue(SystemStrings.str_gameplayMode.String);
             if (!Str.isNullOrEmpty(gameplayMode)) {
                 GameContext.setGameplayMode(gameplayMode, false);
             } else {
@@ -1014,7 +1014,7 @@ namespace ni.core
 
         public static void loadCameraFilterIfNecessary() {
             if (GameContext.hasCamera()) {
-                var saturation = GameContext.userProfile.getPropertyAsFloat(GameContext.userProfile.getCurrentPlayerId(), "HSBA.saturation", 0);
+                var saturation = GameContext.userProfile.getFloat(GameContext.userProfile.getCurrentPlayerId(), "HSBA.saturation", 0);
                 if (NIMathUtils.notZero(saturation)) {
                     var cameraFilter = ComponentUtils.getOrCreateComponent<HsbaEffect>(GameContext.getCamera().gameObject); 
                     cameraFilter._HSLAAdjust = new Vector4(0, saturation , 0, 1);

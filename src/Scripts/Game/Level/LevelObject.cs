@@ -420,7 +420,7 @@ namespace ni.game.based
 			}
 
 			meshRenderer.sharedMaterial = MaterialUtils.allocMaterialHSBA("FogShaderMaterial");
-			var tex = GameContext.resourceManager.getResource<Texture>(ni.game.logic.SystemStrings.str_blackPixelPath);
+			var tex = GameContext.resourceManager.GetResource<Texture>(ni.game.logic.SystemStrings.str_blackPixelPath);
 			meshRenderer.sharedMaterial.mainTexture = tex.GetObject();
 			meshRenderer.sharedMaterial.SetVector("_HSLAAdjust", new Vector4(0, 0, 0, darknessAlpha));
 
@@ -494,7 +494,7 @@ namespace ni.game.based
 			rain.getEntity().GetComponent<TweenController>(TweenController.index)
 				.AddTween(Str.create("lightning"), tweenGroup);
 
-			TweenManager.add(tweenGroup);
+			TweenManager.addTween(tweenGroup);
 
 			if (!GameContext.isInEditorMode())
 			{
@@ -527,8 +527,8 @@ namespace ni.game.based
 
 			blackHolder.setAlpha(1f);
 			blackHolder.IsBlending = true;
-			blackHolder.SrcMode = BlendingMode.One;
-			blackHolder.DstMode = BlendingMode.OneMinusSrcAlpha;
+			blackHolder.SrcMode = (int)UnityEngine.Rendering.BlendMode.One;
+			blackHolder.DstMode = (int)UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha;
 			blackHolder.updateShader();
 
 			whiteHolder.setAlpha(0f);
@@ -558,7 +558,7 @@ namespace ni.game.based
 			entity.GetComponent<TweenController>(TweenController.index)
 				.AddTween(Str.create("lightning"), tweenGroup);
 
-			TweenManager.add(tweenGroup);
+			TweenManager.addTween(tweenGroup);
 
 			if (!GameContext.isInEditorMode())
 			{
@@ -572,7 +572,7 @@ namespace ni.game.based
 
 		ITweener createLightnessTween(float duration, float startValue, float finishValue, RendererHolder rh)
 		{
-			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
+			return new FloatTween(duration, startValue, finishValue, EaseFunctions2.Linear, (object value) =>
 			{
 				float val = (float)value;
 				rh.setAlpha(val);
@@ -582,7 +582,7 @@ namespace ni.game.based
 
 		ITweener createCameraLightnessTween(float duration, float startValue, float finishValue)
 		{
-			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
+			return new FloatTween(duration, startValue, finishValue, EaseFunctions2.Linear, (object value) =>
 			{
 				float val = (float)value;
 				var proc = ComponentUtils.getOrCreateComponent<HsbaEffect>(GameContext.getCamera());

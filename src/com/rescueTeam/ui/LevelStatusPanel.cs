@@ -164,7 +164,7 @@ namespace rescueteam.ui
 
 							if (myTimeProgressBarBlinkingTween == null)
 							{
-								myTimeProgressBarBlinkingTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myTimeProgressBar.myMeshAnimator.rendererHolder, false, 1f, 0f, 1f, null), false).setLooped(true);
+								myTimeProgressBarBlinkingTween = new TweenGroup(TweenFactory.BuildAlphableFadeTween(myTimeProgressBar.myMeshAnimator.rendererHolder, false, 1f, 0f, 1f, null), false).Play(true);
 							}
 
 							myTimeProgressBarBlinkingTween.Rewind();
@@ -223,7 +223,7 @@ namespace rescueteam.ui
 
 		public void setLevelNumberText(Str levelNumber)
 		{
-			setTextAsIs("LevelNumberText", string.Format(GameContext.locale.getString(Str.create("%level_number%")), levelNumber));
+			setTextAsIs("LevelNumberText", string.Format(GameContext.locale.LocalizeKey(Str.create("%level_number%")), levelNumber));
 		}
 
 		public void cancelTimeProgressbarUpdateJob()

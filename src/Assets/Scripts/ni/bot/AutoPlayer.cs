@@ -204,7 +204,7 @@ namespace App {
 
         private void StartFullBot() {
             OptionsWindow.lastTutorialScriptsState = false;
-            GameContext.userProfile.SetBool("CURRENT_HINT_CHECKBOX_STATE", false);
+            GameContext.userProfile.putBoolValue("CURRENT_HINT_CHECKBOX_STATE", false);
             myFullBotJob = GameContext.jobProcessor.Schedule(3000, Step, "FullBotJob", true, 0);
             myStarted = true;
         }
@@ -220,8 +220,8 @@ namespace App {
             myBotJob = GameContext.gameplayProcessor.Schedule(3000, delegate() {
                 IGenericIndexed<Entity> entities =
                     GameContext.entityEngine.getEntities(GameContext.entityEngine.createFilter(new[] {typeof(MeshAnimationComponent), typeof(NameComponent), typeof(EntityBindings)}).build());
-                for (int i = 0; i < entities.Count(); i++) {
-                    ForwardingEntity fsmBinder = (ForwardingEntity)entities.Get(i).GetOwner();
+                for (int i = 0; i < entities.size(); i++) {
+                    ForwardingEntity fsmBinder = (ForwardingEntity)entities.get(i).Unwrap();
 
                     if (fsmBinder.GetComponent<ObjectTransform>(ObjectTransform.index).IsDecor()) {
                         continue;
@@ -302,7 +302,7 @@ namespace App {
                                                 ni.utils.calc.CalcVarBase varBaseChange = changes[i];
                                                 int treshold = 100;
                                                 if (varBaseChange
-                                                        .getValue() <
+                                                        .getValue().asFloat() <
                                                     5.0f) {
                                                     treshold = 5;
                                                 }

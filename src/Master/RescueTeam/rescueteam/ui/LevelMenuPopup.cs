@@ -70,12 +70,12 @@ namespace rescueteam.ui
 						}
 					}
 					
-					GameContext.audioManager.play2DOneShotVariableSound("ui/button", false, 3);
+					GameContext.audioManager.playSound("ui/button", false, 3);
 					
 					showNow();
 					ITweener scaleTween = TweenFactory.BuildTransformDropTween(transform, false, 0.5f);
 					scaleTween.Rewind();
-					TweenManager.start(scaleTween);
+					TweenManager.addTween(scaleTween);
 				}
 			});
 			
