@@ -1804,7 +1804,7 @@ namespace Editor
             IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.createFilter(new Type[] { typeof(SpotComponent) }).build());
             for (int i = 0; i < spots.size(); i++)
             {
-                ForwardingEntity entity = (ForwardingEntity)spots.get(i).GetEntity();
+                ForwardingEntity entity = (ForwardingEntity)spots.get(i).Unwrap();
                 ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 LayerState.SetEntityVisible(entity, visible && LayerState.IsVisible(component.GetLayer()));
             }

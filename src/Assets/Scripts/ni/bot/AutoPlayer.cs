@@ -204,7 +204,7 @@ namespace App {
 
         private void StartFullBot() {
             OptionsWindow.lastTutorialScriptsState = false;
-            GameContext.userProfile.SetBool("CURRENT_HINT_CHECKBOX_STATE", false);
+            GameContext.userProfile.putBoolValue("CURRENT_HINT_CHECKBOX_STATE", false);
             myFullBotJob = GameContext.jobProcessor.Schedule(3000, Step, "FullBotJob", true, 0);
             myStarted = true;
         }
@@ -221,7 +221,7 @@ namespace App {
                 IGenericIndexed<Entity> entities =
                     GameContext.entityEngine.getEntities(GameContext.entityEngine.createFilter(new[] {typeof(MeshAnimationComponent), typeof(NameComponent), typeof(EntityBindings)}).build());
                 for (int i = 0; i < entities.size(); i++) {
-                    ForwardingEntity fsmBinder = (ForwardingEntity)entities.get(i).GetOwner();
+                    ForwardingEntity fsmBinder = (ForwardingEntity)entities.get(i).Unwrap();
 
                     if (fsmBinder.GetComponent<ObjectTransform>(ObjectTransform.index).IsDecor()) {
                         continue;
