@@ -816,6 +816,7 @@ namespace ni.core
             }
             GameContext.updateCamera();
             FrameUpdater.update();
+            GameContext.windowManager.update();
             TweenManager.update();
             ManuscriptEngine.update();
             Vector3 newRightTopPoint = GameContext.getCamera().ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));

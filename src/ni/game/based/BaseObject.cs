@@ -771,6 +771,13 @@ namespace ni.game.based
             return myHoverCollider;
         }
 
+        /// <summary>The object whose hover collider this is, if any.</summary>
+        public static BaseObject getHoverColliderObject(Collider collider)
+        {
+            BaseObject owner;
+            return collider != null && ourHoverColliders.TryGetValue(collider, out owner) ? owner : null;
+        }
+
         public void clearHoverCollider()
         {
             if (myHoverCollider != null)
