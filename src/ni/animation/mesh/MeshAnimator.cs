@@ -1,0 +1,683 @@
+using System.Collections.Generic;
+using App;
+using Audio;
+using Collections;
+using Editor;
+using EditorEvents;
+using ni.game.based;
+using ni.game.logic;
+using ni.serialization;
+using ni.utils.str;
+using UnityEngine;
+
+namespace ni.animation.mesh
+{
+    /// <summary>
+    ///     A picture that plays sequences of frames cut from an atlas, as its data (AnimatorRegistry) describes them.
+    ///     A sequence may be filmed from several cameras ("walk/0".."walk/7" in the data), may have an intro
+    ///     ("walkIn"), an outro ("walkOut") and the forms shown when the object appears ("walkNew") or goes ("walkDel").
+    ///     A composite draws nothing itself: its parts, other animators, move and change as its key frames say.
+    /// </summary>
+    public class MeshAnimator : BaseObject, ISceneUpdatable
+    {
+        private static readonly string[] str_suffixes = { "In", "Out", "New", "Del" };
+        private static readonly int[] triangles = { 0, 1, 2, 0, 2, 3 };
+
+        private readonly ActionList<Str> mySequenceNames = new ActionList<Str>(8);
+        private readonly KeyValueMap<Str, Sequence> mySequences = new KeyValueMap<Str, Sequence>();
+        private readonly ActionList<Sequence> myQueue = new ActionList<Sequence>(4);
+
+        private Sequence myMainSequence;
+        private Sequence myPlayingSequence;
+        private int myCameraIndex;
+        private int myFrameIndex;
+        private float myTime;
+        private bool myComposite;
+        private ActionCallback myEndAnimationHook;
+        private ActionCallback myStopCallback;
+        private Mesh myMesh;
+        private AnimationComponent myDeltaTimeUpdaterComponent;
+
+        public MeshAnimator()
+        {
+            myNeedInternalLayout = false;
+        }
+
+        public AnimationComponent DeltaTimeUpdaterComponent
+        {
+            get { return myDeltaTimeUpdaterComponent; }
+        }
+
+        public AnimationComponent Animation
+        {
+            get { return myDeltaTimeUpdaterComponent; }
+        }
+
+        protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
+        {
+            thisEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator = this;
+
+            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(AnimationComponent.index);
+            myDeltaTimeUpdaterComponent.Bind(this, true);
+
+            myMesh = new Mesh();
+            gameObject.AddComponent<MeshFilter>().mesh = myMesh;
+            rendererHolder = new RendererHolder(gameObject.AddComponent<MeshRenderer>(), TransformDataComponent, () => { return true; });
+            thisEntity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
+        }
+
+        public override Str getAnimatorType()
+        {
+            return SystemStrings.str_meshAnimator;
+        }
+
+        /// <summary>
+        ///     Reads the animator from its object data; a level or window entry naming a registered object
+        ///     ({"class": ..., "name": ...}) reads that object's data first.
+        /// </summary>
+        public override void unSerialize(JsonSerializer serializer)
+        {
+            setName(serializer.getStr("name"));
+
+            if (!Str.isNullOrEmpty(serializer.getStr("class")) && !Str.isNullOrEmpty(myName))
+            {
+                JsonSerializer registeredData = AnimatorRegistry.getJson(myName);
+                if (registeredData != null)
+                {
+                    unSerialize(registeredData);
+                    base._unSerializeImpl(serializer, false);
+                    return;
+                }
+            }
+
+            name = "MA: " + myName;
+            myComposite = serializer.getBool("composite");
+
+            Str atlas = serializer.getStr("atlas");
+            Texture texture = Str.isNullOrEmpty(atlas) ? null : Resources.Load<Texture>("Common/" + atlas.String);
+            rendererHolder.setTexture(texture != null ? texture : new Texture2D(1, 1));
+
+            JsonSerializer.Array sequences = serializer.getArray("sequences");
+            for (int i = 0; sequences != null && i < sequences.size(); i++)
+            {
+                readSequence(sequences.getItem(i));
+            }
+            linkSequences();
+
+            JsonSerializer.Array parts = serializer.getArray("parts");
+            for (int i = 0; parts != null && i < parts.size(); i++)
+            {
+                JsonSerializer part = parts.getItem(i);
+                BaseObject partObject = AnimatorRegistry.createFromResource(part.getStr("object"));
+                addPart(part.getStr("name"), partObject, Vector3.zero, part.getEnum<PartTypeEnum>("type"), true);
+            }
+
+            rendererHolder.updateShader();
+            if (mySequenceNames.size() > 0)
+            {
+                setSequence(getDefaultSequence(), SequenceSwitchType.Force);
+            }
+        }
+
+        private void readSequence(JsonSerializer data)
+        {
+            string fullName = data.getString("name");
+            int camera = -1;
+            int slash = fullName.LastIndexOf('/');
+            if (slash != -1 && int.TryParse(fullName.Substring(slash + 1), out camera))
+            {
+                fullName = fullName.Substring(0, slash);
+            }
+            Str name = Str.create(fullName);
+
+            Sequence sequence = new Sequence();
+            int fps = AnimatorRegistry.getFPSFromRegistry(myName.String, fullName);
+            sequence.myFPS = fps != -1 ? fps : data.getInt("fps", 30);
+            sequence.myCopyCamera = data.getInt("copyCamera", -1);
+            sequence.isOriginalSequence = data.getBool("original");
+            sequence.isFlippedSequence = data.getBool("flipped");
+            sequence.myFramesCountForComposite = data.getInt("compositeFrames", 0);
+
+            JsonSerializer.Array frames = data.getArray("frames");
+            sequence.myFrames = new Frame[frames == null ? 0 : frames.size()];
+            for (int i = 0; i < sequence.myFrames.Length; i++)
+            {
+                sequence.myFrames[i] = AnimatorRegistry.readFrame(frames, i);
+            }
+
+            JsonSerializer.Array keyFrames = data.getArray("keyframes");
+            if (keyFrames != null)
+            {
+                sequence.myKeyFrames = new ActionList<KeyFrame>(keyFrames.size());
+                for (int i = 0; i < keyFrames.size(); i++)
+                {
+                    KeyFrame keyFrame = new KeyFrame();
+                    keyFrame.unSerialize(keyFrames.getItem(i));
+                    sequence.myKeyFrames.add(keyFrame);
+                }
+            }
+
+            if (camera == -1)
+            {
+                _sys_addSequence(name, sequence);
+                return;
+            }
+
+            Sequence cameras = mySequences.get(name);
+            if (cameras == null)
+            {
+                cameras = new Sequence();
+                cameras.myCameras = new ActionList<Sequence>(8);
+                _sys_addSequence(name, cameras);
+            }
+            cameras.myFPS = sequence.myFPS;
+            cameras.myCameras.set(camera, sequence);
+        }
+
+        /// <summary>Gives each sequence its intro, outro, appearing and going forms found by name ("walkIn" for "walk").</summary>
+        private void linkSequences()
+        {
+            for (int i = 0; i < mySequenceNames.size(); i++)
+            {
+                Str name = mySequenceNames.get(i);
+                Sequence sequence = mySequences.get(name);
+                for (int s = 0; s < str_suffixes.Length; s++)
+                {
+                    Sequence form = mySequences.get(Str.create(name.String + str_suffixes[s]));
+                    if (form == null)
+                    {
+                        continue;
+                    }
+                    form.mainSequence = sequence;
+                    form.mainSequenceName = name;
+                    switch (s)
+                    {
+                        case 0: sequence.inSequence = form; break;
+                        case 1: sequence.outSequence = form; break;
+                        case 2: sequence.newSequence = form; break;
+                        default: sequence.delSequence = form; break;
+                    }
+                }
+            }
+        }
+
+        public void _sys_addSequence(Str name, Sequence sequence)
+        {
+            if (!mySequences.containsKey(name))
+            {
+                mySequenceNames.add(name);
+            }
+            sequence.myIndex = mySequenceNames.indexOf(name);
+            mySequences.set(name, sequence);
+        }
+
+        public void _sys_removeSequence(Str name)
+        {
+            if (!mySequences.remove(name))
+            {
+                return;
+            }
+            mySequenceNames.remove(name);
+            for (int i = 0; i < mySequenceNames.size(); i++)
+            {
+                mySequences.get(mySequenceNames.get(i)).myIndex = i;
+            }
+        }
+
+        /// <summary>A composite draws no frames of its own, only its parts.</summary>
+        public void _sys_setComposite(bool composite)
+        {
+            myComposite = composite;
+        }
+
+        /// <summary>The names of the sequences, in the order of the data.</summary>
+        public ActionList<Str> getSequences()
+        {
+            return mySequenceNames;
+        }
+
+        /// <summary>A sequence by name; "walk/3" names camera 3 of "walk". Null when there is none.</summary>
+        public Sequence getSequence(Str name)
+        {
+            Sequence sequence = mySequences.get(name);
+            int slash = name.String.LastIndexOf('/');
+            int camera;
+            if (sequence == null && slash != -1 && int.TryParse(name.Substring(slash + 1), out camera))
+            {
+                Sequence cameras = mySequences.get(Str.create(name.String.Substring(0, slash)));
+                return cameras == null || cameras.myCameras == null ? null : cameras.myCameras.get(camera);
+            }
+            return sequence;
+        }
+
+        public Sequence getSequence(int index)
+        {
+            return mySequences.get(mySequenceNames.get(index));
+        }
+
+        public Str getSequenceName(int index)
+        {
+            return mySequenceNames.get(index);
+        }
+
+        /// <summary>The sequence an object shows when nothing else is asked: idle0 when it has one, else the first.</summary>
+        public int getDefaultSequence()
+        {
+            int index = mySequenceNames.indexOf(SystemStrings.str_idle0);
+            return index == -1 ? 0 : index;
+        }
+
+        public int getCurrentSequenceIndex()
+        {
+            return myMainSequence == null ? -1 : myMainSequence.myIndex;
+        }
+
+        /// <summary>The name of the sequence playing now (an intro, an outro...), or with <paramref name="main"/> of the one asked for.</summary>
+        public Str getCurrentSequenceName(bool main = false)
+        {
+            Sequence sequence = main ? myMainSequence : myPlayingSequence;
+            return sequence == null ? Str.Empty : mySequenceNames.get(sequence.myIndex);
+        }
+
+        /// <summary>The sequence playing now, with its cameras.</summary>
+        public Sequence getBaseSequence()
+        {
+            return myPlayingSequence;
+        }
+
+        /// <summary>The frames playing now: the current camera's of the sequence playing.</summary>
+        public Sequence getCurrentSequence()
+        {
+            return getCameraSequence(myPlayingSequence);
+        }
+
+        private Sequence getCameraSequence(Sequence sequence)
+        {
+            if (sequence == null || sequence.myCameras == null)
+            {
+                return sequence;
+            }
+            Sequence camera = sequence.myCameras.get(myCameraIndex);
+            for (int i = 0; camera == null && i < sequence.myCameras.size(); i++)
+            {
+                camera = sequence.myCameras.get(i);
+            }
+            return camera;
+        }
+
+        public void setSequence(int index, SequenceSwitchType switchType = SequenceSwitchType.Normal)
+        {
+            setSequence(mySequenceNames.get(index), switchType);
+        }
+
+        /// <summary>
+        ///     Plays a sequence. Normally the sequence playing ends with its outro and the new one starts with its intro;
+        ///     New starts it with its appearing form; Force starts it at once. Asking again for the sequence playing changes nothing.
+        /// </summary>
+        public void setSequence(Str name, SequenceSwitchType switchType = SequenceSwitchType.Normal)
+        {
+            Sequence target = name == null ? null : mySequences.get(name);
+            if (target == null)
+            {
+                throw new ParseException("No sequence " + name + " in animator " + myName);
+            }
+            if (switchType == SequenceSwitchType.Normal && target == myMainSequence)
+            {
+                return;
+            }
+
+            myQueue.clear();
+            myStopCallback = null;
+            if (switchType == SequenceSwitchType.Normal)
+            {
+                if (myMainSequence != null && myPlayingSequence == myMainSequence && myMainSequence.outSequence != null)
+                {
+                    myQueue.add(myMainSequence.outSequence);
+                }
+                if (target.inSequence != null)
+                {
+                    myQueue.add(target.inSequence);
+                }
+            }
+            else if (switchType == SequenceSwitchType.New && target.newSequence != null)
+            {
+                myQueue.add(target.newSequence);
+            }
+            myQueue.add(target);
+            myMainSequence = target;
+            play(myQueue.removeAt(0));
+        }
+
+        private void play(Sequence sequence)
+        {
+            myPlayingSequence = sequence;
+            myTime = 0f;
+            _resetKeyFrames(getCurrentSequence());
+            showFrame(0);
+        }
+
+        /// <summary>Calls the hook each time the sequence asked for comes to its end.</summary>
+        public void setEndAnimationHook(ActionCallback hook)
+        {
+            myEndAnimationHook = hook;
+        }
+
+        /// <summary>Plays the outro (or for Del, the going form) of the sequence before the animation stops; true when there is none and it stopped at once.</summary>
+        public bool _sys_stopFinalization(ActionCallback endOfAnimation, SequenceSwitchType sequenceSwitchType = SequenceSwitchType.Normal)
+        {
+            Sequence last = myMainSequence == null ? null : sequenceSwitchType == SequenceSwitchType.Del ? myMainSequence.delSequence : myMainSequence.outSequence;
+            if (last == null)
+            {
+                if (endOfAnimation != null)
+                {
+                    endOfAnimation();
+                }
+                return true;
+            }
+            myQueue.clear();
+            play(last);
+            myStopCallback = endOfAnimation;
+            return false;
+        }
+
+        public virtual void update(float deltaTime, float gameplayDeltaTime)
+        {
+            if (!DeltaTimeUpdaterComponent.CanPlay())
+            {
+                return;
+            }
+            advance(DeltaTimeUpdaterComponent.GetGameplayTime() ? gameplayDeltaTime : deltaTime);
+        }
+
+        /// <summary>Moves the animation on by some seconds: to the next frame at the sequence's fps, at its end to what follows or round again.</summary>
+        private void advance(float deltaTime)
+        {
+            Sequence frames = getCurrentSequence();
+            if (frames == null)
+            {
+                return;
+            }
+            myTime += deltaTime;
+            float fps = frames.myFPS * frames.mySpeedCoeff;
+            int count = getFrameCount(frames);
+            int frame = fps > 0f ? (int)(myTime * fps) : myFrameIndex;
+            if (frame < count)
+            {
+                if (frame != myFrameIndex)
+                {
+                    showFrame(frame);
+                }
+                return;
+            }
+
+            Sequence ended = myPlayingSequence;
+            if (myQueue.size() > 0)
+            {
+                float rest = myTime - count / fps;
+                play(myQueue.removeAt(0));
+                advance(rest);
+            }
+            else if (myStopCallback != null)
+            {
+                showFrame(count - 1);
+                ActionCallback stopped = myStopCallback;
+                myStopCallback = null;
+                stopped();
+                return;
+            }
+            else
+            {
+                myTime = Mathf.Repeat(myTime, count / fps);
+                _resetKeyFrames(frames);
+                showFrame(Mathf.Min((int)(myTime * fps), count - 1));
+            }
+
+            if (ended.endOfAnimationHook != null)
+            {
+                ended.endOfAnimationHook();
+            }
+            if (ended == myMainSequence && myEndAnimationHook != null)
+            {
+                myEndAnimationHook();
+            }
+        }
+
+        private static int getFrameCount(Sequence frames)
+        {
+            if (frames.myFramesCountForComposite > 0)
+            {
+                return frames.myFramesCountForComposite;
+            }
+            return frames.myFrames == null || frames.myFrames.Length == 0 ? 1 : frames.myFrames.Length;
+        }
+
+        /// <summary>Shows a frame of the sequence playing and puts the parts where its key frames say.</summary>
+        private void showFrame(int frame)
+        {
+            myFrameIndex = frame;
+            Sequence frames = getCurrentSequence();
+            if (frames == null)
+            {
+                return;
+            }
+            if (!myComposite && frames.myFrames != null && frames.myFrames.Length > 0)
+            {
+                Frame picture = frames.myFrames[Mathf.Min(frame, frames.myFrames.Length - 1)];
+                myMesh.vertices = picture.vertices;
+                myMesh.uv = picture.uv;
+                myMesh.triangles = triangles;
+            }
+            applyKeyFrames(frames, frame);
+        }
+
+        private void applyKeyFrames(Sequence frames, int frame)
+        {
+            if (frames.myKeyFrames == null)
+            {
+                return;
+            }
+            List<SequencePart> parts = getParts();
+            for (int p = 0; p < parts.Count; p++)
+            {
+                BaseObject part = parts[p].mySequencePart;
+                KeyFrame current = null;
+                KeyFrame next = null;
+                for (int i = 0; i < frames.myKeyFrames.size(); i++)
+                {
+                    KeyFrame keyFrame = frames.myKeyFrames.get(i);
+                    if (keyFrame.myPart == null)
+                    {
+                        keyFrame.myPart = keyFrame.getPart(this);
+                    }
+                    if (keyFrame.myPart != part)
+                    {
+                        continue;
+                    }
+                    if (keyFrame.myFrame <= frame && (current == null || keyFrame.myFrame > current.myFrame))
+                    {
+                        current = keyFrame;
+                    }
+                    else if (keyFrame.myFrame > frame && (next == null || keyFrame.myFrame < next.myFrame))
+                    {
+                        next = keyFrame;
+                    }
+                }
+                if (current != null)
+                {
+                    current.apply(next, next == null ? 0f : (frame - current.myFrame) / (float)(next.myFrame - current.myFrame));
+                }
+            }
+        }
+
+        /// <summary>Shows a frame of the current sequence, its key frames run again.</summary>
+        public void setFrame(int frame)
+        {
+            Sequence frames = getCurrentSequence();
+            if (frames == null)
+            {
+                return;
+            }
+            frame = Mathf.Clamp(frame, 0, getFrameCount(frames) - 1);
+            float fps = frames.myFPS * frames.mySpeedCoeff;
+            myTime = fps > 0f ? frame / fps : 0f;
+            _resetKeyFrames(frames);
+            showFrame(frame);
+        }
+
+        public int getCurrentSequenceFrame()
+        {
+            return myFrameIndex;
+        }
+
+        public int SequenceFrameCount
+        {
+            get
+            {
+                Sequence frames = getCurrentSequence();
+                return frames == null ? 0 : getFrameCount(frames);
+            }
+        }
+
+        /// <summary>Makes the key frames of a sequence run their sequences and commands again when reached.</summary>
+        public void _resetKeyFrames(Sequence sequence)
+        {
+            if (sequence != null && sequence.myKeyFrames != null)
+            {
+                sequence._resetKeyFrames();
+            }
+        }
+
+        /// <summary>How long a sequence plays once, in seconds; 0 for a sequence it has not.</summary>
+        public float getSequenceDuration(Str name)
+        {
+            Sequence frames = getCameraSequence(mySequences.get(name));
+            if (frames == null || frames.myFPS <= 0f)
+            {
+                return 0f;
+            }
+            return getFrameCount(frames) / (frames.myFPS * frames.mySpeedCoeff);
+        }
+
+        /// <summary>Makes the intro of a sequence last the given milliseconds.</summary>
+        public void setInSequenceLength(Str name, int length)
+        {
+            Sequence sequence = mySequences.get(name);
+            if (sequence == null || sequence.inSequence == null || length <= 0)
+            {
+                return;
+            }
+            forEachCamera(sequence.inSequence, frames => frames.mySpeedCoeff = getFrameCount(frames) / frames.myFPS * 1000f / length);
+        }
+
+        public float getCurrentSequenceFPS()
+        {
+            Sequence frames = getCurrentSequence();
+            return frames == null ? 0f : frames.myFPS;
+        }
+
+        public void setCurrentSequenceFPS(float fps)
+        {
+            if (myMainSequence != null)
+            {
+                forEachCamera(myMainSequence, frames => frames.myFPS = fps);
+            }
+        }
+
+        public void setSequenceFPS(Str name, float fps)
+        {
+            Sequence sequence = mySequences.get(name);
+            if (sequence != null)
+            {
+                forEachCamera(sequence, frames => frames.myFPS = fps);
+            }
+        }
+
+        private static void forEachCamera(Sequence sequence, System.Action<Sequence> action)
+        {
+            action(sequence);
+            for (int i = 0; sequence.myCameras != null && i < sequence.myCameras.size(); i++)
+            {
+                if (sequence.myCameras.get(i) != null)
+                {
+                    action(sequence.myCameras.get(i));
+                }
+            }
+        }
+
+        /// <summary>How many cameras the sequence playing was filmed from (0 for one without cameras).</summary>
+        public int getCamerasCount()
+        {
+            Sequence sequence = myPlayingSequence ?? myMainSequence;
+            return sequence == null || sequence.myCameras == null ? 0 : sequence.myCameras.size();
+        }
+
+        public int getCameraIndex()
+        {
+            return myCameraIndex;
+        }
+
+        /// <summary>Shows the sequence from another camera, at the same frame.</summary>
+        public void setCameraIndex(int index)
+        {
+            if (index == myCameraIndex)
+            {
+                return;
+            }
+            myCameraIndex = index;
+            if (myPlayingSequence != null && myPlayingSequence.myCameras != null)
+            {
+                setFrame(myFrameIndex);
+            }
+        }
+
+        /// <summary>The part of that name, null when there is none.</summary>
+        public BaseObject getPart(Str name)
+        {
+            List<SequencePart> parts = getParts();
+            for (int i = 0; i < parts.Count; i++)
+            {
+                if (ReferenceEquals(parts[i].mySequenceName, name))
+                {
+                    return parts[i].mySequencePart;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The part drawn as the object's shadow, null when it has none.</summary>
+        public BaseObject getShadow()
+        {
+            List<SequencePart> parts = getParts();
+            for (int i = 0; i < parts.Count; i++)
+            {
+                if (parts[i].mySequencePart.PartType == PartTypeEnum.shadow)
+                {
+                    return parts[i].mySequencePart;
+                }
+            }
+            return null;
+        }
+
+        public Mesh getMesh()
+        {
+            return myMesh;
+        }
+
+        /// <summary>Keeps in a level the frame an animation stands still on.</summary>
+        public void serializeExtra(JsonSerializer serializer)
+        {
+            if (!DeltaTimeUpdaterComponent.IsPlaying() && myFrameIndex != 0)
+            {
+                serializer.add("frame", myFrameIndex);
+            }
+        }
+
+        public void unSerializeExtra(JsonSerializer serializer)
+        {
+            if (serializer.hasKey("frame"))
+            {
+                setFrame(serializer.getInt("frame"));
+            }
+        }
+    }
+}

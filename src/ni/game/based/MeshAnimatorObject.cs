@@ -1,0 +1,76 @@
+using ni.animation;
+using ni.animation.mesh;
+using ni.serialization;
+using ni.utils.str;
+using UnityEngine;
+
+namespace ni.game.based
+{
+    /// <summary>
+    ///     An object of a window or a level that shows an animator object by its resource name
+    ///     ({"resName": ...} in its data); the animator is its child.
+    /// </summary>
+    public class MeshAnimatorObject : BaseObject
+    {
+        public MeshAnimator myMeshAnimator;
+        private Str myResName = Str.Empty;
+
+        protected override void _unSerializeImpl(JsonSerializer serializer, bool callOnCreate)
+        {
+            base._unSerializeImpl(serializer, callOnCreate);
+            Str resName = serializer.getStr("resName");
+            if (!Str.isNullOrEmpty(resName))
+            {
+                setMesh(resName);
+            }
+        }
+
+        /// <summary>Shows the animator object of that name in place of the one shown, at its default sequence.</summary>
+        public virtual void setMesh(Str resName)
+        {
+            if (myMeshAnimator != null)
+            {
+                myMeshAnimator.destroy();
+            }
+            myResName = resName;
+            myMeshAnimator = AnimatorRegistry.createFromResource<MeshAnimator>(resName);
+            addChild(myMeshAnimator, Vector3.zero, false);
+        }
+
+        public Str getResName()
+        {
+            return myResName;
+        }
+
+        public void setSequence(Str name)
+        {
+            myMeshAnimator.setSequence(name);
+        }
+
+        public void setSequence(int index)
+        {
+            myMeshAnimator.setSequence(index);
+        }
+
+        public void setFrame(int frame)
+        {
+            myMeshAnimator.setFrame(frame);
+        }
+
+        public int getFrame()
+        {
+            return myMeshAnimator.getCurrentSequenceFrame();
+        }
+
+        public override void setAlpha(float value)
+        {
+            myMeshAnimator.setAlpha(value);
+        }
+
+        /// <summary>The size of the largest picture the animator shows, unscaled.</summary>
+        public Vector3 getBoundsSize()
+        {
+            return myMeshAnimator.calculateMaxAABB().size;
+        }
+    }
+}
