@@ -328,7 +328,7 @@ namespace ni.animation
                     }
                 }
 
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -368,7 +368,7 @@ namespace ni.animation
                     }
                 }
 
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -409,7 +409,7 @@ namespace ni.animation
                     }
                 }
 
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -466,7 +466,7 @@ namespace ni.animation
                     }
                 }
 
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -509,7 +509,7 @@ namespace ni.animation
                     }
                 }
 
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -552,7 +552,7 @@ namespace ni.animation
                     }
                 }
 
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -649,7 +649,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -690,7 +690,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -730,7 +730,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -771,7 +771,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -833,7 +833,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -890,7 +890,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -930,7 +930,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -970,7 +970,7 @@ namespace ni.animation
                 }
             }
 
-            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+            ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
             if (particleC != null)
             {
                 ActionList<ParticlesObject> particles = particleC.GetParticles();
@@ -1242,7 +1242,7 @@ namespace ni.animation
 
             if (myNeedUpdateParticles)
             {
-                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().getComponent<ParticlesComponent>(ParticlesComponent.index);
+                ParticlesComponent particleC = myTDC.GetBaseObject().getEntity().GetComponent<ParticlesComponent>(ParticlesComponent.index);
                 if (particleC != null)
                 {
                     ActionList<ParticlesObject> particles = particleC.GetParticles();

@@ -7,7 +7,9 @@ using EditorEvents;
 using ni.game.based;
 using ni.game.logic;
 using ni.serialization;
+using ni.utils.material;
 using ni.utils.str;
+using Tweening;
 using UnityEngine;
 
 namespace ni.animation.mesh
@@ -55,14 +57,16 @@ namespace ni.animation.mesh
 
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
-            thisEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator = this;
+            thisEntity.GetComponent<NameComponent>(GameContext.entityEngine.getComponentKey<NameComponent>());
+            thisEntity.GetComponent<MeshAnimationComponent>(GameContext.entityEngine.getComponentKey<MeshAnimationComponent>()).Animator = this;
 
-            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(AnimationComponent.index);
+            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.getComponentKey<AnimationComponent>());
             myDeltaTimeUpdaterComponent.Bind(this, true);
 
             myMesh = new Mesh();
             gameObject.AddComponent<MeshFilter>().mesh = myMesh;
             rendererHolder = new RendererHolder(gameObject.AddComponent<MeshRenderer>(), TransformDataComponent, () => { return true; });
+            rendererHolder.allocMaterial("meshAnimator", MaterialUtils.shaderHSBA);
             thisEntity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
         }
 
