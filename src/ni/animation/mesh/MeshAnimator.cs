@@ -76,7 +76,8 @@ namespace ni.animation.mesh
         }
 
         /// <summary>
-        ///     Reads the animator from its object data; a level or window entry naming a registered object
+        ///     Reads the animator from its object data (its largest picture from minX..maxY when the importer measured it);
+        ///     a level or window entry naming a registered object
         ///     ({"class": ..., "name": ...}) reads that object's data first.
         /// </summary>
         public override void unSerialize(JsonSerializer serializer)
@@ -96,6 +97,12 @@ namespace ni.animation.mesh
 
             name = "MA: " + myName;
             myComposite = serializer.getBool("composite");
+            if (serializer.hasKey("minX"))
+            {
+                Vector3 min = new Vector3(serializer.getFloat("minX"), serializer.getFloat("minY"), 0f);
+                Vector3 max = new Vector3(serializer.getFloat("maxX"), serializer.getFloat("maxY"), 0f);
+                setMaxAABB(new Bounds((min + max) / 2f, max - min));
+            }
 
             Str atlas = serializer.getStr("atlas");
             Texture texture = Str.isNullOrEmpty(atlas) ? null : Resources.Load<Texture>("Common/" + atlas.String);
@@ -121,6 +128,13 @@ namespace ni.animation.mesh
             {
                 setSequence(getDefaultSequence(), SequenceSwitchType.Force);
             }
+        }
+
+        /// <summary>Writes the object under its registered name, by which it is read again.</summary>
+        public override void serialize(JsonSerializer serializer)
+        {
+            base.serialize(serializer);
+            serializer.add("name", myName);
         }
 
         private void readSequence(JsonSerializer data)
