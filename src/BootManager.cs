@@ -17,18 +17,12 @@ using ni.game.achievements;
 using ni.game.logic.craft;
 using ni.game.gameresources.events;
 using ni.animation;
-using ni.animation.based;
 using ni.animation.mesh;
 using ni.game.briefings;
 using ni.utils.mesh;
 using ni.camera;
-using ni.debug;
-using ni.game.gtween;
-using ni.game.tutorials;
-using ni.game.decoration;
 using ni.utils.material;
 using ni.game.tutorial;
-using ni.ui.effects;
 using ni.game.logic.workqueue;
 
 using Tweening;
@@ -45,7 +39,6 @@ using rescueteam.manuscript;
 using rescueteam.ai;
 using rescueteam.ui;
 using rescueteam.ui.extra;
-using rescueteam.gui;
 
 
 namespace rescueteam {

@@ -4,7 +4,6 @@ using Editor;
 using ni.animation.mesh;
 using ni.game.logic;
 using ni.game.logic.enums;
-using ni.gui;
 using ni.audio;
 using ni.utils.math;
 using Tweening;

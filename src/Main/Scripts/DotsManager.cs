@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ni.events;
 using ni.game.based;
-using ni.game.based.spots;
 using ni.game.gameresources.events;
 using ni.utils.str;
 using UnityEngine;
@@ -9,7 +8,6 @@ using Tweening;
 using Editor;
 using EditorEvents;
 using App;
-using ILogger = ni.debug.ILogger;
 
 namespace ni.game.spots
 {

@@ -5,7 +5,6 @@ using ni.game.gameresources;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
-using ni.game.system.gameplay.jobs;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;

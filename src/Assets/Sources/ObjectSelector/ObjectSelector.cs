@@ -4,7 +4,6 @@ using UnityEngine;
 
 using ni.console;
 using ni.events;
-using ni.statislogger;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ni.events;
 using ni.core;
-using ni.utils.events;
 
 namespace rescueteam
 {

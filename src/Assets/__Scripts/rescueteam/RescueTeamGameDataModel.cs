@@ -6,8 +6,6 @@ using ni.utils.calc;
 using System;
 using ni.collections;
 using ni.game.logic;
-using ni.utils.assets;
-using ni.utils.misc;
 using Tweening;
 
 namespace rescueteam

@@ -2,7 +2,6 @@ using Audio;
 using Editor;
 using EditorEvents;
 using ni.events;
-using ni.gameObjectDescriptor;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;

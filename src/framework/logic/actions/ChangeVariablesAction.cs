@@ -1,7 +1,6 @@
 using Audio;
 using Collections;
 using EditorEvents;
-using ni.controls._2d.fow;
 using ni.events;
 using ni.game.based;
 using ni.serialization;

@@ -8,10 +8,8 @@ using ni.events;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.based.text;
-using ni.logic.profile;
 using ni.utils.str;
 using ni.utils.math;
-using ni.jobs;
 using Tweening;
 using Audio;
 

@@ -5,7 +5,6 @@ using ni.game.based.ui;
 using ni.game.based.text;
 using ni.utils.str;
 using ni.ui;
-using ni.ui.view.hint;
 using ni.game.gameresources.events;
 using ni.manuscript;
 using ni.logic;

@@ -1,4 +1,3 @@
-using SWS;
 using UnityEngine;
 using ni.animation;
 using ni.animation.mesh;
@@ -12,9 +11,6 @@ using ni.utils.math;
 using ni.utils.str;
 using System.Collections.Generic;
 using ni.game.gameresources.events;
-using ni.game.logic.sound;
-using ni.game.logic.behaviors;
-using ni.game.logic.stats;
 using Tweening;
 using Collections;
 using EditorEvents;

@@ -1,7 +1,6 @@
 using ni.game.based;
 using ni.serialization;
 using System.Collections.Generic;
-using ni.game.logic.behaviors;
 using ni.utils.calc;
 using ni.utils.str;
 using UnityEngine;

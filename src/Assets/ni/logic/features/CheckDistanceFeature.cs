@@ -1,6 +1,5 @@
 using UnityEngine;
 using ni.game.based;
-using ni.game.logic.behaviors;
 using ni.game.logic.actions;
 using ni.serialization;
 using ni.utils.calc;

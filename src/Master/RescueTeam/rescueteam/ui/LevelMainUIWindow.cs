@@ -10,29 +10,21 @@ using Collections;
 using App;
 using UnityEngine;
 using ni.ui;
-using ni.timers;
 using ni.sound;
-using ni.ui.actors;
 using ni.game.logic;
 using ni.game.based;
-using ni.game.based.extensions;
 using ni.events;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.collections;
-using ni.unity.utils.serializable;
 using ni.utils.str;
 using ni.game.gameresources;
 using ni.game.gameresources.events;
 using ni.game.logic.features;
 using ni.ui.borders;
-using ni.ui.freetxt;
-using ni.ui.mesh;
-using ni.ui.texts;
 using ni.game.logic.workqueue;
 using ni.game.based.ui;
 using ni.camera;
-using ni.server;
 
 namespace rescueteam.ui
 {

@@ -8,7 +8,6 @@ using UnityEngine;
 using ni.ui;
 using ni.sound;
 using ni.unity;
-using ni.sound.sounds;
 using ni.utils.str;
 using ni.game.based;
 using ni.game.based.ui;

@@ -1,10 +1,7 @@
 using Tweening;
-using ni.control.commands;
 using ni.events;
-using ni.framework.diagram;
 using ni.game.logic.features;
 using ni.game.logic.actions;
-using ni.game.logic.diagram;
 using ni.game.spots;
 using ni.serialization;
 using ni.utils;

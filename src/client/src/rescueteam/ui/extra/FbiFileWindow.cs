@@ -3,7 +3,6 @@ using ni.ui;
 using ni.core;
 using ni.utils.str;
 using ni.utils.calc;
-using ni.plugins.speech;
 using ni.utils.math;
 
 using ni.game.based;

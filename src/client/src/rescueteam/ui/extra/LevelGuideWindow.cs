@@ -9,7 +9,6 @@ using ni.game.based.text;
 using ni.game.logic;
 using ni.utils.math;
 using ni.animation.mesh;
-using ni.plugins.speech;
 using ni.game.based;
 using ni.game.based.ui;
 using Tweening;

@@ -12,7 +12,6 @@ using ni.animation.mesh;
 
 using EditorEvents;
 using Editor;
-using ni.utils.type;
 using ni.game.gameresources.events;
 using Tweening;
 using Audio;

@@ -5,7 +5,6 @@ using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils.str;
-using ni.utils.bb;
 using ni.ai.b3;
 
 using EditorEvents;

@@ -3,7 +3,6 @@ using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
-using ni.serialization.expression;
 using ni.utils;
 using ni.utils.str;
 

@@ -16,7 +16,6 @@ using ni.utils;
 using ni.utils.calc;
 using ni.utils.math;
 using ni.utils.str;
-using ni.views;
 using Tweening;
 
 namespace ni.game.logic.actions

@@ -5,7 +5,6 @@ using ni.game.based.text;
 using ni.game.briefings;
 using ni.game.logic;
 using ni.ui;
-using ni.ui.windows;
 using ni.utils.color;
 using ni.utils.str;
 using Tweening;
