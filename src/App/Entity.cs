@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EditorEvents;
 using ni.utils.bits;
 
@@ -127,6 +128,18 @@ namespace App
         {
             Entity holder = GetEntity();
             return index < holder.myComponents.Length ? holder.myComponents[index] as T : null;
+        }
+
+        /// <summary>The components, in the order of their registered indexes.</summary>
+        public IEnumerable<ComponentKey> getComponents()
+        {
+            for (int i = 0; i < myComponents.Length; i++)
+            {
+                if (myComponents[i] != null)
+                {
+                    yield return myComponents[i];
+                }
+            }
         }
 
         public virtual ComponentKey GetComponentByType(Type type)

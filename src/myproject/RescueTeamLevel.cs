@@ -589,7 +589,7 @@ namespace rescueteam
                     UnitsManager.insertBrain(workerEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
                     MeshAnimationComponent transformMeshComponent =
-                        workerEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        workerEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     transformMeshComponent.Animator().setSequence(SystemStrings.str_run0);
                     return workerEntity;
                 });
@@ -602,7 +602,7 @@ namespace rescueteam
                     UnitsManager.insertBrain(helicopterEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
                     MeshAnimationComponent transformMeshComponent =
-                        helicopterEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        helicopterEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     transformMeshComponent.Animator().setSequence(SystemStrings.str_work0);
                     return helicopterEntity;
                 });
@@ -996,8 +996,8 @@ namespace rescueteam
             });
             listenEvents<FinishWorkOnItemEvent>(evt =>
             {
-                if (evt.myWorker.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport) &&
-                    evt.myEntity.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_luggage))
+                if (evt.myWorker.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport) &&
+                    evt.myEntity.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_luggage))
                 {
                     EntityUtils.showEntity(false, evt.myEntity);
                     EntityUtils.setBlackboardValue(evt.myWorker, RescueTeamStrings.str_luggage, evt.myEntity);
@@ -1005,7 +1005,7 @@ namespace rescueteam
 
                 if (EntityUtils.getRole((ForwardingEntity) evt.myWorker).String.Contains("helicopter"))
                 {
-                    FloatFunc speedOriginalDelegate = evt.myWorker.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                    FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                     helicopterTakeOff(evt.myWorker, speedOriginalDelegate);
                 }
             });
@@ -1019,7 +1019,7 @@ namespace rescueteam
                     {
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
-                            BaseObject shadowObject = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
+                            BaseObject shadowObject = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
                             if (shadowObject != null)
                             {
                                 Vector3 shadowPosition = shadowObject.transform.localPosition;
@@ -1045,7 +1045,7 @@ namespace rescueteam
             {
                 if (EntityUtils.getRole((ForwardingEntity) evt.myEntity).String.Contains("helicopter"))
                 {
-                    PathFollowerComponent pathFollowerComponent = evt.myEntity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
                     int checkpointsCount = pathFollowerComponent.myCheckpoints.Count;
                     if (checkpointsCount > 0)
@@ -1057,7 +1057,7 @@ namespace rescueteam
                     helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent);
                     pathFollowerComponent.onFinish = () =>
                     {
-                        MeshAnimationComponent transformMeshComponent = evt.myEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        MeshAnimationComponent transformMeshComponent = evt.myEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                         MeshAnimator meshAnimator = transformMeshComponent.Animator();
 
                         GameContext.jobProcessor.Schedule(0, () =>
@@ -1066,7 +1066,7 @@ namespace rescueteam
                             TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
                         }, "SetHelicopterAnimationJob");
 
-                        FloatFunc speedOriginalDelegate = evt.myEntity.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                        FloatFunc speedOriginalDelegate = evt.myEntity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                         helicopterLanding(evt.myEntity, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, 0f, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work0);
@@ -1075,9 +1075,9 @@ namespace rescueteam
                     };
                 }
 
-                else if (evt.myEntity.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport))
+                else if (evt.myEntity.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport))
                 {
-                    PathFollowerComponent pathFollowerComponent = evt.myEntity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
                     pathFollowerComponent.onFinish = () =>
                     {
                         dropLuggage(evt);
@@ -1368,7 +1368,7 @@ namespace rescueteam
                 });
             }
 
-            AnimationComponent animationComponent = mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index);
+            AnimationComponent animationComponent = mySpecialSelector.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
             animationComponent.StartPlaying();
             GridgroundLayer.addChild(mySpecialSelector, new Vector3());
             ObjectTransform transformDataComponent = targetEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
@@ -1376,7 +1376,7 @@ namespace rescueteam
             mySpecialSelector.rendererHolder.setAlpha(1.0f);
             mySpecialSelector.rendererHolder.updateShader();
             mySpecialSelector.setActive(true);
-            mySpecialSelector.getEntity().get<ObjectReference>(ObjectReference.index).myIsUpdate = true;
+            mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = true;
             animationComponent.SetIsUpdate(true);
         }
 
@@ -1388,8 +1388,8 @@ namespace rescueteam
                 return;
             
             GameContext.addToCurrentLevel(mySpecialSelector);
-            mySpecialSelector.getEntity().get<ObjectReference>(ObjectReference.index).myIsUpdate = false;
-            mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index)
+            mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = false;
+            mySpecialSelector.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index)
                 .SetIsUpdate(false);
             mySpecialSelector.setActive(false);
         }

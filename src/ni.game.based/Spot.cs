@@ -306,7 +306,7 @@ namespace ni.game.based {
             myShowNearestSpotForSelectedEntityJob = GameContext.jobProcessor.Schedule(0, delegate () {
                 if (SelectionManager.GetSelectedCount() == 1) {
                     Entity entity = SelectionManager.GetSingleSelected();
-                    if (entity.get<SpotComponent>(SpotComponent.index) != null) {
+                    if (entity.GetComponent<SpotComponent>(SpotComponent.index) != null) {
                         return;
                     }
 

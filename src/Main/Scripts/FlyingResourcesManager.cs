@@ -31,7 +31,7 @@ namespace ni.game.logic
         {
             myFlyingResourcesHolder = BaseObject.createObject<BaseObject>();
             myFlyingResourcesHolder.name = "FlyingResourcesHolder";
-            GameContext.addChild(myFlyingResourcesHolder);
+            GameContext.addObject(myFlyingResourcesHolder);
 
             var _resources = GameContext.logicManager.getVariables(SystemStrings.str_resource);
             for (int i = 0; i < _resources.Count; i++)

@@ -50,7 +50,7 @@ namespace ni
 							if (myName == "firework")
 							{
 								myEffect.setFromResource(myPrefabPath);
-								GameContext.addChild(myEffect);
+								GameContext.addObject(myEffect);
 								myEffect.transform.localPosition = new Vector3(tempVector.x, tempVector.y, 510);
 								ParticleSystem particleSystem = myEffect.getPrefabInstance().GetComponent<ParticleSystem>();
 								myEffect.setActive(true);

@@ -168,7 +168,7 @@ namespace EditorPanels
             {
                 myCurrentMeshAnimator.DeltaTimeUpdaterComponent.SetStopAnimationOnLoad(myStopAnimationCheckbox.isChecked());
 
-                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().Get<AnimationComponent>(AnimationComponent.index);
+                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
 
                 if (myStopAnimationCheckbox.isChecked())
                 {

@@ -172,7 +172,7 @@ namespace EditorWindows
             {
                 myCurrentMeshAnimator.DeltaTimeUpdaterComponent.SetStopAnimationOnLoad(myStopAnimationCheckbox.isChecked());
 
-                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().Get<AnimationComponent>(AnimationComponent.index);
+                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
 
                 if (myStopAnimationCheckbox.isChecked())
                 {

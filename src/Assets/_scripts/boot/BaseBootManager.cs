@@ -335,7 +335,7 @@ namespace ni.core
             myLandingPlace.listenEvents<EntityShowHideEvent>(evt =>
             {
                 if (!evt.myIsShow) {
-                    processLeaveHover((ForwardingEntity)evt.myEntity.mainEntity());
+                    processLeaveHover((ForwardingEntity)evt.myEntity.Unwrap());
                 }
             });
             myLandingPlace.listenEvents<CheckMarkEvent>(evt =>
@@ -346,7 +346,7 @@ namespace ni.core
             
             addLoadingJob(delegate
             {
-                GameContext.addToGameObject(myLandingPlace);
+                GameContext.addObject(myLandingPlace);
                 showPreloader();
             });
             

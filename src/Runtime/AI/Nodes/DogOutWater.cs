@@ -32,14 +32,14 @@ namespace rescueteam.ai
         {
             var request = worker.GetComponent<WorkerState>(WorkerState.index);
             var target = request.myWorkRequest.myEntity;
-            var targetposition = target.get<ObjectTransform>(ObjectTransform.index);
-            target.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().setActive(false);
+            var targetposition = target.GetComponent<ObjectTransform>(ObjectTransform.index);
+            target.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().setActive(false);
             var workerPosition = worker.GetComponent<ObjectTransform>(ObjectTransform.index);
             var animator = worker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             animator.Animator().setActive(false);
             var destination = ((ForwardingEntity)worker.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.GetComponent(RescueTeamStrings.str_swimARole)).GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition2D();
             workerPosition.SetPosition(destination.x - xoffset, destination.y);
-            target.get<PathFollowerComponent>(PathFollowerComponent.index).Reset();
+            target.GetComponent<PathFollowerComponent>(PathFollowerComponent.index).Reset();
             targetposition.SetPosition(destination.x + xoffset, destination.y);
             animator.Animator().setSequence(str_idleSequenceDog, SequenceSwitchType.Force);
             animator.Animator().setActive(true);

@@ -27,11 +27,11 @@ namespace rescueteam.ai
             pathFollowerComponent.myCheckpoints.Add(position);
             pathFollowerComponent.myAtPlace = () => WorkerBaseFeature.atPlace(worker, pathFollowerComponent, waterEntrance, false);
             var speedFollower = worker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
-            var speedHuman = human.get<ValueProviderComponent>(ValueProviderComponent.index);
-            var humanAgent = human.get<BlackboardComponent>(BlackboardComponent.index);
+            var speedHuman = human.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
+            var humanAgent = human.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             humanAgent.myBlackboard.set(RescueTeamStrings.str_originalSpeed, speedHuman.getValue);
             speedHuman.getValue = speedFollower.getValue;
-            pathFollowerComponent = human.get<PathFollowerComponent>(PathFollowerComponent.index);
+            pathFollowerComponent = human.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
             pathFollowerComponent.Reset();
             pathFollowerComponent.isFollowing = true;
             pathFollowerComponent.myCheckpoints.Add(position);

@@ -920,7 +920,7 @@ namespace ni.game.based
             TweenManager.removeTween(mySpecialSelectorTween);
             if (EELevelObject.mySpecialSelector != null)
             {
-                GameContext.detachBaseObject(EELevelObject.mySpecialSelector);
+                GameContext.addToCurrentLevel(EELevelObject.mySpecialSelector);
                 ObjectReference updaterComponent = EELevelObject.mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index);
                 if (updaterComponent != null)
                 {

@@ -132,7 +132,7 @@ namespace rescueteam.ui
 					myMenuButtonComponentsHolder = BaseObject.createObject<BaseObject>(null, true);
 					myMenuButtonComponentsHolder.name = "MenuButtonComponentsHolder";
 
-					GameContext.addChild(myMenuButtonComponentsHolder);
+					GameContext.addObject(myMenuButtonComponentsHolder);
 				}
 
 				myMenuButtonComponentsHolder.addChild(component);

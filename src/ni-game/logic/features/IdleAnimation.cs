@@ -60,9 +60,9 @@ namespace ni.game.logic.features
 			ScheduledJob animationQueueJob = GameContext.gameplayProcessor.ScheduleRandom(animation.rMin,
 				animation.rMax, () =>
 				{
-					if (mac.Animator().getCurrentSequenceName(false) == myBaseAnimation && entity.get<BlackboardComponent>(BlackboardComponent.index).myBlackboard.get(SystemStrings.str_worker_parked) != null)
+					if (mac.Animator().getCurrentSequenceName(false) == myBaseAnimation && entity.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.get(SystemStrings.str_worker_parked) != null)
 					{
-						AnimationComponent deltaTimeUpdaterComponent = entity.get<AnimationComponent>(AnimationComponent.index);
+						AnimationComponent deltaTimeUpdaterComponent = entity.GetComponent<AnimationComponent>(AnimationComponent.index);
 						deltaTimeUpdaterComponent.Stop(() =>
 						{
 							mac.Animator().setSequence(animation.name, SequenceSwitchType.Normal);

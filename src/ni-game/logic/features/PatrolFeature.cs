@@ -96,7 +96,7 @@ namespace ni.game.logic.features
 
 				if (getPositionFromBlackBoard)
 				{
-					BlackboardComponent blackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.index);
+					BlackboardComponent blackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
 					Str posNameA = Str.create(myDotNameA.String + SystemStrings.str_position.String);
 					Str posNameB = Str.create(myDotNameB.String + SystemStrings.str_position.String);

@@ -117,18 +117,21 @@ namespace ni.game.based
             return myEntity;
         }
 
-        /// <summary>The entity's transform data; made on first use from the object's current transform.</summary>
+        /// <summary>The entity's transform data; when the entity has none, made on first use from the object's transform.</summary>
         public ObjectTransform TransformDataComponent
         {
             get
             {
                 if (myTransformData == null)
                 {
-                    myTransformData = myEntity.GetComponent<ObjectTransform>(GameContext.entityEngine.getComponentKey<ObjectTransform>());
-                    Vector3 position = transform.localPosition;
-                    myTransformData.SetPosition(position);
-                    myTransformData.SetScale(transform.localScale.x, transform.localScale.y);
-                    myTransformData.SetXYAngle(transform.localEulerAngles.z);
+                    myTransformData = myEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
+                    if (myTransformData == null)
+                    {
+                        myTransformData = myEntity.GetComponent<ObjectTransform>(GameContext.entityEngine.getComponentKey<ObjectTransform>());
+                        myTransformData.SetPosition(transform.localPosition);
+                        myTransformData.SetScale(transform.localScale.x, transform.localScale.y);
+                        myTransformData.SetXYAngle(transform.localEulerAngles.z);
+                    }
                     myTransformData.SetBaseObject(this);
                 }
                 return myTransformData;

@@ -97,7 +97,7 @@ namespace ni.game.based {
                 this.myTint.updateShader();
 
                 this.myShadeWindow.setActive(false);
-                GameContext.addChild(this.myShadeWindow);
+                GameContext.addObject(this.myShadeWindow);
             }
             return this.myShadeWindow;
         }

@@ -24,7 +24,7 @@ namespace ni.ui.borders {
             if (myBordersHolder == null) {
                 myBordersHolder = createObject<BaseObject>(null, true);
                 myBordersHolder.name = "BordersHolder";
-                GameContext.addToWorld(myBordersHolder);
+                GameContext.addObject(myBordersHolder);
             }
             return myBordersHolder;
         }
@@ -175,7 +175,7 @@ namespace ni.ui.borders {
                 _myRealBorder.myPartScaleSignsX[partIndex] = scaleX;
                 _myRealBorder.myPartScaleSignsY[partIndex] = scaleY;
 
-                part.getEntity().get<RendererComponent>(RendererComponent.index).rendererHolder = part.rendererHolder;
+                part.getEntity().GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = part.rendererHolder;
             }
         }
 

@@ -152,7 +152,7 @@ namespace rescueteam.ui
 					GameContext.eventRouter.fireEvent(new ActionEvent("task:completed"));
 					myTaskCheckbox0.setActive(false);
 					myTaskCheckbox1.setActive(true);
-					TweenController anim=myTaskCompleteLine.getEntity().getComponent<TweenController>(TweenController.index);
+					TweenController anim=myTaskCompleteLine.getEntity().GetComponent<TweenController>(TweenController.index);
 					ITweener tween=anim.FindTween(SystemStrings.str_show);
 					if(tween==null){
 						tween=zoomEffect();

@@ -278,12 +278,12 @@ namespace rescueteam.ui
 		{
 			if (myBonusActives[index] != null)
 			{
-				AnimationComponent activeBonusRenderComponent = myBonusActives[index].myMeshAnimator.getEntity().get<AnimationComponent>(AnimationComponent.index);
+				AnimationComponent activeBonusRenderComponent = myBonusActives[index].myMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
 				if (!myBonusActives[index].isActive() && isActive)
 				{
 					myBonusActives[index].setActive(true);
 					
-					TweenController tweenComponentRanksButtonBack = myBonusActives[index].getEntity().get<TweenController>(TweenController.index);
+					TweenController tweenComponentRanksButtonBack = myBonusActives[index].getEntity().GetComponent<TweenController>(TweenController.index);
 					ITweener tweenVariablerRanksButtonBack = tweenComponentRanksButtonBack.FindTween(SystemStrings.str_show);
 					if (tweenVariablerRanksButtonBack == null)
 					{
@@ -302,7 +302,7 @@ namespace rescueteam.ui
 				{
 					activeBonusRenderComponent.Stop(null, SequenceSwitchType.Normal);
 					
-					TweenController tweenComponentRanksButtonBack = myBonusActives[index].getEntity().get<TweenController>(TweenController.index);
+					TweenController tweenComponentRanksButtonBack = myBonusActives[index].getEntity().GetComponent<TweenController>(TweenController.index);
 					ITweener tweenVariablerRanksButtonBack = tweenComponentRanksButtonBack.FindTween(SystemStrings.str_hide);
 					if (tweenVariablerRanksButtonBack == null)
 					{

@@ -259,7 +259,7 @@ namespace EditorPanels {
             {
                 myCurrentMeshAnimator.DeltaTimeUpdaterComponent.SetStopAnimationOnLoad(myStopAnimationCheckbox.isChecked());
 
-                AnimationComponent animationComponent = myCurrentMeshAnimator.getEntity().get<AnimationComponent>(AnimationComponent.index);
+                AnimationComponent animationComponent = myCurrentMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
                 
                 if (myStopAnimationCheckbox.isChecked())
                 {

@@ -64,7 +64,7 @@ namespace EditorPanels
             myMoveToCategoryDropDownList.setOnSelectItemDelegate(delegate {
                 for (int index = 0; index < selectedEntities.Count; index++)
                 {
-                    ni.animation.AnimatorRegistry.setObjectCategoryToRegistry(selectedEntities[index].get<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName().String, myMoveToCategoryDropDownList.getSelectedItem().String);
+                    ni.animation.AnimatorRegistry.setObjectCategoryToRegistry(selectedEntities[index].GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().getName().String, myMoveToCategoryDropDownList.getSelectedItem().String);
                 }
             });
         }

@@ -33,7 +33,7 @@ namespace EditorPanels
                 
                 if (entity != null)
                 {
-                    NameComponent nameComponent = entity.get<NameComponent>(NameComponent.index);
+                    NameComponent nameComponent = entity.GetComponent<NameComponent>(NameComponent.index);
                     if (nameComponent != null)
                     {
                         nameComponent.SetNameComponentData(Str.create(s.Trim()));
@@ -50,7 +50,7 @@ namespace EditorPanels
                 
                 if (entity != null)
                 {
-                    NameComponent nameComponent = entity.get<NameComponent>(NameComponent.index);
+                    NameComponent nameComponent = entity.GetComponent<NameComponent>(NameComponent.index);
                     if (nameComponent != null)
                     {
                         nameComponent.NameLocale(Str.create(s.Trim()));
@@ -67,7 +67,7 @@ namespace EditorPanels
                 
                 if (entity != null)
                 {
-                    LabelComponent labelComponent = entity.get<LabelComponent>(LabelComponent.index);
+                    LabelComponent labelComponent = entity.GetComponent<LabelComponent>(LabelComponent.index);
                     if (labelComponent != null)
                     {
                         labelComponent.LoadLabels(s.Trim());
