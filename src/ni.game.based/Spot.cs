@@ -154,11 +154,11 @@ namespace ni.game.based {
 
                 for (int i = 0; i < regular.size(); i++) {
                     if (GameContext.isEditorMode()) {
-                        var spotComponent = regular.GetComponent(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
+                        var spotComponent = regular.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
                         spotComponent.mySpot.setFrame(spotComponent.mySpot.getType());
                     }
 
-                    Vector2 spotPosition = (Vector2) regular.GetComponent(i).myEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
+                    Vector2 spotPosition = (Vector2) regular.get(i).myEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
                     float sqrMagnitude = (((Vector2) position) - spotPosition).sqrMagnitude;
 
                     if (sqrMagnitude < lastSqrMagnitude) {
@@ -174,7 +174,7 @@ namespace ni.game.based {
         public static void showNearestSpot(Vector3 position) {
             int placedSpotIndex = findNearestSpotIndex(position);
             if (placedSpotIndex != -1) {
-                var spotComponent = getSpots().GetComponent(placedSpotIndex).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
+                var spotComponent = getSpots().get(placedSpotIndex).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
                 spotComponent.mySpot.setFrame(3);
             }
         }
@@ -289,7 +289,7 @@ namespace ni.game.based {
             if (spots != null) {
 	            for (int i = 0; i < spots.size(); i++) {
 		            if (spots.get(i).myEntity != null) {
-			            SpotComponent component = spots.GetComponent(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
+			            SpotComponent component = spots.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
 			            component.mySpot.setFrame(component.mySpot.getType());
 		            }
 	            }
@@ -349,7 +349,7 @@ namespace ni.game.based {
 					spots.get(i).createEntity(isVisible);
 				}
 				else {
-					SpotComponent spotComponent = spots.GetComponent(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
+					SpotComponent spotComponent = spots.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
 					spotComponent.mySpot.rendererHolder.Enabled = isVisible;
 					spotComponent.mySpot.TransformDataComponent.AutoUpdate = isVisible;
 				}

@@ -37,7 +37,7 @@ namespace rescueteam.ai
             var workerPosition = worker.GetComponent<ObjectTransform>(ObjectTransform.index);
             var animator = worker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             animator.Animator().setActive(false);
-            var destination = ((ForwardingEntity)worker.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.GetComponent(RescueTeamStrings.str_swimARole)).GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition2D();
+            var destination = ((ForwardingEntity)worker.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.get(RescueTeamStrings.str_swimARole)).GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition2D();
             workerPosition.SetPosition(destination.x - xoffset, destination.y);
             target.GetComponent<PathFollowerComponent>(PathFollowerComponent.index).Reset();
             targetposition.SetPosition(destination.x + xoffset, destination.y);
