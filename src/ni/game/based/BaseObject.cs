@@ -112,6 +112,11 @@ namespace ni.game.based
             onCreated();
         }
 
+        public T addComponent<T>() where T : Component
+        {
+            return gameObject.AddComponent<T>();
+        }
+
         public ForwardingEntity getEntity()
         {
             return myEntity;
