@@ -2,6 +2,7 @@ using UnityEngine;
 using ni.utils;
 using ni.utils.mesh;
 using ni.utils.material;
+using ni.animation;
 using ni.algo.graph;
 using ni.events;
 using ni.game.spots;
