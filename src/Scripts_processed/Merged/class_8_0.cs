@@ -75,7 +75,7 @@ namespace CameraEffects
       {
         str = string.Concat(name.String, "#play0");
       }
-      string str2 = string.Concat(str, "$", nameComponent.NameComponentData());
+      string str2 = string.Concat(str, "$", nameComponent.NameComponentData);
       GameObjectDescriptor gameObjectDescriptor1 = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(Str.create(str2));
       if (gameObjectDescriptor1 != null)
       {

@@ -28,7 +28,7 @@ namespace ni.utils
                 return "null";
             }
             NameComponent name = entity.GetComponent<NameComponent>(NameComponent.index);
-            string text = name == null ? "?" : name.GameObjectType + (Str.isNullOrEmpty(name.NameComponentData) ? "" : " '" + name.NameComponentData + "'");
+            string text = name == null ? "?" : name.GameObjectType() + (Str.isNullOrEmpty(name.NameComponentData) ? "" : " '" + name.NameComponentData + "'");
             return text + " #" + entity.Unwrap().GetEntity().getId();
         }
 

@@ -540,7 +540,7 @@ namespace Editor {
                     transform.GetBaseObject ().destroy ();
 
                     myMainMeshAnimator.removePart (transform.GetBaseObject ());
-                    Str partName = entity.GetComponent<NameComponent> (NameComponent.index).NameComponentData ();
+                    Str partName = entity.GetComponent<NameComponent> (NameComponent.index).NameComponentData;
 
                     GameContext.entityEngine.removeEntity (entity);
 

@@ -279,7 +279,7 @@ namespace ni.game.logic
             }
             var namingComponent =  entity.GetComponent<NameComponent>(NameComponent.index);
             return this.getGameObjectDescriptor(renderableComponent.Animator().getName(), 
-                renderableComponent.Animator().getCurrentSequenceName(), namingComponent.NameComponentData());
+                renderableComponent.Animator().getCurrentSequenceName(), namingComponent.NameComponentData);
         }
 
         public GameObjectDescriptor getGameObjectDescriptorBySignature(Str targetSignature)

@@ -764,9 +764,9 @@ namespace ni.game.based
             public void entityRemoved(Entity entity)
             {
                 NameComponent objectName = entity.GetComponent<NameComponent>(NameComponent.index);
-                if (!Str.isNullOrEmpty(objectName.NameComponentData()))
+                if (!Str.isNullOrEmpty(objectName.NameComponentData))
                 {
-                    NameComponent.RemoveNamedEntity(objectName.NameComponentData(), (ForwardingEntity)entity.Unwrap());
+                    NameComponent.RemoveNamedEntity(objectName.NameComponentData, (ForwardingEntity)entity.Unwrap());
                 }
 
 				LabelComponent.RemoveEntityLabels((ForwardingEntity)entity.Unwrap());

@@ -91,7 +91,7 @@ namespace EditorPanels
             
             if (nameComponent != null)
             {
-                myNameInputField.setValue(nameComponent.NameComponentData().String, true);
+                myNameInputField.setValue(nameComponent.NameComponentData.String, true);
                 myNameLocaleInputField.setValue(nameComponent.NameLocale().String, true);
              
                 retVal = true;

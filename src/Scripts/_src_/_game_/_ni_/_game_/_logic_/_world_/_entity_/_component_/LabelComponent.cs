@@ -177,7 +177,7 @@ namespace Editor
         {
             ObjectSelectorRegistryItem itm =
                 ObjectSelector.getObjectSelectorRegistryItem(
-                    entity.GetComponent<NameComponent>(NameComponent.index).GameObjectType);
+                    entity.GetComponent<NameComponent>(NameComponent.index).GameObjectType());
             LabelComponent lc = entity.GetComponent<LabelComponent>(index);
             lc.SetSelectorScaleX(itm.ScaleX);
             lc.SetSelectorScaleY(itm.ScaleY);

@@ -41,21 +41,17 @@ namespace Editor
             set { myName = value; }
         }
 
-        public Str NameLocale
-        {
-            get { return myNameLocale; }
-            set { myNameLocale = value; }
-        }
+        public Str NameLocale() { return myNameLocale; }
 
-        public Str GameObjectType
-        {
-            get { return myGameObjectType; }
-            set { myGameObjectType = value; }
-        }
+        public void NameLocale(Str value) { myNameLocale = value; }
+
+        public Str GameObjectType() { return myGameObjectType; }
+
+        public void GameObjectType(Str value) { myGameObjectType = value; }
 
         public void FireNameEvents(string message)
         {
-            Str gameObjectType = GameObjectType;
+            Str gameObjectType = GameObjectType();
             if (!Str.isNullOrEmpty(gameObjectType))
             {
                 GameContext.eventRouter.fireEvent(new ActionEvent(message + ":EntityWithType_" + gameObjectType?.ToString()));
@@ -113,9 +109,9 @@ namespace Editor
                 serializer.add("nameComponentData", NameComponentData.String);
             }
 
-            if (!Str.isNullOrEmpty(NameLocale))
+            if (!Str.isNullOrEmpty(NameLocale()))
             {
-                serializer.add("name.locale", NameLocale.String);
+                serializer.add("name.locale", NameLocale().String);
             }
         }
 
@@ -124,7 +120,7 @@ namespace Editor
             base.unSerialize(serializer);
             Name = serializer.getStr("name");
             SetNameComponentData(serializer.getStr("nameComponentData"));
-            NameLocale = serializer.getStr("name.locale");
+            NameLocale(serializer.getStr("name.locale"));
         }
 
         public static List<ForwardingEntity> GetEntitiesByName(Str name)
