@@ -73,7 +73,7 @@ namespace EditorPanels
 
         public bool TrySetEntity(Entity entity)
         {
-            var meshAnimator = entity.Get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var meshAnimator = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             return meshAnimator != null && ShowMeshAnimator(meshAnimator.Animator());
         }
@@ -168,7 +168,7 @@ namespace EditorPanels
             {
                 myCurrentMeshAnimator.DeltaTimeUpdaterComponent.SetStopAnimationOnLoad(myStopAnimationCheckbox.isChecked());
 
-                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().Get<AnimationComponent>(AnimationComponent.index);
+                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
 
                 if (myStopAnimationCheckbox.isChecked())
                 {
