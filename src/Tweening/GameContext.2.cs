@@ -1,4 +1,6 @@
+using System;
 using App;
+using Audio;
 using ni.game.based;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -6,11 +8,29 @@ using UnityEngine.SceneManagement;
 namespace Tweening
 {
     /// <summary>
-    ///     The scene part of the game's shared services: the entity engine and the places objects go.
+    ///     The game's shared services that stand on the scene layer: the entity engine, the job processors and the places
+    ///     objects go.
     /// </summary>
     public static partial class GameContext
     {
         public static readonly EntityEngine entityEngine = new EntityEngine();
+
+        /// <summary>The job processors: one on real time, one on gameplay time (held while the gameplay is paused).</summary>
+        public static readonly FrameJobProcessor jobProcessor = new FrameJobProcessor(false, onJobException);
+        public static readonly FrameJobProcessor gameplayProcessor = new FrameJobProcessor(true, onJobException);
+
+        /// <summary>Advances the game time and runs the jobs that are due; called once a frame.</summary>
+        public static void updateTasks()
+        {
+            GameTime.UpdateDeltaTime(Time.realtimeSinceStartup);
+            jobProcessor.Update();
+            gameplayProcessor.Update();
+        }
+
+        private static void onJobException(Exception exception)
+        {
+            errorManager.registerException(exception);
+        }
 
         /// <summary>Puts the object at the root of the scene.</summary>
         public static void addObject(BaseObject baseObject)
