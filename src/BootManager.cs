@@ -254,9 +254,9 @@ namespace rescueteam {
 
 
 			// vSync
-			QualitySettings.vSyncCount = GameSettings.VSyncCount();
-			if (GameSettings.VSyncCount() == 0) {
-				Application.targetFrameRate = GameSettings.TargetFrameRate();
+			QualitySettings.vSyncCount = GameSettings.VSyncCount;
+			if (GameSettings.VSyncCount == 0) {
+				Application.targetFrameRate = GameSettings.TargetFrameRate;
 			}
 			else
 			{
@@ -321,9 +321,9 @@ namespace rescueteam {
 					{
 						onMainMenuLoaded(evt.windowObject);
 						GameContext.levelManager.fadingOn();
-                        if ( GameSettings.DebugMode() && GameSettings.FastRunLevelNumber() >= 0 )
+                        if ( GameSettings.DebugMode() && GameSettings.FastRunLevelNumber >= 0 )
                         {
-							GameContext.eventRouter.fireEvent<ActionEvent>(new ActionEvent("PLAY_LEVEL_" + GameSettings.FastRunLevelNumber(), null ) );
+							GameContext.eventRouter.fireEvent<ActionEvent>(new ActionEvent("PLAY_LEVEL_" + GameSettings.FastRunLevelNumber, null ) );
 						}
 					}
 			    }
@@ -380,7 +380,7 @@ namespace rescueteam {
 			myAchieveFoundTooltip = GameContext.windowManager.openWindow<AchieveFoundWindow>(str_DataWindows_AchieveFound,
 				WindowType.SystemTopNoModal);
 			
-		    myAchieveFoundTooltip.myPositionOffset = new UnityEngine.Vector3(0.29f, GameConfig.AchieveTooltipOffsetY(), -1f);
+		    myAchieveFoundTooltip.myPositionOffset = new UnityEngine.Vector3(0.29f, GameConfig.AchieveTooltipOffsetY, -1f);
 			
 			myAchieveFoundTooltip.hideNow();
 			GameContext.addObject(myAchieveFoundTooltip);
@@ -424,7 +424,7 @@ namespace rescueteam {
 			GameContext.addObject(myLevelWinPopup);
 			
 			
-			if ( GameSettings.CollectorsEdition() && GameConfig.ShowLevelGuides() )
+			if ( GameSettings.CollectorsEdition() && GameConfig.ShowLevelGuides )
 			{
 				myPauseWindow = GameContext.windowManager.openWindow<RescueTeamPauseWindow>(str_DataWindows_PauseGameBoxCollector, WindowType.System );
 			}
@@ -511,19 +511,19 @@ namespace rescueteam {
 					switch ( EntityUtils.getMeshAnimatorName(character).String )
 					{
 						case "dog":
-							setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.DogSpeed() * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
+							setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.DogSpeed * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
 							break;
                         case "cat":
-	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.CatSpeed() * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
+	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.CatSpeed * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
 							break;
                         case "kangaroo":
-	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.KangarooSpeed() * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
+	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.KangarooSpeed * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
 							break;
                         case "panda":
-	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.PandaSpeed() * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
+	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.PandaSpeed * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
 							break;
                         case "bear":
-	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.BearSpeed() * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
+	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, GameConfig.BearSpeed * EELevelObject.myCharacterRunSpeedCoeff , EELevelObject.myCharacterJobSpeedCoeff );
 							break;
 		                default:
 	                        setupSpeedAndUnitWorkComponents ( speedComponent, unitWorkComponent, role );
@@ -548,7 +548,7 @@ namespace rescueteam {
 			        speedComponent = people.GetComponent<ValueProviderComponent>(GameContext.entityEngine.getComponentKey<ValueProviderComponent>());
 			    }
 					
-			    speedComponent.getValue = new FloatFunc(delegate{ return GameConfig.CharacterSpeed() * EELevelObject.myCharacterRunSpeedCoeff; });
+			    speedComponent.getValue = new FloatFunc(delegate{ return GameConfig.CharacterSpeed * EELevelObject.myCharacterRunSpeedCoeff; });
 			    unitWorkComponent.myJobSpeedCoeff =  new FloatFunc(delegate{ return EELevelObject.myCharacterJobSpeedCoeff; });
 			} );
 		}
@@ -655,7 +655,7 @@ namespace rescueteam {
 			showUI(true);
 			
 			// Время для отложенных событий
-            int delayedTimeMs = GameConfig.LevelCompletedEventDelay();
+            int delayedTimeMs = GameConfig.LevelCompletedEventDelay;
 			// Сколько времени уже используем ресурсов
 			float startFrameTimeMoment = Time.realtimeSinceStartup;
 			// Сколько миллисекунд заняли действия для текущего фрейма 
@@ -756,58 +756,58 @@ namespace rescueteam {
 		{
 			if ( role == SystemStrings.str_worker)
 			{
-				return GameConfig.WorkerSpeed() * EELevelObject.myWorkerRunSpeedCoeff;
+				return GameConfig.WorkerSpeed * EELevelObject.myWorkerRunSpeedCoeff;
 			}
 			
 			else if ( role == RescueTeamStrings.str_agent )
 			{
-				return GameConfig.AgentSpeed() * EELevelObject.myCharacterRunSpeedCoeff;
+				return GameConfig.AgentSpeed * EELevelObject.myCharacterRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_fireman)
 			{
-				return GameConfig.FiremanSpeed()*EELevelObject.myCharacterRunSpeedCoeff;
+				return GameConfig.FiremanSpeed*EELevelObject.myCharacterRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_medic )
 			{
-				return GameConfig.MedicSpeed()*EELevelObject.myCharacterRunSpeedCoeff;
+				return GameConfig.MedicSpeed*EELevelObject.myCharacterRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_policeman )
 			{
-				return GameConfig.PolicemanSpeed()*EELevelObject.myCharacterRunSpeedCoeff;
+				return GameConfig.PolicemanSpeed*EELevelObject.myCharacterRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_gooddog)
 			{
-				return GameConfig.GoodDogSpeed()*EELevelObject.myCharacterRunSpeedCoeff;
+				return GameConfig.GoodDogSpeed*EELevelObject.myCharacterRunSpeedCoeff;
 			}
 
 			
 			else if ( role == RescueTeamStrings.str_boat )
 			{
-				return GameConfig.BoatSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myBoatRunSpeedCoeff;
+				return GameConfig.BoatSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myBoatRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_helicopter )
 			{
-				return GameConfig.HelicopterSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myHelicopterRunSpeedCoeff;
+				return GameConfig.HelicopterSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myHelicopterRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_bulldozer )
 			{
-				return GameConfig.BulldozerSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myBulldozerRunSpeedCoeff;
+				return GameConfig.BulldozerSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myBulldozerRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_cranemachine )
 			{
-				return GameConfig.CraneSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myCraneRunSpeedCoeff;
+				return GameConfig.CraneSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myCraneRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_liftcabine )
 			{
-				return GameConfig.LiftCabineSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myLiftCabineRunSpeedCoeff;
+				return GameConfig.LiftCabineSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myLiftCabineRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_plane )
 			{
-				return GameConfig.PlaneSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myPlaneRunSpeedCoeff;
+				return GameConfig.PlaneSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myPlaneRunSpeedCoeff;
 			}
 			else if ( role == RescueTeamStrings.str_train )
 			{
-				return GameConfig.TrainSpeed() * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myTrainRunSpeedCoeff;
+				return GameConfig.TrainSpeed * EELevelObject.myCharacterRunSpeedCoeff * RescueTeamLevel.myTrainRunSpeedCoeff;
 			}
 			
 			
@@ -823,7 +823,7 @@ namespace rescueteam {
 				|| role == RescueTeamStrings.str_dogSavedByHelicopter 
 				|| role == RescueTeamStrings.str_dogForGooddog)
 			{
-				return GameConfig.DogSpeed();
+				return GameConfig.DogSpeed;
 			}
 			
 			else if ( role == RescueTeamStrings.str_cat
@@ -838,24 +838,24 @@ namespace rescueteam {
 				|| role == RescueTeamStrings.str_catSavedByHelicopter 
 				|| role == RescueTeamStrings.str_catForGooddog)
 			{
-				return GameConfig.CatSpeed();
+				return GameConfig.CatSpeed;
 			}
 			else if ( role == RescueTeamStrings.str_kangaroo)
 			{
-				return GameConfig.KangarooSpeed();
+				return GameConfig.KangarooSpeed;
 			}
 			else if ( role == RescueTeamStrings.str_panda)
 			{
-				return GameConfig.PandaSpeed();
+				return GameConfig.PandaSpeed;
 			}
 			else if ( role == RescueTeamStrings.str_bear)
 			{
-				return GameConfig.BearSpeed();
+				return GameConfig.BearSpeed;
 			}
 			
 			
 			// default
-			return GameConfig.CharacterSpeed() * EELevelObject.myCharacterRunSpeedCoeff;
+			return GameConfig.CharacterSpeed * EELevelObject.myCharacterRunSpeedCoeff;
 		}
 		
 		
@@ -1040,7 +1040,7 @@ namespace rescueteam {
 		public override void Update ()
 		{
 			base.Update ();
-			if (GameSettings.AdjustCamera() && !GameContext.isOnPauseByEscape())
+			if (GameSettings.AdjustCamera && !GameContext.isOnPauseByEscape())
 			{
 				CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), 5.4f);
 				CameraUtils.excludeLayer(GameContext.getCamera(), "Offscreen");
@@ -1137,8 +1137,8 @@ namespace rescueteam {
 				
 				if ( RescueTeamLogicHelper.isShopItemPurchased( 1 ))
 				{
-					GameContext.logicManager.setVariableValue(str_workTimeForWorkerBuild4k, (int)(TypeConvert.asFloat(GameContext.logicManager.getVariableDefaultValue(str_workTimeForWorkerBuild4k)) * GameConfig.ShopItem1Coeff() ));
-					GameContext.logicManager.setVariableValue(str_workTimeForWorkerBuild6k, (int)(TypeConvert.asFloat(GameContext.logicManager.getVariableDefaultValue(str_workTimeForWorkerBuild6k)) * GameConfig.ShopItem1Coeff() ));
+					GameContext.logicManager.setVariableValue(str_workTimeForWorkerBuild4k, (int)(TypeConvert.asFloat(GameContext.logicManager.getVariableDefaultValue(str_workTimeForWorkerBuild4k)) * GameConfig.ShopItem1Coeff ));
+					GameContext.logicManager.setVariableValue(str_workTimeForWorkerBuild6k, (int)(TypeConvert.asFloat(GameContext.logicManager.getVariableDefaultValue(str_workTimeForWorkerBuild6k)) * GameConfig.ShopItem1Coeff ));
 				}
 				else
 				{
@@ -1162,7 +1162,7 @@ namespace rescueteam {
 
 				if (RescueTeamLogicHelper.isShopItemPurchased(8))
 				{
-                    GameContext.logicManager.setVariableValue(str_workTimeCave, (int)(TypeConvert.asFloat(GameContext.logicManager.getVariableDefaultValue(str_workTimeCave)) * GameConfig.ShopItem8Coeff()));
+                    GameContext.logicManager.setVariableValue(str_workTimeCave, (int)(TypeConvert.asFloat(GameContext.logicManager.getVariableDefaultValue(str_workTimeCave)) * GameConfig.ShopItem8Coeff));
 				}
 				else
 				{
@@ -1331,7 +1331,7 @@ namespace rescueteam {
 					break;
 
 				case "EXTRA_WINDOW":
-					if (GameConfig.ShowLevelGuides())
+					if (GameConfig.ShowLevelGuides)
 					{
 						GameContext.windowManager.openWindowWithShadingTween<ExtraBoxWindow>(str_DataWindows_ExtraBox, WindowType.System, true);
 					}

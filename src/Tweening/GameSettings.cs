@@ -320,9 +320,8 @@ namespace Tweening
             }
         }
 		
-		public static bool DebugMode
+		public static bool DebugMode()
         {
-            get
             {
                 return _DebugMode;
             }
@@ -408,9 +407,8 @@ namespace Tweening
             }
         }
 		
-		public static Str InfoWindowPath
+		public static Str InfoWindowPath()
         {
-            get
             {
                 return _InfoWindowPath;
             }
@@ -640,9 +638,8 @@ namespace Tweening
             }
         }
 		
-		public static bool CollectorsEdition
+		public static bool CollectorsEdition()
         {
-            get
             {
                 return _CollectorsEdition;
             }
@@ -712,9 +709,8 @@ namespace Tweening
             }
         }
 		
-		public static Str Locale
+		public static Str Locale()
         {
-            get
             {
                 return _Locale;
             }
@@ -784,17 +780,15 @@ namespace Tweening
             }
         }
 		
-		public static int ExtraLevelsNumber
+		public static int ExtraLevelsNumber()
         {
-            get
             {
                 return _ExtraLevelsNumber;
             }
         }
 		
-		public static int SmallSelectorScaleX
+		public static int SmallSelectorScaleX()
         {
-            get
             {
                 return _SmallSelectorScaleX;
             }
@@ -808,25 +802,22 @@ namespace Tweening
             }
         }
 		
-		public static int SmallSelectorScaleY
+		public static int SmallSelectorScaleY()
         {
-            get
             {
                 return _SmallSelectorScaleY;
             }
         }
 		
-		public static bool CheatMode
+		public static bool CheatMode()
         {
-            get
             {
                 return _CheatMode;
             }
         }
 
-        public static int SplashTimeout
+        public static int SplashTimeout()
         {
-            get
             {
                 return _SplashTimeout;
             }
@@ -872,9 +863,8 @@ namespace Tweening
             }
         }
 		
-		public static float TwoStarsTimeRatio
+		public static float TwoStarsTimeRatio()
         {
-            get
             {
                 return _TwoStarsTimeRatio;
             }
@@ -960,17 +950,15 @@ namespace Tweening
             }
         }
 		
-		public static Str ConfirmationWindowPath
+		public static Str ConfirmationWindowPath()
         {
-            get
             {
                 return _ConfirmationWindowPath;
             }
         }
 		
-		public static int LayersNumber
+		public static int LayersNumber()
         {
-            get
             {
                 return _LayersNumber;
             }
@@ -1024,9 +1012,8 @@ namespace Tweening
             }
         }
 		
-		public static int LevelsNumber
+		public static int LevelsNumber()
         {
-            get
             {
                 return _LevelsNumber;
             }

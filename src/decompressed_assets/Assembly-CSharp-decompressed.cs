@@ -229,7 +229,7 @@ namespace Editor {
         protected override void ProcessEntity(global::App.Entity entity, float deltaTime) {
             MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             if (meshAnimation.AutoUpdate) {
-                ni.animation.mesh.MeshAnimator animator = meshAnimation.Animator;
+                ni.animation.mesh.MeshAnimator animator = meshAnimation.Animator();
                 if (animator != null && animator.isActiveDeeply()) {
                     OrientationComponent orientation = entity.GetComponent<OrientationComponent>(OrientationComponent.index);
                     if (orientation != null) {

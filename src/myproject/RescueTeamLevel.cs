@@ -279,7 +279,7 @@ namespace rescueteam
         {
             if (GameContext.getProfileMode() == RescueTeamStrings.str_newbie)
             {
-                return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime();
+                return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime;
             }
 
             return base.getLevel3StarsTime();
@@ -577,7 +577,7 @@ namespace rescueteam
             GameContext.gameObjectDescriptorManager.registerRoleFabric(SystemStrings.str_worker,
                 () =>
                 {
-                    ForwardingEntity workerEntity = createEntityForAnimator(GameConfig.WorkerMaName(),
+                    ForwardingEntity workerEntity = createEntityForAnimator(GameConfig.WorkerMaName,
                         SystemStrings.str_run0);
                     UnitsManager.insertBrain(workerEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
@@ -1056,7 +1056,7 @@ namespace rescueteam
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work1);
-                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
+                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
                         }, "SetHelicopterAnimationJob");
 
                         FloatFunc speedOriginalDelegate = evt.myEntity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
@@ -1098,7 +1098,7 @@ namespace rescueteam
                     FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                     MeshAnimationComponent meshAnimatorComponent = evt.myWorker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
-                    ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime() / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
+                    ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
                     {
                         meshAnimatorComponent.Animator().setCurrentSequenceFPS((float) value);
                     }, true);
@@ -1112,13 +1112,13 @@ namespace rescueteam
 
                     PathFollowerComponent pathFollowerComponent = evt.myWorker.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
-                    helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance());
+                    helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance);
 
                     helicopterTakeOff(evt.myWorker, speedOriginalDelegate);
 
                     pathFollowerComponent.onFinish = () =>
                     {
-                        helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance(), () =>
+                        helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance, () =>
                         {
                             if (!evt.myTarget.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(
                                 Str.create("blockHidding")))
@@ -1164,7 +1164,7 @@ namespace rescueteam
             ObjectTransform transformDataComponent = helicopter.GetComponent<ObjectTransform>(ObjectTransform.index);
             float y0 = transformDataComponent.y;
 
-            ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime() / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
+            ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
                 value =>
                 {
                     float valueF = (float)value;
@@ -1200,7 +1200,7 @@ namespace rescueteam
             float y0 = transformDataComponent.y;
             Vector3 targetPos = DotComponent.GetDotPosition(target, dotName);
 
-            ITweener landingTween = new FloatTween(GameConfig.HelicopterLandingTime() / myHelicopterRunSpeedCoeff, 0f, 1f, EaseFunctions2.EaseIn,
+            ITweener landingTween = new FloatTween(GameConfig.HelicopterLandingTime / myHelicopterRunSpeedCoeff, 0f, 1f, EaseFunctions2.EaseIn,
                 value =>
                 {
                     float valueF = (float)value;
@@ -1416,11 +1416,11 @@ namespace rescueteam
             switch (boosterName.String)
             {
                 case "booster.worker.add":
-                    UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAdd());
+                    UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAdd);
                     GameContext.eventRouter.fireEvent(new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
                     break;
                 case "booster.worker.speed":
-                    myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeed();
+                    myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeed;
                     break;
                 case "booster.vehicle":
                     myBulldozerRunSpeedCoeff = GameConfig.BoosterVehicleRunspeed();
@@ -1430,10 +1430,10 @@ namespace rescueteam
                     myTrainRunSpeedCoeff = GameConfig.BoosterVehicleRunspeed();
                     break;
                 case "booster.helicopter":
-                    myHelicopterRunSpeedCoeff = GameConfig.BoosterHelicopterRunspeed();
+                    myHelicopterRunSpeedCoeff = GameConfig.BoosterHelicopterRunspeed;
                     break;
                 case "booster.boat":
-                    myBoatRunSpeedCoeff = GameConfig.BoosterBoatRunspeed();
+                    myBoatRunSpeedCoeff = GameConfig.BoosterBoatRunspeed;
                     break;
                 case "booster.production.speed.bone":
                     applyProductionSpeedBooster(GameConfig.BoosterProductionspeed(), RescueTeamStrings.str_boneProduction);
@@ -1635,7 +1635,7 @@ namespace rescueteam
         {
             if (boosterName.String == "booster.gather")
             {
-                return GameConfig.BoosterGatherTime();
+                return GameConfig.BoosterGatherTime;
             }
 
             return 0;
@@ -1743,7 +1743,7 @@ namespace rescueteam
                 Str result = base.getLevelString(levelString);
                 if (!Str.isNullOrEmpty(result))
                 {
-                    return Str.create(((int) (NIMathUtils.ParseToInt(result.String) * GameConfig.ShopItem4Coeff())).ToString());
+                    return Str.create(((int) (NIMathUtils.ParseToInt(result.String) * GameConfig.ShopItem4Coeff)).ToString());
                 }
             }
 

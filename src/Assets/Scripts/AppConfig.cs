@@ -61,9 +61,9 @@ namespace Tweening
       get{return _chainsawResult;}
     }
     static readonly float _ShopItem2_Coeff=ReadFloat("ShopItem2_Coeff");
-    public             static float ShopItem2Coeff
+    public             static float ShopItem2Coeff()
     {
-      get{return _ShopItem2_Coeff;}
+      return _ShopItem2_Coeff;
     }
     static readonly int _ShopItemsOnPage=ReadInt("ShopItemsOnPage");
     public             static int ShopItemsOnPage
@@ -146,9 +146,9 @@ namespace Tweening
       get{return _helicopterLandingDistance;}
     }
     static readonly int _ShopNumberOfTabs=ReadInt("ShopNumberOfTabs");
-    public             static int ShopNumberOfTabs
+    public             static int ShopNumberOfTabs()
     {
-      get{return _ShopNumberOfTabs;}
+      return _ShopNumberOfTabs;
     }
     static readonly float _ShopItem0_Coeff=ReadFloat("ShopItem0_Coeff");
     public             static float ShopItem0Coeff
@@ -241,9 +241,9 @@ namespace Tweening
       get{return _biographyAchieveIcon1_5;}
     }
     static readonly float _helicopterAltitude=    ReadFloat("helicopterAltitude");
-    public             static float HelicopterAltitude
+    public             static float HelicopterAltitude()
     {
-      get{return _helicopterAltitude;}
+      return _helicopterAltitude;
     }
     static readonly ni.utils.str.Str _biographyAchieveIcon1_4=                ReadString("biographyAchieveIcon1_4");
     public             static ni.utils.str.Str BiographyAchieveIcon14
@@ -416,9 +416,9 @@ namespace Tweening
       get{return _booster_helicopter_jobspeed;}
     }
     static readonly int _mapInfoPopupHideTimeout=    ReadInt("mapInfoPopupHideTimeout");
-    public             static int MapInfoPopupHideTimeout
+    public             static int MapInfoPopupHideTimeout()
     {
-      get{return _mapInfoPopupHideTimeout;}
+      return _mapInfoPopupHideTimeout;
     }
     static readonly int _boosterWorkerJobspeedTime=    ReadInt("boosterWorkerJobspeedTime");
     public             static int BoosterWorkerJobspeedTime
@@ -426,9 +426,9 @@ namespace Tweening
       get{return _boosterWorkerJobspeedTime;}
     }
     static readonly float _booster_productionspeed=    ReadFloat("booster_productionspeed");
-    public             static float BoosterProductionspeed
+    public             static float BoosterProductionspeed()
     {
-      get{return _booster_productionspeed;}
+      return _booster_productionspeed;
     }
     static readonly int _maxWorkerIconsToShow=ReadInt("maxWorkerIconsToShow");
     public             static int MaxWorkerIconsToShow
@@ -496,9 +496,9 @@ namespace Tweening
       get{return _biographyAchieveIcon0_5;}
     }
     static readonly int _CriminalTagsAmount=ReadInt("CriminalTagsAmount");
-    public             static int CriminalTagsAmount
+    public             static int CriminalTagsAmount()
     {
-      get{return _CriminalTagsAmount;}
+      return _CriminalTagsAmount;
     }
     static readonly ni.utils.str.Str _biographyAchieveIcon0_2=                ReadString("biographyAchieveIcon0_2");
     public             static ni.utils.str.Str BiographyAchieveIcon02
@@ -576,9 +576,9 @@ namespace Tweening
       get{return _buyWorkerTime;}
     }
     static readonly int _EvidencesAmount=ReadInt("EvidencesAmount");
-    public             static int EvidencesAmount
+    public             static int EvidencesAmount()
     {
-      get{return _EvidencesAmount;}
+      return _EvidencesAmount;
     }
     static readonly int _biographyFriends6=ReadInt("biographyFriends6");
     public             static int BiographyFriends6
@@ -726,9 +726,9 @@ namespace Tweening
       get{return _boosterProductionspeedTime;}
     }
     static readonly float _booster_vehicle_runspeed=    ReadFloat("booster_vehicle_runspeed");
-    public             static float BoosterVehicleRunspeed
+    public             static float BoosterVehicleRunspeed()
     {
-      get{return _booster_vehicle_runspeed;}
+      return _booster_vehicle_runspeed;
     }
     static readonly int _biographyFollowers4=ReadInt("biographyFollowers4");
     public             static int BiographyFollowers4
@@ -766,9 +766,9 @@ namespace Tweening
       get{return _helicopterStopEngineTime;}
     }
     static readonly int _boostersCount=ReadInt("boostersCount");
-    public             static int BoostersCount
+    public             static int BoostersCount()
     {
-      get{return _boostersCount;}
+      return _boostersCount;
     }
     static readonly int _boosterJobspeedTime=ReadInt("boosterJobspeedTime");
     public             static int BoosterJobspeedTime
@@ -816,9 +816,9 @@ namespace Tweening
       get{return _mapInfoPopupOffsetY;}
     }
     static readonly int _mapInfoPopupShowTimeout=ReadInt("mapInfoPopupShowTimeout");
-    public             static int MapInfoPopupShowTimeout
+    public             static int MapInfoPopupShowTimeout()
     {
-      get{return _mapInfoPopupShowTimeout;}
+      return _mapInfoPopupShowTimeout;
     }
     static readonly ni.utils.str.Str _comment=ReadString("comment");
     public             static ni.utils.str.Str Comment

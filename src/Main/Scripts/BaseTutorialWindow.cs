@@ -86,7 +86,7 @@ namespace ni.game.tutorial
 
             if (myHideTutorialsCheckbox != null)
             {
-                myHideTutorialsCheckbox.setChecked(!GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+                myHideTutorialsCheckbox.setChecked(!GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints));
                 myHideTutorialsCheckbox.addListener(delegate
                 {
                     GameContext.userProfile.putBoolValue("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());

@@ -12,7 +12,7 @@ namespace ni.game.tutorial
         protected override void onCreated()
         {
             base.onCreated();
-            setMesh(GameSettings.TutorialArrowResourceName());
+            setMesh(GameSettings.TutorialArrowResourceName);
             transform.localScale = new Vector3(0.6f, 0.6f, 1);
         }
 

@@ -46,7 +46,7 @@ namespace rescueteam.ui
 
 			Vector3 lp = myIconsContainer.transform.localPosition;
 			int iconsToDisplay = 1;
-			if (iconsCount <= GameConfig.MaxWorkerIconsToShow())
+			if (iconsCount <= GameConfig.MaxWorkerIconsToShow)
 			{
 				iconsToDisplay = iconsCount;
 				myWorkersAmountText.setActive(false);

@@ -63,7 +63,7 @@ namespace EditorPanels
             mySequencePartsList.setSelectedItem(mhf.NameComponentData);
             mySequencePartTypeList.initialize(System.Enum.GetNames(typeof(PartTypeEnum)));
             MeshAnimationComponent mesh = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
-            mySequencePartTypeList.setSelectedItem(Str.create(mesh.Animator.PartType.ToString()));
+            mySequencePartTypeList.setSelectedItem(Str.create(mesh.Animator().PartType.ToString()));
             return true;
         }
     }

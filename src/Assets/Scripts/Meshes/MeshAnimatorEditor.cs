@@ -71,7 +71,7 @@ namespace EditorWindows
                     MeshAnimationComponent meshModule = optc.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     NameComponent partModule = optc.GetComponent<NameComponent>(NameComponent.index);
                     
-                    myMeshAnimatorEditor.InsertPartKeyFrames(partModule.NameComponentData, meshModule.Animator, 0, true, false);
+                    myMeshAnimatorEditor.InsertPartKeyFrames(partModule.NameComponentData, meshModule.Animator(), 0, true, false);
                     
                     GameContext.eventRouter.fireEvent<RefreshRequestEvent>(new RefreshRequestEvent());
                 }
@@ -273,7 +273,7 @@ namespace EditorWindows
         {
             if (myMeshAnimatorEditor.HasMainEntity())
             {
-                ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath, WindowType.System);
+                ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath(), WindowType.System);
                 saveChangesConfirmationWindow.setFirstText("Сохранить объект?");
                 saveChangesConfirmationWindow.setActionButtonText("Да");
                 saveChangesConfirmationWindow.setCancelButtonText("Нет");
@@ -295,13 +295,13 @@ namespace EditorWindows
         {
             if (myMeshAnimatorEditor.HasMainEntity())
             {
-                ConfirmationWindowMesh endEditingConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath, WindowType.System);
+                ConfirmationWindowMesh endEditingConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath(), WindowType.System);
                 endEditingConfirmationWindow.setFirstText("Выйти из редактирования данного объекта?");
                 endEditingConfirmationWindow.setActionButtonText("Да");
                 endEditingConfirmationWindow.setCancelButtonText("Отмена");
                 endEditingConfirmationWindow.setActionDelegate(()=> {
                     endEditingConfirmationWindow.destroy();
-                    ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath, WindowType.System);
+                    ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath(), WindowType.System);
                     saveChangesConfirmationWindow.setFirstText("Сохранить объект?");
                     saveChangesConfirmationWindow.setActionButtonText("Да");
                     saveChangesConfirmationWindow.setCancelButtonText("Нет");

@@ -62,7 +62,7 @@ namespace EditorWindows
             mySequencePartsList.setSelectedItem(mhf.NameComponentData);
             mySequencePartTypeList.initialize(System.Enum.GetNames(typeof(PartTypeEnum)));
             MeshAnimationComponent mesh = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
-            mySequencePartTypeList.setSelectedItem(Str.create(mesh.Animator.PartType.ToString()));
+            mySequencePartTypeList.setSelectedItem(Str.create(mesh.Animator().PartType.ToString()));
             return true;
         }
     }

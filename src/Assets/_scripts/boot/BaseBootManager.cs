@@ -114,7 +114,7 @@ namespace ni.core
             if (!myMutexWasTested && !GameSettings.DebugMode())
             {
                 bool createdNew;
-                myMutex = new Mutex(true, GameSettings.SourceFolder()?.ToString() + Environment.UserName, out createdNew);
+                myMutex = new Mutex(true, GameSettings.SourceFolder?.ToString() + Environment.UserName, out createdNew);
                 if (!createdNew) {
                     quit();
                     return;
@@ -223,7 +223,7 @@ namespace ni.core
             if(GameContext.userProfile.getPlayersCount() == 0) {
                 GameContext.jobProcessor.Schedule(100, delegate
                 {
-                    GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0(), WindowType.System, null);
+                    GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0, WindowType.System, null);
                 }, "OpenCreatePlayerWindowJob");
                 
             } else {
@@ -282,7 +282,7 @@ namespace ni.core
             {
                 myCameraFilterOn = !myCameraFilterOn;
                 if (myCameraFilterOn) {
-                    CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation());
+                    CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation);
                 } else {
                     if (GameContext.hasCamera()) {
                         var cameraFilter = GameContext.getCamera().GetComponent<HsbaEffect>();
@@ -293,7 +293,7 @@ namespace ni.core
                 }
             }, () => true);
             
-            if (GameSettings.EnableFpsCheat()) {
+            if (GameSettings.EnableFpsCheat) {
                 GameContext.shortcutManager.registerShortcutAction(str_AppFPS, () =>
                 {
                     FpsStats myFpsMeter = GameContext.getCamera().GetComponent<FpsStats>();
@@ -403,13 +403,13 @@ namespace ni.core
                 GameContext.getLogger(LogLevel.core)?.log("green", "BootManager Start");
 
                 if (GameSettings.DebugMode()) {
-                    showDebugStats(GameSettings.ShowFps());
+                    showDebugStats(GameSettings.ShowFps);
                     GameContext.setAllowDebugManagers(DebugConfig.getBool("EnableLogs"));
                 }
                     
                 GameContext.screenManager._sys_toggleFullscreen(Screen.fullScreen, false);
                 
-                CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation());
+                CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation);
             });
             addLoadingJob(delegate
             {
@@ -688,7 +688,7 @@ namespace ni.core
         
         private void initSplash1()
         {
-            if (GameSettings.ShowSplash1() && (File.Exists("Assets/Resources/Common/splash1.png") || File.Exists("Assets/Resources/Common/splash1.jpg"))) {
+            if (GameSettings.ShowSplash1 && (File.Exists("Assets/Resources/Common/splash1.png") || File.Exists("Assets/Resources/Common/splash1.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -705,7 +705,7 @@ namespace ni.core
         {
             splashTimer = 0;
 
-            if (GameSettings.ShowSplash2() && (File.Exists("Assets/Resources/Common/splash2.png") || File.Exists("Assets/Resources/Common/splash2.jpg"))) {
+            if (GameSettings.ShowSplash2 && (File.Exists("Assets/Resources/Common/splash2.png") || File.Exists("Assets/Resources/Common/splash2.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -722,7 +722,7 @@ namespace ni.core
         {
             splashTimer2 = 0;
 
-            if (GameSettings.ShowSplash3() && (File.Exists("Assets/Resources/Common/splash3.png") || File.Exists("Assets/Resources/Common/splash3.jpg"))) {
+            if (GameSettings.ShowSplash3 && (File.Exists("Assets/Resources/Common/splash3.png") || File.Exists("Assets/Resources/Common/splash3.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -739,7 +739,7 @@ namespace ni.core
         {
             splashTimer3 = 0;
 
-            if (GameSettings.ShowSplash4() && (File.Exists("Assets/Resources/Common/splash4.png") || File.Exists("Assets/Resources/Common/splash4.jpg"))) {
+            if (GameSettings.ShowSplash4 && (File.Exists("Assets/Resources/Common/splash4.png") || File.Exists("Assets/Resources/Common/splash4.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -757,7 +757,7 @@ namespace ni.core
             splashTimer4 = 0;
 
             Guard.NullLocalVariable(
-                GameSettings.StartLevel(),
+                GameSettings.StartLevel,
                 "Please, setup startLevel scene in Assets/Resources/Common/Config/dataModel.txt file"
             );
             loadStartLevel();
@@ -766,9 +766,9 @@ namespace ni.core
         private void loadStartLevel()
         {
             if (GameSettings.CollectorsEdition()) {
-                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevelCollectorsEdition(), 1);
+                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevelCollectorsEdition, 1);
             } else {
-                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevel(), 0);
+                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevel, 0);
             }
         }
 

@@ -282,11 +282,11 @@ namespace Editor {
         private  ForwardingEntity loadMainAsMeshAnimator (Str path){
             ForwardingEntity entity = ni.utils.EntityUtils.createEntityWithCommonComponents (null);
             MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentKey<MeshAnimationComponent> ());
-            baseComponent.Animator = (ni.animation.mesh.MeshAnimator) ni.animation.AnimatorRegistry.createFromResource (path, true, false, false);
+            baseComponent.setAnimator((ni.animation.mesh.MeshAnimator) ni.animation.AnimatorRegistry.createFromResource (path, true, false, false));
             RendererComponent renderComp = entity.GetComponent<RendererComponent>(GameContext.entityEngine.getComponentKey<RendererComponent>());
-            renderComp.rendererHolder = baseComponent.Animator.rendererHolder;
+            renderComp.rendererHolder = baseComponent.Animator().rendererHolder;
 
-            myMainMeshAnimator = baseComponent.Animator;
+            myMainMeshAnimator = baseComponent.Animator();
 
             myMainMeshAnimator._sys_setComposite (true);
             myMainMeshAnimator.setSequence (myMainMeshAnimator.getDefaultSequence(), ni.animation.mesh.SequenceSwitchType.Normal);
@@ -309,14 +309,14 @@ namespace Editor {
                 MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentKey<MeshAnimationComponent> ());
 
                 baseComponent.AutoUpdate = false;
-                baseComponent.Animator = (ni.animation.mesh.MeshAnimator) ni.animation.AnimatorRegistry.createFromResource (path, true, false, false);
+                baseComponent.setAnimator((ni.animation.mesh.MeshAnimator) ni.animation.AnimatorRegistry.createFromResource (path, true, false, false));
 
-                entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentKey<RendererComponent> ()).rendererHolder = baseComponent.Animator.rendererHolder;
+                entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentKey<RendererComponent> ()).rendererHolder = baseComponent.Animator().rendererHolder;
 
-                transform.SetBaseObject (baseComponent.Animator);
+                transform.SetBaseObject (baseComponent.Animator());
                 transform.AutoUpdate = true;
 
-                ni.animation.mesh.MeshAnimator part = baseComponent.Animator;
+                ni.animation.mesh.MeshAnimator part = baseComponent.Animator();
 
                 GameContext.entityEngine.addEntity (entity);
 
@@ -366,7 +366,7 @@ namespace Editor {
 
                 MeshAnimationComponent baseComponent = entity.GetComponent<MeshAnimationComponent> (GameContext.entityEngine.getComponentKey<MeshAnimationComponent> ());
                 baseComponent.AutoUpdate = false;
-                baseComponent.Animator = parts.mySequencePart as ni.animation.mesh.MeshAnimator;
+                baseComponent.setAnimator(parts.mySequencePart as ni.animation.mesh.MeshAnimator);
             }
 
             entity.GetComponent<RendererComponent> (GameContext.entityEngine.getComponentKey<RendererComponent> ()).rendererHolder = parts.mySequencePart.rendererHolder;
@@ -677,9 +677,9 @@ namespace Editor {
 
                 Entity newEntity = AddPart (mainAnimatorPath, mainAnimatorPath, ni.game.based.PartTypeEnum.normal, false);
                 MeshAnimationComponent cmp = newEntity.GetComponent<MeshAnimationComponent> (MeshAnimationComponent.index);
-                cmp.Animator.setSequence (cmp.Animator.getDefaultSequence(), ni.animation.mesh.SequenceSwitchType.Normal);
+                cmp.Animator().setSequence (cmp.Animator().getDefaultSequence(), ni.animation.mesh.SequenceSwitchType.Normal);
 
-                migrateProperty (myMainMeshAnimator, cmp.Animator);
+                migrateProperty (myMainMeshAnimator, cmp.Animator());
                 myMainMeshAnimator.setSequence (myMainMeshAnimator.getDefaultSequence(), ni.animation.mesh.SequenceSwitchType.Normal);
 
                 checkSequences (myMainMeshAnimator.getParts());

@@ -421,7 +421,7 @@ namespace Editor
         {
             if (visible == true && myTechnicalUISprite == null)
             {
-                myTechnicalUISprite = (MeshAnimator)AnimatorRegistry.createFromResource(GameSettings.DebugTechnicalUISprite(), false, false, false);
+                myTechnicalUISprite = (MeshAnimator)AnimatorRegistry.createFromResource(GameSettings.DebugTechnicalUISprite, false, false, false);
                 myTechnicalUISprite.rendererHolder.setAlpha(0.3f);
                 myTechnicalUISprite.rendererHolder.updateShader();
                 myTechnicalUISprite.setSequence(0, SequenceSwitchType.Normal);
@@ -451,7 +451,7 @@ namespace Editor
                     myBorder = BaseObject.createObject<BorderTiled>(null, false);
                     myBorder.name = "EditorBorder";
                     LevelObject.getLevelObject().addChild(myBorder, new Vector3(0f, 0f, -300f), false);
-                    myBorder.initialize(GameSettings.BorderResName(), null, null);
+                    myBorder.initialize(GameSettings.BorderResName, null, null);
                 }
                 myBorder.show();
             }

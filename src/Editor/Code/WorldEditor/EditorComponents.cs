@@ -112,7 +112,7 @@ namespace App
                     null)
                 {
                     var ad = aa.GetComponent<MeshAnimationComponent>(
-                        MeshAnimationComponent.index).Animator.getParts();
+                        MeshAnimationComponent.index).Animator().getParts();
 
                     for (var ae = 0;
                          ae < ad.Count;
@@ -887,7 +887,7 @@ namespace CameraEffects
             if (entityMeshAnimator == null)
                 return false;
 
-            this.myMeshAnimator = entityMeshAnimator.Animator;
+            this.myMeshAnimator = entityMeshAnimator.Animator();
 
             var entityRender = pEntity.GetComponent<RendererComponent>(RendererComponent.index);
             var entityVisuals = pEntity.GetComponent<ObjectTransform>(ObjectTransform.index);

@@ -157,7 +157,7 @@ namespace ni.game.based
 		public float getLevelMaxTime()
 		{
 			return (GameSettings.TwoStarsTimeRatio() +
-			        GameSettings.OneStarTimeRatio() + 1) * getLevel3StarsTime();
+			        GameSettings.OneStarTimeRatio + 1) * getLevel3StarsTime();
 		}
 
 		public virtual float getLevel3StarsTime()
@@ -172,7 +172,7 @@ namespace ni.game.based
 
 		public float getLevel1StarsTime()
 		{
-			return (GameSettings.OneStarTimeRatio() +
+			return (GameSettings.OneStarTimeRatio +
 			        GameSettings.TwoStarsTimeRatio() + 1) * getLevel3StarsTime();
 		}
 
@@ -250,7 +250,7 @@ namespace ni.game.based
 				.setValue(time3StarsLevelInMilliseconds);
 
 			myLevel3StarsTimeInMilliseconds = TypeConvert.asFloat(time3StarsLevelInMilliseconds);
-			myLevel3StarsTimeInMilliseconds *= GameSettings.ThreeStarsLevelTimeMul();
+			myLevel3StarsTimeInMilliseconds *= GameSettings.ThreeStarsLevelTimeMul;
 			GridgroundLayer.TransformDataComponent.SetPosition(new Vector3(0, 0, -1 * myScaleForZ));
 
 

@@ -85,13 +85,13 @@ namespace rescueteam.ui
 
 				myButtonMesh.addOnHoverEnterDelegate(delegate
 				{
-					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.showPopup(getEntity(), myButtonMesh.transform.position, GameConfig.MenuButtonInfoPopupShowTimeout());
+					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.showPopup(getEntity(), myButtonMesh.transform.position, GameConfig.MenuButtonInfoPopupShowTimeout);
 					FrameUpdater.playHoverSound();
 				});
 
 				myButtonMesh.addOnHoverLeaveDelegate(delegate
 				{
-					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout());
+					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout);
 				});
 			}
 		}

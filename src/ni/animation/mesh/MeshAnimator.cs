@@ -58,7 +58,7 @@ namespace ni.animation.mesh
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
             thisEntity.GetComponent<NameComponent>(GameContext.entityEngine.getComponentKey<NameComponent>());
-            thisEntity.GetComponent<MeshAnimationComponent>(GameContext.entityEngine.getComponentKey<MeshAnimationComponent>()).Animator = this;
+            thisEntity.GetComponent<MeshAnimationComponent>(GameContext.entityEngine.getComponentKey<MeshAnimationComponent>()).setAnimator(this);
 
             myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.getComponentKey<AnimationComponent>());
             myDeltaTimeUpdaterComponent.Bind(this, true);

@@ -229,7 +229,7 @@ namespace rescueteam.ui
                 GameContext.jobProcessor.Cancel(myCancelShowAchieveTooltipJob);
             }
 
-            myCancelShowAchieveTooltipJob = GameContext.jobProcessor.Schedule(GameConfig.TimeToShowAchieveFoundPopup(), delegate
+            myCancelShowAchieveTooltipJob = GameContext.jobProcessor.Schedule(GameConfig.TimeToShowAchieveFoundPopup, delegate
             {
                 cancelShow();
             }, "CancelShowAchieveTooltipJob", false, 0);

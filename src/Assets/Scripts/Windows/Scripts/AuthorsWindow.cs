@@ -45,12 +45,12 @@ namespace ni.ui
             IGridLayout contentContainer = this.mySlider.getContentContainer();
             contentContainer.setGridItemTemplate("Data/Windows/AuthorsBoxLine");
             contentContainer.setParameters(1U, 0U, 0.1f, 0.1f);
-            contentContainer.setup(Str.isNullOrEmpty(GameSettings.CopyrightLocalizationKey()) ? this.myItemsCount + 15U : this.myItemsCount + 20U, (OnProvideViewDelegate) ((id, item) =>
+            contentContainer.setup(Str.isNullOrEmpty(GameSettings.CopyrightLocalizationKey) ? this.myItemsCount + 15U : this.myItemsCount + 20U, (OnProvideViewDelegate) ((id, item) =>
             {
                 if (id < this.myItemsCount)
                     ((BaseObject) item).setText("lineText", "%credits_" + (id + 1) + "%", "");
                 else if (id == this.myItemsCount)
-                    ((BaseObject) item).setText("lineText", GameSettings.CopyrightLocalizationKey().String, "");
+                    ((BaseObject) item).setText("lineText", GameSettings.CopyrightLocalizationKey.String, "");
                 else
                     ((BaseObject) item).setText("lineText", string.Empty, "");
             }));

@@ -38,7 +38,7 @@ namespace ni.ui
                     return;
                 if (this.currentDialog.getCurrentFrame() == 0)
                 {
-                    this.myStartListenClickJob = GameContext.jobProcessor.Schedule(GameSettings.DialogClickDelay(), (VoidAction) (() => this.startListenClick()), "StartListenClickJob", false, 0);
+                    this.myStartListenClickJob = GameContext.jobProcessor.Schedule(GameSettings.DialogClickDelay, (VoidAction) (() => this.startListenClick()), "StartListenClickJob", false, 0);
                 }
                 else
                 {

@@ -34,8 +34,8 @@ namespace ni.ui
             this.mySelectPlayerButtonName = "SelectPlayerButton";
             this.myDeletePlayerButtonName = "DeletePlayerButton";
             this.myCreatePlayerButtonName = "CreatePlayerButton";
-            this.myDeletePlayerWindowPath = GameSettings.DeletePlayerWindowPath();
-            this.myCreatePlayerWindowPath1 = GameSettings.CreatePlayerWindowPath1();
+            this.myDeletePlayerWindowPath = GameSettings.DeletePlayerWindowPath;
+            this.myCreatePlayerWindowPath1 = GameSettings.CreatePlayerWindowPath1;
             this.myInfoWindowPath = GameSettings.InfoWindowPath();
             this.myProfileActiveButtonName = Str.create("btnprofileactive");
             this.myProfileNotActiveButtonName = Str.create("btnprofilenoactive");
@@ -78,7 +78,7 @@ namespace ni.ui
             if (childByName3 != null)
                 childByName3.addListener((NIButtonBaseMesh.onButtonPressed) (btn =>
                 {
-                    if (GameContext.userProfile.getPlayersCount() >= GameSettings.MaxPlayerProfilesNumber())
+                    if (GameContext.userProfile.getPlayersCount() >= GameSettings.MaxPlayerProfilesNumber)
                         GameContext.windowManager.openWindowWithFog<InfoWindow>(this.myInfoWindowPath, WindowType.System).setInfoText("%REACHED_MAXIMUM_PLAYERS_NUMBER%");
                     else
                         GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(this.myCreatePlayerWindowPath1, WindowType.System).setClosedDelegate(() => this.setup());

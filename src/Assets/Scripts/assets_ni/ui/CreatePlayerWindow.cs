@@ -65,7 +65,7 @@ namespace ni.ui
 			}
 			myCharsLimitText = getChildByName<TextObjectTMP>("TEXT_CHARS_LIMIT");
 
-			myUserNameInputField.setCharacterLimit(GameSettings.MaxPlayerNameLength());
+			myUserNameInputField.setCharacterLimit(GameSettings.MaxPlayerNameLength);
 
 			myUserNameInputField.setOnValueChangedDelegate(delegate
 			{
@@ -204,7 +204,7 @@ namespace ni.ui
 				return "%NAME_CANT_CONSIST_ONLY_SPACES%";
 			}
 
-			if (playerName.Length > GameSettings.MaxPlayerNameLength())
+			if (playerName.Length > GameSettings.MaxPlayerNameLength)
 			{
 				return "%LONG_PLAYER_NAME%";
 			}

@@ -236,7 +236,7 @@ namespace rescueteam.ui
             myLevelBorder.name = "LevelBorder";
             addChild(myLevelBorder, Vector3.zero, false);
             
-            myLevelBorder.initialize(GameSettings.BorderResName(), GameSettings.BorderTopUpResName(), GameSettings.BorderBottomUpResName());
+            myLevelBorder.initialize(GameSettings.BorderResName, GameSettings.BorderTopUpResName, GameSettings.BorderBottomUpResName);
             
             myLevelMenuPopup = GameContext.windowManager.openWindow<LevelMenuPopup>(
                 Str.create("Data/Windows/LevelMenuPopup"),

@@ -162,7 +162,7 @@ namespace rescueteam.ui
 
 					    if (RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.myType == ni.ui.LevelInfoPopup.LevelInfoPopupType.NotEnoughResourcesAndWorkers)
 					    {
-					        RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout());
+					        RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout);
 					    }
 					    else
 					    {

@@ -1090,7 +1090,7 @@ namespace ni.ui
 				cleanUp();
 			}, null);
 
-			myPopupTiming = new PopupTiming(this, GameSettings.LevelInfoPopupShowTimeout(), GameSettings.LevelInfoPopupHideTimeout(), 0.1f);
+			myPopupTiming = new PopupTiming(this, GameSettings.LevelInfoPopupShowTimeout, GameSettings.LevelInfoPopupHideTimeout, 0.1f);
 
 			base.onCreated();
 			setCalcVars(null);
@@ -1364,7 +1364,7 @@ namespace ni.ui
 			myPopupTiming.queueShowPopup(
 				delegate()
 				{
-					myUpdateInfoPopupJob = GameContext.gameplayProcessor.Schedule(GameSettings.LevelInfoPopupUpdateTime(), infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
+					myUpdateInfoPopupJob = GameContext.gameplayProcessor.Schedule(GameSettings.LevelInfoPopupUpdateTime, infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
 					updatePopupInfo();
 					myRepositionLock = false;
 					showNow();

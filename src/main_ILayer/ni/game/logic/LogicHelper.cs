@@ -298,7 +298,7 @@ namespace ni.game.logic
 				IComparable t = variablesList.getVariableValue(str_3stars_level_time);
 				if (t != null)
 				{
-					result = TypeConvert.asInt(t) * GameSettings.ThreeStarsLevelTimeMul();
+					result = TypeConvert.asInt(t) * GameSettings.ThreeStarsLevelTimeMul;
 				}
 			}
 			return result;
@@ -329,7 +329,7 @@ namespace ni.game.logic
 		//---------------------------------------------------
 		public static void setTutorialsPermissions()
 		{
-			bool chkBoxMode = GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints());
+			bool chkBoxMode = GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints);
 			ManuscriptEngine.enableScriptsForType(SystemStrings.str_tutorial, chkBoxMode);
 			OptionsWindow.lastTutorialScriptsState = chkBoxMode;
 		}

@@ -72,7 +72,7 @@ namespace ni.utils.debug {
     
             int nextLevel = levelObject.getLevelNum() + 1;
             if (nextLevel > GameSettings.LevelsNumber() 
-                                    + GameSettings.ExtraLevelsNumber() + GameSettings.TestLevelsNumber()) {
+                                    + GameSettings.ExtraLevelsNumber() + GameSettings.TestLevelsNumber) {
                 nextLevel = 1;
             }
             GameContext.GetLevelPlayer().playLevel(string.Empty + nextLevel);
@@ -87,7 +87,7 @@ namespace ni.utils.debug {
             int prevLevel = levelObject.getLevelNum() - 1;
             if (prevLevel < 1) {
                 prevLevel = GameSettings.LevelsNumber() + GameSettings.ExtraLevelsNumber() + 
-                            GameSettings.TestLevelsNumber();
+                            GameSettings.TestLevelsNumber;
             }
             GameContext.GetLevelPlayer().playLevel(string.Empty + prevLevel);
         }

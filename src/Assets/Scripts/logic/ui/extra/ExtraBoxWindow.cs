@@ -384,7 +384,7 @@ namespace rescueteam.ui.extra
                                                                     {
                                                                         BaseObject item = (BaseObject)control;
 
-                                                                        for (int i = GameConfig.FbiFilesMinIndex(); i <= GameConfig.FbiFilesMaxIndex(); i++)
+                                                                        for (int i = GameConfig.FbiFilesMinIndex; i <= GameConfig.FbiFilesMaxIndex; i++)
                                                                         {
                                                                             NIButtonMesh fbiFilesButton = item.getChildByName<NIButtonMesh>("FbiFilesButton" + i);
                                                                             if (fbiFilesButton != null)
@@ -461,7 +461,7 @@ namespace rescueteam.ui.extra
                                                                     {
                                                                         BaseObject item = (BaseObject)control;
 
-                                                                        for (int i = GameConfig.PersonBiographyMinIndex(); i <= GameConfig.PersonBiographyMaxIndex(); i++)
+                                                                        for (int i = GameConfig.PersonBiographyMinIndex; i <= GameConfig.PersonBiographyMaxIndex; i++)
                                                                         {
                                                                             NIButtonMesh bioButton = item.getChildByName<NIButtonMesh>("BiographyButton" + i);
                                                                             if (bioButton != null)

@@ -109,7 +109,7 @@ namespace rescueteam.ui
             myShopButton = getChildByName<NIButtonMesh>("ShopButton");
             if (myShopButton != null) {
                 bool isShopAvailable = (GameSettings.DebugMode() && GameSettings.CheatMode()) ||
-                                       LogicHelper.isExtraMode() || GameConfig.ShopAvailableFromLevel() <= LogicHelper.getFirstNotPassedLevel();
+                                       LogicHelper.isExtraMode() || GameConfig.ShopAvailableFromLevel <= LogicHelper.getFirstNotPassedLevel();
                 myShopButton.setEnabled(isShopAvailable);
                 myShopButton.addOnHoverEnterDelegate(() => {
                     setScrollLocked(true);
@@ -132,7 +132,7 @@ namespace rescueteam.ui
             myEvidenceButton = getChildByName<NIButtonMesh>("EvidenceButton");
             if (myEvidenceButton != null) {
                 bool isEvidenceAvailable = (GameSettings.DebugMode() && GameSettings.CheatMode()) ||
-                                           LogicHelper.isExtraMode() || GameConfig.EvidenceAvailableFromLevel() <= LogicHelper.getFirstNotPassedLevel();
+                                           LogicHelper.isExtraMode() || GameConfig.EvidenceAvailableFromLevel <= LogicHelper.getFirstNotPassedLevel();
                 myEvidenceButton.setEnabled(isEvidenceAvailable);
                 myEvidenceButton.addOnHoverEnterDelegate(() => {
                     setScrollLocked(true);

@@ -360,7 +360,7 @@ namespace rescueteam.ui
 							
 								myBonusInfoTooltip.setActive(true);
 								
-								myHideBonusInfoTooltipJob = GameContext.gameplayProcessor.Schedule(GameConfig.BoosterInfoPopupLifetime(), delegate
+								myHideBonusInfoTooltipJob = GameContext.gameplayProcessor.Schedule(GameConfig.BoosterInfoPopupLifetime, delegate
 								{
 									hideBonusInfoTooltip();
 								}, "HideBonusInfoTooltipJob", false, 0);
@@ -651,8 +651,8 @@ namespace rescueteam.ui
 			mySelectPlayerButtonName = "SelectPlayerButton";
 			myDeletePlayerButtonName = "DeletePlayerButton";
 			myCreatePlayerButtonName = "CreatePlayerButton";
-			myDeletePlayerWindowPath = GameSettings.DeletePlayerWindowPath();
-			myCreatePlayerWindowPath1 = GameSettings.CreatePlayerWindowPath1();
+			myDeletePlayerWindowPath = GameSettings.DeletePlayerWindowPath;
+			myCreatePlayerWindowPath1 = GameSettings.CreatePlayerWindowPath1;
 			myInfoWindowPath = GameSettings.InfoWindowPath();
 			myProfileActiveButtonName = Str.create("btn16");
 			myProfileNotActiveButtonName = Str.create("btn15");

@@ -24,7 +24,7 @@ namespace rescueteam.ui.extra
 
             NIButtonMesh leftButton = getChildByName<NIButtonMesh>("LeftButton");
             leftButton.removeAllListeners();
-            leftButton.setEnabled(index > GameConfig.FbiFilesMinIndex());
+            leftButton.setEnabled(index > GameConfig.FbiFilesMinIndex);
             leftButton.addListener((NIButtonBaseMesh b) => {
                 setup(index - 1);
             });
@@ -32,7 +32,7 @@ namespace rescueteam.ui.extra
             NIButtonMesh rightButton = getChildByName<NIButtonMesh>("RightButton");
             rightButton.removeAllListeners();
             int firstNotPassedLevel = LogicHelper.getFirstNotPassedLevel();
-            rightButton.setEnabled(index < GameConfig.FbiFilesMaxIndex() && (GameSettings.DebugMode()
+            rightButton.setEnabled(index < GameConfig.FbiFilesMaxIndex && (GameSettings.DebugMode()
                 || !(firstNotPassedLevel < GameConfig.LookupIntByName("fbiFile" + (index + 1) + "AllowedFromLevel"))));
             rightButton.addListener((NIButtonBaseMesh b) => {
                 setup(index + 1);

@@ -64,7 +64,7 @@ namespace rescueteam.ui.extra
 					threeStarLevelTime = (levelData.ThreeStarsLevelTime - 1) * 1000;
 					if(GameContext.getCurrentLocationName() == RescueTeamStrings.str_newbie)
 					{
-						threeStarLevelTime += GameConfig.NewbieMode3StarsExtraTime();
+						threeStarLevelTime += GameConfig.NewbieMode3StarsExtraTime;
 					}
 				}
 				setTextAsIs("3starsTime", StringUtils.millisecondsToMMSSTimeString(threeStarLevelTime));

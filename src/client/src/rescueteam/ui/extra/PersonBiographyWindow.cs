@@ -27,14 +27,14 @@ namespace rescueteam.ui.extra
 
             NIButtonMesh leftButton = getChildByName<NIButtonMesh>("LeftButton");
             leftButton.removeAllListeners();
-            leftButton.setEnabled(index > GameConfig.PersonBiographyMinIndex());
+            leftButton.setEnabled(index > GameConfig.PersonBiographyMinIndex);
             leftButton.addListener((NIButtonBaseMesh b) => {
                 setup(index - 1);
             });
 
             NIButtonMesh rightButton = getChildByName<NIButtonMesh>("RightButton");
             rightButton.removeAllListeners();
-            rightButton.setEnabled(index < GameConfig.PersonBiographyMaxIndex());
+            rightButton.setEnabled(index < GameConfig.PersonBiographyMaxIndex);
             rightButton.addListener((NIButtonBaseMesh b) => {
                 setup(index + 1);
             });

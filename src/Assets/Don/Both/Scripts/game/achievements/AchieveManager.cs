@@ -48,7 +48,7 @@ namespace ni.game.achievements
 				myHolders.Add(new ListenerHolder(variable, myLogicManager.tryGetVariable(variableUserProfile)));
 			}
 
-			if (GameSettings.AchievesAllowed())
+			if (GameSettings.AchievesAllowed)
 			{
 				JsonSerializer serializer = JsonSerializer.create(strConfigAchievements, true);
 				if (serializer == null)

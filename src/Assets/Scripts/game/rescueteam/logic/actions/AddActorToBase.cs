@@ -32,7 +32,7 @@ namespace rescueteam.logic.actions {
                 if (UnitWorkQueue.getTotalWorkersCount(this.myActorRole) == 0 && this.myFirstSpawnVar != Str.Empty) {
                     GameContext.logicManager.getVariable(this.myFirstSpawnVar).inc();
                 } else {
-                    UnitWorkQueue.registerWorkersAmount(this.myActorRole, GameConfig.BoosterWorkerAdd());
+                    UnitWorkQueue.registerWorkersAmount(this.myActorRole, GameConfig.BoosterWorkerAdd);
                     GameContext.eventRouter.fireEvent<WorkersAmountAtBaseChangedEvent>(new WorkersAmountAtBaseChangedEvent(this.myActorRole, UnitWorkQueue.getWorkersAtBaseCount(this.myActorRole)));
                     GameContext.eventRouter.fireEvent(new ni.game.gameresources.events.ActionEvent("registerWorkerRole"));
                 }

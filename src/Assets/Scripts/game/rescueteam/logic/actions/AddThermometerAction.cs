@@ -266,7 +266,7 @@ namespace rescueteam.logic.actions {
             }
 
             if (RescueTeamLogicHelper.isShopItemPurchased(3)) {
-                res = (int)(res * GameConfig.ShopItem3Coeff());
+                res = (int)(res * GameConfig.ShopItem3Coeff);
             }
 
             if (GameContext.GetGameMode() == RescueTeamStrings.str_relax) {

@@ -19,23 +19,21 @@ namespace Editor
         public override void Reset()
         {
             AutoUpdate = true;
-            Animator = null;
+            setAnimator(null);
             myForceSwitchingSequence = SequenceSwitchType.Normal;
         }
 
-        public MeshAnimator Animator
+        public MeshAnimator Animator()
         {
-            get
+            return myMeshAnimator;
+        }
+
+        public void setAnimator(MeshAnimator value)
+        {
+            myMeshAnimator = value;
+            if (myMeshAnimator != null)
             {
-                return myMeshAnimator;
-            }
-            set
-            {
-                myMeshAnimator = value;
-                if (myMeshAnimator != null)
-                {
-                    GetOwner().GetComponent<NameComponent>(NameComponent.index).Name = myMeshAnimator.getName();
-                }
+                GetOwner().GetComponent<NameComponent>(NameComponent.index).Name = myMeshAnimator.getName();
             }
         }
 
@@ -43,22 +41,22 @@ namespace Editor
         {
             serializer.add("type", SystemStrings.str_meshAnimator);
             base.serialize(serializer);
-            serializer.add("sequenceName", Animator.getCurrentSequenceName(false));
+            serializer.add("sequenceName", Animator().getCurrentSequenceName(false));
 
-            var animatorFPS = Animator.getCurrentSequenceFPS();
-            var initialFPS = AnimatorRegistry.getFPSFromRegistry(Animator.getName().String,
-                Animator.getCurrentSequenceName(false).String);
+            var animatorFPS = Animator().getCurrentSequenceFPS();
+            var initialFPS = AnimatorRegistry.getFPSFromRegistry(Animator().getName().String,
+                Animator().getCurrentSequenceName(false).String);
             if (initialFPS != -1 && animatorFPS != initialFPS || initialFPS == -1 && animatorFPS != 30)
             {
-                serializer.add("fps", Animator.getCurrentSequenceFPS());
+                serializer.add("fps", Animator().getCurrentSequenceFPS());
             }
 
-            if (Animator.getCamerasCount() > 0 && Animator.getCameraIndex() != 0)
+            if (Animator().getCamerasCount() > 0 && Animator().getCameraIndex() != 0)
             {
-                serializer.add("camera", Animator.getCameraIndex());
+                serializer.add("camera", Animator().getCameraIndex());
             }
 
-            Animator.serializeExtra(serializer);
+            Animator().serializeExtra(serializer);
         }
 
         public override void unSerialize(JsonSerializer serializer)
@@ -66,22 +64,22 @@ namespace Editor
             base.unSerialize(serializer);
             try
             {
-                Animator.setSequence(serializer.getStr("sequenceName"), myForceSwitchingSequence);
+                Animator().setSequence(serializer.getStr("sequenceName"), myForceSwitchingSequence);
             }
             catch (ParseException)
             {
-                Animator.setSequence(Animator.getDefaultSequence(), SequenceSwitchType.Normal);
+                Animator().setSequence(Animator().getDefaultSequence(), SequenceSwitchType.Normal);
             }
 
             var fps = serializer.getInt("fps", -1);
             if (fps > -1)
             {
-                Animator.setCurrentSequenceFPS(fps);
+                Animator().setCurrentSequenceFPS(fps);
             }
 
             var camera = serializer.getInt("camera", 0);
-            Animator.setCameraIndex(camera);
-            Animator.unSerializeExtra(serializer);
+            Animator().setCameraIndex(camera);
+            Animator().unSerializeExtra(serializer);
         }
     }
 }
