@@ -407,7 +407,7 @@ namespace ni.core
                     GameContext.setAllowDebugManagers(DebugConfig.getBool("EnableLogs"));
                 }
                     
-                GameContext.screenManager._sys_toggleFullscreen(Screen.fullScreen, false);
+                GameContext.screenManager.ApplyScreenMode(Screen.fullScreen, false);
                 
                 CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation());
             });
@@ -824,7 +824,7 @@ namespace ni.core
             {
                 myRightTopPoint = newRightTopPoint;
                 myLeftBottomPoint = newLeftBottomPoint;
-                GameContext.screenManager._sys_toggleFullscreen(Screen.fullScreen, true);
+                GameContext.screenManager.ApplyScreenMode(Screen.fullScreen, true);
             }
         }
 

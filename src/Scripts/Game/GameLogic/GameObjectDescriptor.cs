@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using ni.modules;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;
-using ni.game.gui;
 using UnityEngine;
 using ni.game.based;
-using ni.game.logic.display;
 using ni.game.logic.features;
 using ni.game.logic.actions;
-using ni.debug;
 using ni.game.logic.craft;
 using Tweening;
 using Collections;
@@ -90,7 +86,7 @@ namespace ni.game.logic
             Str baseRole = serializer.getStr("baseRole");
             if (!Str.isNullOrEmpty(baseRole))
             {
-                myBaseRole = baseRole.split(new char[] { ';' });
+                myBaseRole = baseRole.split(';');
             }
 
             mySpotBlocker = serializer.getBool("spotBlocker", false);

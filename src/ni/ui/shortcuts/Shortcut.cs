@@ -33,7 +33,7 @@ namespace ni.ui.shortcuts
             string[] shortcutArray = str.String.Split('+');
 
             KeyCode keyCode = (KeyCode)Enum.Parse(typeof(KeyCode), shortcutArray[shortcutArray.Length - 1]);
-            init(keyCode, shortcutArray.indexOf("Ctrl") != -1, shortcutArray.indexOf("Alt") != -1, shortcutArray.indexOf("Shift") != -1, actionDelegate, enabledDelegate, repeatable);
+            init(keyCode, Array.IndexOf(shortcutArray, "Ctrl") != -1, Array.IndexOf(shortcutArray, "Alt") != -1, Array.IndexOf(shortcutArray, "Shift") != -1, actionDelegate, enabledDelegate, repeatable);
         }
 
         void init(KeyCode keyCode, bool ctrl, bool alt, bool shift, ActionCallback actionDelegate, BoolFunc enabledDelegate, bool repeatable)

@@ -203,7 +203,7 @@ namespace ni.ui.shortcuts
         public static int calculateGroup(Str str)
         {
             string[] shortcutArray = str.String.Split('+');
-            return calculateGroup(shortcutArray.indexOf("Ctrl") != -1, shortcutArray.indexOf("Alt") != -1, shortcutArray.indexOf("Shift") != -1);
+            return calculateGroup(Array.IndexOf(shortcutArray, "Ctrl") != -1, Array.IndexOf(shortcutArray, "Alt") != -1, Array.IndexOf(shortcutArray, "Shift") != -1);
         }
 
         public static int calculateGroup(bool ctrl, bool alt, bool shift)
