@@ -16,6 +16,9 @@ namespace Tweening
         /// <summary>The logic variables kept whatever is played (modes, last level).</summary>
         public static readonly LogicManager globalLogicManager = new LogicManager();
 
+        /// <summary>The version of this build of the game.</summary>
+        public static string buildVersion => Application.version;
+
         private static readonly Logger myLogger = new Logger(null);
         private static long myLastId;
 

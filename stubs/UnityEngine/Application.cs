@@ -1,6 +1,7 @@
 // Stands in for Unity's UnityEngine.Application: the running player's paths and settings.
 using System;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -9,6 +10,8 @@ namespace UnityEngine
         public static string dataPath => "Assets";
         public static string persistentDataPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), productName);
         public static string productName => "Rescue Team";
+        /// <summary>The version of the running program (the host's assembly).</summary>
+        public static string version => Assembly.GetEntryAssembly()?.GetName().Version?.ToString();
         public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
 
