@@ -119,7 +119,7 @@ namespace rescueteam.ui
 				circlesColor = SystemStrings.str_green;
 			}
 			removeCirclesEffect(entity);
-			MeshAnimationComponent meshAnimationComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+			MeshAnimationComponent meshAnimationComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			GameContext.gameplayProcessor.Schedule(0, () => _runCircle(meshAnimationComponent.Animator(), circlesColor), "FirstCircleRunnerJob");
 			if (circlesCount > 1)
 			{
@@ -160,7 +160,7 @@ namespace rescueteam.ui
 			circle.rendererHolder.setAlpha(1);
 			circle.rendererHolder.updateShader();
 			TweenManager.addTween(TweenFactory.BuildTransformRangeTween(circle.transform, 0.3f, 2.4f, true, 3));
-			TweenManager.addTween(new FloatTween(3, 0f, 0.001f, EaseFunctions2.linear, value =>
+			TweenManager.addTween(new FloatTween(3, 0f, 0.001f, EaseFunctions2.Linear, value =>
 			{
 				circle.transform.localPosition = new Vector3(circle.transform.localPosition.x, circle.transform.localPosition.y, circlePosition.z + (float) value);
 			}, true));

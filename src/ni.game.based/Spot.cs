@@ -2,6 +2,7 @@ using UnityEngine;
 using ni.utils;
 using ni.utils.mesh;
 using ni.utils.material;
+using ni.animation;
 using ni.algo.graph;
 using ni.events;
 using ni.game.spots;
@@ -154,11 +155,11 @@ namespace ni.game.based {
 
                 for (int i = 0; i < regular.size(); i++) {
                     if (GameContext.isEditorMode()) {
-                        var spotComponent = regular.get(i).myEntity.get<SpotComponent>(SpotComponent.index);
+                        var spotComponent = regular.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
                         spotComponent.mySpot.setFrame(spotComponent.mySpot.getType());
                     }
 
-                    Vector2 spotPosition = (Vector2) regular.get(i).myEntity.get<ObjectTransform>(ObjectTransform.index).GetPosition3D();
+                    Vector2 spotPosition = (Vector2) regular.get(i).myEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
                     float sqrMagnitude = (((Vector2) position) - spotPosition).sqrMagnitude;
 
                     if (sqrMagnitude < lastSqrMagnitude) {
@@ -174,13 +175,13 @@ namespace ni.game.based {
         public static void showNearestSpot(Vector3 position) {
             int placedSpotIndex = findNearestSpotIndex(position);
             if (placedSpotIndex != -1) {
-                var spotComponent = getSpots().get(placedSpotIndex).myEntity.get<SpotComponent>(SpotComponent.index);
+                var spotComponent = getSpots().get(placedSpotIndex).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
                 spotComponent.mySpot.setFrame(3);
             }
         }
 
         public static void removeSpot(Entity entity) {
-            SpotComponent spotComponent = entity.get<SpotComponent>(SpotComponent.index);
+            SpotComponent spotComponent = entity.GetComponent<SpotComponent>(SpotComponent.index);
             if (spotComponent != null)
                 mySpots.remove(spotComponent.mySpot.mySpotData);
         }
@@ -289,7 +290,7 @@ namespace ni.game.based {
             if (spots != null) {
 	            for (int i = 0; i < spots.size(); i++) {
 		            if (spots.get(i).myEntity != null) {
-			            SpotComponent component = spots.get(i).myEntity.get<SpotComponent>(SpotComponent.index);
+			            SpotComponent component = spots.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
 			            component.mySpot.setFrame(component.mySpot.getType());
 		            }
 	            }
@@ -306,7 +307,7 @@ namespace ni.game.based {
             myShowNearestSpotForSelectedEntityJob = GameContext.jobProcessor.Schedule(0, delegate () {
                 if (SelectionManager.GetSelectedCount() == 1) {
                     Entity entity = SelectionManager.GetSingleSelected();
-                    if (entity.get<SpotComponent>(SpotComponent.index) != null) {
+                    if (entity.GetComponent<SpotComponent>(SpotComponent.index) != null) {
                         return;
                     }
 
@@ -349,7 +350,7 @@ namespace ni.game.based {
 					spots.get(i).createEntity(isVisible);
 				}
 				else {
-					SpotComponent spotComponent = spots.get(i).myEntity.get<SpotComponent>(SpotComponent.index);
+					SpotComponent spotComponent = spots.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
 					spotComponent.mySpot.rendererHolder.Enabled = isVisible;
 					spotComponent.mySpot.TransformDataComponent.AutoUpdate = isVisible;
 				}

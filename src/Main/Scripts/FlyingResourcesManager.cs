@@ -5,7 +5,6 @@ using ni.game.gameresources;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
-using ni.game.system.gameplay.jobs;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;
@@ -31,7 +30,7 @@ namespace ni.game.logic
         {
             myFlyingResourcesHolder = BaseObject.createObject<BaseObject>();
             myFlyingResourcesHolder.name = "FlyingResourcesHolder";
-            GameContext.addChild(myFlyingResourcesHolder);
+            GameContext.addObject(myFlyingResourcesHolder);
 
             var _resources = GameContext.logicManager.getVariables(SystemStrings.str_resource);
             for (int i = 0; i < _resources.Count; i++)
@@ -87,7 +86,7 @@ namespace ni.game.logic
             {
                 if (myGameplayTweens[_i] != null)
                 {
-                    TweenManager.destroy(myGameplayTweens[_i]);
+                    TweenManager.removeTween(myGameplayTweens[_i]);
                 }
             }
             myGameplayTweens.Clear();
@@ -115,7 +114,7 @@ namespace ni.game.logic
                         ITweener _seq = new TweenGroup(new ITweener[]
                         {
                             TweenFactory.BuildTransformTopHopTween(_tooltip.transform),
-                            new FloatTween(0.25f, 1, 0, EaseFunctions2.linear, value =>
+                            new FloatTween(0.25f, 1, 0, EaseFunctions2.Linear, value =>
                             {
                                 float _value = (float) value;
                                 _tooltip.setAlpha(_value);
@@ -124,7 +123,7 @@ namespace ni.game.logic
 
                         _seq.SetCallback(() => freeFlyingResourceWindow(_resource.getName(), _tooltip));
                         myGameplayTweens.Add(_seq);
-                        TweenManager.runTween(_seq);
+                        TweenManager.addTween(_seq);
                     }, "FlyingResourceCountJob");
                 }
             }

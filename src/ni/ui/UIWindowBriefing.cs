@@ -46,7 +46,7 @@ namespace ni.ui {
             blurComponent._Resolution = 2000;
             blurComponent.updateShader();
 
-            ComponentUtils.setWorldZ(cameraTex.transform, 11);
+            ComponentUtils.setZPosition(cameraTex.transform, 11);
 
             ITweener[] brightnessSteps = new ITweener[] {
                 new FloatTween(0.5f, 1.0f, 1.05f, new InterpolateFunction(EaseExponential.Standard), value => {
@@ -58,8 +58,8 @@ namespace ni.ui {
                     blurComponent.updateShader();
                 }, false)
             };
-            ITweener tweenBrightness = TweenManager.add(new TweenGroup(brightnessSteps, false));
-            ITweener tweenBlur = TweenManager.add(new FloatTween(0.5f, 0.0f, 30,
+            ITweener tweenBrightness = TweenManager.addTween(new TweenGroup(brightnessSteps, false));
+            ITweener tweenBlur = TweenManager.addTween(new FloatTween(0.5f, 0.0f, 30,
                 null,
                 value => {
                     blurComponent._Radius = (float)value;

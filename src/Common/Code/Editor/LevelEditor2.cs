@@ -470,7 +470,7 @@ namespace Editor
 
         private void CopySelectionToClipboard()
         {
-            for (int i = 0; i < myClipboardEntities.Count(); i++)
+            for (int i = 0; i < myClipboardEntities.size(); i++)
             {
                 ForwardingEntity oldEntity = myClipboardEntities.get(i);
                 if (oldEntity.isAlive())
@@ -501,7 +501,7 @@ namespace Editor
         {
             SelectionManager.DeselectAll(this, false);
             EELevelObject lobj = (EELevelObject)LevelObject.getLevelObject();
-            for (int i = 0; i < myClipboardEntities.Count(); i++)
+            for (int i = 0; i < myClipboardEntities.size(); i++)
             {
                 ForwardingEntity clone = SpotEditorUtils.CloneWithOffset(myClipboardEntities.get(i), default(Vector2));
                 SetupEntityInteraction(clone);
@@ -768,7 +768,7 @@ namespace Editor
         public ForwardingEntity CreateEntityAtMouse(Str str)
         {
             Vector3 mousePoint = WindowManager.getMousePoint();
-            mousePoint = GameContext.createUICamera().ScreenToWorldPoint(mousePoint);
+            mousePoint = GameContext.getCamera().ScreenToWorldPoint(mousePoint);
             return CreateEntityAt(str, mousePoint);
         }
 
@@ -1071,15 +1071,15 @@ namespace Editor
                 }
                 levelEditorMainWindow.showNow();
                 levelEditorMainWindow.RefreshPanels();
-                myRubberBand = ComponentUtils.EnsureComponent<RubberBand>(levelEditorMainWindow);
-                ComponentUtils.EnsureComponent<WorkScreen4x3>(levelEditorMainWindow);
+                myRubberBand = ComponentUtils.getOrCreateComponent<RubberBand>(levelEditorMainWindow);
+                ComponentUtils.getOrCreateComponent<WorkScreen4x3>(levelEditorMainWindow);
                 EELevelObject levelObject = LevelObject.getLevelObject() as EELevelObject;
                 if (levelObject != null)
                 {
                     for (int i = 0; i < GameSettings.LayersNumber(); i++)
                     {
                         IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                        for (int j = entities.Count() - 1; j >= 0; j--)
+                        for (int j = entities.size() - 1; j >= 0; j--)
                         {
                             ForwardingEntity entity_ = entities.get(j);
                             SetupEntityInteraction(entity_);
@@ -1092,14 +1092,14 @@ namespace Editor
                 }
                 GameContext.cursorManager.setSystemCursor();
                 GameTime.SetPausedByLevelLogic(false);
-                GameContext.createUICamera().backgroundColor = StringUtils.fromHex("314D79");
+                GameContext.getCamera().backgroundColor = StringUtils.fromHex("314D79");
                 return;
             }
             DebugTools.CloseLevelEditor();
             levelEditorMainWindow.HideAllWindows();
             GameContext.cursorManager.refresh();
             ManuscriptEngine.allowExecution(true);
-            GameContext.createUICamera().backgroundColor = Color.black;
+            GameContext.getCamera().backgroundColor = Color.black;
             destroy();
         }
 
@@ -1202,7 +1202,7 @@ namespace Editor
         public void RemoveSpotForDot(Dot dot)
         {
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1215,7 +1215,7 @@ namespace Editor
         public Spot FindSpotForDot(Dot dot)
         {
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1321,7 +1321,7 @@ namespace Editor
             ma.setSequence(ma.getDefaultSequence(), SequenceSwitchType.Normal);
             spot.addChild(ma, default(Vector3), false);
             ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
-            ComponentUtils.SetPositionZ(ma.transform, component.GetBaseObject().transform.position.z + 0.001f);
+            ComponentUtils.setZPosition(ma.transform, component.GetBaseObject().transform.position.z + 0.001f);
             ma.removeCollider();
             LabelComponent labelComponent = entity.GetComponent<LabelComponent>(LabelComponent.index);
             bool isSmall = dot.myData == SystemStrings.str_smallSelector;
@@ -1378,7 +1378,7 @@ namespace Editor
             spot.name = dot.myId.ToString();
             SpotEditorUtils.AddSpotChild(entity, spot);
             spot.transform.localPosition = new Vector3(x, y, dot.myPosition.z);
-            ComponentUtils.SetPositionZ(spot.transform, 0f);
+            ComponentUtils.setZPosition(spot.transform, 0f);
             spot.addCollider();
             spot.enableDD(true);
             spot.setDDListeners(null, delta =>
@@ -1598,7 +1598,7 @@ namespace Editor
                 return;
             }
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1765,8 +1765,8 @@ namespace Editor
             Vector4 rgbt = part.rendererHolder.getRGBT();
             KeyParameter.ColorParameter colorParameter = new KeyParameter.ColorParameter();
             colorParameter.Hue = hsba.x;
-            colorParameter.Saturation = hsba.y;
-            colorParameter.Brightness = hsba.z;
+            colorParameter.Saturation = hsba.y * 100;
+            colorParameter.Brightness = hsba.z * 100;
             colorParameter.Alpha = hsba.w;
             colorParameter.RedTint = rgbt.x;
             colorParameter.GreenTint = rgbt.y;
@@ -1781,17 +1781,17 @@ namespace Editor
             {
                 if (playback.IsPlaying())
                 {
-                    keyFrame.myCommands.Add(new PlayCommand());
+                    keyFrame.myCommands.add(new PlayCommand());
                 }
                 else
                 {
-                    keyFrame.myCommands.Add(new StopCommand());
+                    keyFrame.myCommands.add(new StopCommand());
                 }
             }
-            keyFrame.myCommands.Add(new VisibleCommand(part.Visible));
+            keyFrame.myCommands.add(new VisibleCommand(part.Visible));
             if (animationComponent != null && animationComponent.Animator().getCurrentSequence().myFPS != 30f)
             {
-                keyFrame.myCommands.Add(new SetFPSCommand((int)animationComponent.Animator().getCurrentSequence().myFPS));
+                keyFrame.myCommands.add(new SetFPSCommand((int)animationComponent.Animator().getCurrentSequence().myFPS));
             }
             JsonSerializer serializer = new JsonSerializer();
             keyFrame.serialize(serializer);
@@ -1801,10 +1801,10 @@ namespace Editor
         public static void SetSpotsVisible(bool visible)
         {
             LevelEditorConfig.SetBool("GlobalShowSpotsCheckbox", visible, true);
-            IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.getFamily(new Type[] { typeof(SpotComponent) }).getMask());
-            for (int i = 0; i < spots.Count(); i++)
+            IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.createFilter(new Type[] { typeof(SpotComponent) }).build());
+            for (int i = 0; i < spots.size(); i++)
             {
-                ForwardingEntity entity = (ForwardingEntity)spots.get(i).GetEntity();
+                ForwardingEntity entity = (ForwardingEntity)spots.get(i).Unwrap();
                 ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 LayerState.SetEntityVisible(entity, visible && LayerState.IsVisible(component.GetLayer()));
             }
@@ -1829,7 +1829,7 @@ namespace Editor
                 myContextMenu.setActive(true);
                 GameContext.windowManager.addWindow(myContextMenu, WindowType.SystemTopNoModal);
                 Vector3 menuPosition = myContextMenu.transform.position;
-                Vector3 mousePosition = GameContext.createUICamera().ScreenToWorldPoint(WindowManager.getMousePoint());
+                Vector3 mousePosition = GameContext.getCamera().ScreenToWorldPoint(WindowManager.getMousePoint());
                 myContextMenu.transform.position = new Vector3(mousePosition.x, mousePosition.y, menuPosition.z);
             }
         }
@@ -1861,11 +1861,11 @@ namespace Editor
             for (int i = 0; i < GameSettings.LayersNumber(); i++)
             {
                 IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                for (int j = entities.Count() - 1; j >= 0; j--)
+                for (int j = entities.size() - 1; j >= 0; j--)
                 {
                     ForwardingEntity entity = entities.get(j);
                     ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
-                    if (event_.bounds.Contains(GameContext.createUICamera().WorldToViewportPoint(component.GetBaseObject().transform.position)))
+                    if (event_.bounds.Contains(GameContext.getCamera().WorldToViewportPoint(component.GetBaseObject().transform.position)))
                     {
                         if (isShift)
                         {

@@ -6,17 +6,12 @@ using ni.serialization;
 using ni.utils;
 using ni.utils.str;
 using ni.utils.calc;
-using ni.serialization.multimap;
 using ni.animation;
 using ni.console;
 using ni.utils.math;
 using ni.utils.collection;
-using ni.utils.screen;
-using ni.utils.lambda;
 using ni.game.based;
 using ni.animation.mesh;
-using ni.events.input;
-using ni.game.based.particles;
 using ni.utils.mesh;
 using ni.game.gameresources;
 using ni.game.gameresources.events;
@@ -24,11 +19,8 @@ using ni.utils.material;
 using UnityEngine;
 using ni.game.achievements;
 using ni.game.logic;
-using ni.game.gamemode;
 using ni.game.tutorial;
-using ni.launch;
 using ni.ui;
-using ni.utils.unity.behaviours;
 using Tweening;
 using Collections;
 using EditorEvents;
@@ -494,7 +486,7 @@ namespace ni.game.based
 			rain.getEntity().GetComponent<TweenController>(TweenController.index)
 				.AddTween(Str.create("lightning"), tweenGroup);
 
-			TweenManager.add(tweenGroup);
+			TweenManager.addTween(tweenGroup);
 
 			if (!GameContext.isInEditorMode())
 			{
@@ -527,8 +519,8 @@ namespace ni.game.based
 
 			blackHolder.setAlpha(1f);
 			blackHolder.IsBlending = true;
-			blackHolder.SrcMode = BlendingMode.One;
-			blackHolder.DstMode = BlendingMode.OneMinusSrcAlpha;
+			blackHolder.SrcMode = (int)UnityEngine.Rendering.BlendMode.One;
+			blackHolder.DstMode = (int)UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha;
 			blackHolder.updateShader();
 
 			whiteHolder.setAlpha(0f);
@@ -558,7 +550,7 @@ namespace ni.game.based
 			entity.GetComponent<TweenController>(TweenController.index)
 				.AddTween(Str.create("lightning"), tweenGroup);
 
-			TweenManager.add(tweenGroup);
+			TweenManager.addTween(tweenGroup);
 
 			if (!GameContext.isInEditorMode())
 			{
@@ -572,7 +564,7 @@ namespace ni.game.based
 
 		ITweener createLightnessTween(float duration, float startValue, float finishValue, RendererHolder rh)
 		{
-			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
+			return new FloatTween(duration, startValue, finishValue, EaseFunctions2.Linear, (object value) =>
 			{
 				float val = (float)value;
 				rh.setAlpha(val);
@@ -582,10 +574,10 @@ namespace ni.game.based
 
 		ITweener createCameraLightnessTween(float duration, float startValue, float finishValue)
 		{
-			return new FloatTween(duration, startValue, finishValue, Easings.Linear, (object value) =>
+			return new FloatTween(duration, startValue, finishValue, EaseFunctions2.Linear, (object value) =>
 			{
 				float val = (float)value;
-				var proc = ComponentUtils.getOrAddComponent<HsbaEffect>(GameContext.getCamera());
+				var proc = ComponentUtils.getOrCreateComponent<HsbaEffect>(GameContext.getCamera());
 				Vector4 oldAdjust = proc._HSLAAdjust;
 				proc._HSLAAdjust = new Vector4(oldAdjust.x, oldAdjust.y,
 					val,

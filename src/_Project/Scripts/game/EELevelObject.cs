@@ -13,7 +13,6 @@ using ni.animation;
 using ni.utils.str;
 using ni.events;
 using ni.game.spots;
-using ni.tweening.defaults;
 using ni.game.logic.features;
 using Tweening;
 using Collections;
@@ -179,7 +178,7 @@ namespace ni.game.based
         {
             buildGraph();
 
-            IGenericIndexed<Entity> entities = GameContext.entityEngine.getEntitiesCollection(GameContext.entityEngine.
+            IGenericIndexed<Entity> entities = GameContext.entityEngine.getEntities(GameContext.entityEngine.
                 createFilter(typeof(EntityBindings)).build());
 
             GameContext.entityEngine.addCollectionListener(
@@ -188,7 +187,7 @@ namespace ni.game.based
 
             for (int i = 0; i < entities.size(); i++)
             {
-                ForwardingEntity entity = (ForwardingEntity)entities.get(i).getEntity();
+                ForwardingEntity entity = (ForwardingEntity)entities.get(i).Unwrap();
 
                 EntityBindings gameObjectDataComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
                 if (gameObjectDataComponent.myGameObjectDescriptor != null)
@@ -271,7 +270,7 @@ namespace ni.game.based
             });
 
             IGenericIndexed<Entity> entitiesWithLogicStepManagerComponent = GameContext.entityEngine.
-                getEntitiesCollection(
+                getEntities(
                 GameContext.entityEngine.createFilter(
                     typeof(AnimationComponent)).
                     build());
@@ -371,11 +370,11 @@ namespace ni.game.based
         private void updateUpPositions()
         {
             
-            IGenericIndexed<Entity> upSpriteRendererIntercepterEntities = GameContext.entityEngine.getEntitiesCollection(
+            IGenericIndexed<Entity> upSpriteRendererIntercepterEntities = GameContext.entityEngine.getEntities(
                 GameContext.entityEngine.createFilter(typeof(MeshAnimationComponent), typeof(NameComponent)).build());
             for (int i = 0; i < upSpriteRendererIntercepterEntities.size(); ++i)
             {
-                ForwardingEntity sourceEntity = (ForwardingEntity)upSpriteRendererIntercepterEntities.get(i).getEntity();
+                ForwardingEntity sourceEntity = (ForwardingEntity)upSpriteRendererIntercepterEntities.get(i).Unwrap();
                 ObjectTransform transformDataComponent = sourceEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
                 if (transformDataComponent != null && transformDataComponent.GetBaseObject() != null)
                 {
@@ -620,7 +619,7 @@ namespace ni.game.based
 
             entity.GetComponent<ObjectTransform>(ObjectTransform.index).SetLayer(layerInEditor);
 
-            DotComponent dotComponent = entity.GetComponent<DotComponent>((ComponentKey)GameContext.entityEngine.getComponentIndex<DotComponent>());
+            DotComponent dotComponent = entity.GetComponent<DotComponent>((ComponentKey)GameContext.entityEngine.getComponentKey<DotComponent>());
             dotComponent.Reset();
             dotComponent.AddGlobalDotsByOwner(objectName.GameObjectType());
 
@@ -765,12 +764,12 @@ namespace ni.game.based
             public void entityRemoved(Entity entity)
             {
                 NameComponent objectName = entity.GetComponent<NameComponent>(NameComponent.index);
-                if (!Str.isNullOrEmpty(objectName.NameComponentData()))
+                if (!Str.isNullOrEmpty(objectName.NameComponentData))
                 {
-                    NameComponent.RemoveNamedEntity(objectName.NameComponentData(), (ForwardingEntity)entity.getEntity());
+                    NameComponent.RemoveNamedEntity(objectName.NameComponentData, (ForwardingEntity)entity.Unwrap());
                 }
 
-				LabelComponent.RemoveEntityLabels((ForwardingEntity)entity.getEntity());
+				LabelComponent.RemoveEntityLabels((ForwardingEntity)entity.Unwrap());
             }
         }
 
@@ -921,7 +920,7 @@ namespace ni.game.based
             TweenManager.removeTween(mySpecialSelectorTween);
             if (EELevelObject.mySpecialSelector != null)
             {
-                GameContext.detachBaseObject(EELevelObject.mySpecialSelector);
+                GameContext.addToCurrentLevel(EELevelObject.mySpecialSelector);
                 ObjectReference updaterComponent = EELevelObject.mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index);
                 if (updaterComponent != null)
                 {
@@ -955,9 +954,9 @@ namespace ni.game.based
                     {
                         mySpecialSelectorTween = new TweenGroup(new ITweener[]
                         {
-                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 0f, 1f, 1f, TweenEaseFadeIn.fadeIn),
+                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 0f, 1f, 1f, EaseFunctions.QuadOut),
                             new DelayTween(2f),
-                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 1f, 0f, 1f, TweenEaseFadeOut.fadeOut)
+                            TweenFactory.BuildAlphableFadeTween((IAlphable)EELevelObject.mySpecialSelector.rendererHolder, true, 1f, 0f, 1f, EaseFunctions2.EaseIn)
                         }, true);
                         mySpecialSelectorTween.SetCallback(() => removeSpecialSelector());
                     }

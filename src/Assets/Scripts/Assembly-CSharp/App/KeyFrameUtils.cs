@@ -33,11 +33,11 @@ public static class KeyFrameUtils
 
     public static KeyFrame FillKeyFrame(KeyFrame keyFrame, Str partName, Entity entity, int frame = 0)
     {
-        var transform = entity.a<ObjectTransform>(ObjectTransform.index);
+        var transform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
         BaseObject part = transform.GetBaseObject();
         keyFrame.myPart = part;
         keyFrame.myPartName = partName;
-        MeshAnimationComponent meshAnimation = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+        MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
         if (meshAnimation != null)
         {
             MeshAnimator animator = meshAnimation.Animator();
@@ -68,17 +68,17 @@ public static class KeyFrameUtils
         colorParameter.Tint = tempRGBT.w;
         keyFrame.addTweenParameters(colorParameter);
         keyFrame.myCommands = new ActionList<KeyFrameCommand>(8);
-        AnimationComponent temPlayable = entity.a<AnimationComponent>(AnimationComponent.index);
+        AnimationComponent temPlayable = entity.GetComponent<AnimationComponent>(AnimationComponent.index);
         if (temPlayable != null)
         {
             if (temPlayable.IsPlaying())
-                keyFrame.myCommands.b(new PlayCommand());
+                keyFrame.myCommands.add(new PlayCommand());
             else
-                keyFrame.myCommands.b(new StopCommand());
+                keyFrame.myCommands.add(new StopCommand());
         }
         if (part.Visible)
-            keyFrame.myCommands.b(new VisibleCommand(true));
-        else keyFrame.myCommands.b(new VisibleCommand(false));
+            keyFrame.myCommands.add(new VisibleCommand(true));
+        else keyFrame.myCommands.add(new VisibleCommand(false));
 
         return keyFrame;
     }
@@ -90,18 +90,18 @@ public static class KeyFrameUtils
 
     public static void SetVisible(KeyFrame keyFrame, bool visible)
     {
-        for (int i = 0; i < keyFrame.myCommands.A(); i++)
+        for (int i = 0; i < keyFrame.myCommands.size(); i++)
         {
-            if (keyFrame.myCommands.b(i).GetType() == typeof(VisibleCommand))
+            if (keyFrame.myCommands.get(i).GetType() == typeof(VisibleCommand))
             {
-                keyFrame.myCommands.A(i);
+                keyFrame.myCommands.removeAt(i);
                 break;
             }
         }
 
         if (visible)
-            keyFrame.myCommands.b(new VisibleCommand(true));
-        else keyFrame.myCommands.b(new VisibleCommand(false));
+            keyFrame.myCommands.add(new VisibleCommand(true));
+        else keyFrame.myCommands.add(new VisibleCommand(false));
 
     }
 }

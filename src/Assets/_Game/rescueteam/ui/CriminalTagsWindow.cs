@@ -4,7 +4,6 @@ using ni.game.based.ui;
 using ni.game.based.text;
 using ni.utils.str;
 using ni.ui;
-using ni.ui.view.hint;
 using ni.game.gameresources.events;
 using ni.manuscript;
 using ni.logic;
@@ -57,7 +56,7 @@ namespace rescueteam.ui
                 {
                     var tween = TweenFactory.BuildAlphableFadeTween(criminalTag, false, 0f, 1f, 2f, EaseFunctions.Smooth);
                     
-                    TweenManager.add(tween);
+                    TweenManager.addTween(tween);
                     
                     addDestroyHandler(delegate ()
                     {

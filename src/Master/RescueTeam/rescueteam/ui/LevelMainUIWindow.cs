@@ -10,29 +10,21 @@ using Collections;
 using App;
 using UnityEngine;
 using ni.ui;
-using ni.timers;
 using ni.sound;
-using ni.ui.actors;
 using ni.game.logic;
 using ni.game.based;
-using ni.game.based.extensions;
 using ni.events;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.collections;
-using ni.unity.utils.serializable;
 using ni.utils.str;
 using ni.game.gameresources;
 using ni.game.gameresources.events;
 using ni.game.logic.features;
 using ni.ui.borders;
-using ni.ui.freetxt;
-using ni.ui.mesh;
-using ni.ui.texts;
 using ni.game.logic.workqueue;
 using ni.game.based.ui;
 using ni.camera;
-using ni.server;
 
 namespace rescueteam.ui
 {
@@ -133,12 +125,12 @@ namespace rescueteam.ui
                                     App.Entity worldPositionPaw = (App.Entity)EntityUtils.getObjectFromBlackboard(workerBaseFeatures[0].myWorkerBaseEntity, SystemStrings.str_creator);
                                     if (worldPositionPaw != null)
                                     {
-                                        position = worldPositionPaw.wpropObject<ObjectTransform>(ObjectTransform.index).GetPosition3D();
+                                        position = worldPositionPaw.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
                                     }
                                 }
                                 else
                                 {
-                                    position = workerBaseFeatures[0].myWorkerBaseEntity.wpropObject<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
+                                    position = workerBaseFeatures[0].myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
                                 }
                                 
                             }
@@ -311,7 +303,7 @@ namespace rescueteam.ui
             {
                 if (myGameplayTweens[i] != null)
                 {
-                    TweenManager.free(myGameplayTweens[i]);
+                    TweenManager.removeTween(myGameplayTweens[i]);
                 }
             }
             
@@ -339,19 +331,19 @@ namespace rescueteam.ui
                     {
                         myLevelBoostersPanel.setSpecialResourceComponentValue(boosterIcon, 1);
                         
-                        if (myBoostersProgressTweens.ContainsKey(boosterIcon))
+                        if (myBoostersProgressTweens.containsKey(boosterIcon))
                         {
                             ITweener tween = myBoostersProgressTweens.get(boosterIcon);
                             tween.Rewind();
-                            TweenManager.start(tween);
+                            TweenManager.addTween(tween);
                         }
                         else
                         {
-                            ITweener valueBoosterTween = new FloatTween((float)(GameContext.logicManager.getVariableValueAsInt(Str.create(boosterName.String + ".duration")) / 1000), 1f, 0f, EaseFunctions2.linear, delegate(object value)
+                            ITweener valueBoosterTween = new FloatTween((float)(GameContext.logicManager.getVariableValueAsInt(Str.create(boosterName.String + ".duration")) / 1000), 1f, 0f, EaseFunctions2.Linear, delegate(object value)
                             {
                                 myLevelBoostersPanel.setSpecialResourceComponentProgressBarValue(boosterIcon, (float)value);
                             }, true);
-                            TweenManager.start(valueBoosterTween);
+                            TweenManager.addTween(valueBoosterTween);
                             myBoostersProgressTweens.set(boosterIcon, valueBoosterTween);
                         }
                         
@@ -360,7 +352,7 @@ namespace rescueteam.ui
                     else
                     {
                         myLevelBoostersPanel.setSpecialResourceComponentValue(boosterIcon, 0);
-                        TweenManager.free(myBoostersProgressTweens.get(boosterIcon));
+                        TweenManager.removeTween(myBoostersProgressTweens.get(boosterIcon));
                     }
                 });
                 

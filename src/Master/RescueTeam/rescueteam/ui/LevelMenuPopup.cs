@@ -8,7 +8,6 @@ using UnityEngine;
 using ni.ui;
 using ni.sound;
 using ni.unity;
-using ni.sound.sounds;
 using ni.utils.str;
 using ni.game.based;
 using ni.game.based.ui;
@@ -59,8 +58,8 @@ namespace rescueteam.ui
 					{
 						myTargetEntity = evt.myEntity;
 						
-						MeshAnimationComponent tile = myTargetEntity.wpropObject<MeshAnimationComponent>(MeshAnimationComponent.index);
-						Vector3 pos = myTargetEntity.wpropObject<ObjectTransform>(ObjectTransform.index).GetRoundedPosition();
+						MeshAnimationComponent tile = myTargetEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+						Vector3 pos = myTargetEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetRoundedPosition();
 						
 						if (tile != null && tile.Animator() != null)
 						{
@@ -75,7 +74,7 @@ namespace rescueteam.ui
 					showNow();
 					ITweener scaleTween = TweenFactory.BuildTransformDropTween(transform, false, 0.5f);
 					scaleTween.Rewind();
-					TweenManager.start(scaleTween);
+					TweenManager.addTween(scaleTween);
 				}
 			});
 			
@@ -109,7 +108,7 @@ namespace rescueteam.ui
 		{
 			if (myTargetEntity != null)
 			{
-				MeshAnimationComponent tile = myTargetEntity.wpropObject<MeshAnimationComponent>(MeshAnimationComponent.index);
+				MeshAnimationComponent tile = myTargetEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 				if (tile != null && tile.Animator() != null)
 				{
 					tile.Animator().addCollider(null);

@@ -95,7 +95,7 @@ namespace rescueteam.ui
 			{
 				myTaskText=getChildByName<TextObjectTMP>("taskText");
 				myTaskCompleteLine=getChildByName<MeshAnimatorObject>("taskCompleteLine");
-				myTaskCompleteLineOriginalWidth=myTaskCompleteLine.getAABBSize().x;
+				myTaskCompleteLineOriginalWidth=myTaskCompleteLine.getBoundsSize().x;
 				myTaskCheckbox0=getChildByName<MeshAnimatorObject>("taskCheckbox0");
 				myTaskCheckbox1=getChildByName<MeshAnimatorObject>("taskCheckbox1");
 			}
@@ -152,14 +152,14 @@ namespace rescueteam.ui
 					GameContext.eventRouter.fireEvent(new ActionEvent("task:completed"));
 					myTaskCheckbox0.setActive(false);
 					myTaskCheckbox1.setActive(true);
-					TweenController anim=myTaskCompleteLine.getEntity().getComponent<TweenController>(TweenController.index);
+					TweenController anim=myTaskCompleteLine.getEntity().GetComponent<TweenController>(TweenController.index);
 					ITweener tween=anim.FindTween(SystemStrings.str_show);
 					if(tween==null){
 						tween=zoomEffect();
 						anim.AddTween(SystemStrings.str_show, tween);
 					}
 					tween.Rewind();
-					TweenManager.StartTween(tween);
+					TweenManager.addTween(tween);
 				}else{
 					myTaskCheckbox0.setActive(true);
 					myTaskCheckbox1.setActive(false);

@@ -3,14 +3,10 @@ using Collections;
 using Editor;
 using EditorEvents;
 using Tweening;
-using ni.battle;
-using ni.control.commands;
 using ni.events;
 using ni.game.based;
 using ni.game.gameresources.events;
 using ni.game.logic.actions;
-using ni.game.logic.checkers;
-using ni.game.logic.menu;
 using ni.game.logic.workqueue;
 using ni.game.spots;
 using ni.game.tutorial;
@@ -237,7 +233,7 @@ namespace ni.game.logic.features
             Vector3 itemOnBuildingPosition = destinationDot == null ? localItemOnBuildingPosition : localItemOnBuildingPosition + destinationDot.myPosition;
 
             Vector3 proSpawnDot = DotComponent.GetDotPosition((Entity)entity, SystemStrings.str_spawn_item);
-            ComponentUtils.SetZPosition(itemOnBuildingPosition, proSpawnDot.z);
+            ComponentUtils.WithZ(itemOnBuildingPosition, proSpawnDot.z);
             ITweener tween = TweenFactory.BuildEntityPathTween((Entity)newEntity, itemOnBuildingPosition, proSpawnDot, true, 0.3f, null);
             if (tween != null)
             {
@@ -246,7 +242,7 @@ namespace ni.game.logic.features
                     finishProcess(entity, newEntity);
                 });
                 tween.Rewind();
-                TweenManager.Play(tween);
+                TweenManager.addTween(tween);
 
                 entity.GetComponent<TweenController>(TweenController.index).AddTween(SystemStrings.str_produceTween, tween);
             }
@@ -277,7 +273,7 @@ namespace ni.game.logic.features
 
                 ParticlesObject particles = ParticlesEffects.trailParticleSystem();
                 newEntityPositionComponent.GetBaseObject().addChild(particles);
-                particles.transform.localPosition = ComponentUtils.SetZPosition(particles.transform.localPosition, -100);
+                particles.transform.localPosition = ComponentUtils.WithZ(particles.transform.localPosition, -100);
                 particleComponent.AddParticle(ni.utils.str.Str.create("test"), particles);
                 particles.play();
             }

@@ -8,13 +8,9 @@ using ni.utils;
 using ni.utils.draw;
 using ni.animation.mesh;
 using ni.game;
-using ni.game.logic.zero;
 using ni.game.logic.features;
-using ni.game.logic.kitbashing;
 using ni.game.based;
-using ni.game.utils;
 using ni.game.spots;
-using ni.otl.conveyor;
 using ni.game.units;
 using ni.game.gameresources.events;
 using App;
@@ -93,7 +89,7 @@ namespace ni.game.logic.workqueue
 
 				BaseObject ba = BaseObject.createObject<BaseObject>(null, true);
 				myWorkerBaseEntity = ba.getEntity();
-				myWorkerBaseEntity.WithComponent(GameContext.entityEngine.CreateComponent<PlaceholderComponent>());
+				myWorkerBaseEntity.WithComponent(GameContext.entityEngine.getComponentKey<PlaceholderComponent>());
 
 				ObjectTransform tdc = myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
 				tdc.SetBaseObject(ba);
@@ -145,7 +141,7 @@ namespace ni.game.logic.workqueue
 				ForwardingEntity impossiblePoint = myImpossiblePath[i];
 				if (impossiblePoint.isAlive())
 				{
-					GameContext.entityEngine.DestroyEntity(impossiblePoint);
+					GameContext.entityEngine.destroyEntity(impossiblePoint);
 				}
 			}
 			myImpossiblePath.Clear();
@@ -232,7 +228,7 @@ namespace ni.game.logic.workqueue
 								EntityUtils.addTweenToTweenComponent(blockerEntity, TweenFactory.str_pulseScaleForBlockerEntityEffect, tweenScale, false);
 							}
 							tweenScale.Rewind();
-							TweenManager.Add(tweenScale);
+							TweenManager.addTween(tweenScale);
 							myBlockersTweens.Add(tweenScale);
 						}
 					}
@@ -463,7 +459,7 @@ namespace ni.game.logic.workqueue
 				ITweener intaValueTween = TweenFactory.BuildLiveEntityAlphaScaleSequence(waypointEntity, 0.2f, progress, true, true);
 				if (intaValueTween != null)
 				{
-					TweenManager.Add(intaValueTween);
+					TweenManager.addTween(intaValueTween);
 					renderingComponent.AddTween(str_waypoint, intaValueTween);
 				}
 			}

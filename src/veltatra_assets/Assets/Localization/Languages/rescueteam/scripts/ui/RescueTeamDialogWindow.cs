@@ -5,7 +5,6 @@ using ni.game.based.text;
 using ni.game.briefings;
 using ni.game.logic;
 using ni.ui;
-using ni.ui.windows;
 using ni.utils.color;
 using ni.utils.str;
 using Tweening;
@@ -170,22 +169,22 @@ namespace rescueteam.ui
                     TweenFactory.BuildTransformStretchTween(
                         myLeftCharacter.transform, false, getShowFrameTime() / 2);
                     
-                TweenManager.StopTween(myLeftCharacterZoomOutTween);
+                TweenManager.removeTween(myLeftCharacterZoomOutTween);
                 myLeftCharacterZoomOutTween.Rewind();
                     
                 myLeftCharacterZoomOutTween.SetCallback(() =>
                 {
                     myLeftCharacter.setMesh(resName);
                     myLeftCharacter.myMeshAnimator.setDarken(false, false);
-                    TweenManager.StartTween(myLeftCharacterZoomInTween);
+                    TweenManager.addTween(myLeftCharacterZoomInTween);
                 });
-                TweenManager.StartTween(myLeftCharacterZoomOutTween);
+                TweenManager.addTween(myLeftCharacterZoomOutTween);
                     
                 myLeftCharacterZoomInTween ??=
                     TweenFactory.BuildTransformDropTween(
                         myLeftCharacter.transform, false, getShowFrameTime() / 2);
 
-                TweenManager.StopTween(myLeftCharacterZoomInTween);
+                TweenManager.removeTween(myLeftCharacterZoomInTween);
                 myLeftCharacterZoomInTween.Rewind();
                     
             }
@@ -206,22 +205,22 @@ namespace rescueteam.ui
                 myRightCharacterZoomOutTween ??=
                     TweenFactory.BuildTransformStretchTween(
                         myRightCharacter.transform, false, getShowFrameTime() / 2);
-                TweenManager.StopTween(myRightCharacterZoomOutTween);
+                TweenManager.removeTween(myRightCharacterZoomOutTween);
                 myRightCharacterZoomOutTween.Rewind();
                     
                 myRightCharacterZoomOutTween.SetCallback(() =>
                 {
                     myRightCharacter.setMesh(resName);
                     myRightCharacter.myMeshAnimator.setDarken(false, false);
-                    TweenManager.StartTween(myRightCharacterZoomInTween);
+                    TweenManager.addTween(myRightCharacterZoomInTween);
                 });
-                TweenManager.StartTween(myRightCharacterZoomOutTween);
+                TweenManager.addTween(myRightCharacterZoomOutTween);
                     
                 myRightCharacterZoomInTween ??=
                     TweenFactory.BuildTransformDropTween(
                         myRightCharacter.transform, false, getShowFrameTime() / 2);
 
-                TweenManager.StopTween(myRightCharacterZoomInTween);
+                TweenManager.removeTween(myRightCharacterZoomInTween);
                 myRightCharacterZoomInTween.Rewind();
             }
             else
@@ -243,13 +242,13 @@ namespace rescueteam.ui
 
         public override bool isAnyTweenWorking()
         {
-            return TweenManager.IsTweenRunning(myLeftCharacterZoomOutTween) ||
-                   TweenManager.IsTweenRunning(myLeftCharacterZoomInTween) ||
-                   TweenManager.IsTweenRunning(myTextBoxZoomOutTween) ||
-                   TweenManager.IsTweenRunning(myTextBoxZoomInTween) ||
-                    TweenManager.IsTweenRunning(myRightCharacterZoomOutTween) ||
-                    TweenManager.IsTweenRunning(myRightCharacterZoomInTween) ||
-                    TweenManager.IsTweenRunning(myTextBoxAlphaTween);
+            return TweenManager.isTweenRunning(myLeftCharacterZoomOutTween) ||
+                   TweenManager.isTweenRunning(myLeftCharacterZoomInTween) ||
+                   TweenManager.isTweenRunning(myTextBoxZoomOutTween) ||
+                   TweenManager.isTweenRunning(myTextBoxZoomInTween) ||
+                    TweenManager.isTweenRunning(myRightCharacterZoomOutTween) ||
+                    TweenManager.isTweenRunning(myRightCharacterZoomInTween) ||
+                    TweenManager.isTweenRunning(myTextBoxAlphaTween);
         }
 
         public override void destroyTweens()
@@ -316,16 +315,16 @@ namespace rescueteam.ui
                     };
 
                     myTextBoxZoomInTween = new TweenGroup(tweens, false);
-                    TweenManager.StartTween(myTextBoxZoomInTween);
+                    TweenManager.addTween(myTextBoxZoomInTween);
 
                     myTextBoxAlphaTween = createAlphaTween(getShowFrameTime() / 4, 0, 1, isLeftText);
-                    TweenManager.StartTween(myTextBoxAlphaTween);
+                    TweenManager.addTween(myTextBoxAlphaTween);
                 });
 
-                TweenManager.StartTween(myTextBoxZoomOutTween);
+                TweenManager.addTween(myTextBoxZoomOutTween);
                 
                 myTextBoxAlphaTween = createAlphaTween(getShowFrameTime() / 4, 1, 0, myLastTextBoxWasLeft);
-                TweenManager.StartTween(myTextBoxAlphaTween);
+                TweenManager.addTween(myTextBoxAlphaTween);
             }
             else
             {
@@ -347,9 +346,9 @@ namespace rescueteam.ui
                 myTextBoxLeft.applyModifications();
             
                 myDialogTextLeft.transform.localPosition =
-                    ComponentUtils.AddY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2);
                 myTextBoxLeft.transform.localPosition =
-                    ComponentUtils.AddY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2);
                 setTextBoxAlpha(0, isLeftText: false);
             }
             else
@@ -361,9 +360,9 @@ namespace rescueteam.ui
                 myTextBoxRight.applyModifications();
             
                 myDialogTextRight.transform.localPosition =
-                    ComponentUtils.AddY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2);
                 myTextBoxRight.transform.localPosition =
-                    ComponentUtils.AddY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2);
                 setTextBoxAlpha(0, isLeftText: true);
             }
         }
