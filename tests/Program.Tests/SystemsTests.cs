@@ -63,6 +63,7 @@ namespace Program.Tests
             Directory.Delete(folder, true);
             Assert.False(profile.hasCurrentPlayer());
             Assert.Equal(0, profile.getPlayersCount());
+            Assert.Equal(0.5f, profile.getFloat(profile.getCurrentPlayerId(), "HSBA.saturation", 0.5f));
         }
 
         [Fact]

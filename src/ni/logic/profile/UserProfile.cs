@@ -160,14 +160,14 @@ namespace ni.logic.profile
             return myData.getFloat(key, defaultValue);
         }
 
-        /// <summary>A value of the given player, read from its file unless it is the current one.</summary>
+        /// <summary>A value of the given player, read from its file unless it is the current one (none yet: the default).</summary>
         public float getFloat(int playerIndex, string key, float defaultValue)
         {
             if (myHasCurrentPlayer && playerIndex == myCurrentPlayer)
             {
                 return getFloat(key, defaultValue);
             }
-            JsonSerializer data = read(getPlayerFile(playerIndex));
+            JsonSerializer data = playerIndex < myPlayers.Count ? read(getPlayerFile(playerIndex)) : null;
             return data == null ? defaultValue : data.getFloat(key, defaultValue);
         }
 
