@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using ni.ai.b3;
 using ni.animation;
 using ni.animation.mesh;
-using ni.debug;
 using ni.events;
 using ni.game.achievements;
-using ni.game.achievements.events;
 using ni.game.based;
-using ni.game.based.events;
 using ni.game.based.text;
 using ni.game.briefings;
 using ni.game.gameresources;
@@ -24,7 +21,6 @@ using ni.manuscript;
 using ni.manuscript.expressions;
 using ni.manuscript.expressions.functions;
 using ni.serialization;
-using ni.tools.gameObjectEditor.categories.animation.tween;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;
@@ -34,10 +30,7 @@ using Spine.Unity;
 using rescueteam.logic;
 using rescueteam.ui;
 using UnityEngine;
-using ni.alternative_routes;
 using ni.game.based.ui;
-using ni.game.tasks;
-using ni.game.tasks.ui;
 using App;
 using Audio;
 using Collections;
@@ -286,7 +279,7 @@ namespace rescueteam
         {
             if (GameContext.getProfileMode() == RescueTeamStrings.str_newbie)
             {
-                return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime();
+                return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime;
             }
 
             return base.getLevel3StarsTime();
@@ -584,12 +577,12 @@ namespace rescueteam
             GameContext.gameObjectDescriptorManager.registerRoleFabric(SystemStrings.str_worker,
                 () =>
                 {
-                    ForwardingEntity workerEntity = createEntityForAnimator(GameConfig.WorkerMaName(),
+                    ForwardingEntity workerEntity = createEntityForAnimator(GameConfig.WorkerMaName,
                         SystemStrings.str_run0);
                     UnitsManager.insertBrain(workerEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
                     MeshAnimationComponent transformMeshComponent =
-                        workerEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        workerEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     transformMeshComponent.Animator().setSequence(SystemStrings.str_run0);
                     return workerEntity;
                 });
@@ -602,7 +595,7 @@ namespace rescueteam
                     UnitsManager.insertBrain(helicopterEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
                     MeshAnimationComponent transformMeshComponent =
-                        helicopterEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        helicopterEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     transformMeshComponent.Animator().setSequence(SystemStrings.str_work0);
                     return helicopterEntity;
                 });
@@ -996,8 +989,8 @@ namespace rescueteam
             });
             listenEvents<FinishWorkOnItemEvent>(evt =>
             {
-                if (evt.myWorker.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport) &&
-                    evt.myEntity.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_luggage))
+                if (evt.myWorker.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport) &&
+                    evt.myEntity.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_luggage))
                 {
                     EntityUtils.showEntity(false, evt.myEntity);
                     EntityUtils.setBlackboardValue(evt.myWorker, RescueTeamStrings.str_luggage, evt.myEntity);
@@ -1005,7 +998,7 @@ namespace rescueteam
 
                 if (EntityUtils.getRole((ForwardingEntity) evt.myWorker).String.Contains("helicopter"))
                 {
-                    FloatFunc speedOriginalDelegate = evt.myWorker.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                    FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                     helicopterTakeOff(evt.myWorker, speedOriginalDelegate);
                 }
             });
@@ -1019,7 +1012,7 @@ namespace rescueteam
                     {
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
-                            BaseObject shadowObject = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
+                            BaseObject shadowObject = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
                             if (shadowObject != null)
                             {
                                 Vector3 shadowPosition = shadowObject.transform.localPosition;
@@ -1045,7 +1038,7 @@ namespace rescueteam
             {
                 if (EntityUtils.getRole((ForwardingEntity) evt.myEntity).String.Contains("helicopter"))
                 {
-                    PathFollowerComponent pathFollowerComponent = evt.myEntity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
                     int checkpointsCount = pathFollowerComponent.myCheckpoints.Count;
                     if (checkpointsCount > 0)
@@ -1057,16 +1050,16 @@ namespace rescueteam
                     helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent);
                     pathFollowerComponent.onFinish = () =>
                     {
-                        MeshAnimationComponent transformMeshComponent = evt.myEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        MeshAnimationComponent transformMeshComponent = evt.myEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                         MeshAnimator meshAnimator = transformMeshComponent.Animator();
 
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work1);
-                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
+                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
                         }, "SetHelicopterAnimationJob");
 
-                        FloatFunc speedOriginalDelegate = evt.myEntity.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                        FloatFunc speedOriginalDelegate = evt.myEntity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                         helicopterLanding(evt.myEntity, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, 0f, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work0);
@@ -1075,9 +1068,9 @@ namespace rescueteam
                     };
                 }
 
-                else if (evt.myEntity.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport))
+                else if (evt.myEntity.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport))
                 {
-                    PathFollowerComponent pathFollowerComponent = evt.myEntity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
                     pathFollowerComponent.onFinish = () =>
                     {
                         dropLuggage(evt);
@@ -1105,7 +1098,7 @@ namespace rescueteam
                     FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                     MeshAnimationComponent meshAnimatorComponent = evt.myWorker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
-                    ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime() / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
+                    ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
                     {
                         meshAnimatorComponent.Animator().setCurrentSequenceFPS((float) value);
                     }, true);
@@ -1119,13 +1112,13 @@ namespace rescueteam
 
                     PathFollowerComponent pathFollowerComponent = evt.myWorker.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
-                    helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance());
+                    helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance);
 
                     helicopterTakeOff(evt.myWorker, speedOriginalDelegate);
 
                     pathFollowerComponent.onFinish = () =>
                     {
-                        helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance(), () =>
+                        helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance, () =>
                         {
                             if (!evt.myTarget.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(
                                 Str.create("blockHidding")))
@@ -1171,7 +1164,7 @@ namespace rescueteam
             ObjectTransform transformDataComponent = helicopter.GetComponent<ObjectTransform>(ObjectTransform.index);
             float y0 = transformDataComponent.y;
 
-            ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime() / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
+            ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
                 value =>
                 {
                     float valueF = (float)value;
@@ -1207,7 +1200,7 @@ namespace rescueteam
             float y0 = transformDataComponent.y;
             Vector3 targetPos = DotComponent.GetDotPosition(target, dotName);
 
-            ITweener landingTween = new FloatTween(GameConfig.HelicopterLandingTime() / myHelicopterRunSpeedCoeff, 0f, 1f, EaseFunctions2.EaseIn,
+            ITweener landingTween = new FloatTween(GameConfig.HelicopterLandingTime / myHelicopterRunSpeedCoeff, 0f, 1f, EaseFunctions2.EaseIn,
                 value =>
                 {
                     float valueF = (float)value;
@@ -1368,7 +1361,7 @@ namespace rescueteam
                 });
             }
 
-            AnimationComponent animationComponent = mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index);
+            AnimationComponent animationComponent = mySpecialSelector.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
             animationComponent.StartPlaying();
             GridgroundLayer.addChild(mySpecialSelector, new Vector3());
             ObjectTransform transformDataComponent = targetEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
@@ -1376,7 +1369,7 @@ namespace rescueteam
             mySpecialSelector.rendererHolder.setAlpha(1.0f);
             mySpecialSelector.rendererHolder.updateShader();
             mySpecialSelector.setActive(true);
-            mySpecialSelector.getEntity().get<ObjectReference>(ObjectReference.index).myIsUpdate = true;
+            mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = true;
             animationComponent.SetIsUpdate(true);
         }
 
@@ -1388,8 +1381,8 @@ namespace rescueteam
                 return;
             
             GameContext.addToCurrentLevel(mySpecialSelector);
-            mySpecialSelector.getEntity().get<ObjectReference>(ObjectReference.index).myIsUpdate = false;
-            mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index)
+            mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = false;
+            mySpecialSelector.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index)
                 .SetIsUpdate(false);
             mySpecialSelector.setActive(false);
         }
@@ -1423,11 +1416,11 @@ namespace rescueteam
             switch (boosterName.String)
             {
                 case "booster.worker.add":
-                    UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAdd());
+                    UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAdd);
                     GameContext.eventRouter.fireEvent(new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
                     break;
                 case "booster.worker.speed":
-                    myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeed();
+                    myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeed;
                     break;
                 case "booster.vehicle":
                     myBulldozerRunSpeedCoeff = GameConfig.BoosterVehicleRunspeed();
@@ -1437,10 +1430,10 @@ namespace rescueteam
                     myTrainRunSpeedCoeff = GameConfig.BoosterVehicleRunspeed();
                     break;
                 case "booster.helicopter":
-                    myHelicopterRunSpeedCoeff = GameConfig.BoosterHelicopterRunspeed();
+                    myHelicopterRunSpeedCoeff = GameConfig.BoosterHelicopterRunspeed;
                     break;
                 case "booster.boat":
-                    myBoatRunSpeedCoeff = GameConfig.BoosterBoatRunspeed();
+                    myBoatRunSpeedCoeff = GameConfig.BoosterBoatRunspeed;
                     break;
                 case "booster.production.speed.bone":
                     applyProductionSpeedBooster(GameConfig.BoosterProductionspeed(), RescueTeamStrings.str_boneProduction);
@@ -1642,7 +1635,7 @@ namespace rescueteam
         {
             if (boosterName.String == "booster.gather")
             {
-                return GameConfig.BoosterGatherTime();
+                return GameConfig.BoosterGatherTime;
             }
 
             return 0;
@@ -1750,7 +1743,7 @@ namespace rescueteam
                 Str result = base.getLevelString(levelString);
                 if (!Str.isNullOrEmpty(result))
                 {
-                    return Str.create(((int) (NIMathUtils.ParseToInt(result.String) * GameConfig.ShopItem4Coeff())).ToString());
+                    return Str.create(((int) (NIMathUtils.ParseToInt(result.String) * GameConfig.ShopItem4Coeff)).ToString());
                 }
             }
 

@@ -6,17 +6,12 @@ using ni.serialization;
 using ni.utils;
 using ni.utils.str;
 using ni.utils.calc;
-using ni.serialization.multimap;
 using ni.animation;
 using ni.console;
 using ni.utils.math;
 using ni.utils.collection;
-using ni.utils.screen;
-using ni.utils.lambda;
 using ni.game.based;
 using ni.animation.mesh;
-using ni.events.input;
-using ni.game.based.particles;
 using ni.utils.mesh;
 using ni.game.gameresources;
 using ni.game.gameresources.events;
@@ -24,11 +19,8 @@ using ni.utils.material;
 using UnityEngine;
 using ni.game.achievements;
 using ni.game.logic;
-using ni.game.gamemode;
 using ni.game.tutorial;
-using ni.launch;
 using ni.ui;
-using ni.utils.unity.behaviours;
 using Tweening;
 using Collections;
 using EditorEvents;
@@ -165,7 +157,7 @@ namespace ni.game.based
 		public float getLevelMaxTime()
 		{
 			return (GameSettings.TwoStarsTimeRatio() +
-			        GameSettings.OneStarTimeRatio() + 1) * getLevel3StarsTime();
+			        GameSettings.OneStarTimeRatio + 1) * getLevel3StarsTime();
 		}
 
 		public virtual float getLevel3StarsTime()
@@ -180,7 +172,7 @@ namespace ni.game.based
 
 		public float getLevel1StarsTime()
 		{
-			return (GameSettings.OneStarTimeRatio() +
+			return (GameSettings.OneStarTimeRatio +
 			        GameSettings.TwoStarsTimeRatio() + 1) * getLevel3StarsTime();
 		}
 
@@ -258,7 +250,7 @@ namespace ni.game.based
 				.setValue(time3StarsLevelInMilliseconds);
 
 			myLevel3StarsTimeInMilliseconds = TypeConvert.asFloat(time3StarsLevelInMilliseconds);
-			myLevel3StarsTimeInMilliseconds *= GameSettings.ThreeStarsLevelTimeMul();
+			myLevel3StarsTimeInMilliseconds *= GameSettings.ThreeStarsLevelTimeMul;
 			GridgroundLayer.TransformDataComponent.SetPosition(new Vector3(0, 0, -1 * myScaleForZ));
 
 

@@ -8,7 +8,6 @@ using UnityEngine;
 using ni.ui;
 using ni.sound;
 using ni.unity;
-using ni.sound.sounds;
 using ni.utils.str;
 using ni.game.based;
 using ni.game.based.ui;
@@ -163,7 +162,7 @@ namespace rescueteam.ui
 
 					    if (RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.myType == ni.ui.LevelInfoPopup.LevelInfoPopupType.NotEnoughResourcesAndWorkers)
 					    {
-					        RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout());
+					        RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout);
 					    }
 					    else
 					    {

@@ -9,7 +9,6 @@ using ni.game.based.text;
 using ni.game.logic;
 using ni.utils.math;
 using ni.animation.mesh;
-using ni.plugins.speech;
 using ni.game.based;
 using ni.game.based.ui;
 using Tweening;
@@ -65,7 +64,7 @@ namespace rescueteam.ui.extra
 					threeStarLevelTime = (levelData.ThreeStarsLevelTime - 1) * 1000;
 					if(GameContext.getCurrentLocationName() == RescueTeamStrings.str_newbie)
 					{
-						threeStarLevelTime += GameConfig.NewbieMode3StarsExtraTime();
+						threeStarLevelTime += GameConfig.NewbieMode3StarsExtraTime;
 					}
 				}
 				setTextAsIs("3starsTime", StringUtils.millisecondsToMMSSTimeString(threeStarLevelTime));
