@@ -35,6 +35,8 @@ namespace ni.game.based
         private static readonly Dictionary<Collider, BaseObject> ourHoverColliders = new Dictionary<Collider, BaseObject>();
         private static readonly RaycastHit[] ourHits = new RaycastHit[64];
         private static BaseObject ourHovered;
+        /// <summary>The objects whose hover collider the mouse ray hits, covered or not.</summary>
+        private static HashSet<BaseObject> ourRaycasted = new HashSet<BaseObject>();
         private static BaseObject ourPressed;
         private static BaseObject ourDragged;
         private static bool ourPressedRight;
@@ -61,6 +63,8 @@ namespace ni.game.based
         private Renderer myHoverAlphaRenderer;
         private ActionCallback myHoverEnterDelegate;
         private ActionCallback myHoverLeaveDelegate;
+        private ActionCallback myRaycastEnterDelegate;
+        private ActionCallback myRaycastLeaveDelegate;
         private ActionCallback myRBClickDelegate;
         private bool myIsMouseHovered;
         private bool myIsAlive = true;
@@ -473,6 +477,7 @@ namespace ni.game.based
             myDestroyHook.processHandlers();
             unlistenAllEvents();
             clearHoverCollider();
+            ourRaycasted.Remove(this);
             if (ourHovered == this)
             {
                 ourHovered = null;
@@ -840,6 +845,22 @@ namespace ni.game.based
             myHoverLeaveDelegate -= callback;
         }
 
+        /// <summary>Told when the mouse ray starts hitting the object's hover collider, even under another object.</summary>
+        public void addOnRaycastEnterDelegate(ActionCallback callback)
+        {
+            myRaycastEnterDelegate += callback;
+        }
+
+        public void removeOnRaycastEnterDelegate(ActionCallback callback)
+        {
+            myRaycastEnterDelegate -= callback;
+        }
+
+        public void addOnRaycastLeaveDelegate(ActionCallback callback)
+        {
+            myRaycastLeaveDelegate += callback;
+        }
+
         public void addLBClickListener(ActionCallback listener)
         {
             myLBClickDelegate += listener;
@@ -947,12 +968,17 @@ namespace ni.game.based
         {
             Vector3 mouse = Input.mousePosition;
             BaseObject hovered = null;
+            var raycasted = new HashSet<BaseObject>();
             if (camera != null)
             {
                 int count = Physics.RaycastNonAlloc(camera.ScreenPointToRay(mouse), ourHits);
                 float nearest = float.MaxValue;
                 for (int i = 0; i < count; i++)
                 {
+                    if (ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject hit) && hit.isActiveDeeply())
+                    {
+                        raycasted.Add(hit);
+                    }
                     if (ourHits[i].distance < nearest && ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject candidate)
                         && candidate.isActiveDeeply() && candidate.isAccessibleForEvents() && candidate.testAlphaForHit(ourHits[i]))
                     {
@@ -961,6 +987,22 @@ namespace ni.game.based
                     }
                 }
             }
+
+            foreach (BaseObject left in ourRaycasted)
+            {
+                if (!raycasted.Contains(left) && left.myRaycastLeaveDelegate != null)
+                {
+                    left.myRaycastLeaveDelegate();
+                }
+            }
+            foreach (BaseObject entered in raycasted)
+            {
+                if (!ourRaycasted.Contains(entered) && entered.myRaycastEnterDelegate != null)
+                {
+                    entered.myRaycastEnterDelegate();
+                }
+            }
+            ourRaycasted = raycasted;
 
             if (hovered != ourHovered)
             {

@@ -69,9 +69,9 @@ namespace ni.ui.controls
         protected virtual void press()
         {
             Str sound = GameSettings.DefaultButtonClickSound;
-            if (!Str.isNullOrEmpty(sound) && GameContext.audioManager != null)
+            if (!Str.isNullOrEmpty(sound))
             {
-                GameContext.audioManager.playSound(sound.String);
+                GameContext.audioManager.playSound(sound.String, false);
             }
             if (myListeners != null)
             {

@@ -165,9 +165,9 @@ namespace ni.game.based.ui
 
         private static void playSound(Str sound)
         {
-            if (!Str.isNullOrEmpty(sound) && GameContext.audioManager != null)
+            if (!Str.isNullOrEmpty(sound))
             {
-                GameContext.audioManager.playSound(sound.String);
+                GameContext.audioManager.playSound(sound.String, false);
             }
         }
     }
