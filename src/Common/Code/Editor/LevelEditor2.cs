@@ -470,7 +470,7 @@ namespace Editor
 
         private void CopySelectionToClipboard()
         {
-            for (int i = 0; i < myClipboardEntities.Count(); i++)
+            for (int i = 0; i < myClipboardEntities.size(); i++)
             {
                 ForwardingEntity oldEntity = myClipboardEntities.get(i);
                 if (oldEntity.isAlive())
@@ -501,7 +501,7 @@ namespace Editor
         {
             SelectionManager.DeselectAll(this, false);
             EELevelObject lobj = (EELevelObject)LevelObject.getLevelObject();
-            for (int i = 0; i < myClipboardEntities.Count(); i++)
+            for (int i = 0; i < myClipboardEntities.size(); i++)
             {
                 ForwardingEntity clone = SpotEditorUtils.CloneWithOffset(myClipboardEntities.get(i), default(Vector2));
                 SetupEntityInteraction(clone);
@@ -1079,7 +1079,7 @@ namespace Editor
                     for (int i = 0; i < GameSettings.LayersNumber(); i++)
                     {
                         IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                        for (int j = entities.Count() - 1; j >= 0; j--)
+                        for (int j = entities.size() - 1; j >= 0; j--)
                         {
                             ForwardingEntity entity_ = entities.get(j);
                             SetupEntityInteraction(entity_);
@@ -1202,7 +1202,7 @@ namespace Editor
         public void RemoveSpotForDot(Dot dot)
         {
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1215,7 +1215,7 @@ namespace Editor
         public Spot FindSpotForDot(Dot dot)
         {
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1598,7 +1598,7 @@ namespace Editor
                 return;
             }
             string key = dot.myId.ToString();
-            for (int i = 0; i < mySpotsForDots.Count(); i++)
+            for (int i = 0; i < mySpotsForDots.size(); i++)
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
@@ -1765,8 +1765,8 @@ namespace Editor
             Vector4 rgbt = part.rendererHolder.getRGBT();
             KeyParameter.ColorParameter colorParameter = new KeyParameter.ColorParameter();
             colorParameter.Hue = hsba.x;
-            colorParameter.Saturation = hsba.y;
-            colorParameter.Brightness = hsba.z;
+            colorParameter.Saturation = hsba.y * 100;
+            colorParameter.Brightness = hsba.z * 100;
             colorParameter.Alpha = hsba.w;
             colorParameter.RedTint = rgbt.x;
             colorParameter.GreenTint = rgbt.y;
@@ -1781,17 +1781,17 @@ namespace Editor
             {
                 if (playback.IsPlaying())
                 {
-                    keyFrame.myCommands.Add(new PlayCommand());
+                    keyFrame.myCommands.add(new PlayCommand());
                 }
                 else
                 {
-                    keyFrame.myCommands.Add(new StopCommand());
+                    keyFrame.myCommands.add(new StopCommand());
                 }
             }
-            keyFrame.myCommands.Add(new VisibleCommand(part.Visible));
+            keyFrame.myCommands.add(new VisibleCommand(part.Visible));
             if (animationComponent != null && animationComponent.Animator().getCurrentSequence().myFPS != 30f)
             {
-                keyFrame.myCommands.Add(new SetFPSCommand((int)animationComponent.Animator().getCurrentSequence().myFPS));
+                keyFrame.myCommands.add(new SetFPSCommand((int)animationComponent.Animator().getCurrentSequence().myFPS));
             }
             JsonSerializer serializer = new JsonSerializer();
             keyFrame.serialize(serializer);
@@ -1802,7 +1802,7 @@ namespace Editor
         {
             LevelEditorConfig.SetBool("GlobalShowSpotsCheckbox", visible, true);
             IGenericIndexed<Entity> spots = GameContext.entityEngine.getEntities(GameContext.entityEngine.getFamily(new Type[] { typeof(SpotComponent) }).getMask());
-            for (int i = 0; i < spots.Count(); i++)
+            for (int i = 0; i < spots.size(); i++)
             {
                 ForwardingEntity entity = (ForwardingEntity)spots.get(i).GetEntity();
                 ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
@@ -1861,7 +1861,7 @@ namespace Editor
             for (int i = 0; i < GameSettings.LayersNumber(); i++)
             {
                 IIndexedCollection<ForwardingEntity> entities = levelObject.getEntities(i);
-                for (int j = entities.Count() - 1; j >= 0; j--)
+                for (int j = entities.size() - 1; j >= 0; j--)
                 {
                     ForwardingEntity entity = entities.get(j);
                     ObjectTransform component = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
