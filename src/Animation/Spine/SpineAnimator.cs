@@ -24,9 +24,9 @@ namespace ni.animation.mesh
 
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
-            thisEntity.GetComponent<SpineAnimatorComponent>(GameContext.entityEngine.B<SpineAnimatorComponent>()).spineAnimator = this;
+            thisEntity.GetComponent<SpineAnimatorComponent>(GameContext.entityEngine.getComponentKey<SpineAnimatorComponent>()).spineAnimator = this;
 
-            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.B<AnimationComponent>());
+            myDeltaTimeUpdaterComponent = thisEntity.GetComponent<AnimationComponent>(GameContext.entityEngine.getComponentKey<AnimationComponent>());
             myDeltaTimeUpdaterComponent.Bind(this, true);
         }
 
@@ -54,17 +54,17 @@ namespace ni.animation.mesh
             name = "SA: " + myName;
 
             ni.utils.str.Str atlasName = serializer.getStr("atlas");
-            ResourceHandle<TextAsset> atlasTextResource = GameContext.resourceManager.b<TextAsset>(ni.utils.str.Str.create(atlasName.String + ".atlas"));
+            ResourceHandle<TextAsset> atlasTextResource = GameContext.resourceManager.GetResource<TextAsset>(ni.utils.str.Str.create(atlasName.String + ".atlas"));
             atlasText = atlasTextResource.GetObject();
 
-            ResourceHandle<Material> materialResource = GameContext.resourceManager.b<Material>(ni.utils.str.Str.create(atlasName.String + "_Material"));
+            ResourceHandle<Material> materialResource = GameContext.resourceManager.GetResource<Material>(ni.utils.str.Str.create(atlasName.String + "_Material"));
             materialPropertySource = materialResource.GetObject();
 
-            ResourceHandle<Texture2D> textureResource = GameContext.resourceManager.b<Texture2D>(atlasName);
+            ResourceHandle<Texture2D> textureResource = GameContext.resourceManager.GetResource<Texture2D>(atlasName);
             textures = new Texture2D[1];
             textures[0] = textureResource.GetObject();
 
-            ResourceHandle<TextAsset> skeletonJsonResource = GameContext.resourceManager.b<TextAsset>(atlasName);
+            ResourceHandle<TextAsset> skeletonJsonResource = GameContext.resourceManager.GetResource<TextAsset>(atlasName);
             skeletonJson = skeletonJsonResource.GetObject();
 
             Spine.Unity.SpineAtlasAsset atlas = Spine.Unity.SpineAtlasAsset.CreateRuntimeInstance(atlasText, textures, materialPropertySource, true);
@@ -77,7 +77,7 @@ namespace ni.animation.mesh
             runtimeSkeletonAnimation.AnimationState.SetAnimation(0, "animation", true);
             runtimeSkeletonAnimation.transform.SetParent(transform);
 
-            rendererHolder = new SpineRendererHolder(ComponentUtils.A<MeshRenderer>(this), this);
+            rendererHolder = new SpineRendererHolder(ComponentUtils.getOrCreateComponent<MeshRenderer>(this), this);
             getEntity().GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
         }
 
@@ -85,7 +85,7 @@ namespace ni.animation.mesh
         {
             if (myCollider == null)
             {
-                myCollider = ComponentUtils.A<MeshCollider>(runtimeSkeletonAnimation);
+                myCollider = ComponentUtils.getOrCreateComponent<MeshCollider>(runtimeSkeletonAnimation);
             }
 
             return myCollider;

@@ -50,7 +50,7 @@ namespace rescueteam.ui
 			{
 				myStartButton.setEnabled(true);
 
-				setTextAsIs("Title", string.Format(GameContext.locale.getString(Str.create("%level_number%")), level.getLevelNum()));
+				setTextAsIs("Title", string.Format(GameContext.locale.LocalizeKey(Str.create("%level_number%")), level.getLevelNum()));
 
 				if (myDescriptionTitle != null)
 				{
@@ -71,7 +71,7 @@ namespace rescueteam.ui
 						myDescriptionText.setText(myDescriptionTextString);
 					}
 
-					myDescriptionText.transform.localPosition = ComponentUtils.createV(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
+					myDescriptionText.transform.localPosition = ComponentUtils.WithY(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
 				}
 
 				MeshAnimatorObject myIcon = getChildByName<MeshAnimatorObject>("Icon");
@@ -99,7 +99,7 @@ namespace rescueteam.ui
 					{
 						Task t = level.getTask(ic);
 
-						string taskString = GameContext.locale.get(t.getLocalizedName());
+						string taskString = GameContext.locale.Localize(t.getLocalizedName());
 
 						if (taskString.Contains("{0}"))
 							tasksText.setText(string.Format(taskString, StringUtils.formatAsInt(t.getSubCondition(0).getValue())));

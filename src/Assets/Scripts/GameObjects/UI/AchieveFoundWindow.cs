@@ -135,7 +135,7 @@ namespace rescueteam.ui
             this.transform.localScale = new Vector3(0.6f, 0.6f, this.transform.localScale.z);
 
             var endValue = -0.3f;
-            ComponentUtils.setY(this.transform, endValue);
+            ComponentUtils.setPositionY(this.transform, endValue);
 
             if (this.myTween1 == null)
             {
@@ -219,7 +219,7 @@ namespace rescueteam.ui
                 this.myAchieveIcon.setMesh(achieve.getIcon());
             }
 
-            GameContext.audioManager.playSnd("achiev_recieved", false, 8, false);
+            GameContext.audioManager.playSound("achiev_recieved", false, 8, false);
 
             this.showNow();
             isWindowShown = true;

@@ -340,30 +340,30 @@ namespace rescueteam.ui
         {
             if (isLeftText)
             {
-                myDialogTextLeft.setTextAsIs(string.Format(GameContext.locale.translate(text), GameContext.userProfile.getFullNameUI()));
+                myDialogTextLeft.setTextAsIs(string.Format(GameContext.locale.Localize(text), GameContext.userProfile.getActivePlayerName()));
             
                 float textHeight = myDialogTextLeft.getTextHeight();
                 myTextBoxLeft.setPartHeight(2, Mathf.Max(textHeight - 1.64f, 0));
                 myTextBoxLeft.applyModifications();
             
                 myDialogTextLeft.transform.localPosition =
-                    ComponentUtils.AddY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2);
                 myTextBoxLeft.transform.localPosition =
-                    ComponentUtils.AddY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2);
                 setTextBoxAlpha(0, isLeftText: false);
             }
             else
             {
-                myDialogTextRight.setTextAsIs(string.Format(GameContext.locale.translate(text), GameContext.userProfile.getFullNameUI()));
+                myDialogTextRight.setTextAsIs(string.Format(GameContext.locale.Localize(text), GameContext.userProfile.getActivePlayerName()));
         
                 float textHeight = myDialogTextRight.getTextHeight();
                 myTextBoxRight.setPartHeight(2, Mathf.Max(textHeight - 1.64f, 0));
                 myTextBoxRight.applyModifications();
             
                 myDialogTextRight.transform.localPosition =
-                    ComponentUtils.AddY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2);
                 myTextBoxRight.transform.localPosition =
-                    ComponentUtils.AddY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2);
+                    ComponentUtils.changeY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2);
                 setTextBoxAlpha(0, isLeftText: true);
             }
         }
