@@ -33,7 +33,7 @@ namespace ni.ui
 		}
 	}
 
-	public class UIWindowBaseObject : SceneBaseObject
+	public partial class UIWindowBaseObject : SceneBaseObject
 	{
 		private static readonly Str str_window_size_x = Str.create("window.size.x");
 		private static readonly Str str_window_size_y = Str.create("window.size.y");

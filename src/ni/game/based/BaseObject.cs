@@ -297,6 +297,11 @@ namespace ni.game.based
             myWindowLayer = windowLayer;
         }
 
+        public WindowsLayer getWindowLayer()
+        {
+            return myWindowLayer;
+        }
+
         /// <summary>Runs a window event whose target lies in this object; says whether it did.</summary>
         public bool dispatchEvent(WindowEvent windowEvent)
         {
@@ -989,8 +994,7 @@ namespace ni.game.based
         /// <summary>Whether no modal window above this object's window takes the events.</summary>
         private bool isAccessibleForEvents()
         {
-            BaseObject window = getParentWindow();
-            return window == null || window.myWindowLayer.isWindowAccessibleForEvents(window);
+            return GameContext.windowManager.isWindowAccessibleForEvents(this);
         }
 
         #endregion
