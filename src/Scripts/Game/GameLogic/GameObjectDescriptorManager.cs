@@ -1,21 +1,14 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ni.assets;
 using ni.animation;
 using ni.animation.mesh;
-using ni.debug;
 using ni.game.based;
-using ni.game.craft;
-using ni.game.craft.unit;
-using ni.game.gui;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;
 using ni.game.logic.craft;
 using ni.game.logic.features;
-using ni.game.logic.gui;
-using ni.modules;
 using Tweening;
 using Collections;
 using EditorEvents;
@@ -279,7 +272,7 @@ namespace ni.game.logic
             }
             var namingComponent =  entity.GetComponent<NameComponent>(NameComponent.index);
             return this.getGameObjectDescriptor(renderableComponent.Animator().getName(), 
-                renderableComponent.Animator().getCurrentSequenceName(), namingComponent.NameComponentData());
+                renderableComponent.Animator().getCurrentSequenceName(), namingComponent.NameComponentData);
         }
 
         public GameObjectDescriptor getGameObjectDescriptorBySignature(Str targetSignature)
