@@ -112,6 +112,11 @@ namespace ni.game.based
             onCreated();
         }
 
+        /// <summary>Lets go of what the object shows (the editor's panels and windows drop their entity).</summary>
+        public virtual void reset()
+        {
+        }
+
         public T addComponent<T>() where T : Component
         {
             return gameObject.AddComponent<T>();
