@@ -44,7 +44,7 @@ namespace ni.ui
             });
 
             myHintsCheckbox = getChildByName<NICheckboxMesh>("HintsCheckbox");
-            myHintsCheckbox.setChecked(GameContext.userProfile.hasFlagValue(KEY_HINTS, GameSettings.ShowHints()));
+            myHintsCheckbox.setChecked(GameContext.userProfile.hasFlagValue(KEY_HINTS, GameSettings.ShowHints));
             myHintsCheckbox.addListener(delegate {
                 GameContext.userProfile.putBoolValue(KEY_HINTS, myHintsCheckbox.isChecked());
                 GameContext.userProfile.save(false);
