@@ -66,6 +66,7 @@ namespace ni.ui
             IBaseObjectFabric fabric;
             myFabrics.TryGetValue(path.String, out fabric);
             T window = (T)addWindowAsComponent(path, typeof(T));
+            window.setWindowType(type);
             if (fabric == null || fabric.needLoadFromFile())
             {
                 window.loadFromFile(path);
@@ -74,7 +75,6 @@ namespace ni.ui
             {
                 window.explicitOnCreated();
             }
-            window.setWindowType(type);
             if (tweenBuilder != null)
             {
                 TweenManager.addTween(tweenBuilder(window));
@@ -106,13 +106,7 @@ namespace ni.ui
 
         private static void removeFogWithWindow(BaseObject fogScreen, UIWindowBaseObject window)
         {
-            ActionCallback removeFog = null;
-            removeFog = delegate
-            {
-                window.removeOnHideDelegate(removeFog);
-                fogScreen.destroy();
-            };
-            window.addOnHideDelegate(removeFog);
+            window.addOnBeforeHideDelegate(() => fogScreen.destroy());
             window.addDestroyHandler(() => fogScreen.destroy());
         }
 

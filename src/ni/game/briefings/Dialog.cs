@@ -65,8 +65,8 @@ namespace ni.game.briefings
             myIsFinished = false;
             myWindow = GameContext.getApp().createDialogWindow();
             myWindow.showNow();
-            showFrame();
             myWindow.setCurrentDialog(this);
+            showFrame();
         }
 
         public int getCurrentFrame()
