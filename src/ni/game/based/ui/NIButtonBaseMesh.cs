@@ -1,4 +1,5 @@
 using Audio;
+using EditorEvents;
 using ni.game.gameresources.events;
 using ni.serialization;
 using ni.utils.str;

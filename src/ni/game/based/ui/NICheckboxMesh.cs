@@ -1,3 +1,4 @@
+using EditorEvents;
 using Tweening;
 
 namespace ni.game.based.ui
