@@ -1,4 +1,3 @@
-using ni.json;
 using ni.ui;
 using UnityEngine;
 

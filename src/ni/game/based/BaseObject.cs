@@ -10,7 +10,9 @@ using ni.events;
 using ni.game.based.text;
 using ni.serialization;
 using ni.ui;
+using ni.ui.alignment;
 using ni.ui.dragdrop;
+using ni.utils.calc;
 using ni.utils.str;
 using Tweening;
 using UnityEngine;
@@ -23,7 +25,7 @@ namespace ni.game.based
     ///     update reference), its named children, its hover collider and mouse handlers, its event
     ///     listeners and destroy handlers, its parts, and its JSON description.
     /// </summary>
-    public class BaseObject : MonoBehaviour, IAlphable, IDestroyable
+    public class BaseObject : MonoBehaviour, IAlphable, IDestroyable, IWindowControl
     {
         private const string KEY_CLASS = "class";
         private const string KEY_NAME = "name";
@@ -528,7 +530,7 @@ namespace ni.game.based
             return rendererHolder != null ? rendererHolder.getAlpha() : 1f;
         }
 
-        public void setDarken(bool darken, bool forcedMode = false)
+        public void setDarken(bool darken = true, bool forcedMode = false)
         {
             if (rendererHolder != null)
             {
@@ -732,6 +734,230 @@ namespace ni.game.based
 
         #endregion
 
+        #region window and layout
+
+        private float myWindowX;
+        private float myWindowY;
+        private float myWindowWidth;
+        private float myWindowHeight;
+        private AlignmentHolder myAlignmentHolder;
+        private bool myIsReadingAlignment;
+        private readonly List<LayoutDelegate> myLayouts = new List<LayoutDelegate>();
+        private readonly List<LayoutDelegate> myTailLayouts = new List<LayoutDelegate>();
+        private Color myGizmosColor;
+        private bool myIsDrawingGizmos;
+
+        /// <summary>Its window is left out when its parent's window fits the children.</summary>
+        public bool IgnoredChildForResize { get; set; }
+
+        /// <summary>Its window fits its children (those it has) each time it is laid out.</summary>
+        public bool NeedRepack { get; set; }
+
+        /// <summary>The window's left edge, from the object's position.</summary>
+        public virtual float getWindowX()
+        {
+            return myWindowX;
+        }
+
+        public virtual void setWindowX(float x)
+        {
+            myWindowX = x;
+        }
+
+        /// <summary>The window's top edge, downwards from the object's position.</summary>
+        public virtual float getWindowY()
+        {
+            return myWindowY;
+        }
+
+        public virtual void setWindowY(float y)
+        {
+            myWindowY = y;
+        }
+
+        public virtual float getWindowWidth()
+        {
+            return myWindowWidth;
+        }
+
+        public virtual void setWindowWidth(float width)
+        {
+            myWindowWidth = width;
+        }
+
+        public virtual float getWindowHeight()
+        {
+            return myWindowHeight;
+        }
+
+        public virtual void setWindowHeight(float height)
+        {
+            myWindowHeight = height;
+        }
+
+        /// <summary>
+        ///     The object's window as calc vars: the absolute (world) x of its left edge, y of its top edge, width
+        ///     and height, read from the object now; setting them moves or sizes the object.
+        /// </summary>
+        public AlignmentHolder getAlignmentHolder()
+        {
+            if (myAlignmentHolder == null)
+            {
+                myAlignmentHolder = new AlignmentHolder();
+                myAlignmentHolder.getAbsoluteX().addValueListener((calcVar, oldValue, newValue) =>
+                {
+                    if (!myIsReadingAlignment)
+                    {
+                        moveTo(new Vector3(newValue - getWindowX(), transform.position.y, transform.position.z));
+                    }
+                });
+                myAlignmentHolder.getAbsoluteY().addValueListener((calcVar, oldValue, newValue) =>
+                {
+                    if (!myIsReadingAlignment)
+                    {
+                        moveTo(new Vector3(transform.position.x, newValue + getWindowY(), transform.position.z));
+                    }
+                });
+                myAlignmentHolder.getWidthCalcVar().addValueListener((calcVar, oldValue, newValue) =>
+                {
+                    if (!myIsReadingAlignment)
+                    {
+                        setWindowWidth(newValue);
+                    }
+                });
+                myAlignmentHolder.getHeightCalcVar().addValueListener((calcVar, oldValue, newValue) =>
+                {
+                    if (!myIsReadingAlignment)
+                    {
+                        setWindowHeight(newValue);
+                    }
+                });
+            }
+            myIsReadingAlignment = true;
+            Vector3 position = transform.position;
+            myAlignmentHolder.getAbsoluteX().setValue(position.x + getWindowX());
+            myAlignmentHolder.getAbsoluteY().setValue(position.y - getWindowY());
+            myAlignmentHolder.getWidthCalcVar().setValue(getWindowWidth());
+            myAlignmentHolder.getHeightCalcVar().setValue(getWindowHeight());
+            myIsReadingAlignment = false;
+            return myAlignmentHolder;
+        }
+
+        private void moveTo(Vector3 position)
+        {
+            transform.position = position;
+            if (myTransformData != null)
+            {
+                myTransformData.SetPosition(transform.localPosition);
+            }
+        }
+
+        /// <summary>
+        ///     Makes the object's calc vars (its alignment holder) afresh, dropping the rules that tied them to others;
+        ///     with a calc parent, they are read again whenever the parent's are placed, so they follow it.
+        /// </summary>
+        public void setCalcVars(BaseObject calcParent)
+        {
+            AlignmentHolder holder = getAlignmentHolder();
+            holder.removeAlignmentRules();
+            if (calcParent == null)
+            {
+                return;
+            }
+            AlignmentHolder parentHolder = calcParent.getAlignmentHolder();
+            var followX = new CalcRule(Str.create(name + ".x"), holder.getAbsoluteX());
+            followX.delegateCalcFunction = () => transform.position.x + getWindowX();
+            followX.addSourceValue(parentHolder.getAbsoluteX(), false);
+            followX.addSourceValue(parentHolder.getAbsoluteY(), false);
+            holder.addAlignmentRule(parentHolder, followX);
+            var followY = new CalcRule(Str.create(name + ".y"), holder.getAbsoluteY());
+            followY.delegateCalcFunction = () => transform.position.y - getWindowY();
+            followY.addSourceValue(parentHolder.getAbsoluteX(), false);
+            followY.addSourceValue(parentHolder.getAbsoluteY(), false);
+            holder.addAlignmentRule(parentHolder, followY);
+        }
+
+        /// <summary>A layout run each time the object is laid out, before its window fits its children.</summary>
+        public void addLayout(LayoutDelegate layout)
+        {
+            myLayouts.Add(layout);
+        }
+
+        /// <summary>A layout run last, once the object's window has its size (the background that takes it...).</summary>
+        public void addTailLayout(LayoutDelegate layout)
+        {
+            myTailLayouts.Add(layout);
+        }
+
+        /// <summary>
+        ///     Lays the object out: its children first, then its layouts between fits of its window to its children
+        ///     (when it repacks), then its tail layouts.
+        /// </summary>
+        public virtual void layout()
+        {
+            foreach (BaseObject child in myChildren)
+            {
+                child.layout();
+            }
+            fitToChildren();
+            for (int i = 0; i < myLayouts.Count; i++)
+            {
+                myLayouts[i].apply();
+            }
+            fitToChildren();
+            for (int i = 0; i < myTailLayouts.Count; i++)
+            {
+                myTailLayouts[i].apply();
+            }
+        }
+
+        /// <summary>Stretches the window from its top-left corner to the right and bottom edges of the active children's.</summary>
+        private void fitToChildren()
+        {
+            float right = float.MinValue;
+            float bottom = float.MaxValue;
+            foreach (BaseObject child in myChildren)
+            {
+                if (child.isActive() && !child.IgnoredChildForResize)
+                {
+                    Vector3 position = child.transform.localPosition;
+                    right = Mathf.Max(right, position.x + child.getWindowX() + child.getWindowWidth());
+                    bottom = Mathf.Min(bottom, position.y - child.getWindowY() - child.getWindowHeight());
+                }
+            }
+            if (NeedRepack && right != float.MinValue)
+            {
+                setWindowWidth(Mathf.Max(0f, right - getWindowX()));
+                setWindowHeight(Mathf.Max(0f, -getWindowY() - bottom));
+            }
+        }
+
+        /// <summary>Outlines the object's window in that colour in the scene view.</summary>
+        public void drawGizmos(Color color)
+        {
+            myGizmosColor = color;
+            myIsDrawingGizmos = true;
+        }
+
+        private void OnDrawGizmos()
+        {
+            if (!myIsDrawingGizmos)
+            {
+                return;
+            }
+            Gizmos.color = myGizmosColor;
+            Vector3 topLeft = transform.position + new Vector3(getWindowX(), -getWindowY(), 0f);
+            Vector3 topRight = topLeft + new Vector3(getWindowWidth(), 0f, 0f);
+            Vector3 bottomLeft = topLeft - new Vector3(0f, getWindowHeight(), 0f);
+            Vector3 bottomRight = topRight - new Vector3(0f, getWindowHeight(), 0f);
+            Gizmos.DrawLine(topLeft, topRight);
+            Gizmos.DrawLine(topRight, bottomRight);
+            Gizmos.DrawLine(bottomRight, bottomLeft);
+            Gizmos.DrawLine(bottomLeft, topLeft);
+        }
+
+        #endregion
+
         #region colliders and mouse
 
         public virtual Collider getCollider()
@@ -740,7 +966,7 @@ namespace ni.game.based
         }
 
         /// <summary>Gives the object a collider (the given one, or one from its mesh) and makes it hoverable.</summary>
-        public void addCollider(Collider collider)
+        public void addCollider(Collider collider = null)
         {
             if (collider == null)
             {

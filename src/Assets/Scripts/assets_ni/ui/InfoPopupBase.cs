@@ -190,7 +190,7 @@ namespace ni.ui
 			transform.position = newPosition;
 
 			TransformDataComponent.LocalPosition = false;
-			TransformDataComponent.setAbsolutePosition(newPosition.x, newPosition.y, newPosition.z);
+			TransformDataComponent.SetPosition(newPosition.x, newPosition.y, newPosition.z);
 		}
 		public void showPopup(Vector3 position, float minX, float maxX, int showTimeOut = -1)
 		{

@@ -141,6 +141,27 @@ namespace ni.game.based.text
             return lines * getTextMesh().fontSize * UNITS_PER_POINT * transform.lossyScale.y;
         }
 
+        /// <summary>The text's window is the box its lines take, around the alignment's point.</summary>
+        public override float getWindowX()
+        {
+            return -getRectTransform().pivot.x * getTextWidth();
+        }
+
+        public override float getWindowY()
+        {
+            return -(1f - getRectTransform().pivot.y) * getTextHeight();
+        }
+
+        public override float getWindowWidth()
+        {
+            return getTextWidth();
+        }
+
+        public override float getWindowHeight()
+        {
+            return getTextHeight();
+        }
+
         /// <summary>The world box of the text, placed by its alignment.</summary>
         public Bounds getBounds()
         {

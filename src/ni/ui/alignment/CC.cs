@@ -1,0 +1,14 @@
+using ni.game.based;
+using UnityEngine;
+
+namespace ni.ui.alignment
+{
+    /// <summary>Places an object at the centre of another when laid out (see Anchor).</summary>
+    public class CC : LayoutDelegate
+    {
+        public CC(BaseObject obj, BaseObject target, Vector2? anchor = null, float dx = 0f, float dy = 0f)
+            : base(() => Anchor.place(obj.getAlignmentHolder(), target.getAlignmentHolder(), Anchor.CENTER, dx, dy, anchor))
+        {
+        }
+    }
+}
