@@ -40,7 +40,7 @@ namespace ni.game.logic.actions
 			if( checkAllConditions( entity ) )
 			{
 				
-				entity.GetComponent<BlackboardComponent>( BlackboardComponent.index ).myBlackboard.Set( SystemStrings.str_descriptionText, myDescription );
+				entity.GetComponent<BlackboardComponent>( BlackboardComponent.index ).myBlackboard.set( SystemStrings.str_descriptionText, myDescription );
 			}
 			
 			complete();

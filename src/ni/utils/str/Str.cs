@@ -68,9 +68,9 @@ namespace ni.utils.str
 
         public int Length => String.Length;
 
-        public Str[] split(char separator)
+        public Str[] split(params char[] separators)
         {
-            string[] parts = String.Split(separator);
+            string[] parts = String.Split(separators);
             var result = new Str[parts.Length];
             for (int i = 0; i < parts.Length; i++)
                 result[i] = create(parts[i]);

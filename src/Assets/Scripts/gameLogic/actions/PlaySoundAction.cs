@@ -116,7 +116,7 @@ namespace ni.game.logic.actions
         public static void stopAudioSource(Entity entity, Str soundLabel)
         {
             var soundComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-            var source = soundComponent.myBlackboard.getObject(soundLabel) as AudioSource;
+            var source = soundComponent.myBlackboard.get(soundLabel) as AudioSource;
             if (source != null)
             {
                 GameContext.audioManager.stopAudioSource(source);
@@ -129,7 +129,7 @@ namespace ni.game.logic.actions
             if (count <= 0)
             {
                 var soundComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-                var source = soundComponent.myBlackboard.getObject(soundLabel) as AudioSource;
+                var source = soundComponent.myBlackboard.get(soundLabel) as AudioSource;
                 if (source != null)
                 {
                     GameContext.audioManager.stopAudioSource(source);
@@ -138,11 +138,11 @@ namespace ni.game.logic.actions
                 source = GameContext.audioManager.playSound(soundPath, true, sameCountLimit);
                 if (source == null)
                 {
-                    soundComponent.myBlackboard.removeObject(soundLabel);
+                    soundComponent.myBlackboard.remove(soundLabel);
                     return;
                 }
 
-                soundComponent.myBlackboard.setObject(soundLabel, source);
+                soundComponent.myBlackboard.set(soundLabel, source);
             }
             else
             {

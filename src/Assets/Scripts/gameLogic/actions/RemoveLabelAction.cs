@@ -47,7 +47,7 @@ namespace ni.game.logic.actions
                     var blackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                     if (blackboard != null)
                     {
-                        targetEntity = blackboard.myBlackboard.getObject(myVar) as ForwardingEntity;
+                        targetEntity = blackboard.myBlackboard.get(myVar) as ForwardingEntity;
                     }
                 }
                 else

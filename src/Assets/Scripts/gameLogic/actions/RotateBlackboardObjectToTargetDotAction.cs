@@ -40,7 +40,7 @@ namespace ni.game.logic.actions
                 var blackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 if (blackboard != null)
                 {
-                    var entityToRotate = blackboard.myBlackboard.getObject(myVar) as ForwardingEntity;
+                    var entityToRotate = blackboard.myBlackboard.get(myVar) as ForwardingEntity;
                     if (entityToRotate != null)
                     {
                         if (!Str.isNullOrEmpty(myDot))

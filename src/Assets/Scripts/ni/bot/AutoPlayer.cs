@@ -311,7 +311,7 @@ namespace App {
                                                         .getVariable(
                                                             varBaseChange
                                                                 .getName())
-                                                        .getValue() <
+                                                        .getValue().asFloat() <
                                                     treshold) {
                                                     if (featureBase.canDoActions(null)) {
                                                         featureBase

@@ -64,7 +64,7 @@ namespace Editor
         {
             IGenericIndexed<Entity> entities = GameContext.entityEngine.GetEntities(GameContext.entityEngine
                 .GetFamily(new[] { typeof(MeshAnimationComponent), typeof(TagComponent) }).GetMask());
-            for (var i = 0; i < entities.Count(); i++)
+            for (var i = 0; i < entities.size(); i++)
             {
                 var entity = (ForwardingEntity) entities.get(i).Unwrap();
                 if (entity.GetComponent<TagComponent>(index).HasTag(tag))

@@ -260,7 +260,7 @@ namespace ni.game.logic.workqueue
 		{
 			int result = -1;
 			minSqrMagnitude = float.MaxValue;
-			for (int dotIndex = 0; dotIndex < interactionDots.Count(); dotIndex++)
+			for (int dotIndex = 0; dotIndex < interactionDots.size(); dotIndex++)
 			{
 				Vector2 rel = new Vector2(point.x - interactionDots.get(dotIndex).x, point.y - interactionDots.get(dotIndex).y); //note "2d"
 				if (rel.sqrMagnitude < minSqrMagnitude)
