@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using ni.ai.b3;
 using ni.animation;
 using ni.animation.mesh;
-using ni.debug;
 using ni.events;
 using ni.game.achievements;
-using ni.game.achievements.events;
 using ni.game.based;
-using ni.game.based.events;
 using ni.game.based.text;
 using ni.game.briefings;
 using ni.game.gameresources;
@@ -24,7 +21,6 @@ using ni.manuscript;
 using ni.manuscript.expressions;
 using ni.manuscript.expressions.functions;
 using ni.serialization;
-using ni.tools.gameObjectEditor.categories.animation.tween;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;
@@ -34,10 +30,7 @@ using Spine.Unity;
 using rescueteam.logic;
 using rescueteam.ui;
 using UnityEngine;
-using ni.alternative_routes;
 using ni.game.based.ui;
-using ni.game.tasks;
-using ni.game.tasks.ui;
 using App;
 using Audio;
 using Collections;
@@ -286,7 +279,7 @@ namespace rescueteam
         {
             if (GameContext.getProfileMode() == RescueTeamStrings.str_newbie)
             {
-                return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime();
+                return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime;
             }
 
             return base.getLevel3StarsTime();
@@ -335,7 +328,7 @@ namespace rescueteam
         {
             base.onEntityLoaded(layer, entity);
 
-            NameComponent spotComp = entity.get<NameComponent>(NameComponent.index);
+            NameComponent spotComp = entity.GetComponent<NameComponent>(NameComponent.index);
 
             if (GameContext.isEditor())
                 return;
@@ -348,7 +341,7 @@ namespace rescueteam
 
             if (spotComp.GameObjectType() == str_liftcable)
             {
-                MeshAnimationComponent transformMeshComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                MeshAnimationComponent transformMeshComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                 transformMeshComponent.Animator().rendererHolder.setAlpha(0.0f);
                 transformMeshComponent.Animator().rendererHolder.updateShader();
             }
@@ -584,12 +577,12 @@ namespace rescueteam
             GameContext.gameObjectDescriptorManager.registerRoleFabric(SystemStrings.str_worker,
                 () =>
                 {
-                    ForwardingEntity workerEntity = createEntityForAnimator(GameConfig.WorkerMaName(),
+                    ForwardingEntity workerEntity = createEntityForAnimator(GameConfig.WorkerMaName,
                         SystemStrings.str_run0);
                     UnitsManager.insertBrain(workerEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
                     MeshAnimationComponent transformMeshComponent =
-                        workerEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        workerEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     transformMeshComponent.Animator().setSequence(SystemStrings.str_run0);
                     return workerEntity;
                 });
@@ -602,7 +595,7 @@ namespace rescueteam
                     UnitsManager.insertBrain(helicopterEntity,
                         AIEngine.getBTree(SystemStrings.str_runToWork));
                     MeshAnimationComponent transformMeshComponent =
-                        helicopterEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        helicopterEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     transformMeshComponent.Animator().setSequence(SystemStrings.str_work0);
                     return helicopterEntity;
                 });
@@ -996,8 +989,8 @@ namespace rescueteam
             });
             listenEvents<FinishWorkOnItemEvent>(evt =>
             {
-                if (evt.myWorker.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport) &&
-                    evt.myEntity.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_luggage))
+                if (evt.myWorker.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport) &&
+                    evt.myEntity.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_luggage))
                 {
                     EntityUtils.showEntity(false, evt.myEntity);
                     EntityUtils.setBlackboardValue(evt.myWorker, RescueTeamStrings.str_luggage, evt.myEntity);
@@ -1005,7 +998,7 @@ namespace rescueteam
 
                 if (EntityUtils.getRole((ForwardingEntity) evt.myWorker).String.Contains("helicopter"))
                 {
-                    FloatFunc speedOriginalDelegate = evt.myWorker.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                    FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                     helicopterTakeOff(evt.myWorker, speedOriginalDelegate);
                 }
             });
@@ -1019,7 +1012,7 @@ namespace rescueteam
                     {
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
-                            BaseObject shadowObject = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
+                            BaseObject shadowObject = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator().getShadow();
                             if (shadowObject != null)
                             {
                                 Vector3 shadowPosition = shadowObject.transform.localPosition;
@@ -1030,12 +1023,12 @@ namespace rescueteam
 
                     if (entityRole.String.Contains("helicopter"))
                     {
-                        PathFollowerComponent pathFollowerComponent = entity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                        PathFollowerComponent pathFollowerComponent = entity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
                         helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent);
                         pathFollowerComponent.onFinish = () =>
                         {
-                            FloatFunc speedOriginalDelegate = entity.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                            FloatFunc speedOriginalDelegate = entity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                             helicopterLanding(entity, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner);
                         };
                     }
@@ -1045,7 +1038,7 @@ namespace rescueteam
             {
                 if (EntityUtils.getRole((ForwardingEntity) evt.myEntity).String.Contains("helicopter"))
                 {
-                    PathFollowerComponent pathFollowerComponent = evt.myEntity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
                     int checkpointsCount = pathFollowerComponent.myCheckpoints.Count;
                     if (checkpointsCount > 0)
@@ -1057,16 +1050,16 @@ namespace rescueteam
                     helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent);
                     pathFollowerComponent.onFinish = () =>
                     {
-                        MeshAnimationComponent transformMeshComponent = evt.myEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                        MeshAnimationComponent transformMeshComponent = evt.myEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                         MeshAnimator meshAnimator = transformMeshComponent.Animator();
 
                         GameContext.jobProcessor.Schedule(0, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work1);
-                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime() / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
+                            TweenManager.addTween(new FloatTween(GameConfig.HelicopterStopEngineTime / myHelicopterRunSpeedCoeff, meshAnimator.getCurrentSequenceFPS(), 4f, EaseFunctions2.EaseIn, value => { int iValue = TypeConvert.asInt(value); meshAnimator.setCurrentSequenceFPS(iValue); }, true));
                         }, "SetHelicopterAnimationJob");
 
-                        FloatFunc speedOriginalDelegate = evt.myEntity.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                        FloatFunc speedOriginalDelegate = evt.myEntity.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
                         helicopterLanding(evt.myEntity, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, 0f, () =>
                         {
                             meshAnimator.setSequence(SystemStrings.str_work0);
@@ -1075,9 +1068,9 @@ namespace rescueteam
                     };
                 }
 
-                else if (evt.myEntity.get<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport))
+                else if (evt.myEntity.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(RescueTeamStrings.str_transport))
                 {
-                    PathFollowerComponent pathFollowerComponent = evt.myEntity.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myEntity.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
                     pathFollowerComponent.onFinish = () =>
                     {
                         dropLuggage(evt);
@@ -1102,10 +1095,10 @@ namespace rescueteam
             {
                 if (evt.myActorRole.String.StartsWith("helicopter"))
                 {
-                    FloatFunc speedOriginalDelegate = evt.myWorker.get<ValueProviderComponent>(ValueProviderComponent.index).getValue;
-                    MeshAnimationComponent meshAnimatorComponent = evt.myWorker.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                    FloatFunc speedOriginalDelegate = evt.myWorker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index).getValue;
+                    MeshAnimationComponent meshAnimatorComponent = evt.myWorker.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
-                    ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime() / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
+                    ITweener setSpeedTween = new FloatTween(GameConfig.HelicopterRunEngineTime / myHelicopterRunSpeedCoeff, 0f, 30f, EaseFunctions2.EaseIn, value =>
                     {
                         meshAnimatorComponent.Animator().setCurrentSequenceFPS((float) value);
                     }, true);
@@ -1117,17 +1110,17 @@ namespace rescueteam
 
                     TweenManager.addTween(setSpeedTween);
 
-                    PathFollowerComponent pathFollowerComponent = evt.myWorker.get<PathFollowerComponent>(PathFollowerComponent.index);
+                    PathFollowerComponent pathFollowerComponent = evt.myWorker.GetComponent<PathFollowerComponent>(PathFollowerComponent.index);
 
-                    helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance());
+                    helicopterSetTargetPositionAltitudeAndDistance(pathFollowerComponent, GameConfig.HelicopterLandingDistance);
 
                     helicopterTakeOff(evt.myWorker, speedOriginalDelegate);
 
                     pathFollowerComponent.onFinish = () =>
                     {
-                        helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance(), () =>
+                        helicopterLanding(evt.myWorker, speedOriginalDelegate, evt.myTarget, SystemStrings.str_owner, GameConfig.HelicopterLandingDistance, () =>
                         {
-                            if (!evt.myTarget.get<LabelComponent>(LabelComponent.index).myLabels.Contains(
+                            if (!evt.myTarget.GetComponent<LabelComponent>(LabelComponent.index).myLabels.Contains(
                                 Str.create("blockHidding")))
                             {
                                EntityUtils.showEntity(false, evt.myTarget);
@@ -1161,17 +1154,17 @@ namespace rescueteam
 
         private void helicopterTakeOff(Entity helicopter, FloatFunc speedDelegateOnFinish)
         {
-            MeshAnimationComponent transformMeshComponent = helicopter.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent transformMeshComponent = helicopter.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             BaseObject shadow = transformMeshComponent.Animator().getShadow();
             Vector3 shadowOriginalPosition = shadow != null ? shadow.transform.localPosition : new Vector3();
 
-            ValueProviderComponent speedComponent = helicopter.get<ValueProviderComponent>(ValueProviderComponent.index);
+            ValueProviderComponent speedComponent = helicopter.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             speedComponent.getValue = () => { return 0f; };
 
-            ObjectTransform transformDataComponent = helicopter.get<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform transformDataComponent = helicopter.GetComponent<ObjectTransform>(ObjectTransform.index);
             float y0 = transformDataComponent.y;
 
-            ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime() / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
+            ITweener takeOffTween = new FloatTween(GameConfig.HelicopterTakeOffTime / myHelicopterRunSpeedCoeff, 0f, GameConfig.HelicopterAltitude(), EaseFunctions2.EaseIn,
                 value =>
                 {
                     float valueF = (float)value;
@@ -1195,19 +1188,19 @@ namespace rescueteam
 
         private void helicopterLanding(Entity helicopter, FloatFunc speedDelegateOnFinish, Entity target, Str dotName = null, float landingDistance = 0f, ActionCallback complete = null)
         {
-            MeshAnimationComponent transformMeshComponent = helicopter.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent transformMeshComponent = helicopter.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
             BaseObject shadow = transformMeshComponent.Animator().getShadow();
             Vector3 shadowOriginalPosition = shadow != null ? shadow.transform.localPosition : new Vector3();
 
-            ObjectTransform transformDataComponent = helicopter.get<ObjectTransform>(ObjectTransform.index);
-            ValueProviderComponent speedComponent = helicopter.get<ValueProviderComponent>(ValueProviderComponent.index);
+            ObjectTransform transformDataComponent = helicopter.GetComponent<ObjectTransform>(ObjectTransform.index);
+            ValueProviderComponent speedComponent = helicopter.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             speedComponent.getValue = () => { return 0f; };
 
             float x0 = transformDataComponent.x;
             float y0 = transformDataComponent.y;
             Vector3 targetPos = DotComponent.GetDotPosition(target, dotName);
 
-            ITweener landingTween = new FloatTween(GameConfig.HelicopterLandingTime() / myHelicopterRunSpeedCoeff, 0f, 1f, EaseFunctions2.EaseIn,
+            ITweener landingTween = new FloatTween(GameConfig.HelicopterLandingTime / myHelicopterRunSpeedCoeff, 0f, 1f, EaseFunctions2.EaseIn,
                 value =>
                 {
                     float valueF = (float)value;
@@ -1272,7 +1265,7 @@ namespace rescueteam
             {
                 myStartLevelText = BaseObject.createObject<TextObjectTMP>(null);
                 myStartLevelText.name = "ClickToStartText";
-                ComponentUtils.setupRectTransform(myStartLevelText.getRectTransform(), 1f);
+                ComponentUtils.setScale(myStartLevelText.getRectTransform(), 1f);
                 myStartLevelText.setAlignment("Center");
                 myStartLevelText.setFontStyle(Str.create("ArialBoldWhite38_OutlineDarkRed"));
                 myStartLevelText.setText("%click_to_continue%", "");
@@ -1368,15 +1361,15 @@ namespace rescueteam
                 });
             }
 
-            AnimationComponent animationComponent = mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index);
+            AnimationComponent animationComponent = mySpecialSelector.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
             animationComponent.StartPlaying();
             GridgroundLayer.addChild(mySpecialSelector, new Vector3());
-            ObjectTransform transformDataComponent = targetEntity.get<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform transformDataComponent = targetEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
             mySpecialSelector.transform.localPosition = new Vector3(transformDataComponent.x, transformDataComponent.y, transformDataComponent.z + 0.1f);
             mySpecialSelector.rendererHolder.setAlpha(1.0f);
             mySpecialSelector.rendererHolder.updateShader();
             mySpecialSelector.setActive(true);
-            mySpecialSelector.getEntity().get<ObjectReference>(ObjectReference.index).myIsUpdate = true;
+            mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = true;
             animationComponent.SetIsUpdate(true);
         }
 
@@ -1388,8 +1381,8 @@ namespace rescueteam
                 return;
             
             GameContext.addToCurrentLevel(mySpecialSelector);
-            mySpecialSelector.getEntity().get<ObjectReference>(ObjectReference.index).myIsUpdate = false;
-            mySpecialSelector.getEntity().get<AnimationComponent>(AnimationComponent.index)
+            mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index).myIsUpdate = false;
+            mySpecialSelector.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index)
                 .SetIsUpdate(false);
             mySpecialSelector.setActive(false);
         }
@@ -1423,11 +1416,11 @@ namespace rescueteam
             switch (boosterName.String)
             {
                 case "booster.worker.add":
-                    UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAdd());
+                    UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, GameConfig.BoosterWorkerAdd);
                     GameContext.eventRouter.fireEvent(new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
                     break;
                 case "booster.worker.speed":
-                    myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeed();
+                    myWorkerRunSpeedCoeff = GameConfig.BoosterWorkerRunspeed;
                     break;
                 case "booster.vehicle":
                     myBulldozerRunSpeedCoeff = GameConfig.BoosterVehicleRunspeed();
@@ -1437,10 +1430,10 @@ namespace rescueteam
                     myTrainRunSpeedCoeff = GameConfig.BoosterVehicleRunspeed();
                     break;
                 case "booster.helicopter":
-                    myHelicopterRunSpeedCoeff = GameConfig.BoosterHelicopterRunspeed();
+                    myHelicopterRunSpeedCoeff = GameConfig.BoosterHelicopterRunspeed;
                     break;
                 case "booster.boat":
-                    myBoatRunSpeedCoeff = GameConfig.BoosterBoatRunspeed();
+                    myBoatRunSpeedCoeff = GameConfig.BoosterBoatRunspeed;
                     break;
                 case "booster.production.speed.bone":
                     applyProductionSpeedBooster(GameConfig.BoosterProductionspeed(), RescueTeamStrings.str_boneProduction);
@@ -1556,13 +1549,13 @@ namespace rescueteam
         private void createFlashOverResource(ForwardingEntity entity)
         {
             ForwardingEntity effectFlashEntity = GameContext.gameObjectDescriptorManager.createAndBindEntity(str_effectResPickupName, false);
-            MeshAnimator meshAnimator = effectFlashEntity.get<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
+            MeshAnimator meshAnimator = effectFlashEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
 
             meshAnimator.rendererHolder.setHSBA(new Vector4(0, 0, 0, 0));
             meshAnimator.rendererHolder.updateShader();
 
-            ObjectTransform effectInGameObjectTransformData = effectFlashEntity.get<ObjectTransform>(ObjectTransform.index);
-            ObjectTransform gameObjectTransformData = entity.get<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform effectInGameObjectTransformData = effectFlashEntity.GetComponent<ObjectTransform>(ObjectTransform.index);
+            ObjectTransform gameObjectTransformData = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             effectInGameObjectTransformData.SetLayer(gameObjectTransformData.GetLayer());
             UnitsManager.placeEntityAtDot(effectFlashEntity, str_effectDotName, entity, false, 0f, 0f, -0.001f);
             effectInGameObjectTransformData.SetScale(0.5f, 0.5f);
@@ -1581,7 +1574,7 @@ namespace rescueteam
 
         private void gatherItem(ForwardingEntity entity)
         {
-            EntityBindings gameObjectDescriptorComponent = entity.get<EntityBindings>(EntityBindings.index);
+            EntityBindings gameObjectDescriptorComponent = entity.GetComponent<EntityBindings>(EntityBindings.index);
             if (gameObjectDescriptorComponent != null)
             {
                 FeatureBase feature = gameObjectDescriptorComponent.myGameObjectDescriptor.getFeature(SystemStrings.str_queueForWork);
@@ -1612,7 +1605,7 @@ namespace rescueteam
                             List<WorkerBaseFeature> workerBaseAll = UnitWorkQueue.getWorkerBases(SystemStrings.str_worker);
                             if (workerBaseAll != null && workerBaseAll.Count > 0)
                             {
-                                Vector3 shadowPosition = workerBaseAll[0].myWorkerBaseEntity.get<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
+                                Vector3 shadowPosition = workerBaseAll[0].myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
                                 GameContext.eventRouter.fireEvent(new ResourcesAddedEvent(changeValues, shadowPosition));
                             }
                         }
@@ -1642,7 +1635,7 @@ namespace rescueteam
         {
             if (boosterName.String == "booster.gather")
             {
-                return GameConfig.BoosterGatherTime();
+                return GameConfig.BoosterGatherTime;
             }
 
             return 0;
@@ -1662,7 +1655,7 @@ namespace rescueteam
                 {
                     ForwardingEntity entity = entities.get(index);
 
-                    MeshAnimationComponent transformMeshComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+                    MeshAnimationComponent transformMeshComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                     MeshAnimator meshAnimator = transformMeshComponent.Animator();
 
                     GameObjectDescriptor gameObjectDescriptor = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(entity);
@@ -1708,7 +1701,7 @@ namespace rescueteam
                                     meshAnimator.transform.position = position;
                                     result = true;
 
-                                    entity.get<RendererComponent>(RendererComponent.index).rendererHolder = meshAnimator.rendererHolder;
+                                    entity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = meshAnimator.rendererHolder;
                                 }
                             }
                         }
@@ -1750,7 +1743,7 @@ namespace rescueteam
                 Str result = base.getLevelString(levelString);
                 if (!Str.isNullOrEmpty(result))
                 {
-                    return Str.create(((int) (NIMathUtils.ParseToInt(result.String) * GameConfig.ShopItem4Coeff())).ToString());
+                    return Str.create(((int) (NIMathUtils.ParseToInt(result.String) * GameConfig.ShopItem4Coeff)).ToString());
                 }
             }
 

@@ -5,7 +5,6 @@ using ni.game.gameresources;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
-using ni.game.system.gameplay.jobs;
 using ni.ui;
 using ni.utils;
 using ni.utils.calc;
@@ -31,7 +30,7 @@ namespace ni.game.logic
         {
             myFlyingResourcesHolder = BaseObject.createObject<BaseObject>();
             myFlyingResourcesHolder.name = "FlyingResourcesHolder";
-            GameContext.addChild(myFlyingResourcesHolder);
+            GameContext.addObject(myFlyingResourcesHolder);
 
             var _resources = GameContext.logicManager.getVariables(SystemStrings.str_resource);
             for (int i = 0; i < _resources.Count; i++)

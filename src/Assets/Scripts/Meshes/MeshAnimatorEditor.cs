@@ -68,10 +68,10 @@ namespace EditorWindows
                 {
                     Str name = myMainPanel.GetSelectedObjectName();
                     Entity optc = myMeshAnimatorEditor.AddPart(name, name, PartTypeEnum.normal, true);
-                    MeshAnimationComponent meshModule = optc.getModule<MeshAnimationComponent>(MeshAnimationComponent.index);
-                    NameComponent partModule = optc.getModule<NameComponent>(NameComponent.index);
+                    MeshAnimationComponent meshModule = optc.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
+                    NameComponent partModule = optc.GetComponent<NameComponent>(NameComponent.index);
                     
-                    myMeshAnimatorEditor.InsertPartKeyFrames(partModule.NameComponentData, meshModule.Animator, 0, true, false);
+                    myMeshAnimatorEditor.InsertPartKeyFrames(partModule.NameComponentData, meshModule.Animator(), 0, true, false);
                     
                     GameContext.eventRouter.fireEvent<RefreshRequestEvent>(new RefreshRequestEvent());
                 }
@@ -173,7 +173,7 @@ namespace EditorWindows
             {
                 myMeshAnimatorEditor.OnEditorRefresh();
                 myMeshAnimatorEditor.ClearSelection(true);
-                AnimationComponent animation = meshAnimatorObject.getEntity().getModule<AnimationComponent>(AnimationComponent.index);
+                AnimationComponent animation = meshAnimatorObject.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
                 animation.SetPause(false);
                 animation.StartPlaying();
             }
@@ -185,7 +185,7 @@ namespace EditorWindows
             if (meshAnimatorObject != null)
             {
                 myMeshAnimatorEditor.OnEditorRefresh();
-                meshAnimatorObject.getEntity().getModule<AnimationComponent>(AnimationComponent.index).SetPause(true);
+                meshAnimatorObject.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index).SetPause(true);
             }
         }
 
@@ -273,7 +273,7 @@ namespace EditorWindows
         {
             if (myMeshAnimatorEditor.HasMainEntity())
             {
-                ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath, WindowType.System);
+                ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath(), WindowType.System);
                 saveChangesConfirmationWindow.setFirstText("Сохранить объект?");
                 saveChangesConfirmationWindow.setActionButtonText("Да");
                 saveChangesConfirmationWindow.setCancelButtonText("Нет");
@@ -295,13 +295,13 @@ namespace EditorWindows
         {
             if (myMeshAnimatorEditor.HasMainEntity())
             {
-                ConfirmationWindowMesh endEditingConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath, WindowType.System);
+                ConfirmationWindowMesh endEditingConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath(), WindowType.System);
                 endEditingConfirmationWindow.setFirstText("Выйти из редактирования данного объекта?");
                 endEditingConfirmationWindow.setActionButtonText("Да");
                 endEditingConfirmationWindow.setCancelButtonText("Отмена");
                 endEditingConfirmationWindow.setActionDelegate(()=> {
                     endEditingConfirmationWindow.destroy();
-                    ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath, WindowType.System);
+                    ConfirmationWindowMesh saveChangesConfirmationWindow = GameContext.windowManager.openWindowWithFog<ConfirmationWindowMesh>(GameSettings.ConfirmationWindowPath(), WindowType.System);
                     saveChangesConfirmationWindow.setFirstText("Сохранить объект?");
                     saveChangesConfirmationWindow.setActionButtonText("Да");
                     saveChangesConfirmationWindow.setCancelButtonText("Нет");

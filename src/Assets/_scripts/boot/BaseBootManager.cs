@@ -114,7 +114,7 @@ namespace ni.core
             if (!myMutexWasTested && !GameSettings.DebugMode())
             {
                 bool createdNew;
-                myMutex = new Mutex(true, GameSettings.SourceFolder()?.ToString() + Environment.UserName, out createdNew);
+                myMutex = new Mutex(true, GameSettings.SourceFolder?.ToString() + Environment.UserName, out createdNew);
                 if (!createdNew) {
                     quit();
                     return;
@@ -223,7 +223,7 @@ namespace ni.core
             if(GameContext.userProfile.getPlayersCount() == 0) {
                 GameContext.jobProcessor.Schedule(100, delegate
                 {
-                    GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0(), WindowType.System, null);
+                    GameContext.windowManager.openWindowWithFog<CreatePlayerWindow>(GameSettings.CreatePlayerWindowPath0, WindowType.System, null);
                 }, "OpenCreatePlayerWindowJob");
                 
             } else {
@@ -282,7 +282,7 @@ namespace ni.core
             {
                 myCameraFilterOn = !myCameraFilterOn;
                 if (myCameraFilterOn) {
-                    CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation());
+                    CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation);
                 } else {
                     if (GameContext.hasCamera()) {
                         var cameraFilter = GameContext.getCamera().GetComponent<HsbaEffect>();
@@ -293,12 +293,12 @@ namespace ni.core
                 }
             }, () => true);
             
-            if (GameSettings.EnableFpsCheat()) {
+            if (GameSettings.EnableFpsCheat) {
                 GameContext.shortcutManager.registerShortcutAction(str_AppFPS, () =>
                 {
                     FpsStats myFpsMeter = GameContext.getCamera().GetComponent<FpsStats>();
                     if (myFpsMeter == null) {
-                        ComponentUtils.createComponent<FpsStats>(GameContext.getCamera());
+                        ComponentUtils.addComponent<FpsStats>(GameContext.getCamera());
                     } else {
                         BaseObject.destroy(myFpsMeter, 0);
                     }
@@ -335,7 +335,7 @@ namespace ni.core
             myLandingPlace.listenEvents<EntityShowHideEvent>(evt =>
             {
                 if (!evt.myIsShow) {
-                    processLeaveHover((ForwardingEntity)evt.myEntity.mainEntity());
+                    processLeaveHover((ForwardingEntity)evt.myEntity.Unwrap());
                 }
             });
             myLandingPlace.listenEvents<CheckMarkEvent>(evt =>
@@ -346,7 +346,7 @@ namespace ni.core
             
             addLoadingJob(delegate
             {
-                GameContext.addToGameObject(myLandingPlace);
+                GameContext.addObject(myLandingPlace);
                 showPreloader();
             });
             
@@ -403,13 +403,13 @@ namespace ni.core
                 GameContext.getLogger(LogLevel.core)?.log("green", "BootManager Start");
 
                 if (GameSettings.DebugMode()) {
-                    showDebugStats(GameSettings.ShowFps());
+                    showDebugStats(GameSettings.ShowFps);
                     GameContext.setAllowDebugManagers(DebugConfig.getBool("EnableLogs"));
                 }
                     
-                GameContext.screenManager._sys_toggleFullscreen(Screen.fullScreen, false);
+                GameContext.screenManager.ApplyScreenMode(Screen.fullScreen, false);
                 
-                CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation());
+                CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation);
             });
             addLoadingJob(delegate
             {
@@ -688,7 +688,7 @@ namespace ni.core
         
         private void initSplash1()
         {
-            if (GameSettings.ShowSplash1() && (File.Exists("Assets/Resources/Common/splash1.png") || File.Exists("Assets/Resources/Common/splash1.jpg"))) {
+            if (GameSettings.ShowSplash1 && (File.Exists("Assets/Resources/Common/splash1.png") || File.Exists("Assets/Resources/Common/splash1.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -705,7 +705,7 @@ namespace ni.core
         {
             splashTimer = 0;
 
-            if (GameSettings.ShowSplash2() && (File.Exists("Assets/Resources/Common/splash2.png") || File.Exists("Assets/Resources/Common/splash2.jpg"))) {
+            if (GameSettings.ShowSplash2 && (File.Exists("Assets/Resources/Common/splash2.png") || File.Exists("Assets/Resources/Common/splash2.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -722,7 +722,7 @@ namespace ni.core
         {
             splashTimer2 = 0;
 
-            if (GameSettings.ShowSplash3() && (File.Exists("Assets/Resources/Common/splash3.png") || File.Exists("Assets/Resources/Common/splash3.jpg"))) {
+            if (GameSettings.ShowSplash3 && (File.Exists("Assets/Resources/Common/splash3.png") || File.Exists("Assets/Resources/Common/splash3.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -739,7 +739,7 @@ namespace ni.core
         {
             splashTimer3 = 0;
 
-            if (GameSettings.ShowSplash4() && (File.Exists("Assets/Resources/Common/splash4.png") || File.Exists("Assets/Resources/Common/splash4.jpg"))) {
+            if (GameSettings.ShowSplash4 && (File.Exists("Assets/Resources/Common/splash4.png") || File.Exists("Assets/Resources/Common/splash4.jpg"))) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -757,7 +757,7 @@ namespace ni.core
             splashTimer4 = 0;
 
             Guard.NullLocalVariable(
-                GameSettings.StartLevel(),
+                GameSettings.StartLevel,
                 "Please, setup startLevel scene in Assets/Resources/Common/Config/dataModel.txt file"
             );
             loadStartLevel();
@@ -766,9 +766,9 @@ namespace ni.core
         private void loadStartLevel()
         {
             if (GameSettings.CollectorsEdition()) {
-                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevelCollectorsEdition(), 1);
+                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevelCollectorsEdition, 1);
             } else {
-                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevel(), 0);
+                GameContext.levelManager.loadLevelOrWindow(GameSettings.StartLevel, 0);
             }
         }
 
@@ -824,7 +824,7 @@ namespace ni.core
             {
                 myRightTopPoint = newRightTopPoint;
                 myLeftBottomPoint = newLeftBottomPoint;
-                GameContext.screenManager._sys_toggleFullscreen(Screen.fullScreen, true);
+                GameContext.screenManager.ApplyScreenMode(Screen.fullScreen, true);
             }
         }
 
@@ -1034,9 +1034,9 @@ namespace ni.core
         {
             ObjectSelector.removeAllSelectsForEntity(entity);
             
-            entity.getNode<ObjectTransform>(ObjectTransform.index).GetBaseObject().setLBClickListener(null);
+            entity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().setLBClickListener(null);
           
-            var infoBlackboard = entity.getNode<BlackboardComponent>(BlackboardComponent.index);
+            var infoBlackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             if (infoBlackboard != null) {
                 infoBlackboard.myBlackboard.removeProperty(SystemStrings.str_descriptionText);
             }
@@ -1048,8 +1048,8 @@ namespace ni.core
 
         private static void arrangeIndicators(ForwardingEntity entity)
         {
-            var entityBindings = entity.getNode<EntityBindings>(EntityBindings.index);
-            var objectTransform = entity.getNode<ObjectTransform>(ObjectTransform.index);
+            var entityBindings = entity.GetComponent<EntityBindings>(EntityBindings.index);
+            var objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
             var sceneObject = objectTransform.GetBaseObject();
             var frame = sceneObject.calculateFrameAABB();
 
@@ -1128,7 +1128,7 @@ namespace ni.core
 
         private static void removeIndicators(ForwardingEntity entity)
         {
-            var renderObject = entity.getNode<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
+            var renderObject = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index).Animator();
             var indicator = renderObject.getPart(SystemStrings.str_indicator);
             if (indicator != null && indicator.isAlive()) {
                 renderObject.removePart(indicator);
@@ -1138,7 +1138,7 @@ namespace ni.core
 
         private static void arrangeIndicator(ForwardingEntity entity, BaseObject indicator, Vector3 indicatorsPosition, float xCorrector, float yCorrector, bool isMoving)
         {
-            var objectTransform = entity.getNode<ObjectTransform>(ObjectTransform.index);
+            var objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 	        var levelObject = LevelObject.getLevelObject();
 
             // так как к плашке не применяется масштаб и угол остальных объектов, придется вычислить нужное смещение самим
@@ -1170,12 +1170,12 @@ namespace ni.core
                 }
 
                 indicator.addDestroyHandler(() => {
-                    var tweenController = entity.getNode<TweenController>(TweenController.index);
+                    var tweenController = entity.GetComponent<TweenController>(TweenController.index);
                     tweenController.destroyTween(SystemStrings.str_indicator);
                 }, null);
 
-                if (entity.getNode<TweenController>(TweenController.index) != null) {
-                    entity.getNode<TweenController>(TweenController.index).AddTween(SystemStrings.str_indicator, tweenArray);
+                if (entity.GetComponent<TweenController>(TweenController.index) != null) {
+                    entity.GetComponent<TweenController>(TweenController.index).AddTween(SystemStrings.str_indicator, tweenArray);
                 }
             }
         }

@@ -112,7 +112,7 @@ namespace App
                     null)
                 {
                     var ad = aa.GetComponent<MeshAnimationComponent>(
-                        MeshAnimationComponent.index).Animator.getParts();
+                        MeshAnimationComponent.index).Animator().getParts();
 
                     for (var ae = 0;
                          ae < ad.Count;
@@ -768,7 +768,7 @@ namespace CameraEffects
             }
 
             var mouse = ni.ui.WindowManager.getMousePoint();
-            mouse = GameContext.GetCamera().ScreenToWorldPoint(mouse);
+            mouse = GameContext.getCamera().ScreenToWorldPoint(mouse);
 
             FogOfWarComponent.myBrush.transform.position = new Vector3(
                 mouse.x, mouse.y,
@@ -788,7 +788,7 @@ namespace CameraEffects
 
         private void updateFOWAlpha(bool fadeIn)
         {
-            var ray = GameContext.GetCamera()
+            var ray = GameContext.getCamera()
                 .ScreenPointToRay(ni.ui.WindowManager
                     .getMousePoint());
 
@@ -887,7 +887,7 @@ namespace CameraEffects
             if (entityMeshAnimator == null)
                 return false;
 
-            this.myMeshAnimator = entityMeshAnimator.Animator;
+            this.myMeshAnimator = entityMeshAnimator.Animator();
 
             var entityRender = pEntity.GetComponent<RendererComponent>(RendererComponent.index);
             var entityVisuals = pEntity.GetComponent<ObjectTransform>(ObjectTransform.index);

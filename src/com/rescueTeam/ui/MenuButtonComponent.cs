@@ -85,13 +85,13 @@ namespace rescueteam.ui
 
 				myButtonMesh.addOnHoverEnterDelegate(delegate
 				{
-					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.showPopup(getEntity(), myButtonMesh.transform.position, GameConfig.MenuButtonInfoPopupShowTimeout());
+					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.showPopup(getEntity(), myButtonMesh.transform.position, GameConfig.MenuButtonInfoPopupShowTimeout);
 					FrameUpdater.playHoverSound();
 				});
 
 				myButtonMesh.addOnHoverLeaveDelegate(delegate
 				{
-					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout());
+					RescueTeamBootManager.myLevelMainUIWindow.RescueTeamLevelInfoPopup.hidePopup(false, GameConfig.MenuButtonInfoPopupHideTimeout);
 				});
 			}
 		}
@@ -132,7 +132,7 @@ namespace rescueteam.ui
 					myMenuButtonComponentsHolder = BaseObject.createObject<BaseObject>(null, true);
 					myMenuButtonComponentsHolder.name = "MenuButtonComponentsHolder";
 
-					GameContext.addChild(myMenuButtonComponentsHolder);
+					GameContext.addObject(myMenuButtonComponentsHolder);
 				}
 
 				myMenuButtonComponentsHolder.addChild(component);

@@ -8,10 +8,8 @@ using ni.events;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.based.text;
-using ni.logic.profile;
 using ni.utils.str;
 using ni.utils.math;
-using ni.jobs;
 using Tweening;
 using Audio;
 
@@ -67,7 +65,7 @@ namespace ni.ui
 			}
 			myCharsLimitText = getChildByName<TextObjectTMP>("TEXT_CHARS_LIMIT");
 
-			myUserNameInputField.setCharacterLimit(GameSettings.MaxPlayerNameLength());
+			myUserNameInputField.setCharacterLimit(GameSettings.MaxPlayerNameLength);
 
 			myUserNameInputField.setOnValueChangedDelegate(delegate
 			{
@@ -206,7 +204,7 @@ namespace ni.ui
 				return "%NAME_CANT_CONSIST_ONLY_SPACES%";
 			}
 
-			if (playerName.Length > GameSettings.MaxPlayerNameLength())
+			if (playerName.Length > GameSettings.MaxPlayerNameLength)
 			{
 				return "%LONG_PLAYER_NAME%";
 			}

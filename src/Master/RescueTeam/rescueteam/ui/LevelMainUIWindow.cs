@@ -10,29 +10,21 @@ using Collections;
 using App;
 using UnityEngine;
 using ni.ui;
-using ni.timers;
 using ni.sound;
-using ni.ui.actors;
 using ni.game.logic;
 using ni.game.based;
-using ni.game.based.extensions;
 using ni.events;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.collections;
-using ni.unity.utils.serializable;
 using ni.utils.str;
 using ni.game.gameresources;
 using ni.game.gameresources.events;
 using ni.game.logic.features;
 using ni.ui.borders;
-using ni.ui.freetxt;
-using ni.ui.mesh;
-using ni.ui.texts;
 using ni.game.logic.workqueue;
 using ni.game.based.ui;
 using ni.camera;
-using ni.server;
 
 namespace rescueteam.ui
 {
@@ -133,12 +125,12 @@ namespace rescueteam.ui
                                     App.Entity worldPositionPaw = (App.Entity)EntityUtils.getObjectFromBlackboard(workerBaseFeatures[0].myWorkerBaseEntity, SystemStrings.str_creator);
                                     if (worldPositionPaw != null)
                                     {
-                                        position = worldPositionPaw.wpropObject<ObjectTransform>(ObjectTransform.index).GetPosition3D();
+                                        position = worldPositionPaw.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
                                     }
                                 }
                                 else
                                 {
-                                    position = workerBaseFeatures[0].myWorkerBaseEntity.wpropObject<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
+                                    position = workerBaseFeatures[0].myWorkerBaseEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().transform.position;
                                 }
                                 
                             }
@@ -244,7 +236,7 @@ namespace rescueteam.ui
             myLevelBorder.name = "LevelBorder";
             addChild(myLevelBorder, Vector3.zero, false);
             
-            myLevelBorder.initialize(GameSettings.BorderResName(), GameSettings.BorderTopUpResName(), GameSettings.BorderBottomUpResName());
+            myLevelBorder.initialize(GameSettings.BorderResName, GameSettings.BorderTopUpResName, GameSettings.BorderBottomUpResName);
             
             myLevelMenuPopup = GameContext.windowManager.openWindow<LevelMenuPopup>(
                 Str.create("Data/Windows/LevelMenuPopup"),

@@ -72,7 +72,7 @@ namespace ni.utils.debug {
     
             int nextLevel = levelObject.getLevelNum() + 1;
             if (nextLevel > GameSettings.LevelsNumber() 
-                                    + GameSettings.ExtraLevelsNumber() + GameSettings.TestLevelsNumber()) {
+                                    + GameSettings.ExtraLevelsNumber() + GameSettings.TestLevelsNumber) {
                 nextLevel = 1;
             }
             GameContext.GetLevelPlayer().playLevel(string.Empty + nextLevel);
@@ -87,7 +87,7 @@ namespace ni.utils.debug {
             int prevLevel = levelObject.getLevelNum() - 1;
             if (prevLevel < 1) {
                 prevLevel = GameSettings.LevelsNumber() + GameSettings.ExtraLevelsNumber() + 
-                            GameSettings.TestLevelsNumber();
+                            GameSettings.TestLevelsNumber;
             }
             GameContext.GetLevelPlayer().playLevel(string.Empty + prevLevel);
         }
@@ -123,7 +123,7 @@ namespace ni.utils.debug {
             GUI.Label(TrianglesRect, "Triangles: " + totalTriangles.ToString(), getStyle());
             GUI.Label(VideoMemoryRect, "Video Mem: " + SystemInfo.graphicsMemorySize.ToString(), getStyle());
             GUI.Label(MeshCountRect, "Meshes: " + MeshUtils.getMeshCount().ToString(), getStyle());
-            GUI.Label(EntitiesCountRect, "Entities: " + GameContext.entityEngine.GetEntities().GetCount().ToString(), getStyle());
+            GUI.Label(EntitiesCountRect, "Entities: " + GameContext.entityEngine.getEntities().size().ToString(), getStyle());
             GUI.Label(TotalMaterialCountRect, "Materials: " + MaterialUtils.getMaterialsCount().ToString(), getStyle());
             GUI.Label(StrInfoRect, "Str total: " + Str.StrCount.ToString() + " Str symbols = " + Str.SymbolsCount.ToString(), getStyle());
             GUI.Label(StrMaxInfoRect, "Str max length: " + Str.MaxStrLength.ToString(), getStyle());

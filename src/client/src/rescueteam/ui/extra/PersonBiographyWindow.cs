@@ -5,7 +5,6 @@ using ni.ui;
 using ni.core;
 using ni.utils.str;
 using ni.utils.calc;
-using ni.plugins.speech;
 using ni.utils.math;
 
 using ni.game.based;
@@ -28,14 +27,14 @@ namespace rescueteam.ui.extra
 
             NIButtonMesh leftButton = getChildByName<NIButtonMesh>("LeftButton");
             leftButton.removeAllListeners();
-            leftButton.setEnabled(index > GameConfig.PersonBiographyMinIndex());
+            leftButton.setEnabled(index > GameConfig.PersonBiographyMinIndex);
             leftButton.addListener((NIButtonBaseMesh b) => {
                 setup(index - 1);
             });
 
             NIButtonMesh rightButton = getChildByName<NIButtonMesh>("RightButton");
             rightButton.removeAllListeners();
-            rightButton.setEnabled(index < GameConfig.PersonBiographyMaxIndex());
+            rightButton.setEnabled(index < GameConfig.PersonBiographyMaxIndex);
             rightButton.addListener((NIButtonBaseMesh b) => {
                 setup(index + 1);
             });
