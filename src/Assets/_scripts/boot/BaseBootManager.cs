@@ -1038,7 +1038,7 @@ namespace ni.core
           
             var infoBlackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             if (infoBlackboard != null) {
-                infoBlackboard.myBlackboard.removeProperty(SystemStrings.str_descriptionText);
+                infoBlackboard.myBlackboard.remove(SystemStrings.str_descriptionText);
             }
             
             removeIndicators(entity);
