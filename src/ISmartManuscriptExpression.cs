@@ -1,6 +1,5 @@
 using ni.manuscript;
 using ni.manuscript.expressions;
-using ni.json;
 using ni.serialization;
 using UnityEngine;
 

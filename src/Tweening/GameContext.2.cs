@@ -42,7 +42,7 @@ namespace Tweening
         public static void addPersistentObject(BaseObject baseObject)
         {
             baseObject.Parent = null;
-            Object.DontDestroyOnLoad(baseObject.gameObject);
+            UnityEngine.Object.DontDestroyOnLoad(baseObject.gameObject);
         }
 
         /// <summary>Puts the object at the root of the current level's scene: it goes when the level is unloaded.</summary>
@@ -55,6 +55,19 @@ namespace Tweening
         public static bool isDestroyed(BaseObject baseObject)
         {
             return baseObject == null || !baseObject.isAlive();
+        }
+
+        private static ni.core.BaseBootManager myBootManager;
+
+        /// <summary>The boot manager: the game's application object.</summary>
+        public static ni.core.BaseBootManager getApp()
+        {
+            return myBootManager;
+        }
+
+        public static void setBootManager(ni.core.BaseBootManager bootManager)
+        {
+            myBootManager = bootManager;
         }
     }
 }

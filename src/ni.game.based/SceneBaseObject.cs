@@ -116,7 +116,7 @@ namespace ni.game.based {
 		protected void unSerializeScenarios() {
 			Str windowName = getWindowName();
 			if (!Str.isNullOrEmpty(windowName)) {
-				var scenarios = GameContext.getEntityEngine().getGameDataModel().getLevelScenarios(windowName);
+				var scenarios = GameContext.getApp().getGameDataModel().getLevelScenarios(windowName);
 
 				if (scenarios != null) {
 					for (int i = 0; i < scenarios.size(); ++i) {

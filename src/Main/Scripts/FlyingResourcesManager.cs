@@ -145,7 +145,7 @@ namespace ni.game.logic
         {
             var _flyingResource = BaseObject.createObject<FlyingResourceCountWindow>();
             _flyingResource.setResourceName(resource.getName());
-            GameResource _res = GameContext.getDataManager().getGameDataModel().getResource(resource.getName());
+            GameResource _res = GameContext.getApp().getGameDataModel().getResource(resource.getName());
             Str _resourceIcon = _res.getIcon2();
             if (Str.isNullOrEmpty(_resourceIcon))
             {

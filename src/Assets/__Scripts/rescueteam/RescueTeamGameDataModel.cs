@@ -4,7 +4,6 @@ using ni.serialization;
 using ni.utils.str;
 using ni.utils.calc;
 using System;
-using ni.collections;
 using ni.game.logic;
 using Tweening;
 

@@ -7,7 +7,6 @@ using ni.utils;
 using ni.utils.str;
 using ni.utils.calc;
 using ni.animation;
-using ni.console;
 using ni.utils.math;
 using ni.utils.collection;
 using ni.game.based;

@@ -100,7 +100,7 @@ namespace rescueteam.ui
 			{
                 CalcVarBase calcVar = myVariables[ic];
 
-                int order = GameContext.getGame().getGameDataModel().getResourceOrder(calcVar.getName());
+                int order = GameContext.getApp().getGameDataModel().getResourceOrder(calcVar.getName());
                 if (order >= 0)
                 {
                     TextObjectTMP resourceTextObject = getChildByName<TextObjectTMP>("resourceText" + order);

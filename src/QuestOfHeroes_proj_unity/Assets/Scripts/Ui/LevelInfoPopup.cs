@@ -499,7 +499,7 @@ namespace ni.ui
 
 		private static void sortLineItem(List<LineItem> lineItemList)
 		{
-			Str[] resourcesOrderList = GameContext.getGameObjectDescriptorManager().getGameDataModel().getResourcesOrder();
+			Str[] resourcesOrderList = GameContext.getApp().getGameDataModel().getResourcesOrder();
 
 			for (int i = 0; i < lineItemList.Count; i++)
 			{

@@ -91,7 +91,7 @@ namespace ni.game.logic
 		public static Str getIconName(Str varName)
 		{
 			Str iconName = null;
-			GameResource gr = GameContext.getInstance().getGameDataModel().getResource(varName);
+			GameResource gr = GameContext.getApp().getGameDataModel().getResource(varName);
 			if (gr != null)
 			{
 				iconName = gr.getIcon();
@@ -107,7 +107,7 @@ namespace ni.game.logic
 		public static Str getIcon2Name(Str varName)
 		{
 			Str icon2Name = null;
-			GameResource gr = GameContext.getInstance().getGameDataModel().getResource(varName);
+			GameResource gr = GameContext.getApp().getGameDataModel().getResource(varName);
 			if (gr != null)
 			{
 				icon2Name = gr.getIcon2();

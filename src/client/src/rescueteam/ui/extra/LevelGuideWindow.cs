@@ -53,7 +53,7 @@ namespace rescueteam.ui.extra
 			{
 				if(myGameDataModel == null)
 				{
-					myGameDataModel = GameContext.getOverlapManager().getGameDataModel();
+					myGameDataModel = GameContext.getApp().getGameDataModel();
 					myGameDataModel.readStartData();
 				}
 
@@ -151,7 +151,7 @@ namespace rescueteam.ui.extra
                 correctStencilMask(levelLogo.myMeshAnimator);
             }
 
-            DataModel dataModel = GameContext.getOverlapManager().getGameDataModel();
+            DataModel dataModel = GameContext.getApp().getGameDataModel();
             dataModel.readData();
             LevelData levelData = dataModel.getLevelData(levelNumber);
 
@@ -159,7 +159,7 @@ namespace rescueteam.ui.extra
 			for (int resourceCounter = 0;resourceCounter<resources.Count;resourceCounter++)
 			{
 			    Str resourceName = resources[resourceCounter].getName();
-			    int resourceOrder = GameContext.getOverlapManager().getGameDataModel().getResourceOrder(resourceName);
+			    int resourceOrder = GameContext.getApp().getGameDataModel().getResourceOrder(resourceName);
 			    if (resourceOrder >= 0)
 			    {
                     MeshAnimatorObject resourceIcon = windowControl.getChildByName<MeshAnimatorObject>("resourceIcon" + resourceOrder);
