@@ -35,6 +35,8 @@ namespace ni.game.based
         private static readonly Dictionary<Collider, BaseObject> ourHoverColliders = new Dictionary<Collider, BaseObject>();
         private static readonly RaycastHit[] ourHits = new RaycastHit[64];
         private static BaseObject ourHovered;
+        /// <summary>The objects whose hover collider the mouse ray hits, covered or not.</summary>
+        private static HashSet<BaseObject> ourRaycasted = new HashSet<BaseObject>();
         private static BaseObject ourPressed;
         private static BaseObject ourDragged;
         private static bool ourPressedRight;
@@ -61,6 +63,8 @@ namespace ni.game.based
         private Renderer myHoverAlphaRenderer;
         private ActionCallback myHoverEnterDelegate;
         private ActionCallback myHoverLeaveDelegate;
+        private ActionCallback myRaycastEnterDelegate;
+        private ActionCallback myRaycastLeaveDelegate;
         private ActionCallback myRBClickDelegate;
         private bool myIsMouseHovered;
         private bool myIsAlive = true;
@@ -110,6 +114,11 @@ namespace ni.game.based
         public void explicitOnCreated()
         {
             onCreated();
+        }
+
+        /// <summary>Lets go of what the object shows (the editor's panels and windows drop their entity).</summary>
+        public virtual void reset()
+        {
         }
 
         public T addComponent<T>() where T : Component
@@ -305,6 +314,11 @@ namespace ni.game.based
             myWindowLayer = windowLayer;
         }
 
+        public WindowsLayer getWindowLayer()
+        {
+            return myWindowLayer;
+        }
+
         /// <summary>Runs a window event whose target lies in this object; says whether it did.</summary>
         public bool dispatchEvent(WindowEvent windowEvent)
         {
@@ -473,6 +487,7 @@ namespace ni.game.based
             myDestroyHook.processHandlers();
             unlistenAllEvents();
             clearHoverCollider();
+            ourRaycasted.Remove(this);
             if (ourHovered == this)
             {
                 ourHovered = null;
@@ -779,6 +794,13 @@ namespace ni.game.based
             return myHoverCollider;
         }
 
+        /// <summary>The object whose hover collider this is, if any.</summary>
+        public static BaseObject getHoverColliderObject(Collider collider)
+        {
+            BaseObject owner;
+            return collider != null && ourHoverColliders.TryGetValue(collider, out owner) ? owner : null;
+        }
+
         public void clearHoverCollider()
         {
             if (myHoverCollider != null)
@@ -831,6 +853,22 @@ namespace ni.game.based
         public void removeOnHoverLeaveDelegate(ActionCallback callback)
         {
             myHoverLeaveDelegate -= callback;
+        }
+
+        /// <summary>Told when the mouse ray starts hitting the object's hover collider, even under another object.</summary>
+        public void addOnRaycastEnterDelegate(ActionCallback callback)
+        {
+            myRaycastEnterDelegate += callback;
+        }
+
+        public void removeOnRaycastEnterDelegate(ActionCallback callback)
+        {
+            myRaycastEnterDelegate -= callback;
+        }
+
+        public void addOnRaycastLeaveDelegate(ActionCallback callback)
+        {
+            myRaycastLeaveDelegate += callback;
         }
 
         public void addLBClickListener(ActionCallback listener)
@@ -940,12 +978,17 @@ namespace ni.game.based
         {
             Vector3 mouse = Input.mousePosition;
             BaseObject hovered = null;
+            var raycasted = new HashSet<BaseObject>();
             if (camera != null)
             {
                 int count = Physics.RaycastNonAlloc(camera.ScreenPointToRay(mouse), ourHits);
                 float nearest = float.MaxValue;
                 for (int i = 0; i < count; i++)
                 {
+                    if (ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject hit) && hit.isActiveDeeply())
+                    {
+                        raycasted.Add(hit);
+                    }
                     if (ourHits[i].distance < nearest && ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject candidate)
                         && candidate.isActiveDeeply() && candidate.isAccessibleForEvents() && candidate.testAlphaForHit(ourHits[i]))
                     {
@@ -954,6 +997,22 @@ namespace ni.game.based
                     }
                 }
             }
+
+            foreach (BaseObject left in ourRaycasted)
+            {
+                if (!raycasted.Contains(left) && left.myRaycastLeaveDelegate != null)
+                {
+                    left.myRaycastLeaveDelegate();
+                }
+            }
+            foreach (BaseObject entered in raycasted)
+            {
+                if (!ourRaycasted.Contains(entered) && entered.myRaycastEnterDelegate != null)
+                {
+                    entered.myRaycastEnterDelegate();
+                }
+            }
+            ourRaycasted = raycasted;
 
             if (hovered != ourHovered)
             {
@@ -997,8 +1056,7 @@ namespace ni.game.based
         /// <summary>Whether no modal window above this object's window takes the events.</summary>
         private bool isAccessibleForEvents()
         {
-            BaseObject window = getParentWindow();
-            return window == null || window.myWindowLayer.isWindowAccessibleForEvents(window);
+            return GameContext.windowManager.isWindowAccessibleForEvents(this);
         }
 
         #endregion
