@@ -54,7 +54,7 @@ namespace ni.manuscript
             return script;
         }
 
-        /// <summary>Runs a step of each scenario whose type is enabled; the scenarios done leave.</summary>
+        /// <summary>Runs a step of each scenario whose type is enabled (unless removed meanwhile); the scenarios done leave.</summary>
         public static void update()
         {
             if (!myIsExecutionAllowed)
@@ -62,6 +62,8 @@ namespace ni.manuscript
             Manuscript[] scripts = myScripts.ToArray();
             for (int i = 0; i < scripts.Length; i++)
             {
+                if (!myScripts.Contains(scripts[i]))
+                    continue;
                 if (!myDisabledTypes.Contains(scripts[i].getType()))
                     scripts[i].execute(Time.deltaTime);
                 if (scripts[i].isCompleted())
