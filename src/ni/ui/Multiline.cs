@@ -51,15 +51,21 @@ namespace ni.ui
             JsonSerializer objectJson = AnimatorRegistry.getJson(resName);
             Frame frame = AnimatorRegistry.readFrame(AnimatorRegistry.getSequenceSerializer(objectJson, sequence).getArray("frames"), frameIndex);
             setTexture(objectJson.getStr("atlas"));
-            myUVX = new float[myUVXOriginal.Length];
-            myUVY = new float[myUVYOriginal.Length];
-            for (int i = 0; i < myUVX.Length; i++)
+            cutFrame(frame, myUVXOriginal, myUVYOriginal, out myUVX, out myUVY);
+        }
+
+        /// <summary>The texture coordinates of cells given as parts of a frame's picture (across, and down from its top).</summary>
+        public static void cutFrame(Frame frame, float[] partsX, float[] partsY, out float[] uvx, out float[] uvy)
+        {
+            uvx = new float[partsX.Length];
+            uvy = new float[partsY.Length];
+            for (int i = 0; i < uvx.Length; i++)
             {
-                myUVX[i] = frame.myUV.x + myUVXOriginal[i] * frame.myUVSize.x;
+                uvx[i] = frame.myUV.x + partsX[i] * frame.myUVSize.x;
             }
-            for (int j = 0; j < myUVY.Length; j++)
+            for (int j = 0; j < uvy.Length; j++)
             {
-                myUVY[j] = 1f - frame.myUV.y - frame.myUVSize.y + myUVYOriginal[j] * frame.myUVSize.y;
+                uvy[j] = 1f - frame.myUV.y - frame.myUVSize.y + partsY[j] * frame.myUVSize.y;
             }
         }
 
@@ -119,29 +125,34 @@ namespace ni.ui
             return total;
         }
 
-        /// <summary>Makes the mesh: a quad per part, from the top-left corner rightwards and downwards.</summary>
         public void buildMesh()
         {
-            var vertices = new Vector3[size_x * size_y * 4];
+            buildMesh(myMesh, size_x, size_y, myWidths, myHeights, myUVX, myUVY);
+        }
+
+        /// <summary>Makes the mesh: a quad per part, from the top-left corner rightwards and downwards.</summary>
+        public static void buildMesh(Mesh mesh, int sizeX, int sizeY, float[] widths, float[] heights, float[] uvx, float[] uvy)
+        {
+            var vertices = new Vector3[sizeX * sizeY * 4];
             var uv = new Vector2[vertices.Length];
-            var triangles = new int[size_x * size_y * 6];
+            var triangles = new int[sizeX * sizeY * 6];
             float top = 0f;
-            for (int row = 1, quad = 0; row <= size_y; row++)
+            for (int row = 1, quad = 0; row <= sizeY; row++)
             {
                 float left = 0f;
-                for (int column = 1; column <= size_x; column++, quad++)
+                for (int column = 1; column <= sizeX; column++, quad++)
                 {
                     int v = quad * 4;
-                    float right = left + myWidths[column];
-                    float bottom = top - myHeights[row];
+                    float right = left + widths[column];
+                    float bottom = top - heights[row];
                     vertices[v] = new Vector3(left, bottom, 0f);
                     vertices[v + 1] = new Vector3(left, top, 0f);
                     vertices[v + 2] = new Vector3(right, top, 0f);
                     vertices[v + 3] = new Vector3(right, bottom, 0f);
-                    uv[v] = new Vector2(myUVX[column - 1], 1f - myUVY[row]);
-                    uv[v + 1] = new Vector2(myUVX[column - 1], 1f - myUVY[row - 1]);
-                    uv[v + 2] = new Vector2(myUVX[column], 1f - myUVY[row - 1]);
-                    uv[v + 3] = new Vector2(myUVX[column], 1f - myUVY[row]);
+                    uv[v] = new Vector2(uvx[column - 1], 1f - uvy[row]);
+                    uv[v + 1] = new Vector2(uvx[column - 1], 1f - uvy[row - 1]);
+                    uv[v + 2] = new Vector2(uvx[column], 1f - uvy[row - 1]);
+                    uv[v + 3] = new Vector2(uvx[column], 1f - uvy[row]);
                     int t = quad * 6;
                     triangles[t] = v;
                     triangles[t + 1] = v + 1;
@@ -151,13 +162,13 @@ namespace ni.ui
                     triangles[t + 5] = v + 3;
                     left = right;
                 }
-                top -= myHeights[row];
+                top -= heights[row];
             }
-            myMesh.Clear();
-            myMesh.vertices = vertices;
-            myMesh.uv = uv;
-            myMesh.triangles = triangles;
-            myMesh.RecalculateBounds();
+            mesh.Clear();
+            mesh.vertices = vertices;
+            mesh.uv = uv;
+            mesh.triangles = triangles;
+            mesh.RecalculateBounds();
         }
 
         protected override void onApplyModifications()
@@ -186,7 +197,8 @@ namespace ni.ui
             }
         }
 
-        private static float[] readFloats(JsonSerializer serializer, string key, float[] defaultValue)
+        /// <summary>A list of numbers of the data, or the default when it has none.</summary>
+        public static float[] readFloats(JsonSerializer serializer, string key, float[] defaultValue)
         {
             JsonSerializer.Array array = serializer.getArray(key);
             if (array == null)

@@ -11,6 +11,7 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public Material fontSharedMaterial { get; set; } = new Material((Shader)null);
         public RectTransform rectTransform => (RectTransform)transform;
     }
 }

@@ -20,7 +20,7 @@ namespace ni.animation.mesh
     ///     ("walkIn"), an outro ("walkOut") and the forms shown when the object appears ("walkNew") or goes ("walkDel").
     ///     A composite draws nothing itself: its parts, other animators, move and change as its key frames say.
     /// </summary>
-    public class MeshAnimator : BaseObject, ISceneUpdatable
+    public partial class MeshAnimator : BaseObject, ISceneUpdatable
     {
         private static readonly string[] str_suffixes = { "In", "Out", "New", "Del" };
         private static readonly int[] triangles = { 0, 1, 2, 0, 2, 3 };
@@ -123,6 +123,7 @@ namespace ni.animation.mesh
                 addPart(part.getStr("name"), partObject, Vector3.zero, part.getEnum<PartTypeEnum>("type"), true);
             }
 
+            unSerializeMode(serializer);
             rendererHolder.updateShader();
             if (mySequenceNames.size() > 0)
             {
@@ -481,9 +482,16 @@ namespace ni.animation.mesh
             if (!myComposite && frames.myFrames != null && frames.myFrames.Length > 0)
             {
                 Frame picture = frames.myFrames[Mathf.Min(frame, frames.myFrames.Length - 1)];
-                myMesh.vertices = picture.vertices;
-                myMesh.uv = picture.uv;
-                myMesh.triangles = triangles;
+                if (myMode == Mode.Multiline)
+                {
+                    showMultiline(picture);
+                }
+                else
+                {
+                    myMesh.vertices = picture.vertices;
+                    myMesh.uv = picture.uv;
+                    myMesh.triangles = triangles;
+                }
             }
             applyKeyFrames(frames, frame);
         }
