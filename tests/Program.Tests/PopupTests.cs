@@ -41,6 +41,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LobbyPopupTitleWrapsIntoLinesAndItsHolderTakesWholeLineSteps()
+        {
+            var popup = BaseObject.createObject<rescueteam.ui.LobbyInfoPopup>();
+            popup.initialize(0, 0, 0f);
+            popup.setTexts("one two three four five six seven");
+            var title = popup.getChildByName<NITextContainer>("myTitleHolder");
+            // font size 23: 200 points hold 17 characters a line
+            Assert.Equal("one two three\nfour five six\nseven", title.Text.getText());
+            float steps = title.getWindowHeight() / 0.36f;
+            Assert.Equal(System.Math.Round(steps), steps, 3);
+            Assert.True(title.getWindowHeight() >= title.Text.getTextHeight());
+            popup.destroy();
+        }
+
+        [Fact]
         public void MultilineStretchesItsMiddlePartAndItsMeshCoversTheWindow()
         {
             var multiline = BaseObject.createObject<Multiline>();

@@ -33,6 +33,9 @@ namespace ni.game.based.text
         private Color myColor = Color.white;
         private bool myIsDarken;
 
+        /// <summary>The widest a line may be, in points of font size (0: no limit): a longer text wraps between words.</summary>
+        public float myFitToWidth;
+
         public TextMeshPro getTextMesh()
         {
             if (myTextMesh == null)
@@ -52,7 +55,7 @@ namespace ni.game.based.text
         {
             myText = text ?? string.Empty;
             myPostfix = postfix ?? string.Empty;
-            getTextMesh().text = GameContext.locale.translate(myText) + myPostfix;
+            getTextMesh().text = fitToWidth(GameContext.locale.translate(myText) + myPostfix);
         }
 
         /// <summary>Shows the text exactly as given.</summary>
@@ -61,6 +64,33 @@ namespace ni.game.based.text
             myText = text ?? string.Empty;
             myPostfix = string.Empty;
             getTextMesh().text = myText;
+        }
+
+        private string fitToWidth(string text)
+        {
+            if (myFitToWidth <= 0f)
+            {
+                return text;
+            }
+            int maxChars = Math.Max(1, (int)(myFitToWidth / (getTextMesh().fontSize * 0.5f)));
+            var lines = new System.Text.StringBuilder();
+            foreach (string paragraph in text.Split('\n'))
+            {
+                int lineLength = 0;
+                foreach (string word in paragraph.Split(' '))
+                {
+                    if (lineLength > 0)
+                    {
+                        bool fits = lineLength + 1 + word.Length <= maxChars;
+                        lines.Append(fits ? ' ' : '\n');
+                        lineLength = fits ? lineLength + 1 : 0;
+                    }
+                    lines.Append(word);
+                    lineLength += word.Length;
+                }
+                lines.Append('\n');
+            }
+            return lines.ToString(0, lines.Length - 1);
         }
 
         public string getText()
