@@ -5,7 +5,10 @@ using UnityEngine;
 
 namespace ni.ui
 {
-    /// <summary>A text (localized) shown centred over the object it tells about, shifted by the position offset.</summary>
+    /// <summary>
+    ///     A text (localized) shown centred over the object it tells about, shifted by the position offset; hidden
+    ///     once set up, until shown for an object.
+    /// </summary>
     public class InfoTooltip : TooltipBase
     {
         public string myText = string.Empty;
@@ -24,6 +27,7 @@ namespace ni.ui
         protected override void onSetup(BaseObject tooltipOwner)
         {
             showText();
+            setActive(false);
         }
 
         /// <summary>Shows the text over the object.</summary>

@@ -488,6 +488,10 @@ namespace ni.game.based
         {
             myDestroyHook.processHandlers();
             unlistenAllEvents();
+            if (myAlignmentHolder != null)
+            {
+                myAlignmentHolder.removeAlignmentRules();
+            }
             clearHoverCollider();
             ourRaycasted.Remove(this);
             if (ourHovered == this)
