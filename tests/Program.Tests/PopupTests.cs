@@ -1,5 +1,6 @@
 using ni.animation;
 using ni.game.based;
+using ni.game.based.ui;
 using ni.serialization;
 using ni.ui;
 using ni.utils.str;
@@ -11,6 +12,15 @@ namespace Program.Tests
 {
     public class PopupTests
     {
+        static PopupTests()
+        {
+            // the window files are read from Assets/Resources under the current directory: the repository root
+            string dir = System.AppContext.BaseDirectory;
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "Assets", "Resources", "Common")))
+                dir = System.IO.Path.GetDirectoryName(dir);
+            System.IO.Directory.SetCurrentDirectory(dir);
+        }
+
         private static void assertNear(Vector3 expected, Vector3 actual)
         {
             Assert.True((expected - actual).magnitude < 0.0001f, "expected " + expected + ", was " + actual);
@@ -53,6 +63,26 @@ namespace Program.Tests
             Assert.Equal(System.Math.Round(steps), steps, 3);
             Assert.True(title.getWindowHeight() >= title.Text.getTextHeight());
             popup.destroy();
+        }
+
+        [Fact]
+        public void SlideAreaShowsTheItemsWithinItsWindowAtItsContentPosition()
+        {
+            var area = BaseObject.createObject<NISlideAreaNew>();
+            area.setWindowHeight(1f);
+            IGridLayout grid = area.getContentContainer();
+            grid.setGridItemTemplate("Data/Windows/AuthorsBoxLine");
+            grid.setParameters(1, 0, 0.1f, 0.1f);
+            int provided = 0;
+            grid.setup(10, (id, item) => provided++);
+            Assert.Equal(10, provided);
+            Assert.NotNull(grid.getVisibleItemView(1));
+            Assert.Null(grid.getVisibleItemView(3));
+            area.setContentPosition(1f);
+            Assert.Null(grid.getVisibleItemView(6));
+            Assert.NotNull(grid.getVisibleItemView(9));
+            Assert.Equal(4.9f, grid.getWindowHeight(), 4);
+            area.destroy();
         }
 
         [Fact]

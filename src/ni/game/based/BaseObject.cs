@@ -32,6 +32,8 @@ namespace ni.game.based
         private const string KEY_Z = "z";
         private const string KEY_ACTIVE = "active";
         private const string KEY_CHILDREN = "children";
+        private const string KEY_WINDOW_WIDTH = "myWindowWidth";
+        private const string KEY_WINDOW_HEIGHT = "myWindowHeight";
 
         /// <summary>The hover colliders of the scene and the objects they belong to.</summary>
         private static readonly Dictionary<Collider, BaseObject> ourHoverColliders = new Dictionary<Collider, BaseObject>();
@@ -1299,6 +1301,11 @@ namespace ni.game.based
             serializer.add(KEY_CLASS, GetType().ToString());
             serializer.add(KEY_NAME, name);
             serializeTransformData(serializer);
+            if (myWindowWidth != 0f || myWindowHeight != 0f)
+            {
+                serializer.add(KEY_WINDOW_WIDTH, myWindowWidth);
+                serializer.add(KEY_WINDOW_HEIGHT, myWindowHeight);
+            }
             if (!isActive())
             {
                 serializer.add(KEY_ACTIVE, false);
@@ -1327,6 +1334,11 @@ namespace ni.game.based
         {
             name = serializer.getString(KEY_NAME, name);
             unSerializeTransformData(serializer);
+            if (serializer.hasKey(KEY_WINDOW_WIDTH))
+            {
+                setWindowWidth(serializer.getFloat(KEY_WINDOW_WIDTH));
+                setWindowHeight(serializer.getFloat(KEY_WINDOW_HEIGHT));
+            }
             JsonSerializer.Array children = serializer.getArray(KEY_CHILDREN);
             if (children != null)
             {

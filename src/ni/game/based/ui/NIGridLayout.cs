@@ -8,7 +8,7 @@ namespace ni.game.based.ui
 {
     /// <summary>
     ///     Items made from one window file (the template), set in a grid row by row: so many columns (and rows, when
-    ///     not 0), with gaps between them; each item is as high as setItemHeight says, or its window. The caller
+    ///     not 0), with gaps between them; each item is as high as setItemHeight says, or as what it holds. The caller
     ///     fills each item as it is made. Only the items within the visible band count as visible; the others hide.
     /// </summary>
     public class NIGridLayout : BaseObject, IGridLayout
@@ -67,6 +67,8 @@ namespace ni.game.based.ui
                 addChild(item, Vector3.zero, false);
                 myItems.Add(item);
                 onProvideView(i, item);
+                item.NeedRepack = true;
+                item.layout();
                 float height = myItemHeight > 0f ? myItemHeight : item.getWindowHeight();
                 if (i % myColumns == 0 && i > 0)
                 {

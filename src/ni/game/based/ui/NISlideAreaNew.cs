@@ -1,10 +1,9 @@
-using ni.serialization;
 using UnityEngine;
 
 namespace ni.game.based.ui
 {
     /// <summary>
-    ///     A window ({"myWindowWidth", "myWindowHeight"} in its data) onto a grid of items that may be taller than it:
+    ///     A window onto a grid of items that may be taller than it:
     ///     the content slides up as its position goes from 0 (top) to 1 (bottom), set in code, by the mouse wheel
     ///     when enabled, or by a scroll bar among its children; the items outside the window hide.
     /// </summary>
@@ -15,17 +14,6 @@ namespace ni.game.based.ui
         private float myContentPosition;
         private float myWheelStep = 0.1f;
         private bool myIsWheelEnabled;
-
-        protected override void _unSerializeImpl(JsonSerializer serializer, bool callOnCreate)
-        {
-            base._unSerializeImpl(serializer, false);
-            setWindowWidth(serializer.getFloat("myWindowWidth", getWindowWidth()));
-            setWindowHeight(serializer.getFloat("myWindowHeight", getWindowHeight()));
-            if (callOnCreate)
-            {
-                onCreated();
-            }
-        }
 
         protected override void onCreated()
         {
