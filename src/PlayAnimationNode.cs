@@ -3,8 +3,6 @@ using EditorEvents;
 using Editor;
 using ni.animation.mesh;
 using ni.game.logic;
-using ni.game.logic.enums;
-using ni.audio;
 using ni.utils.math;
 using Tweening;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using Collections;
 using EditorEvents;
 using Editor;
-using ni.game.logic.enums;
 using ni.utils.debug;
 using ni.utils.str;
 

@@ -7,7 +7,6 @@ using Audio;
 using EditorEvents;
 using Editor;
 using ni.game.logic.actions;
-using ni.game.logic.enums;
 using ni.game.logic.features;
 using ni.utils.str;
 using Tweening;

@@ -3,9 +3,7 @@ using UnityEngine;
 using ni.ui;
 using ni.ui.controls;
 using ni.events;
-using ni.logic.console;
 using ni.game.spots;
-using ni.unity;
 using EditorWindows;
 using Editor;
 using EditorPanels;
@@ -22,9 +20,6 @@ using Collections;
 using ni.game.based.ui;
 using ni.ui.dragdrop;
 using ni.animation.mesh;
-using ni.game.logic.save;
-using ni.game.saves;
-using ni.ui.components;
 
 namespace App
 {

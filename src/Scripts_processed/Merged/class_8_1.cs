@@ -4,9 +4,7 @@ using UnityEngine;
 using ni.ui;
 using ni.ui.controls;
 using ni.events;
-using ni.logic.console;
 using ni.game.spots;
-using ni.unity;
 using App;
 using EditorWindows;
 using Editor;
@@ -24,9 +22,6 @@ using Collections;
 using ni.game.based.ui;
 using ni.ui.dragdrop;
 using ni.animation.mesh;
-using ni.game.logic.save;
-using ni.game.saves;
-using ni.ui.components;
 using Tweening;
 
 namespace CameraEffects

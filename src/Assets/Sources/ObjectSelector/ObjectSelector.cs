@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ni.animation.mesh;
 using UnityEngine;
 
-using ni.console;
 using ni.events;
 using ni.serialization;
 using ni.utils;

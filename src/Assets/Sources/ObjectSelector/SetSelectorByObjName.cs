@@ -8,7 +8,6 @@ using ni.utils;
 using ni.utils.str;
 using ni.game.logic.features;
 using ni.game.based;
-using ni.console;
 using ni.game.logic.workqueue;
 using ni.game.logic.actions;
 using ni.game.logic;

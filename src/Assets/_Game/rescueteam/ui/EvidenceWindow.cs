@@ -12,7 +12,6 @@ using rescueteam.logic;
 using ni.camera;
 using ni.events;
 using UnityEngine;
-using ni.input;
 using Tweening;
 
 namespace rescueteam.ui

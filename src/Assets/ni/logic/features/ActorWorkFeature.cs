@@ -1,7 +1,6 @@
 using UnityEngine;
 using ni.animation;
 using ni.animation.mesh;
-using ni.collections;
 using ni.events;
 using ni.game.based;
 using ni.game.logic.actions;

@@ -4,7 +4,6 @@ using ni.game.logic.actions;
 using ni.serialization;
 using ni.utils.calc;
 using ni.utils.str;
-using ni.collections;
 using Tweening;
 using Collections;
 using EditorEvents;

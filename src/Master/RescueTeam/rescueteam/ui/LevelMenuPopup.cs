@@ -6,15 +6,12 @@ using Editor;
 using Collections;
 using UnityEngine;
 using ni.ui;
-using ni.sound;
-using ni.unity;
 using ni.utils.str;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.utils.math;
 using ni.game.logic;
 using ni.game.logic.features;
-using ni.utils.collections;
 
 namespace rescueteam.ui
 {

@@ -15,7 +15,6 @@ using ni.ui.alignment;
 using ni.game.based.text;
 using ni.utils.json;
 using ni.camera;
-using ni.utils.collections;
 using ni.animation.mesh;
 using UnityEngine;
 using ni.utils.calc;
