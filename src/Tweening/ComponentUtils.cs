@@ -92,6 +92,12 @@ namespace Tweening
             return found;
         }
 
+        /// <summary>Puts the child into the parent's rectangle; unless asked, it keeps its local place and size there.</summary>
+        public static void setSizeForParentRect(GameObject parent, GameObject child, bool worldPositionStays = false)
+        {
+            child.transform.SetParent(parent.transform, worldPositionStays);
+        }
+
         public static T getOrCreateComponent<T>(GameObject gameObject) where T : Component
         {
             return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();

@@ -1,4 +1,5 @@
 // Stands in for Unity's UnityEngine.Transform: a node of the scene tree; world = parent's world * local (position, rotation, scale).
+// A RectTransform moved to another parent with its local values kept keeps its anchored position, as in Unity.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,6 +33,7 @@ namespace UnityEngine
             Vector3 pos = position;
             Quaternion rot = rotation;
             Vector3 scale = lossyScale;
+            Vector2 anchored = this is RectTransform rt ? rt.anchoredPosition : Vector2.zero;
             bool wasActive = gameObject.activeInHierarchy;
             gameObject.myScene = gameObject.scene;
             myParent?.myChildren.Remove(this);
@@ -44,6 +46,8 @@ namespace UnityEngine
                 Vector3 ps = myParent == null ? Vector3.one : myParent.lossyScale;
                 localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
             }
+            else if (this is RectTransform r)
+                r.anchoredPosition = anchored;
             if (wasActive != gameObject.activeInHierarchy)
                 gameObject.activeChanged(!wasActive);
         }

@@ -47,7 +47,7 @@ public class WeatherParamsPanel : PanelStd {
         panel.createButton(h++*7+3, 20, "X", out txt).onClick.AddListener(()=>
         {
             panel.myDestroyed = true;
-            panel.gameObject.destroy();
+            BaseObject.destroy(panel.gameObject);
         });
         return panel;
     }
@@ -87,7 +87,7 @@ public class WeatherParamsPanel : PanelStd {
 
     int getValue(LevelObject lo,CalcVarBase varBase) {
         int res = 0; 
-        object val = lo.getStartValue( varBase.getName() );
+        object val = lo.getStartValues().getVariableValue( varBase.getName() );
         if( val != null ) {
             res = TypeConvert.asInt(val);
         }

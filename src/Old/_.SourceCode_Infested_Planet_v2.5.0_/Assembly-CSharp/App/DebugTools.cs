@@ -185,7 +185,7 @@ namespace App
             }
             myResourcesBalancePanel = ResourcesBalancePanel.create();
             myResourcesBalancePanel.setAlignment(AlignmentStd.TopLeft);
-            ComponentUtils.A(canvas, myResourcesBalancePanel.gameObject, false);
+            ComponentUtils.setSizeForParentRect(canvas, myResourcesBalancePanel.gameObject, false);
         }
 
         public static void ShowWeatherParamsPanel()
@@ -203,7 +203,7 @@ namespace App
             }
             myWeatherParamsPanel = WeatherParamsPanel.create();
             myWeatherParamsPanel.setAlignment(AlignmentStd.TopLeft);
-            ComponentUtils.A(canvas, myWeatherParamsPanel.gameObject, false);
+            ComponentUtils.setSizeForParentRect(canvas, myWeatherParamsPanel.gameObject, false);
         }
 
         public static void ClearResources()
