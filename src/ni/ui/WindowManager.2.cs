@@ -16,6 +16,34 @@ namespace ni.ui
         private readonly RaycastHit[] myHits = new RaycastHit[64];
         private bool myIsKeyPressedBlocked;
 
+        /// <summary>
+        ///     Set up while the game loads: window events go to the layers, front to back; the keys wait
+        ///     (tell nothing) until the loading is done and the window manager initialized.
+        /// </summary>
+        public void _sys_setup()
+        {
+            WindowEvent.listen(dispatchEvent);
+            blockKeyPressed(true);
+        }
+
+        /// <summary>The game has loaded: the player's keys reach it.</summary>
+        public void initialize()
+        {
+            blockKeyPressed(false);
+        }
+
+        /// <summary>The front layer whose window holds the event's target runs it; a modal layer with a window shown keeps it from those behind.</summary>
+        private void dispatchEvent(WindowEvent windowEvent)
+        {
+            for (int i = myLayers.Length - 1; i >= 0; i--)
+            {
+                if (myLayers[i].dispatchEvent(windowEvent))
+                {
+                    return;
+                }
+            }
+        }
+
         /// <summary>The frame's input, after the scene objects took the mouse (FrameUpdater).</summary>
         public void update()
         {
