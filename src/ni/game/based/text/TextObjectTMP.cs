@@ -33,6 +33,9 @@ namespace ni.game.based.text
         private Color myColor = Color.white;
         private bool myIsDarken;
 
+        /// <summary>The widest a line may be, in points of font size (0: no limit): a longer text wraps between words.</summary>
+        public float myFitToWidth;
+
         public TextMeshPro getTextMesh()
         {
             if (myTextMesh == null)
@@ -52,7 +55,7 @@ namespace ni.game.based.text
         {
             myText = text ?? string.Empty;
             myPostfix = postfix ?? string.Empty;
-            getTextMesh().text = GameContext.locale.translate(myText) + myPostfix;
+            getTextMesh().text = fitToWidth(GameContext.locale.translate(myText) + myPostfix);
         }
 
         /// <summary>Shows the text exactly as given.</summary>
@@ -61,6 +64,33 @@ namespace ni.game.based.text
             myText = text ?? string.Empty;
             myPostfix = string.Empty;
             getTextMesh().text = myText;
+        }
+
+        private string fitToWidth(string text)
+        {
+            if (myFitToWidth <= 0f)
+            {
+                return text;
+            }
+            int maxChars = Math.Max(1, (int)(myFitToWidth / (getTextMesh().fontSize * 0.5f)));
+            var lines = new System.Text.StringBuilder();
+            foreach (string paragraph in text.Split('\n'))
+            {
+                int lineLength = 0;
+                foreach (string word in paragraph.Split(' '))
+                {
+                    if (lineLength > 0)
+                    {
+                        bool fits = lineLength + 1 + word.Length <= maxChars;
+                        lines.Append(fits ? ' ' : '\n');
+                        lineLength = fits ? lineLength + 1 : 0;
+                    }
+                    lines.Append(word);
+                    lineLength += word.Length;
+                }
+                lines.Append('\n');
+            }
+            return lines.ToString(0, lines.Length - 1);
         }
 
         public string getText()
@@ -139,6 +169,27 @@ namespace ni.game.based.text
         {
             int lines = getText().Length == 0 ? 0 : getText().Split('\n').Length;
             return lines * getTextMesh().fontSize * UNITS_PER_POINT * transform.lossyScale.y;
+        }
+
+        /// <summary>The text's window is the box its lines take, around the alignment's point.</summary>
+        public override float getWindowX()
+        {
+            return -getRectTransform().pivot.x * getTextWidth();
+        }
+
+        public override float getWindowY()
+        {
+            return -(1f - getRectTransform().pivot.y) * getTextHeight();
+        }
+
+        public override float getWindowWidth()
+        {
+            return getTextWidth();
+        }
+
+        public override float getWindowHeight()
+        {
+            return getTextHeight();
         }
 
         /// <summary>The world box of the text, placed by its alignment.</summary>
