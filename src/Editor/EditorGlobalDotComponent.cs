@@ -70,7 +70,7 @@ namespace CameraEffects
 
 					DebugTools.GetLevelEditor().UpdateSpotPosition((Entity) SelectionManager.GetSingleSelected(), dot);
 					myResetGlobalButton.setEnabled(myGlobalDotCheckbox.isChecked());
-					DotComponent.WriteGlobalDotsToFile();
+					DotComponent.SaveRegistry();
 					LevelEditor2.levelEditorMainWindow.recreateAdditionalWindow();
 					DebugTools.GetLevelEditor().updateSpotForDotColor(dot);
 				});

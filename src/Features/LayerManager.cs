@@ -24,7 +24,7 @@ namespace App
 			
 			if (toWriteSelectionIndex)
 			{
-				if (LevelEditor2.levelEditorMainWindow.getAdditionalWindowType() == ni.leveleditor.AdditionalWindowType.LAYERS)
+				if (LevelEditor2.levelEditorMainWindow.GetCurrentAdditionalWindowType() == ni.leveleditor.AdditionalWindowType.LAYERS)
 					LevelEditor2.levelEditorMainWindow.recreateAdditionalWindow();
 			}
 		}

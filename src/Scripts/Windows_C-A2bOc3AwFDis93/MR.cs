@@ -7,6 +7,7 @@ using ni.events;
 using UnityEngine;
 using ni;
 using ni.animation.mesh;
+using ni.camera;
 using Tweening;
 using App;
 using Editor;
@@ -84,7 +85,7 @@ namespace EditorWindows
             bool flag = entity != null;
             if (flag)
             {
-                entity.GetComponent<Editor.MeshAnimationComponent>(Editor.MeshAnimationComponent.index).UpdatePanel();
+                this._myMeshAnimatorComponentWindow.ShowMeshAnimator(entity.GetComponent<Editor.MeshAnimationComponent>(Editor.MeshAnimationComponent.index).Animator());
             }
             bool flag2 = entity != null && this.myTransformPropertiesPanel.BindEntity(entity);
             if (flag2)

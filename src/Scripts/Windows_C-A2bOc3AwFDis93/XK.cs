@@ -121,6 +121,19 @@ namespace EditorWindows
             }
         }
 
+        /// <summary>The sequences checked for key framing.</summary>
+        public List<CheckboxListItem> getSelectedFrames()
+        {
+            return this.mySequenceItems.FindAll(item => item.GetTotalHeight());
+        }
+
+        /// <summary>Checks every sequence and camera for key framing.</summary>
+        public void selectAll()
+        {
+            this.mySelectAllCheckbox.setChecked(true);
+            new SequencesWindow.SelectAllContext { Owner = this }.OnSelectAllToggled(this.mySelectAllCheckbox);
+        }
+
         public void DeselectAll()
         {
             for (int i = 0; i < this.mySequenceItems.Count; i++)

@@ -186,6 +186,12 @@ namespace Editor
 			return myScaleY;
 		}
 
+		/// <summary>Has the scale put on the object again at the next transform update.</summary>
+		public void setWorldScaleDirty()
+		{
+			myScaleChanged = true;
+		}
+
 		public bool IsScaleChanged()
 		{
 			return myScaleChanged;

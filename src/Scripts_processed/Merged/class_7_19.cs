@@ -212,7 +212,7 @@ namespace EditorPanels
     private void OnFromPipettePressed(NIButtonBase button)
     {
       LayerState.ShowAllEntities();
-      DebugTools.GetLevelEditor().B(true);
+      DebugTools.GetLevelEditor().SetPipetteMode(true);
       this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateFromHuePipette), "PipetteJob", true, 0);
       this.myPipetteMouseClickEventListenerHolder = GameContext.eventRouter.registerListener<MouseClickEvent>(new EventCallback<MouseClickEvent>(this.OnFromPipetteClick));
     }
@@ -284,7 +284,7 @@ namespace EditorPanels
     private void OnToPipettePressed(NIButtonBase button)
     {
       LayerState.ShowAllEntities();
-      DebugTools.GetLevelEditor().B(true);
+      DebugTools.GetLevelEditor().SetPipetteMode(true);
       this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateToHuePipette), "PipetteJob", true, 0);
       this.myPipetteMouseClickEventListenerHolder = GameContext.eventRouter.registerListener<MouseClickEvent>(new EventCallback<MouseClickEvent>(this.OnToPipetteClick));
     }

@@ -83,11 +83,11 @@ namespace CameraEffects
         int selectedItemIndex = this.myDropdownList.getSelectedItemIndex();
         if (selectedItemIndex <= 0)
         {
-          DebugTools.GetLevelEditor().a(entity);
+          SpotEditorUtils.RebuildSpotsFromDots(entity, DebugTools.GetLevelEditor());
           return;
         }
         Dot item = this.myDots[selectedItemIndex - 1];
-        DebugTools.GetLevelEditor().b(item);
+        DebugTools.GetLevelEditor().SelectDot(item);
       }
     }
 

@@ -14,6 +14,9 @@ namespace ni.animation
         /// <summary>Set by the importer when a camera of some sequence had to be copied from another.</summary>
         public bool NeedProcessMissedCameras;
 
+        /// <summary>The importer's gatherer of the sequence being read into this object.</summary>
+        public AnimatorImporter.SequenceHelper SequenceHelper;
+
         private JsonSerializer.Array myParts;
 
         /// <param name="ownFrames">The object's pictures are its own frames in the file's atlas (false for composites, drawn by their parts).</param>

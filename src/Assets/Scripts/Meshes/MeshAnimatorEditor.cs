@@ -44,7 +44,7 @@ namespace EditorWindows
             myMeshAnimatorEditor.SetEditorWindow(this);
             myCanvas = BaseObject.createObject<BaseObject>();
             myCanvas.name = "ObjectEditorCanvas";
-            ComponentUtils.setSizeForParentRect(myCanvas.transform, 900f);
+            ComponentUtils.setZPosition(myCanvas.transform, 900f);
             addChild(myCanvas);
             myMainPanel = GameContext.windowManager.openWindow<ObjectsWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorMainPanel"), WindowType.SystemTopNoModal);
             myMainPanel.AttachToMainWindow(this);

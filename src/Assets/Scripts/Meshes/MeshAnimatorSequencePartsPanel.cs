@@ -14,9 +14,9 @@ namespace EditorWindows
         DropDownListMesh mySequencePartsList;
         DropDownListMesh mySequencePartTypeList;
         CompositeAnimatorEditor myMeshAnimatorEditor;
-        public override string PositionXKey { get { return "MeshAnimatorSequencePartsWindowX"; } }
-        public override string PositionYKey { get { return "MeshAnimatorSequencePartsWindowY"; } }
-        public override string ActiveKey { get { return "MeshAnimatorSequencePartsWindowActive"; } }
+        public override string PositionXKey() { return "MeshAnimatorSequencePartsWindowX"; }
+        public override string PositionYKey() { return "MeshAnimatorSequencePartsWindowY"; }
+        public override string ActiveKey() { return "MeshAnimatorSequencePartsWindowActive"; }
         protected override void onCreated()
         {
             base.onCreated();

@@ -118,7 +118,7 @@ namespace Editor {
                             KeyFrameUtils.AddKeyFrame (kf, sequence.myCameras.get (cameraIndex));
 
                             if (copyRenderer) {
-                                KeyFrameUtils.SetVisible (kf, ((CheckboxListItem) selectedFrames [i].GetChildren () [cameraIndex]).GetTotalHeight ());
+                                KeyFrameUtils.SetVisible (kf, ((CheckboxListItem) ((TreeListItem) selectedFrames [i]).GetChildren () [cameraIndex]).GetTotalHeight ());
                             }
                         }
                     }
@@ -624,7 +624,7 @@ namespace Editor {
             if (HasMainEntity ()) {
                 ClearAll ();
                 if (myMeshAnimatorEditorWindow != null) {
-                    myMeshAnimatorEditorWindow.GetPropertiesPanel ().removeAll ();
+                    myMeshAnimatorEditorWindow.GetPropertiesPanel ().ClearSequenceList ();
                 }
             }
 

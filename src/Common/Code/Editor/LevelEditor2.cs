@@ -718,7 +718,7 @@ namespace Editor
             switch (event_.myKeyCode)
             {
                 case KeyCode.A:
-                    if (SelectionManager.SuppressEvents() == false && GameContext.windowManager.isAnyControlPressed())
+                    if (SelectionManager.SuppressEvents == false && GameContext.windowManager.isAnyControlPressed())
                     {
                         bool isFlag = GameContext.windowManager.isAnyShiftPressed();
                         SelectionManager.DeselectAll(this, true);
@@ -732,7 +732,7 @@ namespace Editor
                 case KeyCode.Z:
                     if (GameContext.windowManager.isAnyControlPressed())
                     {
-                        SelectionManager.SuppressEvents(false);
+                        SelectionManager.SuppressEvents = false;
                         SelectionManager.DeselectAll(this, true);
                         if (GameContext.windowManager.isAnyShiftPressed())
                         {
@@ -1025,7 +1025,7 @@ namespace Editor
 
         private static void RefreshSelection(bool showProperties)
         {
-            if (SelectionManager.SuppressEvents())
+            if (SelectionManager.SuppressEvents)
             {
                 return;
             }
@@ -1193,7 +1193,7 @@ namespace Editor
 
         public void ResetEditor()
         {
-            SelectionManager.SuppressEvents(false);
+            SelectionManager.SuppressEvents = false;
             SelectionManager.DeselectAll(this, false);
             GameContext.isGameLoaded(false);
             EnterEditor();
@@ -1675,12 +1675,12 @@ namespace Editor
             EntityUtils.TransformPositionComparer comparer = new EntityUtils.TransformPositionComparer();
             entities.Sort(comparer);
             int num = 0;
-            string str = baseEntity.GetComponent<NameComponent>(NameComponent.index).Name()?.ToString() + "0";
+            string str = baseEntity.GetComponent<NameComponent>(NameComponent.index).Name?.ToString() + "0";
             for (int i = 0; i < entities.Count; i++)
             {
                 if (entities[i].GetComponent<ObjectTransform>(ObjectTransform.index).IsDecor() == false)
                 {
-                    str = entities[i].GetComponent<NameComponent>(NameComponent.index).Name().ToString() + i.ToString();
+                    str = entities[i].GetComponent<NameComponent>(NameComponent.index).Name.ToString() + i.ToString();
                     baseEntity = entities[i];
                     num = i;
                     break;
@@ -1697,7 +1697,7 @@ namespace Editor
             JsonSerializer.Array array = sequenceSerializer.Serializer.addArray("keyframes", null);
             for (int j = 0; j < entities.Count; j++)
             {
-                Str partName = entities[j].GetComponent<NameComponent>(NameComponent.index).Name();
+                Str partName = entities[j].GetComponent<NameComponent>(NameComponent.index).Name;
                 string text = partName.ToString() + j.ToString();
                 AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer(partName.ToString(), text, PartTypeEnum.normal);
                 serializedObject.addPart(animatorPartSerializer);
@@ -1836,7 +1836,7 @@ namespace Editor
 
         private void OnRubberBandSelection(RubberBandSelectionEvent event_)
         {
-            if (SelectionManager.SuppressEvents())
+            if (SelectionManager.SuppressEvents)
             {
                 return;
             }

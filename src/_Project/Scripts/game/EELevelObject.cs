@@ -104,7 +104,7 @@ namespace ni.game.based
                             if (transformDataComponentDest.GetBaseObject().gameObject.activeSelf)
                             {
                                 DrawUtils.createLine(transformDataComponentSrc.GetBaseObject().transform.position + new Vector3(0, 0, -1),
-                                transformDataComponentDest.GetBaseObject().transform.position + new Vector3(0, 0, -1)).transform.SetParent(myTechnicalObject.transform);
+                                transformDataComponentDest.GetBaseObject().transform.position + new Vector3(0, 0, -1), 0.05f, 0.05f).transform.SetParent(myTechnicalObject.transform);
                             }
 
                         }
@@ -334,12 +334,12 @@ namespace ni.game.based
                     BaseObject baseObject = GameContext.windowManager.getRegisteredCollider(collider);
                     if (baseObject != null)
                     {
-                        UIWindowBaseObject win1 = baseObject.getParentWindow();
+                        UIWindowBaseObject win1 = baseObject.getParentWindow() as UIWindowBaseObject;
                         UIWindowBaseObject win2 = null;
                         while (win1 != null)
                         {
                             win2 = win1;
-                            win1 = win1.getParentWindow();
+                            win1 = win1.Parent?.getParentWindow() as UIWindowBaseObject;
                         }
                         if (win2 != null) return;
                     }

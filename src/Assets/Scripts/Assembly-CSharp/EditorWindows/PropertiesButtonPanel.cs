@@ -97,7 +97,7 @@ public class PropertiesButtonPanel : PropertiesWindowBase
     public void RefreshSelection()
     {
         ResetComponents();
-        Entity entity = DebugTools.GetMeshAnimatorEditor().F();
+        Entity entity = DebugTools.GetMeshAnimatorEditor().GetSelectedOrMainEntity();
         if (entity != null)
         {
             myMeshAnimatorSequencePartsWindow.LoadPartData(entity);

@@ -1381,8 +1381,8 @@ namespace ni.animation
 			foreach (string fromAbs in Directory.GetFiles(path, "*.png", SearchOption.AllDirectories))
 			{
 				string from = fromAbs.Replace("\\", "/");
-				string folder = FileExplorerLauncher.GetDirectoryName(from);
-				Str name = Str.create(FileExplorerLauncher.GetFileNameWithoutExtension(from));
+				string folder = FileExplorerLauncher.getDirectoryName(from);
+				Str name = Str.create(FileExplorerLauncher.getFileNameWithoutExtension(from));
 				if (File.Exists(folder + "/" + name + ".aml"))
 				{
 					continue;
@@ -1533,8 +1533,8 @@ namespace ni.animation
 				foreach (string file in Directory.GetFiles(path, "*.*", SearchOption.AllDirectories))
 				{
 					string fp = file.Replace("\\", "/");
-					string folder = FileExplorerLauncher.GetDirectoryName(fp);
-					Str name = Str.create(FileExplorerLauncher.GetFileNameWithoutExtension(fp));
+					string folder = FileExplorerLauncher.getDirectoryName(fp);
+					Str name = Str.create(FileExplorerLauncher.getFileNameWithoutExtension(fp));
 					string filePath = folder + "/" + name.String + "MA.txt";
 					string atlasPath = folder.Replace(localePath + "/", string.Empty) + "/" + name.String;
 					if (File.Exists(filePath))

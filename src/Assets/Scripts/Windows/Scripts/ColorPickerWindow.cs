@@ -28,10 +28,10 @@ namespace ni.ui
                 Color color1 = SerializerHelper.colorFromString(component1.text);
                 onColorChanged(color1);
             });
-            Collections.Q component2 = transform.GetComponent<Collections.Q>();
+            Collections.HexColorField component2 = transform.GetComponent<Collections.HexColorField>();
             string str = SerializerHelper.stringFromColor(color);
             component1.text = str;
-            component2.A(str);
+            component2.setHex(str);
             return prefabObject;
         }
     }

@@ -324,6 +324,38 @@ namespace EditorWindows
 
             LevelEditorConfig.SetInt("LastAdditionalWindowType", (int)type, true);
         }
+        /// <summary>Fills the additional window shown now anew, from the selection and the level.</summary>
+        public void recreateAdditionalWindow()
+        {
+            PropertyListPanel window = getAdditionalWindow();
+            if (window != null)
+            {
+                window.Reset();
+            }
+        }
+        /// <summary>Puts the additional window shown now at the x the additional windows were last dragged to.</summary>
+        public void enableDrag()
+        {
+            PropertyListPanel window = getAdditionalWindow();
+            if (window != null)
+            {
+                window.transform.position = ComponentUtils.WithX(window.transform.position, LevelEditorConfig.GetFloat("AdditionalWindowPositionX", window.transform.position.x));
+            }
+        }
+        private PropertyListPanel getAdditionalWindow()
+        {
+            switch (myCurrentAdditionalWindowType)
+            {
+                case AdditionalWindowType.PROPERTIES:
+                    return myPropertiesWindow;
+                case AdditionalWindowType.LAYERS:
+                    return myLayersWindow;
+                case AdditionalWindowType.GLOBALS:
+                    return myGlobalsWindow;
+                default:
+                    return null;
+            }
+        }
         public void ResetMainPanelAndWindows()
         {
             myMainPanel.reinit();

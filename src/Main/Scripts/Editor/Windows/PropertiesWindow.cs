@@ -160,7 +160,7 @@ namespace EditorWindows
                 }
 
                 //Tags Component
-                if(myTagsComponentPanel.isCompatibleWithComponent(entity))
+                if(myTagsComponentPanel.read(entity))
                 {
                     AddProperty(myTagsComponentPanel);
                 }

@@ -16,7 +16,7 @@ namespace EditorWindows
       NIButton propertiesButton = getChildByName<NIButton>("PropertiesButton");
       if (propertiesButton != null) {
         propertiesButton.addListener(delegate(NIButtonBase button) {
-          LevelEditor2.levelEditorMainWindow.showAdditionalWindow(AdditionalWindowType.PROPERTIES);
+          LevelEditor2.levelEditorMainWindow.SetAdditionalWindowType(AdditionalWindowType.PROPERTIES);
           LevelEditor2.levelEditorMainWindow.enableDrag();
         });
       }
@@ -24,7 +24,7 @@ namespace EditorWindows
       NIButton globalsButton = getChildByName<NIButton>("GlobalsButton");
       if (globalsButton != null) {
         globalsButton.addListener(delegate(NIButtonBase button) {
-          LevelEditor2.levelEditorMainWindow.showAdditionalWindow(AdditionalWindowType.GLOBALS);
+          LevelEditor2.levelEditorMainWindow.SetAdditionalWindowType(AdditionalWindowType.GLOBALS);
           LevelEditor2.levelEditorMainWindow.enableDrag();
         });
       }
@@ -32,7 +32,7 @@ namespace EditorWindows
       NIButton layersButton = getChildByName<NIButton>("LayersButton");
       if (layersButton != null) {
         layersButton.addListener(delegate(NIButtonBase button) {
-          LevelEditor2.levelEditorMainWindow.showAdditionalWindow(AdditionalWindowType.LAYERS);
+          LevelEditor2.levelEditorMainWindow.SetAdditionalWindowType(AdditionalWindowType.LAYERS);
           LevelEditor2.levelEditorMainWindow.enableDrag();
         });
       }
