@@ -2,6 +2,7 @@ using System;
 using App;
 using Audio;
 using ni.game.based;
+using ni.ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -18,6 +19,8 @@ namespace Tweening
         /// <summary>The job processors: one on real time, one on gameplay time (held while the gameplay is paused).</summary>
         public static readonly FrameJobProcessor jobProcessor = new FrameJobProcessor(false, onJobException);
         public static readonly FrameJobProcessor gameplayProcessor = new FrameJobProcessor(true, onJobException);
+
+        public static readonly CursorManager cursorManager = new CursorManager();
 
         /// <summary>Advances the game time and runs the jobs that are due; called once a frame.</summary>
         public static void updateTasks()
@@ -42,7 +45,7 @@ namespace Tweening
         public static void addPersistentObject(BaseObject baseObject)
         {
             baseObject.Parent = null;
-            Object.DontDestroyOnLoad(baseObject.gameObject);
+            UnityEngine.Object.DontDestroyOnLoad(baseObject.gameObject);
         }
 
         /// <summary>Puts the object at the root of the current level's scene: it goes when the level is unloaded.</summary>

@@ -39,7 +39,7 @@ namespace ni.ui {
             cameraTex._onCreated();
             cameraTex.getCamera().cullingMask = ~0x0;
             addChild(cameraTex, default(Vector3), false);
-            GaussianBlurEffect blurComponent = cameraTex.AddComponent<GaussianBlurEffect>();
+            GaussianBlurEffect blurComponent = cameraTex.addComponent<GaussianBlurEffect>();
             blurComponent._Brightness = 1;
             blurComponent._HorizontalStep = 0.5f;
             blurComponent._VerticalStep = 0.5f;

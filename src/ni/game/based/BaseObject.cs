@@ -68,6 +68,9 @@ namespace ni.game.based
         private bool myEnabled = true;
         private bool myHasMaxAABB;
         private Bounds myMaxAABB;
+        private bool myIsGizmosDrawn;
+        private Color myGizmosColor;
+        private BaseObject myGizmosSpace;
 
         public bool DispatchChildren { get; set; }
 
@@ -713,6 +716,70 @@ namespace ni.game.based
         {
             return position0.x + aabb0.min.x < position1.x + aabb1.max.x && position1.x + aabb1.min.x < position0.x + aabb0.max.x
                 && position0.y + aabb0.min.y < position1.y + aabb1.max.y && position1.y + aabb1.min.y < position0.y + aabb0.max.y;
+        }
+
+        /// <summary>
+        ///     Whether the bounds parts of this object and the other overlap; haveBounds tells whether both
+        ///     have bounds parts, offset is how far the other reaches into this one (along the shorter overlap).
+        /// </summary>
+        public bool areBoundsIntersects(BaseObject other, out bool haveBounds, out Vector2 offset)
+        {
+            offset = Vector2.zero;
+            haveBounds = hasPartType(PartTypeEnum.bounds) && other.hasPartType(PartTypeEnum.bounds);
+            if (!haveBounds)
+            {
+                return false;
+            }
+            Bounds bounds0 = calculateMaxAABBForPartType(PartTypeEnum.bounds);
+            Bounds bounds1 = other.calculateMaxAABBForPartType(PartTypeEnum.bounds);
+            bounds0.center += transform.position;
+            bounds1.center += other.transform.position;
+            float overlapX = Mathf.Min(bounds0.max.x, bounds1.max.x) - Mathf.Max(bounds0.min.x, bounds1.min.x);
+            float overlapY = Mathf.Min(bounds0.max.y, bounds1.max.y) - Mathf.Max(bounds0.min.y, bounds1.min.y);
+            if (overlapX <= 0f || overlapY <= 0f)
+            {
+                return false;
+            }
+            if (overlapX < overlapY)
+            {
+                offset.x = bounds1.center.x < bounds0.center.x ? overlapX : -overlapX;
+            }
+            else
+            {
+                offset.y = bounds1.center.y < bounds0.center.y ? overlapY : -overlapY;
+            }
+            return true;
+        }
+
+        /// <summary>The object whose axes the gizmo box is drawn along (this object's own when null).</summary>
+        public void setCalcVars(BaseObject space)
+        {
+            myGizmosSpace = space;
+        }
+
+        /// <summary>Has the object's bounds drawn in the color among the scene's gizmos.</summary>
+        public void drawGizmos(Color color)
+        {
+            myGizmosColor = color;
+            myIsGizmosDrawn = true;
+        }
+
+        private void OnDrawGizmos()
+        {
+            if (!myIsGizmosDrawn)
+            {
+                return;
+            }
+            Transform space = myGizmosSpace != null ? myGizmosSpace.transform : transform;
+            Bounds bounds = calculateMaxAABB();
+            Vector3 min = space.InverseTransformPoint(transform.TransformPoint(bounds.min));
+            Vector3 max = space.InverseTransformPoint(transform.TransformPoint(bounds.max));
+            Vector3[] corners = { new Vector3(min.x, min.y, min.z), new Vector3(max.x, min.y, min.z), new Vector3(max.x, max.y, min.z), new Vector3(min.x, max.y, min.z) };
+            Gizmos.color = myGizmosColor;
+            for (int i = 0; i < corners.Length; i++)
+            {
+                Gizmos.DrawLine(space.TransformPoint(corners[i]), space.TransformPoint(corners[(i + 1) % corners.Length]));
+            }
         }
 
         #endregion

@@ -91,7 +91,7 @@ namespace ni.game.based {
                 offscreenCamera._onCreated();
                 offscreenCamera.getCamera().cullingMask = -1;
 
-                this.myTint = offscreenCamera.AddComponent<CameraEffects.TintEffect2>();
+                this.myTint = offscreenCamera.addComponent<CameraEffects.TintEffect2>();
                 this.myTint._Tint = UnityEngine.Color.black;
                 this.myTint._Intensity = 0.5f;
                 this.myTint.updateShader();
