@@ -59,5 +59,18 @@ namespace Tweening
         {
             return baseObject == null || !baseObject.isAlive();
         }
+
+        private static ni.core.BaseBootManager myBootManager;
+
+        /// <summary>The boot manager: the game's application object.</summary>
+        public static ni.core.BaseBootManager getApp()
+        {
+            return myBootManager;
+        }
+
+        public static void setBootManager(ni.core.BaseBootManager bootManager)
+        {
+            myBootManager = bootManager;
+        }
     }
 }

@@ -6,26 +6,26 @@ using ni.utils.str;
 
 namespace ni.utils.calc
 {
-    /// <summary>Named values in the order they were first added; written as one JSON object of numbers.</summary>
+    /// <summary>Named numeric values, one per name, kept in a JSON object as "name": value.</summary>
     public class VariablesList
     {
         private readonly List<Variable> myVariables = new List<Variable>();
 
-        /// <summary>Adds the variable, or replaces the one of the same name in its place.</summary>
+        /// <summary>Adds the variable, in place of the one of the same name.</summary>
         public void addVariable(Variable variable)
         {
-            int index = myVariables.FindIndex(v => v.getName() == variable.getName());
-            if (index < 0)
-                myVariables.Add(variable);
-            else
+            int index = indexOf(variable.getName());
+            if (index >= 0)
                 myVariables[index] = variable;
+            else
+                myVariables.Add(variable);
         }
 
-        /// <summary>The value of the named variable, null when there is none.</summary>
+        /// <summary>The value of the variable named so, null when there is none.</summary>
         public IComparable getVariableValue(Str name)
         {
-            Variable variable = myVariables.Find(v => v.getName() == name);
-            return variable == null ? null : variable.getValue();
+            int index = indexOf(name);
+            return index >= 0 ? myVariables[index].getValue() : null;
         }
 
         public List<Variable> getVariablesList()
@@ -35,24 +35,38 @@ namespace ni.utils.calc
 
         public void forEach(Action<Variable> action)
         {
-            myVariables.ForEach(action);
+            for (int i = 0; i < myVariables.Count; i++)
+            {
+                action(myVariables[i]);
+            }
         }
 
         public void serialize(JsonSerializer serializer)
         {
             for (int i = 0; i < myVariables.Count; i++)
+            {
                 serializer.add(myVariables[i].getName().String, myVariables[i].getValue());
+            }
         }
 
-        public void unSerialize(JsonSerializer serializer)
+        public virtual void unSerialize(JsonSerializer serializer)
         {
-            myVariables.Clear();
             IEnumerator keys = serializer.getKeys();
             while (keys.MoveNext())
             {
                 string key = (string)keys.Current;
                 addVariable(new Variable(Str.create(key), (IComparable)serializer.getValue(key)));
             }
+        }
+
+        private int indexOf(Str name)
+        {
+            for (int i = 0; i < myVariables.Count; i++)
+            {
+                if (myVariables[i].getName() == name)
+                    return i;
+            }
+            return -1;
         }
     }
 }
