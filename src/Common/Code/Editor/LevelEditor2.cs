@@ -1675,12 +1675,12 @@ namespace Editor
             EntityUtils.TransformPositionComparer comparer = new EntityUtils.TransformPositionComparer();
             entities.Sort(comparer);
             int num = 0;
-            string str = baseEntity.GetComponent<NameComponent>(NameComponent.index).Name()?.ToString() + "0";
+            string str = baseEntity.GetComponent<NameComponent>(NameComponent.index).Name?.ToString() + "0";
             for (int i = 0; i < entities.Count; i++)
             {
                 if (entities[i].GetComponent<ObjectTransform>(ObjectTransform.index).IsDecor() == false)
                 {
-                    str = entities[i].GetComponent<NameComponent>(NameComponent.index).Name().ToString() + i.ToString();
+                    str = entities[i].GetComponent<NameComponent>(NameComponent.index).Name.ToString() + i.ToString();
                     baseEntity = entities[i];
                     num = i;
                     break;
@@ -1697,7 +1697,7 @@ namespace Editor
             JsonSerializer.Array array = sequenceSerializer.Serializer.addArray("keyframes", null);
             for (int j = 0; j < entities.Count; j++)
             {
-                Str partName = entities[j].GetComponent<NameComponent>(NameComponent.index).Name();
+                Str partName = entities[j].GetComponent<NameComponent>(NameComponent.index).Name;
                 string text = partName.ToString() + j.ToString();
                 AnimatorPartSerializer animatorPartSerializer = new AnimatorPartSerializer(partName.ToString(), text, PartTypeEnum.normal);
                 serializedObject.addPart(animatorPartSerializer);

@@ -52,7 +52,7 @@ namespace rescueteam.ai
             var nameComponent = target.GetComponent<NameComponent>(NameComponent.index);
             var macHuman = target.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
-            if (nameComponent.Name() == str_angrywaterbug)
+            if (nameComponent.Name == str_angrywaterbug)
             {
                 EntityUtils.destroyGameplayEntity(target, "");
                 increaseVariable(str_waterBugDestroyed);

@@ -622,6 +622,26 @@ namespace ni.animation.mesh
             }
         }
 
+        /// <summary>The left edge of the largest box the animator draws, scaled (and mirrored) by the transform data.</summary>
+        public float getBoundsMinX(ObjectTransform transformData)
+        {
+            Bounds bounds = calculateMaxAABB();
+            return Mathf.Min(bounds.min.x * transformData.GetScaleX(), bounds.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxX(ObjectTransform transformData)
+        {
+            Bounds bounds = calculateMaxAABB();
+            return Mathf.Max(bounds.min.x * transformData.GetScaleX(), bounds.max.x * transformData.GetScaleX());
+        }
+
+        /// <summary>The top of the largest box the animator draws, scaled by the transform data.</summary>
+        public float getBoundsMaxY(ObjectTransform transformData)
+        {
+            Bounds bounds = calculateMaxAABB();
+            return Mathf.Max(bounds.min.y * transformData.GetScaleY(), bounds.max.y * transformData.GetScaleY());
+        }
+
         /// <summary>How many cameras the sequence playing was filmed from (0 for one without cameras).</summary>
         public int getCamerasCount()
         {

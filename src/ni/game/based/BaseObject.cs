@@ -462,6 +462,12 @@ namespace ni.game.based
             myDestroyHook.addHandler(handler, key);
         }
 
+        /// <summary>Takes back the destroy handler added under the key (null when there is none).</summary>
+        public HookHandler getHandlerAndRemove(Str key)
+        {
+            return myDestroyHook.getHandlerAndRemove(key);
+        }
+
         /// <summary>Destroys the object and its children: destroy handlers, listeners, entity, GameObject.</summary>
         public void destroy()
         {
@@ -807,7 +813,7 @@ namespace ni.game.based
         }
 
         /// <summary>Gives the object a collider (the given one, or one from its mesh) and makes it hoverable.</summary>
-        public void addCollider(Collider collider)
+        public void addCollider(Collider collider = null)
         {
             if (collider == null)
             {

@@ -93,7 +93,7 @@ namespace ni.game.logic.actions
             if (!string.IsNullOrEmpty(generateMeshKey))
             {
                 var nameComponent = entity.GetComponent<NameComponent>(NameComponent.index);
-                soundPath = nameComponent.Name()?.ToString() + generateMeshKey;
+                soundPath = nameComponent.Name?.ToString() + generateMeshKey;
             }
 
             if (checkAllConditions(entity))

@@ -158,13 +158,13 @@ namespace rescueteam.logic.features
 
                         ForwardingEntity workEntity = ev.myEntity;
 
-                        if (workEntity.GetComponent<NameComponent>(NameComponent.index).Name() == electrobugName) {
+                        if (workEntity.GetComponent<NameComponent>(NameComponent.index).Name == electrobugName) {
                             bbcOwner.myBlackboard.set(trapName, newEntity);
                             bbcOwner.myBlackboard.set(electrobugName, workEntity);
                             sendElectroBug(workEntity, newEntity, complete);
                         }
                         else {
-                            if (workEntity.GetComponent<NameComponent>(NameComponent.index).Name() == lightningName){
+                            if (workEntity.GetComponent<NameComponent>(NameComponent.index).Name == lightningName){
                                 flyLightning(workEntity, tdcNew);
                                 bbcOwner.myBlackboard.set(lightningName, newEntity);
                             }

@@ -326,7 +326,7 @@ namespace ni.game.logic.workqueue
 			SpotNode endSpot = SpotManager.findNearestSpot(pos);
 			pos.z = endSpot != null ? endSpot.myLayer : tdc.GetLayer();
 
-			Graph<SpotNode> spotGraph = LevelObject.getLevelObject().getSpotGraph();
+			Graph<SpotNode> spotGraph = ((EELevelObject)LevelObject.getLevelObject()).getSpotGraph();
 			spotGraph.clearNodeStates();
 			if (spotGraph.getNodesCount() < 2)
 			{
@@ -390,7 +390,7 @@ namespace ni.game.logic.workqueue
 					return path;
 				}
 				//we need the last one because the path ends at the nearest spot point instead of the interaction dot
-				SpotNode lastNode = new SpotNode(-1, 0, 0, endSpot.myLayer);
+				SpotNode lastNode = new SpotNode(-1, 0, 0, endSpot.myLayer, null);
 				var nodeValue = path[path.Count - 1].getValue();
 				if (nodeValue.myEntity == null)
 				{
@@ -606,7 +606,7 @@ namespace ni.game.logic.workqueue
 					pathFollowerComponent.myCheckpoints.Add(new Vector3(p.x, p.y, spotNode.myLayer));
 					if (!spotNode.isTerminator())
 					{
-						pathFollowerComponent.FinishSpot(spotNode);
+						pathFollowerComponent.FinishSpot = spotNode;
 					}
 				}
 			}

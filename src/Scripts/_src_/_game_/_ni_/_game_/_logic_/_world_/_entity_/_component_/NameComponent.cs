@@ -96,6 +96,16 @@ namespace Editor
             }
         }
 
+        /// <summary>Takes the entity off the list of its name and leaves it without one.</summary>
+        public void removeName()
+        {
+            if (!Str.isNullOrEmpty(myNameComponentData))
+            {
+                GetOrCreateNamedEntities(myNameComponentData).Remove((ForwardingEntity) GetOwner().Unwrap());
+                myNameComponentData = Str.Empty;
+            }
+        }
+
         public override void serialize(JsonSerializer serializer)
         {
             base.serialize(serializer);
