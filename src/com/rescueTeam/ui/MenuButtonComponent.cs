@@ -59,7 +59,7 @@ namespace rescueteam.ui
 
 			{
 				MeshAnimationComponent represents = getEntity().GetComponent<MeshAnimationComponent>(GameContext.entityEngine.getComponentKey<MeshAnimationComponent>());
-				represents.Animator(myButtonIcon.myMeshAnimator);
+				represents.setAnimator(myButtonIcon.myMeshAnimator);
 				getEntity().GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = represents.Animator().rendererHolder;
 				getEntity().GetComponent<EntityBindings>(GameContext.entityEngine.getComponentKey<EntityBindings>()).myGameObjectDescriptor = new GameObjectDescriptor();
 				getEntity().GetComponent<ObjectTransform>(ObjectTransform.index).SetBaseObject(myButtonIcon.myMeshAnimator);

@@ -1,4 +1,5 @@
 using EditorEvents;
+using ni.utils.str;
 using Tweening;
 using UnityEngine;
 
@@ -31,6 +32,15 @@ namespace ni.game.based
                 ForwardingEntity entered = ENTITY_ENTERED;
                 ENTITY_ENTERED = null;
                 GameContext.eventRouter.fireEvent(new EntityHoverEnterEvent(entered));
+            }
+        }
+
+        /// <summary>The buttons' hover sound, for objects hovered like buttons.</summary>
+        public static void playHoverSound()
+        {
+            if (!Str.isNullOrEmpty(GameSettings.DefaultButtonHoverSound))
+            {
+                GameContext.audioManager.playSound(GameSettings.DefaultButtonHoverSound.String, false);
             }
         }
     }

@@ -64,11 +64,11 @@ namespace ni.ui
 				float scale = Math.Min(maxSize / iconSizeX, maxSize / iconSizeY);
 
 				myResourceIcon.transform.localScale = new UnityEngine.Vector3(scale, scale, 1);
-				myResourceIcon.TransformDataComponent.setScale(scale, scale);
+				myResourceIcon.TransformDataComponent.SetScale(scale, scale);
 				UnityEngine.Vector3 p = new UnityEngine.Vector3(-0.15f - bounds.center.x * scale,
 					-bounds.center.y * scale, 0);
 				myResourceIcon.transform.localPosition = p;
-				myResourceIcon.TransformDataComponent.setLocalPosition(p);
+				myResourceIcon.TransformDataComponent.SetPosition(p);
 			}
 		}
 		private static readonly Str str_FlyingResourceCountWindowFontStyle_Positive = Str.create("BipsNormalLightBlue26_OutlineBlue");

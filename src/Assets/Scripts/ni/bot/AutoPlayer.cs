@@ -40,7 +40,7 @@ namespace App {
             public abstract void Act(AutoPlayer player);
 
             public bool TryClickButton(string name) {
-                Transform button = ni.game.based.BaseObject._findChildByNameDeep(name);
+                Transform button = GameObject.Find(name)?.transform;
                 if (button != null) {
                     var buttonMesh = button.GetComponent<NIButtonMesh>();
                     if (buttonMesh != null) {
@@ -102,7 +102,7 @@ namespace App {
                     return;
                 }
 
-                Transform d = ni.game.based.BaseObject._findChildByNameDeep("StartButton");
+                Transform d = GameObject.Find("StartButton")?.transform;
                 if (d != null) {
                     NIButtonMesh button = d.GetComponent<NIButtonMesh>();
                     if (button != null) {
@@ -127,7 +127,7 @@ namespace App {
                     return;
                 }
 
-                Transform d = BaseObject._findChildByNameDeep("NextButton");
+                Transform d = GameObject.Find("NextButton")?.transform;
                 if (d != null) {
                     NIButtonMesh button = d.GetComponent<NIButtonMesh>();
                     if (button != null) {

@@ -47,12 +47,12 @@ namespace ni.game.based.text
             return getTextMesh().rectTransform;
         }
 
-        /// <summary>Shows the text translated (its %keys% by the locale), then the postfix.</summary>
+        /// <summary>Shows the text localized (a %key% by the locale), then the postfix.</summary>
         public void setText(string text, string postfix = "")
         {
             myText = text ?? string.Empty;
             myPostfix = postfix ?? string.Empty;
-            getTextMesh().text = GameContext.locale.translate(myText) + myPostfix;
+            getTextMesh().text = GameContext.locale.Localize(myText) + myPostfix;
         }
 
         /// <summary>Shows the text exactly as given.</summary>

@@ -163,14 +163,14 @@ namespace ni.ui.borders {
 
                 _myRealBorder.myParts[partIndex] = part;
 
-                Bounds aabb = part.calculateFrameAABB(false);
+                Bounds aabb = part.calculateFrameAABB();
                 _myRealBorder.myPartOriginalWidths[partIndex] = Math.Abs((aabb.max - aabb.min).x);
                 _myRealBorder.myPartOriginalHeights[partIndex] = Math.Abs((aabb.max - aabb.min).y);
                 _myRealBorder.addChild(part, default, false);
 
-                part.TransformDataComponent.scaleX = scaleX;
-                part.TransformDataComponent.scaleY = scaleY;
-                part.TransformDataComponent.setWorldScaleDirty();
+                part.TransformDataComponent.SetScaleX(scaleX);
+                part.TransformDataComponent.SetScaleY(scaleY);
+                part.TransformDataComponent.ApplyTransform();
 
                 _myRealBorder.myPartScaleSignsX[partIndex] = scaleX;
                 _myRealBorder.myPartScaleSignsY[partIndex] = scaleY;
@@ -378,7 +378,7 @@ namespace ni.ui.borders {
         private void fitToWidth(MeshAnimator meshAnimator, float scaleX) {
             Vector3 localScale = meshAnimator.transform.localScale;
             meshAnimator.transform.localScale = new Vector3(scaleX, localScale.y, localScale.z);
-            meshAnimator.TransformDataComponent.scaleX = scaleX;
+            meshAnimator.TransformDataComponent.SetScaleX(scaleX);
             meshAnimator.TransformDataComponent.AutoUpdate = false;
             meshAnimator.rendererHolder.tiling(scaleX / Mathf.Floor(scaleX), 1);
             if(TutorialManager.isDarkenMode) {
@@ -391,7 +391,7 @@ namespace ni.ui.borders {
         private void fitToHeight(MeshAnimator meshAnimator, float scaleY) {
             Vector3 localScale = meshAnimator.transform.localScale;
             meshAnimator.transform.localScale = new Vector3(localScale.x, scaleY, localScale.z);
-            meshAnimator.TransformDataComponent.scaleY = scaleY;
+            meshAnimator.TransformDataComponent.SetScaleY(scaleY);
             meshAnimator.TransformDataComponent.AutoUpdate = false;
             meshAnimator.rendererHolder.tiling(1, scaleY / Mathf.Floor(scaleY));
             if(TutorialManager.isDarkenMode) {
