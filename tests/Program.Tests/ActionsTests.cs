@@ -6,6 +6,7 @@ using ni.game.logic.actions;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;
+using rescueteam.logic.actions;
 using UnityEngine;
 using Xunit;
 
@@ -49,6 +50,18 @@ namespace Program.Tests
             Assert.False(EntityUtils.isMarked(walker.getEntity()));
             Assert.Null(walker.getPart(str_checkmark));
             Assert.False(checkmark.isAlive());
+        }
+
+        [Fact]
+        public void IconsCarouselRegisteredAsTheBootManagerDoesGoesRoundOverTheEntity()
+        {
+            ActionFabric.registerAction(Str.create("createIconsCarousel"), new CreateIconsCarouselAction());
+            MeshAnimator walker = createWalker();
+            run("{\"action\":\"createIconsCarousel\",\"icons\":\"checkmark;checkmark\"}", walker.getEntity());
+            BaseObject carousel = walker.getChildByName("iconsCarousel");
+            Assert.NotNull(carousel);
+            Assert.Equal(2, carousel.getChildren().Count);
+            carousel.destroy();
         }
 
         [Fact]
