@@ -22,8 +22,27 @@ namespace ni.animation.mesh
     /// </summary>
     public class MeshAnimator : BaseObject, ISceneUpdatable
     {
+        /// <summary>
+        ///     How the picture is drawn. Normal: its frame's quad (once given a window size, stretched over the window).
+        ///     Window and Multiline: a panel cut in parts (3 x 3 unless cut otherwise); the window's left top corner is at
+        ///     (getWindowX(), -getWindowY()), parts are laid rightwards and downwards, the middle part stretches with the window,
+        ///     the others keep their sizes: the picture's (Window) or those given (Multiline). Window fits itself around its
+        ///     children when modified (NeedRepack). FOW: the picture is a fine grid whose vertices the fog layers darken.
+        /// </summary>
+        public enum Mode
+        {
+            Normal,
+            Window,
+            Multiline,
+            FOW
+        }
+
         private static readonly string[] str_suffixes = { "In", "Out", "New", "Del" };
         private static readonly int[] triangles = { 0, 1, 2, 0, 2, 3 };
+        private static readonly float[] ourWholeCut = { 0f, 1f };
+        private static readonly float[] ourPanelCut = { 0f, 0.5f, 0.5f, 1f };
+        /// <summary>The side of a fog grid cell.</summary>
+        private const float FOW_CELL = 0.2f;
 
         private readonly ActionList<Str> mySequenceNames = new ActionList<Str>(8);
         private readonly KeyValueMap<Str, Sequence> mySequences = new KeyValueMap<Str, Sequence>();
@@ -39,6 +58,20 @@ namespace ni.animation.mesh
         private ActionCallback myStopCallback;
         private Mesh myMesh;
         private AnimationComponent myDeltaTimeUpdaterComponent;
+        private Mode myMode;
+        private float myWindowX;
+        private float myWindowY;
+        /// <summary>Where the picture is cut, as parts of its width from the left and of its height from the top.</summary>
+        private float[] myUVX;
+        private float[] myUVY;
+        /// <summary>The sizes of the parts between the cuts (index 0, before the first cut, is 0); null while the frame's quad is drawn.</summary>
+        private float[] myPartWidths;
+        private float[] myPartHeights;
+        /// <summary>Per fog layer, per grid vertex: 1 where the layer leaves the fog, down to 0 where it clears it.</summary>
+        private readonly List<float[]> myFOWLayers = new List<float[]>();
+        /// <summary>Per fog layer, how far it is not yet cleared (1 until clearFOWLayer takes it towards 0).</summary>
+        private readonly List<float> myFOWUncleared = new List<float>();
+        private Color32[] myFOWColors;
 
         public MeshAnimator()
         {
@@ -91,6 +124,7 @@ namespace ni.animation.mesh
                 {
                     unSerialize(registeredData);
                     base._unSerializeImpl(serializer, false);
+                    unSerializeMode(serializer);
                     return;
                 }
             }
@@ -128,6 +162,36 @@ namespace ni.animation.mesh
             {
                 setSequence(getDefaultSequence(), SequenceSwitchType.Force);
             }
+            unSerializeMode(serializer);
+        }
+
+        /// <summary>Data may make the picture a panel: "mode" (a Mode), with "uvX", "uvY" and "widths", "heights" as the _sys_setMultiline calls take them.</summary>
+        private void unSerializeMode(JsonSerializer serializer)
+        {
+            if (!serializer.hasKey("mode"))
+            {
+                return;
+            }
+            if (serializer.hasKey("uvX"))
+            {
+                _sys_setMultilineUVs(getFloats(serializer, "uvX"), getFloats(serializer, "uvY"));
+            }
+            if (serializer.hasKey("widths"))
+            {
+                _sys_setMultilineInfo(getFloats(serializer, "widths"), getFloats(serializer, "heights"));
+            }
+            _sys_setMode(serializer.getEnum<Mode>("mode"));
+        }
+
+        private static float[] getFloats(JsonSerializer serializer, string key)
+        {
+            JsonSerializer.Array array = serializer.getArray(key);
+            float[] values = new float[array.size()];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = (float)array.getNode(i);
+            }
+            return values;
         }
 
         /// <summary>Writes the object under its registered name, by which it is read again.</summary>
@@ -478,13 +542,7 @@ namespace ni.animation.mesh
             {
                 return;
             }
-            if (!myComposite && frames.myFrames != null && frames.myFrames.Length > 0)
-            {
-                Frame picture = frames.myFrames[Mathf.Min(frame, frames.myFrames.Length - 1)];
-                myMesh.vertices = picture.vertices;
-                myMesh.uv = picture.uv;
-                myMesh.triangles = triangles;
-            }
+            showPicture();
             applyKeyFrames(frames, frame);
         }
 
@@ -681,12 +739,372 @@ namespace ni.animation.mesh
             return myMesh;
         }
 
-        /// <summary>Keeps in a level the frame an animation stands still on.</summary>
+        /// <summary>The picture of the frame shown now, null when the sequence has none.</summary>
+        private Frame getPicture()
+        {
+            Sequence frames = getCurrentSequence();
+            if (frames == null || frames.myFrames == null || frames.myFrames.Length == 0)
+            {
+                return null;
+            }
+            return frames.myFrames[Mathf.Min(myFrameIndex, frames.myFrames.Length - 1)];
+        }
+
+        /// <summary>Draws the frame shown now as its mode says.</summary>
+        private void showPicture()
+        {
+            Frame picture = getPicture();
+            if (myComposite || picture == null)
+            {
+                return;
+            }
+            if (myPartWidths == null)
+            {
+                myMesh.vertices = picture.vertices;
+                myMesh.uv = picture.uv;
+                myMesh.triangles = triangles;
+                return;
+            }
+
+            int columns = myPartWidths.Length;
+            int rows = myPartHeights.Length;
+            Vector3[] vertices = new Vector3[columns * rows];
+            Vector2[] uv = new Vector2[vertices.Length];
+            int[] cells = new int[(columns - 1) * (rows - 1) * 6];
+            float y = -myWindowY;
+            for (int r = 0, v = 0, t = 0; r < rows; r++)
+            {
+                y -= myPartHeights[r];
+                float x = myWindowX;
+                Vector2 left = Vector2.Lerp(picture.uv[1], picture.uv[0], myUVY[r]);
+                Vector2 right = Vector2.Lerp(picture.uv[2], picture.uv[3], myUVY[r]);
+                for (int c = 0; c < columns; c++, v++)
+                {
+                    x += myPartWidths[c];
+                    vertices[v] = new Vector3(x, y, 0f);
+                    uv[v] = Vector2.Lerp(left, right, myUVX[c]);
+                    if (r > 0 && c > 0)
+                    {
+                        // the cell left above this vertex: bottom-left, top-left, top-right; bottom-left, top-right, bottom-right
+                        cells[t++] = v - 1;
+                        cells[t++] = v - 1 - columns;
+                        cells[t++] = v - columns;
+                        cells[t++] = v - 1;
+                        cells[t++] = v - columns;
+                        cells[t++] = v;
+                    }
+                }
+            }
+            myMesh.Clear();
+            myMesh.vertices = vertices;
+            myMesh.uv = uv;
+            myMesh.triangles = cells;
+            if (myMode == Mode.FOW && myFOWColors != null)
+            {
+                applyFOWColors();
+            }
+        }
+
+        private static float[] getPartSizes(float[] cut, float size)
+        {
+            float[] sizes = new float[cut.Length];
+            for (int i = 1; i < cut.Length; i++)
+            {
+                sizes[i] = (cut[i] - cut[i - 1]) * size;
+            }
+            return sizes;
+        }
+
+        private static float getSum(float[] sizes)
+        {
+            float sum = 0f;
+            for (int i = 0; i < sizes.Length; i++)
+            {
+                sum += sizes[i];
+            }
+            return sum;
+        }
+
+        /// <summary>Cuts the picture (where cut before, else as given) in parts of the picture's sizes, if it is not cut yet.</summary>
+        private void cutPicture(float[] cut)
+        {
+            if (myPartWidths != null)
+            {
+                return;
+            }
+            Frame picture = getPicture();
+            myUVX = myUVX ?? cut;
+            myUVY = myUVY ?? cut;
+            myPartWidths = getPartSizes(myUVX, picture == null ? 0f : picture.mySize.x);
+            myPartHeights = getPartSizes(myUVY, picture == null ? 0f : picture.mySize.y);
+        }
+
+        public Mode getMode()
+        {
+            return myMode;
+        }
+
+        public void _sys_setMode(Mode mode)
+        {
+            myMode = mode;
+            if (mode == Mode.Window || mode == Mode.Multiline)
+            {
+                cutPicture(ourPanelCut);
+            }
+            rendererHolder.useFOW = mode == Mode.FOW;
+            rendererHolder.updateShader();
+            showPicture();
+        }
+
+        /// <summary>Where a Multiline picture is cut: parts of its width from the left, of its height from the top (0 and 1 included).</summary>
+        public void _sys_setMultilineUVs(float[] uvX, float[] uvY)
+        {
+            myUVX = uvX;
+            myUVY = uvY;
+        }
+
+        /// <summary>The sizes of a Multiline picture's parts, one per cut (the first is 0).</summary>
+        public void _sys_setMultilineInfo(float[] widths, float[] heights)
+        {
+            myPartWidths = widths;
+            myPartHeights = heights;
+        }
+
+        /// <summary>A Window fits itself around its children (but those ignored for resize) when modified.</summary>
+        public bool NeedRepack { get; set; } = true;
+
+        /// <summary>Not counted when the window holding it fits itself around its children.</summary>
+        public bool IgnoredChildForResize { get; set; }
+
+        protected override void onApplyModifications()
+        {
+            if (myMode == Mode.Window && NeedRepack)
+            {
+                repack();
+            }
+            showPicture();
+        }
+
+        private void repack()
+        {
+            Bounds box = new Bounds();
+            bool found = false;
+            foreach (BaseObject child in getChildren())
+            {
+                MeshAnimator animator = child as MeshAnimator;
+                if (animator != null && animator.IgnoredChildForResize)
+                {
+                    continue;
+                }
+                Bounds childBox = child.calculateMaxAABB();
+                childBox.center += child.transform.localPosition;
+                if (found)
+                {
+                    box.Encapsulate(childBox);
+                }
+                else
+                {
+                    box = childBox;
+                    found = true;
+                }
+            }
+            if (found)
+            {
+                myWindowX = box.min.x;
+                myWindowY = -box.max.y;
+                setWindowWidth(box.size.x);
+                setWindowHeight(box.size.y);
+            }
+        }
+
+        public float getWindowWidth()
+        {
+            Frame picture = getPicture();
+            return myPartWidths != null ? getSum(myPartWidths) : picture == null ? 0f : picture.mySize.x;
+        }
+
+        public float getWindowHeight()
+        {
+            Frame picture = getPicture();
+            return myPartHeights != null ? getSum(myPartHeights) : picture == null ? 0f : picture.mySize.y;
+        }
+
+        /// <summary>Makes the window so wide: its middle part takes what the others leave.</summary>
+        public void setWindowWidth(float width)
+        {
+            cutPicture(ourWholeCut);
+            int middle = myPartWidths.Length / 2;
+            myPartWidths[middle] = Mathf.Max(0f, width - (getSum(myPartWidths) - myPartWidths[middle]));
+            showPicture();
+        }
+
+        public void setWindowHeight(float height)
+        {
+            cutPicture(ourWholeCut);
+            int middle = myPartHeights.Length / 2;
+            myPartHeights[middle] = Mathf.Max(0f, height - (getSum(myPartHeights) - myPartHeights[middle]));
+            showPicture();
+        }
+
+        public float getWindowX()
+        {
+            return myWindowX;
+        }
+
+        public float getWindowY()
+        {
+            return myWindowY;
+        }
+
+        public void setWindowX(float x)
+        {
+            myWindowX = x;
+            showPicture();
+        }
+
+        public void setWindowY(float y)
+        {
+            myWindowY = y;
+            showPicture();
+        }
+
+        public float getPartWidth(int index)
+        {
+            return myPartWidths[index];
+        }
+
+        public void setPartWidth(int index, float width)
+        {
+            myPartWidths[index] = width;
+            showPicture();
+        }
+
+        public void setPartHeight(int index, float height)
+        {
+            myPartHeights[index] = height;
+            showPicture();
+        }
+
+        /// <summary>The left of the object's largest box as its transform data scales it (mirrored too).</summary>
+        public float getBoundsMinX(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Min(aabb.min.x * transformData.GetScaleX(), aabb.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxX(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Max(aabb.min.x * transformData.GetScaleX(), aabb.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxY(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Max(aabb.min.y * transformData.GetScaleY(), aabb.max.y * transformData.GetScaleY());
+        }
+
+        /// <summary>Makes the fog grid over the frame shown now, without layers.</summary>
+        public void _sys_setFOWInfo()
+        {
+            Frame picture = getPicture();
+            int columns = Mathf.Max(1, Mathf.CeilToInt(picture.mySize.x / FOW_CELL));
+            int rows = Mathf.Max(1, Mathf.CeilToInt(picture.mySize.y / FOW_CELL));
+            myUVX = new float[columns + 1];
+            myUVY = new float[rows + 1];
+            for (int i = 1; i < myUVX.Length; i++)
+            {
+                myUVX[i] = i / (float)columns;
+            }
+            for (int i = 1; i < myUVY.Length; i++)
+            {
+                myUVY[i] = i / (float)rows;
+            }
+            myPartWidths = getPartSizes(myUVX, picture.mySize.x);
+            myPartHeights = getPartSizes(myUVY, picture.mySize.y);
+            myWindowX = picture.vertices[1].x;
+            myWindowY = -picture.vertices[1].y;
+            myFOWLayers.Clear();
+            myFOWUncleared.Clear();
+            myFOWColors = new Color32[myUVX.Length * myUVY.Length];
+            showPicture();
+        }
+
+        /// <summary>The colours of the fog grid's vertices, for the editor to fill and give the mesh.</summary>
+        public Color32[] getFOWColorsBuffer()
+        {
+            return myFOWColors;
+        }
+
+        public int getFOWColorLayersCount()
+        {
+            return myFOWLayers.Count;
+        }
+
+        public float[] getFOWColorLayer(int index)
+        {
+            return myFOWLayers[index];
+        }
+
+        /// <summary>Adds a layer that clears nothing yet.</summary>
+        public void addFOWLayer()
+        {
+            float[] layer = new float[myFOWColors.Length];
+            for (int i = 0; i < layer.Length; i++)
+            {
+                layer[i] = 1f;
+            }
+            myFOWLayers.Add(layer);
+            myFOWUncleared.Add(1f);
+        }
+
+        public void removeFOWLayer(int index)
+        {
+            myFOWLayers.RemoveAt(index);
+            myFOWUncleared.RemoveAt(index);
+        }
+
+        /// <summary>Clears the fog where the layer says, as far as <paramref name="uncleared"/> (1 nothing .. 0 all) leaves it.</summary>
+        public void clearFOWLayer(int index, float uncleared)
+        {
+            myFOWUncleared[index] = uncleared;
+            applyFOWColors();
+        }
+
+        /// <summary>Each vertex of the fog is as dark as the layer clearing it most leaves it.</summary>
+        private void applyFOWColors()
+        {
+            for (int v = 0; v < myFOWColors.Length; v++)
+            {
+                float alpha = 1f;
+                for (int l = 0; l < myFOWLayers.Count; l++)
+                {
+                    alpha = Mathf.Min(alpha, Mathf.Lerp(myFOWLayers[l][v], 1f, myFOWUncleared[l]));
+                }
+                myFOWColors[v] = new Color32(0, 0, 0, (byte)(alpha * 255f));
+            }
+            myMesh.colors32 = myFOWColors;
+        }
+
+        /// <summary>Keeps in a level the frame an animation stands still on and the fog layers.</summary>
         public void serializeExtra(JsonSerializer serializer)
         {
             if (!DeltaTimeUpdaterComponent.IsPlaying() && myFrameIndex != 0)
             {
                 serializer.add("frame", myFrameIndex);
+            }
+            if (myMode == Mode.FOW)
+            {
+                JsonSerializer.Array layers = serializer.addArray("fow");
+                for (int l = 0; l < myFOWLayers.Count; l++)
+                {
+                    byte[] alphas = new byte[myFOWLayers[l].Length];
+                    for (int v = 0; v < alphas.Length; v++)
+                    {
+                        alphas[v] = (byte)(myFOWLayers[l][v] * 255f);
+                    }
+                    layers.addItem().add("alphas", System.Convert.ToBase64String(alphas));
+                }
             }
         }
 
@@ -695,6 +1113,22 @@ namespace ni.animation.mesh
             if (serializer.hasKey("frame"))
             {
                 setFrame(serializer.getInt("frame"));
+            }
+            JsonSerializer.Array layers = serializer.getArray("fow");
+            if (layers != null)
+            {
+                _sys_setMode(Mode.FOW);
+                _sys_setFOWInfo();
+                for (int l = 0; l < layers.size(); l++)
+                {
+                    addFOWLayer();
+                    byte[] alphas = System.Convert.FromBase64String(layers.getItem(l).getString("alphas"));
+                    for (int v = 0; v < alphas.Length && v < myFOWColors.Length; v++)
+                    {
+                        myFOWLayers[l][v] = alphas[v] / 255f;
+                    }
+                }
+                applyFOWColors();
             }
         }
     }

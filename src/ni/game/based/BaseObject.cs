@@ -459,6 +459,12 @@ namespace ni.game.based
             myDestroyHook.addHandler(handler, key);
         }
 
+        /// <summary>Takes back the destroy handler added under the key; null when there is none.</summary>
+        public HookHandler getHandlerAndRemove(Str key)
+        {
+            return myDestroyHook.getHandlerAndRemove(key);
+        }
+
         /// <summary>Destroys the object and its children: destroy handlers, listeners, entity, GameObject.</summary>
         public void destroy()
         {

@@ -1,0 +1,83 @@
+using Editor;
+using ni.animation.mesh;
+using ni.game.based;
+using ni.serialization;
+using ni.utils.str;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class AnimationTests
+    {
+        /// <summary>An animator showing one picture of the given size around the pivot.</summary>
+        private static MeshAnimator createPicture(Vector2 pivot, Vector2 size)
+        {
+            var frame = new Frame { myPivot = pivot, mySize = size, myUV = Vector2.zero, myUVSize = Vector2.one };
+            frame.prepare();
+            var animator = BaseObject.createObject<MeshAnimator>();
+            animator._sys_addSequence(Str.create("idle0"), new Sequence { myFPS = 30f, myFrames = new[] { frame } });
+            animator.setSequence(0, SequenceSwitchType.Force);
+            return animator;
+        }
+
+        [Fact]
+        public void WindowResizedKeepsItsCornersAndStretchesItsMiddle()
+        {
+            MeshAnimator window = createPicture(new Vector2(1f, 1f), new Vector2(2f, 2f));
+            window._sys_setMode(MeshAnimator.Mode.Window);
+            window.setWindowWidth(5f);
+            window.setWindowHeight(3f);
+
+            Vector3[] vertices = window.getMesh().vertices;
+            Vector2[] uv = window.getMesh().uv;
+            Assert.Equal(16, vertices.Length);
+            Assert.Equal(new[] { 0f, 1f, 4f, 5f }, new[] { vertices[0].x, vertices[1].x, vertices[2].x, vertices[3].x });
+            Assert.Equal(new[] { 0f, -1f, -2f, -3f }, new[] { vertices[0].y, vertices[4].y, vertices[8].y, vertices[12].y });
+            Assert.Equal(new[] { 0f, 0.5f, 0.5f, 1f }, new[] { uv[0].x, uv[1].x, uv[2].x, uv[3].x });
+            Assert.Equal(1f, uv[0].y);
+            Assert.Equal(5f, window.getWindowWidth());
+
+            window.setWindowWidth(1f);
+            Assert.Equal(2f, window.getWindowWidth());
+        }
+
+        [Fact]
+        public void FogLayerClearsItsPaintedPlaceAndIsKeptInTheLevel()
+        {
+            MeshAnimator fog = createPicture(Vector2.zero, new Vector2(2f, 1f));
+            fog._sys_setMode(MeshAnimator.Mode.FOW);
+            fog._sys_setFOWInfo();
+            fog.addFOWLayer();
+            fog.addFOWLayer();
+            Assert.Equal(11 * 6, fog.getMesh().vertexCount);
+            fog.getFOWColorLayer(1)[0] = 0f;
+
+            fog.clearFOWLayer(1, 0.5f);
+            Color32[] colors = fog.getMesh().colors32;
+            Assert.Equal(127, colors[0].a);
+            Assert.Equal(255, colors[1].a);
+
+            var level = new JsonSerializer();
+            fog.serializeExtra(level);
+            MeshAnimator loaded = createPicture(Vector2.zero, new Vector2(2f, 1f));
+            loaded.unSerializeExtra(level);
+            Assert.Equal(MeshAnimator.Mode.FOW, loaded.getMode());
+            Assert.Equal(2, loaded.getFOWColorLayersCount());
+            Assert.Equal(0f, loaded.getFOWColorLayer(1)[0]);
+            Assert.Equal(1f, loaded.getFOWColorLayer(1)[1]);
+        }
+
+        [Fact]
+        public void BoundsFollowTheMirroringScale()
+        {
+            MeshAnimator ear = createPicture(new Vector2(0.5f, 0f), new Vector2(2f, 1f));
+            ObjectTransform transformData = ear.getEntity().GetComponent<ObjectTransform>(ObjectTransform.index);
+            Assert.Equal(-0.5f, ear.getBoundsMinX(transformData));
+            transformData.SetScaleX(-1f);
+            Assert.Equal(-1.5f, ear.getBoundsMinX(transformData));
+            Assert.Equal(0.5f, ear.getBoundsMaxX(transformData));
+            Assert.Equal(1f, ear.getBoundsMaxY(transformData));
+        }
+    }
+}
