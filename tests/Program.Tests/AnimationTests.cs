@@ -29,17 +29,18 @@ namespace Program.Tests
             window.setWindowWidth(5f);
             window.setWindowHeight(3f);
 
+            // a quad per part (bottom-left, top-left, top-right, bottom-right), rows from the top
             Vector3[] vertices = window.getMesh().vertices;
             Vector2[] uv = window.getMesh().uv;
-            Assert.Equal(16, vertices.Length);
-            Assert.Equal(new[] { 0f, 1f, 4f, 5f }, new[] { vertices[0].x, vertices[1].x, vertices[2].x, vertices[3].x });
-            Assert.Equal(new[] { 0f, -1f, -2f, -3f }, new[] { vertices[0].y, vertices[4].y, vertices[8].y, vertices[12].y });
-            Assert.Equal(new[] { 0f, 0.5f, 0.5f, 1f }, new[] { uv[0].x, uv[1].x, uv[2].x, uv[3].x });
-            Assert.Equal(1f, uv[0].y);
-            Assert.Equal(5f, window.getWindowWidth());
+            Assert.Equal(36, vertices.Length);
+            Assert.Equal(new[] { 0f, 1f, 4f, 5f }, new[] { vertices[1].x, vertices[2].x, vertices[6].x, vertices[10].x });
+            Assert.Equal(new[] { 0f, -1f, -2f, -3f }, new[] { vertices[1].y, vertices[0].y, vertices[12].y, vertices[24].y });
+            Assert.Equal(new[] { 0.5f, 0.5f }, new[] { uv[5].x, uv[6].x });
 
+            window.setWindowX(-1f);
             window.setWindowWidth(1f);
-            Assert.Equal(2f, window.getWindowWidth());
+            vertices = window.getMesh().vertices;
+            Assert.Equal(new[] { -1f, -0.5f, -0.5f, 0f }, new[] { vertices[1].x, vertices[2].x, vertices[6].x, vertices[10].x });
         }
 
         [Fact]
@@ -50,7 +51,7 @@ namespace Program.Tests
             fog._sys_setFOWInfo();
             fog.addFOWLayer();
             fog.addFOWLayer();
-            Assert.Equal(11 * 6, fog.getMesh().vertexCount);
+            Assert.Equal(10 * 5 * 4, fog.getMesh().vertexCount);
             fog.getFOWColorLayer(1)[0] = 0f;
 
             fog.clearFOWLayer(1, 0.5f);
