@@ -20,7 +20,7 @@ namespace ni.animation.mesh
     ///     ("walkIn"), an outro ("walkOut") and the forms shown when the object appears ("walkNew") or goes ("walkDel").
     ///     A composite draws nothing itself: its parts, other animators, move and change as its key frames say.
     /// </summary>
-    public class MeshAnimator : BaseObject, ISceneUpdatable
+    public partial class MeshAnimator : BaseObject, ISceneUpdatable
     {
         private static readonly string[] str_suffixes = { "In", "Out", "New", "Del" };
         private static readonly int[] triangles = { 0, 1, 2, 0, 2, 3 };
@@ -123,6 +123,7 @@ namespace ni.animation.mesh
                 addPart(part.getStr("name"), partObject, Vector3.zero, part.getEnum<PartTypeEnum>("type"), true);
             }
 
+            unSerializeMode(serializer);
             rendererHolder.updateShader();
             if (mySequenceNames.size() > 0)
             {
@@ -478,13 +479,7 @@ namespace ni.animation.mesh
             {
                 return;
             }
-            if (!myComposite && frames.myFrames != null && frames.myFrames.Length > 0)
-            {
-                Frame picture = frames.myFrames[Mathf.Min(frame, frames.myFrames.Length - 1)];
-                myMesh.vertices = picture.vertices;
-                myMesh.uv = picture.uv;
-                myMesh.triangles = triangles;
-            }
+            showPicture();
             applyKeyFrames(frames, frame);
         }
 
@@ -622,26 +617,6 @@ namespace ni.animation.mesh
             }
         }
 
-        /// <summary>The left edge of the largest box the animator draws, scaled (and mirrored) by the transform data.</summary>
-        public float getBoundsMinX(ObjectTransform transformData)
-        {
-            Bounds bounds = calculateMaxAABB();
-            return Mathf.Min(bounds.min.x * transformData.GetScaleX(), bounds.max.x * transformData.GetScaleX());
-        }
-
-        public float getBoundsMaxX(ObjectTransform transformData)
-        {
-            Bounds bounds = calculateMaxAABB();
-            return Mathf.Max(bounds.min.x * transformData.GetScaleX(), bounds.max.x * transformData.GetScaleX());
-        }
-
-        /// <summary>The top of the largest box the animator draws, scaled by the transform data.</summary>
-        public float getBoundsMaxY(ObjectTransform transformData)
-        {
-            Bounds bounds = calculateMaxAABB();
-            return Mathf.Max(bounds.min.y * transformData.GetScaleY(), bounds.max.y * transformData.GetScaleY());
-        }
-
         /// <summary>How many cameras the sequence playing was filmed from (0 for one without cameras).</summary>
         public int getCamerasCount()
         {
@@ -701,12 +676,44 @@ namespace ni.animation.mesh
             return myMesh;
         }
 
-        /// <summary>Keeps in a level the frame an animation stands still on.</summary>
+        /// <summary>The left of the object's largest box as its transform data scales it (mirrored too).</summary>
+        public float getBoundsMinX(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Min(aabb.min.x * transformData.GetScaleX(), aabb.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxX(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Max(aabb.min.x * transformData.GetScaleX(), aabb.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxY(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Max(aabb.min.y * transformData.GetScaleY(), aabb.max.y * transformData.GetScaleY());
+        }
+
+        /// <summary>Keeps in a level the frame an animation stands still on and the fog layers.</summary>
         public void serializeExtra(JsonSerializer serializer)
         {
             if (!DeltaTimeUpdaterComponent.IsPlaying() && myFrameIndex != 0)
             {
                 serializer.add("frame", myFrameIndex);
+            }
+            if (myMode == Mode.FOW)
+            {
+                JsonSerializer.Array layers = serializer.addArray("fow");
+                for (int l = 0; l < myFOWLayers.Count; l++)
+                {
+                    byte[] alphas = new byte[myFOWLayers[l].Length];
+                    for (int v = 0; v < alphas.Length; v++)
+                    {
+                        alphas[v] = (byte)(myFOWLayers[l][v] * 255f);
+                    }
+                    layers.addItem().add("alphas", System.Convert.ToBase64String(alphas));
+                }
             }
         }
 
@@ -715,6 +722,22 @@ namespace ni.animation.mesh
             if (serializer.hasKey("frame"))
             {
                 setFrame(serializer.getInt("frame"));
+            }
+            JsonSerializer.Array layers = serializer.getArray("fow");
+            if (layers != null)
+            {
+                _sys_setMode(Mode.FOW);
+                _sys_setFOWInfo();
+                for (int l = 0; l < layers.size(); l++)
+                {
+                    addFOWLayer();
+                    byte[] alphas = System.Convert.FromBase64String(layers.getItem(l).getString("alphas"));
+                    for (int v = 0; v < alphas.Length && v < myFOWColors.Length; v++)
+                    {
+                        myFOWLayers[l][v] = alphas[v] / 255f;
+                    }
+                }
+                applyFOWColors();
             }
         }
     }
