@@ -54,6 +54,16 @@ namespace ni.game.based
             return sprite == null ? Vector3.zero : new Vector3(sprite.rect.width, sprite.rect.height, 0f) / sprite.pixelsPerUnit;
         }
 
+        /// <summary>Gives the object's box collider the size (width by height).</summary>
+        public void setColliderSize(float width, float height)
+        {
+            BoxCollider box = getCollider() as BoxCollider;
+            if (box != null)
+            {
+                box.size = new Vector3(width, height, box.size.z);
+            }
+        }
+
         protected override void onDestroyEvent()
         {
             releaseSprite();

@@ -2,7 +2,7 @@ using ni.events;
 
 namespace ni.game.logic
 {
-    /// <summary>Fired when the gameplay mode is set: what the extra mode's lock shows and the gameplay coefficients are worked out again.</summary>
+    /// <summary>The game mode played has changed: the extra mode's lock is shown anew and the gameplay coefficients are applied again.</summary>
     public class ExtraLockResetEvent : AbstractEvent
     {
     }

@@ -14,7 +14,7 @@ namespace ni.ui
 		{
 			base.onCreated();
 
-			setCollider(createColliderFabric());
+			addCollider(createColliderFabric());
 
 			registerForUpdates();
 		}
