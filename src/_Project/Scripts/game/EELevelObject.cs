@@ -764,9 +764,9 @@ namespace ni.game.based
             public void entityRemoved(Entity entity)
             {
                 NameComponent objectName = entity.GetComponent<NameComponent>(NameComponent.index);
-                if (!Str.isNullOrEmpty(objectName.NameComponentData()))
+                if (!Str.isNullOrEmpty(objectName.NameComponentData))
                 {
-                    NameComponent.RemoveNamedEntity(objectName.NameComponentData(), (ForwardingEntity)entity.Unwrap());
+                    NameComponent.RemoveNamedEntity(objectName.NameComponentData, (ForwardingEntity)entity.Unwrap());
                 }
 
 				LabelComponent.RemoveEntityLabels((ForwardingEntity)entity.Unwrap());
@@ -920,7 +920,7 @@ namespace ni.game.based
             TweenManager.removeTween(mySpecialSelectorTween);
             if (EELevelObject.mySpecialSelector != null)
             {
-                GameContext.detachBaseObject(EELevelObject.mySpecialSelector);
+                GameContext.addToCurrentLevel(EELevelObject.mySpecialSelector);
                 ObjectReference updaterComponent = EELevelObject.mySpecialSelector.getEntity().GetComponent<ObjectReference>(ObjectReference.index);
                 if (updaterComponent != null)
                 {
