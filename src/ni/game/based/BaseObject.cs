@@ -112,6 +112,11 @@ namespace ni.game.based
             onCreated();
         }
 
+        /// <summary>Lets go of what the object shows (the editor's panels and windows drop their entity).</summary>
+        public virtual void reset()
+        {
+        }
+
         public T addComponent<T>() where T : Component
         {
             return gameObject.AddComponent<T>();
@@ -303,6 +308,11 @@ namespace ni.game.based
         public void _setWindowLayer(WindowsLayer windowLayer)
         {
             myWindowLayer = windowLayer;
+        }
+
+        public WindowsLayer getWindowLayer()
+        {
+            return myWindowLayer;
         }
 
         /// <summary>Runs a window event whose target lies in this object; says whether it did.</summary>
@@ -997,8 +1007,7 @@ namespace ni.game.based
         /// <summary>Whether no modal window above this object's window takes the events.</summary>
         private bool isAccessibleForEvents()
         {
-            BaseObject window = getParentWindow();
-            return window == null || window.myWindowLayer.isWindowAccessibleForEvents(window);
+            return GameContext.windowManager.isWindowAccessibleForEvents(this);
         }
 
         #endregion
