@@ -191,7 +191,7 @@ namespace rescueteam {
 		
         public override void showUI(bool isShow)
         {
-			myLevelMainUIWindow.showUI(!GameContext.isOnPauseByEscape() && isShow);
+			myLevelMainUIWindow.showUI(!GameContext.isEditorMode() && isShow);
         }
 		
 
@@ -413,7 +413,7 @@ namespace rescueteam {
 				(
 					delegate(UIWindowClosedEvent evt) 
 					{
-						setOuterBordersVisible(!GameContext.isOnPauseByEscape());
+						setOuterBordersVisible(!GameContext.isEditorMode());
 					}
 				)
 			);
@@ -562,9 +562,9 @@ namespace rescueteam {
 
 		public override void addGlobalResource()
 		{
-			for (int i = 0; i < GameContext.playersCount(); ++i)
+			for (int i = 0; i < GameContext.getWellCount(); ++i)
 			{
-				Str playerName = GameContext.getPlayerName(i);
+				Str playerName = GameContext.getWellName(i);
 				if (!Str.isNullOrEmpty(playerName))
 				{
 					GameContext.userProfile.putIntValue(playerName?.ToString() + "_SHOP_POINTS" , 500 );
@@ -584,7 +584,7 @@ namespace rescueteam {
 			
 			int levelTime = 0;
 			int levelNum = levelObject.getLevelNum();
-			if ((levelNum >= 0) && (GameContext.isLevelCompleted()))
+			if ((levelNum >= 0) && (GameContext.isTimeMode()))
 			{
 				levelTime = (int)GameContext.getLevelTime();
 			}
@@ -613,7 +613,7 @@ namespace rescueteam {
 						GameContext.logicManager.setVariableValue(SystemStrings.str_lastLevelStars, stars);
 						
 						// начисление очков магазина
-						string playerName = GameContext.getActivePlayerName().String;
+						string playerName = GameContext.gameMode().String;
 						int oldStars =  GameContext.userProfile.getIntValue(playerName + "_STARS_LEVEL_" + levelNum);
 						if (stars > oldStars)
 						{
@@ -1040,7 +1040,7 @@ namespace rescueteam {
 		public override void Update ()
 		{
 			base.Update ();
-			if (GameSettings.AdjustCamera && !GameContext.isOnPauseByEscape())
+			if (GameSettings.AdjustCamera && !GameContext.isEditorMode())
 			{
 				CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), 5.4f);
 				CameraUtils.excludeLayer(GameContext.getCamera(), "Offscreen");
@@ -1112,19 +1112,19 @@ namespace rescueteam {
 		protected override void onLevelLoadedHandler(LevelLoadedEvent anEvent)
 		{
 			base.onLevelLoadedHandler ( anEvent );
-			if (!GameContext.isOnPauseByEscape())
+			if (!GameContext.isEditorMode())
 			{
 				// Save last played level 
 				int levelNum = anEvent.levelObject.getLevelNum();
 				if (LogicHelper.isExtraMode())
 				{
-					GameContext.userProfile.putIntValue(GameContext.getActivePlayerName()?.ToString() + "_LAST_PLAYED_EXTRA_LEVEL" , levelNum);
-					GameContext.userProfile.putBoolValue(GameContext.getActivePlayerName()?.ToString() + "_WAS_LAST_PLAYED_EXTRA_LEVEL_COMPLETED" , false);
+					GameContext.userProfile.putIntValue(GameContext.gameMode()?.ToString() + "_LAST_PLAYED_EXTRA_LEVEL" , levelNum);
+					GameContext.userProfile.putBoolValue(GameContext.gameMode()?.ToString() + "_WAS_LAST_PLAYED_EXTRA_LEVEL_COMPLETED" , false);
 				}
 				else
 				{
-					GameContext.userProfile.putIntValue(GameContext.getActivePlayerName()?.ToString() + "_LAST_PLAYED_LEVEL" , levelNum);
-					GameContext.userProfile.putBoolValue(GameContext.getActivePlayerName()?.ToString() + "_WAS_LAST_PLAYED_LEVEL_COMPLETED" , false);
+					GameContext.userProfile.putIntValue(GameContext.gameMode()?.ToString() + "_LAST_PLAYED_LEVEL" , levelNum);
+					GameContext.userProfile.putBoolValue(GameContext.gameMode()?.ToString() + "_WAS_LAST_PLAYED_LEVEL_COMPLETED" , false);
 				}
 				
 				

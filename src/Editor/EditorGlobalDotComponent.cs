@@ -125,7 +125,7 @@ namespace CameraEffects
 
 		private void _handleDotMoved(DotMovedEvent e)
 		{
-			if (!GameContext.IsPlaying() || !isActiveDeeply())
+			if (!GameContext.isEditorMode() || !isActiveDeeply())
 				return;
 
 			setEnableStatus(e.dot);

@@ -143,7 +143,7 @@ namespace Tweening
         /// </summary>
         public void AdjustAspectRatio()
         {
-            if (GameSettings.AdjustCamera && !GameContext.D())
+            if (GameSettings.AdjustCamera && !GameContext.isEditorMode())
             {
                 CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), 5.4f);
             }

@@ -18,6 +18,12 @@ namespace Tweening
         /// <summary>The job processors: one on real time, one on gameplay time (held while the gameplay is paused).</summary>
         public static readonly FrameJobProcessor jobProcessor = new FrameJobProcessor(false, onJobException);
         public static readonly FrameJobProcessor gameplayProcessor = new FrameJobProcessor(true, onJobException);
+        /// <summary>The jobs run off the main thread (saves), and those of the network; each on its own thread, started by the boot.</summary>
+        public static readonly AsyncJobProcessor asyncProcessor = new AsyncJobProcessor(onJobException);
+        public static readonly AsyncJobProcessor networkProcessor = new AsyncJobProcessor(onJobException);
+
+        /// <summary>Whether a text field has the keys: shortcuts keep off meanwhile.</summary>
+        public static bool TEXT_INPUT_MODE => InputFieldObject.isAnyFocused();
 
         /// <summary>Advances the game time and runs the jobs that are due; called once a frame.</summary>
         public static void updateTasks()

@@ -185,7 +185,7 @@ namespace EditorPanels
 			addCheckboxItem("Show tutorials", DebugConfig.getBool("AlwaysShowTutorials", false), DebugToggleHandlers.ShowTutorialsHandler ?? (DebugToggleHandlers.ShowTutorialsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowTutorialsToggled)));
 			addCheckboxItem("Запись порядка прохождения", DebugConfig.getBool("RecordPlayOrder", false), DebugToggleHandlers.RecordPlayOrderHandler ?? (DebugToggleHandlers.RecordPlayOrderHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnRecordPlayOrderToggled)));
 			addCheckboxItem("Show Comics And Dialogs", DebugConfig.getBool("ShowComicsAndDialogs", true), DebugToggleHandlers.ShowComicsHandler ?? (DebugToggleHandlers.ShowComicsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnShowComicsToggled)));
-			addCheckboxItem("Enable Logs", DebugConfig.getBool("EnableLogs", GameContext.K()), DebugToggleHandlers.EnableLogsHandler ?? (DebugToggleHandlers.EnableLogsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnEnableLogsToggled)));
+			addCheckboxItem("Enable Logs", DebugConfig.getBool("EnableLogs", GameContext.isAllowDebugManagers()), DebugToggleHandlers.EnableLogsHandler ?? (DebugToggleHandlers.EnableLogsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnEnableLogsToggled)));
 			addCheckboxItem("Moving Indicators", DebugConfig.getBool("EnableMovingIndicators", true), DebugToggleHandlers.MovingIndicatorsHandler ?? (DebugToggleHandlers.MovingIndicatorsHandler = new ButtonBaseControl.onButtonPressed(DebugToggleHandlers.Instance.OnMovingIndicatorsToggled)));
 		}
 

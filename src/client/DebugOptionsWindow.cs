@@ -91,7 +91,7 @@ namespace EditorWindows
 			{
 				LogsToggleState n = new LogsToggleState();
 				n.Owner = this;
-				n.isChecked = DebugConfig.getBool("EnableLogs", GameContext.K());
+				n.isChecked = DebugConfig.getBool("EnableLogs", GameContext.isAllowDebugManagers());
 				myEnableLogsCheckbox.setChecked(n.isChecked);
 				GameContext.setAllowDebugManagers(n.isChecked);
 				myEnableLogsCheckbox.addListener(n.OnEnableLogsPressed);
@@ -116,7 +116,7 @@ namespace EditorWindows
 
 		private void OnShowSpotsPressed(NIButtonBaseMesh n)
 		{
-			if (!GameContext.D())
+			if (!GameContext.isEditorMode())
 			{
 				SpotManager.showSpots(myShowSpotsCheckbox.isChecked());
 			}

@@ -277,7 +277,7 @@ namespace rescueteam
 
         public override float getLevel3StarsTime()
         {
-            if (GameContext.getProfileMode() == RescueTeamStrings.str_newbie)
+            if (GameContext.gameMode() == RescueTeamStrings.str_newbie)
             {
                 return base.getLevel3StarsTime() + GameConfig.NewbieMode3StarsExtraTime;
             }
@@ -330,7 +330,7 @@ namespace rescueteam
 
             NameComponent spotComp = entity.GetComponent<NameComponent>(NameComponent.index);
 
-            if (GameContext.isEditor())
+            if (GameContext.isEditorMode())
                 return;
 
             if (spotComp.GameObjectType() == strHerobase)
@@ -391,13 +391,13 @@ namespace rescueteam
 
             GameContext.logicManager.getVariable(SystemStrings.str_IsTutorialActive).setValue(0);
 
-            GameContext.getBriefingManager().processForeword(getWindowName(), () =>
+            GameContext.getApp().processForeword(getWindowName(), () =>
             {
-                VoidAction briefingCompletedDelegate = GameContext.getBriefingManager().getBriefingCompletedDelegate();
+                VoidAction briefingCompletedDelegate = GameContext.getApp().getBriefingCompletedDelegate();
                 if (briefingCompletedDelegate != null)
                 {
                     VoidAction onBriefingCompletedDelegate = briefingCompletedDelegate;
-                    GameContext.getBriefingManager().setBriefingCompletedDelegate(null);
+                    GameContext.getApp().setBriefingCompletedDelegate(null);
                     onBriefingCompletedDelegate();
                     return;
                 }
@@ -412,7 +412,7 @@ namespace rescueteam
                 }, "gameplay:started", false, 0);
             });
 
-            if (GameContext.isEditor())
+            if (GameContext.isEditorMode())
                 return;
 
             if (myEagleHolder == null)
@@ -480,7 +480,7 @@ namespace rescueteam
 
                     if (myStartDialog != null)
                     {
-                        GameContext.getBriefingManager().processDialog(myStartDialog, onStartDialogCompleted);
+                        GameContext.getApp().processDialog(myStartDialog, onStartDialogCompleted);
                     }
                     else
                     {

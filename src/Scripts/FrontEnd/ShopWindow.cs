@@ -259,7 +259,7 @@ namespace rescueteam.ui
 		
 		private void setupItemSlots()
 		{
-			string gameplayMode = GameContext.getGameplayMode().String;
+			string gameplayMode = GameContext.gameMode().String;
 			int totalCoins = GameContext.userProfile.getIntValue(gameplayMode + "_SHOP_POINTS");
 			List<ShopItemInfo> shopItemInfo = myShopItemsByCategory[myPageNumber];
 			for (int i = 0; i < SHOPITEMSLOTCOUNT; i++)

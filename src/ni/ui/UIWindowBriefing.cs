@@ -20,9 +20,9 @@ namespace ni.ui {
 
         private void onWindowLoadedHandler(UIWindowLoadedEvent anEvent) {
             unSerializeScenarios();
-            GameContext.worldStateManager().processForeword(myBriefingName, () => {
-                GameContext.worldStateManager().getBriefingCompletedDelegate()();
-                GameContext.worldStateManager().setBriefingCompletedDelegate(null);
+            GameContext.getApp().processForeword(myBriefingName, () => {
+                GameContext.getApp().getBriefingCompletedDelegate()();
+                GameContext.getApp().setBriefingCompletedDelegate(null);
             });
             listener.unlisten();
         }

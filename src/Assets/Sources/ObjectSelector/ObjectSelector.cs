@@ -377,7 +377,7 @@ namespace ni.game.logic
 		{
             isSmall = false;
 
-			if (GameContext.isSelectorsDisabled() || !entity.isAlive ()  )
+			if (GameContext.isEditorMode() || !entity.isAlive ()  )
 				return null;
 			
 			EntityBindings gdc = entity.GetComponent<EntityBindings>(EntityBindings.index);

@@ -441,7 +441,7 @@ namespace ni.core
             addLoadingJob(delegate
             {
                 GameContext.asyncProcessor.Start();
-                GameContext.networkProcessor.init();
+                GameContext.networkProcessor.Start();
                 GameContext.windowManager._sys_setup();
                 GameContext.eventRouter.registerListener<ExtraLockResetEvent>(onSetGameplayModeHandler);
                 GameContext.eventRouter.registerListener<PlayerChangedEvent>(onChangePlayerHandler);
@@ -485,7 +485,7 @@ namespace ni.core
             
             GameContext.eventRouter.registerListener<GameSavingEvent>((evt) =>
             {
-                Str gameplayMode = GameContext.getGameplayMode();
+                Str gameplayMode = GameContext.gameMode();
                 if (gameplayMode != null) {
                     JsonSerializer value = GameplayCoefficientsManager.serialize(null);
                     GameContext.userProfile._sys_setProperty(gameplayMode.String + "GameplayCoefficients", value);
@@ -518,7 +518,7 @@ namespace ni.core
                 myLoadingText.setFontStyle(Str.create("ArialBoldYellow44_OutlineDarkRed"));
                 myLoadingText.setText("%loading%", "");
                 myLoadingText.setActive(false);
-                GameContext.createGui(myLoadingText);
+                GameContext.addPersistentObject(myLoadingText);
                 myLoadingText.transform.localPosition = new Vector3(0, -2.6f, 0);
             }
             if (showText) {
@@ -532,7 +532,7 @@ namespace ni.core
         }
 
         protected virtual void onLevelLoadedHandler(LevelLoadedEvent anEvent) {
-            GameContext.startExecCameraActions();
+            GameContext.startLevelTime();
             if((!GameSettings.DebugMode() && LogicHelper.isLevelWasCompletedFullNumber(anEvent.levelObject.getLevelNum()))
                 || !GameContext.userProfile.hasFlagValue("CURRENT_HINT_CHECKBOX_STATE", true) ) {
                 ManuscriptEngine.removeScriptsByType(SystemStrings.str_tutorial);
@@ -563,9 +563,9 @@ namespace ni.core
             LogicHelper.setTutorialsPermissions();
             Str gameplayMode = GameContext.userProfile.getStringValue(SystemStrings.str_gameplayMode.String);
             if (!Str.isNullOrEmpty(gameplayMode)) {
-                GameContext.setGameplayMode(gameplayMode, false);
+                GameContext.setWell(gameplayMode, false);
             } else {
-                GameContext.setGameplayMode(GameContext.getGameplayMode(0), false);
+                GameContext.setWell(GameContext.getWellName(0), false);
             }
             
             applyGameplayCoefficients();
@@ -576,7 +576,7 @@ namespace ni.core
             if (GameContext.userProfile.hasCurrentPlayer()) {
                 GameplayCoefficientsManager.reset();
                 
-                JsonSerializer gameplayCoefficientsSerializer = GameContext.userProfile.getPropertyAsJsonSerializer(GameContext.getGameplayMode().String + "GameplayCoefficients");
+                JsonSerializer gameplayCoefficientsSerializer = GameContext.userProfile.getPropertyAsJsonSerializer(GameContext.gameMode().String + "GameplayCoefficients");
                 if (gameplayCoefficientsSerializer != null) {
                     GameplayCoefficientsManager.unserialize(gameplayCoefficientsSerializer);
                 }
@@ -814,7 +814,7 @@ namespace ni.core
                     }
                 }
             }
-            GameContext.updateCamera();
+            GameContext.updateTasks();
             FrameUpdater.update();
             GameContext.windowManager.update();
             TweenManager.update();
@@ -915,7 +915,7 @@ namespace ni.core
 
         public void processComics(Comics comics, VoidAction completed)
         {
-            if(GameContext.isTutorialMode()) {
+            if(GameContext.isEditorMode()) {
                 completed();
                 return;
             }
@@ -925,7 +925,7 @@ namespace ni.core
 
         public void processForeword(Str levelName, VoidAction completed)
         {
-            if(GameContext.isTutorialMode()) {
+            if(GameContext.isEditorMode()) {
                 completed();
                 return;
             }
@@ -944,7 +944,7 @@ namespace ni.core
 
         public void processAfterword(Str levelName, VoidAction completed)
         {
-            if(GameContext.isTutorialMode()) {
+            if(GameContext.isEditorMode()) {
                 completed();
                 return;
             }

@@ -868,7 +868,7 @@ namespace Editor {
             ClearAll ();
 
             DebugTools.CloseMeshAnimatorEditor ();
-            GameContext.createMainActivity (false);
+            GameContext.setMeshEditorMode (false);
             GameContext.levelManager.loadLevelOrWindow (GameContext.levelManager.getPreviousStatePath (), 0);
             this.destroy ();
         }
@@ -960,7 +960,7 @@ namespace Editor {
         }
 
         private void onMouseClickEvent (ni.ui.MouseClickEvent e){
-            if (GameContext.isEditorInputEnabled ()) {
+            if (GameContext.isMeshEditorMode ()) {
                 if (!GameContext.windowManager.isAnyAltPressed() && !GameContext.windowManager.isAnyControlPressed()) {
                     if (GameContext.windowManager.isRaycastHitsEmpty() || !e.isLeftButtonClick) {
                         ClearSelection((mySelectedObjects.Count != 0));

@@ -91,7 +91,7 @@ namespace Editor
             LayerState.ResetLayerFlags();
             GameContext.eventRouter.registerListener<SceneLoadedEvent>(event_ =>
             {
-                if (GameContext.isLevelClass())
+                if (GameContext.isEditorMode())
                 {
                     DebugTools.GetLevelEditor().SetTechnicalUiVisible(LevelEditorConfig.GetBool("ShowTechnicalUI", true));
                 }
@@ -99,7 +99,7 @@ namespace Editor
             IListenerHolder rubberBandListener = GameContext.eventRouter.registerListener<RubberBandSelectionEvent>(OnRubberBandSelection);
             IListenerHolder clickOnDotListener = GameContext.eventRouter.registerListener<DotSelectedEvent>(event_ =>
             {
-                if (!GameContext.isLevelClass() || myIsMovingLevel)
+                if (!GameContext.isEditorMode() || myIsMovingLevel)
                 {
                     return;
                 }
@@ -128,7 +128,7 @@ namespace Editor
             });
             BoolFunc canRunShortcut = () =>
             {
-                if (myIsMovingLevel || GameContext.TEXT_INPUT_MODE || !GameContext.isLevelClass())
+                if (myIsMovingLevel || GameContext.TEXT_INPUT_MODE || !GameContext.isEditorMode())
                 {
                     return false;
                 }
@@ -350,7 +350,7 @@ namespace Editor
                 LevelObject.getLevelObject().transform.localPosition = new Vector3(0f, 0f, LevelObject.getLevelObject().transform.localPosition.z);
             }, () =>
             {
-                return GameContext.isLevelClass() && !myIsMovingLevel;
+                return GameContext.isEditorMode() && !myIsMovingLevel;
             }, true);
             GameContext.shortcutManager.registerShortcutAction(strShortcutCameraZoomOut, () =>
             {
@@ -366,7 +366,7 @@ namespace Editor
                 }, "BuildGraphJob", false, 0);
             }, () =>
             {
-                return GameContext.isLevelClass() && !myIsMovingLevel;
+                return GameContext.isEditorMode() && !myIsMovingLevel;
             }, true);
             GameContext.shortcutManager.registerShortcutAction(strShortcutCameraZoomIn, () =>
             {
@@ -378,7 +378,7 @@ namespace Editor
                 }, "BuildGraphJob", false, 0);
             }, () =>
             {
-                return GameContext.isLevelClass() && !myIsMovingLevel;
+                return GameContext.isEditorMode() && !myIsMovingLevel;
             }, true);
         }
 
@@ -832,8 +832,8 @@ namespace Editor
                 string path = GameContext.getDataFolderPath() + "/editor/tempLevel/" + undoSnapshots[num - 1].ToString();
                 path += "/level.txt";
                 SelectionManager.DeselectAll(this, false);
-                GameContext.setLevelClass(false);
-                GameContext.isGameLoaded(true);
+                GameContext.setMeshEditorMode(false);
+                GameContext.setEditorMode(true);
                 GameContext.levelManager.loadLevelAsync(Str.create(path), 0, false, true);
                 IListenerHolder holder = null;
                 int levelNum = LevelObject.getLevelObject().getLevelNum();
@@ -857,8 +857,8 @@ namespace Editor
                 string path = GameContext.getDataFolderPath() + "/editor/tempLevel/" + num.ToString();
                 path += "/level.txt";
                 SelectionManager.DeselectAll(this, false);
-                GameContext.setLevelClass(false);
-                GameContext.isGameLoaded(true);
+                GameContext.setMeshEditorMode(false);
+                GameContext.setEditorMode(true);
                 GameContext.levelManager.loadLevelAsync(Str.create(path), 0, false, true);
                 IListenerHolder holder = null;
                 int levelNum = LevelObject.getLevelObject().getLevelNum();
@@ -979,7 +979,7 @@ namespace Editor
                 SaveSnapshot(true);
             }, () =>
             {
-                if (GameContext.isLevelClass() && GameContext.windowManager.isAnyControlPressed() == false && GameContext.windowManager.isAnyShiftPressed() == false && GameContext.windowManager.isAnyAltPressed() == false)
+                if (GameContext.isEditorMode() && GameContext.windowManager.isAnyControlPressed() == false && GameContext.windowManager.isAnyShiftPressed() == false && GameContext.windowManager.isAnyAltPressed() == false)
                 {
                     levelEditorMainWindow.ShowObjectInfo(entity_);
                 }
@@ -1059,7 +1059,7 @@ namespace Editor
             SelectionManager.ClearSelection();
             ClearSelectedDot();
             myIsSaveLevelAllowed = true;
-            if (GameContext.isLevelClass())
+            if (GameContext.isEditorMode())
             {
                 myEditorScale = 1f;
                 ManuscriptEngine.allowExecution(false);
@@ -1112,8 +1112,8 @@ namespace Editor
                 EnterEditor();
             });
             SelectionManager.DeselectAll(this, false);
-            GameContext.setLevelClass(false);
-            GameContext.isGameLoaded(true);
+            GameContext.setMeshEditorMode(false);
+            GameContext.setEditorMode(true);
             GameContext.levelManager.addState(Str.create("Data/Levels/level" + LevelObject.getLevelObject().getLevelNum().ToString("D3")));
             GameContext.levelManager.loadLevelAsync(GameContext.levelManager.getPreviousStatePath(), 0, false, false);
         }
@@ -1121,10 +1121,10 @@ namespace Editor
         public void LoadTempLevel()
         {
             SelectionManager.DeselectAll(this, false);
-            GameContext.setLevelClass(false);
+            GameContext.setMeshEditorMode(false);
             if (LevelObject.getLevelObject() != null)
             {
-                GameContext.isGameLoaded(true);
+                GameContext.setEditorMode(true);
                 GameContext.levelManager.loadLevelAsync(Str.create("Data/Levels/tempLevel"), 0, true, false);
                 IListenerHolder holder = null;
                 holder = GameContext.eventRouter.registerListener<SceneLoadedEvent>(event_ =>
@@ -1195,7 +1195,7 @@ namespace Editor
         {
             SelectionManager.SuppressEvents(false);
             SelectionManager.DeselectAll(this, false);
-            GameContext.isGameLoaded(false);
+            GameContext.setEditorMode(false);
             EnterEditor();
         }
 
@@ -1812,7 +1812,7 @@ namespace Editor
 
         private void OnMouseClick(MouseClickEvent event_)
         {
-            if (!GameContext.isLevelClass() || myIsMovingLevel)
+            if (!GameContext.isEditorMode() || myIsMovingLevel)
             {
                 return;
             }
@@ -1840,7 +1840,7 @@ namespace Editor
             {
                 return;
             }
-            if (!GameContext.isLevelClass() || myIsMovingLevel)
+            if (!GameContext.isEditorMode() || myIsMovingLevel)
             {
                 return;
             }

@@ -327,7 +327,7 @@ namespace ni.game.based
 
 		public void createWeatherEffects()
 		{
-			if (GameContext.isInLaunchMode()) return;
+			if (GameContext.isEditorMode()) return;
 			if (myStartValues == null) return;
 			if (myWeatherObject != null)
 			{
@@ -487,7 +487,7 @@ namespace ni.game.based
 
 			TweenManager.addTween(tweenGroup);
 
-			if (!GameContext.isInEditorMode())
+			if (!GameContext.isEditorMode())
 			{
 				tweenGroup.add(new VoidHandler(() =>
 				{
@@ -551,7 +551,7 @@ namespace ni.game.based
 
 			TweenManager.addTween(tweenGroup);
 
-			if (!GameContext.isInEditorMode())
+			if (!GameContext.isEditorMode())
 			{
 				tweenGroup.add(new VoidHandler(() =>
 				{
@@ -597,7 +597,7 @@ namespace ni.game.based
 		{
 			listenEvents((GameplayPauseEvent evt) =>
 			{
-				if (GameContext.isInLaunchMode()) return;
+				if (GameContext.isEditorMode()) return;
 
 				if (GameTime.IsPausedByApplicationFocus() || GameTime.IsPausedByApplicationPause())
 				{

@@ -85,7 +85,7 @@ namespace ni.game.based
             SpotManager.buildGraph(myGraph);
 
             if (myTechnicalObject != null) myTechnicalObject.destroy();
-            if (GameContext.isMapEditor())
+            if (GameContext.isEditorMode())
             {
                 myTechnicalObject = BaseObject.createObject<BaseObject>(null);
                 myTechnicalObject.name = "Technical Layer";
@@ -360,7 +360,7 @@ namespace ni.game.based
 
             GameContext.jobProcessor.Schedule(0, () => initAfterLoading(), "initAfterLoading");
 
-            if (!GameContext.isMapEditor())
+            if (!GameContext.isEditorMode())
             {
                 listenEvents<LayerChangedEvent>((evt) => myLevelObjects.processLayerChangedEvent(evt));
             }
@@ -409,7 +409,7 @@ namespace ni.game.based
                     for (int j = 0; j < objectsArray.size(); j++)
                     {
                         JsonSerializer entityJson = objectsArray.getItem(j);
-                        bool isEEDataEditor = GameContext.isMapEditor();
+                        bool isEEDataEditor = GameContext.isEditorMode();
                         Str type = entityJson.getStr("type");
 
                         if (!isEEDataEditor && type == SystemStrings.str_spot)
@@ -662,7 +662,7 @@ namespace ni.game.based
             if (tc != null)
             {
                 tc.SetEnableAtRuntime(enableAtRuntime);
-                temp.setEnabled(GameContext.isMapEditor() ? true : enableAtRuntime);
+                temp.setEnabled(GameContext.isEditorMode() ? true : enableAtRuntime);
 
                 tc.SetStopAnimationOnLoad(stopAnimation);
 
@@ -746,7 +746,7 @@ namespace ni.game.based
 
                 // При первом запуске в редакторе нам нельзя трогать объекты, крутить анимации и вообще что-либо делать
                 // Пока tween не поставлен на рестар (в unload) - проигрывалась бы долгая анимация
-                if (!GameContext.isMapEditor() && !entityJson.getBool("isDecor", false))
+                if (!GameContext.isEditorMode() && !entityJson.getBool("isDecor", false))
                 {
                     myEntitiesForBinding.add(entity);
                 }

@@ -147,7 +147,7 @@ namespace rescueteam.ui
 
 			cancelTimeProgressbarUpdateJob();
 
-			if (GameContext.isLevelLoaded())
+			if (level != null)
 			{
 				myLastTimeStars = 3;
 
@@ -155,7 +155,7 @@ namespace rescueteam.ui
 				{
 					if (level != null && myTimeProgressBar != null)
 					{
-						float playedTime = GameContext.getCurrentLevelTime();
+						float playedTime = GameContext.getLevelTime();
 						float newValue = myTimeProgressBar.getMaxValue() - playedTime;
 
 						if (newValue <= 0.066666f * myTimeProgressBar.getMaxValue())		// осталось 6.66666666% времени

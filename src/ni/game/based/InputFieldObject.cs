@@ -40,6 +40,12 @@ namespace ni.game.based
             listenEvents<KeyDownEvent>(onKeyDown);
         }
 
+        /// <summary>Whether a field has the keys (GameContext.TEXT_INPUT_MODE).</summary>
+        public static bool isAnyFocused()
+        {
+            return ourFocused != null && ourFocused.isActiveDeeply();
+        }
+
         public string getText()
         {
             return myText;

@@ -79,7 +79,7 @@ namespace rescueteam.ui
                 }
             }
 
-            var profileId = GameContext.getCurrentProfileId().String;
+            var profileId = GameContext.gameMode().String;
 
             if(GameContext.userProfile.getIntValue(profileId + "_EVIDENCE_COUNT") < foundEvidenceCount)
             {

@@ -386,7 +386,7 @@ namespace ni.game.logic.features
 		{
 			if(base.canDoActions(entity))
 			{
-				if(!GameContext.isMulti())
+				if(!GameContext.getSimulationMode())
 				{
 					for(int i = 0; i < myActorRoles.Count; i++)
 					{

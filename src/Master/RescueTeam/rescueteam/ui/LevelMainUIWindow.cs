@@ -244,16 +244,16 @@ namespace rescueteam.ui
                 null,
                 false);
             myLevelMenuPopup.hideNow();
-            GameContext.addToLevelMainWindow(myLevelMenuPopup);
+            GameContext.addObject(myLevelMenuPopup);
             
             RescueTeamLevelInfoPopup = BaseObject.createObject<RescueTeamLevelInfoPopup>(null, true);
             RescueTeamLevelInfoPopup.hideNow();
-            GameContext.addToLevelMainWindow(RescueTeamLevelInfoPopup);
+            GameContext.addObject(RescueTeamLevelInfoPopup);
             
             myGameplayListeners = new List<IListenerHolder>();
             myGameplayTweens = new List<ITweener>();
             
-            if (!GameContext.hasLevel())
+            if (!GameContext.isEditorMode())
             {
                 initListeners();
             }
@@ -277,7 +277,7 @@ namespace rescueteam.ui
             
             listenEvents<LevelLoadedEvent>(delegate(LevelLoadedEvent evt)
             {
-                if (!GameContext.hasLevel())
+                if (!GameContext.isEditorMode())
                 {
                     initListeners();
                 }

@@ -452,8 +452,8 @@ namespace App
                 CloseLevelEditor();
             }
             OpenLevelEditor(levelMode);
-            GameContext.a(false);
-            GameContext.A(true);
+            GameContext.setMeshEditorMode(false);
+            GameContext.setEditorMode(true);
             GameContext.levelManager.loadLevelAsync(str, 0, false, false);
         }
 
@@ -516,7 +516,7 @@ namespace App
                 SpotManager.showSpots(!SpotManager.isSpotsVisible());
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -527,7 +527,7 @@ namespace App
                 myBotPlayer.Tick();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false, null));
         }
 
@@ -546,7 +546,7 @@ namespace App
                 }
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -573,7 +573,7 @@ namespace App
                 }, "edit window");
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -591,7 +591,7 @@ namespace App
                 }
             }), new BoolFunc(delegate
             {
-                return GameContext.D();
+                return GameContext.isEditorMode();
             }), false);
         }
 
@@ -602,7 +602,7 @@ namespace App
                 GameTime.SetPausedByCheatManager(!GameTime.IsPausedByCheatManager());
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -613,7 +613,7 @@ namespace App
                 ClearResources();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -624,7 +624,7 @@ namespace App
                 GameContext.getApp().addGlobalResource();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -635,7 +635,7 @@ namespace App
                 ToggleUI();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -660,7 +660,7 @@ namespace App
                 }
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -671,7 +671,7 @@ namespace App
                 ShowResourcesBalancePanel();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -682,7 +682,7 @@ namespace App
                 ShowWeatherParamsPanel();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -699,7 +699,7 @@ namespace App
                 ni.camera.CameraUtils.setMainCameraSaturation(mainCameraSaturation);
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -710,7 +710,7 @@ namespace App
                 ni.camera.CameraUtils.adjustBetween_21x9_And_4x3(GameContext.getCamera(), halfScreenHeight);
             }), new BoolFunc(delegate
             {
-                return GameContext.D();
+                return GameContext.isEditorMode();
             }), false);
         }
 
@@ -724,7 +724,7 @@ namespace App
                 }, false));
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -738,7 +738,7 @@ namespace App
                 }, false));
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -757,7 +757,7 @@ namespace App
                 }
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -781,7 +781,7 @@ namespace App
                 }
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -792,7 +792,7 @@ namespace App
                 GameTime.SetGameplayTimeScale(1f);
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -813,7 +813,7 @@ namespace App
                 }, "gameplay step");
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -824,7 +824,7 @@ namespace App
                 SpotManager.unblockAllSpots();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -835,7 +835,7 @@ namespace App
                 FireLevelCompletedTrigger();
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -846,7 +846,7 @@ namespace App
                 AddGameplayResources(true);
             }), new BoolFunc(delegate
             {
-                return !GameContext.D();
+                return !GameContext.isEditorMode();
             }), false);
         }
 
@@ -854,7 +854,7 @@ namespace App
         {
             GameContext.eventRouter.registerListener<ni.ui.KeyDownEvent>(delegate (ni.ui.KeyDownEvent keyDownEvent)
             {
-                if (GameContext.D() && myLevelEditor != null)
+                if (GameContext.isEditorMode() && myLevelEditor != null)
                 {
                     myLevelEditor.OnKeyDown(keyDownEvent);
                 }

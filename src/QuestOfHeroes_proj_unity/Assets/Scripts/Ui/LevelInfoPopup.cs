@@ -991,9 +991,9 @@ namespace ni.ui
 		{
 			listenEvents<LevelLoadedEvent>(evt =>
 			{
-				enablePopup(!GameContext.isEditor()); // enable only if we are on play mode level
+				enablePopup(!GameContext.isEditorMode()); // enable only if we are on play mode level
 				cleanUp();
-				myListenEvents = !GameContext.isEditor(); // listen events only if we are on play mode level
+				myListenEvents = !GameContext.isEditorMode(); // listen events only if we are on play mode level
 			});
 			listenEvents<LevelUnLoadedEvent>(evt =>
 			{

@@ -88,7 +88,7 @@ namespace rescueteam.ui
 					});
 				}else{
 					if(GameSettings.CollectorsEdition () && levelNum==GameSettings.LevelsNumber()
-						&& !GameContext.userProfile.containsKey(GameContext.getAppId()+"_EXTRA_UNLOCKING_SHOWN")){
+						&& !GameContext.userProfile.containsKey(GameContext.gameMode()+"_EXTRA_UNLOCKING_SHOWN")){
 						myNextButton.BUTTON_ACTION="GOTO_MENU";
 						myNextButton.addListener(delegate(NIButtonBaseMesh btn) {
 							hideNow();

@@ -132,7 +132,7 @@ namespace rescueteam.logic
 
 		public static bool isShopItemPurchased(int itemNum)
 		{
-			return GameContext.userProfile.hasFlagValue(GameContext.getCurrentLocationName()?.ToString() + "_SHOP_ITEM_PURCHASED_" + itemNum);
+			return GameContext.userProfile.hasFlagValue(GameContext.gameMode()?.ToString() + "_SHOP_ITEM_PURCHASED_" + itemNum);
 		}
 
 		public static Str getRandomIdleSequence(ForwardingEntity entity)
@@ -167,12 +167,12 @@ namespace rescueteam.logic
 
 		public static bool isEvidenceWasShown(int evidenceIndex)
 		{
-			return GameContext.userProfile.hasFlagValue(GameContext.getCurrentLocationName()?.ToString() + "_EVIDENCE_SHOWN_" + evidenceIndex, false);
+			return GameContext.userProfile.hasFlagValue(GameContext.gameMode()?.ToString() + "_EVIDENCE_SHOWN_" + evidenceIndex, false);
 		}
 		
 		public static void setEvidenceTagShown(int evidenceIndex)
 		{
-			GameContext.userProfile.putBoolValue(GameContext.getCurrentLocationName()?.ToString() + "_EVIDENCE_SHOWN_" + evidenceIndex, true);
+			GameContext.userProfile.putBoolValue(GameContext.gameMode()?.ToString() + "_EVIDENCE_SHOWN_" + evidenceIndex, true);
 		}
 
 		
@@ -184,24 +184,24 @@ namespace rescueteam.logic
 
 		public static bool isCriminalTagFound(int criminalTagIndex)
 		{
-			return GameContext.userProfile.hasFlagValue(GameContext.getCurrentLocationName()?.ToString() + "_CRIMINAL_TAG_FOUND_" + criminalTagIndex, false);
+			return GameContext.userProfile.hasFlagValue(GameContext.gameMode()?.ToString() + "_CRIMINAL_TAG_FOUND_" + criminalTagIndex, false);
 		}
 
 		public static bool isCriminalTagWasShown(int criminalTagIndex)
 		{
-			return GameContext.userProfile.hasFlagValue(GameContext.getCurrentLocationName()?.ToString() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex, false);
+			return GameContext.userProfile.hasFlagValue(GameContext.gameMode()?.ToString() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex, false);
 		}
 
 		public static void setCriminalTagShown(int criminalTagIndex)
 		{
-			GameContext.userProfile.putBoolValue(GameContext.getCurrentLocationName()?.ToString() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex, true);
+			GameContext.userProfile.putBoolValue(GameContext.gameMode()?.ToString() + "_CRIMINAL_TAG_SHOWN_" + criminalTagIndex, true);
 		}
 
 		public static void setTotalCoinsText(TextObjectTMP textObject)
 		{
 			if(textObject != null)
 			{
-				int value = GameContext.userProfile.getIntValue(GameContext.getCurrentLocationName()?.ToString() + "_SHOP_POINTS");
+				int value = GameContext.userProfile.getIntValue(GameContext.gameMode()?.ToString() + "_SHOP_POINTS");
 				textObject.setTextAsIs(StringUtils.formatInt(value));
 			}
 		}

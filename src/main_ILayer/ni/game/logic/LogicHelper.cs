@@ -38,7 +38,7 @@ namespace ni.game.logic
 			{
 				if (!GameSettings.DebugMode() || !GameSettings.CheatMode())
 				{
-					result = GameContext.userProfile.hasFlagValue(GameContext.getGameName() + "_COMPLETED_LEVEL_" + GameSettings.LevelsNumber());
+					result = GameContext.userProfile.hasFlagValue(GameContext.gameMode() + "_COMPLETED_LEVEL_" + GameSettings.LevelsNumber());
 				}
 			}
 			return result;
@@ -63,7 +63,7 @@ namespace ni.game.logic
 			int lastPassedLevel = 51;
 			for (int i = 51; i < 1000; i = i + 1)
 			{
-				if (!GameContext.userProfile.hasFlagValue(GameContext.getGameName() + "_COMPLETED_EXTRA_LEVEL_" + i))
+				if (!GameContext.userProfile.hasFlagValue(GameContext.gameMode() + "_COMPLETED_EXTRA_LEVEL_" + i))
 				{
 					break;
 				}
@@ -78,7 +78,7 @@ namespace ni.game.logic
 			int lastPassedLevel = 1;
 			for (int i = 1; i < 1000; i = i + 1)
 			{
-				if (!GameContext.userProfile.hasFlagValue(GameContext.getGameName() + "_COMPLETED_LEVEL_" + i))
+				if (!GameContext.userProfile.hasFlagValue(GameContext.gameMode() + "_COMPLETED_LEVEL_" + i))
 				{
 					break;
 				}
@@ -123,7 +123,7 @@ namespace ni.game.logic
 		public static int getFirstNotPassedLevel()
 		{
 			int lastPassedLevel = 1;
-			GameContext.getGameName();
+			GameContext.gameMode();
 			for (int i = 1; i < 1000; i = i + 1)
 			{
 				if (!isLevelWasCompletedFullNumber(i))
@@ -138,7 +138,7 @@ namespace ni.game.logic
 		//---------------------------------------------------
 		public static int getLevelToPlay()
 		{
-			Str gameName = GameContext.getGameName();
+			Str gameName = GameContext.gameMode();
 			if (LogicHelper.isExtraMode())
 			{
 				int lastPlayedExtraLevel = GameContext.userProfile.getIntValue(gameName + "_LAST_PLAYED_EXTRA_LEVEL");
@@ -243,7 +243,7 @@ namespace ni.game.logic
 		//---------------------------------------------------
 		public static bool isLevelWasCompletedFullNumber(int levelNum)
 		{
-			Str gameName = GameContext.getGameName();
+			Str gameName = GameContext.gameMode();
 			if (levelNum > 50)
 			{
 				return GameContext.userProfile.hasFlagValue(gameName + "_COMPLETED_EXTRA_LEVEL_" + levelNum);

@@ -49,7 +49,7 @@ namespace ni.utils.debug {
         private static string filePath {
             get {
                 if (string.IsNullOrEmpty(_filePath)) {
-                    _filePath = GameContext.GetPublicStoragePath() + "/debugConfig.txt";
+                    _filePath = GameContext.getDataFolderPath() + "/debugConfig.txt";
                 }
                 return _filePath;
             }

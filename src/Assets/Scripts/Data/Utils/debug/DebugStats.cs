@@ -75,7 +75,7 @@ namespace ni.utils.debug {
                                     + GameSettings.ExtraLevelsNumber() + GameSettings.TestLevelsNumber) {
                 nextLevel = 1;
             }
-            GameContext.GetLevelPlayer().playLevel(string.Empty + nextLevel);
+            GameContext.getApp().playLevel(string.Empty + nextLevel);
         }
     
         private static void openPrevLevel() {
@@ -89,12 +89,12 @@ namespace ni.utils.debug {
                 prevLevel = GameSettings.LevelsNumber() + GameSettings.ExtraLevelsNumber() + 
                             GameSettings.TestLevelsNumber;
             }
-            GameContext.GetLevelPlayer().playLevel(string.Empty + prevLevel);
+            GameContext.getApp().playLevel(string.Empty + prevLevel);
         }
         
         private void OnGUI() {
             GUI.Label(myBuildVersionRect, "Build: " + GameContext.buildVersion, getStyle());
-            if (!GameContext.IsReleaseMode() && LevelManager.InLevel) {
+            if (GameSettings.DebugMode() && LevelManager.InLevel) {
                 if (GUI.Button(PrevRect, "Prev")) {
                     openPrevLevel();
                 }
@@ -118,7 +118,7 @@ namespace ni.utils.debug {
             GUI.Label(TweensRect, "Tweens: " + TweenManager.GetTweenCount().ToString(), getStyle());
             GUI.Label(ScriptRect, "Scripts: " + ManuscriptEngine.getCount().ToString(), getStyle());
             GUI.Label(JobsRect, "Jobs: " + GameContext.jobProcessor.GetCount().ToString(), getStyle());
-            GUI.Label(LevelTimeRect, "LevelTime: " + StringUtils.millisecondsToTimeString((int)GameContext.GetLevelTime()), getStyle());
+            GUI.Label(LevelTimeRect, "LevelTime: " + StringUtils.millisecondsToTimeString((int)GameContext.getLevelTime()), getStyle());
             GUI.Label(VertexRect, "Vertexes: " + totalVertexes.ToString(), getStyle());
             GUI.Label(TrianglesRect, "Triangles: " + totalTriangles.ToString(), getStyle());
             GUI.Label(VideoMemoryRect, "Video Mem: " + SystemInfo.graphicsMemorySize.ToString(), getStyle());

@@ -21,7 +21,7 @@ namespace rescueteam.ui.extra
         private static readonly Str str_DataWindows_ExtraBoxArtView = Str.create("Data/Windows/ExtraBoxArtView");
         private static readonly Str str_DataWindows_ExtraBoxFbiFile = Str.create("Data/Windows/ExtraBoxFbiFile");
         public const int collectionsCount = 100;
-        public static string EXTRA_CONTENT_SAVES_PATH = GameContext.getUserDataPath() + "/Extra Content";
+        public static string EXTRA_CONTENT_SAVES_PATH = GameContext.getDataFolderPath() + "/Extra Content";
         private static List<Str> myButtonsNames = new List<Str> { Str.create("GuideButton"), Str.create("ConceptArtButton"), Str.create("MusicButton"), Str.create("BiographyButton"), Str.create("CollectionButton") };
         private NISlideAreaNew mySlider;
 
@@ -438,7 +438,7 @@ namespace rescueteam.ui.extra
 
             for (int i = collectionsCount; i >= 1; i--)
             {
-                var needShow = GameContext.userProfile.hasFlagValue(GameContext.getProfileName() + "_gmextrasectwoitm_found_" + i, false);
+                var needShow = GameContext.userProfile.hasFlagValue(GameContext.gameMode() + "_gmextrasectwoitm_found_" + i, false);
                 
                 BaseObject gmextrasectwoitm = getChildByName<BaseObject>("gmextrasectwoitm" + i);
                 if (gmextrasectwoitm != null)

@@ -80,7 +80,7 @@ namespace rescueteam.ui
             if (myMapInfoPopup == null) {
                 myMapInfoPopup = createObject<MapInfoPopup>();
                 myMapInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(), 0.25f);
-                GameContext.addWindow(myMapInfoPopup);
+                GameContext.addObject(myMapInfoPopup);
             }
 
             myMapInfoPopup.hidePopup(true);
@@ -90,7 +90,7 @@ namespace rescueteam.ui
             if (myBonusButtonInfoPopup == null) {
                 myBonusButtonInfoPopup = createObject<BonusButtonInfoPopup>();
                 myBonusButtonInfoPopup.initialize(GameConfig.MapInfoPopupShowTimeout(), GameConfig.MapInfoPopupHideTimeout(), 0.25f);
-                GameContext.addWindow(myBonusButtonInfoPopup);
+                GameContext.addObject(myBonusButtonInfoPopup);
             }
 
             myBonusButtonInfoPopup.hidePopup(true);
@@ -177,7 +177,7 @@ namespace rescueteam.ui
                     if (!myIsPlayButtonPressed) {
                         myIsPlayButtonPressed = true;
                         lockAllButtons();
-                        (GameContext.getManager() as RescueTeamBootManager).playLevel(LogicHelper.getLevelToPlay().ToString());
+                        (GameContext.getApp() as RescueTeamBootManager).playLevel(LogicHelper.getLevelToPlay().ToString());
                     }
                 });
             }

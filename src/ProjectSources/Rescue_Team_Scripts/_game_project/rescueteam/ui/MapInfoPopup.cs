@@ -53,7 +53,7 @@ namespace rescueteam.ui
                 text = string.Format(GameContext.locale.LocalizeKey(LEVEL_PLAYED_TIMES), StringUtils.formatInt(playedTimesCount));
 
                 myPlayedTime.Text.setText(text);
-                if (GameContext.hasBestTimes())
+                if (GameContext.isTimeMode())
                 {
                     string t = string.Format(GameContext.locale.LocalizeKey(best_time_with_value), StringUtils.millisecondsToMMSSTimeString(GameContext.userProfile.getIntValue(mode + "_BEST_TIME_LEVEL_" + levelNumber.ToString())));
                     myBestTime.Text.setText(t);

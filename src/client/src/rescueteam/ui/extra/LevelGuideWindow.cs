@@ -42,14 +42,14 @@ namespace rescueteam.ui.extra
 
 			setupNavigationButtons(levelNumber);
 			
-			Str locationName = GameContext.getCurrentLocationName();
+			Str locationName = GameContext.gameMode();
 			int starsAmount = GameContext.userProfile.getIntValue(locationName?.ToString() + "_STARS_LEVEL_" + levelNumber);
 			for (int i = 0; i < 3; i++)
 			{
 				getChildByName<MeshAnimatorObject>("Star" + i).setActive(i < starsAmount);
 			}
 			
-			if(GameContext.isAutoTesting())
+			if(GameContext.isTimeMode())
 			{
 				if(myGameDataModel == null)
 				{
@@ -62,7 +62,7 @@ namespace rescueteam.ui.extra
 				if(levelData != null) 
 				{
 					threeStarLevelTime = (levelData.ThreeStarsLevelTime - 1) * 1000;
-					if(GameContext.getCurrentLocationName() == RescueTeamStrings.str_newbie)
+					if(GameContext.gameMode() == RescueTeamStrings.str_newbie)
 					{
 						threeStarLevelTime += GameConfig.NewbieMode3StarsExtraTime;
 					}

@@ -138,7 +138,7 @@ namespace rescueteam.logic.actions {
                 }
             }, true);
             this.myProgressbarTween.SetCallback(delegate ()  {
-                if (GameContext.GetGameMode() != RescueTeamStrings.str_relax) {
+                if (GameContext.gameMode() != RescueTeamStrings.str_relax) {
                     this.myProgressbarControl.setActive(false);
                     if (this.mySceneBeforeCredits) {
                         GameContext.eventRouter.fireEvent(new ni.game.logic.TriggerCompletedEvent("startSceneBeforeCredits", null));
@@ -269,7 +269,7 @@ namespace rescueteam.logic.actions {
                 res = (int)(res * GameConfig.ShopItem3Coeff);
             }
 
-            if (GameContext.GetGameMode() == RescueTeamStrings.str_relax) {
+            if (GameContext.gameMode() == RescueTeamStrings.str_relax) {
                 res = res * 2;
             }
 

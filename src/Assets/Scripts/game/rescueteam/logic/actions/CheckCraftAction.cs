@@ -21,7 +21,7 @@ namespace rescueteam.logic.actions {
 
             string costStr = json.getString("cost", "");
             if (costStr.StartsWith("#")) {
-                costStr = GameContext.GetStrSource().getStrSourceConstant(costStr.Substring(1)).String;
+                costStr = GameContext.getApp().getStrSourceConstant(costStr.Substring(1)).String;
             }
 
             if (!String.IsNullOrEmpty(costStr)) {
@@ -36,7 +36,7 @@ namespace rescueteam.logic.actions {
 
             string resStr = json.getString("result", "");
             if (resStr.StartsWith("#")) {
-                resStr = GameContext.GetStrSource().getStrSourceConstant(resStr.Substring(1)).String;
+                resStr = GameContext.getApp().getStrSourceConstant(resStr.Substring(1)).String;
             }
             if (!String.IsNullOrEmpty(resStr)) {
                 string[] ress = resStr.Split(';');

@@ -1,0 +1,28 @@
+using Tweening;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Tests that move the game's clock, run apart from the others.</summary>
+    [CollectionDefinition("GameTime", DisableParallelization = true)]
+    public class GameTimeCollection
+    {
+    }
+
+    [Collection("GameTime")]
+    public class ContextTests
+    {
+        [Fact]
+        public void LevelTimeStandsWhileGameplayIsPaused()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            GameContext.startLevelTime();
+            GameTime.UpdateDeltaTime(start + 2f);
+            GameTime.SetPausedByPauseWindow(true);
+            GameTime.UpdateDeltaTime(start + 5f);
+            GameTime.SetPausedByPauseWindow(false);
+            GameTime.UpdateDeltaTime(start + 6f);
+            Assert.InRange(GameContext.getLevelTime(), 2999f, 3001f);
+        }
+    }
+}
