@@ -2,6 +2,7 @@ using System;
 using App;
 using Audio;
 using ni.game.based;
+using ni.ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -24,6 +25,8 @@ namespace Tweening
 
         /// <summary>Whether a text field has the keys: shortcuts keep off meanwhile.</summary>
         public static bool TEXT_INPUT_MODE => InputFieldObject.isAnyFocused();
+
+        public static readonly CursorManager cursorManager = new CursorManager();
 
         /// <summary>Advances the game time and runs the jobs that are due; called once a frame.</summary>
         public static void updateTasks()
