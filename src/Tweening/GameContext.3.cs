@@ -58,7 +58,7 @@ namespace Tweening
             return myWells.IndexOf(myGameMode);
         }
 
-        /// <summary>Sets the game mode played; saved in the player's profile when asked.</summary>
+        /// <summary>Sets the game mode played (saved in the player's profile when asked) and tells it (ExtraLockResetEvent).</summary>
         public static void setWell(Str mode, bool save)
         {
             myGameMode = mode;
@@ -66,6 +66,7 @@ namespace Tweening
             {
                 userProfile.putStringValue(SystemStrings.str_gameplayMode.String, mode.String);
             }
+            eventRouter.fireEvent(new ExtraLockResetEvent());
         }
 
         public static bool isTimeMode()
