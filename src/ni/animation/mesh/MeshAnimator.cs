@@ -479,20 +479,7 @@ namespace ni.animation.mesh
             {
                 return;
             }
-            if (!myComposite && frames.myFrames != null && frames.myFrames.Length > 0)
-            {
-                Frame picture = frames.myFrames[Mathf.Min(frame, frames.myFrames.Length - 1)];
-                if (myMode == Mode.Multiline)
-                {
-                    showMultiline(picture);
-                }
-                else
-                {
-                    myMesh.vertices = picture.vertices;
-                    myMesh.uv = picture.uv;
-                    myMesh.triangles = triangles;
-                }
-            }
+            showPicture();
             applyKeyFrames(frames, frame);
         }
 
@@ -689,12 +676,44 @@ namespace ni.animation.mesh
             return myMesh;
         }
 
-        /// <summary>Keeps in a level the frame an animation stands still on.</summary>
+        /// <summary>The left of the object's largest box as its transform data scales it (mirrored too).</summary>
+        public float getBoundsMinX(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Min(aabb.min.x * transformData.GetScaleX(), aabb.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxX(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Max(aabb.min.x * transformData.GetScaleX(), aabb.max.x * transformData.GetScaleX());
+        }
+
+        public float getBoundsMaxY(ObjectTransform transformData)
+        {
+            Bounds aabb = calculateMaxAABB();
+            return Mathf.Max(aabb.min.y * transformData.GetScaleY(), aabb.max.y * transformData.GetScaleY());
+        }
+
+        /// <summary>Keeps in a level the frame an animation stands still on and the fog layers.</summary>
         public void serializeExtra(JsonSerializer serializer)
         {
             if (!DeltaTimeUpdaterComponent.IsPlaying() && myFrameIndex != 0)
             {
                 serializer.add("frame", myFrameIndex);
+            }
+            if (myMode == Mode.FOW)
+            {
+                JsonSerializer.Array layers = serializer.addArray("fow");
+                for (int l = 0; l < myFOWLayers.Count; l++)
+                {
+                    byte[] alphas = new byte[myFOWLayers[l].Length];
+                    for (int v = 0; v < alphas.Length; v++)
+                    {
+                        alphas[v] = (byte)(myFOWLayers[l][v] * 255f);
+                    }
+                    layers.addItem().add("alphas", System.Convert.ToBase64String(alphas));
+                }
             }
         }
 
@@ -703,6 +722,22 @@ namespace ni.animation.mesh
             if (serializer.hasKey("frame"))
             {
                 setFrame(serializer.getInt("frame"));
+            }
+            JsonSerializer.Array layers = serializer.getArray("fow");
+            if (layers != null)
+            {
+                _sys_setMode(Mode.FOW);
+                _sys_setFOWInfo();
+                for (int l = 0; l < layers.size(); l++)
+                {
+                    addFOWLayer();
+                    byte[] alphas = System.Convert.FromBase64String(layers.getItem(l).getString("alphas"));
+                    for (int v = 0; v < alphas.Length && v < myFOWColors.Length; v++)
+                    {
+                        myFOWLayers[l][v] = alphas[v] / 255f;
+                    }
+                }
+                applyFOWColors();
             }
         }
     }

@@ -170,7 +170,7 @@ namespace ni.ui.borders {
 
                 part.TransformDataComponent.SetScaleX(scaleX);
                 part.TransformDataComponent.SetScaleY(scaleY);
-                part.TransformDataComponent.setWorldScaleDirty();
+                part.TransformDataComponent.ApplyTransform();
 
                 _myRealBorder.myPartScaleSignsX[partIndex] = scaleX;
                 _myRealBorder.myPartScaleSignsY[partIndex] = scaleY;
