@@ -6,9 +6,7 @@ using ni.game.logic.features;
 using ni.utils.math;
 using ni.utils.str;
 using ni.utils.debug;
-using ni.game.logic.enums;
 using Tweening;
-using ni.audio;
 
 namespace ni.ai.b3.nodes
 {

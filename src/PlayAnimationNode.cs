@@ -3,9 +3,6 @@ using EditorEvents;
 using Editor;
 using ni.animation.mesh;
 using ni.game.logic;
-using ni.game.logic.enums;
-using ni.gui;
-using ni.audio;
 using ni.utils.math;
 using Tweening;
 
@@ -24,9 +21,9 @@ public override NodeResult doJob(ForwardingEntity entity, Blackboard blackboard,
 {
 var blackBoardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
 
-if(blackBoardComponent.myBlackboard.B(SystemStrings.str_workingProcess) == DoWorkerActions.str_workerActionsComplete)
+if(blackBoardComponent.myBlackboard.get(SystemStrings.str_workingProcess) == DoWorkerActions.str_workerActionsComplete)
 {
-blackBoardComponent.myBlackboard.A(SystemStrings.str_workingProcess, str_workerAnimationRunning);
+blackBoardComponent.myBlackboard.set(SystemStrings.str_workingProcess, str_workerAnimationRunning);
 
 var meshAnimatorComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 var deltaTimeUpdaterComponent = entity.GetComponent<AnimationComponent>(AnimationComponent.index);
@@ -43,33 +40,33 @@ deltaTimeUpdaterComponent.StartPlaying();
 
 }, SequenceSwitchType.Normal);
 
-blackBoardComponent.myBlackboard.A(SystemStrings.str_idleCount, 0);
+blackBoardComponent.myBlackboard.set(SystemStrings.str_idleCount, 0);
 
 meshAnimatorComponent.Animator().setEndAnimationHook(() =>
 {
 var count = 0;
-if (blackBoardComponent.myBlackboard.a(SystemStrings.str_idleCount))
+if (blackBoardComponent.myBlackboard.containsKey(SystemStrings.str_idleCount))
 {
-count = (int) blackBoardComponent.myBlackboard.B(SystemStrings.str_idleCount);
+count = (int) blackBoardComponent.myBlackboard.get(SystemStrings.str_idleCount);
 }
 
 count++;
 if (count >= idle.idleCount)
 {
-blackBoardComponent.myBlackboard.A(SystemStrings.str_workingProcess, str_workerAnimationComplete);
-blackBoardComponent.myBlackboard.b(SystemStrings.str_idleCount);
+blackBoardComponent.myBlackboard.set(SystemStrings.str_workingProcess, str_workerAnimationComplete);
+blackBoardComponent.myBlackboard.remove(SystemStrings.str_idleCount);
 }
 else
 {
-blackBoardComponent.myBlackboard.A(SystemStrings.str_idleCount, count);
+blackBoardComponent.myBlackboard.set(SystemStrings.str_idleCount, count);
 }
 });
 }
 
-if (blackBoardComponent.myBlackboard.B(SystemStrings.str_workingProcess) == null
-|| blackBoardComponent.myBlackboard.B(SystemStrings.str_workingProcess) == str_workerAnimationComplete)
+if (blackBoardComponent.myBlackboard.get(SystemStrings.str_workingProcess) == null
+|| blackBoardComponent.myBlackboard.get(SystemStrings.str_workingProcess) == str_workerAnimationComplete)
 {
-blackBoardComponent.myBlackboard.b(SystemStrings.str_workingProcess);
+blackBoardComponent.myBlackboard.remove(SystemStrings.str_workingProcess);
 return NodeResult.Success;
 }
 

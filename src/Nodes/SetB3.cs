@@ -1,14 +1,10 @@
 using System.Runtime.CompilerServices;
 using ni.ai.b3.nodes;
 using ni.game.based;
-using ni.levels;
-using ni.leveleditor.globalproperties;
 using UnityEngine;
 using Collections;
 using EditorEvents;
 using Editor;
-using ni.game.logic.enums;
-using ni.utils.concurrency.async;
 using ni.utils.debug;
 using ni.utils.str;
 

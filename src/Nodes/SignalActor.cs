@@ -1,10 +1,8 @@
 using ni.ai.b3.nodes;
 using ni.game.based;
-using ni.levels;
 using UnityEngine;
 using EditorEvents;
 using Editor;
-using ni.utils.concurrency.async;
 
 namespace ni.ai.b3.nodes
 {

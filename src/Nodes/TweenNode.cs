@@ -2,17 +2,14 @@ using ni.ai.b3.nodes;
 using ni.game.based;
 using ni.utils.math;
 using ni.utils.debug;
-using ni.utils.memory;
 using UnityEngine;
 using Audio;
 using EditorEvents;
 using Editor;
 using ni.game.logic.actions;
-using ni.game.logic.enums;
 using ni.game.logic.features;
 using ni.utils.str;
 using Tweening;
-using Animator = ni.game.based.Animator;
 
 namespace ni.ai.b3.nodes
 {

@@ -1,11 +1,9 @@
-using ni.ai.b3.conditional;
 using ni.game.logic;
 using ni.game.units;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils.str;
-using ni.utils.bb;
 using ni.ai.b3;
 
 using EditorEvents;

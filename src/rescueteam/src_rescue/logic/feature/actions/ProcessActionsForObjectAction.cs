@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ni.ai.b3.conditional;
 using ni.game.logic;
 using ni.game.units;
 using ni.game.logic.actions;

@@ -6,7 +6,6 @@ using ni.game.units;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
-using ni.utils.graph;
 using ni.utils.math;
 using ni.utils.str;
 

@@ -1,6 +1,5 @@
 using System;
 
-using ni.ai.b3.conditional;
 using ni.game.logic;
 using ni.game.units;
 using ni.game.logic.actions;
@@ -9,7 +8,6 @@ using ni.serialization;
 using ni.utils.str;
 using ni.game.spots;
 using ni.game.logic.workqueue;
-using ni.utils.graph;
 using UnityEngine;
 using ni.animation.mesh;
 using ni.utils;

@@ -187,7 +187,7 @@ namespace ni.game.logic.workqueue
                 }
             
                 var blackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard;
-                blackboard.setVariable(SystemStrings.str_acceptedForWork,null);
+                blackboard.set(SystemStrings.str_acceptedForWork,null);
             }
         }
 
@@ -247,7 +247,7 @@ namespace ni.game.logic.workqueue
             addJobTarget(evt);
             
             var blackboard = evt.myEntity.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard;
-            blackboard.setVariable(SystemStrings.str_acceptedForWork,SystemStrings.str_acceptedForWork);
+            blackboard.set(SystemStrings.str_acceptedForWork,SystemStrings.str_acceptedForWork);
             
             List<Str> list = evt.getActorRoles();
             for (int i = 0; i < list.Count; i++)
@@ -451,7 +451,7 @@ namespace ni.game.logic.workqueue
             
             if (component != null)
             {
-                WorkRequest workRequest = component.myWorkRequest;
+                AddEntityToQueueEvent workRequest = component.myWorkRequest;
                 if (workRequest != null && component.myIsCancelled == false && workRequest.getActorData(workerRole).myResult == SystemStrings.str_bagResult)
                 {
                     FeatureBase actions = blackboardComponent.myBlackboard.get(SystemStrings.str_returnedToBase) as FeatureBase;
@@ -570,13 +570,13 @@ namespace ni.game.logic.workqueue
 
         public static void decWorker(Str workerRole,ForwardingEntity worker)
         {
-            Blackboard blackboard = worker.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard;
-            if (blackboard.isSet(SystemStrings.str_worker_parked))
+            var blackboard = worker.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard;
+            if (blackboard.containsKey(SystemStrings.str_worker_parked))
             {
                 getWorkersAtBaseSet(workerRole).Remove(worker);
                 getWorkersOutOfBaseSet(workerRole).Add(worker);
 
-                blackboard.unsetVariable(SystemStrings.str_worker_parked);
+                blackboard.remove(SystemStrings.str_worker_parked);
             }
             GameContext.eventRouter.fireEvent(new WorkersAmountAtBaseChangedEvent(workerRole,getWorkersAtBaseCount(workerRole)));
         }
