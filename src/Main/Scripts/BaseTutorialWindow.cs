@@ -133,7 +133,7 @@ namespace ni.game.tutorial
             setBoxPosition();
             if (myTooltipMainWindowAsMeshAnimator != null)
             {
-                MoveAnimator.animate(myTooltipMainWindowAsMeshAnimator, myTooltipMainWindowAsMeshAnimator.transform.localPosition, null);
+                MoveAnimator.moveTo(myTooltipMainWindowAsMeshAnimator, myTooltipMainWindowAsMeshAnimator.transform.localPosition, null);
             }
         }
 
