@@ -59,13 +59,13 @@ namespace CameraEffects
       {
         return;
       }
-      MeshAnimationComponent meshAnimation = entity.a<MeshAnimationComponent>(MeshAnimationComponent.index);
+      MeshAnimationComponent meshAnimation = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
       if (meshAnimation == null)
       {
         return;
       }
-      NameComponent nameComponent = SelectionManager.GetSingleSelected().a<NameComponent>(NameComponent.index);
-      ObjectTransform objectTransform = entity.a<ObjectTransform>(ObjectTransform.index);
+      NameComponent nameComponent = SelectionManager.GetSingleSelected().GetComponent<NameComponent>(NameComponent.index);
+      ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
       Str name = objectTransform.GetBaseObject().getName();
       if (objectTransform.GetBaseObject() as MeshAnimator != null)
       {
@@ -75,7 +75,7 @@ namespace CameraEffects
       {
         str = string.Concat(name.String, "#play0");
       }
-      string str2 = string.Concat(str, "$", nameComponent.NameComponentData());
+      string str2 = string.Concat(str, "$", nameComponent.NameComponentData);
       GameObjectDescriptor gameObjectDescriptor1 = GameContext.gameObjectDescriptorManager.getGameObjectDescriptor(Str.create(str2));
       if (gameObjectDescriptor1 != null)
       {

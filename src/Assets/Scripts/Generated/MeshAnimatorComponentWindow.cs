@@ -80,7 +80,7 @@ namespace EditorWindows
 
         public bool TrySetEntity(Entity entity)
         {
-            var meshAnimator = entity.Get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            var meshAnimator = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             return meshAnimator != null && ShowMeshAnimator(meshAnimator.Animator());
         }
@@ -172,7 +172,7 @@ namespace EditorWindows
             {
                 myCurrentMeshAnimator.DeltaTimeUpdaterComponent.SetStopAnimationOnLoad(myStopAnimationCheckbox.isChecked());
 
-                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().Get<AnimationComponent>(AnimationComponent.index);
+                var animatedComputedEntity = myCurrentMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
 
                 if (myStopAnimationCheckbox.isChecked())
                 {

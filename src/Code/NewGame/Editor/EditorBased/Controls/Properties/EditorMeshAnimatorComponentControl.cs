@@ -56,7 +56,7 @@ namespace EditorPanels {
         
         public bool ShowEntity(Entity entity)
         {
-            MeshAnimationComponent meshAnimationComponent = entity.get<MeshAnimationComponent>(MeshAnimationComponent.index);
+            MeshAnimationComponent meshAnimationComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 
             return meshAnimationComponent != null && ShowMeshAnimator(meshAnimationComponent.Animator());
         }
@@ -259,7 +259,7 @@ namespace EditorPanels {
             {
                 myCurrentMeshAnimator.DeltaTimeUpdaterComponent.SetStopAnimationOnLoad(myStopAnimationCheckbox.isChecked());
 
-                AnimationComponent animationComponent = myCurrentMeshAnimator.getEntity().get<AnimationComponent>(AnimationComponent.index);
+                AnimationComponent animationComponent = myCurrentMeshAnimator.getEntity().GetComponent<AnimationComponent>(AnimationComponent.index);
                 
                 if (myStopAnimationCheckbox.isChecked())
                 {
