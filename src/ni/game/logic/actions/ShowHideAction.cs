@@ -5,7 +5,6 @@ using EditorEvents;
 using ni.game.logic.features;
 using ni.utils;
 using ni.utils.str;
-using Tweening;
 
 namespace ni.game.logic.actions
 {
@@ -50,7 +49,6 @@ namespace ni.game.logic.actions
             if (EntityUtils.isEntityValid(entity))
             {
                 EntityUtils.showEntity(myIsShow, entity);
-                GameContext.eventRouter.fireEvent(new EntityShowHideEvent(entity, myIsShow));
             }
         }
     }
