@@ -287,7 +287,7 @@ namespace ni.game.logic.features
 			entity
 				.GetComponent<BlackboardComponent>(BlackboardComponent.index)
 				.myBlackboard
-				.add(SystemStrings.str_actionsAtPlace, voidDelegate);
+				.set(SystemStrings.str_actionsAtPlace, voidDelegate);
 		}
 
 		private void setRunSequence(Entity entity)

@@ -72,8 +72,8 @@ namespace ni.game.logic.actions
         private void sendCharacter(ForwardingEntity character, Entity target)
         {
             var blackboard = character.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-            if (blackboard.myBlackboard.getObject(SystemStrings.str_workingProcess) != null
-                && blackboard.myBlackboard.getObject(SystemStrings.str_workingProcess) !=
+            if (blackboard.myBlackboard.get(SystemStrings.str_workingProcess) != null
+                && blackboard.myBlackboard.get(SystemStrings.str_workingProcess) !=
                 DoWorkerActions.str_workerActionsComplete)
             {
                 return;

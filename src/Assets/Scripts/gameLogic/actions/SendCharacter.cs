@@ -205,7 +205,7 @@ namespace ni.game.logic.actions
                         });
                 };
 
-                blackboardComponent.myBlackboard.setObject(SystemStrings.str_actionsAtPlace, onPathEnd);
+                blackboardComponent.myBlackboard.set(SystemStrings.str_actionsAtPlace, onPathEnd);
 
                 var animationComponent = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
                 var meshAnimator = animationComponent.Animator();
@@ -236,9 +236,9 @@ namespace ni.game.logic.actions
             {
                 var blackboardComponent = character.GetComponent<BlackboardComponent>(BlackboardComponent.index);
                 var arrival = Str.create(myTargetDot.String + SystemStrings.str_position.String);
-                if (blackboardComponent.myBlackboard.containsObject(arrival))
+                if (blackboardComponent.myBlackboard.containsKey(arrival))
                 {
-                    targetPosition = (Vector3) blackboardComponent.myBlackboard.getObject(arrival);
+                    targetPosition = (Vector3) blackboardComponent.myBlackboard.get(arrival);
                 }
                 else
                 {
