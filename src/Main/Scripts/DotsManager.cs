@@ -79,7 +79,7 @@ namespace ni.game.spots
         
 		private readonly List<ForwardingEntity> myBlockers = new List<ForwardingEntity>();
 
-		public SpotNode(int type, float x, float y, int layer, Entity entity, bool isPathTerminator = false)
+		public SpotNode(int type, float x, float y, int layer, Entity entity = null, bool isPathTerminator = false)
 		{
 			myType = type;
 			myLayer = layer;

@@ -313,7 +313,7 @@ namespace ni.game.based
                 }
             }
 
-            entity.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.setValue(SystemStrings.str_blockedSpot, spots);
+            entity.GetComponent<BlackboardComponent>(BlackboardComponent.index).myBlackboard.set(SystemStrings.str_blockedSpot, spots);
         }
 
         public override void onLoaded()

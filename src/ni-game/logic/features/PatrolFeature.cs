@@ -352,7 +352,7 @@ namespace ni.game.logic.features
 
 				if (!spotNode.isTerminator())
 				{
-					pathFollowerComponent.FinishSpot(spotNode);
+					pathFollowerComponent.FinishSpot = spotNode;
 				}
 			}
 

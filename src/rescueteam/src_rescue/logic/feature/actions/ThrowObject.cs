@@ -159,14 +159,14 @@ namespace rescueteam.logic.features
                         ForwardingEntity workEntity = ev.myEntity;
 
                         if (workEntity.GetComponent<NameComponent>(NameComponent.index).Name() == electrobugName) {
-                            bbcOwner.myBlackboard.setValue(trapName, newEntity);
-                            bbcOwner.myBlackboard.setValue(electrobugName, workEntity);
+                            bbcOwner.myBlackboard.set(trapName, newEntity);
+                            bbcOwner.myBlackboard.set(electrobugName, workEntity);
                             sendElectroBug(workEntity, newEntity, complete);
                         }
                         else {
                             if (workEntity.GetComponent<NameComponent>(NameComponent.index).Name() == lightningName){
                                 flyLightning(workEntity, tdcNew);
-                                bbcOwner.myBlackboard.setValue(lightningName, newEntity);
+                                bbcOwner.myBlackboard.set(lightningName, newEntity);
                             }
                             ActionBase.processAllActions(feature, myActions, newEntity, complete);
                             ActionBase.processAllActions(feature, myActionsOnTarget, ev.myEntity, delegate () { });

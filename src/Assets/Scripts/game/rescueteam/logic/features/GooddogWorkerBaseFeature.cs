@@ -67,7 +67,7 @@ namespace rescueteam.logic.features {
                     Vector2 spotPosition = (Vector2)spot.Position;
                     pathFollowerComponent0.myCheckpoints.Add(new Vector3(spotPosition.x, spotPosition.y, (float)spot.myLayer));
                     if (!spot.isTerminator()) {
-                        pathFollowerComponent0.FinishSpot(spot);
+                        pathFollowerComponent0.FinishSpot = spot;
                     }
                 }
             }

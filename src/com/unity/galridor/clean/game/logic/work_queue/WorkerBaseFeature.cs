@@ -256,7 +256,7 @@ namespace ni.game.logic.workqueue
 		{
 			int result = -1;
 			minSqrMagnitude = float.MaxValue;
-			for (int dotIndex = 0; dotIndex < interactionDots.Count(); dotIndex++)
+			for (int dotIndex = 0; dotIndex < interactionDots.size(); dotIndex++)
 			{
 				Vector2 rel = new Vector2(point.x - interactionDots.get(dotIndex).x, point.y - interactionDots.get(dotIndex).y); //note "2d"
 				if (rel.sqrMagnitude < minSqrMagnitude)
@@ -326,7 +326,7 @@ namespace ni.game.logic.workqueue
 			SpotNode endSpot = SpotManager.findNearestSpot(pos);
 			pos.z = endSpot != null ? endSpot.myLayer : tdc.GetLayer();
 
-			Graph<SpotNode> spotGraph = LevelObject.getLevelObject().getSpotGraph();
+			Graph<SpotNode> spotGraph = ((EELevelObject)LevelObject.getLevelObject()).getSpotGraph();
 			spotGraph.clearNodeStates();
 			if (spotGraph.getNodesCount() < 2)
 			{
@@ -606,7 +606,7 @@ namespace ni.game.logic.workqueue
 					pathFollowerComponent.myCheckpoints.Add(new Vector3(p.x, p.y, spotNode.myLayer));
 					if (!spotNode.isTerminator())
 					{
-						pathFollowerComponent.FinishSpot(spotNode);
+						pathFollowerComponent.FinishSpot = spotNode;
 					}
 				}
 			}
