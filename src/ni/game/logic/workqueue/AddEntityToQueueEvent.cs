@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Editor;
 using EditorEvents;
 using ni.events;
 using ni.game.logic.features;
