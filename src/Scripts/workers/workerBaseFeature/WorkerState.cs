@@ -13,7 +13,7 @@ namespace Editor
 		public EntityBindings myGameObjectDescriptorComponent;
 		public bool myIsCancelled = false;
 
-		public override void ClearWorkState()
+		public void ClearWorkState()
 		{
 			myWorkRequest = null;
 			myWorkerBaseFeature = null;
