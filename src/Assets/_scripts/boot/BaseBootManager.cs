@@ -816,6 +816,7 @@ namespace ni.core
             }
             GameContext.updateCamera();
             FrameUpdater.update();
+            GameContext.windowManager.update();
             TweenManager.update();
             ManuscriptEngine.update();
             Vector3 newRightTopPoint = GameContext.getCamera().ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
@@ -1038,7 +1039,7 @@ namespace ni.core
           
             var infoBlackboard = entity.GetComponent<BlackboardComponent>(BlackboardComponent.index);
             if (infoBlackboard != null) {
-                infoBlackboard.myBlackboard.removeProperty(SystemStrings.str_descriptionText);
+                infoBlackboard.myBlackboard.remove(SystemStrings.str_descriptionText);
             }
             
             removeIndicators(entity);

@@ -64,7 +64,7 @@ namespace Editor
         {
             IGenericIndexed<Entity> entities = GameContext.entityEngine.getEntities(GameContext.entityEngine
                 .createFilter(new[] { typeof(MeshAnimationComponent), typeof(TagComponent) }).build());
-            for (var i = 0; i < entities.Count(); i++)
+            for (var i = 0; i < entities.size(); i++)
             {
                 var entity = (ForwardingEntity) entities.get(i).Unwrap();
                 if (entity.GetComponent<TagComponent>(index).HasTag(tag))
