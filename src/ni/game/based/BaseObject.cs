@@ -463,6 +463,12 @@ namespace ni.game.based
             myDestroyHook.addHandler(handler, key);
         }
 
+        /// <summary>Takes back the destroy handler added under the key; null when there is none.</summary>
+        public HookHandler getHandlerAndRemove(Str key)
+        {
+            return myDestroyHook.getHandlerAndRemove(key);
+        }
+
         /// <summary>Destroys the object and its children: destroy handlers, listeners, entity, GameObject.</summary>
         public void destroy()
         {
@@ -736,6 +742,39 @@ namespace ni.game.based
         {
             return position0.x + aabb0.min.x < position1.x + aabb1.max.x && position1.x + aabb1.min.x < position0.x + aabb0.max.x
                 && position0.y + aabb0.min.y < position1.y + aabb1.max.y && position1.y + aabb1.min.y < position0.y + aabb0.max.y;
+        }
+
+        /// <summary>
+        ///     Whether the bounds parts of this object and the other overlap; haveBounds tells whether both
+        ///     have bounds parts, offset is how far the other reaches into this one (along the shorter overlap).
+        /// </summary>
+        public bool areBoundsIntersects(BaseObject other, out bool haveBounds, out Vector2 offset)
+        {
+            offset = Vector2.zero;
+            haveBounds = hasPartType(PartTypeEnum.bounds) && other.hasPartType(PartTypeEnum.bounds);
+            if (!haveBounds)
+            {
+                return false;
+            }
+            Bounds bounds0 = calculateMaxAABBForPartType(PartTypeEnum.bounds);
+            Bounds bounds1 = other.calculateMaxAABBForPartType(PartTypeEnum.bounds);
+            bounds0.center += transform.position;
+            bounds1.center += other.transform.position;
+            float overlapX = Mathf.Min(bounds0.max.x, bounds1.max.x) - Mathf.Max(bounds0.min.x, bounds1.min.x);
+            float overlapY = Mathf.Min(bounds0.max.y, bounds1.max.y) - Mathf.Max(bounds0.min.y, bounds1.min.y);
+            if (overlapX <= 0f || overlapY <= 0f)
+            {
+                return false;
+            }
+            if (overlapX < overlapY)
+            {
+                offset.x = bounds1.center.x < bounds0.center.x ? overlapX : -overlapX;
+            }
+            else
+            {
+                offset.y = bounds1.center.y < bounds0.center.y ? overlapY : -overlapY;
+            }
+            return true;
         }
 
         #endregion

@@ -390,7 +390,7 @@ namespace ni.game.logic.workqueue
 					return path;
 				}
 				//we need the last one because the path ends at the nearest spot point instead of the interaction dot
-				SpotNode lastNode = new SpotNode(-1, 0, 0, endSpot.myLayer);
+				SpotNode lastNode = new SpotNode(-1, 0, 0, endSpot.myLayer, null);
 				var nodeValue = path[path.Count - 1].getValue();
 				if (nodeValue.myEntity == null)
 				{
