@@ -1,4 +1,3 @@
-using ni.ai.b3.conditional;
 using ni.game.logic;
 using ni.game.units;
 using ni.game.logic.actions;

@@ -451,7 +451,7 @@ namespace ni.game.logic.workqueue
             
             if (component != null)
             {
-                WorkRequest workRequest = component.myWorkRequest;
+                AddEntityToQueueEvent workRequest = component.myWorkRequest;
                 if (workRequest != null && component.myIsCancelled == false && workRequest.getActorData(workerRole).myResult == SystemStrings.str_bagResult)
                 {
                     FeatureBase actions = blackboardComponent.myBlackboard.get(SystemStrings.str_returnedToBase) as FeatureBase;
