@@ -8,7 +8,7 @@ namespace Program.Tests
     public class TweenTests
     {
         /// <summary>One frame of the game loop: real time moves on by dt, then the tweens are updated.</summary>
-        private static void frame(float dt)
+        internal static void frame(float dt)
         {
             GameTime.UpdateDeltaTime(GameTime.RealtimeSinceStartup() + dt);
             TweenManager.update();
