@@ -24,7 +24,7 @@ namespace App
                 files.Add(file.Replace('\\', '/'));
         }
 
-        /// <summary>Opens a file in the program the desktop associates with it.</summary>
+        /// <summary>Opens a file in the program the desktop associates with it (a folder in its file browser).</summary>
         public static void openFile(string path)
         {
             try

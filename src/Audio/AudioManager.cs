@@ -28,7 +28,7 @@ namespace Audio
         ///     Plays one of the sound's files (or silence, as often as the registry says) and gives its source; null when
         ///     nothing plays, also when sameCountLimit (if above 0) copies of the sound are playing already.
         /// </summary>
-        public AudioSource playSound(string name, bool loop, int sameCountLimit = -1, bool is3D = false)
+        public AudioSource playSound(string name, bool loop = false, int sameCountLimit = -1, bool is3D = false)
         {
             Str file;
             SoundEntry entry = myRegistry.Pick(Str.create(name), out file);

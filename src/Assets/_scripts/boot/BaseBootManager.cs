@@ -308,7 +308,7 @@ namespace ni.core
             GameContext.shortcutManager.registerShortcutAction(str_logsShowInExplorer, () =>
             {
                 if (GameSettings.DebugMode()) {
-                    FileExplorerLauncher.openFolderInBrowser(NILoggerAppWindow.getOrCreateLogsDir());
+                    FileExplorerLauncher.openFile(NILoggerAppWindow.getOrCreateLogsDir());
                 }
             }, () => true);
                 
@@ -672,7 +672,7 @@ namespace ni.core
                 GameContext.jobProcessor.Schedule(0, delegate
                 {
                     UIWindowBriefing.setBriefingName(briefingName);
-                    GameContext.levelManager.loadWindowAsync<UIWindowBriefing>(briefingName);
+                    GameContext.levelManager.loadWindowAsync<UIWindowBriefing>(briefingName, 0);
                 }, "Load briefing : " + briefingName);
             } else {
                 completed();

@@ -93,5 +93,20 @@ namespace ni.utils.math
         {
             return rndFloat() - rndFloat();
         }
+
+        /// <summary>The vector with its x replaced.</summary>
+        public static UnityEngine.Vector3 setX(this UnityEngine.Vector3 v, float x)
+        {
+            v.x = x;
+            return v;
+        }
+
+        /// <summary>Moves the transform by dz along z in its parent's space.</summary>
+        public static void addZ(this UnityEngine.Transform transform, float dz)
+        {
+            UnityEngine.Vector3 p = transform.localPosition;
+            p.z += dz;
+            transform.localPosition = p;
+        }
     }
 }

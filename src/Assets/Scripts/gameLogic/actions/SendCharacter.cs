@@ -173,7 +173,7 @@ namespace ni.game.logic.actions
                         if (!dotComponent.IsBusyDot(busyDots[i].myId))
                         {
                             GameContext.getLogger(LogLevel.debug)?.log("red",
-                                "EntityVersion=" + entity.getVersionNumber().ToString() + ".Set dot as busy. Dot ID=" +
+                                "EntityVersion=" + entity.getId().ToString() + ".Set dot as busy. Dot ID=" +
                                 busyDots[i].myId.ToString());
                             UnitsManager.sendCharacterToFollowTarget(entity, target, myTargetDot, busyDots[i]);
                             dotComponent.AddBusyDot(busyDots[i].myId);

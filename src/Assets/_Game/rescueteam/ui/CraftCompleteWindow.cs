@@ -2,7 +2,6 @@ using ni.events;
 using ni.game.based;
 using ni.game.based.text;
 using ni.game.gameresources.events;
-using ni.game.save;
 using ni.logic;
 using ni.manuscript;
 using ni.ui;

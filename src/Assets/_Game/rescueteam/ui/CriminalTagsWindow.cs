@@ -1,4 +1,3 @@
-using ni.events.handler;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.based.text;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ni.events.handler;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.based.text;

@@ -1,6 +1,4 @@
-using ni.events.handler;
 using ni.game.based;
-using ni.game.save;
 using ni.game.tutorial;
 using ni.utils.str;
 using UnityEngine;
@@ -31,7 +29,7 @@ namespace rescueteam.ui
                 
                 tooltipPopup.transform.localRotation = Quaternion.Euler(0, 0, 10);
                 tooltipPopup.TransformDataComponent.AutoUpdate = true;
-                tooltipPopup.TransformDataComponent.setValue(10);
+                tooltipPopup.TransformDataComponent.SetXYAngle(10);
 
                 tooltipPopup.setText(myText);
                 

@@ -353,7 +353,7 @@ namespace rescueteam.ui
                         ForwardingEntity entity = EELevelObject.createEntityForAnimator(levelToPlayHighlightName);
                         ObjectTransform objectTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
                         entity.GetComponent<AnimationComponent>(AnimationComponent.index).SetGameplayTime(false);
-                        TransformDataComponent transformData = b.TransformDataComponent;
+                        ObjectTransform transformData = b.TransformDataComponent;
                         b.addChild(objectTransform.GetBaseObject(), new Vector3(0.0f, 0.0f, 0.001f));
                         objectTransform.SetScale(0.5f, 0.4f);
                     }, "highlight button");
