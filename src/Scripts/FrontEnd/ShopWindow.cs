@@ -95,7 +95,7 @@ namespace rescueteam.ui
 			
 			myShopPointsText = getChildByName<TextObjectTMP>("ShopPointsText");
 			
-			AchieveManager.startListen();
+			AchieveManager.startListen(0);
 			addDestroyHandler(() =>
 			{
 				AchieveManager.stopListen();

@@ -46,6 +46,12 @@ namespace ni.utils.math
             return float.TryParse(text?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
         }
 
+        /// <summary>"true" or "false", in any case.</summary>
+        public static bool TryParse(string text, out bool result)
+        {
+            return bool.TryParse(text?.Trim(), out result);
+        }
+
         public static float roundXdigits(float value, int digits)
         {
             return (float)Math.Round(value, digits);

@@ -1015,7 +1015,7 @@ namespace ni.ui
 			});
 			listenEvents<CheckMarkEvent>(delegate(CheckMarkEvent evt)
 			{
-				if (myListenEvents && myLastEntity == evt.targetEntity.Resolve())
+				if (myListenEvents && myLastEntity == evt.targetEntity.Unwrap())
 				{
 					hidePopup(true);
 				}
@@ -1029,14 +1029,14 @@ namespace ni.ui
 			});
 			listenEvents<EntityHoverLeaveEvent>(delegate(EntityHoverLeaveEvent evt)
 			{
-				if (myListenEvents && null != evt.entity && myLastEntity == evt.entity.Resolve())
+				if (myListenEvents && null != evt.entity && myLastEntity == evt.entity.Unwrap())
 				{
 					hidePopup(false);
 				}
 			});
 			listenEvents<EntityBindActionEvent>(delegate(EntityBindActionEvent evt)
 			{
-				if (myListenEvents && !evt.myIsBind && myLastEntity == evt.myEntity.Resolve())
+				if (myListenEvents && !evt.myIsBind && myLastEntity == evt.myEntity.Unwrap())
 				{
 					hidePopup(true);
 				}
@@ -1050,7 +1050,7 @@ namespace ni.ui
 			});
 			listenEvents<EntityShowHideEvent>(delegate(EntityShowHideEvent evt)
 			{
-				if (myListenEvents && myLastEntity == evt.myEntity.Resolve())
+				if (myListenEvents && myLastEntity == evt.myEntity.Unwrap())
 				{
 					hidePopup(true);
 				}
@@ -1064,7 +1064,7 @@ namespace ni.ui
 			{
 				if (!UnitWorkQueue.isEntityMarked(evt.myEntity))
 				{
-					if (myListenEvents && myLastEntity == evt.myEntity.Resolve())
+					if (myListenEvents && myLastEntity == evt.myEntity.Unwrap())
 					{
 						setPopupType();
 					}

@@ -81,12 +81,12 @@ namespace rescueteam.ui
 
         public override void initialize(DialogFrame frame)
         {
-            if (!frame.myBackgroundRes.isNullOrEmpty())
+            if (!Str.isNullOrEmpty(frame.myBackgroundRes))
             {
                 setBackRes(frame.myBackgroundRes);
             }
 
-            if (!frame.myLeftRes.isNullOrEmpty())
+            if (!Str.isNullOrEmpty(frame.myLeftRes))
             {
                 setLeftCharacterRes(frame.myLeftRes);
                 setLeftCharacterActive(true);
@@ -96,7 +96,7 @@ namespace rescueteam.ui
                 setLeftCharacterActive(false);
             }
 
-            if (!frame.myRightRes.isNullOrEmpty())
+            if (!Str.isNullOrEmpty(frame.myRightRes))
             {
                 setRightCharacterRes(frame.myRightRes);
                 setRightCharacterActive(true);
