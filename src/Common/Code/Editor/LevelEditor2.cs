@@ -718,7 +718,7 @@ namespace Editor
             switch (event_.myKeyCode)
             {
                 case KeyCode.A:
-                    if (SelectionManager.SuppressEvents() == false && GameContext.windowManager.isAnyControlPressed())
+                    if (SelectionManager.SuppressEvents == false && GameContext.windowManager.isAnyControlPressed())
                     {
                         bool isFlag = GameContext.windowManager.isAnyShiftPressed();
                         SelectionManager.DeselectAll(this, true);
@@ -732,7 +732,7 @@ namespace Editor
                 case KeyCode.Z:
                     if (GameContext.windowManager.isAnyControlPressed())
                     {
-                        SelectionManager.SuppressEvents(false);
+                        SelectionManager.SuppressEvents = false;
                         SelectionManager.DeselectAll(this, true);
                         if (GameContext.windowManager.isAnyShiftPressed())
                         {
@@ -1025,7 +1025,7 @@ namespace Editor
 
         private static void RefreshSelection(bool showProperties)
         {
-            if (SelectionManager.SuppressEvents())
+            if (SelectionManager.SuppressEvents)
             {
                 return;
             }
@@ -1193,7 +1193,7 @@ namespace Editor
 
         public void ResetEditor()
         {
-            SelectionManager.SuppressEvents(false);
+            SelectionManager.SuppressEvents = false;
             SelectionManager.DeselectAll(this, false);
             GameContext.setEditorMode(false);
             EnterEditor();
@@ -1836,7 +1836,7 @@ namespace Editor
 
         private void OnRubberBandSelection(RubberBandSelectionEvent event_)
         {
-            if (SelectionManager.SuppressEvents())
+            if (SelectionManager.SuppressEvents)
             {
                 return;
             }
