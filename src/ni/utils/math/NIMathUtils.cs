@@ -46,6 +46,12 @@ namespace ni.utils.math
             return float.TryParse(text?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
         }
 
+        /// <summary>"true" or "false", in any case.</summary>
+        public static bool TryParse(string text, out bool result)
+        {
+            return bool.TryParse(text?.Trim(), out result);
+        }
+
         public static float roundXdigits(float value, int digits)
         {
             return (float)Math.Round(value, digits);
@@ -92,6 +98,21 @@ namespace ni.utils.math
         public static float randomBinomial()
         {
             return rndFloat() - rndFloat();
+        }
+
+        /// <summary>The vector with its x replaced.</summary>
+        public static UnityEngine.Vector3 setX(this UnityEngine.Vector3 v, float x)
+        {
+            v.x = x;
+            return v;
+        }
+
+        /// <summary>Moves the transform by dz along z in its parent's space.</summary>
+        public static void addZ(this UnityEngine.Transform transform, float dz)
+        {
+            UnityEngine.Vector3 p = transform.localPosition;
+            p.z += dz;
+            transform.localPosition = p;
         }
     }
 }
