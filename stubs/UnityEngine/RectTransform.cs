@@ -11,24 +11,22 @@ namespace UnityEngine
 
         private RectTransform() { }
 
-        /// <summary>Changing the anchors or the pivot keeps the anchored position, as in Unity.</summary>
-        public Vector2 anchorMin { get => myAnchorMin; set { Vector2 p = anchoredPosition; myAnchorMin = value; anchoredPosition = p; } }
-        public Vector2 anchorMax { get => myAnchorMax; set { Vector2 p = anchoredPosition; myAnchorMax = value; anchoredPosition = p; } }
-        public Vector2 pivot { get => myPivot; set { Vector2 p = anchoredPosition; myPivot = value; anchoredPosition = p; } }
+        public Vector2 anchorMin { get => myAnchorMin; set => change(() => myAnchorMin = value); }
+        public Vector2 anchorMax { get => myAnchorMax; set => change(() => myAnchorMax = value); }
+        public Vector2 pivot { get => myPivot; set => change(() => myPivot = value); }
         private Vector2 mySizeDelta = new Vector2(100f, 100f);
 
-        /// <summary>Resizing keeps the anchored positions of the rectangles below, as in Unity.</summary>
-        public Vector2 sizeDelta
+        public Vector2 sizeDelta { get => mySizeDelta; set => change(() => mySizeDelta = value); }
+
+        /// <summary>A change of the rectangle keeps its anchored position and those of the rectangles below, as in Unity.</summary>
+        private void change(System.Action apply)
         {
-            get => mySizeDelta;
-            set
-            {
-                var below = new System.Collections.Generic.List<(RectTransform, Vector2)>();
-                collect(this, below);
-                mySizeDelta = value;
-                foreach ((RectTransform t, Vector2 p) in below)
-                    t.anchoredPosition = p;
-            }
+            var below = new System.Collections.Generic.List<(RectTransform, Vector2)>();
+            below.Add((this, anchoredPosition));
+            collect(this, below);
+            apply();
+            foreach ((RectTransform t, Vector2 p) in below)
+                t.anchoredPosition = p;
         }
 
         private static void collect(Transform t, System.Collections.Generic.List<(RectTransform, Vector2)> below)

@@ -12,15 +12,6 @@ namespace Program.Tests
 {
     public class PopupTests
     {
-        static PopupTests()
-        {
-            // the window files are read from Assets/Resources under the current directory: the repository root
-            string dir = System.AppContext.BaseDirectory;
-            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "Assets", "Resources", "Common")))
-                dir = System.IO.Path.GetDirectoryName(dir);
-            System.IO.Directory.SetCurrentDirectory(dir);
-        }
-
         private static void assertNear(Vector3 expected, Vector3 actual)
         {
             Assert.True((expected - actual).magnitude < 0.0001f, "expected " + expected + ", was " + actual);

@@ -13,15 +13,6 @@ namespace Program.Tests
 {
     public class SystemsTests
     {
-        static SystemsTests()
-        {
-            // The game's data is found under Assets/Resources/ from the repository root, as the player runs.
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Program.sln")))
-                dir = Path.GetDirectoryName(dir);
-            Directory.SetCurrentDirectory(dir);
-        }
-
         private static string newSavesFolder() => Path.Combine(Path.GetTempPath(), "saves-" + Path.GetRandomFileName());
 
         [Fact]

@@ -7,6 +7,12 @@ namespace Program.Tests
 {
     public class TweenTests
     {
+        /// <summary>Each test starts the clock at zero, where steps of a quarter second add up exactly.</summary>
+        public TweenTests()
+        {
+            GameTime.SetRealtimeSinceStartup(0f);
+        }
+
         /// <summary>One frame of the game loop: real time moves on by dt, then the tweens are updated.</summary>
         internal static void frame(float dt)
         {

@@ -6,6 +6,7 @@ using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
 using ni.serialization;
+using ni.ui;
 using ni.utils;
 using ni.utils.str;
 using Tweening;
