@@ -8,6 +8,7 @@ using ni.utils.math;
 using ni.utils.str;
 using Tweening;
 using UnityEngine;
+using System.Collections.Generic;
 
 namespace ni.ui
 {
@@ -33,7 +34,7 @@ namespace ni.ui
 		}
 	}
 
-	public partial class UIWindowBaseObject : SceneBaseObject
+	public class UIWindowBaseObject : SceneBaseObject
 	{
 		private static readonly Str str_window_size_x = Str.create("window.size.x");
 		private static readonly Str str_window_size_y = Str.create("window.size.y");
@@ -187,6 +188,42 @@ namespace ni.ui
 		public Vector2 getWindowSize()
 		{
 			return myWindowSize;
+		}
+
+		private readonly List<BaseObject> myDispatcherPump = new List<BaseObject>();
+
+		/// <summary>Called when the windows above this one have gone and it is on top of the screen again.</summary>
+		public virtual void onWindowOnTopEvent()
+		{
+		}
+
+		/// <summary>Lets the object (and its children) take the events this window would keep from it.</summary>
+		public void addToDispatcherPump(BaseObject obj)
+		{
+			myDispatcherPump.Add(obj);
+		}
+
+		public void removeFromDispatcherPump(BaseObject obj)
+		{
+			myDispatcherPump.Remove(obj);
+		}
+
+		public bool isInDispatcherPump(BaseObject obj)
+		{
+			for (BaseObject current = obj; current != null; current = current.Parent)
+			{
+				if (myDispatcherPump.Contains(current))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		protected override void onDestroyEvent()
+		{
+			base.onDestroyEvent();
+			GameContext.windowManager.removeWindow(this);
 		}
 	}
 }
