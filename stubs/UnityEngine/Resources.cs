@@ -124,6 +124,8 @@ namespace UnityEngine
                 return new Font(name);
             if (ourAudioExtensions.Contains(ext) && type.IsAssignableFrom(typeof(AudioClip)))
                 return new AudioClip(name);
+            if (ext == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
+                return PrefabAsset.read(file);
             return null;
         }
     }

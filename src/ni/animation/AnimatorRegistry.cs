@@ -68,11 +68,11 @@ namespace ni.animation
                 for (int j = 0; objects != null && j < objects.size(); j++)
                 {
                     JsonSerializer objectJson = objects.getItem(j);
-                    if (!objectJson.hasKey("atlas"))
+                    if (!objectJson.hasKey("atlas") && data.hasKey("atlas"))
                     {
                         objectJson.add("atlas", data.getString("atlas"));
                     }
-                    if (!objectJson.hasKey("format"))
+                    if (!objectJson.hasKey("format") && data.hasKey("format"))
                     {
                         objectJson.add("format", data.getString("format"));
                     }

@@ -257,7 +257,7 @@ namespace ni.core
         }
         public static void setWindowTitle(string oldTitle, string newTitle)
         {
-            SetWindowText(FindWindow(null, oldTitle), newTitle);
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) SetWindowText(FindWindow(null, oldTitle), newTitle);
         }
         
         protected virtual void onStartBeginProcess() {

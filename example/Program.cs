@@ -1,0 +1,110 @@
+// The host: plays the Unity player's part for Rescue Team. It makes the main camera and the GameObject that the first
+// scene holds, with RescueTeamBootManager on it, runs the stand-in's player loop frame by frame, and passes input to it
+// from standard input, a command a line:
+//   frames N        runs N frames
+//   click NAME      a left click at the screen point of the active object so named
+//   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names)
+//   screen          prints the active windows and the names and texts of their visible children (not the pictures they show)
+// It ends at the end of input, or when the game quits.
+using System;
+using ni.animation.mesh;
+using ni.game.based;
+using ni.game.based.text;
+using ni.ui;
+using rescueteam;
+using UnityEngine;
+
+namespace RescueTeam
+{
+    public static class Host
+    {
+        private const float FrameTime = 1f / 60f;
+
+        public static void Main()
+        {
+            var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
+            Camera camera = cameraObject.AddComponent<Camera>();
+            camera.orthographic = true;
+            new GameObject("Boot").AddComponent<RescueTeamBootManager>();
+
+            string line;
+            while (!PlayerLoop.quitRequested && (line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                    continue;
+                string argument = words.Length > 1 ? words[1].Trim() : "";
+                switch (words[0])
+                {
+                    case "frames":
+                        frames(int.Parse(argument));
+                        break;
+                    case "click":
+                        click(argument);
+                        break;
+                    case "key":
+                        press((KeyCode)Enum.Parse(typeof(KeyCode), argument, true));
+                        break;
+                    case "screen":
+                        screen();
+                        break;
+                    default:
+                        Console.WriteLine("unknown command: " + line);
+                        break;
+                }
+            }
+            PlayerLoop.Quit();
+        }
+
+        private static void frames(int count)
+        {
+            for (int i = 0; i < count && !PlayerLoop.quitRequested; i++)
+                PlayerLoop.Frame(FrameTime);
+        }
+
+        private static void press(KeyCode key)
+        {
+            Input.Press(key);
+            frames(1);
+            Input.Release(key);
+            frames(1);
+        }
+
+        private static void click(string name)
+        {
+            GameObject target = GameObject.Find(name);
+            if (target == null)
+            {
+                Console.WriteLine("no active object named " + name);
+                return;
+            }
+            Collider collider = target.GetComponentInChildren<Collider>();
+            Vector3 point = collider != null ? collider.bounds.center : target.transform.position;
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+            frames(1);
+            press(KeyCode.Mouse0);
+        }
+
+        private static void screen()
+        {
+            foreach (UIWindowBaseObject window in UnityEngine.Object.FindObjectsOfType(typeof(UIWindowBaseObject)))
+                if (window.isActiveDeeply())
+                {
+                    Console.WriteLine("window " + window.GetType().Name);
+                    children(window, "  ");
+                }
+        }
+
+        private static void children(BaseObject parent, string indent)
+        {
+            foreach (BaseObject child in parent.getChildren())
+            {
+                if (!child.isActive() || child is MeshAnimator)
+                    continue;
+                string text = child is TextObjectTMP textObject ? textObject.getText() : null;
+                Console.WriteLine(indent + child.name + (string.IsNullOrEmpty(text) ? "" : ": " + text));
+                children(child, indent + "  ");
+            }
+        }
+    }
+}
