@@ -11,6 +11,72 @@ namespace Program.Tests
     public class JobsAndEventsTests
     {
         [Fact]
+        public void ScheduledJobRunsAfterItsDelayAndCancelledOneDoesNot()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            var processor = new FrameJobProcessor();
+            var ran = new List<string>();
+            processor.Schedule(100, () => ran.Add("kept"), "kept");
+            ScheduledJob cancelled = processor.Schedule(100, () => ran.Add("cancelled"), "cancelled");
+            processor.Update();
+            processor.Cancel(cancelled);
+            GameTime.UpdateDeltaTime(start + 0.05f);
+            processor.Update();
+            Assert.Empty(ran);
+            GameTime.UpdateDeltaTime(start + 0.2f);
+            processor.Update();
+            Assert.Equal(new[] { "kept" }, ran);
+        }
+
+        [Fact]
+        public void GameplayJobWaitsWhileGameplayIsPaused()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            var processor = new FrameJobProcessor(true);
+            int runs = 0;
+            processor.Schedule(100, () => runs++, "gameplay");
+            processor.Update();
+            GameTime.SetPausedByTutorial(true);
+            GameTime.UpdateDeltaTime(start + 0.5f);
+            processor.Update();
+            GameTime.SetPausedByTutorial(false);
+            int runsWhilePaused = runs;
+            GameTime.UpdateDeltaTime(start + 0.65f);
+            processor.Update();
+            Assert.Equal(0, runsWhilePaused);
+            Assert.Equal(1, runs);
+        }
+
+        [Fact]
+        public void StartingANamedJobAgainReplacesTheFirst()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            var registry = new NamedJobRegistry(false);
+            var ran = new List<string>();
+            registry.Start(100, () => ran.Add("first"), "named");
+            registry.Start(100, () => ran.Add("second"), "named");
+            GameContext.jobProcessor.Update();
+            GameTime.UpdateDeltaTime(start + 0.2f);
+            GameContext.jobProcessor.Update();
+            Assert.Equal(new[] { "second" }, ran);
+        }
+
+        [Fact]
+        public void JobChainRunsStepsInOrderAndCatchRecoversAFailedStep()
+        {
+            var steps = new List<string>();
+            object result = null;
+            new ChainJob((done, fail) => done(1, null), "chain")
+                .Then((value, blackboard) => { steps.Add("a" + value); return 2; })
+                .Then((value, blackboard) => throw new InvalidOperationException("step failed"))
+                .Catch((error, blackboard) => { steps.Add("caught"); return true; })
+                .Then((value, blackboard) => { steps.Add("b" + value); return 3; })
+                .Run((value, blackboard) => result = value, (error, blackboard) => { steps.Add("unhandled"); return null; });
+            Assert.Equal(new[] { "a1", "caught", "b2" }, steps);
+            Assert.Equal(3, result);
+        }
+
+        [Fact]
         public void EventReachesListenersLatestFirstAndNotAfterUnlisten()
         {
             var router = new EventRouter();
