@@ -1,7 +1,13 @@
+using System.IO;
+using App;
 using Collections;
 using ni.game.logic;
+using ni.game.logic.actions;
+using ni.serialization;
 using ni.utils.calc;
+using ni.utils.math;
 using ni.utils.str;
+using Tweening;
 using Xunit;
 
 namespace Program.Tests
@@ -44,6 +50,71 @@ namespace Program.Tests
             Assert.Equal(1, calls);
             Assert.Equal(1f, lastOld);
             Assert.Equal(5f, lastNew);
+        }
+
+        [Fact]
+        public void JsonWrittenToATextFileReadsBackWithItsTypesAndEscapes()
+        {
+            const string text = "say \"hi\"\\ \n\tthen\u0001 é";
+            var json = new JsonSerializer();
+            json.add("text", text);
+            json.add("count", 7);
+            json.add("big", 9000000000L);
+            json.add("ratio", 0.1f);
+            json.add("tiny", 1e-7f);
+            json.add("on", true);
+            json.addObject("inner").add("deep", -3);
+            JsonSerializer.Array items = json.addArray("items");
+            items.addItem().add("x", 1.5f);
+            items.addItem().add("x", -2f);
+            string path = Path.Combine(Path.GetTempPath(), "json-" + Path.GetRandomFileName(), "saved.txt");
+            new TextFile(path).WriteAll(json.serialize());
+            JsonSerializer fromFile = JsonSerializer.create(path);
+            Directory.Delete(Path.GetDirectoryName(path), true);
+
+            foreach (JsonSerializer read in new[] { fromFile, JsonSerializer.createFromText(json.serializeWithoutIndent()) })
+            {
+                Assert.Equal(text, read.getString("text"));
+                Assert.Equal(7, read.getInt("count"));
+                Assert.Equal(9000000000L, read.getLong("big"));
+                Assert.Equal(0.1f, read.getFloat("ratio"));
+                Assert.Equal(1e-7f, read.getFloat("tiny"));
+                Assert.True(read.getBool("on"));
+                Assert.Equal(-3, read.getObject("inner").getInt("deep"));
+                Assert.Equal(2, read.getArray("items").size());
+                Assert.Equal(-2f, read.getArray("items").getItem(1).getFloat("x"));
+            }
+        }
+
+        [Fact]
+        public void ChangeVariablesActionAppliesItsExpressionsInOrder()
+        {
+            LogicManager logic = GameContext.logicManager;
+            CalcVarBase a = logic.addVariableInt(Str.create("cv.a"), Str.Empty, 1);
+            CalcVarBase b = logic.addVariableFloat(Str.create("cv.b"), Str.Empty, 2f);
+            CalcVarBase c = logic.addVariableInt(Str.create("cv.c"), Str.Empty, 0);
+            CalcVarBase d = logic.addVariableInt(Str.create("cv.d"), Str.Empty, 4);
+            CalcVarBase e = logic.addVariableInt(Str.create("cv.e"), Str.Empty, 10);
+            ActionBase action = ActionFabric.loadFromJson(JsonSerializer.createFromText(
+                "{\"action\":\"changeVariables\",\"variables\":\"cv.a+5;cv.b-0.5;cv.c=7;cv.d*3;cv.e+$cv.a\"}"));
+            int completed = 0;
+            action.process(null, null, () => completed++);
+            Assert.Equal(1, completed);
+            Assert.Equal(new[] { 6f, 1.5f, 7f, 12f, 16f },
+                new[] { a.getValue().asFloat(), b.getValue().asFloat(), c.getValue().asFloat(), d.getValue().asFloat(), e.getValue().asFloat() });
+        }
+
+        [Fact]
+        public void SettingsAndConfigReadTheirKeysFromTheConfigFiles()
+        {
+            Assert.Equal(16, GameSettings.MaxPlayerNameLength);
+            Assert.Equal(1.5f, GameSettings.TwoStarsTimeRatio());
+            Assert.Equal("Data/Windows/ConfirmationWindow", GameSettings.ConfirmationWindowPath().String);
+            Assert.True(GameSettings.GetBool("PlaySound"));
+            Assert.False(GameSettings.DebugMode());
+            // a key that Config/appConfig leaves out reads as nothing
+            Assert.Equal(0, GameConfig.ShopItemsOnPage);
+            Assert.Null(GameConfig.WorkerMaName);
         }
 
         [Fact]
