@@ -77,6 +77,41 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RepeatedJobRunsItsCountOfTimes()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            var processor = new FrameJobProcessor();
+            int runs = 0;
+            processor.Schedule(100, () => runs++, "repeated", true, 3);
+            processor.Update();
+            for (int i = 1; i <= 8; i++)
+            {
+                GameTime.UpdateDeltaTime(start + 0.15f * i);
+                processor.Update();
+            }
+            Assert.Equal(3, runs);
+            Assert.Equal(0, processor.GetCount());
+        }
+
+        [Fact]
+        public void NestedChainFeedsTheNextStepAndAnUncaughtErrorReachesTheErrorCallback()
+        {
+            object result = null, error = null;
+            new ChainJob((done, fail) => done(1, null), "outer")
+                .Then((value, blackboard) => new ChainJob((done, fail) => done((int)value + 10, null), "inner")
+                    .Then((inner, blackboard2) => (int)inner * 2))
+                .Then((value, blackboard) => (int)value + 1)
+                .Run((value, blackboard) => result = value, (e, blackboard) => error = e);
+            Assert.Equal(23, result);
+
+            new ChainJob((done, fail) => fail("no data", null), "failing")
+                .Then((value, blackboard) => result = "ran")
+                .Run((value, blackboard) => result = "done", (e, blackboard) => error = e);
+            Assert.Equal("no data", error);
+            Assert.Equal(23, result);
+        }
+
+        [Fact]
         public void EventReachesListenersLatestFirstAndNotAfterUnlisten()
         {
             var router = new EventRouter();

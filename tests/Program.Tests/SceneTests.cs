@@ -47,6 +47,8 @@ namespace Program.Tests
 
             int handled = 0, heard = 0;
             root.addDestroyHandler(() => handled++);
+            root.addDestroyHandler(() => handled += 10, Str.create("tween"));
+            Assert.NotNull(root.getHandlerAndRemove(Str.create("tween")));
             label.listenEvents<GameplayPauseEvent>(e => heard++);
             root.destroy();
             root.destroy();
