@@ -77,6 +77,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void JobHeldAndResumedRunsAfterTheTimeItHadLeft()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            var processor = new FrameJobProcessor();
+            var runs = new List<float>();
+            ScheduledJob timer = processor.Schedule(100, () => runs.Add(GameTime.RealtimeSinceStartup() - start), "comicsFrame");
+            processor.Update();
+            GameTime.UpdateDeltaTime(start + 0.04f);
+            processor.Cancel(timer);
+            processor.Update();
+            GameTime.UpdateDeltaTime(start + 0.5f);
+            processor.Update();
+            processor.Resume(timer);
+            processor.Update();
+            foreach (float at in new[] { 0.55f, 0.58f, 0.7f })
+            {
+                GameTime.UpdateDeltaTime(start + at);
+                processor.Update();
+            }
+            Assert.Single(runs);
+            Assert.Equal(0.58f, runs[0], 3);
+        }
+
+        [Fact]
         public void RepeatedJobRunsItsCountOfTimes()
         {
             float start = GameTime.RealtimeSinceStartup();
