@@ -7,6 +7,7 @@ using EditorEvents2;
 using ni.animation;
 using ni.animation.mesh;
 using ni.game.based;
+using ni.game.logic.actions;
 using ni.serialization;
 using ni.utils.str;
 using Tweening;
@@ -133,6 +134,31 @@ namespace Program.Tests
             Assert.Equal(new[] { "walkIn0", "walkIn1", "walk0", "walk2", "walk0" }, seen);
             Assert.Equal(1, loops);
             runner.destroy();
+        }
+
+        [Fact]
+        public void ChangeMeshAnimatorPlaysTheOutroThenTheIntroStretchedToItsLength()
+        {
+            string frames(int n) => "[" + string.Join(",", System.Linq.Enumerable.Repeat(frame, n)) + "]";
+            AnimatorRegistry.registerNewObject(JsonSerializer.createFromText("{\"name\":\"sceneWorker\",\"sequences\":["
+                + "{\"name\":\"idle0\",\"frames\":" + frames(1) + "},{\"name\":\"idle0Out\",\"fps\":10,\"frames\":" + frames(2) + "},"
+                + "{\"name\":\"work\",\"fps\":10,\"frames\":" + frames(2) + "},{\"name\":\"workIn\",\"fps\":10,\"frames\":" + frames(4) + "}]}"));
+            var worker = (MeshAnimator)AnimatorRegistry.createFromResource(Str.create("sceneWorker"));
+            int completed = 0;
+            ActionFabric.loadFromJson(JsonSerializer.createFromText(
+                "{\"action\":\"changeMeshAnimator\",\"sequence\":\"work\",\"inLength\":200,\"playOutAnimation\":true}"))
+                .process(null, worker.getEntity(), () => completed++);
+            var seen = new List<string> { worker.getCurrentSequenceName().String };
+            // the outro takes 0.2 s; the intro, four frames at 10 fps, is made to last 0.2 s too
+            foreach (float dt in new[] { 0.25f, 0.1f, 0.15f })
+            {
+                worker.update(dt, dt);
+                seen.Add(worker.getCurrentSequenceName().String + worker.getCurrentSequenceFrame());
+            }
+            Assert.Equal(1, completed);
+            Assert.Equal(new[] { "idle0Out", "workIn0", "workIn2", "work0" }, seen);
+            Assert.True(worker.DeltaTimeUpdaterComponent.IsPlaying());
+            worker.destroy();
         }
 
         [Fact]
