@@ -112,9 +112,10 @@ namespace Program.Tests
             Assert.Equal("Data/Windows/ConfirmationWindow", GameSettings.ConfirmationWindowPath().String);
             Assert.True(GameSettings.GetBool("PlaySound"));
             Assert.False(GameSettings.DebugMode());
-            // a key that Config/appConfig leaves out reads as nothing
-            Assert.Equal(0, GameConfig.ShopItemsOnPage);
-            Assert.Null(GameConfig.WorkerMaName);
+            // GameConfig holds what Config/appConfig says, a key left out reading as nothing
+            JsonSerializer appConfig = JsonSerializer.createFromTextFile(Str.create("Config/appConfig"));
+            Assert.Equal(appConfig.getInt("ShopItemsOnPage"), GameConfig.ShopItemsOnPage);
+            Assert.Equal(appConfig.hasKey("WorkerMAName") ? appConfig.getString("WorkerMAName") : null, GameConfig.WorkerMaName?.String);
         }
 
         [Fact]
