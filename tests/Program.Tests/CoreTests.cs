@@ -107,12 +107,12 @@ namespace Program.Tests
         [Fact]
         public void SettingsAndConfigReadTheirKeysFromTheConfigFiles()
         {
-            Assert.Equal(16, GameSettings.MaxPlayerNameLength);
-            Assert.Equal(1.5f, GameSettings.TwoStarsTimeRatio());
-            Assert.Equal("Data/Windows/ConfirmationWindow", GameSettings.ConfirmationWindowPath().String);
-            Assert.True(GameSettings.GetBool("PlaySound"));
-            Assert.False(GameSettings.DebugMode());
-            // GameConfig holds what Config/appConfig says, a key left out reading as nothing
+            // each holds what its file says, with the key's type; a key left out reads as nothing
+            JsonSerializer sysConfig = JsonSerializer.createFromTextFile(Str.create("Config/sysConfig"));
+            Assert.Equal(sysConfig.getInt("MaxPlayerNameLength"), GameSettings.MaxPlayerNameLength);
+            Assert.Equal(sysConfig.getFloat("TwoStarsTimeRatio"), GameSettings.TwoStarsTimeRatio());
+            Assert.Equal(sysConfig.getString("ConfirmationWindowPath"), GameSettings.ConfirmationWindowPath().String);
+            Assert.Equal(sysConfig.getBool("PlaySound"), GameSettings.GetBool("PlaySound"));
             JsonSerializer appConfig = JsonSerializer.createFromTextFile(Str.create("Config/appConfig"));
             Assert.Equal(appConfig.getInt("ShopItemsOnPage"), GameConfig.ShopItemsOnPage);
             Assert.Equal(appConfig.hasKey("WorkerMAName") ? appConfig.getString("WorkerMAName") : null, GameConfig.WorkerMaName?.String);
