@@ -1,0 +1,34 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Program.Tests
+{
+    internal static class Host
+    {
+        /// <summary>
+        ///     Runs the host (example/, built beside the tests) in its own process, as README runs it: the game's services
+        ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one.
+        /// </summary>
+        internal static string run(string input)
+        {
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "RescueTeam.dll") + "\"")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+                WorkingDirectory = Directory.GetCurrentDirectory()
+            };
+            start.Environment["XDG_DATA_HOME"] = Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
+            using (Process host = Process.Start(start))
+            {
+                host.ErrorDataReceived += (sender, e) => { };
+                host.BeginErrorReadLine();
+                host.StandardInput.Write(input);
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(60000));
+                return output.Replace("\r\n", "\n");
+            }
+        }
+    }
+}
