@@ -148,17 +148,25 @@ namespace App
             return index < myComponents.Length ? myComponents[index] : null;
         }
 
-        /// <summary>Lets all components go (released and reset); the entity is no longer alive.</summary>
+        /// <summary>
+        ///     Lets all components go (released and reset, while the others are still there to be reached); the entity is
+        ///     no longer alive.
+        /// </summary>
         public virtual void Release()
         {
             for (int i = 0; i < myComponents.Length; i++)
             {
-                ComponentKey component = myComponents[i];
-                if (component != null)
+                if (myComponents[i] != null)
                 {
-                    component.OnRelease();
-                    component.Reset();
-                    component.setOwner(null);
+                    myComponents[i].OnRelease();
+                    myComponents[i].Reset();
+                }
+            }
+            for (int i = 0; i < myComponents.Length; i++)
+            {
+                if (myComponents[i] != null)
+                {
+                    myComponents[i].setOwner(null);
                     myComponents[i] = null;
                 }
             }

@@ -96,10 +96,14 @@ namespace ni.ui
             return window;
         }
 
-        /// <summary>Shows the window over a fog screen: the fog is put on the window's layer, then show puts the window there.</summary>
+        /// <summary>
+        ///     Shows the window (hidden until now) over a fog screen: the fog is put on the window's layer, then show puts
+        ///     the window there.
+        /// </summary>
         public void openWithFog(UIWindowBaseObject window, ActionCallback show)
         {
             BaseObject fogScreen = createFogScreen(window.getWindowType());
+            window.setActive(true);
             show();
             removeFogWithWindow(fogScreen, window);
         }

@@ -101,6 +101,7 @@ namespace ni.game.based
             ObjectReference reference = myEntity.GetComponent<ObjectReference>(engine.getComponentKey<ObjectReference>());
             reference.myBaseObject = this;
             myEntity.GetComponent<RendererComponent>(engine.getComponentKey<RendererComponent>());
+            myEntity.GetComponent<TweenController>(engine.getComponentKey<TweenController>());
             onBaseObjectConstructed(myEntity);
             engine.addEntity(myEntity);
         }

@@ -21,6 +21,7 @@ namespace ni.game.units
         public static void insertBrain(ForwardingEntity entity, Node task)
         {
             entity.WithComponent(GameContext.entityEngine.getComponentKey<PathFollowerComponent>());
+            entity.WithComponent(GameContext.entityEngine.getComponentKey<OrientationComponent>());
             entity.WithComponent(GameContext.entityEngine.getComponentKey<BrainComponent>());
             entity.GetComponent<BrainComponent>(BrainComponent.index).myBrain = new Blackboard(entity, task);
         }
