@@ -19,5 +19,18 @@ namespace Program.Tests
             Assert.Contains("    Star2\n", win);
             Assert.Contains("            taskCheckbox1\n", screens[1]);
         }
+
+        [Fact]
+        public void EscapeOpensThePauseMenuWhoseReplayAsksFirst()
+        {
+            string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nkey Escape\nframes 30\nclick ReplayButton\nframes 30\nscreen\n"
+                + "click Action_button\nframes 200\nscreen\n").Split("window LevelStartWindow\n");
+            Assert.Equal(2, screens.Length);
+            Assert.Contains("window RescueTeamPauseWindow\n  gridground\n    BackButton\n    GuideButton\n    ReplayButton\n", screens[0]);
+            Assert.Contains("window ConfirmationWindowMesh\n  gridground\n    FirstText: Restart the level?\n", screens[0]);
+            // confirmed, the level starts again, the menu closed
+            Assert.Contains("    Title: Level 1\n", screens[1]);
+            Assert.DoesNotContain("RescueTeamPauseWindow", screens[1]);
+        }
     }
 }

@@ -1,16 +1,47 @@
 using ni.events;
+using ni.game.based;
 using ni.game.logic;
 using ni.manuscript;
 using Tweening;
+using UnityEngine;
 
 namespace ni.ui
 {
     /// <summary>
     ///     The pause menu, opened over a level and kept for it: while it shows the gameplay is paused, and its
-    ///     back button resumes. PauseWindowEvent tells when it opens and closes.
+    ///     back button resumes; it closes when the level is left (replayed, or for the map or the menu). Escape opens
+    ///     it over a level being played (as the application asks) and closes it again. PauseWindowEvent tells when it
+    ///     opens and closes.
     /// </summary>
     public class PauseWindow : UIWindowBase
     {
+        protected override void onCreated()
+        {
+            base.onCreated();
+            listenEvents<KeyDownEvent>(evt =>
+            {
+                if (evt.myKeyCode != KeyCode.Escape)
+                {
+                    return;
+                }
+                if (isActive())
+                {
+                    hideNow();
+                }
+                else if (LevelManager.InLevel && !LevelObject.getLevelObject().isCompleted())
+                {
+                    GameContext.getApp().openPauseMenu();
+                }
+            });
+            listenEvents<LevelUnLoadedEvent>(evt =>
+            {
+                if (isActive())
+                {
+                    hideNow();
+                }
+            });
+        }
+
         protected override void onShow()
         {
             base.onShow();

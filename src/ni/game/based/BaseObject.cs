@@ -228,9 +228,10 @@ namespace ni.game.based
             }
         }
 
+        /// <summary>The children as they are now: a list of the caller's own, which their leaving does not change.</summary>
         public LinkedList<BaseObject> getChildren()
         {
-            return myChildren;
+            return new LinkedList<BaseObject>(myChildren);
         }
 
         /// <summary>The first object of type T named so among the descendants, nearest first.</summary>
