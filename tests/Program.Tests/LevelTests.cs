@@ -32,5 +32,16 @@ namespace Program.Tests
             Assert.Contains("    Title: Level 1\n", screens[1]);
             Assert.DoesNotContain("RescueTeamPauseWindow", screens[1]);
         }
+
+        [Fact]
+        public void ALevelWhoseThermometerRunsOutFailsAndGoesBackToTheMap()
+        {
+            // started and left alone: the cold comes (the thermometer's 20 s) before the wood
+            string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 1300\nscreen\nclick Cancel_button\nframes 200\nscreen\n")
+                .Split("window ConfirmationWindowMesh\n");
+            Assert.Equal(2, screens.Length);
+            Assert.StartsWith("  gridground\n    FirstText: The cold came before the wood.\n    SecondText: Restart the level?\n", screens[1]);
+            Assert.Contains("\nwindow RescueTeamMapWindow\n", screens[1]);
+        }
     }
 }
