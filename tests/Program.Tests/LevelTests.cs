@@ -43,5 +43,20 @@ namespace Program.Tests
             Assert.StartsWith("  gridground\n    FirstText: The cold came before the wood.\n    SecondText: Restart the level?\n", screens[1]);
             Assert.Contains("\nwindow RescueTeamMapWindow\n", screens[1]);
         }
+
+        [Fact]
+        public void TheBaseRadialMenuStartsABoosterTheBoostersPanelShowsForItsTime()
+        {
+            string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 30\nscreen\nclick MA: herobase\nframes 60\nscreen\n"
+                + "click Button\nframes 60\nscreen\nframes 660\nscreen\n").Split("window LevelMainUIWindow\n");
+            Assert.Equal(5, screens.Length);
+            const string running = "  LevelBoostersPanel\n    gridground\n      ResourceComponent0\n        Icon\n        Amount: 1\n";
+            Assert.DoesNotContain(running, screens[1]);
+            // the base clicked opens its menu of one button; the booster pressed runs for its 10 s
+            Assert.Contains("window LevelMenuPopup\n  gridground\n  MenuButtonComponent\n    gridground\n      Button\n", screens[2]);
+            Assert.DoesNotContain("window LevelMenuPopup", screens[3]);
+            Assert.Contains(running, screens[3]);
+            Assert.DoesNotContain(running, screens[4]);
+        }
     }
 }

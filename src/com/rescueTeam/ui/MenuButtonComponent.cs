@@ -62,7 +62,7 @@ namespace rescueteam.ui
 				represents.setAnimator(myButtonIcon.myMeshAnimator);
 				getEntity().GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = represents.Animator().rendererHolder;
 				getEntity().GetComponent<EntityBindings>(GameContext.entityEngine.getComponentKey<EntityBindings>()).myGameObjectDescriptor = new GameObjectDescriptor();
-				getEntity().GetComponent<ObjectTransform>(ObjectTransform.index).SetBaseObject(myButtonIcon.myMeshAnimator);
+				TransformDataComponent.SetBaseObject(myButtonIcon.myMeshAnimator);
 			}
 
 			if (myButtonMesh != null)

@@ -102,6 +102,7 @@ namespace ni.game.based
             reference.myBaseObject = this;
             myEntity.GetComponent<RendererComponent>(engine.getComponentKey<RendererComponent>());
             myEntity.GetComponent<TweenController>(engine.getComponentKey<TweenController>());
+            myEntity.GetComponent<NameComponent>(engine.getComponentKey<NameComponent>());
             onBaseObjectConstructed(myEntity);
             engine.addEntity(myEntity);
         }
