@@ -25,6 +25,8 @@ namespace RescueTeam
             var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
             Camera camera = cameraObject.AddComponent<Camera>();
             camera.orthographic = true;
+            // before the scene, as a 2D scene's camera stands: the windows that tween to z 0 stay in its view
+            cameraObject.transform.position = new Vector3(0, 0, -10);
             new GameObject("Boot").AddComponent<RescueTeamBootManager>();
 
             string line;

@@ -58,5 +58,18 @@ namespace Program.Tests
             Assert.Contains(running, screens[3]);
             Assert.DoesNotContain(running, screens[4]);
         }
+
+        [Fact]
+        public void TheFarmProducesACrateOfPartsCraftsAndACollectibleIsFound()
+        {
+            string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 30\nclick MA: crate\nframes 600\nscreen\n"
+                + "click OkButton\nframes 30\nclick MA: evidence\nframes 600\nscreen\n").Split("window LevelMainUIWindow\n");
+            Assert.Equal(3, screens.Length);
+            // the crate's three parts brought home make the bug radar; meanwhile the farm made food by itself
+            Assert.Contains("window CraftCompleteWindow\n  gridground\n    three\n      TitleText: Bug radar crafted!\n", screens[1]);
+            Assert.Matches("    resourceText1: [1-9]\n", screens[1]);
+            Assert.DoesNotContain("window CraftCompleteWindow", screens[2]);
+            Assert.Contains("window CollectibleFoundWindow\n  gridground\n    WindowTitleText: A rare find!\n    TitleText: It joins your collection.\n", screens[2]);
+        }
     }
 }
