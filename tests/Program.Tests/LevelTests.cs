@@ -71,5 +71,16 @@ namespace Program.Tests
             Assert.DoesNotContain("window CraftCompleteWindow", screens[2]);
             Assert.Contains("window CollectibleFoundWindow\n  gridground\n    WindowTitleText: A rare find!\n    TitleText: It joins your collection.\n", screens[2]);
         }
+
+        [Fact]
+        public void TheMapKeepsALockedLevelAndItsPlayButtonPlaysTheLevelToPlay()
+        {
+            string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton2\nframes 200\nscreen\n"
+                + "click PlayButton\nframes 200\nscreen\n").Split("window RescueTeamMapWindow\n");
+            Assert.Equal(2, screens.Length);
+            Assert.StartsWith("  gridground\n    backgroundContainer\n      PlayLevelButton1\n      PlayLevelButton2\n    TextBarMultiline\n    InfoText: Levels passed: 0 of 2\n", screens[1]);
+            // level 2 is not open yet: its button did nothing; Play plays level 1
+            Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 1\n", screens[1]);
+        }
     }
 }
