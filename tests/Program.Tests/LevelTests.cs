@@ -82,5 +82,13 @@ namespace Program.Tests
             // level 2 is not open yet: its button did nothing; Play plays level 1
             Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 1\n", screens[1]);
         }
+
+        [Fact]
+        public void ThePauseMenuGuideTellsTheLevelsWay()
+        {
+            string output = Host.run(ToLevel + "click StartButton\nframes 60\nkey Escape\nframes 30\nclick GuideButton\nframes 60\nscreen\n");
+            Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", output);
+            Assert.Contains("            guide_txt: <b>1.</b>   Click the tree: the worker goes, cuts it and brings the wood home.\n<b>2.</b>", output);
+        }
     }
 }
