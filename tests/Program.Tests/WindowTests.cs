@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ni.animation;
 using ni.events;
 using ni.game.based;
 using ni.game.based.ui;
@@ -21,6 +22,9 @@ namespace Program.Tests
             while (!Directory.Exists(Path.Combine(dir, "Assets", "Resources", "Common")))
                 dir = Path.GetDirectoryName(dir);
             Directory.SetCurrentDirectory(dir);
+            // the windows' buttons show pictures of the animator registry, loaded as the boot loads it
+            AnimatorRegistry.loadRegistry();
+            AnimatorRegistry.loadObjectsData();
         }
 
         private static WindowManager manager => GameContext.windowManager;
