@@ -237,13 +237,14 @@ namespace Tweening
             return myWells.IndexOf(myGameMode);
         }
 
-        /// <summary>Sets the game mode played (saved in the player's profile when asked) and tells it (ExtraLockResetEvent).</summary>
+        /// <summary>Sets the game mode played (written to the player's profile when asked) and tells it (ExtraLockResetEvent).</summary>
         public static void setWell(Str mode, bool save)
         {
             myGameMode = mode;
             if (save)
             {
                 userProfile.putStringValue(SystemStrings.str_gameplayMode.String, mode.String);
+                userProfile.save(false);
             }
             eventRouter.fireEvent(new ExtraLockResetEvent());
         }

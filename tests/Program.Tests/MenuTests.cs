@@ -1,4 +1,11 @@
 using System.IO;
+using ni.animation;
+using ni.game.achievements;
+using ni.game.based.text;
+using ni.ui;
+using ni.utils.str;
+using rescueteam.ui;
+using Tweening;
 using Xunit;
 
 namespace Program.Tests
@@ -24,24 +31,21 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void MainMenuTurnsModesRoundAndItsModeButtonOpensTheMap()
+        public void MainMenuModeIsKeptAfterTheExitAskedForAndThePlayedModeOpensTheMap()
         {
-            string output = Host.run(Boot + "click ChangeGameplayModeButton0\nscreen\nclick ExpertModeButton\nframes 60\nscreen\n");
-            string[] screens = output.Split("window MainMenuWindow\n");
-            Assert.Equal(2, screens.Length);
-            // back from the first mode is the last
+            string data = Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
+            string[] screens = Host.run(Boot + "click ChangeGameplayModeButton0\nclick ExitButton\nframes 30\nscreen\nclick Cancel_button\nframes 10\nscreen\n"
+                + "click ExitButton\nframes 30\nclick Action_button\nframes 10\nscreen\n", data).Split("window MainMenuWindow\n");
+            // back from the first mode is the last; the game ends on yes
+            Assert.Equal(3, screens.Length);
             Assert.Contains("    GameplayModeText: Relax\n", screens[1]);
-            Assert.Contains("window RescueTeamMapWindow\n", screens[1]);
-        }
-
-        [Fact]
-        public void ExitAsksFirstAndEndsTheGameOnYes()
-        {
-            string[] screens = Host.run(Boot + "click ExitButton\nframes 30\nscreen\nclick Cancel_button\nframes 10\nclick ExitButton\nframes 30\n"
-                + "click Action_button\nframes 10\nscreen\n").Split("window MainMenuWindow\n");
-            Assert.Equal(2, screens.Length);
             Assert.Contains("window ConfirmationWindowMesh\n  gridground\n    FirstText: Quit the game?\n", screens[1]);
             Assert.Contains("    ActionButtonText: Yes\n", screens[1]);
+            Assert.DoesNotContain("ConfirmationWindowMesh", screens[2]);
+            screens = Host.run("frames 200\nscreen\nclick ExpertModeButton\nframes 60\nscreen\n", data).Split("window MainMenuWindow\n");
+            Assert.Equal(2, screens.Length);
+            Assert.Contains("    GameplayModeText: Relax\n", screens[1]);
+            Assert.Matches("window (RescueTeamMapWindow|UIWindowBriefing)\n", screens[1]);
         }
 
         [Fact]
@@ -68,6 +72,27 @@ namespace Program.Tests
             string output = Host.run(Boot + "click AchievesButton\nframes 30\nscreen\n");
             Assert.Contains("window AchievesWindow\n  gridground\n    Logo\n    CollectedText: Achievements: 0/1\n", output);
             Assert.Contains("achieveName: Shopper\n", output);
+        }
+
+        [Fact]
+        public void AchievementCompletedShowsTheFoundToastWithTheCountCollected()
+        {
+            AnimatorRegistry.loadRegistry();
+            AnimatorRegistry.loadObjectsData();
+            GameContext.locale.LoadLocale(Str.create("en"));
+            var toast = GameContext.windowManager.openWindow<AchieveFoundWindow>(Str.create("Data/Windows/AchieveFound"), WindowType.SystemTopNoModal);
+            toast.hideNow();
+            AchieveManager.loadConfig("achieve");
+            AchieveManager.setAchieveCompleted(0, true);
+            GameContext.gameplayProcessor.Update();
+            GameTime.UpdateDeltaTime(GameTime.RealtimeSinceStartup() + 3f);
+            GameContext.gameplayProcessor.Update();
+            Assert.True(toast.isActive());
+            Assert.Equal("Shopper", toast.getChildByName<TextObjectTMP>("AchieveName").getText());
+            Assert.Equal("Achievements: 1/1", toast.getChildByName<TextObjectTMP>("CollectedAchievesText").getText());
+            toast.cancelShow();
+            Assert.False(toast.isActive());
+            toast.destroy();
         }
     }
 }
