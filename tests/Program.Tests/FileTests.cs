@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using App;
+using ni.utils.debug;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -46,6 +48,63 @@ namespace Program.Tests
             Directory.Delete(folder, true);
             Assert.Equal(new[] { "first é", "second", "third" }, lines);
             Assert.Equal("{ \"name\": \"é\" }", read);
+        }
+            [Fact]
+        public void LevelEditorSettingsAreWrittenToItsConfigFileAndReadBack()
+        {
+            string root = Directory.GetCurrentDirectory();
+            string folder = Path.Combine(Path.GetTempPath(), "editor-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                LevelEditorConfig.Load();
+                Assert.Equal(3, LevelEditorConfig.GetInt("Level1_ChosenLayer", 3));
+                LevelEditorConfig.SetString("LastSelectedObjectCategory", "Units");
+                LevelEditorConfig.SetBool("Level1_HideLayer2", true, false);
+                LevelEditorConfig.SetInt("Level1_ChosenLayer", 2, false);
+                LevelEditorConfig.SetLong("Stamp", 1L << 40, false);
+                LevelEditorConfig.SetFloat("AdditionalWindowPositionX", -1.25f);
+                LevelEditorConfig.Load();
+                Assert.Equal("Units", LevelEditorConfig.GetString("LastSelectedObjectCategory"));
+                Assert.True(LevelEditorConfig.GetBool("Level1_HideLayer2"));
+                Assert.Equal(2, LevelEditorConfig.GetInt("Level1_ChosenLayer"));
+                Assert.Equal(1L << 40, LevelEditorConfig.GetLong("Stamp"));
+                Assert.Equal(-1.25f, LevelEditorConfig.GetFloat("AdditionalWindowPositionX"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(root);
+                Directory.Delete(folder, true);
+                LevelEditorConfig.Load();
+            }
+        }
+
+        [Fact]
+        public void DebugSettingsAreKeptInTheDataFolderAndReadBack()
+        {
+            string path = Path.Combine(Application.persistentDataPath, "debugConfig.txt");
+            byte[] before = File.Exists(path) ? File.ReadAllBytes(path) : null;
+            try
+            {
+                DebugConfig.setBool("ShowComicsAndDialogs", false);
+                DebugConfig.setString("test.player", "Anna", false);
+                DebugConfig.setInt("test.level", 12, false);
+                DebugConfig.setFloat("test.speed", 2.5f);
+                DebugConfig.load();
+                Assert.False(DebugConfig.getBool("ShowComicsAndDialogs", true));
+                Assert.Equal("Anna", DebugConfig.getString("test.player"));
+                Assert.Equal(12, DebugConfig.getInt("test.level"));
+                Assert.Equal(2.5f, DebugConfig.getFloat("test.speed"));
+            }
+            finally
+            {
+                if (before == null)
+                    File.Delete(path);
+                else
+                    File.WriteAllBytes(path, before);
+                DebugConfig.load();
+            }
         }
     }
 }

@@ -1,6 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Audio;
+using Collections;
+using ni.game.achievements;
+using ni.game.based;
+using ni.ui;
+using ni.utils.calc;
+using ni.utils.str;
 using EditorEvents2;
 using ni.events;
 using Tweening;
@@ -187,6 +194,91 @@ namespace Program.Tests
                 queue.remove(head);
             }
             Assert.Equal(new[] { 1, 3, 5 }, popped);
+        }
+            [Fact]
+        public void AsyncProcessorRunsDueJobsOnItsThreadButNotCancelledOnes()
+        {
+            var processor = new AsyncJobProcessor();
+            var ran = new List<string>();
+            var done = new ManualResetEventSlim();
+            ScheduledJob cancelled = processor.ScheduleJob(10, () => ran.Add("cancelled"), "cancelled");
+            processor.ScheduleJob(60, () => { ran.Add("kept"); done.Set(); }, "kept");
+            processor.Cancel(cancelled);
+            processor.Start();
+            Assert.True(done.Wait(5000));
+            processor.Stop();
+            Assert.Equal(new[] { "kept" }, ran);
+        }
+
+        [Fact]
+        public void OrderedLockScopesOverOnePairTakenInEitherOrderDoNotDeadlock()
+        {
+            object a = new object(), b = new object();
+            int count = 0;
+            Thread take(object first, object second)
+            {
+                var thread = new Thread(() =>
+                {
+                    for (int i = 0; i < 20000; i++)
+                        using (new OrderedLockScope(first, second))
+                            count++;
+                });
+                thread.Start();
+                return thread;
+            }
+            Thread one = take(a, b), other = take(b, a);
+            Assert.True(one.Join(10000) && other.Join(10000));
+            Assert.Equal(40000, count);
+        }
+
+        [Fact]
+        public void AchievementListenerHolderCountsRisesUntilDestroyed()
+        {
+            var source = new CalcVarInt(Str.create("test.hook.source"), 0, 1, "0,100");
+            var total = new CalcVarFloat(Str.create("test.hook.total"), 0f);
+            var holder = new AchieveManager.ListenerHolder(source, total);
+            source.inc(3);
+            source.setValue(1);
+            source.inc(2);
+            holder.destroy();
+            source.inc(5);
+            holder.destroy();
+            Assert.False(holder.isAlive());
+            Assert.Equal(5f, (float)total.getValue());
+        }
+
+        private class TracedEvent : EventDispatcher.Event
+        {
+            public readonly List<string> calls = new List<string>();
+            public override void capture(BaseObject baseObject)
+            {
+                calls.Add("capture " + baseObject.name);
+                if (baseObject.name == "broken")
+                    throw new InvalidOperationException("handler failed");
+            }
+            public override void bubble(BaseObject baseObject)
+            {
+                calls.Add("bubble " + baseObject.name);
+                stopPropagation = baseObject.name == "broken";
+            }
+        }
+
+        [Fact]
+        public void DispatchedEventIsCapturedFromTheLastObjectAndBubblesFromTheFirstUntilStopped()
+        {
+            var objects = new ActionList<BaseObject>(3);
+            foreach (string name in new[] { "button", "broken", "window" })
+            {
+                BaseObject baseObject = BaseObject.createObject<BaseObject>(null, false);
+                baseObject.name = name;
+                objects.add(baseObject);
+            }
+            var evt = new TracedEvent();
+            EventDispatcher.dispatch(objects, evt);
+            Assert.Same(objects.get(0), evt.Target);
+            Assert.Equal(new[] { "capture window", "capture broken", "capture button", "bubble button", "bubble broken" }, evt.calls);
+            for (int i = 0; i < objects.size(); i++)
+                objects.get(i).destroy();
         }
     }
 }
