@@ -1,6 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using App;
+using EditorEvents2;
+using ni.game.based.grid;
+using ni.serialization;
+using ni.utils.str;
+using StbImageSharp;
+using Tweening;
 using UnityEngine;
 using Xunit;
 
@@ -95,6 +102,119 @@ namespace Program.Tests
             Assert.Equal(expected, HttpDateParser.ParseHttpDate("Sun, 06 Nov 1994 08:49:37 -0500").ToUniversalTime());
             Assert.Equal(expected, HttpDateParser.ParseHttpDate("Sun, 06 Nov 1994 15:49:37 +0200").ToUniversalTime());
             Assert.Equal(expected, HttpDateParser.ParseHttpDate("6 Nov 94 13:49:37 GMT (comment)").ToUniversalTime());
+        }
+            [Fact]
+        public void AtlasBuilderPacksAFoldersImagesAndWritesWhereEachLies()
+        {
+            // the locale and the settings are read from the game's data, as at boot
+            GameContext.locale.LoadLocale(Str.create("en"));
+            _ = GameSettings.SourceFolder;
+            string root = Directory.GetCurrentDirectory();
+            string folder = Path.Combine(Path.GetTempPath(), "atlas-" + Path.GetRandomFileName());
+            string icons = "Assets/Resources/Common/Atlas" + Path.GetFileName(folder) + "/icons";
+            Directory.CreateDirectory(Path.Combine(folder, icons, "small"));
+            Directory.CreateDirectory(Path.Combine(folder, "out"));
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                var colors = new Dictionary<string, Color> { ["red"] = Color.red, ["blue"] = Color.blue };
+                foreach (var (name, size, path) in new[] { ("red", 2, icons + "/red.png"), ("blue", 4, icons + "/small/blue.png") })
+                {
+                    var image = new Texture2D(size, 2);
+                    for (int x = 0; x < size; x++)
+                        image.SetPixel(x, 0, colors[name]);
+                    File.WriteAllBytes(path, image.EncodeToPNG());
+                }
+                var builder = new AtlasBuilder();
+                builder.AddFolder(icons);
+                builder.ProcessFolders();
+                builder.BuildAtlas("out", "sandbox");
+
+                ImageResult atlas = ImageResult.FromMemory(File.ReadAllBytes("out/sandbox.png"), ColorComponents.RedGreenBlueAlpha);
+                JsonSerializer.Array uv = JsonSerializer.create("out/sandbox.txt").getArray("uv");
+                Assert.Equal(2, uv.size());
+                for (int i = 0; i < uv.size(); i++)
+                {
+                    JsonSerializer item = uv.getItem(i);
+                    Color32 expected = colors[item.getString("n")];
+                    int x = (int)(item.getFloat("x") * atlas.Width), y = atlas.Height - 1 - (int)(item.getFloat("y") * atlas.Height);
+                    Assert.Equal(new[] { expected.r, expected.g, expected.b, expected.a }, atlas.Data[((y * atlas.Width + x) * 4)..((y * atlas.Width + x) * 4 + 4)]);
+                    Assert.Equal(item.getString("n") == "red" ? 2 : 4, item.getFloat("w") * atlas.Width);
+                }
+                string code = File.ReadAllText(Directory.GetFiles(".", "SandboxAtlasEnum.cs", SearchOption.AllDirectories)[0]);
+                Assert.Contains("\t\tred,", code);
+                Assert.Contains("if ( value == \"blue\" ) {", code);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(root);
+                Directory.Delete(folder, true);
+            }
+        }
+            [Fact]
+        public void TriangleGridCoversItsPatchWithEquilateralUpFacingTrianglesAtTheMapsHeights()
+        {
+            const int dim = 8, pointsX = 4, pointsZ = 5;
+            var elevation = new float[dim * dim];
+            for (int i = 0; i < elevation.Length; i++)
+                elevation[i] = i / 1000f;
+            var grid = new TrianglesGridMeshWithHeights();
+            grid.buildMesh(pointsX, pointsZ, 2f, 3, 1, elevation, dim);
+            Mesh mesh = grid.getMesh();
+            Vector3[] vertices = mesh.vertices;
+            int[] triangles = mesh.triangles;
+            Assert.Equal(pointsX * pointsZ, vertices.Length);
+            Assert.Equal(((1 + 1) * dim + 3 + 1) * 0.2f, vertices[pointsX + 1].y, 4);
+
+            var seen = new HashSet<(int, int, int)>();
+            for (int t = 0; t < triangles.Length; t += 3)
+            {
+                Vector3 a = vertices[triangles[t]], b = vertices[triangles[t + 1]], c = vertices[triangles[t + 2]];
+                foreach (var (p, q) in new[] { (a, b), (b, c), (c, a) })
+                    Assert.Equal(2f, new Vector2(p.x - q.x, p.z - q.z).magnitude, 3);
+                Assert.True(Vector3.Cross(b - a, c - a).y > 0);
+                var corners = new List<int> { triangles[t], triangles[t + 1], triangles[t + 2] };
+                corners.Sort();
+                Assert.True(seen.Add((corners[0], corners[1], corners[2])));
+            }
+            Assert.Equal(2 * (pointsX - 1) * (pointsZ - 1), seen.Count);
+        }
+            [Fact]
+        public void ScreenModeSwitchesAfterSomeFramesBetweenWindowAndFullScreen()
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            var host = new GameObject("boot");
+            GameContext.setBootManager(host.AddComponent<rescueteam.RescueTeamBootManager>());
+            int switched = 0;
+            var holder = GameContext.eventRouter.registerListener<GameEventOne>(e => switched++);
+            float start = GameTime.RealtimeSinceStartup();
+            var sizes = new List<(int, int, bool)>();
+            try
+            {
+                foreach (bool fullscreen in new[] { false, true })
+                {
+                    GameContext.screenManager.ApplyScreenMode(fullscreen);
+                    for (int i = 0; i < 20; i++)
+                    {
+                        start += 0.02f;
+                        GameTime.UpdateDeltaTime(start);
+                        GameContext.jobProcessor.Update();
+                    }
+                    sizes.Add((Screen.width, Screen.height, Screen.fullScreen));
+                }
+                GameContext.screenManager.ApplyScreenMode(true, true);
+            }
+            finally
+            {
+                holder.unlisten();
+                GameContext.setBootManager(null);
+                UnityEngine.Object.DestroyImmediate(host);
+                UnityEngine.Object.DestroyImmediate(camera);
+                Screen.SetResolution(1920, 1080, false);
+            }
+            Assert.Equal(new[] { (1745, 981, false), (1920, 1080, true) }, sizes);
+            Assert.Equal(3, switched);
         }
     }
 }
