@@ -62,7 +62,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Packs the textures into this one, in rows by falling height, at the smallest power-of-two square that holds them
-        /// (up to maximumAtlasSize); gives each one's rectangle in UV space (0..1). Null if they don't fit.
+        /// (up to maximumAtlasSize, all scaled down by halves when they don't fit at that size, as Unity scales them);
+        /// gives each one's rectangle in UV space (0..1). Null if they don't fit even at one pixel each.
         /// </summary>
         public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize)
         {
@@ -71,15 +72,19 @@ namespace UnityEngine
                 order.Add(i);
             order.Sort((a, b) => textures[b].height.CompareTo(textures[a].height));
             var places = new Vector2[textures.Length];
-            int size = 1;
-            while (!fits(textures, order, padding, size, places))
+            var sizes = new Vector2[textures.Length];
+            int size = 1, scale = 1;
+            while (!fits(textures, order, padding, size, scale, places, sizes))
             {
-                if (size >= maximumAtlasSize)
+                if (size < maximumAtlasSize)
+                    size *= 2;
+                else if (order.Exists(i => textures[i].width > scale || textures[i].height > scale))
+                    scale *= 2;
+                else
                 {
                     Debug.LogError("PackTextures: the textures don't fit into " + maximumAtlasSize + "x" + maximumAtlasSize);
                     return null;
                 }
-                size *= 2;
             }
             width = height = size;
             myPixels = new Color[size * size];
@@ -87,30 +92,33 @@ namespace UnityEngine
             var rects = new Rect[textures.Length];
             for (int i = 0; i < textures.Length; i++)
             {
-                Texture2D t = textures[i];
-                SetPixels((int)places[i].x, (int)places[i].y, t.width, t.height, t.pixels);
-                rects[i] = new Rect(places[i].x / size, places[i].y / size, (float)t.width / size, (float)t.height / size);
+                for (int y = 0; y < sizes[i].y; y++)
+                    for (int x = 0; x < sizes[i].x; x++)
+                        SetPixel((int)places[i].x + x, (int)places[i].y + y, textures[i].GetPixel(x * scale, y * scale));
+                rects[i] = new Rect(places[i].x / size, places[i].y / size, sizes[i].x / size, sizes[i].y / size);
             }
             return rects;
         }
 
-        private static bool fits(Texture2D[] textures, List<int> order, int padding, int size, Vector2[] places)
+        /// <summary>Places the textures, each shrunk by the scale (its sides divided, at least one pixel).</summary>
+        private static bool fits(Texture2D[] textures, List<int> order, int padding, int size, int scale, Vector2[] places, Vector2[] sizes)
         {
             int x = 0, y = 0, rowHeight = 0;
             foreach (int i in order)
             {
-                Texture2D t = textures[i];
-                if (x + t.width > size)
+                int w = Math.Max(1, textures[i].width / scale), h = Math.Max(1, textures[i].height / scale);
+                if (x + w > size)
                 {
                     x = 0;
                     y += rowHeight + padding;
                     rowHeight = 0;
                 }
-                if (x + t.width > size || y + t.height > size)
+                if (x + w > size || y + h > size)
                     return false;
                 places[i] = new Vector2(x, y);
-                x += t.width + padding;
-                rowHeight = Math.Max(rowHeight, t.height);
+                sizes[i] = new Vector2(w, h);
+                x += w + padding;
+                rowHeight = Math.Max(rowHeight, h);
             }
             return true;
         }

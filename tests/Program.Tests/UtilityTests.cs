@@ -117,13 +117,15 @@ namespace Program.Tests
             Directory.SetCurrentDirectory(folder);
             try
             {
-                var colors = new Dictionary<string, Color> { ["red"] = Color.red, ["blue"] = Color.blue };
-                foreach (var (name, size, path) in new[] { ("red", 2, icons + "/red.png"), ("blue", 4, icons + "/small/blue.png") })
+                // more than the atlas holds: all are scaled down alike
+                var images = new Dictionary<string, (Color color, int w, int h)>
+                    { ["red"] = (Color.red, 2, 2), ["blue"] = (Color.blue, 4, 2), ["green"] = (Color.green, 1024, 1024) };
+                foreach (var (name, (color, w, h)) in images)
                 {
-                    var image = new Texture2D(size, 2);
-                    for (int x = 0; x < size; x++)
-                        image.SetPixel(x, 0, colors[name]);
-                    File.WriteAllBytes(path, image.EncodeToPNG());
+                    var image = new Texture2D(w, h);
+                    for (int x = 0; x < w; x++)
+                        image.SetPixel(x, 0, color);
+                    File.WriteAllBytes(icons + (name == "blue" ? "/small/" : "/") + name + ".png", image.EncodeToPNG());
                 }
                 var builder = new AtlasBuilder();
                 builder.AddFolder(icons);
@@ -132,14 +134,17 @@ namespace Program.Tests
 
                 ImageResult atlas = ImageResult.FromMemory(File.ReadAllBytes("out/sandbox.png"), ColorComponents.RedGreenBlueAlpha);
                 JsonSerializer.Array uv = JsonSerializer.create("out/sandbox.txt").getArray("uv");
-                Assert.Equal(2, uv.size());
+                Assert.Equal(3, uv.size());
                 for (int i = 0; i < uv.size(); i++)
                 {
                     JsonSerializer item = uv.getItem(i);
-                    Color32 expected = colors[item.getString("n")];
-                    int x = (int)(item.getFloat("x") * atlas.Width), y = atlas.Height - 1 - (int)(item.getFloat("y") * atlas.Height);
+                    var (color, w, h) = images[item.getString("n")];
+                    Color32 expected = color;
+                    float u = item.getFloat("x"), v = item.getFloat("y"), du = item.getFloat("w"), dv = item.getFloat("h");
+                    int x = (int)(u * atlas.Width), y = atlas.Height - 1 - (int)(v * atlas.Height);
                     Assert.Equal(new[] { expected.r, expected.g, expected.b, expected.a }, atlas.Data[((y * atlas.Width + x) * 4)..((y * atlas.Width + x) * 4 + 4)]);
-                    Assert.Equal(item.getString("n") == "red" ? 2 : 4, item.getFloat("w") * atlas.Width);
+                    Assert.True(u >= 0 && v >= 0 && u + du <= 1 && v + dv <= 1);
+                    Assert.Equal((float)w / h, du / dv);
                 }
                 string code = File.ReadAllText(Directory.GetFiles(".", "SandboxAtlasEnum.cs", SearchOption.AllDirectories)[0]);
                 Assert.Contains("\t\tred,", code);
