@@ -143,6 +143,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LongChainGoesOnInLaterFramesAndEndsWithItsResult()
+        {
+            float start = GameTime.RealtimeSinceStartup();
+            var chain = new ChainJob((done, fail) => done(0, null), "long");
+            for (int i = 0; i < 250; i++)
+                chain.Then((value, blackboard) => (int)value + 1);
+            object result = null;
+            chain.Run((value, blackboard) => result = value, (e, blackboard) => result = e);
+            object rightAway = result;
+            for (int frame = 1; frame <= 10; frame++)
+            {
+                GameTime.UpdateDeltaTime(start + 0.02f * frame);
+                GameContext.jobProcessor.Update();
+            }
+            Assert.Null(rightAway);
+            Assert.Equal(250, result);
+        }
+
+        [Fact]
         public void EventReachesListenersLatestFirstAndNotAfterUnlisten()
         {
             var router = new EventRouter();
