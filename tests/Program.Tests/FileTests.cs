@@ -49,7 +49,8 @@ namespace Program.Tests
             Assert.Equal(new[] { "first é", "second", "third" }, lines);
             Assert.Equal("{ \"name\": \"é\" }", read);
         }
-            [Fact]
+
+        [Fact]
         public void LevelEditorSettingsAreWrittenToItsConfigFileAndReadBack()
         {
             string root = Directory.GetCurrentDirectory();

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Threading;
 using Audio;
 using Collections;
+using EditorEvents2;
+using ni.events;
 using ni.game.achievements;
 using ni.game.based;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.str;
-using EditorEvents2;
-using ni.events;
 using Tweening;
 using Xunit;
 
@@ -214,7 +214,8 @@ namespace Program.Tests
             }
             Assert.Equal(new[] { 1, 3, 5 }, popped);
         }
-            [Fact]
+
+        [Fact]
         public void AsyncProcessorRunsDueJobsOnItsThreadButNotCancelledOnes()
         {
             var processor = new AsyncJobProcessor();

@@ -103,7 +103,8 @@ namespace Program.Tests
             Assert.Equal(expected, HttpDateParser.ParseHttpDate("Sun, 06 Nov 1994 15:49:37 +0200").ToUniversalTime());
             Assert.Equal(expected, HttpDateParser.ParseHttpDate("6 Nov 94 13:49:37 GMT (comment)").ToUniversalTime());
         }
-            [Fact]
+
+        [Fact]
         public void AtlasBuilderPacksAFoldersImagesAndWritesWhereEachLies()
         {
             // the locale and the settings are read from the game's data, as at boot
@@ -156,7 +157,8 @@ namespace Program.Tests
                 Directory.Delete(folder, true);
             }
         }
-            [Fact]
+
+        [Fact]
         public void TriangleGridCoversItsPatchWithEquilateralUpFacingTrianglesAtTheMapsHeights()
         {
             const int dim = 8, pointsX = 4, pointsZ = 5;
@@ -184,7 +186,8 @@ namespace Program.Tests
             }
             Assert.Equal(2 * (pointsX - 1) * (pointsZ - 1), seen.Count);
         }
-            [Fact]
+
+        [Fact]
         public void ScreenModeSwitchesAfterSomeFramesBetweenWindowAndFullScreen()
         {
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
