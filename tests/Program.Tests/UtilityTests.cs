@@ -120,7 +120,7 @@ namespace Program.Tests
             {
                 // more than the atlas holds: all are scaled down alike
                 var images = new Dictionary<string, (Color color, int w, int h)>
-                    { ["red"] = (Color.red, 2, 2), ["blue"] = (Color.blue, 4, 2), ["green"] = (Color.green, 1024, 1024) };
+                    { ["red"] = (Color.red, 2, 2), ["blue"] = (Color.blue, 4, 2), ["green"] = (Color.green, 1026, 2) };
                 foreach (var (name, (color, w, h)) in images)
                 {
                     var image = new Texture2D(w, h);
