@@ -9,16 +9,17 @@ namespace Program.Tests
     {
         /// <summary>
         ///     Runs the host (example/, built beside the tests) in its own process, as README runs it: the game's services
-        ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one.
+        ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one
+        ///     unless one is given.
         /// </summary>
-        internal static string run(string input)
+        internal static string run(string input, string dataHome = null)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "RescueTeam.dll") + "\"")
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
                 WorkingDirectory = Directory.GetCurrentDirectory()
             };
-            start.Environment["XDG_DATA_HOME"] = Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
+            start.Environment["XDG_DATA_HOME"] = dataHome ?? Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
             using (Process host = Process.Start(start))
             {
                 host.ErrorDataReceived += (sender, e) => { };

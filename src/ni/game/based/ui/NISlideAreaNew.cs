@@ -36,16 +36,19 @@ namespace ni.game.based.ui
             return myContent;
         }
 
-        /// <summary>Drops the items: a new, empty grid at the top.</summary>
+        /// <summary>Drops the items: the grid, empty, at the top (callers that hold the grid go on filling it).</summary>
         public void resetContent()
         {
             if (myContent != null)
             {
-                myContent.destroy();
+                myContent.setup(0, null);
             }
-            myContent = createObject<NIGridLayout>();
-            myContent.name = "Content";
-            addChild(myContent, Vector3.zero, false);
+            else
+            {
+                myContent = createObject<NIGridLayout>();
+                myContent.name = "Content";
+                addChild(myContent, Vector3.zero, false);
+            }
             setContentPosition(0f);
         }
 
