@@ -61,6 +61,8 @@ namespace Program.Tests
             string output = run("\"newbie_gmextrasectwoitm_found_1\": true",
                 "click ExtraButton\nframes 60\nclick level_btn\nframes 60\nscreen\nclick BackButton\nframes 60\nclick CollectionButton\nframes 10\nscreen\n", out _);
             Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", output);
+            // the guide refills the slide area's grid it holds after emptying it
+            Assert.Contains("    LevelGuideSlideArea\n      Content\n        Data/Windows/ExtraPassingLevel\n", output);
             string collection = output.Split("window ExtraBoxWindow\n")[2];
             Assert.Contains("    subTitle: Collection\n", collection);
             // the item found on a won level shows; the others stay locked away
