@@ -9,7 +9,8 @@ namespace Program.Tests
     {
         /// <summary>
         ///     Runs the host (example/, built beside the tests) in its own process, as README runs it: the game's services
-        ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one unless given.
+        ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one
+        ///     unless one is given.
         /// </summary>
         internal static string run(string input, string dataHome = null)
         {
