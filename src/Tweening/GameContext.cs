@@ -157,10 +157,13 @@ namespace Tweening
             errorManager.registerException(exception);
         }
 
-        /// <summary>Puts the object at the root of the scene.</summary>
+        /// <summary>
+        ///     Puts the object at the root of the game's objects, kept when scenes are unloaded (the windows and holders
+        ///     the game makes once and keeps).
+        /// </summary>
         public static void addObject(BaseObject baseObject)
         {
-            baseObject.Parent = null;
+            addPersistentObject(baseObject);
         }
 
         /// <summary>Puts the object at the root of the scene, kept when levels and windows are unloaded.</summary>

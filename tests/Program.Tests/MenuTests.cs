@@ -1,11 +1,5 @@
 using System.IO;
-using ni.animation;
-using ni.game.achievements;
-using ni.game.based.text;
-using ni.ui;
-using ni.utils.str;
-using rescueteam.ui;
-using Tweening;
+using System.Text;
 using Xunit;
 
 namespace Program.Tests
@@ -67,32 +61,21 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AchievementsWindowListsTheAchievementsNoneYetCollected()
+        public void UpgradeBoughtFindsItsAchievementShownByTheToastAndCountedInTheList()
         {
-            string output = Host.run(Boot + "click AchievesButton\nframes 30\nscreen\n");
-            Assert.Contains("window AchievesWindow\n  gridground\n    Logo\n    CollectedText: Achievements: 0/1\n", output);
-            Assert.Contains("achieveName: Shopper\n", output);
-        }
-
-        [Fact]
-        public void AchievementCompletedShowsTheFoundToastWithTheCountCollected()
-        {
-            AnimatorRegistry.loadRegistry();
-            AnimatorRegistry.loadObjectsData();
-            GameContext.locale.LoadLocale(Str.create("en"));
-            var toast = GameContext.windowManager.openWindow<AchieveFoundWindow>(Str.create("Data/Windows/AchieveFound"), WindowType.SystemTopNoModal);
-            toast.hideNow();
-            AchieveManager.loadConfig("achieve");
-            AchieveManager.setAchieveCompleted(0, true);
-            GameContext.gameplayProcessor.Update();
-            GameTime.UpdateDeltaTime(GameTime.RealtimeSinceStartup() + 3f);
-            GameContext.gameplayProcessor.Update();
-            Assert.True(toast.isActive());
-            Assert.Equal("Shopper", toast.getChildByName<TextObjectTMP>("AchieveName").getText());
-            Assert.Equal("Achievements: 1/1", toast.getChildByName<TextObjectTMP>("CollectedAchievesText").getText());
-            toast.cancelShow();
-            Assert.False(toast.isActive());
-            toast.destroy();
+            // a player with the shop points of won levels, as the game writes them
+            string data = Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
+            string saves = Directory.CreateDirectory(Path.Combine(data, "Rescue Team", "Saves")).FullName;
+            File.WriteAllText(Path.Combine(saves, "players.txt"), "{ \"current\": 0, \"players\": [ { \"name\": \"Player\" } ] }", Encoding.Unicode);
+            File.WriteAllText(Path.Combine(saves, "player_Player.txt"), "{ \"newbie_SHOP_POINTS\": 12 }", Encoding.Unicode);
+            string[] screens = Host.run("frames 200\nclick AchievesButton\nframes 30\nscreen\nclick BackButton\nframes 30\nclick ShopButton\nframes 60\n"
+                + "click purchase_button0\nframes 200\nscreen\nclick BackButton\nframes 30\nclick AchievesButton\nframes 30\nscreen\n", data).Split("window AchievesWindow\n");
+            Assert.Equal(3, screens.Length);
+            Assert.StartsWith("  gridground\n    Logo\n    CollectedText: Achievements: 0/1\n", screens[1]);
+            Assert.Contains("            achieveName: Shopper\n", screens[1]);
+            Assert.Contains("window AchieveFoundWindow\n  gridground\n    AchieveName: Shopper\n    AchieveDesc: Buy the first upgrade in the shop\n", screens[1]);
+            Assert.Contains("    CollectedAchievesText: Achievements: 1/1\n", screens[1]);
+            Assert.StartsWith("  gridground\n    Logo\n    CollectedText: Achievements: 1/1\n", screens[2]);
         }
     }
 }
