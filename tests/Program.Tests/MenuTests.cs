@@ -13,15 +13,17 @@ namespace Program.Tests
         {
             string[] screens = Host.run(Boot + "click ChangePlayerButton\nframes 30\nclick CreatePlayerButton\nframes 30\nclick UserNameInputField\n"
                 + "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey B\nkey O\nkey B\n"
-                + "click CreatePlayer_button\nframes 30\nscreen\nclick DeletePlayerButton\nframes 30\nscreen\nclick Action_button\nframes 30\nscreen\n")
-                .Split("window MainMenuWindow\n");
-            Assert.Equal(4, screens.Length);
+                + "click CreatePlayer_button\nframes 30\nscreen\nclick DeletePlayerButton\nframes 30\nscreen\nclick Action_button\nframes 30\nscreen\n"
+                + "click DeletePlayerButton\nframes 30\nscreen\n").Split("window MainMenuWindow\n");
+            Assert.Equal(5, screens.Length);
             // the new player is current, listed first
             Assert.Contains("    UserName: bob\n", screens[1]);
             Assert.Matches("PlayerName: bob\n(.|\n)*PlayerName: Player\n", screens[1]);
             Assert.Contains("window DeletePlayerWindow\n  gridground\n    FirstText: Delete this player?\n    SecondText: bob\n", screens[2]);
             Assert.Contains("    UserName: Player\n", screens[3]);
             Assert.DoesNotContain("bob", screens[3]);
+            // the last player left is kept
+            Assert.Contains("window InfoWindow\n  gridground\n    headText\n    infoText: The only player can't be deleted\n", screens[4]);
         }
 
         [Fact]
