@@ -22,7 +22,7 @@ namespace Program.Tests
             while (!Directory.Exists(Path.Combine(dir, "Assets", "Resources", "Common")))
                 dir = Path.GetDirectoryName(dir);
             Directory.SetCurrentDirectory(dir);
-            // the windows' buttons show pictures of the animator registry, loaded as the boot loads it
+            // and their buttons show the game's placeholder art, as the boot reads it
             AnimatorRegistry.loadRegistry();
             AnimatorRegistry.loadObjectsData();
         }
