@@ -36,7 +36,7 @@ namespace ni.game.based.ui
             return myContent;
         }
 
-        /// <summary>Drops the items: the grid (the same one, which its callers keep) is empty and at the top.</summary>
+        /// <summary>Drops the items: the grid, empty, at the top (callers that hold the grid go on filling it).</summary>
         public void resetContent()
         {
             if (myContent != null)
