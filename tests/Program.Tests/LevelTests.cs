@@ -4,8 +4,11 @@ namespace Program.Tests
 {
     public class LevelTests
     {
-        /// <summary>A new player's way to level 1: the main menu's Play opens the map, its first level button plays the level.</summary>
-        private const string ToLevel = "frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\n";
+        /// <summary>Level 1's start dialog, two frames, each clicked on.</summary>
+        internal const string PastDialog = "click BackScreen\nframes 60\nclick BackScreen\nframes 60\n";
+
+        /// <summary>A new player's way to level 1: the main menu's Play opens the map, its first level button plays the level, past the dialog.</summary>
+        internal const string ToLevel = "frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\n" + PastDialog;
 
         [Fact]
         public void OnTheMapALevelPlayedToItsTaskWinsStars()
@@ -24,7 +27,7 @@ namespace Program.Tests
         public void EscapeOpensThePauseMenuWhoseReplayAsksFirst()
         {
             string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nkey Escape\nframes 30\nclick ReplayButton\nframes 30\nscreen\n"
-                + "click Action_button\nframes 200\nscreen\n").Split("window LevelStartWindow\n");
+                + "click Action_button\nframes 200\n" + PastDialog + "screen\n").Split("window LevelStartWindow\n");
             Assert.Equal(2, screens.Length);
             Assert.Contains("window RescueTeamPauseWindow\n  gridground\n    BackButton\n    GuideButton\n    ReplayButton\n", screens[0]);
             Assert.Contains("window ConfirmationWindowMesh\n  gridground\n    FirstText: Restart the level?\n", screens[0]);
@@ -76,7 +79,7 @@ namespace Program.Tests
         public void TheMapKeepsALockedLevelAndItsPlayButtonPlaysTheLevelToPlay()
         {
             string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton2\nframes 200\nscreen\n"
-                + "click PlayButton\nframes 200\nscreen\n").Split("window RescueTeamMapWindow\n");
+                + "click PlayButton\nframes 200\n" + PastDialog + "screen\n").Split("window RescueTeamMapWindow\n");
             Assert.Equal(2, screens.Length);
             Assert.StartsWith("  gridground\n    backgroundContainer\n      PlayLevelButton1\n      PlayLevelButton2\n    TextBarMultiline\n    InfoText: Levels passed: 0 of 2\n", screens[1]);
             // level 2 is not open yet: its button did nothing; Play plays level 1
