@@ -23,5 +23,16 @@ namespace Program.Tests
             Assert.Contains("window FaceTutorialPopup\n  gridground\n    text: The wood goes to the rescue base.\n", screens[5]);
             Assert.DoesNotContain("Click the tree", screens[5]);
         }
+
+        [Fact]
+        public void Level1sTriggerOnTheFirstFoodRunsTheFarmsActionChain()
+        {
+            // the farm makes a food every 5 s; the level's trigger on the first fires the farm's chain: an effect, 2 s, two food more
+            string[] screens = Host.run(LevelTests.ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 390\nscreen\nframes 150\nscreen\n")
+                .Split("window LevelStatusPanel\n");
+            Assert.Equal(3, screens.Length);
+            Assert.Contains("    resourceText1: 1\n", screens[1]);
+            Assert.Contains("    resourceText1: 3\n", screens[2]);
+        }
     }
 }

@@ -60,9 +60,11 @@ namespace rescueteam.logic.actions
                         float k = (float)value;
                         piece.transform.position = Vector3.Lerp(start, destination, k) + Vector3.up * (myRadius * Mathf.Sin(Mathf.PI * k));
                     }, true);
+                    ITweener fade = TweenFactory.BuildAlphableFadeTween(piece, true, 1f, 0f, myTime / 1000f);
                     hop.SetCallback(piece.destroy);
+                    piece.addDestroyHandler(() => TweenManager.removeTween(fade));
                     TweenManager.addTween(hop);
-                    TweenManager.addTween(TweenFactory.BuildAlphableFadeTween(piece, true, 1f, 0f, myTime / 1000f));
+                    TweenManager.addTween(fade);
                 }
             }
             complete();
