@@ -107,6 +107,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AFeatureWatchingItsCostActsWhenThePlayerCanPayAndPaysOnce()
+        {
+            CalcVarBase coins = newCounter("script.coins");
+            CalcVarBase bought = newCounter("script.bought");
+            coins.setValue(2);
+            FeatureFabric.loadFromJson(JsonSerializer.createFromText("{\"name\":\"autoCheckCost\",\"cost\":\"script.coins=3\",\"actions\":"
+                + "[{\"action\":\"trySpendAndDo\",\"actions\":[{\"action\":\"changeVariables\",\"variables\":\"script.bought+1\"}]}]}")).bind(newEntity(out _));
+            Assert.Equal(0, TypeConvert.asInt(bought.getValue()));
+            coins.setValue(3);
+            Assert.Equal(1, TypeConvert.asInt(bought.getValue()));
+            Assert.Equal(0, TypeConvert.asInt(coins.getValue()));
+        }
+
+        [Fact]
         public void AFeatureOnATriggerEventRunsItsActionsOnceByDefault()
         {
             CalcVarBase count = newCounter("script.heard");
