@@ -135,12 +135,13 @@ namespace Program.Tests
             Assert.Equal(1, TypeConvert.asInt(count.getValue()));
         }
         [Fact]
-        public void Level1sStartDialogAndTutorialBoxesShowAndAdvanceAtAClick()
+        public void Level1sStartDialogTutorialBoxesAndAfterwordComicsShowAndAdvanceAtAClick()
         {
             string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\nscreen\n"
                 + "click BackScreen\nframes 60\nscreen\nclick BackScreen\nframes 60\nscreen\n"
-                + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\nclick LevelBorder\nframes 60\nscreen\n").Split("window LevelMainUIWindow\n");
-            Assert.Equal(6, screens.Length);
+                + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\nclick LevelBorder\nframes 60\nscreen\n"
+                + "click MA: tree\nframes 600\nscreen\nclick NextComicsButton\nframes 30\nscreen\nclick NextComicsButton\nframes 60\nscreen\n").Split("window LevelMainUIWindow\n");
+            Assert.Equal(9, screens.Length);
             // the dialog before the level: the left character speaks, then (a click) the right one; a click more ends it
             Assert.Contains("window RescueTeamDialogWindow\n  gridground\n    BackScreen\n    Character0\n    TextBoxLeftContainer\n      TextBoxLeft\n"
                 + "      DialogTextLeft: The storm broke the road. We need wood, Player!\n", screens[1]);
@@ -152,6 +153,12 @@ namespace Program.Tests
             Assert.Contains("window FaceTutorialPopup\n  gridground\n    text: Click the tree: a worker goes to cut it.\n", screens[4]);
             Assert.Contains("window FaceTutorialPopup\n  gridground\n    text: The wood goes to the rescue base.\n", screens[5]);
             Assert.DoesNotContain("Click the tree", screens[5]);
+            // the level won, its afterword comics tells what follows, a frame at each Next; then the win popup
+            Assert.Contains("window ComicsWindow\n  gridground\n    BackScreen\n    ComicsText: The wood is home: the base keeps warm tonight.\n", screens[6]);
+            Assert.DoesNotContain("LevelWinPopup", screens[6]);
+            Assert.Contains("    ComicsText: But the river is rising...\n", screens[7]);
+            Assert.DoesNotContain("ComicsWindow", screens[8]);
+            Assert.Contains("window LevelWinPopup\n", screens[8]);
         }
 
         [Fact]
