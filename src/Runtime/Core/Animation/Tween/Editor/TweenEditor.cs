@@ -112,6 +112,16 @@ namespace Tweening
             GameContext.updateTasks();
             TweenManager.update();
         }
+
+        void Update()
+        {
+            Tick();
+        }
+
+        void OnGUI()
+        {
+            DrawPanels();
+        }
         
         void resetCube()
         {
