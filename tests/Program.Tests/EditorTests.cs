@@ -1,4 +1,11 @@
+using System.IO;
 using System.Reflection;
+using Editor;
+using ni.animation;
+using ni.animation.mesh;
+using ni.game.based;
+using ni.serialization;
+using ni.utils.str;
 using Tweening;
 using UnityEngine;
 using Xunit;
@@ -7,6 +14,66 @@ namespace Program.Tests
 {
     public class EditorTests
     {
+        [Fact]
+        public void CompositeEditorMakesAnObjectOfALoadedAnimatorAndAnAddedPart()
+        {
+            AnimatorRegistry.loadRegistry();
+            AnimatorRegistry.loadObjectsData();
+            const string frames = "\"fps\":10,\"frames\":[{\"w\":1,\"h\":1,\"cu\":1,\"cv\":1},{\"w\":1,\"h\":1,\"cu\":1,\"cv\":1}]";
+            AnimatorRegistry.registerNewObject(JsonSerializer.createFromText("{\"name\":\"editorBody\",\"t\":\"units\",\"sequences\":[{\"name\":\"idle0\"," + frames + "},{\"name\":\"walk\"," + frames + "}]}"));
+            AnimatorRegistry.registerNewObject(JsonSerializer.createFromText("{\"name\":\"editorHat\",\"sequences\":[{\"name\":\"idle0\"," + frames + "}]}"));
+            var editor = new CompositeAnimatorEditor(null);
+            editor.LoadAnimator(Str.create("editorBody"));
+            editor.AddPart(Str.create("editorHat"), Str.create("hat"), PartTypeEnum.Up, false);
+            AnimatorObjectSerializer exported = editor.ExportAnimator(Str.create("editorHero"), null, false);
+            editor.ClearAll();
+
+            AnimatorRegistry.registerNewObject(exported.Serializer);
+            var hero = (MeshAnimator)AnimatorRegistry.createFromResource(Str.create("editorHero"));
+            Assert.Equal("units", AnimatorRegistry.getCategory(Str.create("editorHero")));
+            Assert.Equal(2, hero.getSequences().size());
+            Assert.Equal(new[] { "editorBody", "hat" }, hero.getParts().ConvertAll(part => part.mySequenceName.String));
+            Assert.Equal(PartTypeEnum.Up, hero.getPart(Str.create("hat")).PartType);
+        }
+
+        [Fact]
+        public void ImporterTurnsATexturePackerAtlasIntoAnObjectTheRegistryMakes()
+        {
+            string root = Directory.GetCurrentDirectory();
+            string project = Path.Combine(Path.GetTempPath(), "rescueteam-import-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(project + "/Assets/Engine/Resources");
+            Directory.CreateDirectory(project + "/Assets/Resources/Common/Animation/units");
+            Directory.CreateDirectory(project + "/Assets/Resources/Common/Config");
+            foreach (string config in Directory.GetFiles("Assets/Resources/Common/Config"))
+                File.Copy(config, project + "/Assets/Resources/Common/Config/" + Path.GetFileName(config));
+            string frame(string name, int x) => "{\"filename\":\"units/" + name + "\",\"frame\":{\"x\":" + x + ",\"y\":0,\"w\":50,\"h\":100},\"rotated\":false,"
+                + "\"spriteSourceSize\":{\"x\":0,\"y\":0,\"w\":50,\"h\":100},\"sourceSize\":{\"w\":50,\"h\":100},\"pivot\":{\"x\":0.5,\"y\":0}}";
+            File.WriteAllText(project + "/Assets/Resources/Common/Animation/units/hero.json", "{\"frames\":[" + frame("hero_idle0", 0) + ","
+                + frame("hero_walk_0001", 50) + "," + frame("hero_walk_0002", 100) + "],\"meta\":{\"image\":\"hero.png\",\"size\":{\"w\":200,\"h\":100}}}");
+            MeshAnimator hero;
+            Directory.SetCurrentDirectory(project);
+            try
+            {
+                AnimatorImporter.importAnimation(true);
+                AnimatorRegistry.loadRegistry();
+                AnimatorRegistry.loadObjectsData();
+                hero = (MeshAnimator)AnimatorRegistry.createFromResource(Str.create("hero"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(root);
+                AnimatorRegistry.loadRegistry();
+                Directory.Delete(project, true);
+            }
+
+            Assert.Equal("units", AnimatorRegistry.getCategory(Str.create("hero")));
+            Assert.Equal(new[] { "idle0", "walk" }, new[] { hero.getSequences().get(0).String, hero.getSequences().get(1).String });
+            Frame[] walk = hero.getSequence(Str.create("walk")).myFrames;
+            Assert.Equal(2, walk.Length);
+            Assert.Equal(new Vector2(0.5f, 0f), walk[1].myUV);
+            Assert.Equal(new Vector2(0.5f, 1f), walk[1].mySize);
+        }
+
         [Fact]
         public void TweenBenchPlaysItsTweenOnTheCubeFrameByFrameThenPutsTheCubeBack()
         {
