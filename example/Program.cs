@@ -3,14 +3,17 @@
 // from standard input, a command a line:
 //   frames N        runs N frames
 //   click NAME      a left click at the screen point of the active object so named
-//   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names)
-//   screen          prints the active windows and the names and texts of their visible children (not the pictures they show)
+//   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
+//   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
+//                   pictures they show, but the controls made of them),
+//                   then the texts of the debug overlays' labels
 // It ends at the end of input, or when the game quits.
 using System;
 using ni.animation.mesh;
 using ni.game.based;
 using ni.game.based.text;
 using ni.ui;
+using ni.ui.controls;
 using rescueteam;
 using UnityEngine;
 
@@ -43,7 +46,12 @@ namespace RescueTeam
                         click(argument);
                         break;
                     case "key":
-                        press((KeyCode)Enum.Parse(typeof(KeyCode), argument, true));
+                        string[] keys = argument.Split('+');
+                        for (int i = 0; i < keys.Length - 1; i++)
+                            Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), keys[i], true));
+                        press((KeyCode)Enum.Parse(typeof(KeyCode), keys[keys.Length - 1], true));
+                        for (int i = keys.Length - 2; i >= 0; i--)
+                            Input.Release((KeyCode)Enum.Parse(typeof(KeyCode), keys[i], true));
                         break;
                     case "screen":
                         screen();
@@ -81,25 +89,28 @@ namespace RescueTeam
             Collider collider = target.GetComponentInChildren<Collider>();
             Vector3 point = collider != null ? collider.bounds.center : target.transform.position;
             Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+            var hits = new RaycastHit[10]; int n = Physics.RaycastNonAlloc(Camera.main.ScreenPointToRay(Input.mousePosition), hits);
             frames(1);
             press(KeyCode.Mouse0);
         }
 
         private static void screen()
         {
-            foreach (UIWindowBaseObject window in UnityEngine.Object.FindObjectsOfType(typeof(UIWindowBaseObject)))
-                if (window.isActiveDeeply())
+            foreach (BaseObject window in UnityEngine.Object.FindObjectsOfType(typeof(BaseObject)))
+                if ((window is UIWindowBaseObject || window is ContextMenuControl) && window.isActiveDeeply())
                 {
                     Console.WriteLine("window " + window.GetType().Name);
                     children(window, "  ");
                 }
+            foreach (string label in PlayerLoop.guiLabels)
+                Console.WriteLine("label " + label);
         }
 
         private static void children(BaseObject parent, string indent)
         {
             foreach (BaseObject child in parent.getChildren())
             {
-                if (!child.isActive() || child is MeshAnimator)
+                if (!child.isActive() || (child is MeshAnimator && !(child is ButtonBaseControl)))
                     continue;
                 string text = child is TextObjectTMP textObject ? textObject.getText() : null;
                 Console.WriteLine(indent + child.name + (string.IsNullOrEmpty(text) ? "" : ": " + text));

@@ -10,13 +10,14 @@ namespace Program.Tests
         /// <summary>
         ///     Runs the host (example/, built beside the tests) in its own process, as README runs it: the game's services
         ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one.
+        ///     It runs where the game's Assets are: the repository root, or the folder given.
         /// </summary>
-        internal static string run(string input)
+        internal static string run(string input, string folder = null)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "RescueTeam.dll") + "\"")
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-                WorkingDirectory = Directory.GetCurrentDirectory()
+                WorkingDirectory = folder ?? Directory.GetCurrentDirectory()
             };
             start.Environment["XDG_DATA_HOME"] = Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
             using (Process host = Process.Start(start))

@@ -23,10 +23,11 @@ namespace ni.ui.controls
             registerForUpdates();
         }
 
-        /// <summary>Adds a checkbox item under the others; the listener (when given) hears of its presses.</summary>
+        /// <summary>Adds a checkbox item (named by its text) under the others; the listener (when given) hears of its presses.</summary>
         public CheckboxControl addCheckboxItem(string text, bool isChecked, ButtonBaseControl.onButtonPressed listener)
         {
             CheckboxControl checkbox = AnimatorRegistry.createFromResource<CheckboxControl>(str_rcheck1);
+            checkbox.name = text;
             checkbox.initialize();
             checkbox.setChecked(isChecked);
             if (listener != null)
@@ -43,14 +44,16 @@ namespace ni.ui.controls
             return checkbox;
         }
 
-        /// <summary>Puts the items one under another, from the menu's top.</summary>
+        /// <summary>Puts the items one under another, from the menu's top (their transform data too, which places them each frame).</summary>
         public void layout()
         {
             float y = 0f;
             foreach (CheckboxControl item in myItems)
             {
                 Bounds bounds = item.calculateMaxAABB();
-                item.transform.localPosition = new Vector3(0f, y - bounds.max.y, item.transform.localPosition.z);
+                Vector3 position = new Vector3(0f, y - bounds.max.y, item.transform.localPosition.z);
+                item.transform.localPosition = position;
+                item.TransformDataComponent.SetPosition(position);
                 y -= bounds.size.y;
             }
         }

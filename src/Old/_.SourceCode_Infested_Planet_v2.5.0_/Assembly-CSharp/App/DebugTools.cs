@@ -145,7 +145,11 @@ namespace App
 
         public static void SetupShortcutsIfReady()
         {
-            if (GameSettings.CheatMode())
+            if (GameSettings.DebugMode())
+            {
+                RegisterAllShortcuts();
+            }
+            else if (GameSettings.CheatMode())
             {
                 RegisterBasicShortcuts();
             }

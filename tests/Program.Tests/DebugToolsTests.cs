@@ -1,0 +1,69 @@
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class DebugToolsTests
+    {
+        private const string NewPlayer = "frames 200\nclick CreatePlayer_button\nframes 30\n";
+
+        /// <summary>
+        ///     The developer's copy of the game's data, with the switches of Config/sysConfig set as the developer sets them
+        ///     for a debug build (the shipped file keeps them off); the host runs there.
+        /// </summary>
+        private static string developerCopy(params (string key, string value)[] switches)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "rescueteam-dev-" + Path.GetRandomFileName());
+            foreach (string file in Directory.GetFiles("Assets", "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, file)));
+                File.Copy(file, Path.Combine(folder, file));
+            }
+            string config = Path.Combine(folder, "Assets/Resources/Common/Config/sysConfig.txt");
+            string text = File.ReadAllText(config);
+            foreach ((string key, string value) in switches)
+            {
+                Assert.Matches("\"" + key + "\": ", text);
+                text = Regex.Replace(text, "\"" + key + "\": [^,\\s]+", "\"" + key + "\": " + value);
+            }
+            File.WriteAllText(config, text, new UTF8Encoding(true));
+            return folder;
+        }
+
+        [Fact]
+        public void ThePlayersKeysReachNoDebugTool()
+        {
+            string screen = Host.run(NewPlayer + "key F1\nkey LeftControl+LeftShift+F\nkey LeftControl+T\nframes 400\nscreen\n");
+            Assert.Contains("window MainMenuWindow\n", screen);
+            Assert.DoesNotContain("DebugContextMenu", screen);
+            Assert.DoesNotContain("label ", screen);
+        }
+
+        [Fact]
+        public void DebugMenuShowsTheStatsAndTheSpeedKeysChangeTheGameplaySpeed()
+        {
+            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
+            string[] screens = Host.run(NewPlayer + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\n", folder)
+                .Split("window MainMenuWindow\n");
+            Assert.Contains("window DebugContextMenu\n", screens[1]);
+            Assert.Contains("  Debug stats\n    label: Debug stats\n", screens[1]);
+            Assert.DoesNotContain("label FPS: ", screens[1]);
+            Assert.Contains("label FPS: ", screens[2]);
+            Assert.Contains("label Errors: 0\n", screens[2]);
+            Assert.Contains("label Gameplay speed: 1.05\n", screens[2]);
+        }
+
+        [Fact]
+        public void FpsCheatKeyTogglesTheFpsOverlay()
+        {
+            string folder = developerCopy(("enableFPSCheat", "true"));
+            string[] screens = Host.run(NewPlayer + "key LeftControl+LeftShift+F\nscreen\nkey LeftControl+LeftShift+F\nscreen\n", folder)
+                .Split("window MainMenuWindow\n");
+            Assert.Contains("label FPS: ", screens[1]);
+            Assert.Contains("label Build: ", screens[1]);
+            Assert.DoesNotContain("label ", screens[2]);
+        }
+    }
+}
