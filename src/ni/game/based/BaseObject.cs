@@ -228,9 +228,10 @@ namespace ni.game.based
             }
         }
 
+        /// <summary>The children, in a list of their own: the level manager empties it while it destroys them.</summary>
         public LinkedList<BaseObject> getChildren()
         {
-            return myChildren;
+            return new LinkedList<BaseObject>(myChildren);
         }
 
         /// <summary>The first object of type T named so among the descendants, nearest first.</summary>
