@@ -29,7 +29,7 @@ namespace EditorWindows
         public bool isAdditionalWindowVisible;
 
         private LevelEditorWindow2 myEditorLevelWindow;
-        private UIWindowBaseObject myAdditionalWindow;
+        private PropertyListPanel myAdditionalWindow;
         private DropDownListMesh myCategoriesDropDownList;
         private ResourceIconDropDown myObjectsDropDownList;
         private DropDownListMesh myAdditionalWindowSelector;
@@ -101,8 +101,8 @@ namespace EditorWindows
                 myEditorLevelWindow.SetAdditionalWindowType((AdditionalWindowType)myAdditionalWindowSelector.getSelectedItemIndex()));
         }
 
-        /// <summary>Shows the window beside the level in place of the one shown before (none when null).</summary>
-        public void setAdditionalWindow(UIWindowBaseObject window)
+        /// <summary>Shows the window beside the level, filled anew from the selection, in place of the one shown before (none when null).</summary>
+        public void setAdditionalWindow(PropertyListPanel window)
         {
             if (myAdditionalWindow != null && myAdditionalWindow != window)
             {
@@ -113,6 +113,7 @@ namespace EditorWindows
             if (window != null)
             {
                 window.showNow();
+                window.Reset();
             }
         }
 

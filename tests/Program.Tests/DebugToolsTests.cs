@@ -13,7 +13,7 @@ namespace Program.Tests
         ///     The developer's copy of the game's data, with the switches of Config/sysConfig set as the developer sets them
         ///     for a debug build (the shipped file keeps them off); the host runs there.
         /// </summary>
-        private static string developerCopy(params (string key, string value)[] switches)
+        internal static string developerCopy(params (string key, string value)[] switches)
         {
             string folder = Path.Combine(Path.GetTempPath(), "rescueteam-dev-" + Path.GetRandomFileName());
             foreach (string file in Directory.GetFiles("Assets", "*", SearchOption.AllDirectories))
