@@ -102,6 +102,7 @@ namespace ni.game.based
             reference.myBaseObject = this;
             myEntity.GetComponent<RendererComponent>(engine.getComponentKey<RendererComponent>());
             myEntity.GetComponent<TweenController>(engine.getComponentKey<TweenController>());
+            myEntity.GetComponent<NameComponent>(engine.getComponentKey<NameComponent>());
             onBaseObjectConstructed(myEntity);
             engine.addEntity(myEntity);
         }
@@ -228,7 +229,7 @@ namespace ni.game.based
             }
         }
 
-        /// <summary>The children, in a list of their own: the level manager empties it while it destroys them.</summary>
+        /// <summary>The children as they are now: a list of the caller's own, which their leaving does not change.</summary>
         public LinkedList<BaseObject> getChildren()
         {
             return new LinkedList<BaseObject>(myChildren);
