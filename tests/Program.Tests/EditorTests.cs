@@ -18,22 +18,27 @@ namespace Program.Tests
     {
         /// <summary>
         ///     The developer's way: in debug mode the game runs straight into level 1 (FastRunLevelNumber); F12 opens the level
-        ///     in the editor. Its layers start frozen: the Layers window unfreezes layer 0, then the tree is selected, moved
-        ///     (an arrow), cloned (alt+arrow); the clone is deleted, the deletion undone (ctrl+Z), and the level saved.
+        ///     in the editor, with its rendering and fog of war windows. Its layers start frozen: the Layers window unfreezes
+        ///     layer 0; the tree selected shows its properties, its rendering and fog of war, and its globals; it is moved (an
+        ///     arrow) and cloned (alt+arrow); the clone is deleted, the deletion undone (ctrl+Z), and the level saved.
         /// </summary>
         [Fact]
         public void LevelEditorMovesClonesDeletesUndoesAndSavesTheLevel()
         {
             string folder = DebugToolsTests.developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "1"));
-            string screen = Host.run("frames 300\nclick StartButton\nframes 60\nkey F12\nframes 200\n"
-                + "click AdditionalWindowSelector/DropdownButton\nframes 5\nclick AdditionalWindowSelector/ItemButton2\nframes 5\n"
-                + "click layer0FreezeCheck\nframes 5\nclick MA: tree\nframes 5\nkey RightArrow\nframes 5\nscreen\n"
-                + "key LeftAlt+RightArrow\nframes 5\nkey Delete\nframes 5\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n", folder);
+            string screen = Host.run("frames 300\nclick StartButton\nframes 60\nkey F12\nframes 200\nclick ShowRenderingCheckbox\nclick ShowFowCheckbox\n"
+                + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton2\nclick layer0FreezeCheck\n"
+                + "click MA: tree\nkey RightArrow\nframes 5\nscreen\nclick AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton3\nscreen\n"
+                + "key LeftAlt+RightArrow\nkey Delete\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n", folder);
+            string level = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Common/Data/Levels/level001.txt"));
+            Directory.Delete(folder, true);
 
             Assert.Contains("window PropertiesWindow\n  gridground\n    TitleText: tree\n", screen);
             Assert.Contains("        PositionXSpin\n          Text: 3.01\n", screen);
-            Assert.Equal(2, Regex.Matches(screen, "window EditorMainPanel\n").Count);
-            string level = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Common/Data/Levels/level001.txt"));
+            Assert.Contains("window RenderingWindow\n  gridground\n  RendererEditorPanel\n", screen);
+            Assert.Contains("window FowWindow\n  gridground\n  FogOfWarComponent\n", screen);
+            Assert.Contains("    ResetToDefaultsButton\n  MeshAnimatorGlobalPanel\n", screen);
+            Assert.Equal(3, Regex.Matches(screen, "window EditorMainPanel\n").Count);
             Assert.Equal(new[] { "3.01", "3.11" }, Regex.Matches(level, "\"name\": \"tree\"[^}]*\"x\": ([0-9.]+)").Select(m => m.Groups[1].Value));
         }
 
