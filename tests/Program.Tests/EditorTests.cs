@@ -20,7 +20,8 @@ namespace Program.Tests
         ///     The developer's way: in debug mode the game runs straight into level 1 (FastRunLevelNumber); F12 opens the level
         ///     in the editor, with its rendering and fog of war windows. Its layers start frozen: the Layers window unfreezes
         ///     layer 0; the tree selected shows its properties, its rendering and fog of war, and its globals; it is moved (an
-        ///     arrow) and cloned (alt+arrow); the clone is deleted, the deletion undone (ctrl+Z), and the level saved.
+        ///     arrow), given fog of war with a second layer, and cloned (alt+arrow); the clone is deleted, the deletion undone
+        ///     (ctrl+Z), and the level saved.
         /// </summary>
         [Fact]
         public void LevelEditorMovesClonesDeletesUndoesAndSavesTheLevel()
@@ -29,7 +30,7 @@ namespace Program.Tests
             string screen = Host.run("frames 300\nclick StartButton\nframes 60\nkey F12\nframes 200\nclick ShowRenderingCheckbox\nclick ShowFowCheckbox\n"
                 + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton2\nclick layer0FreezeCheck\n"
                 + "click MA: tree\nkey RightArrow\nframes 5\nscreen\nclick AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton3\nscreen\n"
-                + "key LeftAlt+RightArrow\nkey Delete\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n", folder);
+                + "click EnableFOWCheckbox\nclick AddFOWLayerButton\nkey LeftAlt+RightArrow\nkey Delete\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n", folder);
             string level = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Common/Data/Levels/level001.txt"));
             Directory.Delete(folder, true);
 
@@ -39,7 +40,8 @@ namespace Program.Tests
             Assert.Contains("window FowWindow\n  gridground\n  FogOfWarComponent\n", screen);
             Assert.Contains("    ResetToDefaultsButton\n  MeshAnimatorGlobalPanel\n", screen);
             Assert.Equal(3, Regex.Matches(screen, "window EditorMainPanel\n").Count);
-            Assert.Equal(new[] { "3.01", "3.11" }, Regex.Matches(level, "\"name\": \"tree\"[^}]*\"x\": ([0-9.]+)").Select(m => m.Groups[1].Value));
+            Assert.Equal(new[] { "3.01", "3.11" }, Regex.Matches(level, "\"name\": \"tree\"(?s:.*?)\"x\": ([0-9.]+)").Select(m => m.Groups[1].Value));
+            Assert.Equal(4, Regex.Matches(level, "\"alphas\": ").Count);
         }
 
         [Fact]
