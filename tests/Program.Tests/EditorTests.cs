@@ -67,7 +67,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ImporterTurnsATexturePackerAtlasIntoAnObjectTheRegistryMakes()
+        public void ImporterTurnsATexturePackerAtlasIntoObjectsAndCompositesTheRegistryMakes()
         {
             string root = Directory.GetCurrentDirectory();
             string project = Path.Combine(Path.GetTempPath(), "rescueteam-import-" + Path.GetRandomFileName());
@@ -79,8 +79,11 @@ namespace Program.Tests
             string frame(string name, int x) => "{\"filename\":\"units/" + name + "\",\"frame\":{\"x\":" + x + ",\"y\":0,\"w\":50,\"h\":100},\"rotated\":false,"
                 + "\"spriteSourceSize\":{\"x\":0,\"y\":0,\"w\":50,\"h\":100},\"sourceSize\":{\"w\":50,\"h\":100},\"pivot\":{\"x\":0.5,\"y\":0}}";
             File.WriteAllText(project + "/Assets/Resources/Common/Animation/units/hero.json", "{\"frames\":[" + frame("hero_idle0", 0) + ","
-                + frame("hero_walk_0001", 50) + "," + frame("hero_walk_0002", 100) + "],\"meta\":{\"image\":\"hero.png\",\"size\":{\"w\":200,\"h\":100}}}");
+                + frame("hero_walk_0001", 50) + "," + frame("hero_walk_0002", 100) + "," + frame("heroUp_idle0", 150) + "],\"meta\":{\"image\":\"hero.png\",\"size\":{\"w\":200,\"h\":100}}}");
             MeshAnimator hero;
+            // the importer runs in the developer's editor, the game's registry loaded (the composite editor's _sys_ object)
+            AnimatorRegistry.loadRegistry();
+            AnimatorRegistry.loadObjectsData();
             Directory.SetCurrentDirectory(project);
             try
             {
@@ -96,12 +99,18 @@ namespace Program.Tests
                 Directory.Delete(project, true);
             }
 
+            // heroUp's frame makes hero a composite of its base and an upper part, which shows only in the sequences it has
             Assert.Equal("units", AnimatorRegistry.getCategory(Str.create("hero")));
-            Assert.Equal(new[] { "idle0", "walk" }, new[] { hero.getSequences().get(0).String, hero.getSequences().get(1).String });
-            Frame[] walk = hero.getSequence(Str.create("walk")).myFrames;
+            Assert.Equal(new[] { "hero$base", "hero$up" }, hero.getParts().ConvertAll(part => part.mySequenceName.String));
+            Assert.Equal(PartTypeEnum.Up, hero.getPart(Str.create("hero$up")).PartType);
+            Frame[] walk = ((MeshAnimator)hero.getPart(Str.create("hero$base"))).getSequence(Str.create("walk")).myFrames;
             Assert.Equal(2, walk.Length);
             Assert.Equal(new Vector2(0.5f, 0f), walk[1].myUV);
             Assert.Equal(new Vector2(0.5f, 1f), walk[1].mySize);
+            hero.setSequence(Str.create("walk"));
+            Assert.False(hero.getPart(Str.create("hero$up")).Visible);
+            hero.setSequence(Str.create("idle0"));
+            Assert.True(hero.getPart(Str.create("hero$up")).Visible);
         }
 
         [Fact]
