@@ -28,7 +28,7 @@ namespace ni.ui
                 {
                     hideNow();
                 }
-                else if (LevelManager.InLevel && !LevelObject.getLevelObject().isCompleted())
+                else if (LevelManager.InLevel && !GameContext.isEditorMode() && !LevelObject.getLevelObject().isCompleted())
                 {
                     GameContext.getApp().openPauseMenu();
                 }
