@@ -45,7 +45,7 @@ namespace Program.Tests
         public void DebugMenuShowsTheStatsAndTheSpeedKeysChangeTheGameplaySpeed()
         {
             string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
-            string[] screens = Host.run(NewPlayer + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\n", folder)
+            string[] screens = Host.run(NewPlayer + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\n", folder: folder)
                 .Split("window MainMenuWindow\n");
             Assert.Contains("window DebugContextMenu\n", screens[1]);
             Assert.Contains("  Debug stats\n    label: Debug stats\n", screens[1]);
@@ -59,7 +59,7 @@ namespace Program.Tests
         public void FpsCheatKeyTogglesTheFpsOverlay()
         {
             string folder = developerCopy(("enableFPSCheat", "true"));
-            string[] screens = Host.run(NewPlayer + "key LeftControl+LeftShift+F\nscreen\nkey LeftControl+LeftShift+F\nscreen\n", folder)
+            string[] screens = Host.run(NewPlayer + "key LeftControl+LeftShift+F\nscreen\nkey LeftControl+LeftShift+F\nscreen\n", folder: folder)
                 .Split("window MainMenuWindow\n");
             Assert.Contains("label FPS: ", screens[1]);
             Assert.Contains("label Build: ", screens[1]);
