@@ -2,11 +2,11 @@
 // scene holds, with RescueTeamBootManager on it, runs the stand-in's player loop frame by frame, and passes input to it
 // from standard input, a command a line:
 //   frames N        runs N frames
-//   click NAME      a left click at the screen point of the active object so named
+//   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME)
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
 //   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them),
-//                   then the texts of the debug overlays' labels
+//                   then the panels on the canvas with the texts they show, then the texts of the debug overlays' labels
 // It ends at the end of input, or when the game quits.
 using System;
 using ni.animation.mesh;
@@ -16,6 +16,7 @@ using ni.ui;
 using ni.ui.controls;
 using rescueteam;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace RescueTeam
 {
@@ -80,18 +81,44 @@ namespace RescueTeam
 
         private static void click(string name)
         {
-            GameObject target = GameObject.Find(name);
+            GameObject target = GameObject.Find(name) ?? shownOnCanvas(name);
             if (target == null)
             {
                 Console.WriteLine("no active object named " + name);
                 return;
             }
-            Collider collider = target.GetComponentInChildren<Collider>();
-            Vector3 point = collider != null ? collider.bounds.center : target.transform.position;
-            Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
-            var hits = new RaycastHit[10]; int n = Physics.RaycastNonAlloc(Camera.main.ScreenPointToRay(Input.mousePosition), hits);
+            Vector3 point;
+            if (onCanvas(target.transform))
+            {
+                RectTransform rect = (RectTransform)target.transform;
+                point = rect.TransformPoint(rect.rect.center);
+            }
+            else
+            {
+                Collider collider = target.GetComponentInChildren<Collider>();
+                point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : target.transform.position);
+            }
+            Input.SetMousePosition(point);
             frames(1);
             press(KeyCode.Mouse0);
+        }
+
+        /// <summary>Whether the object is an element of a canvas (whose rectangles are in screen points).</summary>
+        private static bool onCanvas(Transform transform)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<Canvas>() != null)
+                    return true;
+            return false;
+        }
+
+        /// <summary>The active canvas element that shows the text (canvas buttons are told apart by their labels).</summary>
+        private static GameObject shownOnCanvas(string text)
+        {
+            foreach (Text label in UnityEngine.Object.FindObjectsOfType(typeof(Text)))
+                if (label.text == text && onCanvas(label.transform))
+                    return label.gameObject;
+            return null;
         }
 
         private static void screen()
@@ -101,6 +128,16 @@ namespace RescueTeam
                 {
                     Console.WriteLine("window " + window.GetType().Name);
                     children(window, "  ");
+                }
+            foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType(typeof(Canvas)))
+                for (int i = 0; i < canvas.transform.childCount; i++)
+                {
+                    GameObject panel = canvas.transform.GetChild(i).gameObject;
+                    if (!panel.activeInHierarchy)
+                        continue;
+                    Console.WriteLine("canvas " + panel.name);
+                    foreach (Text text in panel.GetComponentsInChildren<Text>())
+                        Console.WriteLine("  " + text.text);
                 }
             foreach (string label in PlayerLoop.guiLabels)
                 Console.WriteLine("label " + label);
