@@ -157,10 +157,13 @@ namespace Tweening
             errorManager.registerException(exception);
         }
 
-        /// <summary>Puts the object at the root of the scene.</summary>
+        /// <summary>
+        ///     Puts the object at the root of the game's objects, kept when scenes are unloaded (the windows and holders
+        ///     the game makes once and keeps).
+        /// </summary>
         public static void addObject(BaseObject baseObject)
         {
-            baseObject.Parent = null;
+            addPersistentObject(baseObject);
         }
 
         /// <summary>Puts the object at the root of the scene, kept when levels and windows are unloaded.</summary>
@@ -237,13 +240,14 @@ namespace Tweening
             return myWells.IndexOf(myGameMode);
         }
 
-        /// <summary>Sets the game mode played (saved in the player's profile when asked) and tells it (ExtraLockResetEvent).</summary>
+        /// <summary>Sets the game mode played (written to the player's profile when asked) and tells it (ExtraLockResetEvent).</summary>
         public static void setWell(Str mode, bool save)
         {
             myGameMode = mode;
             if (save)
             {
                 userProfile.putStringValue(SystemStrings.str_gameplayMode.String, mode.String);
+                userProfile.save(false);
             }
             eventRouter.fireEvent(new ExtraLockResetEvent());
         }

@@ -101,6 +101,8 @@ namespace ni.game.based
             ObjectReference reference = myEntity.GetComponent<ObjectReference>(engine.getComponentKey<ObjectReference>());
             reference.myBaseObject = this;
             myEntity.GetComponent<RendererComponent>(engine.getComponentKey<RendererComponent>());
+            myEntity.GetComponent<TweenController>(engine.getComponentKey<TweenController>());
+            myEntity.GetComponent<NameComponent>(engine.getComponentKey<NameComponent>());
             onBaseObjectConstructed(myEntity);
             engine.addEntity(myEntity);
         }
@@ -227,9 +229,10 @@ namespace ni.game.based
             }
         }
 
+        /// <summary>The children as they are now: a list of the caller's own, which their leaving does not change.</summary>
         public LinkedList<BaseObject> getChildren()
         {
-            return myChildren;
+            return new LinkedList<BaseObject>(myChildren);
         }
 
         /// <summary>The first object of type T named so among the descendants, nearest first.</summary>
