@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -8,6 +10,8 @@ namespace Program.Tests
     public class DebugToolsTests
     {
         private const string NewPlayer = "frames 200\nclick CreatePlayer_button\nframes 30\n";
+        /// <summary>A new player's way into level 1, started (the level waits for a first click: the rescue base).</summary>
+        private const string InLevel = NewPlayer + "click PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\nclick StartButton\nframes 60\n";
 
         /// <summary>
         ///     The developer's copy of the game's data, with the switches of Config/sysConfig set as the developer sets them
@@ -64,6 +68,38 @@ namespace Program.Tests
             Assert.Contains("label FPS: ", screens[1]);
             Assert.Contains("label Build: ", screens[1]);
             Assert.DoesNotContain("label ", screens[2]);
+        }
+
+        [Fact]
+        public void CheatKeysGiveResourcesAndCompleteTheLevel()
+        {
+            string folder = developerCopy(("CheatMode", "true"));
+            string[] screens = Host.run(InLevel + "click MA: herobase\nframes 10\nkey F3\nframes 10\nscreen\nkey F4\nframes 100\nscreen\n", folder: folder)
+                .Split("window LevelMainUIWindow\n");
+            Assert.Contains("    workers: 21|21\n", screens[1]);
+            Assert.DoesNotContain("window LevelWinPopup", screens[1]);
+            Assert.Contains("window LevelWinPopup", screens[2]);
+        }
+
+        [Fact]
+        public void BotStartedOnTheMapPlaysLevelOneToAWinAndGoesOn()
+        {
+            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
+            string output = Host.run(NewPlayer + "click PlayButton\nframes 60\nkey LeftControl+T\n" + string.Concat(Enumerable.Repeat("frames 60\nscreen\n", 60)), folder: folder);
+            int win = output.IndexOf("window LevelWinPopup\n");
+            Assert.True(win > 0);
+            Assert.Contains("LevelNumberText: Level 2\n", output.Substring(win));
+        }
+
+        [Fact]
+        public void WeatherPanelStepsTheLevelsWeatherAndCloses()
+        {
+            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
+            string[] screens = Host.run(InLevel + "key F8\nframes 5\nscreen\nclick +\nframes 5\nscreen\nclick X\nframes 5\nscreen\n", folder: folder)
+                .Split("window LevelMainUIWindow\n");
+            float sizeX(string screen) => float.Parse(Regex.Match(screen, "canvas WeatherParamsPanel\n  SizeX=(.*)\n").Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.Equal(sizeX(screens[1]) + 0.05f, sizeX(screens[2]), 3);
+            Assert.DoesNotContain("WeatherParamsPanel", screens[3]);
         }
     }
 }
