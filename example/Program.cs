@@ -2,11 +2,12 @@
 // scene holds, with RescueTeamBootManager on it, runs the stand-in's player loop frame by frame, and passes input to it
 // from standard input, a command a line:
 //   frames N        runs N frames
-//   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME)
+//   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME,
+//                   or of the overlay's GUI button so labelled)
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
 //   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them),
-//                   then the panels on the canvas with the texts they show, then the texts of the debug overlays' labels
+//                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons
 // It ends at the end of input, or when the game quits.
 using System;
 using ni.animation.mesh;
@@ -84,13 +85,19 @@ namespace RescueTeam
         private static void click(string name)
         {
             GameObject target = GameObject.Find(name) ?? shownOnCanvas(name);
-            if (target == null)
+            int button = PlayerLoop.guiButtons.FindIndex(b => b.text == name);
+            if (target == null && button < 0)
             {
                 Console.WriteLine("no active object named " + name);
                 return;
             }
             Vector3 point;
-            if (onCanvas(target.transform))
+            if (target == null)
+            {
+                Vector2 center = PlayerLoop.guiButtons[button].position.center;
+                point = new Vector3(center.x, Screen.height - center.y, 0f);
+            }
+            else if (onCanvas(target.transform))
             {
                 RectTransform rect = (RectTransform)target.transform;
                 point = rect.TransformPoint(rect.rect.center);
@@ -143,6 +150,8 @@ namespace RescueTeam
                 }
             foreach (string label in PlayerLoop.guiLabels)
                 Console.WriteLine("label " + label);
+            foreach ((Rect position, string text) in PlayerLoop.guiButtons)
+                Console.WriteLine("button " + text);
         }
 
         private static void children(BaseObject parent, string indent)

@@ -1,5 +1,5 @@
-// Stands in for Unity's UnityEngine.GUI (immediate-mode debug overlays): nothing is drawn and buttons are never pressed;
-// label texts are kept for the host (PlayerLoop.guiLabels).
+// Stands in for Unity's UnityEngine.GUI (immediate-mode debug overlays): nothing is drawn; label texts and buttons are kept
+// for the host (PlayerLoop.guiLabels, guiButtons); a button is pressed by the left mouse button released over it.
 namespace UnityEngine
 {
     public static class GUI
@@ -8,7 +8,13 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text) => PlayerLoop.guiLabels.Add(text);
         public static void Label(Rect position, string text, GUIStyle style) => PlayerLoop.guiLabels.Add(text);
-        public static bool Button(Rect position, string text) => false;
+        /// <summary>True in the frame the left mouse button goes up over the button (GUI space: from the top left, y down).</summary>
+        public static bool Button(Rect position, string text)
+        {
+            PlayerLoop.guiButtons.Add((position, text));
+            return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
+        }
+
         public static void DrawTexture(Rect position, Texture image) { }
     }
 }

@@ -23,6 +23,7 @@ namespace UnityEngine
             send(all, "Update");
             send(all, "LateUpdate");
             guiLabels.Clear();
+            guiButtons.Clear();
             send(all, "OnGUI");
             for (int i = 0; i < ourDestroys.Count; i++)
                 if (ourDestroys[i].time <= Time.time)
@@ -45,6 +46,9 @@ namespace UnityEngine
 
         /// <summary>The texts the GUI labels of the last frame's OnGUI showed (debug overlays), in order.</summary>
         public static readonly List<string> guiLabels = new List<string>();
+
+        /// <summary>The GUI buttons of the last frame's OnGUI: their rectangles (GUI space: from the top left, y down) and texts.</summary>
+        public static readonly List<(Rect position, string text)> guiButtons = new List<(Rect, string)>();
 
         /// <summary>The window gains or loses focus: OnApplicationFocus, then OnApplicationPause with the opposite.</summary>
         public static void Focus(bool hasFocus)

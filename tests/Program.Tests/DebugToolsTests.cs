@@ -60,6 +60,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void StatsOverlaysNextButtonPlaysTheNextLevel()
+        {
+            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
+            string[] screens = Host.run(InLevel + "key F1\nclick Debug stats\nframes 5\nscreen\nclick Next\nframes 200\nscreen\n", folder: folder)
+                .Split("window LevelStatusPanel\n");
+            Assert.Contains("LevelNumberText: Level 1\n", screens[1]);
+            Assert.Contains("button Next\n", screens[1]);
+            Assert.Contains("LevelNumberText: Level 2\n", screens[2]);
+        }
+
+        [Fact]
         public void FpsCheatKeyTogglesTheFpsOverlay()
         {
             string folder = developerCopy(("enableFPSCheat", "true"));
