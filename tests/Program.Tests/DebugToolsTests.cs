@@ -11,7 +11,7 @@ namespace Program.Tests
     {
         private const string NewPlayer = "frames 200\nclick CreatePlayer_button\nframes 30\n";
         /// <summary>A new player's way into level 1, started (the level waits for a first click: the rescue base).</summary>
-        private const string InLevel = NewPlayer + "click PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\nclick StartButton\nframes 60\n";
+        private const string InLevel = NewPlayer + "click PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\n" + LevelTests.PastDialog + "click StartButton\nframes 60\n";
 
         /// <summary>
         ///     The developer's copy of the game's data, with the switches of Config/sysConfig set as the developer sets them
@@ -85,7 +85,7 @@ namespace Program.Tests
         public void CheatKeysGiveResourcesAndCompleteTheLevel()
         {
             string folder = developerCopy(("CheatMode", "true"));
-            string[] screens = Host.run(InLevel + "click MA: herobase\nframes 10\nkey F3\nframes 10\nscreen\nkey F4\nframes 100\nscreen\n", folder: folder)
+            string[] screens = Host.run(InLevel + "click MA: herobase\nframes 10\nkey F3\nframes 10\nscreen\nkey F4\nframes 100\nclick NextComicsButton\nframes 30\nclick NextComicsButton\nframes 60\nscreen\n", folder: folder)
                 .Split("window LevelMainUIWindow\n");
             Assert.Contains("    workers: 21|21\n", screens[1]);
             Assert.DoesNotContain("window LevelWinPopup", screens[1]);
