@@ -11,7 +11,7 @@ namespace ni.ui
     /// </summary>
     public class OptionsWindow : UIWindowBase
     {
-        private const string KEY_VOLUME = "VOLUME";
+        public const string KEY_VOLUME = "VOLUME";
         private const string KEY_FULLSCREEN = "FULLSCREEN";
         private const string KEY_HINTS = "CURRENT_HINT_CHECKBOX_STATE";
         private const string KEY_SYSTEM_CURSOR = "SYSTEM_CURSOR";

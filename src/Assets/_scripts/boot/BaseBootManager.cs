@@ -561,6 +561,7 @@ namespace ni.core
         protected virtual void onChangePlayerHandler(PlayerChangedEvent evt)
         {
             LogicHelper.setTutorialsPermissions();
+            AudioListener.volume = GameContext.userProfile.getFloat(OptionsWindow.KEY_VOLUME, 1f);
             Str gameplayMode = GameContext.userProfile.getStringValue(SystemStrings.str_gameplayMode.String);
             if (!Str.isNullOrEmpty(gameplayMode)) {
                 GameContext.setWell(gameplayMode, false);
@@ -819,6 +820,7 @@ namespace ni.core
             GameContext.windowManager.update();
             TweenManager.update();
             ManuscriptEngine.update();
+            GameContext.screenManager.CheckDisplayChanges();
             Vector3 newRightTopPoint = GameContext.getCamera().ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
             Vector3 newLeftBottomPoint = GameContext.getCamera().ScreenToWorldPoint(Vector3.zero);
             if (newRightTopPoint != myRightTopPoint || newLeftBottomPoint != myLeftBottomPoint)

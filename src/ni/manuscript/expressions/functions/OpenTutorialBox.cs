@@ -42,7 +42,7 @@ namespace ni.manuscript.expressions.functions
 
         protected virtual void createMessageBox()
         {
-            myMessageWindow = BaseObject.createObject<BaseTutorialWindow>(null, true);
+            myMessageWindow = BaseObject.createObject<BaseTutorialWindow>(Tweening.GameContext.getApp().getTutorialWindowClass(), true);
         }
 
         public string getCommand()
