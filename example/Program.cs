@@ -35,7 +35,7 @@ namespace RescueTeam
             new GameObject("Boot").AddComponent<RescueTeamBootManager>();
 
             string line;
-            while (!PlayerLoop.quitRequested && (line = Console.ReadLine()) != null)
+            while ((line = Console.ReadLine()) != null)
             {
                 string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0)
@@ -70,7 +70,7 @@ namespace RescueTeam
 
         private static void frames(int count)
         {
-            for (int i = 0; i < count && !PlayerLoop.quitRequested; i++)
+            for (int i = 0; i < count; i++)
                 PlayerLoop.Frame(FrameTime);
         }
 

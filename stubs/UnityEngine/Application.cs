@@ -16,8 +16,5 @@ namespace UnityEngine
         public static string version => Assembly.GetEntryAssembly()?.GetName().Version?.ToString();
         public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
-
-        /// <summary>Asks the host to stop (PlayerLoop.quitRequested).</summary>
-        public static void Quit() => PlayerLoop.quitRequested = true;
     }
 }

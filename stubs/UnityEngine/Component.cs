@@ -17,13 +17,8 @@ namespace UnityEngine
             set { if (myGameObject != null) myGameObject.name = value; else base.name = value; }
         }
 
-        public string tag { get => myGameObject.tag; set => myGameObject.tag = value; }
-
         public T GetComponent<T>() => myGameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => myGameObject.GetComponent(type);
-        public T[] GetComponents<T>() => myGameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => myGameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => myGameObject.GetComponentsInChildren<T>(includeInactive);
 
         internal override void destroyNow()
         {

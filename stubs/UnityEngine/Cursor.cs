@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
 

@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public Transform transform => myTransform;
-        public GameObject gameObject => this;
         public bool activeSelf => myActiveSelf;
         public bool activeInHierarchy => myActiveSelf && (myTransform.parent is null || myTransform.parent.gameObject.activeInHierarchy);
         internal Scene scene => myTransform.parent is null ? myScene : myTransform.parent.gameObject.scene;

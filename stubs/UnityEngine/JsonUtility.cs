@@ -24,8 +24,6 @@ namespace UnityEngine
         private static readonly JsonSerializerOptions ourCompact = Options(false);
         private static readonly JsonSerializerOptions ourPretty = Options(true);
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? ourPretty : ourCompact);
 

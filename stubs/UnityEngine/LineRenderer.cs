@@ -18,7 +18,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => myPositions[index] = position;
-        public Vector3 GetPosition(int index) => myPositions[index];
 
         public void SetPositions(Vector3[] positions)
         {

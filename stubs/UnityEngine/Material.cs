@@ -28,18 +28,14 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value) => myProperties[nameID] = value;
 
         public float GetFloat(int nameID) => myProperties.TryGetValue(nameID, out object v) && v is float f ? f : 0f;
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
         public Color GetColor(int nameID) => myProperties.TryGetValue(nameID, out object v) && v is Color c ? c : default;
         public Texture GetTexture(int nameID) => myProperties.TryGetValue(nameID, out object v) ? v as Texture : null;
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
-        public void SetVectorArray(string name, Vector4[] values) => SetVectorArray(Shader.PropertyToID(name), values);
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public int GetInt(string name) => GetInt(Shader.PropertyToID(name));
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
     }

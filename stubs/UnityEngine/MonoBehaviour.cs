@@ -16,21 +16,20 @@ namespace UnityEngine
         private bool myEnableSent;
 
         /// <summary>Calls the message method the script declares (public or private, here or in a base class), if any.</summary>
-        internal void send(string message, object arg = null)
+        internal void send(string message)
         {
             Type type = GetType();
             if (!ourMessages.TryGetValue((type, message), out MethodInfo method))
             {
-                Type[] args = arg == null ? Type.EmptyTypes : new[] { arg.GetType() };
                 for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
+                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 ourMessages[(type, message)] = method;
             }
             if (method == null)
                 return;
             try
             {
-                method.Invoke(this, arg == null ? null : new[] { arg });
+                method.Invoke(this, null);
             }
             catch (TargetInvocationException e)
             {

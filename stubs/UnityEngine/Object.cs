@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get => myName; set => myName = value; }
 
-        public int GetInstanceID() => myInstanceId;
-
         /// <summary>Destroys at the end of the frame, or after t seconds of game time.</summary>
         public static void Destroy(Object obj, float t = 0f)
         {

@@ -1,4 +1,4 @@
-// Stands in for the Unity player's own loop: the host calls Frame once per frame (and Focus, Quit as the window would).
+// Stands in for the Unity player's own loop: the host calls Frame once per frame (and Quit as the window closes).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,11 +37,11 @@ namespace UnityEngine
             Input.endFrame();
         }
 
-        private static void send(MonoBehaviour[] all, string message, object arg = null)
+        private static void send(MonoBehaviour[] all, string message)
         {
             foreach (MonoBehaviour mb in all)
                 if (mb.myStarted && !mb.myDestroyed && mb.isActiveAndEnabled)
-                    mb.send(message, arg);
+                    mb.send(message);
         }
 
         /// <summary>The texts the GUI labels of the last frame's OnGUI showed (debug overlays), in order.</summary>
@@ -49,17 +49,6 @@ namespace UnityEngine
 
         /// <summary>The GUI buttons of the last frame's OnGUI: their rectangles (GUI space: from the top left, y down) and texts.</summary>
         public static readonly List<(Rect position, string text)> guiButtons = new List<(Rect, string)>();
-
-        /// <summary>The window gains or loses focus: OnApplicationFocus, then OnApplicationPause with the opposite.</summary>
-        public static void Focus(bool hasFocus)
-        {
-            MonoBehaviour[] all = MonoBehaviour.ourAll.ToArray();
-            send(all, "OnApplicationFocus", hasFocus);
-            send(all, "OnApplicationPause", !hasFocus);
-        }
-
-        /// <summary>Set by Application.Quit: the host should stop running frames and call Quit.</summary>
-        public static bool quitRequested { get; internal set; }
 
         /// <summary>The player closes: OnApplicationQuit, then every object goes with its OnDisable/OnDestroy.</summary>
         public static void Quit()

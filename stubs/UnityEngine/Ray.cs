@@ -13,6 +13,5 @@ namespace UnityEngine
 
         public Vector3 origin { get; set; }
         public Vector3 direction { get => myDirection; set => myDirection = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + myDirection * distance;
     }
 }

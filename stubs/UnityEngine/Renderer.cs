@@ -3,30 +3,7 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private Material myMaterial;
-        private bool myOwnMaterial;
-
         public bool enabled { get; set; } = true;
-
-        public Material sharedMaterial
-        {
-            get => myMaterial;
-            set { myMaterial = value; myOwnMaterial = false; }
-        }
-
-        /// <summary>This renderer's own copy of the shared material, made on first use.</summary>
-        public Material material
-        {
-            get
-            {
-                if (!myOwnMaterial && myMaterial != null)
-                {
-                    myMaterial = new Material(myMaterial) { name = myMaterial.name + " (Instance)" };
-                    myOwnMaterial = true;
-                }
-                return myMaterial;
-            }
-            set => sharedMaterial = value;
-        }
+        public Material sharedMaterial { get; set; }
     }
 }

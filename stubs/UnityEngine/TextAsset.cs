@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         private readonly byte[] myBytes;
 
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
-
         internal TextAsset(byte[] bytes) { myBytes = bytes; }
 
         public byte[] bytes => myBytes;

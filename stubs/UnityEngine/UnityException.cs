@@ -5,6 +5,5 @@ namespace UnityEngine
 {
     public class UnityException : Exception
     {
-        public UnityException(string message) : base(message) { }
     }
 }

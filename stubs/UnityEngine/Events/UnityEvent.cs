@@ -6,7 +6,6 @@ namespace UnityEngine.Events
         private UnityAction myListeners;
 
         public void AddListener(UnityAction call) => myListeners += call;
-        public void RemoveListener(UnityAction call) => myListeners -= call;
         public void Invoke() => myListeners?.Invoke();
     }
 }

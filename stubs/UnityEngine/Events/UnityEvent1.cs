@@ -6,7 +6,6 @@ namespace UnityEngine.Events
         private UnityAction<T0> myListeners;
 
         public void AddListener(UnityAction<T0> call) => myListeners += call;
-        public void RemoveListener(UnityAction<T0> call) => myListeners -= call;
         public void Invoke(T0 arg0) => myListeners?.Invoke(arg0);
     }
 }

@@ -8,11 +8,5 @@ namespace TMPro
     {
         Normal = 0,
         Bold = 1,
-        Italic = 2,
-        Underline = 4,
-        LowerCase = 8,
-        UpperCase = 16,
-        SmallCaps = 32,
-        Strikethrough = 64,
     }
 }
