@@ -18,7 +18,7 @@ namespace App
                 ComponentRegistry registry;
                 if (!myRegistries.TryGetValue(type, out registry))
                 {
-                    registry = new ComponentRegistry(type, myRegistries.Count);
+                    registry = new ComponentRegistry(myRegistries.Count);
                     myRegistries.Add(type, registry);
                 }
                 return registry;

@@ -32,7 +32,7 @@ namespace Program.Tests
             Assert.Equal(1.28f, popup.getWindowHeight(), 4);
             var back = popup.getChildByName<Multiline>("myMultilineBack");
             Assert.Equal(1.28f, back.getWindowHeight(), 4);
-            Assert.Equal(0.08f, back.getPartHeight(2), 4);
+            Assert.Equal(0.08f, back.myHeights[2], 4);
             // the title (one line high) is centred at the top of the content, itself centred in the holder
             BaseObject title = popup.getChildByName("myTitleHolder");
             Assert.Equal(0.36f, title.getWindowHeight(), 4);

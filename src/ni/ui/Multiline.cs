@@ -79,11 +79,6 @@ namespace ni.ui
             myWidths[part] = width;
         }
 
-        public float getPartHeight(int part)
-        {
-            return myHeights[part];
-        }
-
         public void setPartHeight(int part, float height)
         {
             myHeights[part] = height;

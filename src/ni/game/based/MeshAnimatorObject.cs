@@ -42,11 +42,6 @@ namespace ni.game.based
             return myResName;
         }
 
-        public void setSequence(Str name)
-        {
-            myMeshAnimator.setSequence(name);
-        }
-
         public void setSequence(int index)
         {
             myMeshAnimator.setSequence(index);

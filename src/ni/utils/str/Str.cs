@@ -66,8 +66,6 @@ namespace ni.utils.str
 
         public static bool isNullOrEmpty(Str str) => str == null || str.String.Length == 0;
 
-        public int Length => String.Length;
-
         public Str[] split(params char[] separators)
         {
             string[] parts = String.Split(separators);
@@ -80,8 +78,6 @@ namespace ni.utils.str
         public Str toLower() => create(String.ToLowerInvariant());
 
         public bool isValidLocalizationKey() => StringUtils.isValidLocalizationKey(String);
-
-        public bool StartsWith(string prefix) => String.StartsWith(prefix, StringComparison.Ordinal);
 
         public string Substring(int startIndex) => String.Substring(startIndex);
 
