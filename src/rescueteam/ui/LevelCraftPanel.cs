@@ -83,7 +83,7 @@ namespace rescueteam.ui
         }
 
         /// <summary>Every component is freed and hidden.</summary>
-        public void reset()
+        public override void reset()
         {
             foreach (ResourceComponent component in myComponents)
             {

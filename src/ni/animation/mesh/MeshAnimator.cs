@@ -51,11 +51,6 @@ namespace ni.animation.mesh
             get { return myDeltaTimeUpdaterComponent; }
         }
 
-        public AnimationComponent Animation
-        {
-            get { return myDeltaTimeUpdaterComponent; }
-        }
-
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
             thisEntity.GetComponent<NameComponent>(GameContext.entityEngine.getComponentKey<NameComponent>());
@@ -383,7 +378,7 @@ namespace ni.animation.mesh
         }
 
         /// <summary>Plays the outro (or for Del, the going form) of the sequence before the animation stops; true when there is none and it stopped at once.</summary>
-        public bool _sys_stopFinalization(ActionCallback endOfAnimation, SequenceSwitchType sequenceSwitchType = SequenceSwitchType.Normal)
+        public override bool _sys_stopFinalization(ActionCallback endOfAnimation, SequenceSwitchType sequenceSwitchType = SequenceSwitchType.Normal)
         {
             Sequence last = myMainSequence == null ? null : sequenceSwitchType == SequenceSwitchType.Del ? myMainSequence.delSequence : myMainSequence.outSequence;
             if (last == null)
@@ -400,7 +395,7 @@ namespace ni.animation.mesh
             return false;
         }
 
-        public virtual void update(float deltaTime, float gameplayDeltaTime)
+        public override void update(float deltaTime, float gameplayDeltaTime)
         {
             if (!DeltaTimeUpdaterComponent.CanPlay())
             {
@@ -642,20 +637,6 @@ namespace ni.animation.mesh
             {
                 setFrame(myFrameIndex);
             }
-        }
-
-        /// <summary>The part of that name, null when there is none.</summary>
-        public BaseObject getPart(Str name)
-        {
-            List<SequencePart> parts = getParts();
-            for (int i = 0; i < parts.Count; i++)
-            {
-                if (ReferenceEquals(parts[i].mySequenceName, name))
-                {
-                    return parts[i].mySequencePart;
-                }
-            }
-            return null;
         }
 
         /// <summary>The part drawn as the object's shadow, null when it has none.</summary>

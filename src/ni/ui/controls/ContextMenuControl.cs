@@ -45,7 +45,7 @@ namespace ni.ui.controls
         }
 
         /// <summary>Puts the items one under another, from the menu's top (their transform data too, which places them each frame).</summary>
-        public void layout()
+        public override void layout()
         {
             float y = 0f;
             foreach (CheckboxControl item in myItems)
