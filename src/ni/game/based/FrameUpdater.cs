@@ -1,5 +1,5 @@
 using EditorEvents;
-using ni.utils.str;
+using ni.game.based.ui;
 using Tweening;
 using UnityEngine;
 
@@ -38,10 +38,7 @@ namespace ni.game.based
         /// <summary>The buttons' hover sound, for objects hovered like buttons.</summary>
         public static void playHoverSound()
         {
-            if (!Str.isNullOrEmpty(GameSettings.DefaultButtonHoverSound))
-            {
-                GameContext.audioManager.playSound(GameSettings.DefaultButtonHoverSound.String, false);
-            }
+            NIButtonBase.playSound(GameSettings.DefaultButtonHoverSound);
         }
     }
 }

@@ -1,6 +1,5 @@
 using ni.animation.mesh;
 using ni.game.based.ui;
-using ni.utils.str;
 using Tweening;
 using UnityEngine;
 
@@ -68,11 +67,7 @@ namespace ni.ui.controls
         /// <summary>The press: the click sound, then the listeners.</summary>
         protected virtual void press()
         {
-            Str sound = GameSettings.DefaultButtonClickSound;
-            if (!Str.isNullOrEmpty(sound))
-            {
-                GameContext.audioManager.playSound(sound.String, false);
-            }
+            NIButtonBase.playSound(GameSettings.DefaultButtonClickSound);
             if (myListeners != null)
             {
                 myListeners(this);

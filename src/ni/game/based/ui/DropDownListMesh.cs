@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Audio;
-using ni.game.based.text;
 using ni.utils.str;
 
 namespace ni.game.based.ui
@@ -83,7 +82,7 @@ namespace ni.game.based.ui
         private void setSelectedItemIndex(int index)
         {
             mySelectedIndex = index;
-            setButtonText(myDropdownButton, index >= 0 ? myItems[index].String : string.Empty);
+            NIDropDownList.setButtonText(myDropdownButton, index >= 0 ? myItems[index].String : string.Empty);
         }
 
         private void showList(bool isShown)
@@ -93,7 +92,7 @@ namespace ni.game.based.ui
                 myItemButtons[i].setActive(isShown && i < myItems.Count);
                 if (isShown && i < myItems.Count)
                 {
-                    setButtonText(myItemButtons[i], myItems[i].String);
+                    NIDropDownList.setButtonText(myItemButtons[i], myItems[i].String);
                 }
             }
         }
@@ -105,15 +104,6 @@ namespace ni.game.based.ui
             if (myOnSelectItemDelegate != null)
             {
                 myOnSelectItemDelegate();
-            }
-        }
-
-        private static void setButtonText(NIButtonMesh button, string text)
-        {
-            TextObjectTMP textObject = button != null ? button.getChildByName<TextObjectTMP>("Text") : null;
-            if (textObject != null)
-            {
-                textObject.setTextAsIs(text);
             }
         }
     }

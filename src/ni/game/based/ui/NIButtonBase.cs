@@ -140,7 +140,8 @@ namespace ni.game.based.ui
             }
         }
 
-        private static void playSound(Str sound)
+        /// <summary>Plays a button sound (hover, click), when the button has one.</summary>
+        internal static void playSound(Str sound)
         {
             if (!Str.isNullOrEmpty(sound))
             {

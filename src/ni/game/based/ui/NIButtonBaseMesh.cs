@@ -136,7 +136,7 @@ namespace ni.game.based.ui
         /// <summary>The press: the click sound, the listeners, then the button's action.</summary>
         protected virtual void press()
         {
-            playSound(myClickSound);
+            NIButtonBase.playSound(myClickSound);
             if (myListeners != null)
             {
                 myListeners(this);
@@ -152,7 +152,7 @@ namespace ni.game.based.ui
             if (isEnabled())
             {
                 setState(myIsPressed ? NIButtonStates.down : NIButtonStates.hover);
-                playSound(myHoverSound);
+                NIButtonBase.playSound(myHoverSound);
             }
         }
 
@@ -161,14 +161,6 @@ namespace ni.game.based.ui
             if (isEnabled())
             {
                 setState(NIButtonStates.Up);
-            }
-        }
-
-        private static void playSound(Str sound)
-        {
-            if (!Str.isNullOrEmpty(sound))
-            {
-                GameContext.audioManager.playSound(sound.String, false);
             }
         }
     }

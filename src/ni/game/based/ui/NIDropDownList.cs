@@ -92,11 +92,7 @@ namespace ni.game.based.ui
 
         public void setDropdownText(string text)
         {
-            TextObjectTMP textObject = myDropdownButton != null ? myDropdownButton.getChildByName<TextObjectTMP>("Text") : null;
-            if (textObject != null)
-            {
-                textObject.setTextAsIs(text);
-            }
+            setButtonText(myDropdownButton, text);
         }
 
         /// <summary>Selects the next item, as the player would.</summary>
@@ -152,11 +148,7 @@ namespace ni.game.based.ui
                 button.setActive(isShown && i < myItems.Count);
                 if (isShown && i < myItems.Count)
                 {
-                    TextObjectTMP textObject = button.getChildByName<TextObjectTMP>("Text");
-                    if (textObject != null)
-                    {
-                        textObject.setTextAsIs(myItems[i].String);
-                    }
+                    setButtonText(button, myItems[i].String);
                     if (myOnSetupItemButtonDelegate != null)
                     {
                         myOnSetupItemButtonDelegate(i, button);
@@ -172,6 +164,16 @@ namespace ni.game.based.ui
             if (myOnSelectItemDelegate != null)
             {
                 myOnSelectItemDelegate();
+            }
+        }
+
+        /// <summary>Shows the text on the button's "Text" child.</summary>
+        internal static void setButtonText(BaseObject button, string text)
+        {
+            TextObjectTMP textObject = button != null ? button.getChildByName<TextObjectTMP>("Text") : null;
+            if (textObject != null)
+            {
+                textObject.setTextAsIs(text);
             }
         }
     }
