@@ -110,7 +110,8 @@ namespace ni.ui
             buildMesh();
         }
 
-        private static float sum(float[] sizes, int count)
+        /// <summary>The sizes of parts 1 to count.</summary>
+        internal static float sum(float[] sizes, int count)
         {
             float total = 0f;
             for (int i = 1; i <= count; i++)

@@ -834,12 +834,7 @@ namespace ni.animation.mesh
 
         private static float sum(float[] sizes)
         {
-            float total = 0f;
-            for (int i = 1; i < sizes.Length; i++)
-            {
-                total += sizes[i];
-            }
-            return total;
+            return Multiline.sum(sizes, sizes.Length - 1);
         }
 
         /// <summary>Draws the frame again with the parts' sizes as they are now.</summary>
@@ -869,7 +864,7 @@ namespace ni.animation.mesh
             }
             if (myMode == Mode.Multiline)
             {
-                showMultiline(picture);
+                showParts(picture, myMultilineUVX, myMultilineUVY, myMultilineWidths, myMultilineHeights, 0f, 0f);
             }
             else if (myMode == Mode.Window)
             {
@@ -997,14 +992,6 @@ namespace ni.animation.mesh
                 myFOWColors[v] = new Color32(0, 0, 0, (byte)(alpha * 255f));
             }
             myMesh.colors32 = myFOWColors;
-        }
-
-        private void showMultiline(Frame picture)
-        {
-            float[] uvx;
-            float[] uvy;
-            Multiline.cutFrame(picture, myMultilineUVX, myMultilineUVY, out uvx, out uvy);
-            Multiline.buildMesh(myMesh, myMultilineWidths.Length - 1, myMultilineHeights.Length - 1, myMultilineWidths, myMultilineHeights, uvx, uvy);
         }
 
         private void unSerializeMode(JsonSerializer serializer)
