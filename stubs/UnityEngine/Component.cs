@@ -18,7 +18,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => myGameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => myGameObject.GetComponentInChildren<T>();
 
         internal override void destroyNow()
         {

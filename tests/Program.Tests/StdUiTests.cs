@@ -26,8 +26,8 @@ namespace Program.Tests
             Button[] frames = grid.gameObject.GetComponentsInChildren<Button>();
             Assert.Equal(1000, frames.Length);
             Assert.Equal(new Vector2(30, -20), ((RectTransform)frames[3].transform).anchoredPosition);
-            Text label = frames[3].GetComponentInChildren<Text>();
-            Assert.Equal(new Vector2(10, 20), label.rectTransform.rect.size);
+            Text label = frames[3].gameObject.GetComponentInChildren<Text>();
+            Assert.Equal(new Vector2(10, 20), ((RectTransform)label.transform).rect.size);
 
             frames[3].onClick.Invoke();
             panel.gameObject.transform.Find("Add Key").GetComponent<Button>().onClick.Invoke();
@@ -43,7 +43,7 @@ namespace Program.Tests
             CalcVarBase wood = GameContext.logicManager.addVariableInt(Str.create("stdTestWood"), SystemStrings.str_resource, 5);
             ResourcesBalancePanel panel = ResourcesBalancePanel.create();
             Button[] buttons = panel.gameObject.GetComponentsInChildren<Button>();
-            int row = Array.FindIndex(buttons, b => b.GetComponentInChildren<Text>().text == "stdTestWood=5");
+            int row = Array.FindIndex(buttons, b => b.gameObject.GetComponentInChildren<Text>().text == "stdTestWood=5");
             Assert.True(row >= 0);
             Assert.False(buttons[row].enabled);
             RectTransform plus = (RectTransform)buttons[row + 2].transform;
@@ -51,7 +51,7 @@ namespace Program.Tests
 
             buttons[row + 2].onClick.Invoke();
             Assert.Equal(15, TypeConvert.asInt(wood.getValue()));
-            Assert.Equal("stdTestWood=15", buttons[row].GetComponentInChildren<Text>().text);
+            Assert.Equal("stdTestWood=15", buttons[row].gameObject.GetComponentInChildren<Text>().text);
             BaseObject.destroy(panel.gameObject);
         }
 

@@ -5,6 +5,5 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public RectTransform rectTransform => (RectTransform)transform;
     }
 }
