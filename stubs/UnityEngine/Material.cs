@@ -35,7 +35,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
     }

@@ -69,7 +69,7 @@ namespace Program.Tests
             blur.updateShader();
 
             Assert.Equal("VellaLio/Blur/GaussianBlur", blur.material.shader.name);
-            Assert.Equal(12f, blur.material.GetFloat("_Radius"));
+            Assert.Equal(12f, blur.material.GetFloat(Shader.PropertyToID("_Radius")));
         }
     }
 }
