@@ -79,11 +79,6 @@ namespace ni.ui
             myWidths[part] = width;
         }
 
-        public float getPartHeight(int part)
-        {
-            return myHeights[part];
-        }
-
         public void setPartHeight(int part, float height)
         {
             myHeights[part] = height;
@@ -115,7 +110,8 @@ namespace ni.ui
             buildMesh();
         }
 
-        private static float sum(float[] sizes, int count)
+        /// <summary>The sizes of parts 1 to count.</summary>
+        internal static float sum(float[] sizes, int count)
         {
             float total = 0f;
             for (int i = 1; i <= count; i++)

@@ -51,11 +51,6 @@ namespace ni.animation.mesh
             get { return myDeltaTimeUpdaterComponent; }
         }
 
-        public AnimationComponent Animation
-        {
-            get { return myDeltaTimeUpdaterComponent; }
-        }
-
         protected override void onBaseObjectConstructed(ForwardingEntity thisEntity)
         {
             thisEntity.GetComponent<NameComponent>(GameContext.entityEngine.getComponentKey<NameComponent>());
@@ -383,7 +378,7 @@ namespace ni.animation.mesh
         }
 
         /// <summary>Plays the outro (or for Del, the going form) of the sequence before the animation stops; true when there is none and it stopped at once.</summary>
-        public bool _sys_stopFinalization(ActionCallback endOfAnimation, SequenceSwitchType sequenceSwitchType = SequenceSwitchType.Normal)
+        public override bool _sys_stopFinalization(ActionCallback endOfAnimation, SequenceSwitchType sequenceSwitchType = SequenceSwitchType.Normal)
         {
             Sequence last = myMainSequence == null ? null : sequenceSwitchType == SequenceSwitchType.Del ? myMainSequence.delSequence : myMainSequence.outSequence;
             if (last == null)
@@ -400,7 +395,7 @@ namespace ni.animation.mesh
             return false;
         }
 
-        public virtual void update(float deltaTime, float gameplayDeltaTime)
+        public override void update(float deltaTime, float gameplayDeltaTime)
         {
             if (!DeltaTimeUpdaterComponent.CanPlay())
             {
@@ -644,20 +639,6 @@ namespace ni.animation.mesh
             }
         }
 
-        /// <summary>The part of that name, null when there is none.</summary>
-        public BaseObject getPart(Str name)
-        {
-            List<SequencePart> parts = getParts();
-            for (int i = 0; i < parts.Count; i++)
-            {
-                if (ReferenceEquals(parts[i].mySequenceName, name))
-                {
-                    return parts[i].mySequencePart;
-                }
-            }
-            return null;
-        }
-
         /// <summary>The part drawn as the object's shadow, null when it has none.</summary>
         public BaseObject getShadow()
         {
@@ -853,12 +834,7 @@ namespace ni.animation.mesh
 
         private static float sum(float[] sizes)
         {
-            float total = 0f;
-            for (int i = 1; i < sizes.Length; i++)
-            {
-                total += sizes[i];
-            }
-            return total;
+            return Multiline.sum(sizes, sizes.Length - 1);
         }
 
         /// <summary>Draws the frame again with the parts' sizes as they are now.</summary>
@@ -888,7 +864,7 @@ namespace ni.animation.mesh
             }
             if (myMode == Mode.Multiline)
             {
-                showMultiline(picture);
+                showParts(picture, myMultilineUVX, myMultilineUVY, myMultilineWidths, myMultilineHeights, 0f, 0f);
             }
             else if (myMode == Mode.Window)
             {
@@ -1016,14 +992,6 @@ namespace ni.animation.mesh
                 myFOWColors[v] = new Color32(0, 0, 0, (byte)(alpha * 255f));
             }
             myMesh.colors32 = myFOWColors;
-        }
-
-        private void showMultiline(Frame picture)
-        {
-            float[] uvx;
-            float[] uvy;
-            Multiline.cutFrame(picture, myMultilineUVX, myMultilineUVY, out uvx, out uvy);
-            Multiline.buildMesh(myMesh, myMultilineWidths.Length - 1, myMultilineHeights.Length - 1, myMultilineWidths, myMultilineHeights, uvx, uvy);
         }
 
         private void unSerializeMode(JsonSerializer serializer)
