@@ -27,7 +27,6 @@ namespace UnityEngine
         public void SetVectorArray(int nameID, Vector4[] values) => myProperties[nameID] = values.Clone();
         public void SetTexture(int nameID, Texture value) => myProperties[nameID] = value;
 
-        public float GetFloat(int nameID) => myProperties.TryGetValue(nameID, out object v) && v is float f ? f : 0f;
         public Color GetColor(int nameID) => myProperties.TryGetValue(nameID, out object v) && v is Color c ? c : default;
         public Texture GetTexture(int nameID) => myProperties.TryGetValue(nameID, out object v) ? v as Texture : null;
 

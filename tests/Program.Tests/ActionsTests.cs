@@ -38,7 +38,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CheckmarkActionsPutTheMarkOnTheEntityAndTakeItOff()
+        public void CheckmarkActionsPutTheMarkOnTheEntityAndTakeItOffAndADestroyedEntityTakesItAlong()
         {
             MeshAnimator walker = createWalker();
             run("{\"action\":\"addCheckmark\"}", walker.getEntity());
@@ -50,6 +50,12 @@ namespace Program.Tests
             Assert.False(EntityUtils.isMarked(walker.getEntity()));
             Assert.Null(walker.getPart(str_checkmark));
             Assert.False(checkmark.isAlive());
+
+            run("{\"action\":\"addCheckmark\"}", walker.getEntity());
+            ForwardingEntity mark = walker.getPart(str_checkmark).getEntity();
+            EntityUtils.destroyGameplayEntity(walker.getEntity());
+            Assert.False(walker.getEntity().isAlive());
+            Assert.False(mark.isAlive());
         }
 
         [Fact]
@@ -62,16 +68,6 @@ namespace Program.Tests
             Assert.NotNull(carousel);
             Assert.Equal(2, carousel.getChildren().Count);
             carousel.destroy();
-        }
-
-        [Fact]
-        public void DestroyedGameplayEntityTakesItsCheckmarkAlong()
-        {
-            MeshAnimator walker = createWalker();
-            ForwardingEntity checkmark = EntityUtils.addCheckmark(walker.getEntity());
-            EntityUtils.destroyGameplayEntity(walker.getEntity());
-            Assert.False(walker.getEntity().isAlive());
-            Assert.False(checkmark.isAlive());
         }
 
         [Fact]

@@ -34,21 +34,16 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void WaveSearchFindsTheCheapestPathAndGoesAroundCostlyNodes()
+        public void WaveSearchFindsTheCheapestPathGoesAroundCostlyNodesAndFindsNoneToAnUnlinkedNode()
         {
             var graph = chainWithShortcut();
             Assert.Equal("aed", path(graph, "a", "d", s => 1));
             // a blocked spot costs 10000, as WorkerBaseFeature weighs it: the long way round wins
             Assert.Equal("abcd", path(graph, "a", "d", s => s == "e" ? 10000 : 1));
-        }
-
-        [Fact]
-        public void WaveSearchFindsNoPathToAnUnlinkedNode()
-        {
-            var graph = chainWithShortcut();
             Assert.Null(path(graph, "a", "lonely", s => 1));
             Assert.Null(path(graph, "a", "missing", s => 1));
         }
+
         /// <summary>A leaf that gives its results in turn (the last one from then on) and counts its runs.</summary>
         private class Step : Node
         {

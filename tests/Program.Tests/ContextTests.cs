@@ -3,13 +3,6 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Tests that move the game's clock, run apart from the others.</summary>
-    [CollectionDefinition("GameTime", DisableParallelization = true)]
-    public class GameTimeCollection
-    {
-    }
-
-    [Collection("GameTime")]
     public class ContextTests
     {
         [Fact]

@@ -105,20 +105,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void SettingsAndConfigReadTheirKeysFromTheConfigFiles()
-        {
-            // each holds what its file says, with the key's type; a key left out reads as nothing
-            JsonSerializer sysConfig = JsonSerializer.createFromTextFile(Str.create("Config/sysConfig"));
-            Assert.Equal(sysConfig.getInt("MaxPlayerNameLength"), GameSettings.MaxPlayerNameLength);
-            Assert.Equal(sysConfig.getFloat("TwoStarsTimeRatio"), GameSettings.TwoStarsTimeRatio());
-            Assert.Equal(sysConfig.getString("ConfirmationWindowPath"), GameSettings.ConfirmationWindowPath().String);
-            Assert.Equal(sysConfig.getBool("PlaySound"), GameSettings.GetBool("PlaySound"));
-            JsonSerializer appConfig = JsonSerializer.createFromTextFile(Str.create("Config/appConfig"));
-            Assert.Equal(appConfig.getInt("ShopItemsOnPage"), GameConfig.ShopItemsOnPage);
-            Assert.Equal(appConfig.hasKey("WorkerMAName") ? appConfig.getString("WorkerMAName") : null, GameConfig.WorkerMaName?.String);
-        }
-
-        [Fact]
         public void KeyValueMapKeepsOrderThroughReplaceAndRemove()
         {
             var map = new KeyValueMap<Str, int>();

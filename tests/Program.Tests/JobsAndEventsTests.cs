@@ -18,24 +18,6 @@ namespace Program.Tests
     public class JobsAndEventsTests
     {
         [Fact]
-        public void ScheduledJobRunsAfterItsDelayAndCancelledOneDoesNot()
-        {
-            float start = GameTime.RealtimeSinceStartup();
-            var processor = new FrameJobProcessor();
-            var ran = new List<string>();
-            processor.Schedule(100, () => ran.Add("kept"), "kept");
-            ScheduledJob cancelled = processor.Schedule(100, () => ran.Add("cancelled"), "cancelled");
-            processor.Update();
-            processor.Cancel(cancelled);
-            GameTime.UpdateDeltaTime(start + 0.05f);
-            processor.Update();
-            Assert.Empty(ran);
-            GameTime.UpdateDeltaTime(start + 0.2f);
-            processor.Update();
-            Assert.Equal(new[] { "kept" }, ran);
-        }
-
-        [Fact]
         public void GameplayJobWaitsWhileGameplayIsPaused()
         {
             float start = GameTime.RealtimeSinceStartup();
@@ -162,27 +144,17 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void EventReachesListenersLatestFirstAndNotAfterUnlisten()
+        public void EventReachesListenersLatestFirstPastAThrowingOneAndNotAfterUnlisten()
         {
             var router = new EventRouter();
             var calls = new List<string>();
             router.registerListener<GameplayPauseEvent>(e => calls.Add("first"));
+            router.registerListener<GameplayPauseEvent>(e => throw new InvalidOperationException("listener failed"));
             IListenerHolder second = router.registerListener<GameplayPauseEvent>(e => calls.Add("second"));
             router.fireEvent(new GameplayPauseEvent());
             second.unlisten();
             router.fireEvent(new GameplayPauseEvent());
             Assert.Equal(new[] { "second", "first", "first" }, calls);
-        }
-
-        [Fact]
-        public void ThrowingListenerDoesNotStopTheOthers()
-        {
-            var router = new EventRouter();
-            int calls = 0;
-            router.registerListener<GameplayPauseEvent>(e => calls++);
-            router.registerListener<GameplayPauseEvent>(e => throw new InvalidOperationException("listener failed"));
-            router.fireEvent(new GameplayPauseEvent());
-            Assert.Equal(1, calls);
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using ni.animation;
 using ni.events;
 using ni.game.based;
@@ -17,12 +15,7 @@ namespace Program.Tests
 
         static WindowTests()
         {
-            // the window files are read from Assets/Resources under the current directory: the repository root
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "Assets", "Resources", "Common")))
-                dir = Path.GetDirectoryName(dir);
-            Directory.SetCurrentDirectory(dir);
-            // and their buttons show the game's placeholder art, as the boot reads it
+            // the windows' buttons show the game's placeholder art, as the boot reads it
             AnimatorRegistry.loadRegistry();
             AnimatorRegistry.loadObjectsData();
         }
