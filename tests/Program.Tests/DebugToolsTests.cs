@@ -46,28 +46,21 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DebugMenuShowsTheStatsAndTheSpeedKeysChangeTheGameplaySpeed()
+        public void DebugMenuShowsTheStatsWhoseSpeedKeysChangeTheGameplaySpeedAndWhoseNextButtonPlaysTheNextLevel()
         {
             string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
-            string[] screens = Host.run(NewPlayer + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\n", folder: folder)
-                .Split("window MainMenuWindow\n");
+            string[] screens = Host.run(InLevel + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\nclick Next\nframes 200\nscreen\n", folder: folder)
+                .Split("window LevelMainUIWindow\n");
+            Assert.Equal(4, screens.Length);
             Assert.Contains("window DebugContextMenu\n", screens[1]);
             Assert.Contains("  Debug stats\n    label: Debug stats\n", screens[1]);
             Assert.DoesNotContain("label FPS: ", screens[1]);
+            Assert.Contains("LevelNumberText: Level 1\n", screens[2]);
             Assert.Contains("label FPS: ", screens[2]);
             Assert.Contains("label Errors: 0\n", screens[2]);
             Assert.Contains("label Gameplay speed: 1.05\n", screens[2]);
-        }
-
-        [Fact]
-        public void StatsOverlaysNextButtonPlaysTheNextLevel()
-        {
-            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
-            string[] screens = Host.run(InLevel + "key F1\nclick Debug stats\nframes 5\nscreen\nclick Next\nframes 200\nscreen\n", folder: folder)
-                .Split("window LevelStatusPanel\n");
-            Assert.Contains("LevelNumberText: Level 1\n", screens[1]);
-            Assert.Contains("button Next\n", screens[1]);
-            Assert.Contains("LevelNumberText: Level 2\n", screens[2]);
+            Assert.Contains("button Next\n", screens[2]);
+            Assert.Contains("LevelNumberText: Level 2\n", screens[3]);
         }
 
         [Fact]

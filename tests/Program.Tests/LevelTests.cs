@@ -11,16 +11,33 @@ namespace Program.Tests
         internal const string ToLevel = "frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\n" + PastDialog;
 
         [Fact]
-        public void OnTheMapALevelPlayedToItsTaskWinsStars()
+        public void OnTheMapALevelPlayedToItsTaskShowsItsDialogTutorialBoxesAndAfterwordComicsAtAClickAndWinsStars()
         {
-            string[] screens = Host.run(ToLevel + "screen\nclick StartButton\nframes 60\nclick MA: tree\nframes 1500\nscreen\n").Split("window LevelStartWindow\n");
-            Assert.Equal(2, screens.Length);
-            // the start window tells the level and its task; the worker goes to the tree clicked, works and brings the wood
-            Assert.Contains("    Title: Level 1\n", screens[1]);
-            Assert.Contains("    TaskText0: Gather wood\n", screens[1]);
-            string win = screens[1].Substring(screens[1].IndexOf("window LevelWinPopup\n"));
-            Assert.Contains("    Star2\n", win);
-            Assert.Contains("            taskCheckbox1\n", screens[1]);
+            string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\nscreen\n"
+                + "click BackScreen\nframes 60\nscreen\nclick BackScreen\nframes 60\nscreen\n"
+                + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\nclick LevelBorder\nframes 60\nscreen\n"
+                + "click MA: tree\nframes 600\nscreen\nclick NextComicsButton\nframes 30\nscreen\nclick NextComicsButton\nframes 60\nscreen\n").Split("window LevelMainUIWindow\n");
+            Assert.Equal(9, screens.Length);
+            // the dialog before the level: the left character speaks, then (a click) the right one; a click more ends it
+            Assert.Contains("window RescueTeamDialogWindow\n  gridground\n    BackScreen\n    Character0\n    TextBoxLeftContainer\n      TextBoxLeft\n"
+                + "      DialogTextLeft: The storm broke the road. We need wood, Player!\n", screens[1]);
+            Assert.Contains("window RescueTeamDialogWindow\n  gridground\n    BackScreen\n    Character1\n", screens[2]);
+            Assert.Contains("      DialogTextRight: Leave it to us: the worker is ready.\n", screens[2]);
+            Assert.DoesNotContain("RescueTeamDialogWindow", screens[3]);
+            // the start window tells the level and its task
+            Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 1\n", screens[3]);
+            Assert.Contains("    TaskText0: Gather wood\n", screens[3]);
+            // the level played, its tutorial starts: a face box waits for a click, the next box takes its place
+            Assert.Contains("window FaceTutorialPopup\n  gridground\n    text: Click the tree: a worker goes to cut it.\n", screens[4]);
+            Assert.Contains("window FaceTutorialPopup\n  gridground\n    text: The wood goes to the rescue base.\n", screens[5]);
+            Assert.DoesNotContain("Click the tree", screens[5]);
+            // the worker goes to the tree clicked, works and brings the wood: the task is done, the level won; its afterword comics tells what follows, a frame at each Next; then the win popup
+            Assert.Contains("window ComicsWindow\n  gridground\n    BackScreen\n    ComicsText: The wood is home: the base keeps warm tonight.\n", screens[6]);
+            Assert.Contains("            taskCheckbox1\n", screens[6]);
+            Assert.DoesNotContain("LevelWinPopup", screens[6]);
+            Assert.Contains("    ComicsText: But the river is rising...\n", screens[7]);
+            Assert.DoesNotContain("ComicsWindow", screens[8]);
+            Assert.Contains("    Star2\n", screens[8].Substring(screens[8].IndexOf("window LevelWinPopup\n")));
         }
 
         [Fact]
@@ -37,12 +54,16 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ALevelWhoseThermometerRunsOutFailsAndGoesBackToTheMap()
+        public void ALevelLeftAloneRunsItsTriggerOnTheFirstFoodThenItsThermometerRunsOutFailsAndGoesBackToTheMap()
         {
-            // started and left alone: the cold comes (the thermometer's 20 s) before the wood
-            string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 1300\nscreen\nclick Cancel_button\nframes 200\nscreen\n")
-                .Split("window ConfirmationWindowMesh\n");
+            // started and left alone: the farm makes a food every 5 s; the level's trigger on the first fires the farm's chain:
+            // an effect, 2 s, two food more; the cold comes (the thermometer's 20 s) before the wood
+            string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 390\nscreen\nframes 150\nscreen\nframes 760\n"
+                + "screen\nclick Cancel_button\nframes 200\nscreen\n").Split("window ConfirmationWindowMesh\n");
             Assert.Equal(2, screens.Length);
+            string[] food = screens[0].Split("window LevelStatusPanel\n");
+            Assert.Contains("    resourceText1: 1\n", food[1]);
+            Assert.Contains("    resourceText1: 3\n", food[2]);
             Assert.StartsWith("  gridground\n    FirstText: The cold came before the wood.\n    SecondText: Restart the level?\n", screens[1]);
             Assert.Contains("\nwindow RescueTeamMapWindow\n", screens[1]);
         }

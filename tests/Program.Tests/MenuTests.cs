@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text;
 using Xunit;
 
 namespace Program.Tests
@@ -60,24 +59,6 @@ namespace Program.Tests
         {
             string output = Host.run(Boot + "click AuthorsButton\nframes 30\nscreen\n");
             Assert.Matches("window RescueTeamAuthorsWindow\n(.|\n)*lineText: Rescue Team\n(.|\n)*lineText: Thank you for playing!\n(.|\n)*lineText: © Rescue Team\n", output);
-        }
-
-        [Fact]
-        public void UpgradeBoughtFindsItsAchievementShownByTheToastAndCountedInTheList()
-        {
-            // a player with the shop points of won levels, as the game writes them
-            string data = Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
-            string saves = Directory.CreateDirectory(Path.Combine(data, "Rescue Team", "Saves")).FullName;
-            File.WriteAllText(Path.Combine(saves, "players.txt"), "{ \"current\": 0, \"players\": [ { \"name\": \"Player\" } ] }", Encoding.Unicode);
-            File.WriteAllText(Path.Combine(saves, "player_Player.txt"), "{ \"newbie_SHOP_POINTS\": 12 }", Encoding.Unicode);
-            string[] screens = Host.run("frames 200\nclick AchievesButton\nframes 30\nscreen\nclick BackButton\nframes 30\nclick ShopButton\nframes 60\n"
-                + "click purchase_button0\nframes 200\nscreen\nclick BackButton\nframes 30\nclick AchievesButton\nframes 30\nscreen\n", data).Split("window AchievesWindow\n");
-            Assert.Equal(3, screens.Length);
-            Assert.StartsWith("  gridground\n    Logo\n    CollectedText: Achievements: 0/1\n", screens[1]);
-            Assert.Contains("            achieveName: Shopper\n", screens[1]);
-            Assert.Contains("window AchieveFoundWindow\n  gridground\n    AchieveName: Shopper\n    AchieveDesc: Buy the first upgrade in the shop\n", screens[1]);
-            Assert.Contains("    CollectedAchievesText: Achievements: 1/1\n", screens[1]);
-            Assert.StartsWith("  gridground\n    Logo\n    CollectedText: Achievements: 1/1\n", screens[2]);
         }
     }
 }

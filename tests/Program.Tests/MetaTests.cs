@@ -23,10 +23,11 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ShopSellsAnUpgradeForTheShopPointsOfWonLevels()
+        public void ShopSellsAnUpgradeForTheShopPointsOfWonLevelsWhoseAchievementTheToastShowsAndTheListCounts()
         {
-            string[] screens = run("\"newbie_SHOP_POINTS\": 12", "click ShopButton\nframes 60\nscreen\nclick purchase_button2\nframes 5\n" +
-                "click purchase_button0\nframes 80\nscreen\n", out string profile).Split("window ShopWindow\n");
+            string output = run("\"newbie_SHOP_POINTS\": 12", "click AchievesButton\nframes 30\nscreen\nclick BackButton\nframes 30\nclick ShopButton\nframes 60\nscreen\n"
+                + "click purchase_button2\nframes 5\nclick purchase_button0\nframes 200\nscreen\nclick BackButton\nframes 30\nclick AchievesButton\nframes 30\nscreen\n", out string profile);
+            string[] screens = output.Split("window ShopWindow\n");
             Assert.Equal(3, screens.Length);
             Assert.Contains("    ShopPointsText: 12\n", screens[1]);
             Assert.Contains("    item_cost0: 5\n    purchase_button0\n      Text: Buy\n", screens[1]);
@@ -37,6 +38,14 @@ namespace Program.Tests
             Assert.Contains("    purchase_button2\n", screens[2]);
             Assert.Contains("\"newbie_SHOP_POINTS\": 7", profile);
             Assert.Contains("\"newbie_SHOP_ITEM_PURCHASED_0\": true", profile);
+            // the purchase finds its achievement: the toast shows it, the list counts it
+            screens = output.Split("window AchievesWindow\n");
+            Assert.Equal(3, screens.Length);
+            Assert.StartsWith("  gridground\n    Logo\n    CollectedText: Achievements: 0/1\n", screens[1]);
+            Assert.Contains("            achieveName: Shopper\n", screens[1]);
+            Assert.Contains("window AchieveFoundWindow\n  gridground\n    AchieveName: Shopper\n    AchieveDesc: Buy the first upgrade in the shop\n", screens[1]);
+            Assert.Contains("    CollectedAchievesText: Achievements: 1/1\n", screens[1]);
+            Assert.StartsWith("  gridground\n    Logo\n    CollectedText: Achievements: 1/1\n", screens[2]);
         }
 
         [Fact]
