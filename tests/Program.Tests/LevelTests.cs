@@ -41,16 +41,19 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void EscapeOpensThePauseMenuWhoseReplayAsksFirst()
+        public void EscapeOpensThePauseMenuWhoseReplayAsksFirstAndWhoseGuideTellsTheLevelsWay()
         {
             string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nkey Escape\nframes 30\nclick ReplayButton\nframes 30\nscreen\n"
-                + "click Action_button\nframes 200\n" + PastDialog + "screen\n").Split("window LevelStartWindow\n");
-            Assert.Equal(2, screens.Length);
-            Assert.Contains("window RescueTeamPauseWindow\n  gridground\n    BackButton\n    GuideButton\n    ReplayButton\n", screens[0]);
-            Assert.Contains("window ConfirmationWindowMesh\n  gridground\n    FirstText: Restart the level?\n", screens[0]);
+                + "click Action_button\nframes 200\n" + PastDialog + "screen\nclick StartButton\nframes 60\nkey Escape\nframes 30\nclick GuideButton\nframes 60\nscreen\n")
+                .Split("window LevelMainUIWindow\n");
+            Assert.Equal(4, screens.Length);
+            Assert.Contains("window RescueTeamPauseWindow\n  gridground\n    BackButton\n    GuideButton\n    ReplayButton\n", screens[1]);
+            Assert.Contains("window ConfirmationWindowMesh\n  gridground\n    FirstText: Restart the level?\n", screens[1]);
             // confirmed, the level starts again, the menu closed
-            Assert.Contains("    Title: Level 1\n", screens[1]);
-            Assert.DoesNotContain("RescueTeamPauseWindow", screens[1]);
+            Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 1\n", screens[2]);
+            Assert.DoesNotContain("RescueTeamPauseWindow", screens[2]);
+            Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", screens[3]);
+            Assert.Contains("            guide_txt: <b>1.</b>   Click the tree: the worker goes, cuts it and brings the wood home.\n<b>2.</b>", screens[3]);
         }
 
         [Fact]
@@ -105,14 +108,6 @@ namespace Program.Tests
             Assert.StartsWith("  gridground\n    backgroundContainer\n      PlayLevelButton1\n      PlayLevelButton2\n    TextBarMultiline\n    InfoText: Levels passed: 0 of 2\n", screens[1]);
             // level 2 is not open yet: its button did nothing; Play plays level 1
             Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 1\n", screens[1]);
-        }
-
-        [Fact]
-        public void ThePauseMenuGuideTellsTheLevelsWay()
-        {
-            string output = Host.run(ToLevel + "click StartButton\nframes 60\nkey Escape\nframes 30\nclick GuideButton\nframes 60\nscreen\n");
-            Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", output);
-            Assert.Contains("            guide_txt: <b>1.</b>   Click the tree: the worker goes, cuts it and brings the wood home.\n<b>2.</b>", output);
         }
     }
 }
