@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using App;
+using ni.serialization;
 using ni.utils.debug;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,40 @@ namespace Program.Tests
             public string name;
             public int level;
             public float[] volumes;
+        }
+
+        [Fact]
+        public void JsonWrittenToATextFileReadsBackWithItsTypesAndEscapes()
+        {
+            const string text = "say \"hi\"\\ \n\tthen\u0001 é";
+            var json = new JsonSerializer();
+            json.add("text", text);
+            json.add("count", 7);
+            json.add("big", 9000000000L);
+            json.add("ratio", 0.1f);
+            json.add("tiny", 1e-7f);
+            json.add("on", true);
+            json.addObject("inner").add("deep", -3);
+            JsonSerializer.Array items = json.addArray("items");
+            items.addItem().add("x", 1.5f);
+            items.addItem().add("x", -2f);
+            string path = Path.Combine(Path.GetTempPath(), "json-" + Path.GetRandomFileName(), "saved.txt");
+            new TextFile(path).WriteAll(json.serialize());
+            JsonSerializer fromFile = JsonSerializer.create(path);
+            Directory.Delete(Path.GetDirectoryName(path), true);
+
+            foreach (JsonSerializer read in new[] { fromFile, JsonSerializer.createFromText(json.serializeWithoutIndent()) })
+            {
+                Assert.Equal(text, read.getString("text"));
+                Assert.Equal(7, read.getInt("count"));
+                Assert.Equal(9000000000L, read.getLong("big"));
+                Assert.Equal(0.1f, read.getFloat("ratio"));
+                Assert.Equal(1e-7f, read.getFloat("tiny"));
+                Assert.True(read.getBool("on"));
+                Assert.Equal(-3, read.getObject("inner").getInt("deep"));
+                Assert.Equal(2, read.getArray("items").size());
+                Assert.Equal(-2f, read.getArray("items").getItem(1).getFloat("x"));
+            }
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace Program.Tests
         /// <summary>
         ///     Runs the host (example/, built beside the tests) in its own process, as README runs it: the game's services
         ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one
-        ///     unless one is given; it runs where the game's Assets are: the repository root, or the folder given.
+        ///     (deleted after) unless one is given; it runs where the game's Assets are: the repository root, or the folder given.
         /// </summary>
         internal static string run(string input, string dataHome = null, string folder = null)
         {
@@ -19,7 +19,8 @@ namespace Program.Tests
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
                 WorkingDirectory = folder ?? Directory.GetCurrentDirectory()
             };
-            start.Environment["XDG_DATA_HOME"] = dataHome ?? Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
+            string data = dataHome ?? Path.Combine(Path.GetTempPath(), "rescueteam-" + Path.GetRandomFileName());
+            start.Environment["XDG_DATA_HOME"] = data;
             using (Process host = Process.Start(start))
             {
                 host.ErrorDataReceived += (sender, e) => { };
@@ -28,6 +29,8 @@ namespace Program.Tests
                 host.StandardInput.Close();
                 string output = host.StandardOutput.ReadToEnd();
                 Assert.True(host.WaitForExit(60000));
+                if (dataHome == null && Directory.Exists(data))
+                    Directory.Delete(data, true);
                 return output.Replace("\r\n", "\n");
             }
         }
