@@ -13,7 +13,7 @@ namespace App
     /// </summary>
     public class EntityEngine : ISceneEventHandler
     {
-        private static long ourLastId;
+        private static long myLastId;
 
         private readonly ActionList<Entity> myEntities = new ActionList<Entity>(64);
         private readonly List<Group> myGroups = new List<Group>();
@@ -27,7 +27,7 @@ namespace App
         /// <summary>A new entity (a forwarding one over the entity holding its components), not yet in the engine.</summary>
         public ForwardingEntity createEntity()
         {
-            long id = ++ourLastId;
+            long id = ++myLastId;
             return new ForwardingEntity(new Entity(id), id);
         }
 

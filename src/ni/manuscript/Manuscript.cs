@@ -22,7 +22,7 @@ namespace ni.manuscript
     {
         private const string END_TUTORIAL_LIBRARY = "endTutorial";
 
-        private static readonly Dictionary<string, IManuscriptExpression> ourFabrics = new Dictionary<string, IManuscriptExpression>();
+        private static readonly Dictionary<string, IManuscriptExpression> myFabrics = new Dictionary<string, IManuscriptExpression>();
 
         private readonly List<IManuscriptExpression> myCommands = new List<IManuscriptExpression>();
         private Str myType = Str.Empty;
@@ -44,14 +44,14 @@ namespace ni.manuscript
         /// <summary>Makes commands named as the expression's command by creating from it.</summary>
         public static void addFactoryClass(IManuscriptExpression expression)
         {
-            ourFabrics[expression.getCommand()] = expression;
+            myFabrics[expression.getCommand()] = expression;
         }
 
         /// <summary>A new command described so.</summary>
         private static IManuscriptExpression createCommand(JsonSerializer serializer)
         {
             IManuscriptExpression fabric;
-            if (!ourFabrics.TryGetValue(serializer.getString("command"), out fabric))
+            if (!myFabrics.TryGetValue(serializer.getString("command"), out fabric))
                 throw new ParseException("Unknown scenario command: " + serializer.getString("command"));
             IManuscriptExpression command = fabric.create();
             command.unSerialize(serializer);

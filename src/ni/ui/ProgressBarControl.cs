@@ -18,8 +18,8 @@ namespace ni.ui
         /// <summary>The depth bars are shown at: in front of every layer of a level.</summary>
         public static readonly float PROGRESSBAR_Z = -ObjectTransform.LAYERS_DISTANCE * (GameSettings.LayersNumber() + 1);
 
-        private static readonly Dictionary<Str, Stack<ProgressBarControl>> ourPools = new Dictionary<Str, Stack<ProgressBarControl>>();
-        private static BaseObject ourHolder;
+        private static readonly Dictionary<Str, Stack<ProgressBarControl>> myPools = new Dictionary<Str, Stack<ProgressBarControl>>();
+        private static BaseObject myHolder;
 
         private Str myResName;
 
@@ -34,7 +34,7 @@ namespace ni.ui
         public static ProgressBarControl getFromPool(Str resName)
         {
             Stack<ProgressBarControl> pool;
-            while (ourPools.TryGetValue(resName, out pool) && pool.Count > 0)
+            while (myPools.TryGetValue(resName, out pool) && pool.Count > 0)
             {
                 ProgressBarControl pooled = pool.Pop();
                 if (pooled.isAlive())
@@ -57,10 +57,10 @@ namespace ni.ui
         {
             getHolder().addChild(progressBar, Vector3.zero, false);
             Stack<ProgressBarControl> pool;
-            if (!ourPools.TryGetValue(progressBar.myResName, out pool))
+            if (!myPools.TryGetValue(progressBar.myResName, out pool))
             {
                 pool = new Stack<ProgressBarControl>();
-                ourPools[progressBar.myResName] = pool;
+                myPools[progressBar.myResName] = pool;
             }
             pool.Push(progressBar);
         }
@@ -83,12 +83,12 @@ namespace ni.ui
 
         private static BaseObject getHolder()
         {
-            if (ourHolder == null || !ourHolder.isAlive())
+            if (myHolder == null || !myHolder.isAlive())
             {
-                ourHolder = createObject<BaseObject>();
-                ourHolder.name = "ProgressBarControlsHolder";
+                myHolder = createObject<BaseObject>();
+                myHolder.name = "ProgressBarControlsHolder";
             }
-            return ourHolder;
+            return myHolder;
         }
     }
 }

@@ -246,7 +246,7 @@ namespace ni.ui
             return Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1) || Input.GetMouseButtonDown(2);
         }
 
-        private static readonly KeyCode[] ourKeys = (KeyCode[])Enum.GetValues(typeof(KeyCode));
+        private static readonly KeyCode[] myKeys = (KeyCode[])Enum.GetValues(typeof(KeyCode));
         private readonly RaycastHit[] myHits = new RaycastHit[64];
         private bool myIsKeyPressedBlocked;
 
@@ -292,7 +292,7 @@ namespace ni.ui
             {
                 return;
             }
-            foreach (KeyCode key in ourKeys)
+            foreach (KeyCode key in myKeys)
             {
                 if (key == KeyCode.None || key >= KeyCode.Mouse0)
                 {

@@ -52,7 +52,7 @@ namespace ni.animation.mesh
         /// <summary>Place, scale and turn of the part (Angle turns in its plane, XZAngle around its vertical axis).</summary>
         public class TransformParameter : KeyParameter
         {
-            private static readonly string[] keys = { "x", "y", "z", "scaleX", "scaleY", "angle", "xzAngle" };
+            private static readonly string[] myKeys = { "x", "y", "z", "scaleX", "scaleY", "angle", "xzAngle" };
 
             public float? X;
             public float? Y;
@@ -64,9 +64,9 @@ namespace ni.animation.mesh
 
             internal static bool isTransform(JsonSerializer serializer)
             {
-                for (int i = 0; i < keys.Length; i++)
+                for (int i = 0; i < myKeys.Length; i++)
                 {
-                    if (serializer.hasKey(keys[i]))
+                    if (serializer.hasKey(myKeys[i]))
                     {
                         return true;
                     }

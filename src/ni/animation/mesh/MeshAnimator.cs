@@ -23,8 +23,8 @@ namespace ni.animation.mesh
     /// </summary>
     public class MeshAnimator : BaseObject, ISceneUpdatable
     {
-        private static readonly string[] str_suffixes = { "In", "Out", "New", "Del" };
-        private static readonly int[] triangles = { 0, 1, 2, 0, 2, 3 };
+        private static readonly string[] mySuffixes = { "In", "Out", "New", "Del" };
+        private static readonly int[] myTriangles = { 0, 1, 2, 0, 2, 3 };
 
         private readonly ActionList<Str> mySequenceNames = new ActionList<Str>(8);
         private readonly KeyValueMap<Str, Sequence> mySequences = new KeyValueMap<Str, Sequence>();
@@ -196,9 +196,9 @@ namespace ni.animation.mesh
             {
                 Str name = mySequenceNames.get(i);
                 Sequence sequence = mySequences.get(name);
-                for (int s = 0; s < str_suffixes.Length; s++)
+                for (int s = 0; s < mySuffixes.Length; s++)
                 {
-                    Sequence form = mySequences.get(Str.create(name.String + str_suffixes[s]));
+                    Sequence form = mySequences.get(Str.create(name.String + mySuffixes[s]));
                     if (form == null)
                     {
                         continue;
@@ -736,7 +736,7 @@ namespace ni.animation.mesh
         private float[] myMultilineHeights = new float[4];
         private float[] myMultilineUVX = { 0f, 1f / 3f, 2f / 3f, 1f };
         private float[] myMultilineUVY = { 0f, 1f / 3f, 2f / 3f, 1f };
-        private static readonly float[] ourPanelCut = { 0f, 0.5f, 0.5f, 1f };
+        private static readonly float[] myPanelCut = { 0f, 0.5f, 0.5f, 1f };
         /// <summary>The side of a fog grid cell, about.</summary>
         private const float FOW_CELL = 0.2f;
         /// <summary>Per fog layer, per grid vertex: 1 where the layer leaves the fog, down to 0 where it clears it.</summary>
@@ -868,7 +868,7 @@ namespace ni.animation.mesh
             }
             else if (myMode == Mode.Window)
             {
-                showParts(picture, ourPanelCut, ourPanelCut, getPanelSizes(picture.mySize.x, getWindowWidth()), getPanelSizes(picture.mySize.y, getWindowHeight()), getWindowX(), getWindowY());
+                showParts(picture, myPanelCut, myPanelCut, getPanelSizes(picture.mySize.x, getWindowWidth()), getPanelSizes(picture.mySize.y, getWindowHeight()), getWindowX(), getWindowY());
             }
             else if (myMode == Mode.FOW && myFOWColors != null)
             {
@@ -881,7 +881,7 @@ namespace ni.animation.mesh
             {
                 myMesh.vertices = picture.vertices;
                 myMesh.uv = picture.uv;
-                myMesh.triangles = triangles;
+                myMesh.triangles = myTriangles;
             }
         }
 

@@ -36,15 +36,15 @@ namespace ni.game.based
         private const string KEY_WINDOW_HEIGHT = "myWindowHeight";
 
         /// <summary>The hover colliders of the scene and the objects they belong to.</summary>
-        private static readonly Dictionary<Collider, BaseObject> ourHoverColliders = new Dictionary<Collider, BaseObject>();
-        private static readonly RaycastHit[] ourHits = new RaycastHit[64];
-        private static BaseObject ourHovered;
+        private static readonly Dictionary<Collider, BaseObject> myHoverColliders = new Dictionary<Collider, BaseObject>();
+        private static readonly RaycastHit[] myHits = new RaycastHit[64];
+        private static BaseObject myHovered;
         /// <summary>The objects whose hover collider the mouse ray hits, covered or not.</summary>
-        private static HashSet<BaseObject> ourRaycasted = new HashSet<BaseObject>();
-        private static BaseObject ourPressed;
-        private static BaseObject ourDragged;
-        private static bool ourPressedRight;
-        private static Vector3 ourLastMouse;
+        private static HashSet<BaseObject> myRaycasted = new HashSet<BaseObject>();
+        private static BaseObject myPressed;
+        private static BaseObject myDragged;
+        private static bool myPressedRight;
+        private static Vector3 myLastMouse;
 
         public RendererHolder rendererHolder;
         public ActionCallback myLBClickDelegate;
@@ -504,15 +504,15 @@ namespace ni.game.based
                 myAlignmentHolder.removeAlignmentRules();
             }
             clearHoverCollider();
-            ourRaycasted.Remove(this);
-            if (ourHovered == this)
+            myRaycasted.Remove(this);
+            if (myHovered == this)
             {
-                ourHovered = null;
+                myHovered = null;
             }
-            if (ourPressed == this)
+            if (myPressed == this)
             {
-                ourPressed = null;
-                ourDragged = null;
+                myPressed = null;
+                myDragged = null;
             }
             GameContext.entityEngine.destroyEntity(myEntity);
         }
@@ -1059,7 +1059,7 @@ namespace ni.game.based
             myHoverAlphaRenderer = alphaRenderer;
             if (collider != null)
             {
-                ourHoverColliders[collider] = this;
+                myHoverColliders[collider] = this;
             }
         }
 
@@ -1072,14 +1072,14 @@ namespace ni.game.based
         public static BaseObject getHoverColliderObject(Collider collider)
         {
             BaseObject owner;
-            return collider != null && ourHoverColliders.TryGetValue(collider, out owner) ? owner : null;
+            return collider != null && myHoverColliders.TryGetValue(collider, out owner) ? owner : null;
         }
 
         public void clearHoverCollider()
         {
             if (myHoverCollider != null)
             {
-                ourHoverColliders.Remove(myHoverCollider);
+                myHoverColliders.Remove(myHoverCollider);
                 myHoverCollider = null;
             }
             if (myIsMouseHovered)
@@ -1180,13 +1180,13 @@ namespace ni.game.based
         /// <summary>The object under the mouse now, if any.</summary>
         public static BaseObject getHoveredObject()
         {
-            return ourHovered;
+            return myHovered;
         }
 
         /// <summary>The object being dragged with the mouse now, if any.</summary>
         public static BaseObject DraggedObject
         {
-            get { return ourDragged; }
+            get { return myDragged; }
         }
 
         public bool isMouseHovered()
@@ -1197,7 +1197,7 @@ namespace ni.game.based
         /// <summary>Whether the mouse is over this object or one of its descendants.</summary>
         public bool isMouseHoveredDeeply()
         {
-            return ourHovered != null && (ourHovered == this || ourHovered.isDescendantOf(this));
+            return myHovered != null && (myHovered == this || myHovered.isDescendantOf(this));
         }
 
         private void hoverEnter()
@@ -1224,7 +1224,7 @@ namespace ni.game.based
 
         protected virtual void onMouseUp(bool isRButton = false)
         {
-            if (ourHovered != this)
+            if (myHovered != this)
             {
                 return;
             }
@@ -1255,24 +1255,24 @@ namespace ni.game.based
             var raycasted = new HashSet<BaseObject>();
             if (camera != null)
             {
-                int count = Physics.RaycastNonAlloc(camera.ScreenPointToRay(mouse), ourHits);
+                int count = Physics.RaycastNonAlloc(camera.ScreenPointToRay(mouse), myHits);
                 float nearest = float.MaxValue;
                 for (int i = 0; i < count; i++)
                 {
-                    if (ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject hit) && hit.isActiveDeeply())
+                    if (myHoverColliders.TryGetValue(myHits[i].collider, out BaseObject hit) && hit.isActiveDeeply())
                     {
                         raycasted.Add(hit);
                     }
-                    if (ourHits[i].distance < nearest && ourHoverColliders.TryGetValue(ourHits[i].collider, out BaseObject candidate)
-                        && candidate.isActiveDeeply() && candidate.isAccessibleForEvents() && candidate.testAlphaForHit(ourHits[i]))
+                    if (myHits[i].distance < nearest && myHoverColliders.TryGetValue(myHits[i].collider, out BaseObject candidate)
+                        && candidate.isActiveDeeply() && candidate.isAccessibleForEvents() && candidate.testAlphaForHit(myHits[i]))
                     {
                         hovered = candidate;
-                        nearest = ourHits[i].distance;
+                        nearest = myHits[i].distance;
                     }
                 }
             }
 
-            foreach (BaseObject left in ourRaycasted)
+            foreach (BaseObject left in myRaycasted)
             {
                 if (!raycasted.Contains(left) && left.myRaycastLeaveDelegate != null)
                 {
@@ -1281,17 +1281,17 @@ namespace ni.game.based
             }
             foreach (BaseObject entered in raycasted)
             {
-                if (!ourRaycasted.Contains(entered) && entered.myRaycastEnterDelegate != null)
+                if (!myRaycasted.Contains(entered) && entered.myRaycastEnterDelegate != null)
                 {
                     entered.myRaycastEnterDelegate();
                 }
             }
-            ourRaycasted = raycasted;
+            myRaycasted = raycasted;
 
-            if (hovered != ourHovered)
+            if (hovered != myHovered)
             {
-                BaseObject left = ourHovered;
-                ourHovered = hovered;
+                BaseObject left = myHovered;
+                myHovered = hovered;
                 if (left != null && left.myIsMouseHovered)
                 {
                     left.hoverLeave();
@@ -1302,29 +1302,29 @@ namespace ni.game.based
                 }
             }
 
-            if (ourPressed != null && (Input.GetMouseButton(ourPressedRight ? 1 : 0)) && mouse != ourLastMouse)
+            if (myPressed != null && (Input.GetMouseButton(myPressedRight ? 1 : 0)) && mouse != myLastMouse)
             {
-                ourDragged = ourPressed;
-                ourPressed.onDrag(mouse - ourLastMouse, mouse);
+                myDragged = myPressed;
+                myPressed.onDrag(mouse - myLastMouse, mouse);
             }
             for (int button = 0; button < 2; button++)
             {
-                if (Input.GetMouseButtonDown(button) && ourHovered != null)
+                if (Input.GetMouseButtonDown(button) && myHovered != null)
                 {
-                    ourPressed = ourHovered;
-                    ourPressedRight = button == 1;
-                    ourPressed.onMouseDown(ourPressedRight);
+                    myPressed = myHovered;
+                    myPressedRight = button == 1;
+                    myPressed.onMouseDown(myPressedRight);
                 }
-                if (Input.GetMouseButtonUp(button) && ourPressed != null && ourPressedRight == (button == 1))
+                if (Input.GetMouseButtonUp(button) && myPressed != null && myPressedRight == (button == 1))
                 {
-                    BaseObject released = ourPressed;
-                    ourPressed = null;
-                    ourDragged = null;
+                    BaseObject released = myPressed;
+                    myPressed = null;
+                    myDragged = null;
                     released.DDHelper.stopDrag();
                     released.onMouseUp(button == 1);
                 }
             }
-            ourLastMouse = mouse;
+            myLastMouse = mouse;
         }
 
         /// <summary>Whether no modal window above this object's window takes the events.</summary>

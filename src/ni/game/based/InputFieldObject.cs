@@ -14,7 +14,7 @@ namespace ni.game.based
     /// </summary>
     public class InputFieldObject : BaseObject
     {
-        private static InputFieldObject ourFocused;
+        private static InputFieldObject myFocused;
 
         private string myText = string.Empty;
         private int myCharacterLimit;
@@ -36,14 +36,14 @@ namespace ni.game.based
         protected override void onCreated()
         {
             base.onCreated();
-            addLBClickListener(delegate { ourFocused = this; });
+            addLBClickListener(delegate { myFocused = this; });
             listenEvents<KeyDownEvent>(onKeyDown);
         }
 
         /// <summary>Whether a field has the keys (GameContext.TEXT_INPUT_MODE).</summary>
         public static bool isAnyFocused()
         {
-            return ourFocused != null && ourFocused.isActiveDeeply();
+            return myFocused != null && myFocused.isActiveDeeply();
         }
 
         public string getText()
@@ -94,14 +94,14 @@ namespace ni.game.based
 
         private void onKeyDown(KeyDownEvent evt)
         {
-            if (ourFocused != this || !isActiveDeeply())
+            if (myFocused != this || !isActiveDeeply())
             {
                 return;
             }
             KeyCode key = evt.myKeyCode;
             if (key == KeyCode.Return || key == KeyCode.KeypadEnter)
             {
-                ourFocused = null;
+                myFocused = null;
                 if (myOnEndEditDelegate != null)
                 {
                     myOnEndEditDelegate();

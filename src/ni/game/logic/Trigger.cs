@@ -14,7 +14,7 @@ namespace ni.game.logic
     /// </summary>
     public class Trigger
     {
-        private static readonly List<Trigger> ourTriggersToCheck = new List<Trigger>();
+        private static readonly List<Trigger> myTriggersToCheck = new List<Trigger>();
 
         private readonly LogicManager myLogicManager;
         private readonly bool myIsRepeatable;
@@ -84,8 +84,8 @@ namespace ni.game.logic
                 myListenerIds.Add(condition.getCalcVar().addValueListener((calcVar, oldValue, newValue) => onChange(condition)));
                 myChangedConditions.Add(condition);
             }
-            if (!ourTriggersToCheck.Contains(this))
-                ourTriggersToCheck.Add(this);
+            if (!myTriggersToCheck.Contains(this))
+                myTriggersToCheck.Add(this);
         }
 
         public void stopListen()
@@ -96,17 +96,17 @@ namespace ni.game.logic
             }
             myListenerIds.Clear();
             myChangedConditions.Clear();
-            ourTriggersToCheck.Remove(this);
+            myTriggersToCheck.Remove(this);
             myIsListening = false;
         }
 
         /// <summary>Weighs the triggers whose variables changed since the last call; called once a frame.</summary>
         public static void syncCheckTriggers()
         {
-            if (ourTriggersToCheck.Count == 0)
+            if (myTriggersToCheck.Count == 0)
                 return;
-            Trigger[] triggers = ourTriggersToCheck.ToArray();
-            ourTriggersToCheck.Clear();
+            Trigger[] triggers = myTriggersToCheck.ToArray();
+            myTriggersToCheck.Clear();
             for (int i = 0; i < triggers.Length; i++)
             {
                 triggers[i].check();
@@ -117,8 +117,8 @@ namespace ni.game.logic
         {
             if (!myChangedConditions.Contains(condition))
                 myChangedConditions.Add(condition);
-            if (!ourTriggersToCheck.Contains(this))
-                ourTriggersToCheck.Add(this);
+            if (!myTriggersToCheck.Contains(this))
+                myTriggersToCheck.Add(this);
         }
 
         private void check()

@@ -12,7 +12,7 @@ namespace ni.game.logic
     /// </summary>
     public class TriggerCondition
     {
-        private static readonly string[] ourOps = { "==", "!=", ">", ">=", "<", "<=" };
+        private static readonly string[] myOps = { "==", "!=", ">", ">=", "<", "<=" };
 
         private readonly CalcVarBase myCalcVar;
         private readonly string myOp;
@@ -21,7 +21,7 @@ namespace ni.game.logic
 
         public TriggerCondition(CalcVarBase calcVar, string op, IComparable value)
         {
-            if (Array.IndexOf(ourOps, op) < 0)
+            if (Array.IndexOf(myOps, op) < 0)
                 throw new ParseException("Unknown condition operator '" + op + "' for " + calcVar.getName());
             myCalcVar = calcVar;
             myOp = op;

@@ -12,7 +12,7 @@ namespace ni.utils.calc
     {
         public delegate void ValueListener(CalcVarBase calcVar, float oldValue, float newValue);
 
-        private static ulong ourLastListenerId;
+        private static ulong myLastListenerId;
 
         private readonly Str myName;
         private readonly List<KeyValuePair<ulong, ValueListener>> myListeners = new List<KeyValuePair<ulong, ValueListener>>();
@@ -82,7 +82,7 @@ namespace ni.utils.calc
         /// <summary>Returns the id that removes the listener again.</summary>
         public ulong addValueListener(ValueListener listener)
         {
-            ulong id = ++ourLastListenerId;
+            ulong id = ++myLastListenerId;
             myListeners.Add(new KeyValuePair<ulong, ValueListener>(id, listener));
             return id;
         }

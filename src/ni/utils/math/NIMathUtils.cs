@@ -8,7 +8,7 @@ namespace ni.utils.math
         /// <summary>Floats closer than this count as equal.</summary>
         public const float Epsilon = 0.00001f;
 
-        private static readonly FastRandom ourRandom = createRandom();
+        private static readonly FastRandom myRandom = createRandom();
 
         private static FastRandom createRandom()
         {
@@ -85,13 +85,13 @@ namespace ni.utils.math
         /// <summary>A uniformly distributed integer in [min, max); min when the range is empty.</summary>
         public static int randomNormal(int min, int max)
         {
-            return ourRandom.randomNormal(min, max);
+            return myRandom.randomNormal(min, max);
         }
 
         /// <summary>A float in [0, 1).</summary>
         public static float rndFloat()
         {
-            return ourRandom.randomNormal(0, 1 << 24) / (float)(1 << 24);
+            return myRandom.randomNormal(0, 1 << 24) / (float)(1 << 24);
         }
 
         /// <summary>A float in (-1, 1), most likely near 0: the difference of two uniform ones.</summary>

@@ -8,10 +8,10 @@ namespace ni.utils.str
     /// </summary>
     public sealed class Str : IComparable<Str>, IComparable
     {
-        private static readonly Dictionary<string, Str> ourStrings = new Dictionary<string, Str>(StringComparer.Ordinal);
-        private static readonly object ourLock = new object();
-        private static int ourSymbolsCount;
-        private static int ourMaxStrLength;
+        private static readonly Dictionary<string, Str> myStrings = new Dictionary<string, Str>(StringComparer.Ordinal);
+        private static readonly object myLock = new object();
+        private static int mySymbolsCount;
+        private static int myMaxStrLength;
 
         public static readonly Str Empty = create(string.Empty);
 
@@ -26,27 +26,27 @@ namespace ni.utils.str
 
         public static int StrCount
         {
-            get { lock (ourLock) return ourStrings.Count; }
+            get { lock (myLock) return myStrings.Count; }
         }
 
-        public static int SymbolsCount => ourSymbolsCount;
+        public static int SymbolsCount => mySymbolsCount;
 
-        public static int MaxStrLength => ourMaxStrLength;
+        public static int MaxStrLength => myMaxStrLength;
 
         public static Str create(string text)
         {
             if (text == null)
                 return null;
-            lock (ourLock)
+            lock (myLock)
             {
                 Str str;
-                if (!ourStrings.TryGetValue(text, out str))
+                if (!myStrings.TryGetValue(text, out str))
                 {
                     str = new Str(text);
-                    ourStrings.Add(text, str);
-                    ourSymbolsCount += text.Length;
-                    if (text.Length > ourMaxStrLength)
-                        ourMaxStrLength = text.Length;
+                    myStrings.Add(text, str);
+                    mySymbolsCount += text.Length;
+                    if (text.Length > myMaxStrLength)
+                        myMaxStrLength = text.Length;
                 }
                 return str;
             }
@@ -57,10 +57,10 @@ namespace ni.utils.str
         {
             if (text == null)
                 return null;
-            lock (ourLock)
+            lock (myLock)
             {
                 Str str;
-                return ourStrings.TryGetValue(text, out str) ? str : null;
+                return myStrings.TryGetValue(text, out str) ? str : null;
             }
         }
 

@@ -19,7 +19,7 @@ namespace ni.game.based.text
         private const string KEY_ALIGNMENT = "alignment";
 
         /// <summary>Font styles are named font, weight, colour and size: "ArialBoldWhite38_OutlineDarkRed".</summary>
-        private static readonly Regex ourStyleName = new Regex(@"^[A-Z][a-z]+(Bold)?[A-Za-z]*?(\d+)");
+        private static readonly Regex myStyleName = new Regex(@"^[A-Z][a-z]+(Bold)?[A-Za-z]*?(\d+)");
 
         /// <summary>World units per point of font size (a size 10 line is one unit high).</summary>
         private const float UNITS_PER_POINT = 0.1f;
@@ -102,7 +102,7 @@ namespace ni.game.based.text
         public void setFontStyle(Str styleName)
         {
             myFontStyle = styleName ?? Str.Empty;
-            Match match = ourStyleName.Match(myFontStyle.String);
+            Match match = myStyleName.Match(myFontStyle.String);
             if (match.Success)
             {
                 getTextMesh().fontStyle = match.Groups[1].Success ? FontStyles.Bold : FontStyles.Normal;

@@ -16,7 +16,7 @@ namespace ni.game.logic.workqueue
     public class AddEntityToQueueEvent : AbstractEvent, IComparable<AddEntityToQueueEvent>
     {
         private static readonly Str str_codeWord = Str.create("codeWord");
-        private static int ourRequestsCount;
+        private static int myRequestsCount;
 
         public readonly ForwardingEntity myEntity;
         public readonly FeatureBase myFeatureBase;
@@ -26,7 +26,7 @@ namespace ni.game.logic.workqueue
         public readonly Str myCodeWord;
         public int myWorkersAtWorkPlace;
 
-        private readonly int myOrder = ourRequestsCount++;
+        private readonly int myOrder = myRequestsCount++;
         private readonly Dictionary<Str, List<ForwardingEntity>> myWorkers = new Dictionary<Str, List<ForwardingEntity>>();
 
         public AddEntityToQueueEvent(ActorWorkFeature feature, ForwardingEntity entity)
