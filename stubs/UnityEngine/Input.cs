@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.Input: the state the host sets (Press/Release/SetMousePosition/SetAxis) and the game reads; the "down" and "up" of a frame clear at its end.
+// Stands in for Unity's UnityEngine.Input: the state the host sets (Press/Release/SetMousePosition) and the game reads; the "down" and "up" of a frame clear at its end.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +8,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> ourHeld = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> ourDown = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> ourUp = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> ourAxes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -18,7 +17,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => ourAxes.TryGetValue(axisName, out float v) ? v : 0f;
+        /// <summary>The host has no wheel nor stick: every axis stands still.</summary>
+        public static float GetAxis(string axisName) => 0f;
 
         // the host's side
 
@@ -36,13 +36,11 @@ namespace UnityEngine
         }
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
-        public static void SetAxis(string axisName, float value) => ourAxes[axisName] = value;
 
         internal static void endFrame()
         {
             ourDown.Clear();
             ourUp.Clear();
-            ourAxes.Remove("Mouse ScrollWheel");
         }
     }
 }

@@ -4,8 +4,9 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
-        public static int qualityLevel { get; private set; }
 
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => qualityLevel = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
+        {
+        }
     }
 }

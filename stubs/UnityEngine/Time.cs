@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static int frameCount { get; private set; }
         /// <summary>No scene is ever loaded from the build here, so this runs from the start.</summary>
         public static float timeSinceLevelLoad => time;
         public static float realtimeSinceStartup { get; private set; }
@@ -16,7 +15,6 @@ namespace UnityEngine
             deltaTime = delta;
             time += delta;
             realtimeSinceStartup += delta;
-            frameCount++;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Spine
         private readonly Dictionary<int, TrackEntry> myTracks = new Dictionary<int, TrackEntry>();
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) =>
-            myTracks[trackIndex] = new TrackEntry(animationName, loop);
+            myTracks[trackIndex] = new TrackEntry();
 
     }
 }

@@ -3,9 +3,5 @@ namespace Spine
 {
     public class TrackEntry
     {
-        internal TrackEntry(string animationName, bool loop) { this.animationName = animationName; Loop = loop; }
-
-        public string animationName { get; }
-        public bool Loop { get; set; }
     }
 }
