@@ -3,16 +3,22 @@
 // from standard input, a command a line:
 //   frames N        runs N frames
 //   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME,
-//                   or of the overlay's GUI button so labelled)
+//                   or of the overlay's GUI button so labelled); NAME#N: the Nth active object so named, in the order they
+//                   were made (PlayerButton#2: the second player of the change-player list)
+//   drag NAME DX DY the left button pressed on the object as click finds it, moved by DX, DY screen points (y up) over a
+//                   few frames, and released (drag ControlButton -60 0: the options' volume slider to the left)
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
 //   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
-//                   pictures they show, but the controls made of them),
-//                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons
+//                   pictures they show, but the controls made of them; a ticked box says so),
+//                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons,
+//                   then the screen's size and mode (full screen or windowed)
 // It ends at the end of input, or when the game quits.
 using System;
+using System.Globalization;
 using ni.animation.mesh;
 using ni.game.based;
 using ni.game.based.text;
+using ni.game.based.ui;
 using ni.ui;
 using ni.ui.controls;
 using rescueteam;
@@ -49,6 +55,11 @@ namespace RescueTeam
                     case "click":
                         click(argument);
                         break;
+                    case "drag":
+                        string[] move = argument.Split(' ');
+                        drag(string.Join(" ", move, 0, move.Length - 2), float.Parse(move[move.Length - 2], CultureInfo.InvariantCulture),
+                            float.Parse(move[move.Length - 1], CultureInfo.InvariantCulture));
+                        break;
                     case "key":
                         string[] keys = argument.Split('+');
                         for (int i = 0; i < keys.Length - 1; i++)
@@ -84,12 +95,43 @@ namespace RescueTeam
 
         private static void click(string name)
         {
-            GameObject target = GameObject.Find(name) ?? shownOnCanvas(name);
+            Vector3? point = pointOf(name);
+            if (point == null)
+                return;
+            Input.SetMousePosition(point.Value);
+            frames(1);
+            press(KeyCode.Mouse0);
+        }
+
+        private const int DragFrames = 10;
+
+        private static void drag(string name, float dx, float dy)
+        {
+            Vector3? point = pointOf(name);
+            if (point == null)
+                return;
+            Input.SetMousePosition(point.Value);
+            frames(1);
+            Input.Press(KeyCode.Mouse0);
+            frames(1);
+            for (int i = 1; i <= DragFrames; i++)
+            {
+                Input.SetMousePosition(point.Value + new Vector3(dx, dy, 0f) * i / DragFrames);
+                frames(1);
+            }
+            Input.Release(KeyCode.Mouse0);
+            frames(1);
+        }
+
+        /// <summary>The screen point where the named object (or canvas element, or GUI button) is clicked; none when nothing is so named.</summary>
+        private static Vector3? pointOf(string name)
+        {
+            GameObject target = find(name) ?? shownOnCanvas(name);
             int button = PlayerLoop.guiButtons.FindIndex(b => b.text == name);
             if (target == null && button < 0)
             {
                 Console.WriteLine("no active object named " + name);
-                return;
+                return null;
             }
             Vector3 point;
             if (target == null)
@@ -107,9 +149,19 @@ namespace RescueTeam
                 Collider collider = target.GetComponentInChildren<Collider>();
                 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : target.transform.position);
             }
-            Input.SetMousePosition(point);
-            frames(1);
-            press(KeyCode.Mouse0);
+            return point;
+        }
+
+        /// <summary>The active object so named; NAME#N: the Nth of them, in the order they were made.</summary>
+        private static GameObject find(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int nth))
+                return GameObject.Find(name);
+            foreach (Transform transform in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+                if (transform.name == name.Substring(0, hash) && --nth == 0)
+                    return transform.gameObject;
+            return null;
         }
 
         /// <summary>Whether the object is an element of a canvas (whose rectangles are in screen points).</summary>
@@ -152,6 +204,7 @@ namespace RescueTeam
                 Console.WriteLine("label " + label);
             foreach ((Rect position, string text) in PlayerLoop.guiButtons)
                 Console.WriteLine("button " + text);
+            Console.WriteLine("screen " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : " windowed"));
         }
 
         private static void children(BaseObject parent, string indent)
@@ -160,7 +213,7 @@ namespace RescueTeam
             {
                 if (!child.isActive() || (child is MeshAnimator && !(child is ButtonBaseControl)))
                     continue;
-                string text = child is TextObjectTMP textObject ? textObject.getText() : null;
+                string text = child is TextObjectTMP textObject ? textObject.getText() : child is NICheckboxMesh box && box.isChecked() ? "ticked" : null;
                 Console.WriteLine(indent + child.name + (string.IsNullOrEmpty(text) ? "" : ": " + text));
                 children(child, indent + "  ");
             }

@@ -12,7 +12,7 @@ namespace ni.ui
     public class OptionsWindow : UIWindowBase
     {
         public const string KEY_VOLUME = "VOLUME";
-        private const string KEY_FULLSCREEN = "FULLSCREEN";
+        public const string KEY_FULLSCREEN = "FULLSCREEN";
         private const string KEY_HINTS = "CURRENT_HINT_CHECKBOX_STATE";
         private const string KEY_SYSTEM_CURSOR = "SYSTEM_CURSOR";
 

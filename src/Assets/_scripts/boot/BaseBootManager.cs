@@ -562,6 +562,7 @@ namespace ni.core
         {
             LogicHelper.setTutorialsPermissions();
             AudioListener.volume = GameContext.userProfile.getFloat(OptionsWindow.KEY_VOLUME, 1f);
+            GameContext.screenManager.ApplyScreenMode(GameContext.userProfile.hasFlagValue(OptionsWindow.KEY_FULLSCREEN));
             Str gameplayMode = GameContext.userProfile.getStringValue(SystemStrings.str_gameplayMode.String);
             if (!Str.isNullOrEmpty(gameplayMode)) {
                 GameContext.setWell(gameplayMode, false);

@@ -71,7 +71,7 @@ namespace ni.ui
             {
                 if (this.myFrameListener == null)
                     return;
-                GameContext.gameplayProcessor.RemoveFrameListener(this.myFrameListener);
+                GameContext.jobProcessor.RemoveFrameListener(this.myFrameListener);
             }));
         }
     }

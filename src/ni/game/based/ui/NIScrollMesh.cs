@@ -54,6 +54,7 @@ namespace ni.game.based.ui
             if (myControlButton != null)
             {
                 myControlButton.transform.localPosition = new Vector3(myPercentage * myLength, 0f, myControlButton.transform.localPosition.z);
+                myControlButton.TransformDataComponent.SetPosition(myControlButton.transform.localPosition);
             }
         }
 
