@@ -3,9 +3,10 @@
 // from standard input, a command a line:
 //   frames N        runs N frames
 //   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME,
-//                   or of the overlay's GUI button so labelled)
+//                   or of the overlay's GUI button so labelled); NAME#N: the Nth (from 1) active object so named
+//   hover NAME      the mouse moved onto that point (no button pressed), as for click
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
-//   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
+//   screen          prints the active windows (and context menus and info popups) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them),
 //                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons
 // It ends at the end of input, or when the game quits.
@@ -49,6 +50,9 @@ namespace RescueTeam
                     case "click":
                         click(argument);
                         break;
+                    case "hover":
+                        hover(argument);
+                        break;
                     case "key":
                         string[] keys = argument.Split('+');
                         for (int i = 0; i < keys.Length - 1; i++)
@@ -84,12 +88,20 @@ namespace RescueTeam
 
         private static void click(string name)
         {
-            GameObject target = GameObject.Find(name) ?? shownOnCanvas(name);
+            if (hover(name))
+                press(KeyCode.Mouse0);
+        }
+
+        /// <summary>The mouse moved onto the named object (a frame passes); false if there is none.</summary>
+        private static bool hover(string name)
+        {
+            string[] nameAndCount = name.Split('#');
+            GameObject target = nameAndCount.Length > 1 ? nthActive(nameAndCount[0], int.Parse(nameAndCount[1])) : GameObject.Find(name) ?? shownOnCanvas(name);
             int button = PlayerLoop.guiButtons.FindIndex(b => b.text == name);
             if (target == null && button < 0)
             {
                 Console.WriteLine("no active object named " + name);
-                return;
+                return false;
             }
             Vector3 point;
             if (target == null)
@@ -109,7 +121,16 @@ namespace RescueTeam
             }
             Input.SetMousePosition(point);
             frames(1);
-            press(KeyCode.Mouse0);
+            return true;
+        }
+
+        /// <summary>The Nth (from 1) active object so named, in the order GameObject.Find looks.</summary>
+        private static GameObject nthActive(string name, int n)
+        {
+            foreach (Transform transform in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+                if (transform.name == name && --n == 0)
+                    return transform.gameObject;
+            return null;
         }
 
         /// <summary>Whether the object is an element of a canvas (whose rectangles are in screen points).</summary>
@@ -133,7 +154,7 @@ namespace RescueTeam
         private static void screen()
         {
             foreach (BaseObject window in UnityEngine.Object.FindObjectsOfType(typeof(BaseObject)))
-                if ((window is UIWindowBaseObject || window is ContextMenuControl) && window.isActiveDeeply())
+                if ((window is UIWindowBaseObject || window is ContextMenuControl || window is InfoPopupBase) && window.isActiveDeeply())
                 {
                     Console.WriteLine("window " + window.GetType().Name);
                     children(window, "  ");

@@ -1,9 +1,13 @@
-// Stands in for Unity's UnityEngine.AudioSource: what would play, and whether it was started; nothing is heard,
-// so a clip plays from Play until Stop (or Pause), and its time stays where it was set.
+// Stands in for Unity's UnityEngine.AudioSource: what would play, and whether it was started; nothing is heard, but a
+// playing clip's time goes on by the player loop's frame time (unless all sound is paused) until its clip's end, where
+// it stops, or starts again if looped.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
     {
+        private static readonly List<AudioSource> myPlaying = new List<AudioSource>();
         private bool myPaused;
 
         public AudioClip clip { get; set; }
@@ -17,13 +21,13 @@ namespace UnityEngine
 
         public void Play()
         {
-            isPlaying = true;
+            setPlaying(true);
             myPaused = false;
         }
 
         public void Stop()
         {
-            isPlaying = false;
+            setPlaying(false);
             myPaused = false;
             time = 0f;
         }
@@ -31,13 +35,41 @@ namespace UnityEngine
         public void Pause()
         {
             myPaused = isPlaying || myPaused;
-            isPlaying = false;
+            setPlaying(false);
         }
 
         public void UnPause()
         {
-            isPlaying = isPlaying || myPaused;
+            setPlaying(isPlaying || myPaused);
             myPaused = false;
+        }
+
+        private void setPlaying(bool playing)
+        {
+            isPlaying = playing;
+            myPlaying.Remove(this);
+            if (playing)
+                myPlaying.Add(this);
+        }
+
+        /// <summary>A frame: the sources playing a clip go on by its time.</summary>
+        internal static void advance(float deltaTime)
+        {
+            myPlaying.RemoveAll(source => !source);
+            if (AudioListener.pause)
+                return;
+            foreach (AudioSource source in myPlaying.ToArray())
+            {
+                if (source.clip == null)
+                    continue;
+                source.time += deltaTime;
+                if (source.time < source.clip.length)
+                    continue;
+                if (source.loop && source.clip.length > 0f)
+                    source.time %= source.clip.length;
+                else
+                    source.Stop();
+            }
         }
     }
 }

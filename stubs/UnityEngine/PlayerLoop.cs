@@ -9,10 +9,11 @@ namespace UnityEngine
 
         internal static void destroyLater(Object obj, float delay) => ourDestroys.Add((obj, Time.time + delay));
 
-        /// <summary>One frame: time advances, Start for new behaviours, Update, LateUpdate, OnGUI, then the destroys due and the end of the frame's input.</summary>
+        /// <summary>One frame: time advances (the sounds playing too), Start for new behaviours, Update, LateUpdate, OnGUI, then the destroys due and the end of the frame's input.</summary>
         public static void Frame(float deltaTime)
         {
             Time.advance(deltaTime);
+            AudioSource.advance(deltaTime);
             MonoBehaviour[] all = MonoBehaviour.ourAll.ToArray();
             foreach (MonoBehaviour mb in all)
                 if (!mb.myStarted && mb.myAwoken && !mb.myDestroyed && mb.isActiveAndEnabled)

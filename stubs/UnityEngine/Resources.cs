@@ -123,7 +123,7 @@ namespace UnityEngine
             if (ourFontExtensions.Contains(ext) && type.IsAssignableFrom(typeof(Font)))
                 return new Font(name);
             if (ourAudioExtensions.Contains(ext) && type.IsAssignableFrom(typeof(AudioClip)))
-                return new AudioClip(name);
+                return AudioClip.fromFile(File.ReadAllBytes(file), name);
             if (ext == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
                 return PrefabAsset.read(file);
             return null;

@@ -100,12 +100,14 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TheMapKeepsALockedLevelAndItsPlayButtonPlaysTheLevelToPlay()
+        public void TheMapKeepsALockedLevelTellsOfALevelHoveredAndItsPlayButtonPlaysTheLevelToPlay()
         {
-            string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton2\nframes 200\nscreen\n"
-                + "click PlayButton\nframes 200\n" + PastDialog + "screen\n").Split("window RescueTeamMapWindow\n");
+            string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton2\nframes 200\n"
+                + "hover PlayLevelButton1\nframes 60\nscreen\nclick PlayButton\nframes 200\n" + PastDialog + "screen\n").Split("window RescueTeamMapWindow\n");
             Assert.Equal(2, screens.Length);
             Assert.StartsWith("  gridground\n    backgroundContainer\n      PlayLevelButton1\n      PlayLevelButton2\n    TextBarMultiline\n    InfoText: Levels passed: 0 of 2\n", screens[1]);
+            // level 1 hovered: its popup tells its number, how often it was played and its best time
+            Assert.Contains("      myTitleHolder\n        Text: Level 1\n      myDescriptorHolder\n        Text: Played: 0\n      myBestTime\n        Text: Best time: 00:00\n", screens[1]);
             // level 2 is not open yet: its button did nothing; Play plays level 1
             Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 1\n", screens[1]);
         }

@@ -49,10 +49,16 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AlbumsShowTheEvidenceAndCriminalTagsFound()
+        public void AlbumsShowTheEvidenceOfTheLevelsWonAndTheCriminalTagFoundInLevel2()
         {
-            string output = run("\"newbie_COMPLETED_LEVEL_15\": true, \"newbie_CRIMINAL_TAG_FOUND_1\": true",
-                "click EvidenceButton\nframes 60\nscreen\nclick BackButton\nframes 60\nclick CriminalTagsButton\nframes 60\nscreen\n", out _);
+            // level 2 played: its criminal tag picked up, then its two trees; the level won (the last one) ends with the credits
+            string output = run("\"newbie_COMPLETED_LEVEL_1\": true, \"newbie_COMPLETED_LEVEL_15\": true",
+                "click PlayButton\nframes 60\nclick PlayLevelButton2\nframes 200\nclick StartButton\nframes 60\nclick LevelBorder\nframes 30\n"
+                + "click MA: criminaltag\nframes 400\nscreen\nclick OkButton\nframes 30\nclick MA: tree\nframes 30\nclick MA: tree#2\nframes 1200\n"
+                + "click NextButton\nframes 300\nclick BackButton\nframes 100\n"
+                + "click EvidenceButton\nframes 60\nscreen\nclick BackButton\nframes 60\nclick CriminalTagsButton\nframes 60\nscreen\n", out _);
+            Assert.DoesNotMatch("%[A-Za-z0-9_?]+%", output);
+            Assert.Contains("window CriminalTagsFoundWindow\n  gridground\n    WindowTitleText: A rare find!\n    TitleText: A criminal's tag: it joins the album.\n", output);
             string evidence = output.Split("window EvidenceWindow\n")[1].Split("window ")[0];
             string tags = output.Split("window CriminalTagsWindow\n")[1];
             // level 15 won gives the first evidence in place of its outline; the others stay outlines
@@ -60,23 +66,44 @@ namespace Program.Tests
             Assert.DoesNotContain("gmstandartsectwoitm0", evidence);
             Assert.DoesNotContain("evidenceTag1", evidence);
             Assert.Contains("    evidenceCounterText: 1/5\n", evidence);
-            Assert.Contains("    criminalTag1\n    criminalTagsCounterText: 1/5\n", tags);
-            Assert.DoesNotContain("criminalTag0", tags);
+            Assert.Contains("    criminalTag0\n    criminalTagsCounterText: 1/5\n", tags);
+            Assert.DoesNotContain("criminalTag1", tags);
         }
 
         [Fact]
-        public void ExtrasBoxOpensAGuideAndShowsOnlyTheCollectionFound()
+        public void ExtrasBoxOverTheMenuOpensEachPartAndShowsOnlyTheCollectionFound()
         {
             string output = run("\"newbie_gmextrasectwoitm_found_1\": true",
-                "click ExtraButton\nframes 60\nclick level_btn\nframes 60\nscreen\nclick BackButton\nframes 60\nclick CollectionButton\nframes 10\nscreen\n", out _);
-            Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", output);
+                "click ExtraButton\nframes 60\nclick OptionsButton\nframes 30\nclick level_btn\nframes 60\nscreen\nclick BackButton#2\nframes 60\n"
+                + "click ConceptArtButton\nframes 30\nclick FullscreenButton\nframes 60\nscreen\nclick picture\nframes 60\n"
+                + "click MusicButton\nframes 30\nclick PlayButton#2\nframes 80\nscreen\nframes 80\nscreen\n"
+                + "click BiographyButton\nframes 30\nclick BiographyButton1\nframes 60\nscreen\nclick BackButton#2\nframes 60\n"
+                + "click FbiFilesButton\nframes 30\nclick FbiFilesButton2\nframes 30\nclick FbiFilesButton1\nframes 60\nclick RightButton\nframes 30\nscreen\n"
+                + "click BackButton#2\nframes 60\nclick CollectionButton\nframes 10\nscreen\n", out _);
+            // a screen a part: the main menu under the box is printed first
+            string[] screens = output.Split("window MainMenuWindow\n");
+            Assert.Equal(8, screens.Length);
+            Assert.DoesNotMatch("%[A-Za-z0-9_?]+%", output);
+            // the box takes the clicks meant for the menu beneath
+            Assert.DoesNotContain("OptionsWindow", output);
+            Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", screens[1]);
             // the guide refills the slide area's grid it holds after emptying it
-            Assert.Contains("    LevelGuideSlideArea\n      Content\n        Data/Windows/ExtraPassingLevel\n", output);
-            string collection = output.Split("window ExtraBoxWindow\n")[2];
-            Assert.Contains("    subTitle: Collection\n", collection);
+            Assert.Contains("    LevelGuideSlideArea\n      Content\n        Data/Windows/ExtraPassingLevel\n", screens[1]);
+            Assert.Contains("window ArtViewWindow\n  gridground\n    picture\n", screens[2]);
+            // the track played goes on to its end (2 s), then offers Play again with its listed time
+            Assert.Contains("            composition_txt: Main theme\n            PauseButton\n", screens[3]);
+            Assert.Contains("            trackTime: 00:01\n", screens[3]);
+            Assert.Contains("            composition_txt: Main theme\n            PlayButton\n            TrackScroll\n            scrollProgress\n            trackTime: 00:56\n", screens[4]);
+            Assert.Contains("window PersonBiographyWindow\n  gridground\n    secondTitleText: Captain Ray\n", screens[5]);
+            Assert.Contains("            textBlock4: Courage\n            starsHolder1\n", screens[5]);
+            // file 1 opens; file 2 (from level 2 on) stays locked, from the box and from file 1
+            Assert.Contains("            FbiFilesButton1\n            FbiFilesButton2\n              locker\n", screens[6]);
+            Assert.Contains("window FbiFileWindow\n  gridground\n    secondTitleText: File 1: The storm\n", screens[6]);
+            Assert.DoesNotContain("File 2", output);
+            Assert.Contains("    subTitle: Collection\n", screens[7]);
             // the item found on a won level shows; the others stay locked away
-            Assert.Contains("      gmextrasectwoitm1\n", collection);
-            Assert.DoesNotContain("gmextrasectwoitm2", collection);
+            Assert.Contains("      gmextrasectwoitm1\n", screens[7]);
+            Assert.DoesNotContain("gmextrasectwoitm2", screens[7]);
         }
     }
 }

@@ -247,12 +247,12 @@ namespace ni.game.based
         }
 
         /// <summary>Sets the (localized) text of the named text child.</summary>
-        public void setText(string childName, string text, string postfix = "")
+        public void setText(string childName, string text, string argument = "")
         {
             TextObjectTMP textObject = getChildByName<TextObjectTMP>(childName);
             if (textObject != null)
             {
-                textObject.setText(text, postfix);
+                textObject.setText(text, argument);
             }
         }
 

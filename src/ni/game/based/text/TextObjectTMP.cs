@@ -28,7 +28,6 @@ namespace ni.game.based.text
 
         private TextMeshPro myTextMesh;
         private string myText = string.Empty;
-        private string myPostfix = string.Empty;
         private Str myFontStyle = Str.Empty;
         private Color myColor = Color.white;
         private bool myIsDarken;
@@ -50,19 +49,18 @@ namespace ni.game.based.text
             return getTextMesh().rectTransform;
         }
 
-        /// <summary>Shows the text localized (a %key% by the locale), then the postfix.</summary>
-        public void setText(string text, string postfix = "")
+        /// <summary>Shows the text localized (a %key% by the locale), the argument (if any) in its {0}.</summary>
+        public void setText(string text, string argument = "")
         {
             myText = text ?? string.Empty;
-            myPostfix = postfix ?? string.Empty;
-            getTextMesh().text = fitToWidth(GameContext.locale.Localize(myText) + myPostfix);
+            string localized = GameContext.locale.Localize(myText);
+            getTextMesh().text = fitToWidth(string.IsNullOrEmpty(argument) ? localized : string.Format(localized, argument));
         }
 
         /// <summary>Shows the text exactly as given.</summary>
         public void setTextAsIs(string text)
         {
             myText = text ?? string.Empty;
-            myPostfix = string.Empty;
             getTextMesh().text = myText;
         }
 

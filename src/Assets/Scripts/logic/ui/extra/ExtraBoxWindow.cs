@@ -22,7 +22,7 @@ namespace rescueteam.ui.extra
         private static readonly Str str_DataWindows_ExtraBoxFbiFile = Str.create("Data/Windows/ExtraBoxFbiFile");
         public const int collectionsCount = 100;
         public static string EXTRA_CONTENT_SAVES_PATH = GameContext.getDataFolderPath() + "/Extra Content";
-        private static List<Str> myButtonsNames = new List<Str> { Str.create("GuideButton"), Str.create("ConceptArtButton"), Str.create("MusicButton"), Str.create("BiographyButton"), Str.create("CollectionButton") };
+        private static List<Str> myButtonsNames = new List<Str> { Str.create("GuideButton"), Str.create("ConceptArtButton"), Str.create("MusicButton"), Str.create("BiographyButton"), Str.create("FbiFilesButton"), Str.create("CollectionButton") };
         private NISlideAreaNew mySlider;
 
         private BaseObject myCollectionContainer;
