@@ -5,10 +5,11 @@
 //   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME,
 //                   or of the overlay's GUI button so labelled); NAME#N: the Nth active object so named, in the order they
 //                   were made (PlayerButton#2: the second player of the change-player list)
+//   hover NAME      the mouse moved onto that point (no button pressed), as for click
 //   drag NAME DX DY the left button pressed on the object as click finds it, moved by DX, DY screen points (y up) over a
 //                   few frames, and released (drag ControlButton -60 0: the options' volume slider to the left)
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
-//   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
+//   screen          prints the active windows (and context menus and info popups) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them; a ticked box says so),
 //                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons,
 //                   then the screen's size and mode (full screen or windowed)
@@ -55,6 +56,9 @@ namespace RescueTeam
                     case "click":
                         click(argument);
                         break;
+                    case "hover":
+                        hover(argument);
+                        break;
                     case "drag":
                         string[] move = argument.Split(' ');
                         drag(string.Join(" ", move, 0, move.Length - 2), float.Parse(move[move.Length - 2], CultureInfo.InvariantCulture),
@@ -95,28 +99,33 @@ namespace RescueTeam
 
         private static void click(string name)
         {
+            if (hover(name))
+                press(KeyCode.Mouse0);
+        }
+
+        /// <summary>The mouse moved onto the named object (a frame passes); false if there is none.</summary>
+        private static bool hover(string name)
+        {
             Vector3? point = pointOf(name);
             if (point == null)
-                return;
+                return false;
             Input.SetMousePosition(point.Value);
             frames(1);
-            press(KeyCode.Mouse0);
+            return true;
         }
 
         private const int DragFrames = 10;
 
         private static void drag(string name, float dx, float dy)
         {
-            Vector3? point = pointOf(name);
-            if (point == null)
+            if (!hover(name))
                 return;
-            Input.SetMousePosition(point.Value);
-            frames(1);
+            Vector3 point = Input.mousePosition;
             Input.Press(KeyCode.Mouse0);
             frames(1);
             for (int i = 1; i <= DragFrames; i++)
             {
-                Input.SetMousePosition(point.Value + new Vector3(dx, dy, 0f) * i / DragFrames);
+                Input.SetMousePosition(point + new Vector3(dx, dy, 0f) * i / DragFrames);
                 frames(1);
             }
             Input.Release(KeyCode.Mouse0);
@@ -185,7 +194,7 @@ namespace RescueTeam
         private static void screen()
         {
             foreach (BaseObject window in UnityEngine.Object.FindObjectsOfType(typeof(BaseObject)))
-                if ((window is UIWindowBaseObject || window is ContextMenuControl) && window.isActiveDeeply())
+                if ((window is UIWindowBaseObject || window is ContextMenuControl || window is InfoPopupBase) && window.isActiveDeeply())
                 {
                     Console.WriteLine("window " + window.GetType().Name);
                     children(window, "  ");
