@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text;
 using EditorEvents;
 using ni.animation;
 using ni.animation.mesh;
@@ -35,6 +37,35 @@ namespace Program.Tests
             int completed = 0;
             ActionFabric.loadFromJson(JsonSerializer.createFromText(json)).process(null, entity, () => completed++);
             Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public void ActionsReachedFromALevelsDataEachLetTheNextOneRunOnce()
+        {
+            // a copy of level 1 whose farm runs at the start each action below, each followed by a food: one that
+            // completes never stops the chain, one that completes twice runs the rest twice; a second tree for the
+            // actions done on every object of a role, a level string for the repeater (two repeats)
+            string folder = DebugToolsTests.developerCopy();
+            string data = Path.Combine(folder, "Assets/Resources/Common/Data/");
+            const string food = "{ \"action\": \"changeVariables\", \"variables\": \"food+1\" }";
+            File.WriteAllText(data + "Descriptors/farm.txt", "{ \"role\": \"farm\", \"name\": \"farm\", \"features\": [{ \"name\": \"probe\", "
+                + "\"conditions\": [{ \"type\": \"autorun\" }], \"actions\": [\n"
+                + "{ \"action\": \"processActionsForObject\", \"role\": \"tree\", \"actions\": [{ \"action\": \"delay\", \"time\": 100 }] }, " + food + ",\n"
+                + "{ \"action\": \"popCreateObject\", \"meshName\": \"crate\", \"conditions\": [{ \"type\": \"hasLabel\", \"label\": \"none\" }] }, " + food + ",\n"
+                + "{ \"action\": \"repeater\", \"levelString\": \"waves\", \"var\": \"probe\", \"actions\": [{ \"action\": \"delay\", \"time\": 10 }] }, " + food + ",\n"
+                + "{ \"action\": \"forceMoveToDot\", \"selfTarget\": true, \"xOffset\": 1 }, " + food + ",\n"
+                + "{ \"action\": \"processActionsForObject\", \"role\": \"worker\", \"actions\": [{ \"action\": \"sendWorker\" }] }, " + food + ",\n"
+                + "{ \"action\": \"processActionsForObject\", \"role\": \"crate\", \"actions\": [{ \"action\": \"pushDestroy\" }] }, " + food + "\n"
+                + "] }] }", new UTF8Encoding(true));
+            string level = data + "Levels/level001.txt";
+            File.WriteAllText(level, File.ReadAllText(level).Replace("{ \"type\": \"meshAnimator\", \"name\": \"tree\", \"x\": 3, \"y\": -1,",
+                "{ \"type\": \"meshAnimator\", \"name\": \"tree\", \"x\": 3, \"y\": 1 },\n{ \"type\": \"meshAnimator\", \"name\": \"tree\", \"x\": 3, \"y\": -1,"), new UTF8Encoding(true));
+            string levelData = data + "Levels/level001_data.txt";
+            File.WriteAllText(levelData, File.ReadAllText(levelData).Replace("\"strings\": { ", "\"strings\": { \"waves\": \"probe+2\", "), new UTF8Encoding(true));
+
+            string screen = Host.run(LevelTests.ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nclick LevelBorder\nframes 240\nscreen\n", folder: folder);
+            // the worker (no work asked) sent, the crate put back in the pool, the farm moved: each action once, six food
+            Assert.Contains("window LevelStatusPanel\n  gridground\n    LevelNumberText: Level 1\n    workers: 1|1\n    resourceIcon0\n    resourceText0: 0\n    resourceIcon1\n    resourceText1: 6\n", screen);
         }
 
         [Fact]

@@ -96,6 +96,7 @@ namespace ni
 							Vector2 destinationPosition = getDestinationPosition(entity);
 
 							forceMoveToPosition(feature, entity, complete, entityPos, destinationPosition);
+							return;
 						}
 
 						complete();

@@ -10,17 +10,20 @@ namespace ni.game.based
     {
         private static readonly KeyValueMap<Str, ActionList<MeshAnimator>> myPool = new KeyValueMap<Str, ActionList<MeshAnimator>>();
 
-        /// <summary>An animator of that name: one put aside, shown again, or a new one.</summary>
+        /// <summary>An animator of that name: one put aside and still alive (not destroyed with its level), shown again, or a new one.</summary>
         public static MeshAnimator popMeshAnimator(Str name, bool gameplayTime)
         {
             ActionList<MeshAnimator> animators = myPool.get(name);
-            if (animators == null || animators.isEmpty())
+            while (animators != null && !animators.isEmpty())
             {
-                return AnimatorRegistry.createFromResource<MeshAnimator>(name, gameplayTime);
+                MeshAnimator animator = animators.removeAt(animators.size() - 1);
+                if (animator.isAlive())
+                {
+                    animator.setActive(true);
+                    return animator;
+                }
             }
-            MeshAnimator animator = animators.removeAt(animators.size() - 1);
-            animator.setActive(true);
-            return animator;
+            return AnimatorRegistry.createFromResource<MeshAnimator>(name, gameplayTime);
         }
 
         /// <summary>Hides the animator and keeps it for the next object of that name.</summary>

@@ -60,9 +60,9 @@ namespace ni.game.logic.actions
                     complete.Invoke();
                     return;
                 }
-
-                complete.Invoke();
             }
+
+            complete.Invoke();
         }
     }
 }

@@ -37,6 +37,7 @@ namespace ni.game.logic.actions
                 entity.GetComponent<NameComponent>(NameComponent.index).removeName();
                 MeshAnimatorPool.pushMeshAnimator(po.Animator().getName(), po.Animator());
             }
+            complete();
         }
     }
 }

@@ -59,9 +59,10 @@ namespace rescueteam.logic.features
                     return;
                 }
 
+                int left = entities.Count;
                 for (int i = 0; i < entities.Count; i++)
                 {
-                    ActionBase.processAllActions(feature, myActions, entities[i], complete);
+                    ActionBase.processAllActions(feature, myActions, entities[i], delegate () { if (--left == 0) complete(); });
                 }
             }
             else

@@ -68,7 +68,7 @@ namespace rescueteam.logic.features
                         if(varValue[0] == myVar.ToString())
                         {
                             GameContext.gameplayProcessor.Schedule(delayBetweenRepeat, delegate () {
-                                ActionBase.processAllActions(feature, myActions, entity, complete);
+                                ActionBase.processAllActions(feature, myActions, entity, delegate () { });
                             }, "RepeaterAction", true, NIMathUtils.ParseToInt(varValue[1]));
 
                             break;

@@ -60,7 +60,7 @@ namespace rescueteam.logic.features
             IListenerHolder finishWorkOnItemEventListenerHolder = null;
             finishWorkOnItemEventListenerHolder = GameContext.eventRouter.registerListener(delegate (FinishWorkOnItemEvent evt) {
                 if(evt.myEntity == entity) {
-                    bbc.myBlackboard.set(strRunAroundCancelFlag, false);
+                    bbc.myBlackboard.set(strRunAroundCancelFlag, true);
                     finishWorkOnItemEventListenerHolder.unlisten();
                 }
             });

@@ -109,6 +109,7 @@ namespace rescueteam.logic.features
 
                     return;
                 }
+                complete();
             }
             else
             {
