@@ -49,7 +49,7 @@ namespace Program.Tests
         public void DebugMenuShowsTheStatsWhoseSpeedKeysChangeTheGameplaySpeedAndWhoseNextButtonPlaysTheNextLevel()
         {
             string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
-            string[] screens = Host.run(InLevel + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\nclick Next\nframes 200\nscreen\n", folder: folder)
+            string[] screens = Host.run(InLevel + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\nclick Next\nframes 500\nscreen\n", folder: folder)
                 .Split("window LevelMainUIWindow\n");
             Assert.Equal(4, screens.Length);
             Assert.Contains("window DebugContextMenu\n", screens[1]);

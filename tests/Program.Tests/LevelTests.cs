@@ -13,10 +13,14 @@ namespace Program.Tests
         [Fact]
         public void OnTheMapALevelPlayedToItsTaskShowsItsDialogTutorialBoxesAndAfterwordComicsAtAClickAndWinsStars()
         {
-            string[] screens = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\nscreen\n"
+            string output = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\nclick PlayButton\nframes 60\nclick PlayLevelButton1\nframes 200\nscreen\n"
                 + "click BackScreen\nframes 60\nscreen\nclick BackScreen\nframes 60\nscreen\n"
                 + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\nclick LevelBorder\nframes 60\nscreen\n"
-                + "click MA: tree\nframes 600\nscreen\nclick NextComicsButton\nframes 30\nscreen\nclick NextComicsButton\nframes 60\nscreen\n").Split("window LevelMainUIWindow\n");
+                + "click MA: tree\nframes 600\nscreen\nclick NextComicsButton\nframes 30\nscreen\nclick NextComicsButton\nframes 60\nscreen\n"
+                + "click NextButton\nframes 300\nclick PlayLevelButton2\nframes 60\nscreen\nframes 400\nscreen\nclick StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\n"
+                + "frames 150\nscreen\nclick BonusButton1\nframes 60\nscreen\nframes 600\nscreen\nclick MA: tree\nframes 60\nscreen\n");
+            int briefing = output.IndexOf("window UIWindowBriefing\n");
+            string[] screens = output.Substring(0, briefing).Split("window LevelMainUIWindow\n");
             Assert.Equal(9, screens.Length);
             // the dialog before the level: the left character speaks, then (a click) the right one; a click more ends it
             Assert.Contains("window RescueTeamDialogWindow\n  gridground\n    BackScreen\n    Character0\n    TextBoxLeftContainer\n      TextBoxLeft\n"
@@ -38,15 +42,31 @@ namespace Program.Tests
             Assert.Contains("    ComicsText: But the river is rising...\n", screens[7]);
             Assert.DoesNotContain("ComicsWindow", screens[8]);
             Assert.Contains("    Star2\n", screens[8].Substring(screens[8].IndexOf("window LevelWinPopup\n")));
+
+            // Next goes to the map, whose level 2 opens with its briefing (a comics of its own), then the level
+            string[] next = output.Substring(briefing).Split("window LevelMainUIWindow\n");
+            Assert.Equal(7, next.Length);
+            Assert.Contains("window ComicsWindow\n  gridground\n    BackScreen\n    ComicsText: Two trees fell across the road: bring both home.\n", next[0]);
+            Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 2\n", next[1]);
+            // its HUD booster button is dark until the 3 s its start value gives are played, then a click starts the booster for its 10 s
+            const string running = "  LevelBoostersPanel\n    gridground\n      ResourceComponent0\n        Icon\n        Amount: 1\n";
+            Assert.Contains("        BonusButtonDark1\n", next[2]);
+            Assert.DoesNotContain("        BonusButton1\n", next[2]);
+            Assert.Contains("        BonusButton1\n", next[3]);
+            Assert.DoesNotContain(running, next[3]);
+            Assert.Contains(running, next[4]);
+            Assert.DoesNotContain(running, next[5]);
+            // a tree hovered and clicked (its selector no longer one destroyed with level 1) sends the worker
+            Assert.Contains("      workers: 0|1\n", next[6]);
         }
 
         [Fact]
         public void EscapeOpensThePauseMenuWhoseReplayAsksFirstAndWhoseGuideTellsTheLevelsWay()
         {
             string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nkey Escape\nframes 30\nclick ReplayButton\nframes 30\nscreen\n"
-                + "click Action_button\nframes 200\n" + PastDialog + "screen\nclick StartButton\nframes 60\nkey Escape\nframes 30\nclick GuideButton\nframes 60\nscreen\n")
-                .Split("window LevelMainUIWindow\n");
-            Assert.Equal(4, screens.Length);
+                + "click Action_button\nframes 200\n" + PastDialog + "screen\nclick StartButton\nframes 60\nkey Escape\nframes 30\nclick GuideButton\nframes 60\nscreen\n"
+                + "key Escape\nframes 30\nscreen\n").Split("window LevelMainUIWindow\n");
+            Assert.Equal(5, screens.Length);
             Assert.Contains("window RescueTeamPauseWindow\n  gridground\n    BackButton\n    GuideButton\n    ReplayButton\n", screens[1]);
             Assert.Contains("window ConfirmationWindowMesh\n  gridground\n    FirstText: Restart the level?\n", screens[1]);
             // confirmed, the level starts again, the menu closed
@@ -54,6 +74,9 @@ namespace Program.Tests
             Assert.DoesNotContain("RescueTeamPauseWindow", screens[2]);
             Assert.Contains("window LevelGuideWindow\n  gridground\n    levelGuideLabel: Level 1 guide\n    secondTitleText: Level 1\n", screens[3]);
             Assert.Contains("            guide_txt: <b>1.</b>   Click the tree: the worker goes, cuts it and brings the wood home.\n<b>2.</b>", screens[3]);
+            // Escape closes the guide, the window on top, and leaves the menu
+            Assert.DoesNotContain("LevelGuideWindow", screens[4]);
+            Assert.Contains("window RescueTeamPauseWindow\n", screens[4]);
         }
 
         [Fact]
@@ -75,15 +98,19 @@ namespace Program.Tests
         public void TheBaseRadialMenuStartsABoosterTheBoostersPanelShowsForItsTime()
         {
             string[] screens = Host.run(ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 30\nscreen\nclick MA: herobase\nframes 60\nscreen\n"
-                + "click Button\nframes 60\nscreen\nframes 660\nscreen\n").Split("window LevelMainUIWindow\n");
-            Assert.Equal(5, screens.Length);
+                + "click Button\nframes 60\nscreen\nclick MA: herobase\nframes 60\nscreen\nframes 600\nscreen\nclick MA: herobase\nframes 60\nscreen\n").Split("window LevelMainUIWindow\n");
+            Assert.Equal(7, screens.Length);
             const string running = "  LevelBoostersPanel\n    gridground\n      ResourceComponent0\n        Icon\n        Amount: 1\n";
             Assert.DoesNotContain(running, screens[1]);
             // the base clicked opens its menu of one button; the booster pressed runs for its 10 s
             Assert.Contains("window LevelMenuPopup\n  gridground\n  MenuButtonComponent\n    gridground\n      Button\n", screens[2]);
             Assert.DoesNotContain("window LevelMenuPopup", screens[3]);
             Assert.Contains(running, screens[3]);
-            Assert.DoesNotContain(running, screens[4]);
+            // while it runs the base offers it no more (started again, its first end would end both); when it ends, again
+            Assert.DoesNotContain("window LevelMenuPopup", screens[4]);
+            Assert.Contains(running, screens[4]);
+            Assert.DoesNotContain(running, screens[5]);
+            Assert.Contains("window LevelMenuPopup\n  gridground\n  MenuButtonComponent\n    gridground\n      Button\n", screens[6]);
         }
 
         [Fact]

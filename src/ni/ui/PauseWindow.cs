@@ -10,8 +10,8 @@ namespace ni.ui
     /// <summary>
     ///     The pause menu, opened over a level and kept for it: while it shows the gameplay is paused, and its
     ///     back button resumes; it closes when the level is left (replayed, or for the map or the menu). Escape opens
-    ///     it over a level being played (as the application asks) and closes it again. PauseWindowEvent tells when it
-    ///     opens and closes.
+    ///     it over a level being played (as the application asks) and closes it again, or first the window opened over
+    ///     it (its guide, its replay question). PauseWindowEvent tells when it opens and closes.
     /// </summary>
     public class PauseWindow : UIWindowBase
     {
@@ -26,7 +26,15 @@ namespace ni.ui
                 }
                 if (isActive())
                 {
-                    hideNow();
+                    BaseObject top = GameContext.windowManager.getLayer(getWindowType()).getWindowOnTop();
+                    if (top != this)
+                    {
+                        top.destroy();
+                    }
+                    else
+                    {
+                        hideNow();
+                    }
                 }
                 else if (LevelManager.InLevel && !GameContext.isEditorMode() && !LevelObject.getLevelObject().isCompleted())
                 {

@@ -30,6 +30,7 @@ namespace rescueteam.ui
     {
         private LevelStatusPanel myLevelStatusPanel;
         private LevelTasksPanel myLevelTasksPanel;
+        private RescueTeamBoosterManager myBoosterManager;
         private LevelCraftPanel myLevelCraftPanel;
         private LevelCraftPanel myLevelBoostersPanel;
         private LevelMenuPopup myLevelMenuPopup;
@@ -99,6 +100,8 @@ namespace rescueteam.ui
             {
                 myLevelTasksPanel.initialize();
                 myLevelTasksPanel.setPosition();
+                myBoosterManager.setRescueTeamLevel(myLevelObject);
+                myBoosterManager.initBoosters();
             }
             
             myGameplayListeners.Add(GameContext.eventRouter.registerListener(
@@ -218,6 +221,8 @@ namespace rescueteam.ui
             myLevelTasksPanel = GameContext.windowManager.createAsControl<LevelTasksPanel>("LevelTasksPanel");
             myLevelTasksPanel.loadFromFile(str_LevelTasksPanelPath);
             addChild(myLevelTasksPanel, Vector3.zero, false);
+            myBoosterManager = new RescueTeamBoosterManager();
+            myBoosterManager.initialize(myLevelTasksPanel);
             
             myLevelCraftPanel = GameContext.windowManager.createAsControl<LevelCraftPanel>("LevelCraftPanel");
             myLevelCraftPanel.loadFromFile(str_LevelCraftPanelPath);
@@ -314,6 +319,7 @@ namespace rescueteam.ui
             }
             
             myLevelBoostersPanel.reset();
+            myBoosterManager.resetBoosters();
         }
         
         private void initListeners()
