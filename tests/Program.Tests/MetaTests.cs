@@ -53,7 +53,7 @@ namespace Program.Tests
         {
             // level 2 played: its criminal tag picked up, then its two trees; the level won (the last one) ends with the credits
             string output = run("\"newbie_COMPLETED_LEVEL_1\": true, \"newbie_COMPLETED_LEVEL_15\": true",
-                "click PlayButton\nframes 60\nclick PlayLevelButton2\nframes 200\nclick StartButton\nframes 60\nclick LevelBorder\nframes 30\n"
+                "click PlayButton\nframes 60\nclick PlayLevelButton2\nframes 500\nclick StartButton\nframes 60\nclick LevelBorder\nframes 30\n"
                 + "click MA: criminaltag\nframes 400\nscreen\nclick OkButton\nframes 30\nclick MA: tree\nframes 30\nclick MA: tree#2\nframes 1200\n"
                 + "click NextButton\nframes 300\nclick BackButton\nframes 100\n"
                 + "click EvidenceButton\nframes 60\nscreen\nclick BackButton\nframes 60\nclick CriminalTagsButton\nframes 60\nscreen\n", out _);
