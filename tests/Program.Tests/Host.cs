@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Program.Tests
@@ -11,6 +13,7 @@ namespace Program.Tests
         ///     Runs the host (example/, built beside the tests) in its own process, as README runs it: the game's services
         ///     are process-wide, so a boot here would be shared with the other tests. Its data folder is a fresh one
         ///     (deleted after) unless one is given; it runs where the game's Assets are: the repository root, or the folder given.
+        ///     The run fails when the game's log (its standard error) shows an exception.
         /// </summary>
         internal static string run(string input, string dataHome = null, string folder = null)
         {
@@ -23,14 +26,17 @@ namespace Program.Tests
             start.Environment["XDG_DATA_HOME"] = data;
             using (Process host = Process.Start(start))
             {
-                host.ErrorDataReceived += (sender, e) => { };
+                var log = new StringBuilder();
+                host.ErrorDataReceived += (sender, e) => log.AppendLine(e.Data);
                 host.BeginErrorReadLine();
                 host.StandardInput.Write(input);
                 host.StandardInput.Close();
                 string output = host.StandardOutput.ReadToEnd();
                 Assert.True(host.WaitForExit(60000));
+                host.WaitForExit();
                 if (dataHome == null && Directory.Exists(data))
                     Directory.Delete(data, true);
+                Assert.DoesNotMatch(new Regex(@"^(?!\s+at ).*\w+Exception\b", RegexOptions.Multiline), log.ToString());
                 return output.Replace("\r\n", "\n");
             }
         }
