@@ -5,11 +5,14 @@
 //   click NAME      a left click at the screen point of the active object so named (or of the canvas element showing NAME,
 //                   or of the overlay's GUI button so labelled)
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
+//   add TYPE [FIELD=NAME]  puts the MonoBehaviour of the game's so named (Tweening.TweenEditor) on a new GameObject, as a scene
+//                   holding it would, its public field FIELD (if given) set to the active object NAME (or its component of the field's type)
 //   screen          prints the active windows (and context menus) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them),
 //                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons
 // It ends at the end of input, or when the game quits.
 using System;
+using System.Reflection;
 using ni.animation.mesh;
 using ni.game.based;
 using ni.game.based.text;
@@ -59,6 +62,9 @@ namespace RescueTeam
                         break;
                     case "screen":
                         screen();
+                        break;
+                    case "add":
+                        add(argument);
                         break;
                     default:
                         Console.WriteLine("unknown command: " + line);
@@ -128,6 +134,25 @@ namespace RescueTeam
                 if (label.text == text && onCanvas(label.transform))
                     return label.gameObject;
             return null;
+        }
+
+        private static void add(string argument)
+        {
+            string[] words = argument.Split(' ', 2);
+            Type type = typeof(RescueTeamBootManager).Assembly.GetType(words[0]);
+            if (type == null || !type.IsSubclassOf(typeof(MonoBehaviour)))
+            {
+                Console.WriteLine("no MonoBehaviour named " + words[0]);
+                return;
+            }
+            Component behaviour = new GameObject(type.Name).AddComponent(type);
+            if (words.Length > 1)
+            {
+                string[] link = words[1].Split('=', 2);
+                FieldInfo field = type.GetField(link[0]);
+                GameObject target = GameObject.Find(link[1]);
+                field.SetValue(behaviour, field.FieldType == typeof(GameObject) ? target : target.GetComponent(field.FieldType));
+            }
         }
 
         private static void screen()

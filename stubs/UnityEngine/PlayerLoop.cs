@@ -24,7 +24,7 @@ namespace UnityEngine
             send(all, "LateUpdate");
             guiLabels.Clear();
             guiButtons.Clear();
-            send(all, "OnGUI");
+            send(all, "OnGUI", GUILayout.begin);
             for (int i = 0; i < ourDestroys.Count; i++)
                 if (ourDestroys[i].time <= Time.time)
                 {
@@ -37,11 +37,15 @@ namespace UnityEngine
             Input.endFrame();
         }
 
-        private static void send(MonoBehaviour[] all, string message)
+        /// <summary>Sends the message to each started behaviour, after the given preparation for it (if any).</summary>
+        private static void send(MonoBehaviour[] all, string message, System.Action prepare = null)
         {
             foreach (MonoBehaviour mb in all)
                 if (mb.myStarted && !mb.myDestroyed && mb.isActiveAndEnabled)
+                {
+                    prepare?.Invoke();
                     mb.send(message);
+                }
         }
 
         /// <summary>The texts the GUI labels of the last frame's OnGUI showed (debug overlays), in order.</summary>

@@ -48,8 +48,9 @@ namespace Program.Tests
         [Fact]
         public void DebugMenuShowsTheStatsWhoseSpeedKeysChangeTheGameplaySpeedAndWhoseNextButtonPlaysTheNextLevel()
         {
-            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
-            string[] screens = Host.run(InLevel + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\nclick Next\nframes 200\nscreen\n", folder: folder)
+            // the level completed (F4) shows its afterword comic; Next plays level 2 meanwhile, and the comic runs out there
+            string folder = developerCopy(("DebugMode", "true"));
+            string[] screens = Host.run(InLevel + "key F1\nframes 5\nscreen\nclick Debug stats\nframes 60\nkey KeypadPlus\nscreen\nkey F4\nframes 100\nclick Next\nframes 400\nscreen\n", folder: folder)
                 .Split("window LevelMainUIWindow\n");
             Assert.Equal(4, screens.Length);
             Assert.Contains("window DebugContextMenu\n", screens[1]);
@@ -88,7 +89,7 @@ namespace Program.Tests
         [Fact]
         public void BotStartedOnTheMapPlaysLevelOneToAWinAndGoesOn()
         {
-            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
+            string folder = developerCopy(("DebugMode", "true"));
             string output = Host.run(NewPlayer + "click PlayButton\nframes 60\nkey LeftControl+T\n" + string.Concat(Enumerable.Repeat("frames 60\nscreen\n", 60)), folder: folder);
             int win = output.IndexOf("window LevelWinPopup\n");
             Assert.True(win > 0);
@@ -98,7 +99,7 @@ namespace Program.Tests
         [Fact]
         public void WeatherPanelStepsTheLevelsWeatherAndCloses()
         {
-            string folder = developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "-1"));
+            string folder = developerCopy(("DebugMode", "true"));
             string[] screens = Host.run(InLevel + "key F8\nframes 5\nscreen\nclick +\nframes 5\nscreen\nclick X\nframes 5\nscreen\n", folder: folder)
                 .Split("window LevelMainUIWindow\n");
             float sizeX(string screen) => float.Parse(Regex.Match(screen, "canvas WeatherParamsPanel\n  SizeX=(.*)\n").Groups[1].Value, CultureInfo.InvariantCulture);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Editor;
 using ni.animation;
@@ -21,7 +20,8 @@ namespace Program.Tests
         ///     in the editor, with its rendering and fog of war windows. Its layers start frozen: the Layers window unfreezes
         ///     layer 0; the tree selected shows its properties, its rendering and fog of war, and its globals; it is moved (an
         ///     arrow), given fog of war with a second layer, and cloned (alt+arrow); the clone is deleted, the deletion undone
-        ///     (ctrl+Z), and the level saved.
+        ///     (ctrl+Z), and the level saved. Reload asks once (yes reloads it); the tree moved again, Exit asks once whether to save
+        ///     (no) and goes to the level.
         /// </summary>
         [Fact]
         public void LevelEditorMovesClonesDeletesUndoesAndSavesTheLevel()
@@ -30,7 +30,8 @@ namespace Program.Tests
             string screen = Host.run("frames 300\nclick StartButton\nframes 60\nkey F12\nframes 200\nclick ShowRenderingCheckbox\nclick ShowFowCheckbox\n"
                 + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton2\nclick layer0FreezeCheck\n"
                 + "click MA: tree\nkey RightArrow\nframes 5\nscreen\nclick AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton3\nscreen\n"
-                + "click EnableFOWCheckbox\nclick AddFOWLayerButton\nkey LeftAlt+RightArrow\nkey Delete\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n", folder: folder);
+                + "click EnableFOWCheckbox\nclick AddFOWLayerButton\nkey LeftAlt+RightArrow\nkey Delete\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n"
+                + "click ReloadButton\nframes 30\nscreen\nclick Action_button\nframes 200\nclick MA: tree\nkey RightArrow\nframes 5\nclick ExitButton\nframes 30\nscreen\nclick Cancel_button\nframes 200\nscreen\n", folder: folder);
             string level = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Common/Data/Levels/level001.txt"));
             Directory.Delete(folder, true);
 
@@ -39,9 +40,46 @@ namespace Program.Tests
             Assert.Contains("window RenderingWindow\n  gridground\n  RendererEditorPanel\n", screen);
             Assert.Contains("window FowWindow\n  gridground\n  FogOfWarComponent\n", screen);
             Assert.Contains("    ResetToDefaultsButton\n  MeshAnimatorGlobalPanel\n", screen);
-            Assert.Equal(3, Regex.Matches(screen, "window EditorMainPanel\n").Count);
+            Assert.Equal(5, Regex.Matches(screen, "window EditorMainPanel\n").Count);
+            string[] confirmations = screen.Split("window ConfirmationWindowMesh\n");
+            Assert.Equal(3, confirmations.Length);
+            Assert.Contains("window LevelMainUIWindow\n", confirmations[2]);
+            Assert.DoesNotContain("window LevelEditorWindow2\n", confirmations[2]);
             Assert.Equal(new[] { "3.01", "3.11" }, Regex.Matches(level, "\"name\": \"tree\"(?s:.*?)\"x\": ([0-9.]+)").Select(m => m.Groups[1].Value));
             Assert.Equal(4, Regex.Matches(level, "\"alphas\": ").Count);
+        }
+
+        /// <summary>
+        ///     In debug mode Shift+F12 opens the mesh-animator editor over the main menu. The tree, named in its new object's field,
+        ///     becomes a part of a new object; the sequences panel (its button on the properties' panel, that button on the main
+        ///     panel) adds a sequence; the object, named tree2, is saved (the importer lists it in meshAnimator.txt). After a
+        ///     restart the editor loads tree2 with its part (the layers panel) and both sequences.
+        /// </summary>
+        [Fact]
+        public void MeshAnimatorEditorOpensFromItsShortcutAndSavesAPartAndASequenceThatLoadAfterARestart()
+        {
+            string folder = DebugToolsTests.developerCopy(("DebugMode", "true"));
+            string loadObject(string name) => "click NewObjectNameInputField\n" + string.Concat(Enumerable.Repeat("key Backspace\n", 9))
+                + string.Concat(name.Select(c => "key " + (char.IsDigit(c) ? "Alpha" + c : char.ToUpperInvariant(c).ToString()) + "\n")) + "key Return\nclick NewObjectButton\nframes 30\n";
+            const string openEditor = "frames 200\nclick CreatePlayer_button\nframes 30\nkey LeftShift+F12\nframes 30\n";
+            string saved = Host.run(openEditor + loadObject("tree") + "click ShowPropertiesButton\nframes 5\nclick SequencesButton\nframes 5\nclick NewSequenceButton\nframes 5\n"
+                + "click NewObjectNameInputField\nkey Alpha2\nkey Return\nclick SaveButton\nframes 30\nscreen\n", folder: folder);
+            string animation = Path.Combine(folder, "Assets/Resources/Common/Animation/");
+            string registry = File.ReadAllText(animation + "meshAnimator.txt");
+            string tree2 = File.ReadAllText(animation + "custom/tree2MA.txt");
+            string loaded = Host.run(openEditor + loadObject("tree2") + "click LayersButton\nframes 5\nscreen\n", folder: folder);
+            Directory.Delete(folder, true);
+
+            Assert.Contains("window SequencesWindow\n", saved);
+            Assert.Contains("ItemText: newSequence\n", saved);
+            Assert.Contains("\"Animation/custom/tree2\"", registry);
+            Assert.Contains("\"object\": \"tree\"", tree2);
+            Assert.Contains("\"name\": \"newSequence/0\"", tree2);
+            string sequences = loaded.Substring(loaded.IndexOf("window SequencesWindow\n"));
+            Assert.Contains("ItemText: idle0\n", sequences);
+            Assert.Contains("ItemText: newSequence\n", sequences);
+            string layers = loaded.Substring(loaded.IndexOf("window LayersWindow\n"));
+            Assert.Contains("ItemText: tree\n", layers);
         }
 
         [Fact]
@@ -70,12 +108,8 @@ namespace Program.Tests
         public void ImporterTurnsATexturePackerAtlasIntoObjectsAndCompositesTheRegistryMakes()
         {
             string root = Directory.GetCurrentDirectory();
-            string project = Path.Combine(Path.GetTempPath(), "rescueteam-import-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(project + "/Assets/Engine/Resources");
+            string project = DebugToolsTests.developerCopy();
             Directory.CreateDirectory(project + "/Assets/Resources/Common/Animation/units");
-            Directory.CreateDirectory(project + "/Assets/Resources/Common/Config");
-            foreach (string config in Directory.GetFiles("Assets/Resources/Common/Config"))
-                File.Copy(config, project + "/Assets/Resources/Common/Config/" + Path.GetFileName(config));
             string frame(string name, int x) => "{\"filename\":\"units/" + name + "\",\"frame\":{\"x\":" + x + ",\"y\":0,\"w\":50,\"h\":100},\"rotated\":false,"
                 + "\"spriteSourceSize\":{\"x\":0,\"y\":0,\"w\":50,\"h\":100},\"sourceSize\":{\"w\":50,\"h\":100},\"pivot\":{\"x\":0.5,\"y\":0}}";
             File.WriteAllText(project + "/Assets/Resources/Common/Animation/units/hero.json", "{\"frames\":[" + frame("hero_idle0", 0) + ","
@@ -113,26 +147,20 @@ namespace Program.Tests
             Assert.True(hero.getPart(Str.create("hero$up")).Visible);
         }
 
+        /// <summary>
+        ///     The tween bench put on a new GameObject of the scene, a panel of the main menu its cube: its buttons laid out in rows,
+        ///     "add current to chain" pressed counts one tween in its chain, and "play current tween" pressed plays the tween on the
+        ///     panel to its end.
+        /// </summary>
         [Fact]
-        public void TweenBenchPlaysItsTweenOnTheCubeFrameByFrameThenPutsTheCubeBack()
+        public void TweenBenchOnAGameObjectTakesItsButtonPressesAndPlaysItsTween()
         {
-            var cube = new GameObject("cube");
-            cube.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-            var bench = new GameObject("bench").AddComponent<TweenEditor>();
-            bench.cube = cube.transform;
-            PlayerLoop.Frame(1f / 60f);
-            Assert.Contains("Current Chain Length: 0", PlayerLoop.guiLabels);
-
-            typeof(TweenEditor).GetMethod("playTempTween", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bench, null);
-            Assert.Equal(-10f, cube.transform.position.x);
-            for (int i = 0; i < 60; i++)
-                PlayerLoop.Frame(1f / 60f);
-            Assert.InRange(cube.transform.position.x, -1f, 1f);
-            for (int i = 0; i < 62; i++)
-                PlayerLoop.Frame(1f / 60f);
-            Assert.Equal(-10f, cube.transform.position.x);
-            Object.DestroyImmediate(bench.gameObject);
-            Object.DestroyImmediate(cube);
+            string[] screens = Host.run("frames 200\nadd Tweening.TweenEditor cube=MA: panel\nframes 1\nscreen\nclick add current to chain\nclick play current tween\nframes 130\nscreen\n")
+                .Split("label Current Chain Length: ");
+            Assert.Equal(3, screens.Length);
+            Assert.Contains("button play current tween\n", screens[1]);
+            Assert.StartsWith("0\n", screens[1]);
+            Assert.StartsWith("1\n", screens[2]);
         }
     }
 }

@@ -144,10 +144,10 @@ namespace ni.ui
             return control;
         }
 
-        /// <summary>A window made in code (no file), shown on the layer of the type.</summary>
+        /// <summary>A window made in code (no file), shown on the layer of the type; its onCreated is left for the caller.</summary>
         public T createWindow<T>(WindowType type) where T : UIWindowBaseObject
         {
-            T window = BaseObject.createObject<T>(null, true);
+            T window = BaseObject.createObject<T>(null, false);
             window.setWindowType(type);
             window.showNow();
             return window;

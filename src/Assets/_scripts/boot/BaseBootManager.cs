@@ -877,7 +877,7 @@ namespace ni.core
                         myCurrentComics.onComplete(() =>
                         {
                             if (isFinal) {
-                                myCurrentComics.destroyFramePopup();
+                                comics.destroyFramePopup();
                             }
                             completed();
                         });

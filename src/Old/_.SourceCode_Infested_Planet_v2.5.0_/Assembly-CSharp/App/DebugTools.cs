@@ -50,6 +50,10 @@ namespace App
 
         private static readonly Str strShortcutEditorOpenWindowEditor = Str.create("editor.openWindowEditor");
 
+        private static readonly Str strShortcutEditorOpenMeshAnimatorEditor = Str.create("editor.openMeshAnimatorEditor");
+
+        private static readonly Str str_DataWindows_MeshAnimatorEditorWindow = Str.create("Data/Windows/MeshAnimatorEditorWindow");
+
         private static readonly Str str_DataWindows_CheatPropertiesWindow = Str.create("Data/Windows/CheatPropertiesWindow");
 
         private static readonly Str strShortcutCheatOpenResourcesBalanceWindow = Str.create("cheat.openResourcesBalanceWindow");
@@ -509,6 +513,7 @@ namespace App
             RegisterUpgradeBuildingsShortcut();
             RegisterOpenWindowEditorShortcut();
             RegisterOpenLevelEditorShortcut();
+            RegisterOpenMeshAnimatorEditorShortcut();
             RegisterToggleBotShortcut();
             RegisterReloadAnimatorsShortcut();
         }
@@ -551,6 +556,21 @@ namespace App
             }), new BoolFunc(delegate
             {
                 return !GameContext.isEditorMode();
+            }), false);
+        }
+
+        private static void RegisterOpenMeshAnimatorEditorShortcut()
+        {
+            GameContext.windowManager.registerWindowFabric(str_DataWindows_MeshAnimatorEditorWindow, new MainWindowFabric());
+            GameContext.shortcutManager.registerShortcutAction(strShortcutEditorOpenMeshAnimatorEditor, new ActionCallback(delegate
+            {
+                GameContext.getApp().showDebugStats(false);
+                OpenMeshAnimatorEditor();
+                GameContext.setMeshEditorMode(true);
+                GameContext.windowManager.openWindow<EditorWindows.MeshAnimatorEditorWindow>(str_DataWindows_MeshAnimatorEditorWindow, WindowType.HUD);
+            }), new BoolFunc(delegate
+            {
+                return !GameContext.isEditorMode() && !GameContext.isMeshEditorMode();
             }), false);
         }
 
