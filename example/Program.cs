@@ -14,6 +14,7 @@
 //   screen          prints the active windows (and context menus and info popups) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them; a ticked box says so),
 //                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons,
+//                   then the sounds playing or paused part-way (sound CLIP SECONDS s [playing]),
 //                   then the screen's size and mode (full screen or windowed)
 // It ends at the end of input, or when the game quits.
 using System;
@@ -238,6 +239,9 @@ namespace RescueTeam
                 Console.WriteLine("label " + label);
             foreach ((Rect position, string text) in PlayerLoop.guiButtons)
                 Console.WriteLine("button " + text);
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+                if (source.clip != null && (source.isPlaying || source.time > 0f))
+                    Console.WriteLine("sound " + source.clip.name + " " + source.time.ToString("0.00", CultureInfo.InvariantCulture) + " s" + (source.isPlaying ? " playing" : ""));
             Console.WriteLine("screen " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : " windowed"));
         }
 

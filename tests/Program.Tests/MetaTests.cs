@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Program.Tests
@@ -49,15 +50,18 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AlbumsShowTheEvidenceOfTheLevelsWonAndTheCriminalTagFoundInLevel2()
+        public void AlbumsShowTheEvidenceOfTheLevelsWonWithItsTitleAndTheCriminalTagFoundInLevel2()
         {
+            // the menu's mode hover zone shows its tooltip first;
             // level 2 played: its criminal tag picked up, then its two trees; the level won (the last one) ends with the credits
             string output = run("\"newbie_COMPLETED_LEVEL_1\": true, \"newbie_COMPLETED_LEVEL_15\": true",
-                "click PlayButton\nframes 60\nclick PlayLevelButton2\nframes 500\nclick StartButton\nframes 60\nclick LevelBorder\nframes 30\n"
+                "hover GameplayModeHoverZone\nframes 120\nscreen\nclick PlayButton\nframes 60\nclick PlayLevelButton2\nframes 500\nclick StartButton\nframes 60\nclick LevelBorder\nframes 30\n"
                 + "click MA: criminaltag\nframes 400\nscreen\nclick OkButton\nframes 30\nclick MA: tree\nframes 30\nclick MA: tree#2\nframes 1200\n"
                 + "click NextButton\nframes 300\nclick BackButton\nframes 100\n"
-                + "click EvidenceButton\nframes 60\nscreen\nclick BackButton\nframes 60\nclick CriminalTagsButton\nframes 60\nscreen\n", out _);
+                + "click EvidenceButton\nframes 60\nhover evidenceTag0\nframes 120\nscreen\nclick BackButton\nframes 60\nclick CriminalTagsButton\nframes 60\nscreen\n", out _);
             Assert.DoesNotMatch("%[A-Za-z0-9_?]+%", output);
+            Assert.Contains("window LobbyInfoPopup\n", output.Split("window MainMenuWindow\n")[1]);
+            Assert.Contains("        Text: Newbie: timed\nlevels, stars for\nspeed\n", output.Split("window MainMenuWindow\n")[1]);
             Assert.Contains("window CriminalTagsFoundWindow\n  gridground\n    WindowTitleText: A rare find!\n    TitleText: A criminal's tag: it joins the album.\n", output);
             string evidence = output.Split("window EvidenceWindow\n")[1].Split("window ")[0];
             string tags = output.Split("window CriminalTagsWindow\n")[1];
@@ -66,6 +70,9 @@ namespace Program.Tests
             Assert.DoesNotContain("gmstandartsectwoitm0", evidence);
             Assert.DoesNotContain("evidenceTag1", evidence);
             Assert.Contains("    evidenceCounterText: 1/5\n", evidence);
+            // its title shows over it; the Back beside it still takes its click (the criminal tags' album opens)
+            Assert.Contains("window MapInfoPopup\n  myMultilineBack\n  topLeft\n  myContentHolder\n    contentMinSize\n    myContent\n      myTitleHolder\n        Text: Evidence 1\n",
+                output.Split("window EvidenceWindow\n")[1].Split("window CriminalTagsWindow\n")[0]);
             Assert.Contains("    criminalTag0\n    criminalTagsCounterText: 1/5\n", tags);
             Assert.DoesNotContain("criminalTag1", tags);
         }
@@ -79,10 +86,11 @@ namespace Program.Tests
                 + "click MusicButton\nframes 30\nclick PlayButton#2\nframes 80\nscreen\nframes 80\nscreen\n"
                 + "click BiographyButton\nframes 30\nclick BiographyButton1\nframes 60\nscreen\nclick BackButton#2\nframes 60\n"
                 + "click FbiFilesButton\nframes 30\nclick FbiFilesButton2\nframes 30\nclick FbiFilesButton1\nframes 60\nclick RightButton\nframes 30\nscreen\n"
-                + "click BackButton#2\nframes 60\nclick CollectionButton\nframes 10\nscreen\n", out _);
+                + "click BackButton#2\nframes 60\nclick CollectionButton\nframes 10\nscreen\n"
+                + "click MusicButton\nframes 30\nclick PlayButton#2\nframes 30\nclick PauseButton\nframes 60\nscreen\nframes 60\nscreen\n", out _);
             // a screen a part: the main menu under the box is printed first
             string[] screens = output.Split("window MainMenuWindow\n");
-            Assert.Equal(8, screens.Length);
+            Assert.Equal(10, screens.Length);
             Assert.DoesNotMatch("%[A-Za-z0-9_?]+%", output);
             // the box takes the clicks meant for the menu beneath
             Assert.DoesNotContain("OptionsWindow", output);
@@ -104,6 +112,11 @@ namespace Program.Tests
             // the item found on a won level shows; the others stay locked away
             Assert.Contains("      gmextrasectwoitm1\n", screens[7]);
             Assert.DoesNotContain("gmextrasectwoitm2", screens[7]);
+            // Pause offers Play again and stops the track where it is: its time stands still
+            Assert.Contains("            composition_txt: Main theme\n            PlayButton\n", screens[8]);
+            string paused = Regex.Match(screens[8], "sound .*\n").Value;
+            Assert.Matches("^sound Lobby0 0\\.\\d+ s\n$", paused);
+            Assert.Contains(paused, screens[9]);
         }
     }
 }

@@ -1109,7 +1109,7 @@ namespace ni.game.based
             return texture.GetPixel((int)(uv.x * texture.width), (int)(uv.y * texture.height)).a > 0.01f;
         }
 
-        public void addOnHoverEnterDelegate(ActionCallback callback)
+        public virtual void addOnHoverEnterDelegate(ActionCallback callback)
         {
             myHoverEnterDelegate += callback;
         }

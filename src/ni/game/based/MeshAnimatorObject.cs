@@ -1,7 +1,9 @@
+using Audio;
 using ni.animation;
 using ni.animation.mesh;
 using ni.serialization;
 using ni.utils.str;
+using Tweening;
 using UnityEngine;
 
 namespace ni.game.based
@@ -35,6 +37,20 @@ namespace ni.game.based
             myResName = resName;
             myMeshAnimator = AnimatorRegistry.createFromResource<MeshAnimator>(resName);
             addChild(myMeshAnimator, Vector3.zero, false);
+        }
+
+        /// <summary>Given a hover delegate, the object takes the mouse as a button does: a box around its largest picture.</summary>
+        public override void addOnHoverEnterDelegate(ActionCallback callback)
+        {
+            base.addOnHoverEnterDelegate(callback);
+            if (getHoverCollider() == null && myMeshAnimator != null)
+            {
+                BoxCollider collider = ComponentUtils.getOrCreateComponent<BoxCollider>(this);
+                Bounds bounds = myMeshAnimator.calculateMaxAABB();
+                collider.center = bounds.center;
+                collider.size = new Vector3(bounds.size.x, bounds.size.y, 0f);
+                registerHoverCollider(collider);
+            }
         }
 
         public Str getResName()

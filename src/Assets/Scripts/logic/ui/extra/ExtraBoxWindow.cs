@@ -306,7 +306,7 @@ namespace rescueteam.ui.extra
             cancelUpdateMusicJob();
             updateMusicControls();
             GameContext.audioManager.setSongPosition(GameContext.audioManager.getSongPosition());
-            GameContext.audioManager.setPause(false);
+            GameContext.audioManager.setPause(true);
             myPlayedTrackID = -1;
             resetMusicItem(id, item);
         }
