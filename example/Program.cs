@@ -6,11 +6,15 @@
 //                   or of the overlay's GUI button so labelled); NAME#N: the Nth active object so named, in the order they
 //                   were made (PlayerButton#2: the second player of the change-player list)
 //   hover NAME      the mouse moved onto that point (no button pressed), as for click
+//   where NAME      prints the screen point where click NAME would press (NAME at X Y), nothing pressed
 //   drag NAME DX DY the left button pressed on the object as click finds it, moved by DX, DY screen points (y up) over a
 //                   few frames, and released (drag ControlButton -60 0: the options' volume slider to the left)
 //   key KEYCODE     a key pressed and released (UnityEngine.KeyCode names); KEY+KEY... holds the first ones the while (LeftControl+T)
 //   add TYPE [FIELD=NAME]  puts the MonoBehaviour of the game's so named (Tweening.TweenEditor) on a new GameObject, as a scene
 //                   holding it would, its public field FIELD (if given) set to the active object NAME (or its component of the field's type)
+//   import          runs the animation importer (AnimatorImporter.importAnimation, the Unity Editor's menu item): the TexturePacker
+//                   sources (*.json) under Assets/Resources/*/Animation become *MA.txt beside them, listed in Animation/meshAnimator.txt;
+//                   after the boot (frames 200): composites are made with the game's registry (example/README.md shows a source and what it writes)
 //   screen          prints the active windows (and context menus and info popups) and the names and texts of their visible children (not the
 //                   pictures they show, but the controls made of them; a ticked box says so),
 //                   then the panels on the canvas with the texts they show, then the debug overlays' labels and buttons,
@@ -19,6 +23,7 @@
 using System;
 using System.Globalization;
 using System.Reflection;
+using ni.animation;
 using ni.animation.mesh;
 using ni.game.based;
 using ni.game.based.text;
@@ -62,6 +67,11 @@ namespace RescueTeam
                     case "hover":
                         hover(argument);
                         break;
+                    case "where":
+                        Vector3? point = pointOf(argument);
+                        if (point != null)
+                            Console.WriteLine(argument + " at " + Mathf.RoundToInt(point.Value.x) + " " + Mathf.RoundToInt(point.Value.y));
+                        break;
                     case "drag":
                         string[] move = argument.Split(' ');
                         drag(string.Join(" ", move, 0, move.Length - 2), float.Parse(move[move.Length - 2], CultureInfo.InvariantCulture),
@@ -80,6 +90,9 @@ namespace RescueTeam
                         break;
                     case "add":
                         add(argument);
+                        break;
+                    case "import":
+                        AnimatorImporter.importAnimation(true);
                         break;
                     default:
                         Console.WriteLine("unknown command: " + line);

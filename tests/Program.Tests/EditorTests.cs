@@ -20,18 +20,22 @@ namespace Program.Tests
         ///     in the editor, with its rendering and fog of war windows. Its layers start frozen: the Layers window unfreezes
         ///     layer 0; the tree selected shows its properties, its rendering and fog of war, and its globals; it is moved (an
         ///     arrow), given fog of war with a second layer, and cloned (alt+arrow); the clone is deleted, the deletion undone
-        ///     (ctrl+Z), and the level saved. Reload asks once (yes reloads it); the tree moved again, Exit asks once whether to save
-        ///     (no) and goes to the level.
+        ///     (ctrl+Z), and the level saved. Ctrl+P makes the tree a composite, box. Reload asks once (yes reloads it); box, placed
+        ///     from the composite category (ctrl+click), is saved and found after a reload; the tree moved again, Exit asks once
+        ///     whether to save (no) and goes to the level.
         /// </summary>
         [Fact]
         public void LevelEditorMovesClonesDeletesUndoesAndSavesTheLevel()
         {
             string folder = DebugToolsTests.developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "1"));
+            const string placeBox = "click CategoriesDropDownList/DropdownButton\nclick CategoriesDropDownList/ItemButton1\nhover MA: thermometer\nkey LeftControl+Mouse0\n"
+                + "click SaveButton\nframes 200\nclick ReloadButton\nframes 30\nclick Action_button\nframes 200\nwhere MA: box\n";
             string screen = Host.run("frames 300\nclick StartButton\nframes 60\nkey F12\nframes 200\nclick ShowRenderingCheckbox\nclick ShowFowCheckbox\n"
                 + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton2\nclick layer0FreezeCheck\n"
-                + "click MA: tree\nkey RightArrow\nframes 5\nscreen\nclick AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton3\nscreen\n"
+                + "click MA: tree\nkey RightArrow\nframes 5\nscreen\nkey LeftControl+P\nframes 5\nclick TextField\nkey B\nkey O\nkey X\nkey Return\nclick Action_button\nframes 30\n"
+                + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton3\nscreen\n"
                 + "click EnableFOWCheckbox\nclick AddFOWLayerButton\nkey LeftAlt+RightArrow\nkey Delete\nkey LeftControl+Z\nframes 200\nclick SaveButton\nframes 200\nscreen\n"
-                + "click ReloadButton\nframes 30\nscreen\nclick Action_button\nframes 200\nclick MA: tree\nkey RightArrow\nframes 5\nclick ExitButton\nframes 30\nscreen\nclick Cancel_button\nframes 200\nscreen\n", folder: folder);
+                + "click ReloadButton\nframes 30\nscreen\nclick Action_button\nframes 200\n" + placeBox + "click MA: tree\nkey RightArrow\nframes 5\nclick ExitButton\nframes 30\nscreen\nclick Cancel_button\nframes 200\nscreen\n", folder: folder);
             string level = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Common/Data/Levels/level001.txt"));
             Directory.Delete(folder, true);
 
@@ -47,39 +51,47 @@ namespace Program.Tests
             Assert.DoesNotContain("window LevelEditorWindow2\n", confirmations[2]);
             Assert.Equal(new[] { "3.01", "3.11" }, Regex.Matches(level, "\"name\": \"tree\"(?s:.*?)\"x\": ([0-9.]+)").Select(m => m.Groups[1].Value));
             Assert.Equal(4, Regex.Matches(level, "\"alphas\": ").Count);
+            Assert.Contains("MA: box at ", screen);
+            Assert.Contains("\"name\": \"box\"", level);
         }
 
         /// <summary>
-        ///     In debug mode Shift+F12 opens the mesh-animator editor over the main menu. The tree, named in its new object's field,
-        ///     becomes a part of a new object; the sequences panel (its button on the properties' panel, that button on the main
-        ///     panel) adds a sequence; the object, named tree2, is saved (the importer lists it in meshAnimator.txt). After a
-        ///     restart the editor loads tree2 with its part (the layers panel) and both sequences.
+        ///     In debug mode Shift+F12 opens the mesh-animator editor in an empty scene, the main menu gone. The tree, named in its new
+        ///     object's field, becomes a part of a new object; from the library the editor's lists offer (category level, its first
+        ///     item: the crate) a ctrl+click adds a second part; the sequences panel (its button on the properties' panel, that button on
+        ///     the main panel) adds a sequence; the object is saved under the name the field holds, tree (the importer lists it in
+        ///     meshAnimator.txt). After a restart level 1 starts with that tree, made of the plain tree and the crate, and the editor
+        ///     opened from the level loads tree with both parts (the layers panel) and both sequences.
         /// </summary>
         [Fact]
-        public void MeshAnimatorEditorOpensFromItsShortcutAndSavesAPartAndASequenceThatLoadAfterARestart()
+        public void MeshAnimatorEditorAddsAPartFromItsListsAndSavesUnderTheFilledInNameThatLevelOneAndTheEditorLoadAfterARestart()
         {
             string folder = DebugToolsTests.developerCopy(("DebugMode", "true"));
-            string loadObject(string name) => "click NewObjectNameInputField\n" + string.Concat(Enumerable.Repeat("key Backspace\n", 9))
-                + string.Concat(name.Select(c => "key " + (char.IsDigit(c) ? "Alpha" + c : char.ToUpperInvariant(c).ToString()) + "\n")) + "key Return\nclick NewObjectButton\nframes 30\n";
-            const string openEditor = "frames 200\nclick CreatePlayer_button\nframes 30\nkey LeftShift+F12\nframes 30\n";
-            string saved = Host.run(openEditor + loadObject("tree") + "click ShowPropertiesButton\nframes 5\nclick SequencesButton\nframes 5\nclick NewSequenceButton\nframes 5\n"
-                + "click NewObjectNameInputField\nkey Alpha2\nkey Return\nclick SaveButton\nframes 30\nscreen\n", folder: folder);
+            const string loadTree = "key LeftShift+F12\nframes 150\nclick NewObjectNameInputField\n" + "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey Backspace\n"
+                + "key Backspace\nkey Backspace\nkey Backspace\nkey Backspace\nkey T\nkey R\nkey E\nkey E\nkey Return\nclick NewObjectButton\nframes 30\n";
+            string saved = Host.run("frames 200\nclick CreatePlayer_button\nframes 30\n" + loadTree + "click LibraryButton\nclick CategoriesDropDownList/DropdownButton\n"
+                + "click CategoriesDropDownList/ItemButton1\nclick ObjectsDropDownList/DropdownButton\nclick ObjectsDropDownList/ItemButton0\nhover ObjectEditorCanvas\nkey LeftControl+Mouse0\n"
+                + "click ShowPropertiesButton\nframes 5\nclick SequencesButton\nframes 5\nclick NewSequenceButton\nframes 5\nclick SaveButton\nframes 30\nscreen\n", folder: folder);
             string animation = Path.Combine(folder, "Assets/Resources/Common/Animation/");
             string registry = File.ReadAllText(animation + "meshAnimator.txt");
-            string tree2 = File.ReadAllText(animation + "custom/tree2MA.txt");
-            string loaded = Host.run(openEditor + loadObject("tree2") + "click LayersButton\nframes 5\nscreen\n", folder: folder);
+            string tree = File.ReadAllText(animation + "custom/treeMA.txt");
+            string loaded = Host.run(LevelTests.ToLevel + "click StartButton\nframes 60\nscreen\n" + loadTree + "click LayersButton\nframes 5\nscreen\n", folder: folder);
             Directory.Delete(folder, true);
 
+            Assert.DoesNotContain("window MainMenuWindow\n", saved);
             Assert.Contains("window SequencesWindow\n", saved);
             Assert.Contains("ItemText: newSequence\n", saved);
-            Assert.Contains("\"Animation/custom/tree2\"", registry);
-            Assert.Contains("\"object\": \"tree\"", tree2);
-            Assert.Contains("\"name\": \"newSequence/0\"", tree2);
+            Assert.Contains("\"Animation/custom/tree\"", registry);
+            Assert.Contains("\"object\": \"tree\"", tree);
+            Assert.Contains("\"object\": \"crate\"", tree);
+            Assert.Contains("\"name\": \"newSequence/0\"", tree);
+            Assert.Contains("LevelNumberText: Level 1\n", loaded);
             string sequences = loaded.Substring(loaded.IndexOf("window SequencesWindow\n"));
             Assert.Contains("ItemText: idle0\n", sequences);
             Assert.Contains("ItemText: newSequence\n", sequences);
             string layers = loaded.Substring(loaded.IndexOf("window LayersWindow\n"));
             Assert.Contains("ItemText: tree\n", layers);
+            Assert.Contains("ItemText: crate\n", layers);
         }
 
         [Fact]
@@ -149,18 +161,22 @@ namespace Program.Tests
 
         /// <summary>
         ///     The tween bench put on a new GameObject of the scene, a panel of the main menu its cube: its buttons laid out in rows,
-        ///     "add current to chain" pressed counts one tween in its chain, and "play current tween" pressed plays the tween on the
-        ///     panel to its end.
+        ///     "add current to chain" pressed counts one tween in its chain, and "play current tween" pressed moves the panel to
+        ///     the right while the tween plays.
         /// </summary>
         [Fact]
         public void TweenBenchOnAGameObjectTakesItsButtonPressesAndPlaysItsTween()
         {
-            string[] screens = Host.run("frames 200\nadd Tweening.TweenEditor cube=MA: panel\nframes 1\nscreen\nclick add current to chain\nclick play current tween\nframes 130\nscreen\n")
-                .Split("label Current Chain Length: ");
+            string output = Host.run("frames 200\nadd Tweening.TweenEditor cube=MA: panel\nframes 1\nscreen\nclick add current to chain\nclick play current tween\n"
+                + "frames 30\nwhere MA: panel\nframes 30\nwhere MA: panel\nframes 100\nscreen\n");
+            string[] screens = output.Split("label Current Chain Length: ");
             Assert.Equal(3, screens.Length);
             Assert.Contains("button play current tween\n", screens[1]);
             Assert.StartsWith("0\n", screens[1]);
             Assert.StartsWith("1\n", screens[2]);
+            int[] x = Regex.Matches(output, "MA: panel at (-?[0-9]+) ").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Equal(2, x.Length);
+            Assert.True(x[1] > x[0]);
         }
     }
 }

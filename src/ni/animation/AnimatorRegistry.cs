@@ -26,6 +26,7 @@ namespace ni.animation
 
         private static readonly List<string> myDataFiles = new List<string>();
         private static readonly KeyValueMap<Str, JsonSerializer> myObjects = new KeyValueMap<Str, JsonSerializer>();
+        private static readonly KeyValueMap<Str, JsonSerializer> myPlainObjects = new KeyValueMap<Str, JsonSerializer>();
         private static readonly KeyValueMap<Str, string> myCategories = new KeyValueMap<Str, string>();
         private static readonly Dictionary<string, string> myCategoryOverrides = new Dictionary<string, string>();
         private static readonly Dictionary<string, int> myFPSOverrides = new Dictionary<string, int>();
@@ -81,7 +82,7 @@ namespace ni.animation
             }
         }
 
-        /// <summary>Registers an object under its name (or the given one).</summary>
+        /// <summary>Registers an object under its name (or the given one); a composite saved under the name of a plain object takes its place, the plain one stays for the parts.</summary>
         /// <param name="fromImport">The object comes from the importer, whose objects keep their category under "t"; editors write "category".</param>
         public static void registerNewObject(JsonSerializer objectJson, Str name = null, bool fromImport = true)
         {
@@ -90,6 +91,10 @@ namespace ni.animation
                 name = objectJson.getStr("name");
             }
             myObjects.set(name, objectJson);
+            if (!objectJson.getBool("composite"))
+            {
+                myPlainObjects.set(name, objectJson);
+            }
             myCategories.set(name, objectJson.getString(fromImport ? "t" : "category", ""));
         }
 
@@ -103,9 +108,10 @@ namespace ni.animation
         /// <param name="gameplayTime">It plays in game time, which the game's pause stops, rather than in real time.</param>
         /// <param name="paused">It shows its first frame and stands still until played.</param>
         /// <param name="callOnCreate">The object's onCreated runs once its data is read.</param>
-        public static T createFromResource<T>(Str name, bool gameplayTime = false, bool paused = false, Type type = null, bool callOnCreate = true) where T : BaseObject
+        /// <param name="part">It is a composite's part: made from the plain object of that name, not from a composite that took the name.</param>
+        public static T createFromResource<T>(Str name, bool gameplayTime = false, bool paused = false, Type type = null, bool callOnCreate = true, bool part = false) where T : BaseObject
         {
-            JsonSerializer objectJson = getJson(name);
+            JsonSerializer objectJson = (part ? myPlainObjects.get(name) : null) ?? getJson(name);
             if (objectJson == null)
             {
                 throw new LoadException("Unknown animator object: " + name);

@@ -79,6 +79,7 @@ namespace ni.animation.mesh
         public override void unSerialize(JsonSerializer serializer)
         {
             setName(serializer.getStr("name"));
+            getEntity().GetComponent<NameComponent>(NameComponent.index).Name = myName;
 
             if (!Str.isNullOrEmpty(serializer.getStr("class")) && !Str.isNullOrEmpty(myName))
             {
@@ -115,7 +116,7 @@ namespace ni.animation.mesh
             for (int i = 0; parts != null && i < parts.size(); i++)
             {
                 JsonSerializer part = parts.getItem(i);
-                BaseObject partObject = AnimatorRegistry.createFromResource(part.getStr("object"));
+                BaseObject partObject = AnimatorRegistry.createFromResource<BaseObject>(part.getStr("object"), false, false, null, true, true);
                 addPart(part.getStr("name"), partObject, Vector3.zero, part.getEnum<PartTypeEnum>("type"), true);
             }
 

@@ -565,9 +565,18 @@ namespace App
             GameContext.shortcutManager.registerShortcutAction(strShortcutEditorOpenMeshAnimatorEditor, new ActionCallback(delegate
             {
                 GameContext.getApp().showDebugStats(false);
-                OpenMeshAnimatorEditor();
                 GameContext.setMeshEditorMode(true);
-                GameContext.windowManager.openWindow<EditorWindows.MeshAnimatorEditorWindow>(str_DataWindows_MeshAnimatorEditorWindow, WindowType.HUD);
+                GameContext.jobProcessor.Schedule(500, delegate
+                {
+                    IListenerHolder holder = null;
+                    holder = GameContext.eventRouter.registerListener<SceneLoadedEvent>(delegate
+                    {
+                        holder.unlisten();
+                        OpenMeshAnimatorEditor();
+                        GameContext.windowManager.openWindow<EditorWindows.MeshAnimatorEditorWindow>(str_DataWindows_MeshAnimatorEditorWindow, WindowType.HUD);
+                    });
+                    GameContext.levelManager.loadLevelOrWindow(Str.create("Data/Windows/Empty"));
+                }, "edit mesh animator");
             }), new BoolFunc(delegate
             {
                 return !GameContext.isEditorMode() && !GameContext.isMeshEditorMode();
