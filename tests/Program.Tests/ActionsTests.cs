@@ -55,7 +55,9 @@ namespace Program.Tests
                 + "{ \"action\": \"repeater\", \"levelString\": \"waves\", \"var\": \"probe\", \"actions\": [{ \"action\": \"delay\", \"time\": 10 }] }, " + food + ",\n"
                 + "{ \"action\": \"forceMoveToDot\", \"selfTarget\": true, \"xOffset\": 1 }, " + food + ",\n"
                 + "{ \"action\": \"processActionsForObject\", \"role\": \"worker\", \"actions\": [{ \"action\": \"sendWorker\" }] }, " + food + ",\n"
-                + "{ \"action\": \"processActionsForObject\", \"role\": \"crate\", \"actions\": [{ \"action\": \"pushDestroy\" }] }, " + food + "\n"
+                + "{ \"action\": \"popCreateObject\", \"meshName\": \"crate\" }, " + food + ",\n"
+                + "{ \"action\": \"processActionsForObject\", \"role\": \"crate\", \"actions\": [{ \"action\": \"pushDestroy\" }] }, " + food + ",\n"
+                + "{ \"action\": \"popCreateObject\", \"meshName\": \"tree\" }, " + food + "\n"
                 + "] }] }", new UTF8Encoding(true));
             string level = data + "Levels/level001.txt";
             File.WriteAllText(level, File.ReadAllText(level).Replace("{ \"type\": \"meshAnimator\", \"name\": \"tree\", \"x\": 3, \"y\": -1,",
@@ -63,9 +65,12 @@ namespace Program.Tests
             string levelData = data + "Levels/level001_data.txt";
             File.WriteAllText(levelData, File.ReadAllText(levelData).Replace("\"strings\": { ", "\"strings\": { \"waves\": \"probe+2\", "), new UTF8Encoding(true));
 
-            string screen = Host.run(LevelTests.ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nclick LevelBorder\nframes 240\nscreen\n", folder: folder);
-            // the worker (no work asked) sent, the crate put back in the pool, the farm moved: each action once, six food
-            Assert.Contains("window LevelStatusPanel\n  gridground\n    LevelNumberText: Level 1\n    workers: 1|1\n    resourceIcon0\n    resourceText0: 0\n    resourceIcon1\n    resourceText1: 6\n", screen);
+            string[] screens = Host.run(LevelTests.ToLevel + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nclick LevelBorder\nframes 240\nscreen\n"
+                + "click MA: tree#3\nframes 30\nscreen\n", folder: folder).Split("window LevelStatusPanel\n");
+            // the worker (no work asked) sent, both crates (the level's, one made) put back in the pool, the farm moved: each action once, eight food
+            Assert.StartsWith("  gridground\n    LevelNumberText: Level 1\n    workers: 1|1\n    resourceIcon0\n    resourceText0: 0\n    resourceIcon1\n    resourceText1: 8\n", screens[1]);
+            // the tree made at the farm, clicked, sends the worker to it
+            Assert.StartsWith("  gridground\n    LevelNumberText: Level 1\n    workers: 0|1\n", screens[2]);
         }
 
         [Fact]

@@ -62,6 +62,7 @@ namespace Program.Tests
             Assert.Contains("label Gameplay speed: 1.05\n", screens[2]);
             Assert.Contains("button Next\n", screens[2]);
             Assert.Contains("LevelNumberText: Level 2\n", screens[3]);
+            Assert.DoesNotContain("window LevelWinPopup", screens[3]);
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace Program.Tests
                 + "click StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\nclick LevelBorder\nframes 60\nscreen\n"
                 + "click MA: tree\nframes 600\nscreen\nclick NextComicsButton\nframes 30\nscreen\nclick NextComicsButton\nframes 60\nscreen\n"
                 + "click NextButton\nframes 300\nclick PlayLevelButton2\nframes 60\nscreen\nframes 400\nscreen\nclick StartButton\nframes 60\nclick LevelBorder\nframes 60\nscreen\n"
-                + "frames 150\nscreen\nclick BonusButton1\nframes 60\nscreen\nframes 600\nscreen\nclick MA: tree\nframes 60\nscreen\n");
+                + "frames 150\nscreen\nclick BonusButton1\nframes 90\nscreen\nframes 210\nclick BonusButton1\nframes 360\nscreen\nclick MA: tree\nframes 60\nscreen\n");
             int briefing = output.IndexOf("window UIWindowBriefing\n");
             string[] screens = output.Substring(0, briefing).Split("window LevelMainUIWindow\n");
             Assert.Equal(9, screens.Length);
@@ -48,14 +48,20 @@ namespace Program.Tests
             Assert.Equal(7, next.Length);
             Assert.Contains("window ComicsWindow\n  gridground\n    BackScreen\n    ComicsText: Two trees fell across the road: bring both home.\n", next[0]);
             Assert.Contains("window LevelStartWindow\n  gridground\n    Title: Level 2\n", next[1]);
-            // its HUD booster button is dark until the 3 s its start value gives are played, then a click starts the booster for its 10 s
+            // its HUD booster button is dark until the 3 s its start value gives are played, then a click starts the booster for its 10 s:
+            // the button goes dark, the booster shows active with its time counting down, the logs lying on the level come home as wood
             const string running = "  LevelBoostersPanel\n    gridground\n      ResourceComponent0\n        Icon\n        Amount: 1\n";
             Assert.Contains("        BonusButtonDark1\n", next[2]);
             Assert.DoesNotContain("        BonusButton1\n", next[2]);
             Assert.Contains("        BonusButton1\n", next[3]);
             Assert.DoesNotContain(running, next[3]);
             Assert.Contains(running, next[4]);
+            Assert.Contains("        BonusButtonDark1\n        BonusActive1\n        BonusTimerBack1\n          TimerText1: 9\n", next[4]);
+            Assert.Contains("        Text: The scattered resources gathered at once\n", next[4]);
+            Assert.Contains("      resourceText0: 1\n", next[4]);
+            // a second click is refused: the booster ends in its 10 s, and its button stays dark
             Assert.DoesNotContain(running, next[5]);
+            Assert.Contains("        BonusButtonDark1\n      BonusMultilineProgress1\n", next[5]);
             // a tree hovered and clicked (its selector no longer one destroyed with level 1) sends the worker
             Assert.Contains("      workers: 0|1\n", next[6]);
         }

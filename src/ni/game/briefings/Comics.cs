@@ -59,6 +59,7 @@ namespace ni.game.briefings
             myCurrentFrame = 0;
             myWindow = GameContext.windowManager.openWindow<ComicsWindow>(str_DataWindows_Comics, WindowType.Popup);
             myWindow.currentComics = this;
+            myWindow.addDestroyHandler(stopTimer);
             showFrame();
         }
 

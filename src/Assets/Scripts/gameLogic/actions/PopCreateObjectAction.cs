@@ -55,6 +55,9 @@ namespace ni.game.logic.actions
                     pf.z = pf.z - 0.005f;
                     pf.ApplyTransform();
                     e.WithComponent(GameContext.entityEngine.getComponentKey<BlackboardComponent>());
+                    DotComponent dotComponent = e.GetComponent<DotComponent>((ComponentKey)GameContext.entityEngine.getComponentKey<DotComponent>());
+                    dotComponent.Reset();
+                    dotComponent.AddGlobalDotsByOwner(myResName);
                     e.GetComponent<NameComponent>(NameComponent.index).SetNameComponentData(myObjName);
                     GameContext.gameObjectDescriptorManager.bindEntity(e);
                     complete.Invoke();

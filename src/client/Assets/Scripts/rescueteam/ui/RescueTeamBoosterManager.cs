@@ -373,6 +373,9 @@ namespace rescueteam.ui
 				{
 					if (isBonusButtonAvailable(b))
 					{
+						setBonusButtonAvailable(boosterButtonIndex, false);
+						setBoosterActive(boosterButtonIndex, true);
+						restartBonusTimer(boosterButtonIndex, myRescueTeamLevel.getBoosterTimeInMilliseconds(boosterName));
 						GameContext.eventRouter.fireEvent(new BoosterEvent(boosterName, true, true));
 					}
 				};
@@ -459,6 +462,11 @@ namespace rescueteam.ui
 				                                                         	if (time >= 0)
 				                                                         	{
 				                                                         		myBonusTimers[index].setText("" + time);
+				                                                         	}
+				                                                         	if (time == 0)
+				                                                         	{
+				                                                         		GameContext.gameplayProcessor.Cancel(myBonusTimerJobs[index]);
+				                                                         		setBoosterActive(index, false);
 				                                                         	}
 				                                                         },
 				                                                   "UpdateBoosterTimerJob" + index, true, 0);

@@ -51,7 +51,7 @@ namespace rescueteam.logic.features
 
             if (checkAllConditions(entity))
             {
-                List<ForwardingEntity> entities = GameContext.gameObjectDescriptorManager.getEntitiesWithRole(myTargerRole);
+                List<ForwardingEntity> entities = new List<ForwardingEntity>(GameContext.gameObjectDescriptorManager.getEntitiesWithRole(myTargerRole));
 
                 if (entities == null || entities.Count == 0)
                 {
