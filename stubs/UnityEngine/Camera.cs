@@ -5,18 +5,18 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private static readonly List<Camera> ourCameras = new List<Camera>();
+        private static readonly List<Camera> myCameras = new List<Camera>();
         private float myAspect = -1f;
 
-        public Camera() { ourCameras.Add(this); }
+        public Camera() { myCameras.Add(this); }
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main
         {
             get
             {
-                ourCameras.RemoveAll(c => c.myDestroyed);
-                foreach (Camera c in ourCameras)
+                myCameras.RemoveAll(c => c.myDestroyed);
+                foreach (Camera c in myCameras)
                     if (c.isActiveAndEnabled && c.gameObject.tag == "MainCamera")
                         return c;
                 return null;
@@ -77,7 +77,7 @@ namespace UnityEngine
 
         internal override void release()
         {
-            ourCameras.Remove(this);
+            myCameras.Remove(this);
             base.release();
         }
     }

@@ -8,7 +8,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         /// <summary>Every GameObject, in creation order (for Find and FindObjectsOfType; the player loop drops destroyed ones).</summary>
-        internal static readonly List<GameObject> ourAll = new List<GameObject>();
+        internal static readonly List<GameObject> myAll = new List<GameObject>();
 
         internal readonly List<Component> myComponents = new List<Component>();
         private Transform myTransform;
@@ -27,7 +27,7 @@ namespace UnityEngine
             myTransform = new Transform();
             myTransform.myGameObject = this;
             myComponents.Add(myTransform);
-            ourAll.Add(this);
+            myAll.Add(this);
         }
 
         public Transform transform => myTransform;
@@ -76,7 +76,7 @@ namespace UnityEngine
             myComponents.Add(c);
             if (c is MonoBehaviour mb)
             {
-                MonoBehaviour.ourAll.Add(mb);
+                MonoBehaviour.myAll.Add(mb);
                 if (activeInHierarchy)
                     mb.activeChanged(true);
             }
@@ -128,7 +128,7 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             string[] path = name.Trim('/').Split('/');
-            foreach (GameObject go in ourAll)
+            foreach (GameObject go in myAll)
             {
                 if (go.myDestroyed || !go.activeInHierarchy)
                     continue;

@@ -5,15 +5,15 @@ namespace UnityEngine
 {
     public static class Input
     {
-        private static readonly HashSet<KeyCode> ourHeld = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> ourDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> ourUp = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> myHeld = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> myDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> myUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static bool GetKey(KeyCode key) => ourHeld.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => ourDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => ourUp.Contains(key);
+        public static bool GetKey(KeyCode key) => myHeld.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => myDown.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => myUp.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
@@ -25,22 +25,22 @@ namespace UnityEngine
         /// <summary>A key (or a mouse button: KeyCode.Mouse0...) goes down.</summary>
         public static void Press(KeyCode key)
         {
-            if (ourHeld.Add(key))
-                ourDown.Add(key);
+            if (myHeld.Add(key))
+                myDown.Add(key);
         }
 
         public static void Release(KeyCode key)
         {
-            if (ourHeld.Remove(key))
-                ourUp.Add(key);
+            if (myHeld.Remove(key))
+                myUp.Add(key);
         }
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
         internal static void endFrame()
         {
-            ourDown.Clear();
-            ourUp.Clear();
+            myDown.Clear();
+            myUp.Clear();
         }
     }
 }

@@ -21,12 +21,12 @@ namespace UnityEngine
             return new JsonSerializerOptions { IncludeFields = true, WriteIndented = pretty, TypeInfoResolver = resolver };
         }
 
-        private static readonly JsonSerializerOptions ourCompact = Options(false);
-        private static readonly JsonSerializerOptions ourPretty = Options(true);
+        private static readonly JsonSerializerOptions myCompact = Options(false);
+        private static readonly JsonSerializerOptions myPretty = Options(true);
 
         public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? ourPretty : ourCompact);
+            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? myPretty : myCompact);
 
-        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, ourCompact);
+        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, myCompact);
     }
 }

@@ -3,12 +3,12 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        private static readonly string[] ourNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+        private static readonly string[] myNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
 
         /// <summary>The layer's number, -1 for a name no layer has.</summary>
         public static int NameToLayer(string layerName)
         {
-            return System.Array.IndexOf(ourNames, layerName);
+            return System.Array.IndexOf(myNames, layerName);
         }
     }
 }

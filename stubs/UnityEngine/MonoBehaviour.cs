@@ -8,8 +8,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         /// <summary>Every behaviour, in the order they were added (the player loop drops destroyed ones).</summary>
-        internal static readonly List<MonoBehaviour> ourAll = new List<MonoBehaviour>();
-        private static readonly Dictionary<(Type, string), MethodInfo> ourMessages = new Dictionary<(Type, string), MethodInfo>();
+        internal static readonly List<MonoBehaviour> myAll = new List<MonoBehaviour>();
+        private static readonly Dictionary<(Type, string), MethodInfo> myMessages = new Dictionary<(Type, string), MethodInfo>();
 
         internal bool myAwoken;
         internal bool myStarted;
@@ -19,11 +19,11 @@ namespace UnityEngine
         internal void send(string message)
         {
             Type type = GetType();
-            if (!ourMessages.TryGetValue((type, message), out MethodInfo method))
+            if (!myMessages.TryGetValue((type, message), out MethodInfo method))
             {
                 for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
                     method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                ourMessages[(type, message)] = method;
+                myMessages[(type, message)] = method;
             }
             if (method == null)
                 return;

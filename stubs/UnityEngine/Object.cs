@@ -6,8 +6,8 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int ourNextId;
-        private readonly int myInstanceId = ++ourNextId;
+        private static int myNextId;
+        private readonly int myInstanceId = ++myNextId;
         private string myName = "";
         internal bool myDestroyed;
 
@@ -51,7 +51,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
-            foreach (GameObject go in GameObject.ourAll)
+            foreach (GameObject go in GameObject.myAll)
                 if (!go.myDestroyed && go.activeInHierarchy)
                     foreach (Component c in go.myComponents)
                         if (type.IsInstanceOfType(c))

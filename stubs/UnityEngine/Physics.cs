@@ -30,7 +30,7 @@ namespace UnityEngine
         private static List<RaycastHit> all(Ray ray, float maxDistance, int layerMask)
         {
             var hits = new List<RaycastHit>();
-            foreach (GameObject go in GameObject.ourAll)
+            foreach (GameObject go in GameObject.myAll)
             {
                 if (go.myDestroyed || (layerMask & (1 << go.layer)) == 0 || !go.activeInHierarchy)
                     continue;

@@ -5,16 +5,16 @@ namespace UnityEngine
 {
     public static class PlayerLoop
     {
-        private static readonly List<(Object obj, float time)> ourDestroys = new List<(Object, float)>();
+        private static readonly List<(Object obj, float time)> myDestroys = new List<(Object, float)>();
 
-        internal static void destroyLater(Object obj, float delay) => ourDestroys.Add((obj, Time.time + delay));
+        internal static void destroyLater(Object obj, float delay) => myDestroys.Add((obj, Time.time + delay));
 
         /// <summary>One frame: time advances (the sounds playing too), Start for new behaviours, Update, LateUpdate, OnGUI, then the destroys due and the end of the frame's input.</summary>
         public static void Frame(float deltaTime)
         {
             Time.advance(deltaTime);
             AudioSource.advance(deltaTime);
-            MonoBehaviour[] all = MonoBehaviour.ourAll.ToArray();
+            MonoBehaviour[] all = MonoBehaviour.myAll.ToArray();
             foreach (MonoBehaviour mb in all)
                 if (!mb.myStarted && mb.myAwoken && !mb.myDestroyed && mb.isActiveAndEnabled)
                 {
@@ -26,15 +26,15 @@ namespace UnityEngine
             guiLabels.Clear();
             guiButtons.Clear();
             send(all, "OnGUI", GUILayout.begin);
-            for (int i = 0; i < ourDestroys.Count; i++)
-                if (ourDestroys[i].time <= Time.time)
+            for (int i = 0; i < myDestroys.Count; i++)
+                if (myDestroys[i].time <= Time.time)
                 {
-                    Object obj = ourDestroys[i].obj;
-                    ourDestroys.RemoveAt(i--);
+                    Object obj = myDestroys[i].obj;
+                    myDestroys.RemoveAt(i--);
                     Object.DestroyImmediate(obj);
                 }
-            MonoBehaviour.ourAll.RemoveAll(mb => mb.myDestroyed);
-            GameObject.ourAll.RemoveAll(go => go.myDestroyed);
+            MonoBehaviour.myAll.RemoveAll(mb => mb.myDestroyed);
+            GameObject.myAll.RemoveAll(go => go.myDestroyed);
             Input.endFrame();
         }
 
@@ -58,8 +58,8 @@ namespace UnityEngine
         /// <summary>The player closes: OnApplicationQuit, then every object goes with its OnDisable/OnDestroy.</summary>
         public static void Quit()
         {
-            send(MonoBehaviour.ourAll.ToArray(), "OnApplicationQuit");
-            foreach (GameObject go in GameObject.ourAll.ToArray())
+            send(MonoBehaviour.myAll.ToArray(), "OnApplicationQuit");
+            foreach (GameObject go in GameObject.myAll.ToArray())
                 if (go.transform.parent == null)
                     Object.DestroyImmediate(go);
         }

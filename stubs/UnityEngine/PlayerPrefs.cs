@@ -5,9 +5,9 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, int> ourInts = new Dictionary<string, int>();
+        private static readonly Dictionary<string, int> myInts = new Dictionary<string, int>();
 
-        public static int GetInt(string key, int defaultValue = 0) => ourInts.TryGetValue(key, out int v) ? v : defaultValue;
-        public static void SetInt(string key, int value) => ourInts[key] = value;
+        public static int GetInt(string key, int defaultValue = 0) => myInts.TryGetValue(key, out int v) ? v : defaultValue;
+        public static void SetInt(string key, int value) => myInts[key] = value;
     }
 }

@@ -28,7 +28,7 @@ namespace UnityEngine
                 if (doc.cls == "GameObject")
                 {
                     var go = new GameObject(field(doc.fields, "m_Name"));
-                    GameObject.ourAll.Remove(go);
+                    GameObject.myAll.Remove(go);
                     go.SetActive(field(doc.fields, "m_IsActive") != "0");
                     objects[doc.id] = go;
                 }

@@ -3,10 +3,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random ourRandom = new System.Random();
+        private static readonly System.Random myRandom = new System.Random();
 
         /// <summary>In [0, 1].</summary>
-        public static float value => (float)ourRandom.NextDouble();
+        public static float value => (float)myRandom.NextDouble();
         /// <summary>In [min, max].</summary>
         public static float Range(float min, float max) => min + (max - min) * value;
     }

@@ -10,13 +10,13 @@ namespace UnityEngine
     public static class Resources
     {
         private const string Root = "Assets/Resources";
-        private static readonly string[] ourTextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".yaml", ".html", ".htm", ".fnt" };
-        private static readonly string[] ourImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif" };
-        private static readonly string[] ourFontExtensions = { ".ttf", ".otf" };
-        private static readonly string[] ourAudioExtensions = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
+        private static readonly string[] myTextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".yaml", ".html", ".htm", ".fnt" };
+        private static readonly string[] myImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif" };
+        private static readonly string[] myFontExtensions = { ".ttf", ".otf" };
+        private static readonly string[] myAudioExtensions = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
         /// <summary>By file, and whether a sprite (an image file gives a Texture2D or a Sprite).</summary>
-        private static readonly Dictionary<(string, bool), WeakReference<Object>> ourLoaded = new Dictionary<(string, bool), WeakReference<Object>>();
-        private static Font ourArial;
+        private static readonly Dictionary<(string, bool), WeakReference<Object>> myLoaded = new Dictionary<(string, bool), WeakReference<Object>>();
+        private static Font myArial;
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path) => Load(path, typeof(Object));
@@ -56,25 +56,25 @@ namespace UnityEngine
         public static Object GetBuiltinResource(Type type, string path)
         {
             if (type == typeof(Font) && path == "Arial.ttf")
-                return ourArial ??= new Font("Arial");
+                return myArial ??= new Font("Arial");
             return null;
         }
 
         /// <summary>The asset is let go: a later Load reads it anew.</summary>
         public static void UnloadAsset(Object assetToUnload)
         {
-            foreach (var entry in ourLoaded.ToArray())
+            foreach (var entry in myLoaded.ToArray())
                 if (entry.Value.TryGetTarget(out Object o) && ReferenceEquals(o, assetToUnload))
-                    ourLoaded.Remove(entry.Key);
+                    myLoaded.Remove(entry.Key);
         }
 
         /// <summary>Lets go of the assets nothing holds any more.</summary>
         public static void UnloadUnusedAssets()
         {
             GC.Collect();
-            foreach (var entry in ourLoaded.ToArray())
+            foreach (var entry in myLoaded.ToArray())
                 if (!entry.Value.TryGetTarget(out Object o) || !o)
-                    ourLoaded.Remove(entry.Key);
+                    myLoaded.Remove(entry.Key);
         }
 
         /// <summary>The folder under Assets/Resources, matched without regard to case; null if there is none.</summary>
@@ -97,11 +97,11 @@ namespace UnityEngine
         private static Object loadFile(string file, Type type)
         {
             var key = (file, type == typeof(Sprite));
-            if (ourLoaded.TryGetValue(key, out var weak) && weak.TryGetTarget(out Object cached) && cached)
+            if (myLoaded.TryGetValue(key, out var weak) && weak.TryGetTarget(out Object cached) && cached)
                 return type.IsInstanceOfType(cached) ? cached : null;
             Object asset = read(file, type);
             if (asset != null)
-                ourLoaded[key] = new WeakReference<Object>(asset);
+                myLoaded[key] = new WeakReference<Object>(asset);
             return asset;
         }
 
@@ -109,7 +109,7 @@ namespace UnityEngine
         {
             string ext = Path.GetExtension(file).ToLowerInvariant();
             string name = Path.GetFileNameWithoutExtension(file);
-            if (ourImageExtensions.Contains(ext))
+            if (myImageExtensions.Contains(ext))
             {
                 if (type == typeof(Sprite))
                 {
@@ -118,11 +118,11 @@ namespace UnityEngine
                 }
                 return type.IsAssignableFrom(typeof(Texture2D)) ? Texture2D.fromFile(File.ReadAllBytes(file), name) : null;
             }
-            if (ourTextExtensions.Contains(ext) && type.IsAssignableFrom(typeof(TextAsset)))
+            if (myTextExtensions.Contains(ext) && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllBytes(file)) { name = name };
-            if (ourFontExtensions.Contains(ext) && type.IsAssignableFrom(typeof(Font)))
+            if (myFontExtensions.Contains(ext) && type.IsAssignableFrom(typeof(Font)))
                 return new Font(name);
-            if (ourAudioExtensions.Contains(ext) && type.IsAssignableFrom(typeof(AudioClip)))
+            if (myAudioExtensions.Contains(ext) && type.IsAssignableFrom(typeof(AudioClip)))
                 return AudioClip.fromFile(File.ReadAllBytes(file), name);
             if (ext == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
                 return PrefabAsset.read(file);

@@ -5,37 +5,37 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        private static readonly List<string> ourNames = new List<string> { null, "Main" };
-        private static readonly List<int> ourLoaded = new List<int> { 1 };
-        private static int ourActive = 1;
+        private static readonly List<string> myNames = new List<string> { null, "Main" };
+        private static readonly List<int> myLoaded = new List<int> { 1 };
+        private static int myActive = 1;
 
-        internal static string nameOf(int handle) => ourNames[handle];
-        internal static bool isLoaded(int handle) => ourLoaded.Contains(handle);
+        internal static string nameOf(int handle) => myNames[handle];
+        internal static bool isLoaded(int handle) => myLoaded.Contains(handle);
 
-        public static int sceneCount => ourLoaded.Count;
-        public static Scene GetSceneAt(int index) => new Scene(ourLoaded[index]);
-        public static Scene GetActiveScene() => new Scene(ourActive);
+        public static int sceneCount => myLoaded.Count;
+        public static Scene GetSceneAt(int index) => new Scene(myLoaded[index]);
+        public static Scene GetActiveScene() => new Scene(myActive);
 
         public static Scene GetSceneByName(string name)
         {
-            foreach (int handle in ourLoaded)
-                if (ourNames[handle] == name)
+            foreach (int handle in myLoaded)
+                if (myNames[handle] == name)
                     return new Scene(handle);
             return default;
         }
 
         public static Scene CreateScene(string sceneName)
         {
-            ourNames.Add(sceneName);
-            ourLoaded.Add(ourNames.Count - 1);
-            return new Scene(ourNames.Count - 1);
+            myNames.Add(sceneName);
+            myLoaded.Add(myNames.Count - 1);
+            return new Scene(myNames.Count - 1);
         }
 
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded)
                 return false;
-            ourActive = scene.handle;
+            myActive = scene.handle;
             return true;
         }
 
@@ -57,17 +57,17 @@ namespace UnityEngine.SceneManagement
         {
             if (!scene.isLoaded)
                 return;
-            if (ourLoaded.Count == 1)
+            if (myLoaded.Count == 1)
             {
                 Debug.LogError("Unloading the last loaded scene " + scene.name + " is not supported.");
                 return;
             }
-            foreach (GameObject go in GameObject.ourAll)
+            foreach (GameObject go in GameObject.myAll)
                 if (!go.myDestroyed && go.transform.parent == null && go.myScene == scene)
                     Object.Destroy(go);
-            ourLoaded.Remove(scene.handle);
-            if (ourActive == scene.handle)
-                ourActive = ourLoaded[0];
+            myLoaded.Remove(scene.handle);
+            if (myActive == scene.handle)
+                myActive = myLoaded[0];
         }
     }
 }
