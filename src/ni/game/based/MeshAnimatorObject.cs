@@ -45,12 +45,18 @@ namespace ni.game.based
             base.addOnHoverEnterDelegate(callback);
             if (getHoverCollider() == null && myMeshAnimator != null)
             {
-                BoxCollider collider = ComponentUtils.getOrCreateComponent<BoxCollider>(this);
-                Bounds bounds = myMeshAnimator.calculateMaxAABB();
-                collider.center = bounds.center;
-                collider.size = new Vector3(bounds.size.x, bounds.size.y, 0f);
-                registerHoverCollider(collider);
+                registerHoverBox();
             }
+        }
+
+        /// <summary>Registers a hover box around the animator's largest picture.</summary>
+        protected void registerHoverBox()
+        {
+            BoxCollider collider = ComponentUtils.getOrCreateComponent<BoxCollider>(this);
+            Bounds bounds = myMeshAnimator.calculateMaxAABB();
+            collider.center = bounds.center;
+            collider.size = new Vector3(bounds.size.x, bounds.size.y, 0f);
+            registerHoverCollider(collider);
         }
 
         public Str getResName()

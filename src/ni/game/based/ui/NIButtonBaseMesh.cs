@@ -50,11 +50,7 @@ namespace ni.game.based.ui
         public override void setMesh(Str resName)
         {
             base.setMesh(resName);
-            BoxCollider collider = ComponentUtils.getOrCreateComponent<BoxCollider>(this);
-            Bounds bounds = myMeshAnimator.calculateMaxAABB();
-            collider.center = bounds.center;
-            collider.size = new Vector3(bounds.size.x, bounds.size.y, 0f);
-            registerHoverCollider(collider);
+            registerHoverBox();
             setState(myState);
         }
 
