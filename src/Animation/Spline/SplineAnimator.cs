@@ -186,7 +186,7 @@ namespace ni.animation.mesh
                     }
                 }
 
-                keyPoint0 = myKeyPoints[f - 1];
+                keyPoint0 = myKeyPoints[Mathf.Max(f - 1, 0)];
                 keyPoint1 = myKeyPoints[f];
                 float pertime = (splineTime - keyPoint0.time) / (keyPoint1.time - keyPoint0.time);
 
