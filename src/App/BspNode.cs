@@ -152,11 +152,11 @@ namespace App
             {
                 //create one room. We find a random area between
                 // 1/2 * rect.width and rect.width - 2
-                int roomWidth = myRandom.randomNormal((int) myRect.width / 2, (int) myRect.width - 2);
-                int roomHeight = myRandom.randomNormal((int) myRect.height / 2, (int) myRect.height - 2);
+                int roomWidth = myRandom.randomNormal(Mathf.Max(1, (int) myRect.width / 2), Mathf.Max(1, (int) myRect.width - 2));
+                int roomHeight = myRandom.randomNormal(Mathf.Max(1, (int) myRect.height / 2), Mathf.Max(1, (int) myRect.height - 2));
 
-                int roomXOffset = myRandom.randomNormal(1, (int) myRect.width - roomWidth - 1);
-                int roomYOffset = myRandom.randomNormal(1, (int) myRect.height - roomHeight - 1);
+                int roomXOffset = myRandom.randomNormal(Mathf.Min(1, (int) myRect.width - roomWidth), Mathf.Max(Mathf.Min(1, (int) myRect.width - roomWidth), (int) myRect.width - roomWidth - 1));
+                int roomYOffset = myRandom.randomNormal(Mathf.Min(1, (int) myRect.height - roomHeight), Mathf.Max(Mathf.Min(1, (int) myRect.height - roomHeight), (int) myRect.height - roomHeight - 1));
                 myRoom = new Rect(myRect.x + roomXOffset, myRect.y + roomYOffset, roomWidth, roomHeight);
             }
         }
@@ -175,11 +175,11 @@ namespace App
             // random point in one room and another random point in another room
             Vector2
                 first = new Vector2(
-                    myRandom.randomNormal((int) leftCorridorBase.x + 1, (int) leftCorridorBase.xMax - 1),
-                    myRandom.randomNormal((int) leftCorridorBase.y + 1, (int) leftCorridorBase.yMax - 1)),
+                    myRandom.randomNormal(Mathf.Min((int) leftCorridorBase.x + 1, (int) leftCorridorBase.xMax - 1), (int) leftCorridorBase.xMax - 1),
+                    myRandom.randomNormal(Mathf.Min((int) leftCorridorBase.y + 1, (int) leftCorridorBase.yMax - 1), (int) leftCorridorBase.yMax - 1)),
                 second = new Vector2(
-                    myRandom.randomNormal((int) rightCorridorBase.x + 1, (int) rightCorridorBase.xMax - 1),
-                    myRandom.randomNormal((int) rightCorridorBase.y + 1, (int) rightCorridorBase.yMax - 1));
+                    myRandom.randomNormal(Mathf.Min((int) rightCorridorBase.x + 1, (int) rightCorridorBase.xMax - 1), (int) rightCorridorBase.xMax - 1),
+                    myRandom.randomNormal(Mathf.Min((int) rightCorridorBase.y + 1, (int) rightCorridorBase.yMax - 1), (int) rightCorridorBase.yMax - 1));
 
             if (first.x > second.x) // order coordinates
             {
