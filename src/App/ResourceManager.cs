@@ -50,12 +50,16 @@ namespace App
 
         public void UnloadSprite(Str resPath)
         {
+            ResourceHandle<Sprite> cached = TryGetCached<Sprite>(GameContext.locale.GetLocaleId(), resPath) ?? TryGetCached<Sprite>(myCommonLocaleRes, resPath);
             myResourceStub.SetType(typeof(Sprite));
             myResourceStub.SetPath(resPath);
             GameContext.locale.GetLocaleId().myPreloadedResources.Remove(myResourceStub);
             myCommonLocaleRes.myPreloadedResources.Remove(myResourceStub);
 
-            Resources.UnloadAsset(GetResource<Sprite>(resPath).GetObject());
+            if (cached != null)
+            {
+                Resources.UnloadAsset(cached.GetObject());
+            }
         }
 
 
