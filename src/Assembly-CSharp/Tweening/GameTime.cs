@@ -17,7 +17,7 @@ namespace Tweening {
         private static bool myPauseByLevelLogic;
         private static bool myPauseByPauseWindow;
         private static bool myPauseByCheatManager;
-        private static readonly DateTime epochStart = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
+        private static readonly DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         public static void SetRealtimeSinceStartup(float realtime) {
             myRealtimeSinceStartup = realtime;
