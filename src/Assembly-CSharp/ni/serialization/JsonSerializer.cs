@@ -44,7 +44,7 @@ namespace ni.serialization {
             if (value.GetType() != typeof(float) && NIMathUtils.TryParse(value.ToString(), out result))
                 add(key, result);
             else
-                add(key, (float) value);
+                add(key, Convert.ToSingle(value));
         }
 
         public JsonSerializer addObject(string key) {
