@@ -51,7 +51,7 @@ namespace EditorEvents
 					JsonSerializer subSerializer = array.getItem(i);
 					TextStyle fontStyle = new TextStyle();
 					fontStyle.unSerialize(subSerializer);
-					myFontStyles.Add(fontStyle.myName, fontStyle);
+					myFontStyles[fontStyle.myName] = fontStyle;
 				}
 			}
 		}
