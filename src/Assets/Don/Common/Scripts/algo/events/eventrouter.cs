@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace ni.events
 {
@@ -35,7 +36,8 @@ namespace ni.events
 			Type type = anEvent.GetType();
 			if (myChannels.ContainsKey(type))
 			{
-				((EventChannel<T>) myChannels[type]).fireEvent(anEvent);
+				object channel = myChannels[type];
+				channel.GetType().GetMethod("fireEvent", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { type }, null).Invoke(channel, new object[] { anEvent });
 			}
 		}
 
