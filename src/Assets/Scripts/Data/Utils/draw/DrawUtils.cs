@@ -116,6 +116,14 @@ namespace ni.utils.draw {
             Debug.DrawLine(points[1], points[2], color, duration);
             Debug.DrawLine(points[2], points[3], color, duration);
             Debug.DrawLine(points[3], points[0], color, duration);
+            Debug.DrawLine(points[4], points[5], color, duration);
+            Debug.DrawLine(points[5], points[6], color, duration);
+            Debug.DrawLine(points[6], points[7], color, duration);
+            Debug.DrawLine(points[7], points[4], color, duration);
+            Debug.DrawLine(points[0], points[4], color, duration);
+            Debug.DrawLine(points[1], points[5], color, duration);
+            Debug.DrawLine(points[2], points[6], color, duration);
+            Debug.DrawLine(points[3], points[7], color, duration);
         }
     
         public static void drawRect(Rect rect, Color color, float duration = 0.0f) {
