@@ -81,13 +81,15 @@ namespace EditorEvents2 {
             string[] lines = ReadLocalizationText().Split(new string[] {"\r\n"}, StringSplitOptions.None);
             string[] firstSplit = lines[0].Split('\t');
             List<Dictionary<Str, string>> locale_details_for_fill = new List<Dictionary<Str, string>>();
+            List<int> locale_columns = new List<int>();
             for (int i = 1; i < firstSplit.Length; i++) {
                 Str text = Str.create(firstSplit[i]);
                 ResourceCache locale = new ResourceCache(text);
-                if (!string.IsNullOrEmpty(text.String) && !myLocales.ContainsKey(locale)) {
+                if (!string.IsNullOrEmpty(text.String) && !myLocalesMap.ContainsKey(text)) {
                     Dictionary<Str, string> localeDetails = new Dictionary<Str, string>();
                     myLocales.Add(locale, localeDetails);
                     locale_details_for_fill.Add(localeDetails);
+                    locale_columns.Add(i);
                     myLocalesMap.Add(text, locale);
                 }
             }
@@ -100,12 +102,12 @@ namespace EditorEvents2 {
                         Logger m = GameContext.getLogger(LogLevel.core);
                         m?.log("red", "Дубликат ключа локализации: " + localeId);
                     } else {
-                        if (split.Length <= j + 1)
+                        if (split.Length <= locale_columns[j])
                         {
                             Debug.LogError("missing locale entry: " + localeId);
                             locale_details_for_fill[j].Add(localeId.toLower(), string.Empty);
                         } else
-                            locale_details_for_fill[j].Add(localeId.toLower(), split[j + 1]);
+                            locale_details_for_fill[j].Add(localeId.toLower(), split[locale_columns[j]]);
                     }
                 }
             }
