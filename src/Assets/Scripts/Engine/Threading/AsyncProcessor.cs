@@ -194,25 +194,23 @@ namespace Audio
       try
       {
         this.myQueueOperationsLock.Enter();
+        this.myJobsQueueLock.Enter();
         if (this.myQueueOperations != null)
         {
           this.myDeletedJobs.Clear();
           for (QueueNode<ScheduledJob> operation = this.myQueueOperations; operation != null; operation = operation.myNext)
           {
             ScheduledJob myJob = operation.myJob;
-            if (object.ReferenceEquals((object) operation, (object) myJob.myQueueOP))
+            if (operation.myIsCancel)
             {
-              if (operation.myIsCancel)
-              {
-                this.myJobsQueue.remove((IComparable) myJob);
-                this.myDeletedJobs.Add(myJob._id);
-              }
-              else if (!this.myDeletedJobs.Contains(myJob._id))
-              {
-                myJob.myStartTime = now;
-                myJob.myExecutionTime = now + myJob.myInTime;
-                this.myJobsQueue.add((object) myJob);
-              }
+              this.myJobsQueue.remove((IComparable) myJob);
+              this.myDeletedJobs.Add(myJob._id);
+            }
+            else if (object.ReferenceEquals((object) operation, (object) myJob.myQueueOP) && !this.myDeletedJobs.Contains(myJob._id))
+            {
+              myJob.myStartTime = now;
+              myJob.myExecutionTime = now + myJob.myInTime;
+              this.myJobsQueue.add((object) myJob);
             }
             this.ReleaseOperation(operation);
           }
@@ -221,6 +219,7 @@ namespace Audio
       }
       finally
       {
+        this.myJobsQueueLock.Exit();
         this.myQueueOperationsLock.Exit();
       }
       try
@@ -228,7 +227,8 @@ namespace Audio
         this.myJobsQueueLock.Enter();
         if (this.myJobsQueue.count() == 0)
         {
-          this.myJobsQueueLock.Wait();
+          if (this.myQueueOperations == null)
+            this.myJobsQueueLock.Wait();
         }
         else
         {
