@@ -115,7 +115,9 @@ namespace Audio
     private void PopJob()
     {
       if (this.myJobStack.Count > 0)
-        this.myCurrentJob = this.myJobStack.Pop();
+        this.myJobStack.Pop();
+      if (this.myJobStack.Count > 0)
+        this.myCurrentJob = this.myJobStack.Peek();
       else
         this.myCurrentJob = (ChainJob) null;
     }
