@@ -6,6 +6,7 @@ namespace Audio
   {
     private object _obj1;
     private object _obj2;
+    private static readonly object _tieLock = new object();
 
     public OrderedLockScope(object obj1, object obj2)
     {
@@ -19,8 +20,13 @@ namespace Audio
         this._obj2 = obj1;
         this._obj1 = obj2;
       }
+      bool tie = obj1.GetHashCode() == obj2.GetHashCode();
+      if (tie)
+        Monitor.Enter(OrderedLockScope._tieLock);
       Monitor.Enter(this._obj1);
       Monitor.Enter(this._obj2);
+      if (tie)
+        Monitor.Exit(OrderedLockScope._tieLock);
     }
 
     public void Dispose()
