@@ -82,7 +82,13 @@ namespace EditorWindows
                 RefreshKeyFrames();
                 myMeshAnimatorEditor.ShowTechPartHighlight(LevelEditorConfig.GetBool("TechPartActive", true));
             });
-            addDestroyHandler(() => { }, null);
+            addDestroyHandler(() => {
+                if (myFrameListener != null)
+                {
+                    GameContext.jobProcessor.RemoveFrameListener(myFrameListener);
+                    myFrameListener = null;
+                }
+            }, null);
         }
 
         void onExitButtonHandler(NIButtonBase button)
