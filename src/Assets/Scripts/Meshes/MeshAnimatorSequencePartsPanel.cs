@@ -31,6 +31,7 @@ namespace EditorWindows
         {
             base.SetComponentsReadOnly(value);
             mySequencePartsList.setReadOnly(value);
+            mySequencePartTypeList.setReadOnly(value);
         }
 
         void onSequencePartListChanged()
