@@ -194,6 +194,13 @@ namespace Hooks
 				return;
 			}
 			
+			if (value == null) {
+				RemovePropertyById(propID);
+				ResourceStore.Instance.OnPropertyChanged((IResourceRecord) this, propID);
+				_displayName = null;
+				return;
+			}
+			
 			lock(this) {
 				if (value == null) {
 					return;
@@ -699,7 +706,7 @@ namespace Hooks
 			}
 			
 			if (!IsPersistent && ResourceStore.Instance.IsTransient(target.Id)) {
-				target.AddLinkById(-linkPropID, this);
+				target.AddLinkById(ResourceStore.Instance.IsDirectedLink(linkPropID) ? -linkPropID : linkPropID, this);
 				return;
 			}
 			
@@ -811,13 +818,15 @@ namespace Hooks
 			}
 			
 			if (ResourceStore.Instance.IsDirectedLink(linkPropID)) {
-                RemoveLinkEntry(this, -linkPropID, targetResource);
+                RemoveLinkEntry(this, linkPropID, targetResource);
 				if (!IsPersistent)
                     RemoveLinkEntry(targetResource, -linkPropID, this);
 			}
-			RemoveLinkEntry(this, linkPropID, targetResource);
-			if (!IsPersistent) {
-				RemoveLinkEntry(targetResource, linkPropID, this);
+			else {
+				RemoveLinkEntry(this, linkPropID, targetResource);
+				if (!IsPersistent) {
+					RemoveLinkEntry(targetResource, linkPropID, this);
+				}
 			}
 			
 			_displayName = null;
