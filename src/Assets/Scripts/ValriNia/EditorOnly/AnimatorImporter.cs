@@ -116,7 +116,7 @@ namespace ni.animation
 					int last = line.IndexOf(")", StringComparison.Ordinal);
 					int fps = NIMathUtils.ParseToInt(line.Substring(first, last - first));
 					sequence.add("fps", fps);
-					return i + 1;
+					return i;
 				}
 
 				if (line.Contains("u="))
@@ -1180,6 +1180,7 @@ namespace ni.animation
 			JsonSerializer.Array points = serializer.addArray("points");
 
 			XmlNodeList movingPartChild = movingPart.ChildNodes;
+			bool nestedPartsDone = false;
 			for (int j = 0; j < movingPartChild.Count; j++)
 			{
 				XmlNode midChild = movingPartChild.Item(j);
@@ -1222,8 +1223,9 @@ namespace ni.animation
 							point.add("a", NIMathUtils.ParseToFloat(vPosAttributes["alpha"].Value));
 					}
 				}
-				else if (midChild.Name == "movingPart")
+				else if (midChild.Name == "movingPart" && !nestedPartsDone)
 				{
+					nestedPartsDone = true;
 					myNodesStack.push(serializer);
 					importSplineAnimatorFromXMLsAnimation(serializer, movingPart, tex);
 					myNodesStack.pop();
@@ -1683,7 +1685,7 @@ namespace ni.animation
 
 					for (int j = 0; j < sequencesArray.size(); j++)
 					{
-						sequences.set(animatorMappingArray.getItem(i).getStr("name"), animatorMappingArray.getItem(i).getStr("targetName"));
+						sequences.set(sequencesArray.getItem(j).getStr("name"), sequencesArray.getItem(j).getStr("targetName"));
 					}
 				}
 
