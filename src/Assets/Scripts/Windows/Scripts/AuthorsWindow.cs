@@ -49,7 +49,7 @@ namespace ni.ui
             {
                 if (id < this.myItemsCount)
                     ((BaseObject) item).setText("lineText", "%credits_" + (id + 1) + "%", "");
-                else if (id == this.myItemsCount)
+                else if (id == this.myItemsCount && !Str.isNullOrEmpty(GameSettings.CopyrightLocalizationKey))
                     ((BaseObject) item).setText("lineText", GameSettings.CopyrightLocalizationKey.String, "");
                 else
                     ((BaseObject) item).setText("lineText", string.Empty, "");
