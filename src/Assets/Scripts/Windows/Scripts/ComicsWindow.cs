@@ -45,6 +45,8 @@ namespace ni.ui
             this.mySkipButton = this.getChildByName<NIButtonMesh>("SkipComicsButton");
             this.mySkipButton.addListener((NIButtonBaseMesh.onButtonPressed) (btn =>
             {
+                if (this.currentComics == null)
+                    return;
                 this.currentComics.setTimerPause(true);
                 if (this.currentComics.getCurrentFrameIndex() >= this.currentComics.getFramesCount() - 1)
                 {
