@@ -102,7 +102,7 @@ namespace ni.game.logic.actions
                     if (outOccupiedBy != null && outOccupiedBy.Count == 1 && outOccupiedBy[0] == entityToWorkOn)
                     {
                         //occupied by itself is okay
-                        return true;
+                        continue;
                     }
 
                     WorkerBaseFeature.showImpassablePath(actorPath, outFeature);
