@@ -101,6 +101,7 @@ namespace ni.game.logic.actions
                     return;
                 }
 
+                var targetDot = myTargetDot;
                 if (targets == null || targets.Count == 0)
                 {
                     if (alternativeTargets == null || alternativeTargets.Count == 0)
@@ -109,7 +110,7 @@ namespace ni.game.logic.actions
                         return;
                     }
 
-                    myTargetDot = myAlternativeDot;
+                    targetDot = myAlternativeDot;
                     targets = alternativeTargets;
                 }
 
@@ -121,6 +122,10 @@ namespace ni.game.logic.actions
                     if (target == null && alternativeTargets != null && alternativeTargets.Count != 0)
                     {
                         target = getEntityWithShortestPath(entity, alternativeTargets);
+                        if (target != null)
+                        {
+                            targetDot = myAlternativeDot;
+                        }
                     }
                 }
                 else
@@ -130,7 +135,7 @@ namespace ni.game.logic.actions
                     if (goodTargets.Count == 0 && alternativeTargets != null && alternativeTargets.Count > 0)
                     {
                         goodTargets = getTargetsWithUnblockedPath(entity, alternativeTargets);
-                        myTargetDot = myAlternativeDot;
+                        targetDot = myAlternativeDot;
                     }
 
                     if (goodTargets.Count != 0)
@@ -159,13 +164,13 @@ namespace ni.game.logic.actions
                 entity.WithComponent(GameContext.entityEngine.getComponentKey<BrainComponent>());
                 if (myIgnoreSpots)
                 {
-                    sendIgnoringSpots(entity, target, myTargetDot);
+                    sendIgnoringSpots(entity, target, targetDot);
                 }
                 else if (sendToFreeDot)
                 {
                     var busyDots = new List<Dot>();
                     var dotComponent = target.GetComponent<DotComponent>(DotComponent.index);
-                    dotComponent.AppendDotsByData(myTargetDot, busyDots);
+                    dotComponent.AppendDotsByData(targetDot, busyDots);
                     var success = false;
 
                     for (int i = 0; i < busyDots.Count; i++)
@@ -175,7 +180,7 @@ namespace ni.game.logic.actions
                             GameContext.getLogger(LogLevel.debug)?.log("red",
                                 "EntityVersion=" + entity.getId().ToString() + ".Set dot as busy. Dot ID=" +
                                 busyDots[i].myId.ToString());
-                            UnitsManager.sendCharacterToFollowTarget(entity, target, myTargetDot, busyDots[i]);
+                            UnitsManager.sendCharacterToFollowTarget(entity, target, targetDot, busyDots[i]);
                             dotComponent.AddBusyDot(busyDots[i].myId);
                             success = true;
                             break;
@@ -184,12 +189,12 @@ namespace ni.game.logic.actions
 
                     if (!success)
                     {
-                        UnitsManager.sendCharacterToFollowTarget(entity, target, myTargetDot);
+                        UnitsManager.sendCharacterToFollowTarget(entity, target, targetDot);
                     }
                 }
                 else
                 {
-                    UnitsManager.sendCharacterToFollowTarget(entity, target, myTargetDot);
+                    UnitsManager.sendCharacterToFollowTarget(entity, target, targetDot);
                 }
 
                 var subBrain = entity.GetComponent<BrainComponent>(BrainComponent.index);
@@ -235,7 +240,7 @@ namespace ni.game.logic.actions
             if (myGetPositionFromBlackBoard)
             {
                 var blackboardComponent = character.GetComponent<BlackboardComponent>(BlackboardComponent.index);
-                var arrival = Str.create(myTargetDot.String + SystemStrings.str_position.String);
+                var arrival = Str.create(dotName.String + SystemStrings.str_position.String);
                 if (blackboardComponent.myBlackboard.containsKey(arrival))
                 {
                     targetPosition = (Vector3) blackboardComponent.myBlackboard.get(arrival);
