@@ -57,7 +57,7 @@ namespace rescueteam.ui.extra
             // fix bug when last char is '.', so folder deleted on Mac OS
             if (EXTRA_CONTENT_SAVES_PATH[EXTRA_CONTENT_SAVES_PATH.Length - 1] == '.')
             {
-                if (System.IO.Directory.Exists(EXTRA_CONTENT_SAVES_PATH))
+                if (System.IO.Directory.Exists(EXTRA_CONTENT_SAVES_PATH) && System.IO.Directory.GetFileSystemEntries(EXTRA_CONTENT_SAVES_PATH).Length == 0)
                 {
                     System.IO.Directory.Delete(EXTRA_CONTENT_SAVES_PATH);
                 }
