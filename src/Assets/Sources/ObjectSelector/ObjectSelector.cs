@@ -131,6 +131,8 @@ namespace ni.game.logic
 					
 						if (otherEntityTransformable != null) {
 							ni.game.based.BaseObject otherObj = otherEntityTransformable.GetBaseObject();
+							if (otherObj == null)
+								continue;
 
 							Vector3 otherBasePosition = otherObj.transform.position;
 							float otherTopZ = otherBasePosition.z;
@@ -231,7 +233,7 @@ namespace ni.game.logic
                     anim.setSequence(sequence, SequenceSwitchType.Normal);
                 }
             }
-			selects.set (entity, (ForwardingEntity)selectorEntity.Unwrap ());
+			selects.set ((ForwardingEntity)entity.Unwrap(), (ForwardingEntity)selectorEntity.Unwrap ());
 			
 			MeshAnimationComponent selectorGameObject = selectorEntity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 			MeshAnimator selectorMA = selectorGameObject.Animator();
