@@ -429,10 +429,12 @@ namespace rescueteam.ui
             base.onSetActive(isActive);
             if (isActive) {
                 if (myShopButton != null) {
-                    myShopButton.setEnabled(true);
+                    myShopButton.setEnabled((GameSettings.DebugMode() && GameSettings.CheatMode()) ||
+                                            LogicHelper.isExtraMode() || GameConfig.ShopAvailableFromLevel <= LogicHelper.getFirstNotPassedLevel());
                 }
                 if (myEvidenceButton != null) {
-                    myEvidenceButton.setEnabled(true);
+                    myEvidenceButton.setEnabled((GameSettings.DebugMode() && GameSettings.CheatMode()) ||
+                                                LogicHelper.isExtraMode() || GameConfig.EvidenceAvailableFromLevel <= LogicHelper.getFirstNotPassedLevel());
                 }
             }
 
