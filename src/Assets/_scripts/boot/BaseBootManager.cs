@@ -1175,7 +1175,7 @@ namespace ni.core
 
                 indicator.addDestroyHandler(() => {
                     var tweenController = entity.GetComponent<TweenController>(TweenController.index);
-                    tweenController.destroyTween(SystemStrings.str_indicator);
+                    tweenController?.destroyTween(SystemStrings.str_indicator);
                 }, null);
 
                 if (entity.GetComponent<TweenController>(TweenController.index) != null) {
