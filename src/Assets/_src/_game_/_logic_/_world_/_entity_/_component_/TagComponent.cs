@@ -19,6 +19,7 @@ namespace Editor
         public override void Reset()
         {
             myTags = string.Empty;
+            myTagsArray = null;
         }
 
         public override void serialize(JsonSerializer serializer)
