@@ -55,7 +55,7 @@ namespace ni.game.logic.features
 
 		private FloatCallback createLambda(ForwardingEntity from)
 		{
-			bool bMore = true;
+			System.Collections.Generic.HashSet<ForwardingEntity> nearTargets = new System.Collections.Generic.HashSet<ForwardingEntity>();
 			ObjectTransform tdcFrom = from.GetComponent<ObjectTransform>(ObjectTransform.index);
 			return (float elapsed) => {
 					var list = GameContext.gameObjectDescriptorManager.getEntitiesWithRole(myToRole);
@@ -89,14 +89,15 @@ namespace ni.game.logic.features
 								toPos = tdcTo.GetPosition2D();
 							}
 							Vector2 dif = fromPos - toPos;
+							bool bMore = !nearTargets.Contains(to);
 							if(dif.magnitude < myDistance && bMore)
 							{
-								bMore = false;
+								nearTargets.Add(to);
 								ActionBase.processAllActions(this, myActionsLess, myActWithTo ? to : from, () => { });
 							}
 							else if(dif.magnitude > myDistance && !bMore)
 							{
-								bMore = true;
+								nearTargets.Remove(to);
 								ActionBase.processAllActions(this, myActionsMore, myActWithTo ? to : from, () => { });
 							}
 						}
