@@ -506,8 +506,9 @@ namespace Editor {
             if (GameContext.TEXT_INPUT_MODE)
                 return;
 
-            for (int i=mySelectedObjects.Count - 1; i>=0; i--){
-                ForwardingEntity entity = mySelectedObjects [i];
+            List<ForwardingEntity> selected = new List<ForwardingEntity> (mySelectedObjects);
+            for (int i=selected.Count - 1; i>=0; i--){
+                ForwardingEntity entity = selected [i];
                 onKeyDownEventForAnimation (e, entity);
             }
 
