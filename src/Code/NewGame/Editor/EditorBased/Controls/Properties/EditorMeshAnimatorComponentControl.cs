@@ -131,6 +131,13 @@ namespace EditorPanels {
             
             Sequence orientationSequence = baseSequence.myCameras.get(newOrientationIndex);
             
+            while (orientationSequence == null)
+            {
+                newOrientationIndex = getSimpleOrderedIndex(newOrientationIndex, incOrientation, baseSequence);
+                orientationSequence = baseSequence.myCameras.get(newOrientationIndex);
+            }
+            initOrientation = newOrientationIndex;
+            
             while (!orientationSequence.isOriginalSequence && !orientationSequence.isFlippedSequence)
             {
                 newOrientationIndex = getSimpleOrderedIndex(newOrientationIndex, incOrientation, baseSequence);
