@@ -1206,7 +1206,7 @@ namespace Editor
             {
                 if (mySpotsForDots.get(i).name == key)
                 {
-                    mySpotsForDots.get(i).destroy();
+                    mySpotsForDots.removeAt(i).destroy();
                     return;
                 }
             }
@@ -1671,9 +1671,9 @@ namespace Editor
 
         private void CreateComposite(List<ForwardingEntity> entities, string compositeName)
         {
-            ForwardingEntity baseEntity = entities[0];
             EntityUtils.TransformPositionComparer comparer = new EntityUtils.TransformPositionComparer();
             entities.Sort(comparer);
+            ForwardingEntity baseEntity = entities[0];
             int num = 0;
             string str = baseEntity.GetComponent<NameComponent>(NameComponent.index).Name?.ToString() + "0";
             for (int i = 0; i < entities.Count; i++)
