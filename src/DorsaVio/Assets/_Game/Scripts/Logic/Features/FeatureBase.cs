@@ -1288,7 +1288,11 @@ namespace ni.game.logic.features {
 			TimerTween tween = getTimerTweenForFeature(blackboardComponent, myId);
 
 			if (tween != null) {
+				bool repeatable = tween.myTimerRepeatable;
+
 				cancelTimerTween(entity);
+
+				tween.myTimerRepeatable = repeatable;
 
 				tween.start();
 
