@@ -943,7 +943,8 @@ namespace CameraEffects
 
             this.myMeshAnimator.removeFOWLayer(index);
             this.myCurrentLayer = 0;
-            this.ApplyFogColors();
+            if (this.myFOWLayerComponents.Count > 0)
+                this.ApplyFogColors();
         }
 
 
