@@ -174,6 +174,10 @@ namespace Editor
 
         public void ClearItems()
         {
+            for (int i = 0; i < myItems.Count; i++)
+            {
+                myItems[i].setActive(false);
+            }
             myItems.Clear();
             myItemSize.clear();
             myFirstVisibleItemIndex = 0;
