@@ -185,7 +185,7 @@ namespace App
 				var entities = el.getEntities(i);
 			
 				for (int j = entities.size() - 1; j >= 0; j--)
-					SetEntityCollider(entities.get(j), true);
+					SetEntityVisible(entities.get(j), true);
 			}
 		}
 	}
