@@ -37,7 +37,9 @@ namespace rescueteam.ui
 				}
 				if (myMouseIcon != null)
 				{
-					myMouseIcon.transform.localPosition = new Vector3(windowSize.x - myHideTutorialsCheckbox.transform.localPosition.x, myHideTutorialsCheckbox.transform.localPosition.y, myMouseIcon.transform.localPosition.z);
+					float mirroredX = myHideTutorialsCheckbox != null ? myHideTutorialsCheckbox.transform.localPosition.x : (windowSize.x - textData) / 2.0f;
+					float rowY = myHideTutorialsCheckbox != null ? myHideTutorialsCheckbox.transform.localPosition.y : myTutorialText.transform.localPosition.y - myTutorialText.getTextHeight() / 2.0f - 0.4f;
+					myMouseIcon.transform.localPosition = new Vector3(windowSize.x - mirroredX, rowY, myMouseIcon.transform.localPosition.z);
 				}
 			}
 		}
