@@ -182,6 +182,7 @@ namespace ni.game.spots
 		{
 			myEntity = SpotManager._sys_createEntityForSpot(myType, myPosition.x, myPosition.y, myLayer, myRadius);
 			SpotComponent _entitySpot = myEntity.GetComponent<SpotComponent>(SpotComponent.index);
+			_entitySpot.mySpot.mySpotData = this;
 			_entitySpot.mySpot.rendererHolder.Enabled = isVisible;
 			_entitySpot.mySpot.TransformDataComponent.AutoUpdate = isVisible;
 			_entitySpot.mySpot.TransformDataComponent.ApplyTransform();
