@@ -41,6 +41,7 @@ namespace EditorWindows
         {
             base.onCreated();
 
+            bool isNewMainPanel = myMainPanel == null;
             if (myMainPanel == null)
             {
                 myMainPanel = GameContext.windowManager.openWindow<EditorMainPanel>(Str.create("Data/Windows/EditorMainPanel"), WindowType.SystemTopNoModal, null, false);
@@ -49,6 +50,7 @@ namespace EditorWindows
                 myMainPanel.fillAdditionalWindowSelector();
             }
 
+            myMainPanel.setEditorLevelWindow(this);
             myMainPanel.showNow();
             
             if(myPropertiesWindow == null)
@@ -105,7 +107,7 @@ namespace EditorWindows
 
             listenEvents<MouseClickEvent>(OnMouseClickEvent);
             
-            if(myMainPanel.myExitButton != null)
+            if(isNewMainPanel && myMainPanel.myExitButton != null)
             {
                 myMainPanel.myExitButton.addListener((ni.game.based.ui.NIButtonBase button) =>
                 {
@@ -134,14 +136,14 @@ namespace EditorWindows
                     }
                 });
             }
-            if(myMainPanel.mySaveButton != null)
+            if(isNewMainPanel && myMainPanel.mySaveButton != null)
             {
                 myMainPanel.mySaveButton.addListener((ni.game.based.ui.NIButtonBase button) =>
                 {
                     DebugTools.GetLevelEditor().TrySaveLevel();
                 });
             }
-            if(myMainPanel.myReloadButton != null)
+            if(isNewMainPanel && myMainPanel.myReloadButton != null)
             {
                 myMainPanel.myReloadButton.addListener((ni.game.based.ui.NIButtonBase button) =>
                 {
