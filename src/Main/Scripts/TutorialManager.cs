@@ -173,7 +173,11 @@ namespace ni.game.tutorial
 					myObjects.Remove(_entityHSB.GetBaseObject());
 					myTutorialWindow.removeFromDispatcherPump(_entityHSB.GetBaseObject());
 					
-					entity.GetComponent<TweenController>(TweenController.index).destroyTween(str_tutorial_brightness_effect);
+					TweenController _etBrightness = entity.GetComponent<TweenController>(TweenController.index);
+					if (_etBrightness != null)
+					{
+						_etBrightness.destroyTween(str_tutorial_brightness_effect);
+					}
 				}
 				myEntities.Remove(entity);
 			}
@@ -202,7 +206,11 @@ namespace ni.game.tutorial
 					
 					myTutorialWindow.removeFromDispatcherPump(_entityHSB.GetBaseObject());
 					
-					_entity.GetComponent<TweenController>(TweenController.index).destroyTween(str_tutorial_brightness_effect);
+					TweenController _etBrightness = _entity.GetComponent<TweenController>(TweenController.index);
+					if (_etBrightness != null)
+					{
+						_etBrightness.destroyTween(str_tutorial_brightness_effect);
+					}
 				}
 			}
 			myEntities.Clear();
