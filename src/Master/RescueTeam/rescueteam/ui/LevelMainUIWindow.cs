@@ -88,7 +88,7 @@ namespace rescueteam.ui
             if (myLevelStatusPanel != null)
             {
                 myLevelStatusPanel.initialize();
-                myLevelStatusPanel.setLevelNumberText(myLevelObject.getLevelName());
+                if (myLevelObject != null) myLevelStatusPanel.setLevelNumberText(myLevelObject.getLevelName());
                 myLevelStatusPanel.setPosition();
             }
             
