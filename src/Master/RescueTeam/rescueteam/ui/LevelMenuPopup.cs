@@ -139,11 +139,13 @@ namespace rescueteam.ui
 			
 			ActionList<FeatureBase> features = showFeaturesMenuEvent.myFeaturesMenuFeature.getFeaturesInMenu();
 			
+			LevelObject level = LevelObject.getLevelObject();
+			
 			for (int i = features.size() - 1; i >= 0; i--)
 			{
 				FeatureBase feature = features.get(i);
 				
-				if (feature.getMinLevel() <= LevelObject.getLevelObject().getLevelNum() &&
+				if (level != null && feature.getMinLevel() <= level.getLevelNum() &&
 					feature.checkSwitchVar() &&
 					feature.checkRepeatsVar())
 				{
