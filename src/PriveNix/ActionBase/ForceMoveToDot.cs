@@ -27,6 +27,7 @@ namespace ni
 					private Str myTargetDot;
 					private float myTravelTime;
 					private int myDeltaLayer;
+					private int myDotDeltaLayer;
 					private bool mySelfTarget;
 					private bool myChangeOrientation;
 					private bool myIsLinearMovement;
@@ -105,6 +106,7 @@ namespace ni
 					private Vector2 getDestinationPosition(ForwardingEntity entity)
 					{
 						ForwardingEntity destinationEntity = null;
+						myDotDeltaLayer = 0;
 
 						if (mySelfTarget)
 						{
@@ -148,7 +150,7 @@ namespace ni
 
 							if (dot != null)
 							{
-								myDeltaLayer += (int)dot.myPosition.z;
+								myDotDeltaLayer = (int)dot.myPosition.z;
 							}
 
 							return DotComponent.GetDotPosition((Entity)destinationEntity, myTargetDot);
@@ -164,7 +166,7 @@ namespace ni
 
 						ObjectTransform tdc = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
 
-						tdc.SetLayer(tdc.GetLayer() + myDeltaLayer);
+						tdc.SetLayer(tdc.GetLayer() + myDeltaLayer + myDotDeltaLayer);
 
 						ITweener forceMoveTween;
 
