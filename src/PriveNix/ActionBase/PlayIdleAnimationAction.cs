@@ -52,9 +52,10 @@ namespace ni
 							MeshAnimationComponent mac = entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index);
 							if (mac != null && mac.Animator() != null)
 							{
-								if (Str.isNullOrEmpty(myOldSequence))
+								Str oldSequence = myOldSequence;
+								if (Str.isNullOrEmpty(oldSequence))
 								{
-									myOldSequence = mac.Animator().getCurrentSequenceName(false);
+									oldSequence = mac.Animator().getCurrentSequenceName(false);
 								}
 
 								mac.Animator().setSequence(mySequence, SequenceSwitchType.Normal);
@@ -63,7 +64,7 @@ namespace ni
 									AnimationComponent deltaTimeUpdaterComponent = entity.GetComponent<AnimationComponent>(AnimationComponent.index);
 									GameContext.gameplayProcessor.Schedule(idleTime, () => deltaTimeUpdaterComponent.Stop(() =>
 									{
-										mac.Animator().setSequence(myOldSequence, SequenceSwitchType.Normal);
+										mac.Animator().setSequence(oldSequence, SequenceSwitchType.Normal);
 										deltaTimeUpdaterComponent.StartPlaying();
 										complete();
 									}, SequenceSwitchType.Normal), "cancelIdleAnimation", false, 0);
@@ -77,7 +78,7 @@ namespace ni
 										if (playsLeft <= 0)
 										{
 											mac.Animator().setEndAnimationHook(null);
-											mac.Animator().setSequence(myOldSequence, SequenceSwitchType.Force);
+											mac.Animator().setSequence(oldSequence, SequenceSwitchType.Force);
 											complete();
 										}
 									});
@@ -87,6 +88,10 @@ namespace ni
 							{
 								complete();
 							}
+						}
+						else
+						{
+							complete();
 						}
 					}
 				}
