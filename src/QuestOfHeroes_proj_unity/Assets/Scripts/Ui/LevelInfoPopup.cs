@@ -583,7 +583,7 @@ namespace ni.ui
 			label.Text.setText("%resources_provides%", "");
 			label.applyAlignment();
 
-			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[1];
+			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[0];
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
@@ -631,7 +631,7 @@ namespace ni.ui
 			label.Text.setText("%resources_provides%", "");
 			label.applyAlignment();
 
-			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[1];
+			CalcVarBase firstVar = (autoProductionTime > 0 && autoProductionVariables.Count > 0) ? autoProductionVariables[0] : itemProductionVariables[0];
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
@@ -700,7 +700,7 @@ namespace ni.ui
 			label.Text.setText("%will_provide%", "");
 			label.applyAlignment();
 
-			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[1];
+			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[0];
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
@@ -798,7 +798,7 @@ namespace ni.ui
 			label.Text.setText("%will_provide%", "");
 			label.applyAlignment();
 
-			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[1];
+			CalcVarBase firstVar = (autoProductionTime > 0) ? autoProductionVariables[0] : itemProductionVariables[0];
 			FormattedLine line = getLine(lineIndex);
 			line.addIcon(firstVar);
 
