@@ -25,7 +25,8 @@ namespace rescueteam.ai
             pathFollowerComponent.Reset();
             pathFollowerComponent.isFollowing = true;
             pathFollowerComponent.myCheckpoints.Add(position);
-            pathFollowerComponent.myAtPlace = () => WorkerBaseFeature.atPlace(worker, pathFollowerComponent, waterEntrance, false);
+            var workerPathFollower = pathFollowerComponent;
+            pathFollowerComponent.myAtPlace = () => WorkerBaseFeature.atPlace(worker, workerPathFollower, waterEntrance, false);
             var speedFollower = worker.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             var speedHuman = human.GetComponent<ValueProviderComponent>(ValueProviderComponent.index);
             var humanAgent = human.GetComponent<BlackboardComponent>(BlackboardComponent.index);
