@@ -36,7 +36,7 @@ namespace Tweening
 
         public static Color BlendColors(Color s, Color e, float t)
         {
-            return new Color(s.r+(e.r*t),s.g+(e.g*t),s.b+(e.b*t),s.a+(e.a*t));
+            return new Color(s.r+((e.r-s.r)*t),s.g+((e.g-s.g)*t),s.b+((e.b-s.b)*t),s.a+((e.a-s.a)*t));
         }
 
         static List<Type> createSetterTypeList()
