@@ -80,6 +80,7 @@ namespace rescueteam.ui
 		
 		private NIButtonMesh[] myTabButtons = new NIButtonMesh[GameConfig.ShopNumberOfTabs()];
 		private MeshAnimatorObject[] myBackTabs = new MeshAnimatorObject[GameConfig.ShopNumberOfTabs()];
+		private int myShiftedBackTab = -1;
 
 		private List<ShopItemSlot> myItemSlots = new List<ShopItemSlot>();
 		
@@ -237,7 +238,10 @@ namespace rescueteam.ui
 					}
 					if (backButton != null)
 					{
-						backButton.gameObject.transform.addZ(-0.21f);
+						if (myShiftedBackTab != i)
+						{
+							backButton.gameObject.transform.addZ(-0.21f);
+						}
 						backButton.setActive(true);
 					}
 				}
@@ -249,10 +253,15 @@ namespace rescueteam.ui
 					}
 					if (backButton != null)
 					{
+						if (myShiftedBackTab == i)
+						{
+							backButton.gameObject.transform.addZ(0.21f);
+						}
 						backButton.setActive(false);
 					}
 				}
 			}
+			myShiftedBackTab = pageNumber;
 			
 			setupItemSlots();
 		}
