@@ -272,7 +272,7 @@ namespace ni.game.logic
             }
             var namingComponent =  entity.GetComponent<NameComponent>(NameComponent.index);
             return this.getGameObjectDescriptor(renderableComponent.Animator().getName(), 
-                renderableComponent.Animator().getCurrentSequenceName(), namingComponent.NameComponentData);
+                renderableComponent.Animator().getCurrentSequenceName(), namingComponent?.NameComponentData);
         }
 
         public GameObjectDescriptor getGameObjectDescriptorBySignature(Str targetSignature)
@@ -283,7 +283,7 @@ namespace ni.game.logic
 
         public GameObjectDescriptor getGameObjectDescriptor(Str name, Str sequence, Str ObjName)
         {
-            GameObjectDescriptor descriptor = myBindings.get(Str.create(name.String + "#" + sequence + "$" + ObjName));
+            GameObjectDescriptor descriptor = myBindings.get(createBindingKey(name.String, sequence?.String, ObjName?.String));
 
             if (descriptor == null)
             {
@@ -343,7 +343,7 @@ namespace ni.game.logic
         public bool isEntityBindedToRole(Str role, ForwardingEntity entity)
         {
             var entityCollection = myEntityRoles.get(role);
-            return entityCollection != null && entityCollection.Contains(entity);
+            return entityCollection != null && entityCollection.Contains((ForwardingEntity)entity.Unwrap());
         }
     }
 
