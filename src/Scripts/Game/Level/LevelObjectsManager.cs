@@ -132,6 +132,10 @@ namespace ni.game.based
 		{
 			// Получаем трансформацию по слоту.
 			var transform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
+			if (transform.IsDecor())
+			{
+				layer = Math.Max(0, Math.Min(layer, GameSettings.LayersNumber() - 1));
+			}
 			// Получить список объектов по слоту и трансформации(дека/игровой объект).
 			getList(layer, transform)
 				// Помещаем в него entity
@@ -418,6 +422,8 @@ namespace ni.game.based
 			myGameObjects[anotherLayer] = objs;
 			myDecors[layer] = decors2;
 			myDecors[anotherLayer] = decors;
+			myAllObjects[layer] = new EntityLayer<ForwardingEntity>(new List<ForwardingEntity>[] { objs2, decors2 });
+			myAllObjects[anotherLayer] = new EntityLayer<ForwardingEntity>(new List<ForwardingEntity>[] { objs, decors });
 		}
 
 		public void processLayerChangedEvent(LayerChangedEvent evt)
