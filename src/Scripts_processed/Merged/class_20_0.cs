@@ -219,7 +219,7 @@ namespace App
           return;
         }
       }
-      if (entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index) != null)
+      if (spotManager != null && entity.GetComponent<MeshAnimationComponent>(MeshAnimationComponent.index) != null)
       {
         SpotEditorUtils.SetDotsVisible(entity, visible, spotManager);
       }
