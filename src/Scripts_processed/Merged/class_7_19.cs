@@ -209,8 +209,23 @@ namespace EditorPanels
       this.myColoringPanel.updateHueChange(this.myHueChange, this.myIndex);
     }
 
+    private void StopPipette()
+    {
+      if (this.myPipetteJob != null)
+      {
+        GameContext.jobProcessor.Cancel(this.myPipetteJob);
+        this.myPipetteJob = null;
+      }
+      if (this.myPipetteMouseClickEventListenerHolder != null)
+      {
+        this.myPipetteMouseClickEventListenerHolder.unlisten();
+        this.myPipetteMouseClickEventListenerHolder = null;
+      }
+    }
+
     private void OnFromPipettePressed(NIButtonBase button)
     {
+      this.StopPipette();
       LayerState.ShowAllEntities();
       DebugTools.GetLevelEditor().SetPipetteMode(true);
       this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateFromHuePipette), "PipetteJob", true, 0);
@@ -283,6 +298,7 @@ namespace EditorPanels
 
     private void OnToPipettePressed(NIButtonBase button)
     {
+      this.StopPipette();
       LayerState.ShowAllEntities();
       DebugTools.GetLevelEditor().SetPipetteMode(true);
       this.myPipetteJob = GameContext.jobProcessor.Schedule(40, new VoidAction(this.UpdateToHuePipette), "PipetteJob", true, 0);
