@@ -100,7 +100,8 @@ namespace Tweening
 
         public static T getOrCreateComponent<T>(GameObject gameObject) where T : Component
         {
-            return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();
+            T existing = gameObject.GetComponent<T>();
+            return existing != null ? existing : gameObject.AddComponent<T>();
         }
 
         public static T getOrCreateComponent<T>(Component component) where T : Component
