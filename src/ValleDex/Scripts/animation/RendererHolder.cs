@@ -187,6 +187,21 @@ namespace ni.animation
                 return true;
             }
 
+            public override int GetHashCode()
+            {
+                unchecked
+                {
+                    int hash = myTexture == null ? 0 : myTexture.GetHashCode();
+                    hash = hash * 31 + (myShader == null ? 0 : myShader.GetHashCode());
+                    hash = hash * 31 + _StencilMask;
+                    hash = hash * 31 + _StencilComp;
+                    hash = hash * 31 + (_USE_FOW ? 1 : 0);
+                    hash = hash * 31 + (_DEBUG_FOW ? 1 : 0);
+                    hash = hash * 31 + (_Outline ? 1 : 0);
+                    return hash;
+                }
+            }
+
             public void reset()
             {
                 //System
