@@ -807,13 +807,10 @@ namespace ni.game.based
                         if (evt.label == label)
                         {
                             addBounceScaleEffect(evt.entity, coeff, label);
-                            if (featuresUnderBoost.Count == 0)
+                            applyProductionSpeedEffect(evt.entity, coeff, label, featuresUnderBoost);
+                            for (int i = 0; i < featuresUnderBoost.Count; i++)
                             {
-                                applyProductionSpeedEffect(evt.entity, coeff, label, featuresUnderBoost);
-                                for (int i = 0; i < featuresUnderBoost.Count; i++)
-                                {
-                                    featuresUnderBoost[i].timerCoeff = coeff;
-                                }
+                                featuresUnderBoost[i].timerCoeff = coeff;
                             }
                         }
                     });
