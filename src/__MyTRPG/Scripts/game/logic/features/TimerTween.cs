@@ -32,7 +32,7 @@ namespace ni.game.logic.features
             myTweenExternalDelegate = externalActionDelegate;
             myTweenCompletedDelegate = tweenCompletedDelegate;
             myTimerRepeatable = isTimerRepeatable;
-            myCheckPointActions = checkPointActions;
+            myCheckPointActions = checkPointActions ?? new SortedDictionary<float, ActionCallback>();
             initTween();
         }
 
