@@ -157,7 +157,7 @@ namespace rescueteam.ui
 		{
 			if (myBonusIcons[index] != null)
 			{
-				if (myBonusButtons[index].isActive())
+				if (myBonusButtons[index] != null && myBonusButtons[index].isActive())
 				{
 					myBonusIcons[index].setSequence(1);
 					myBonusIcons[index].setFrame(myBonusButtons[index].getFrame());
@@ -199,6 +199,12 @@ namespace rescueteam.ui
 				{
 					GameContext.gameplayProcessor.Cancel(myBonusProgressJobs[i]);
 					myBonusProgressJobs[i] = null;
+				}
+
+				if (myBonusMultilineProgressJobs[i] != null)
+				{
+					GameContext.gameplayProcessor.Cancel(myBonusMultilineProgressJobs[i]);
+					myBonusMultilineProgressJobs[i] = null;
 				}
 				
 				myBoosterTimePairList = null;
@@ -383,8 +389,14 @@ namespace rescueteam.ui
 				if (myBonusButtonsRaycastEnterDelegates[boosterButtonIndex] != null)
 				{
 					myBonusButtons[boosterButtonIndex].removeOnRaycastEnterDelegate(myBonusButtonsRaycastEnterDelegates[boosterButtonIndex]);
-					myBonusButtonsDark[boosterButtonIndex].removeOnRaycastEnterDelegate(myBonusButtonsRaycastEnterDelegates[boosterButtonIndex]);
-					myBonusActives[boosterButtonIndex].removeOnRaycastEnterDelegate(myBonusButtonsRaycastEnterDelegates[boosterButtonIndex]);
+					if (myBonusButtonsDark[boosterButtonIndex] != null)
+					{
+						myBonusButtonsDark[boosterButtonIndex].removeOnRaycastEnterDelegate(myBonusButtonsRaycastEnterDelegates[boosterButtonIndex]);
+					}
+					if (myBonusActives[boosterButtonIndex] != null)
+					{
+						myBonusActives[boosterButtonIndex].removeOnRaycastEnterDelegate(myBonusButtonsRaycastEnterDelegates[boosterButtonIndex]);
+					}
 				}
 				
 				if (myBonusButtons[boosterButtonIndex] != null)
