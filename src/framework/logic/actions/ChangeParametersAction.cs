@@ -154,11 +154,11 @@ namespace ni.game.logic.actions
 								tdc.SetScale( newScaleX, newScaleY );
 							}
 							else if( isScaleXChanged ) {
-								var newScaleX = myScaleX - deltaScaleX * v;
+								var newScaleX = oldScaleX + ( deltaScaleX ) * ( 1 - v );
 								tdc.SetScale( newScaleX, oldScaleY );
 							}
 							else if( isScaleYChanged ) {
-								var newScaleY = myScaleY - deltaScaleY * v;
+								var newScaleY = oldScaleY + ( deltaScaleY ) * ( 1 - v );
 								tdc.SetScale( oldScaleX, newScaleY );
 							}
 							else if( isScalePercentageChanged ) {
@@ -209,7 +209,7 @@ namespace ni.game.logic.actions
 					// Hook when Entity destroyed
 					meshAnimator.addDestroyHandler( new HookHandler( () =>
 					{
-						if( !tween.IsRunning() )
+						if( tween.IsRunning() )
 						{
 							tween.Stop( false );
 							tween.destroy( false );
