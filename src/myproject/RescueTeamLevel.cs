@@ -1276,6 +1276,7 @@ namespace rescueteam
                     if (myStartLevelTextTween != null)
                     {
                         myStartLevelTextTween.destroy(false);
+                        myStartLevelTextTween = null;
                     }
                 });
 
