@@ -55,7 +55,7 @@ namespace ni.game.logic.features
 			isRandomIdle = json.getBool("randomIdle", true);	
 			
 			mySequenceRun = json.getStr("sequenceRun");
-			myIdleSequences = json.getString("sequenceIdle", "").Split(';');
+			myIdleSequences = json.getString("sequenceIdle", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
 			myIdleCamera = new int[myIdleSequences.Length];
 			
