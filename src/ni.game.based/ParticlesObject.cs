@@ -32,6 +32,8 @@ namespace ni.game.based {
         public void setTexture(Str textureName, int srcMode = (int)BlendMode.SrcAlpha, int dstMode = (int)BlendMode.OneMinusSrcAlpha) {
             var tex2D = GameContext.resourceManager.GetResource<Texture>(textureName);
             rendererHolder.setTexture(tex2D.GetObject());
+            rendererHolder.SrcMode = srcMode;
+            rendererHolder.DstMode = dstMode;
             rendererHolder.updateShader();
         }
 
