@@ -154,12 +154,12 @@ namespace ni.game.based {
                 float lastSqrMagnitude = float.MaxValue;
 
                 for (int i = 0; i < regular.size(); i++) {
-                    if (GameContext.isEditorMode()) {
+                    if (GameContext.isEditorMode() && regular.get(i).myEntity != null) {
                         var spotComponent = regular.get(i).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
                         spotComponent.mySpot.setFrame(spotComponent.mySpot.getType());
                     }
 
-                    Vector2 spotPosition = (Vector2) regular.get(i).myEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D();
+                    Vector2 spotPosition = regular.get(i).myEntity != null ? (Vector2) regular.get(i).myEntity.GetComponent<ObjectTransform>(ObjectTransform.index).GetPosition3D() : (Vector2) regular.get(i).Position;
                     float sqrMagnitude = (((Vector2) position) - spotPosition).sqrMagnitude;
 
                     if (sqrMagnitude < lastSqrMagnitude) {
@@ -174,7 +174,7 @@ namespace ni.game.based {
 
         public static void showNearestSpot(Vector3 position) {
             int placedSpotIndex = findNearestSpotIndex(position);
-            if (placedSpotIndex != -1) {
+            if (placedSpotIndex != -1 && getSpots().get(placedSpotIndex).myEntity != null) {
                 var spotComponent = getSpots().get(placedSpotIndex).myEntity.GetComponent<SpotComponent>(SpotComponent.index);
                 spotComponent.mySpot.setFrame(3);
             }
