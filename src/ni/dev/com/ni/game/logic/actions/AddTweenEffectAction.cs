@@ -100,8 +100,14 @@ namespace ni.game.logic.actions
                         break;
                     case "clearWater":
                         Vector3 vector = new Vector3(0.0f, 0.0f, 0.0f);
+                        ObjectTransform clearWaterTransform = entity.GetComponent<ObjectTransform>(ObjectTransform.index);
+                        if (clearWaterTransform == null)
+                        {
+                            break;
+                        }
+
                         ITweener clearWaterTween = TweenFactory.BuildRendererHsbaLerpTween(
-                            entity.GetComponent<ObjectTransform>(ObjectTransform.index).GetBaseObject().rendererHolder, true,
+                            clearWaterTransform.GetBaseObject().rendererHolder, true,
                             vector,
                             0.0f,
                             1.0f, 3.0f, null);
