@@ -67,9 +67,10 @@ namespace ni.game.logic.actions
                                 null, false);
                         addedPart.setSequence(addedPart.getDefaultSequence(), SequenceSwitchType.Normal);
                         addedPart.setCameraIndex(entityMesh.getCameraIndex());
+                        Dot partDot = dotComponent.LookupDotByData(Str.create("dot" + i));
                         entityMesh.addPart(Str.create("part" + i),
                             addedPart,
-                            dotComponent.LookupDotByData(Str.create("dot" + i)).myPosition,
+                            partDot != null ? partDot.myPosition : Vector3.zero,
                             PartTypeEnum.normal, true);
                     }
                 }
