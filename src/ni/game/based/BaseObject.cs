@@ -560,7 +560,11 @@ namespace ni.game.based
         /// <summary>Makes the object drawn: a mesh renderer and its holder, bound to the entity.</summary>
         public void initializeRendererHolder()
         {
-            MeshRenderer meshRenderer = GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+            MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+            if (meshRenderer == null)
+            {
+                meshRenderer = gameObject.AddComponent<MeshRenderer>();
+            }
             rendererHolder = new RendererHolder(meshRenderer, TransformDataComponent, () => true);
             myEntity.GetComponent<RendererComponent>(RendererComponent.index).rendererHolder = rendererHolder;
         }
