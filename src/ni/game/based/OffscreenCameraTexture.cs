@@ -48,6 +48,11 @@ namespace ni.game.based
             {
                 myCamera.targetTexture = null;
             }
+            if (myTexture != null)
+            {
+                UnityEngine.Object.Destroy(myTexture);
+                myTexture = null;
+            }
             base.onDestroyEvent();
         }
     }
