@@ -86,7 +86,10 @@ namespace ni.ui {
             for (int ind = myWindows.Count - 1; ind >= 0; --ind) {
                 BaseObject window = myWindows[ind];
                 if (_event.myIsThrough) {
-                    return window.dispatchEvent(_event);
+                    if (window.dispatchEvent(_event)) {
+                        return true;
+                    }
+                    continue;
                 }
 
                 bool isActive = window.isActiveDeeply();
