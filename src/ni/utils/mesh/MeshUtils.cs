@@ -41,7 +41,11 @@ namespace ni.utils.mesh
             mesh.uv = new[] { new Vector2(0f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f), new Vector2(1f, 0f) };
             mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
             mesh.RecalculateBounds();
-            MeshFilter meshFilter = baseObject.GetComponent<MeshFilter>() ?? baseObject.gameObject.AddComponent<MeshFilter>();
+            MeshFilter meshFilter = baseObject.GetComponent<MeshFilter>();
+            if (meshFilter == null)
+            {
+                meshFilter = baseObject.gameObject.AddComponent<MeshFilter>();
+            }
             meshFilter.mesh = mesh;
             if (baseObject.GetComponent<MeshRenderer>() == null)
             {
