@@ -613,6 +613,7 @@ namespace ni.game.logic.workqueue
             //убираем free
      
             HashSet<ForwardingEntity> myFreeWorkers = getWorkersAtBaseSet(role);
+            for (int i = 0; i < count; i++)
             if (myFreeWorkers.Count > 0)
             {
                 //free worker found
