@@ -137,7 +137,7 @@ namespace rescueteam.logic.features
 
                     macNew.Animator().addDestroyHandler(delegate ()
                     {
-                        if (!tween.IsRunning())
+                        if (tween.IsRunning())
                         {
                             tween.Stop(false);
                             tween.destroy(false);
