@@ -380,7 +380,7 @@ namespace ni.game.logic.features {
 
 					if (path == null || worker == null || WorkerBaseFeature.isPathPassable(path, out blockedEntities) == false) {
 						if (blockedEntities != null && blockedEntities.Count == 1 && blockedEntities[0] == entity)
-							return true;
+							continue;
 
 						return false;
 					}
