@@ -1022,7 +1022,11 @@ namespace ni.game.based
         {
             if (collider == null)
             {
-                collider = GetComponent<MeshCollider>() ?? gameObject.AddComponent<MeshCollider>();
+                collider = GetComponent<MeshCollider>();
+                if (collider == null)
+                {
+                    collider = gameObject.AddComponent<MeshCollider>();
+                }
             }
             myCollider = collider;
             updateCollider();

@@ -39,7 +39,11 @@ namespace ni.game.based.text
         {
             if (myTextMesh == null)
             {
-                myTextMesh = GetComponent<TextMeshPro>() ?? gameObject.AddComponent<TextMeshPro>();
+                myTextMesh = GetComponent<TextMeshPro>();
+                if (myTextMesh == null)
+                {
+                    myTextMesh = gameObject.AddComponent<TextMeshPro>();
+                }
             }
             return myTextMesh;
         }
