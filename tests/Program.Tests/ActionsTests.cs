@@ -1,10 +1,12 @@
 using System.IO;
 using System.Text;
+using Editor;
 using EditorEvents;
 using ni.animation;
 using ni.animation.mesh;
 using ni.game.based;
 using ni.game.logic.actions;
+using ni.game.spots;
 using ni.serialization;
 using ni.utils;
 using ni.utils.str;
@@ -42,15 +44,16 @@ namespace Program.Tests
         [Fact]
         public void ActionsReachedFromALevelsDataEachLetTheNextOneRunOnce()
         {
-            // a copy of level 1 whose farm runs at the start each action below, each followed by a food: one that
-            // completes never stops the chain, one that completes twice runs the rest twice; a second tree for the
-            // actions done on every object of a role, a level string for the repeater (two repeats)
+            // a copy of level 1 whose farm runs at the start each action below, each followed by a food (the two whose conditions
+            // fail share one): one that completes never stops the chain, one that completes twice runs the rest twice; a second tree
+            // for the actions done on every object of a role, a level string for the repeater (two repeats)
             string folder = DebugToolsTests.developerCopy();
             string data = Path.Combine(folder, "Assets/Resources/Common/Data/");
             const string food = "{ \"action\": \"changeVariables\", \"variables\": \"food+1\" }";
             File.WriteAllText(data + "Descriptors/farm.txt", "{ \"role\": \"farm\", \"name\": \"farm\", \"features\": [{ \"name\": \"probe\", "
                 + "\"conditions\": [{ \"type\": \"autorun\" }], \"actions\": [\n"
                 + "{ \"action\": \"processActionsForObject\", \"role\": \"tree\", \"actions\": [{ \"action\": \"delay\", \"time\": 100 }] }, " + food + ",\n"
+                + "{ \"action\": \"playIdleAnimation\", \"sequence\": \"idle0\", \"conditions\": [{ \"type\": \"hasLabel\", \"label\": \"none\" }] },\n"
                 + "{ \"action\": \"popCreateObject\", \"meshName\": \"crate\", \"conditions\": [{ \"type\": \"hasLabel\", \"label\": \"none\" }] }, " + food + ",\n"
                 + "{ \"action\": \"repeater\", \"levelString\": \"waves\", \"var\": \"probe\", \"actions\": [{ \"action\": \"delay\", \"time\": 10 }] }, " + food + ",\n"
                 + "{ \"action\": \"forceMoveToDot\", \"selfTarget\": true, \"xOffset\": 1 }, " + food + ",\n"
@@ -71,6 +74,20 @@ namespace Program.Tests
             Assert.StartsWith("  gridground\n    LevelNumberText: Level 1\n    workers: 1|1\n    resourceIcon0\n    resourceText0: 0\n    resourceIcon1\n    resourceText1: 8\n", screens[1]);
             // the tree made at the farm, clicked, sends the worker to it
             Assert.StartsWith("  gridground\n    LevelNumberText: Level 1\n    workers: 0|1\n", screens[2]);
+        }
+
+        [Fact]
+        public void ForceMoveToADeepDotShiftsTheLayerByTheDotsDepthOnEachRun()
+        {
+            // the walker moved twice to its own dot of depth 2: each run shifts its layer by 2, the second no more than the first
+            MeshAnimator walker = createWalker();
+            walker.getEntity().GetComponent<DotComponent>(new DotComponent()).AddDot(new Dot { myData = Str.create("seat"), myPosition = new Vector3(0f, 1f, 2f) });
+            ObjectTransform transform = walker.getEntity().GetComponent<ObjectTransform>(ObjectTransform.index);
+            int layer = transform.GetLayer();
+            ActionBase move = ActionFabric.loadFromJson(JsonSerializer.createFromText("{\"action\":\"forceMoveToDot\",\"selfTarget\":true,\"targetDot\":\"seat\"}"));
+            move.process(null, walker.getEntity(), () => { });
+            move.process(null, walker.getEntity(), () => { });
+            Assert.Equal(layer + 4, transform.GetLayer());
         }
 
         [Fact]
