@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Editor;
+using EditorEvents;
 using ni.animation;
 using ni.animation.mesh;
 using ni.game.based;
@@ -21,15 +23,19 @@ namespace Program.Tests
         ///     layer 0; the tree selected shows its properties, its rendering and fog of war, and its globals; it is moved (an
         ///     arrow), given fog of war with a second layer, and cloned (alt+arrow); the clone is deleted, the deletion undone
         ///     (ctrl+Z), and the level saved. Ctrl+P makes the tree a composite, box. Reload asks once (yes reloads it); box, placed
-        ///     from the composite category (ctrl+click), is saved and found after a reload; the tree moved again, Exit asks once
-        ///     whether to save (no) and goes to the level.
+        ///     from the composite category (ctrl+click), is saved and found after a reload; before that save the developer's own
+        ///     shortcut (customshortcuts) moves layer 0 up in the Layers window, so the level's objects are saved in layer 1 (layer 0
+        ///     empty), which is unfrozen after the reload; the tree moved again, Exit asks once whether to save (no) and goes to the level.
         /// </summary>
         [Fact]
         public void LevelEditorMovesClonesDeletesUndoesAndSavesTheLevel()
         {
             string folder = DebugToolsTests.developerCopy(("DebugMode", "true"), ("FastRunLevelNumber", "1"));
+            File.WriteAllText(Path.Combine(folder, "Assets/Resources/Common/Config/customshortcuts.txt"),
+                "{\"shortcuts\": [{\"shortcut\": \"Ctrl+PageUp\", \"shortcutAction\": \"editor.swaplayer.up\"}]}", new UTF8Encoding(true));
             const string placeBox = "click CategoriesDropDownList/DropdownButton\nclick CategoriesDropDownList/ItemButton1\nhover MA: thermometer\nkey LeftControl+Mouse0\n"
-                + "click SaveButton\nframes 200\nclick ReloadButton\nframes 30\nclick Action_button\nframes 200\nwhere MA: box\n";
+                + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton2\nkey LeftControl+PageUp\n"
+                + "click SaveButton\nframes 200\nclick ReloadButton\nframes 30\nclick Action_button\nframes 200\nwhere MA: box\nclick layer1FreezeCheck\n";
             string screen = Host.run("frames 300\nclick StartButton\nframes 60\nkey F12\nframes 200\nclick ShowRenderingCheckbox\nclick ShowFowCheckbox\n"
                 + "click AdditionalWindowSelector/DropdownButton\nclick AdditionalWindowSelector/ItemButton2\nclick layer0FreezeCheck\n"
                 + "click MA: tree\nkey RightArrow\nframes 5\nscreen\nkey LeftControl+P\nframes 5\nclick TextField\nkey B\nkey O\nkey X\nkey Return\nclick Action_button\nframes 30\n"
@@ -39,6 +45,7 @@ namespace Program.Tests
             string level = File.ReadAllText(Path.Combine(folder, "Assets/Resources/Common/Data/Levels/level001.txt"));
             Directory.Delete(folder, true);
 
+            Assert.Matches("\"layers\": \\[\\s*\\{\\s*\"objects\": \\[\\]", level);
             Assert.Contains("window PropertiesWindow\n  gridground\n    TitleText: tree\n", screen);
             Assert.Contains("        PositionXSpin\n          Text: 3.01\n", screen);
             Assert.Contains("window RenderingWindow\n  gridground\n  RendererEditorPanel\n", screen);
@@ -105,6 +112,11 @@ namespace Program.Tests
             var editor = new CompositeAnimatorEditor(null);
             editor.LoadAnimator(Str.create("editorBody"));
             editor.AddPart(Str.create("editorHat"), Str.create("hat"), PartTypeEnum.Up, false);
+            // two more parts selected together and deleted with the Delete key leave the object as it was
+            editor.AddToSelection((ForwardingEntity)editor.AddPart(Str.create("editorHat"), Str.create("brim"), PartTypeEnum.Up, false));
+            editor.AddToSelection((ForwardingEntity)editor.AddPart(Str.create("editorHat"), Str.create("band"), PartTypeEnum.Up, false));
+            editor.HandleKeyDown(new ni.ui.KeyDownEvent(KeyCode.Delete));
+            Assert.DoesNotContain(editor.GetPartNames(), name => name.String == "brim" || name.String == "band");
             AnimatorObjectSerializer exported = editor.ExportAnimator(Str.create("editorHero"), null, false);
             editor.ClearAll();
 
