@@ -66,6 +66,12 @@ namespace Program.Tests
             Assert.Equal(1, completed);
             Assert.Equal(new[] { 6f, 1.5f, 7f, 12f, 16f },
                 new[] { a.getValue().asFloat(), b.getValue().asFloat(), c.getValue().asFloat(), d.getValue().asFloat(), e.getValue().asFloat() });
+
+            CalcVarBase f = logic.addVariableInt(Str.create("cv.f"), Str.Empty, 5);
+            ActionFabric.loadFromJson(JsonSerializer.createFromText(
+                "{\"action\":\"changeVariables\",\"variables\":\"cv.f=-3\"}")).process(null, null, () => completed++);
+            Assert.Equal(2, completed);
+            Assert.Equal(-3f, f.getValue().asFloat());
         }
 
         [Fact]

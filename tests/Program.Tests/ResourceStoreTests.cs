@@ -112,6 +112,14 @@ namespace Program.Tests
             Assert.True(parent.QueryDirectedLinksByName(null, "Parent").IsEmpty);
             Assert.Equal(new[] { bob.Id }, parent.QueryReverseLinksByName(null, "Parent").ResourceIds);
             Assert.True(parent.DirectedLinks().IsEmpty);
+
+            parent.AddLinkByName("Parent", child);
+            parent.RemoveLinkByName("Parent", child);
+            Assert.Equal(new[] { ann.Id }, child.QueryDirectedLinksByName(null, "Parent").ResourceIds);
+            Assert.True(parent.QueryDirectedLinksByName(null, "Parent").IsEmpty);
+            Reopen();
+            Assert.Equal(new[] { ann.Id }, myStore.LoadResource(bob.Id).QueryDirectedLinksByName(null, "Parent").ResourceIds);
+            Assert.True(myStore.LoadResource(ann.Id).QueryDirectedLinksByName(null, "Parent").IsEmpty);
         }
 
         [Fact]
