@@ -380,7 +380,7 @@ namespace ni.game.logic.features {
 
 					if (path == null || worker == null || WorkerBaseFeature.isPathPassable(path, out blockedEntities) == false) {
 						if (blockedEntities != null && blockedEntities.Count == 1 && blockedEntities[0] == entity)
-							return true;
+							continue;
 
 						return false;
 					}
@@ -1288,7 +1288,11 @@ namespace ni.game.logic.features {
 			TimerTween tween = getTimerTweenForFeature(blackboardComponent, myId);
 
 			if (tween != null) {
+				bool repeatable = tween.myTimerRepeatable;
+
 				cancelTimerTween(entity);
+
+				tween.myTimerRepeatable = repeatable;
 
 				tween.start();
 
