@@ -202,10 +202,6 @@ namespace Hooks
 			}
 			
 			lock(this) {
-				if (value == null) {
-					return;
-				}
-				
 				if (_ID == -1) {
 					throw new ResourceDeletedException();
 				}
