@@ -44,7 +44,7 @@ namespace Program.Tests
         [Fact]
         public void ActionsReachedFromALevelsDataEachLetTheNextOneRunOnce()
         {
-            // a copy of level 1 whose farm runs at the start each action below, each followed by a food (the two whose conditions
+            // a copy of level 1 whose farm runs at the start each action below, each followed by a food (the three whose conditions
             // fail share one): one that completes never stops the chain, one that completes twice runs the rest twice; a second tree
             // for the actions done on every object of a role, a level string for the repeater (two repeats)
             string folder = DebugToolsTests.developerCopy();
@@ -54,6 +54,7 @@ namespace Program.Tests
                 + "\"conditions\": [{ \"type\": \"autorun\" }], \"actions\": [\n"
                 + "{ \"action\": \"processActionsForObject\", \"role\": \"tree\", \"actions\": [{ \"action\": \"delay\", \"time\": 100 }] }, " + food + ",\n"
                 + "{ \"action\": \"playIdleAnimation\", \"sequence\": \"idle0\", \"conditions\": [{ \"type\": \"hasLabel\", \"label\": \"none\" }] },\n"
+                + "{ \"action\": \"createParticleEffect\", \"conditions\": [{ \"type\": \"hasLabel\", \"label\": \"none\" }] },\n"
                 + "{ \"action\": \"popCreateObject\", \"meshName\": \"crate\", \"conditions\": [{ \"type\": \"hasLabel\", \"label\": \"none\" }] }, " + food + ",\n"
                 + "{ \"action\": \"repeater\", \"levelString\": \"waves\", \"var\": \"probe\", \"actions\": [{ \"action\": \"delay\", \"time\": 10 }] }, " + food + ",\n"
                 + "{ \"action\": \"forceMoveToDot\", \"selfTarget\": true, \"xOffset\": 1 }, " + food + ",\n"

@@ -61,9 +61,9 @@ namespace ni
 							{
 								GameContext.jobProcessor.Schedule(myLifeTime, () => myEffect.destroy(), "deletingPrefub", false, 0);
 							}
-
-							complete();
 						}
+
+						complete();
 					}
 				}
 			}
