@@ -54,10 +54,12 @@ namespace Program.Tests
                 + "{\"action\":\"writeBlackboard\",\"blackboard\":\"me=this\"},"
                 + "{\"action\":\"checkBlackboard\",\"var\":\"me\",\"actionTarget\":\"byVar\",\"clear\":true,\"actions\":[{\"action\":\"changeVariables\",\"variables\":\"script.checks+100\"}]},"
                 + "{\"action\":\"checkBlackboard\",\"var\":\"me\",\"actionTarget\":\"byVar\",\"actions\":[{\"action\":\"changeVariables\",\"variables\":\"script.checks+1000\"}]},"
-                + "{\"action\":\"changeBlackboardVariables\",\"variables\":\"n=2;n+3\"}");
+                + "{\"action\":\"changeBlackboardVariables\",\"variables\":\"n=2;n+3;n*-2;m=-4\"}");
             // the label held once; the blackboard's entity once, then the check cleared it
             Assert.Equal(101, TypeConvert.asInt(count.getValue()));
-            Assert.Equal(5, (int)EntityUtils.getObjectFromBlackboard(entity, Str.create("n")));
+            // a negative value is the operand of its own operation, not a subtraction
+            Assert.Equal(-10, (int)EntityUtils.getObjectFromBlackboard(entity, Str.create("n")));
+            Assert.Equal(-4, (int)EntityUtils.getObjectFromBlackboard(entity, Str.create("m")));
         }
 
         [Fact]

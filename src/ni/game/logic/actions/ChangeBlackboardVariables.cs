@@ -49,7 +49,7 @@ namespace ni.game.logic.actions
                 {
                     processOperation(operation, '+', blackboard);
                 }
-                else if (operation.Contains("-") && !operation.Contains("="))
+                else if (operation.Contains("-") && !operation.Contains("=") && !operation.Contains("*"))
                 {
                     processOperation(operation, '-', blackboard);
                 }
