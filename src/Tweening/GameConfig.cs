@@ -520,8 +520,8 @@ namespace Tweening
     {
       get{return _personBiographyMinIndex;}
     }
-    static readonly int _booster_helicopter_runspeed=    ReadInt("booster_helicopter_runspeed");
-    public             static int BoosterHelicopterRunspeed
+    static readonly float _booster_helicopter_runspeed=    ReadFloat("booster_helicopter_runspeed");
+    public             static float BoosterHelicopterRunspeed
     {
       get{return _booster_helicopter_runspeed;}
     }
@@ -1227,7 +1227,7 @@ namespace Tweening
       _strHashMap.set(ni.utils.str.Str.create("biographyAchieveIcon0_3"), _biographyAchieveIcon0_3);
       _intHashMap.set(ni.utils.str.Str.create("biographyFriends1"), _biographyFriends1);
       _intHashMap.set(ni.utils.str.Str.create("personBiographyMinIndex"), _personBiographyMinIndex);
-      _intHashMap.set(ni.utils.str.Str.create("booster_helicopter_runspeed"), _booster_helicopter_runspeed);
+      _floatHashMap.set(ni.utils.str.Str.create("booster_helicopter_runspeed"), _booster_helicopter_runspeed);
       _intHashMap.set(ni.utils.str.Str.create("biographyFriends2"), _biographyFriends2);
       _intHashMap.set(ni.utils.str.Str.create("personBiographyMaxIndex"), _personBiographyMaxIndex);
       _intHashMap.set(ni.utils.str.Str.create("biographyFriends3"), _biographyFriends3);
