@@ -690,7 +690,7 @@ namespace ni.core
         
         private void initSplash1()
         {
-            if (GameSettings.ShowSplash1 && (File.Exists("Assets/Resources/Common/splash1.png") || File.Exists("Assets/Resources/Common/splash1.jpg"))) {
+            if (GameSettings.ShowSplash1 && Resources.Load<Sprite>("Common/splash1") != null) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -707,7 +707,7 @@ namespace ni.core
         {
             splashTimer = 0;
 
-            if (GameSettings.ShowSplash2 && (File.Exists("Assets/Resources/Common/splash2.png") || File.Exists("Assets/Resources/Common/splash2.jpg"))) {
+            if (GameSettings.ShowSplash2 && Resources.Load<Sprite>("Common/splash2") != null) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -724,7 +724,7 @@ namespace ni.core
         {
             splashTimer2 = 0;
 
-            if (GameSettings.ShowSplash3 && (File.Exists("Assets/Resources/Common/splash3.png") || File.Exists("Assets/Resources/Common/splash3.jpg"))) {
+            if (GameSettings.ShowSplash3 && Resources.Load<Sprite>("Common/splash3") != null) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
@@ -741,7 +741,7 @@ namespace ni.core
         {
             splashTimer3 = 0;
 
-            if (GameSettings.ShowSplash4 && (File.Exists("Assets/Resources/Common/splash4.png") || File.Exists("Assets/Resources/Common/splash4.jpg"))) {
+            if (GameSettings.ShowSplash4 && Resources.Load<Sprite>("Common/splash4") != null) {
                 SplashWindow splashWindow = BaseObject.createObject<SplashWindow>();
                 GameContext.windowManager.addWindow(splashWindow, WindowType.Form);
                 
