@@ -69,9 +69,9 @@ namespace Program.Tests
 
             CalcVarBase f = logic.addVariableInt(Str.create("cv.f"), Str.Empty, 5);
             ActionFabric.loadFromJson(JsonSerializer.createFromText(
-                "{\"action\":\"changeVariables\",\"variables\":\"cv.f=-3\"}")).process(null, null, () => completed++);
+                "{\"action\":\"changeVariables\",\"variables\":\"cv.f=-3;cv.f*-2\"}")).process(null, null, () => completed++);
             Assert.Equal(2, completed);
-            Assert.Equal(-3f, f.getValue().asFloat());
+            Assert.Equal(6f, f.getValue().asFloat());
         }
 
         [Fact]

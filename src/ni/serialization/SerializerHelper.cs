@@ -162,7 +162,7 @@ namespace ni.serialization {
             List<CalcVarBase> variables) {
             if (expression.Contains("+"))
                 process(expression, '+', CalcVarExpressionCreator.createAddOperation, expressions, variables);
-            else if (expression.Contains("-") && !expression.Contains("="))
+            else if (expression.Contains("-") && !expression.Contains("=") && !expression.Contains("*"))
                 process(expression, '-', CalcVarExpressionCreator.createMinusOperation, expressions, variables);
             else if (expression.Contains("="))
                 process(expression, '=', CalcVarExpressionCreator.createAssignmentOperation, expressions, variables);
